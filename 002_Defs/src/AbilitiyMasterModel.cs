@@ -1,0 +1,8 @@
+/// <summary>
+/// Abilitiy master model.
+/// </summary>
+public class AbilitiyMasterModel
+{
+	public string name;
+	public string description;
+}

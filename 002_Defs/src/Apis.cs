@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Takes and returns nothing; completion carries no result.
+/// </summary>
+public delegate void SkillHandler();

@@ -1,0 +1,142 @@
+using UnityEngine;
+
+/// <summary>
+/// かいしんのカウンター
+/// </summary>
+public class CounterTextController : GameTextController {
+
+    public GameObject Anchor;
+    public GameObject CircleObj;
+
+    //アニメーションを絶対に遅くしないので、Updateで使います
+    private tk2dCustomSprite[] sprites;
+
+    //表示中フェード(スケールあり)
+    bool isShowAnimation = false;
+    //非表示中(スケールあり)
+    bool isHideAnimation = false;
+
+    float animationTimer = 0.0f;
+    //各アニメ持続時間（秒）
+    readonly float animationTime = 0.1f;
+
+    float moveLength = 50.0f;
+
+    public float AnimationTime
+    {
+        get
+        {
+            return animationTime;
+        }
+    }
+
+    // Use this for initialization
+    void Awake () {
+        sprites = base.gameObject.GetComponentsInChildren<tk2dCustomSprite>();
+    }
+
+    // Use this for initialization
+    void Start () {
+
+    }
+
+    // Update is called once per frame
+    void Update () {
+
+        float deltaTime = Time.deltaTime;
+
+        // Show and hide share one timer; hiding during the show resets it and both steps advance
+        // it each frame.
+        ShowAnimation(deltaTime);
+        HideAnimation(deltaTime);
+
+    }
+
+    public void ShowAnimation(float deltaTime)
+    {
+        if(!isShowAnimation)
+        {
+            return;
+        }
+
+        animationTimer += deltaTime;
+
+        if (animationTimer < animationTime)
+        {
+            // Cos→Sinの変更
+            // イージングの設定
+            
+            float sinValue = Mathf.Sin((90 * animationTimer / animationTime) * Mathf.Deg2Rad);
+
+            SetColor(new Color(1.0f, 1.0f, 1.0f, sinValue));
+            CircleObj.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, Mathf.Lerp(-180.0f, 0.0f, sinValue)));
+            // Anchor eases from 50 below rest up to 0 during the fade in.
+            Anchor.transform.localPosition = new Vector3(0, -moveLength + moveLength * sinValue, 0);
+        }
+        else
+        {
+            SetColor(new Color(1.0f, 1.0f, 1.0f, 1.0f));
+            CircleObj.transform.localRotation = Quaternion.Euler(Vector3.zero);
+            Anchor.transform.localPosition = Vector3.zero;
+
+            // 演出終了処理
+            isShowAnimation = false;
+        }
+    }
+
+    public void HideAnimation(float deltaTime)
+    {
+        if(!isHideAnimation)
+        {
+            return;
+        }
+
+        animationTimer += deltaTime;
+
+        if (animationTimer < animationTime)
+        {
+            // Cos→Sinの変更
+            // イージングの設定
+
+            float sinValue = Mathf.Sin((90 * animationTimer / animationTime) * Mathf.Deg2Rad);
+            SetColor(new Color(1.0f, 1.0f, 1.0f, Mathf.Lerp(1.0f, 0.0f, sinValue)));
+            CircleObj.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, Mathf.Lerp(0.0f, 180.0f, sinValue)));
+            // On hiding the anchor rises from 0 to 50 as alpha drops to 0.
+            Anchor.transform.localPosition = new Vector3(0, moveLength * sinValue, 0);
+        }
+        else
+        {
+            SetColor(new Color(1.0f, 1.0f, 1.0f, 0.0f));
+            Anchor.transform.localPosition = new Vector3(0, moveLength, 0);
+
+            // 演出終了処理
+            isHideAnimation = false;
+
+            // The object is destroyed after the fade out, so nothing may use it afterwards.
+            GameFactory.Instance.DestroyGameText(this.gameObject);
+        }
+    }
+
+    private void SetColor(Color color)
+    {
+        foreach (var sprite in sprites)
+        {
+            sprite.color = color;
+        }
+    }
+
+    public void Show()
+    {
+        // Circle is set to -180° so the show starts from the same angle every time.
+        CircleObj.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, -180.0f));
+
+        animationTimer = 0.0f;
+        isShowAnimation = true;
+    }
+
+    public void Hide()
+    {
+        animationTimer = 0.0f;
+        isHideAnimation = true;
+    }
+}

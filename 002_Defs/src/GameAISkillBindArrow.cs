@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Binding shots are worth firing when at least one unit of the opposite side is in range.
+/// </summary>
+public class GameAISkillBindArrow : GameAISkill
+{
+    /// <summary>
+    /// The parameterless base constructor runs here, so unitRoot and fieldRoot stay null. Nothing
+    /// in this class reads them.
+    /// </summary>
+    public GameAISkillBindArrow(UnitRootController uniRoot, FieldRootController fldRoot)
+    {
+    }
+
+    /// <summary>
+    /// The first cell holding skillPlayer decides the result. If that unit is absent, the result is
+    /// false.
+    /// </summary>
+    public override bool DoAction(int skillPlayer, AIUnit[,] units, bool isChain, int skillOrder, bool isAwakenSkill)
+    {
+        for (int index1 = 0; index1 < GamePlayManager.F_COL; ++index1)
+        {
+            for (int index2 = 0; index2 < GamePlayManager.F_ROW; ++index2)
+            {
+                AIUnit aiUnit = units[index1, index2];
+                if (aiUnit != null)
+                {
+                    UnitController unit = aiUnit.unit;
+                    if (unit.Uid == skillPlayer)
+                    {
+                        if (isAwakenSkill)
+                        {
+                            if (!unit.canFireAwakenSkillCost)
+                                return false;
+                            // Chain passes consider only type 0 skills; other passes consider only
+                            // non-zero types.
+                            if (isChain)
+                            {
+                                if (unit.AWK_SType != 0)
+                                    return false;
+                            }
+                            else if (unit.AWK_SType == 0)
+                                return false;
+                            if (this.IsTarget(index1, index2, units, unit.AwakenSkill, unit.AWK_SKind, unit.AWK_SkillRange, unit.Stand, false, skillOrder) || this.IsTarget(index1, index2, units, unit.AwakenSkill2, unit.AWK_SKind2, unit.AWK_SkillRange2, unit.Stand, true, skillOrder))
+                                return true;
+                        }
+                        else
+                        {
+                            // A normal skill needs an id and SkillPoint at zero or below.
+                            if (unit.Skill == 0 || unit.SkillPoint > 0)
+                                return false;
+                            if (isChain)
+                            {
+                                if (unit.SType != 0)
+                                    return false;
+                            }
+                            else if (unit.SType == 0)
+                                return false;
+                            if (this.IsTarget(index1, index2, units, unit.Skill, unit.SKind, unit.SkillRange, unit.Stand, false, skillOrder) || this.IsTarget(index1, index2, units, unit.Skill2, unit.SKind2, unit.SkillRange2, unit.Stand, true, skillOrder))
+                                return true;
+                        }
+                    }
+                }
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Only BindArrow skills qualify. A secondary skill is rejected while skillOrder is below a
+    /// positive chainPlus.
+    /// </summary>
+    private bool IsTarget(int col, int row, AIUnit[,] units, int skillId, SkillKind skillKind, int skillRange, GameUtility.UnitStand stand, bool isSecondary, int skillOrder)
+    {
+        if (skillId == 0 || skillKind != SkillKind.BindArrow)
+            return false;
+        if (isSecondary)
+        {
+            SkillMasterModel skill = MasterManager.Instance.GetSkill(skillId);
+            if (skill == null || skill.chainPlus > 0 && skillOrder < skill.chainPlus)
+                return false;
+        }
+        List<AIUnit> targetUnit = this.GetTargetUnit(col, row, skillRange, units, stand, UnityUtility.GetReverse(stand), skillId);
+        return targetUnit != null && targetUnit.Count > 0;
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// POST jewelize request
+/// </summary>
+[System.Serializable]
+public class JewelizeRequestParams
+{
+	//-- Fields --
+	public int[] uids;
+}

@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public class PurchaseListModel
+{
+
+	public string[] shops;
+	public string[] promos;
+	public string[] packages;
+
+}

@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Reward listing; the explanation is stored by Setup and applied in Start so the dialog height can
+/// grow to fit it.
+/// </summary>
+public class RewardDialogController : UIDialogViewController
+{
+	[SerializeField]
+	private GameObject titleLabelObj;
+
+	private UIShadowTextController titleLabel;
+
+	[SerializeField]
+	private GameObject explainLabelObj;
+
+	private tk2dTextMesh explainLabel;
+
+	[SerializeField]
+	private GameObject submitLabelObject;
+
+	private tk2dTextMesh submitLabel;
+
+	[SerializeField]
+	private GameObject rewardObject;
+
+	private RewardSlotItemController rewardItem;
+
+	private UIElasticController elasticCtr;
+
+	private string explain;
+
+	/// <summary>
+	/// Single reward shown in the existing slot; needs Awake to have run so rewardItem is set.
+	/// </summary>
+	public void Setup(GameUtility.RewardType type, int id, string gachaAssetId, int count, int slv, List<BadgeModel> badges, string title, string explain_, string button)
+	{
+		SetTitleText(title);
+		explain = explain_;
+		SetButtonText(button);
+		rewardItem.SetupWithGachaAssetId(type, id, gachaAssetId, count, slv, badges);
+	}
+
+	/// <summary>
+	/// One slot per daily content item, laid out from the first slot's position on a 135 by 135
+	/// grid.
+	/// </summary>
+	public void Setup(MarketItemModel model, string title, string explain_, string button)
+	{
+		SetTitleText(title);
+		explain = explain_;
+		SetButtonText(button);
+		int num = model.daily.contents.Length;
+		float width = 135f;
+		float height = 135f;
+		Vector3 localPosition = rewardObject.transform.localPosition;
+		for (int i = 0; i < num; i++)
+		{
+			GameObject gameObject = null;
+			// The first item reuses the template slot; later items are copies under the same
+			// parent.
+			if (i == 0)
+			{
+				gameObject = rewardObject;
+			}
+			else
+			{
+				gameObject = UnityEngine.Object.Instantiate(rewardObject);
+				gameObject.transform.parent = rewardObject.transform.parent;
+				// Scale is reset because reparenting a copy can keep a scale that differs from the
+				// template's.
+				gameObject.transform.localScale = Vector3.one;
+			}
+			gameObject.transform.localPosition = MenuUtility.GetUpperCenterLayoutPosition(i, num, localPosition, num, width, height);
+			RewardSlotItemController component = gameObject.GetComponent<RewardSlotItemController>();
+			MarketItemContentModel marketItemContentModel = model.daily.contents[i];
+			// Items with no unit get id 0, level 0 and no badges.
+			if (marketItemContentModel.unit != null)
+			{
+				component.Setup(marketItemContentModel.RewardType, marketItemContentModel.unit.mid, marketItemContentModel.cnt, marketItemContentModel.unit.monSlv, marketItemContentModel.unit.badges);
+			}
+			else
+			{
+				// When the content list is empty, the template slot keeps whatever it showed
+				// before.
+				component.Setup(marketItemContentModel.RewardType, 0, marketItemContentModel.cnt, 0, (List<BadgeModel>)null);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Same layout as the market overload, driven by purchase bonus entries.
+	/// </summary>
+	public void Setup(PurchaseBonusData[] model, string title, string explain_, string button)
+	{
+		SetTitleText(title);
+		explain = explain_;
+		SetButtonText(button);
+		int num = model.Length;
+		float width = 135f;
+		float height = 135f;
+		Vector3 localPosition = rewardObject.transform.localPosition;
+		for (int i = 0; i < num; i++)
+		{
+			GameObject gameObject = null;
+			if (i == 0)
+			{
+				gameObject = rewardObject;
+			}
+			else
+			{
+				gameObject = UnityEngine.Object.Instantiate(rewardObject);
+				gameObject.transform.parent = rewardObject.transform.parent;
+				gameObject.transform.localScale = Vector3.one;
+			}
+			gameObject.transform.localPosition = MenuUtility.GetUpperCenterLayoutPosition(i, num, localPosition, num, width, height);
+			RewardSlotItemController component = gameObject.GetComponent<RewardSlotItemController>();
+			PurchaseBonusData purchaseBonusData = model[i];
+			// Only monster entries pass their id, level and badges.
+			if (purchaseBonusData.isMonster)
+			{
+				component.Setup(purchaseBonusData.RewardType, purchaseBonusData.id, purchaseBonusData.cnt, purchaseBonusData.monSlv, purchaseBonusData.badges);
+			}
+			else
+			{
+				component.Setup(purchaseBonusData.RewardType, 0, purchaseBonusData.cnt, 0, (List<BadgeModel>)null);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Explanation text must be set before measuring; the measured height is added to the elastic
+	/// frame.
+	/// </summary>
+	protected override void Start()
+	{
+		base.Start();
+		SetExplainText(explain);
+		// Abs is taken because the measured mesh height can come back negative.
+		elasticCtr.AddY(Mathf.Abs(explainLabel.GetCustomMeshDimensionsForString(explainLabel.text).y));
+	}
+
+	private void Awake()
+	{
+		titleLabel = titleLabelObj.GetComponent<UIShadowTextController>();
+		explainLabel = explainLabelObj.GetComponent<tk2dTextMesh>();
+		submitLabel = submitLabelObject.GetComponent<tk2dTextMesh>();
+		rewardItem = rewardObject.GetComponent<RewardSlotItemController>();
+		elasticCtr = GetComponent<UIElasticController>();
+	}
+
+	private void SetTitleText(string title)
+	{
+		titleLabel.Text = title;
+	}
+
+	private void SetExplainText(string explain)
+	{
+		explainLabel.text = explain;
+		explainLabel.Commit();
+	}
+
+	private void SetButtonText(string button)
+	{
+		submitLabel.text = button;
+		submitLabel.Commit();
+	}
+}

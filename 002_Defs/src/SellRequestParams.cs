@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class SellRequestParams
+{
+	//-- Fields --
+	public int[] uids;
+}

@@ -1,0 +1,493 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Time-driven skill effect. A magic circle fades in from 0 to 0.33s, flashes an additive overlay
+/// until about 0.77s, rises and fades until 1.1s, then a light effect fires and 120 arrows are
+/// released up to 2.1s. Everything is torn down at 2.5s.
+/// </summary>
+public class SkillArrowEmitter : MonoBehaviour
+{
+	public bool IsEnd
+	{
+		get
+		{
+			return this.isEnd;
+		}
+	}
+
+	private void Awake()
+	{
+		if (this.additiveMagicCircleObj != null)
+		{
+			this.additiveMagicCircleSprite = this.additiveMagicCircleObj.GetComponent<tk2dSprite>();
+		}
+	}
+
+	private void Update()
+	{
+		if (this.isEnd)
+		{
+			return;
+		}
+		this.effectTime += Time.deltaTime;
+		// The end check comes first, so objects are destroyed exactly once and later phases never
+		// touch them.
+		if (this.effectTime >= 2.5f)
+		{
+			this.isEnd = true;
+			this.DestroyObjects();
+			return;
+		}
+		if (this.effectTime < 0.33333334f)
+		{
+			this.magicCircleCtrl.SetAlpha(1f * this.effectTime / 0.33333334f);
+			float num = this.effectTime / 0.33333334f;
+			float num2 = Mathf.Lerp(1.23f, 1.3f, num);
+			this.magicCircleObj.transform.localScale = new Vector3(num2, num2, 1f);
+		}
+		else if (this.effectTime >= 0.33333334f && this.effectTime < 0.76666665f)
+		{
+			this.magicCircleObj.transform.localScale = new Vector3(1.3f, 1.3f, 1f);
+			this.magicCircleCtrl.SetAlpha(1f);
+			// 0.4333333 is the span 0.76666665 - 0.33333334, so num3 runs from 0 to 1 across this
+			// phase.
+			float num3 = (this.effectTime - 0.33333334f) / 0.4333333f;
+			this.additiveMagicCircleObj.SetActive(true);
+			// A cubic ease keeps the overlay bright early, then it drops fast. At num3 = 0.5,
+			// alpha is 0.875.
+			float a = 1f - Mathf.Pow(num3, 3f);
+			this.additiveMagicCircleSprite.color = new Color(1f, 1f, 1f, a);
+		}
+		else if (this.effectTime >= 0.76666665f && this.effectTime < 1.1f)
+		{
+			// Called every frame in this phase; it is harmless after the first call because the
+			// field is nulled.
+			this.DestroyAdditiveMagicCircle();
+			float num4 = (this.effectTime - 0.76666665f) / 0.33333337f;
+			float a2 = 1f - num4;
+			this.magicCircleCtrl.SetAlpha(a2);
+			float num5 = Mathf.Lerp(1.3f, 5f, num4);
+			this.magicCircleObj.transform.localScale = new Vector3(num5, num5, 1f);
+			// The circle drifts to (100, 800) as it fades out.
+			this.magicCircleObj.transform.localPosition = new Vector3(100f * num4, 800f * num4, -62f);
+		}
+		else if (this.effectTime >= 1.1f && !this.isLightEffectCreated)
+		{
+			this.DestroyMagicCircle();
+			this.DestroyAdditiveMagicCircle();
+			GameObject gameObject = GameFactory.Instance.CreateEffect(GameEffect.Co013Light);
+			float num6 = this.screenTopY - 50f;
+			gameObject.transform.position = base.gameObject.transform.position + new Vector3(0f, num6, -62f);
+			EffectController component = gameObject.GetComponent<EffectController>();
+			if (component != null)
+			{
+				component.Play();
+			}
+			this.isLightEffectCreated = true;
+			if (this.arrowStartSe != null)
+			{
+				SoundManager.Instance.PlayOneShot(this.arrowStartSe, 1f);
+			}
+			this.PlayArrowMoveSe();
+		}
+		if (this.effectTime >= 1.1f)
+		{
+			// Progress from 0 to 1 over 1.1s to 2.1s, and clamped to 1 afterwards so the last
+			// frame catches up.
+			float num7 = (this.effectTime >= 2.1f) ? 1f : ((this.effectTime - 1.1f) / 0.9999999f);
+			int num8 = Mathf.FloorToInt(120f * num7);
+			// Hitting arrows are spread in proportion across the release. For example, with 4
+			// targets at progress 0.5, 60 arrows have gone and 2 of them hit.
+			int num9 = Mathf.FloorToInt((float)this.hitUnitIndices.Count * num7);
+			// CreateArrow always increments arrowCount, even on failure paths that do not return
+			// early, so this loop ends.
+			while (this.arrowCount < num8)
+			{
+				if (this.hitIndex < num9)
+				{
+					this.CreateArrow(true);
+					this.hitIndex++;
+				}
+				else
+				{
+					this.CreateArrow(false);
+				}
+			}
+		}
+	}
+
+	private void CreateArrow(bool hitUnit)
+	{
+		GameObject gameObject = GameFactory.Instance.CreateSpriteEffect(SpriteEffectType.Co013SkillArrow);
+		if (gameObject == null)
+		{
+			return;
+		}
+		Action destroyAction = delegate()
+		{
+			GameFactory.Instance.DestroySpriteEffect(gameObject, SpriteEffectType.Co013SkillArrow);
+		};
+		ArrowController component = gameObject.GetComponent<ArrowController>();
+		if (component != null)
+		{
+			Transform transform = gameObject.transform;
+			transform.SetParent(base.gameObject.transform);
+			transform.localPosition = this.arrowStartPos;
+			Vector3 localPosition = transform.localPosition;
+			float num = 0f;
+			float distTimeScale = 1f;
+			float hitTime = 0.2f;
+			Vector3 endPos = Vector3.zero;
+			if (hitUnit)
+			{
+				// hitIndex is read before the caller increments it, so each shuffled target is hit
+				// once.
+				UnitController unitController = this.targetUnits[this.hitUnitIndices[this.hitIndex]];
+				Vector3 localPosition2 = unitController.GetLocalPosition(0);
+				endPos = new Vector3(localPosition2.x, localPosition2.y, localPosition.z);
+				float num2 = endPos.x - localPosition.x;
+				float num3 = localPosition.y - endPos.y;
+				// Atan2(dx, dy) gives the angle from straight down, the same convention the miss
+				// arrows use with sin/cos.
+				float f = Mathf.Atan2(num2, num3);
+				num = f * 57.29578f;
+			}
+			else
+			{
+				// Missed arrows fly a random 1600 to 2400 units within ±45 degrees of straight
+				// down.
+				num = UnityEngine.Random.Range(-45f, 45f);
+				distTimeScale = UnityEngine.Random.Range(0.5f, 3f);
+				hitTime = UnityEngine.Random.Range(0.2f, 0.4f);
+				float f2 = num * 0.017453292f;
+				float num4 = UnityEngine.Random.Range(1600f, 2400f);
+				float x = localPosition.x + Mathf.Sin(f2) * num4;
+				float y = localPosition.y - Mathf.Cos(f2) * num4;
+				endPos = new Vector3(x, y, localPosition.z);
+			}
+			// The 270-degree base turns the sprite's default facing to point downward.
+			Quaternion endRot = Quaternion.Euler(0f, 0f, 270f + num);
+			component.StartAnimation(localPosition, endPos, endRot, hitTime, distTimeScale, hitUnit, 0.1f, 0.2f, 0.3f, destroyAction);
+			this.SetupSprite(gameObject, SkillArrowEmitter.ObjType.Arrow, Color.white);
+		}
+		else
+		{
+			destroyAction();
+		}
+		this.arrowCount++;
+	}
+
+	private GameObject CreateMagicCircle()
+	{
+		// The circle reuses the arrow sprite-effect pool, so its arrow animation is stopped first.
+		GameObject gameObject = GameFactory.Instance.CreateSpriteEffect(SpriteEffectType.Co013SkillArrow);
+		if (gameObject != null)
+		{
+			ArrowController component = gameObject.GetComponent<ArrowController>();
+			if (component != null)
+			{
+				component.StopAnimation();
+			}
+			Transform transform = gameObject.transform;
+			transform.SetParent(base.gameObject.transform);
+			transform.localPosition = new Vector3(0f, 0f, -62f);
+			transform.localRotation = Quaternion.identity;
+			transform.localScale = new Vector3(1.23f, 1.23f, 1f);
+			AdditiveController additiveController = this.SetupSprite(gameObject, SkillArrowEmitter.ObjType.MagicCircle, this.magicCircleColor);
+			additiveController.SetAlpha(1f);
+		}
+		return gameObject;
+	}
+
+	public void CreateObjects()
+	{
+		this.skillObj = UnitFactory.Instance.GetUnitSkillObject<GameObject>(this.assetId);
+		if (this.skillObj != null)
+		{
+			this.spriteCollectionData = this.skillObj.GetComponentInChildren<tk2dSpriteCollectionData>();
+			AudioSource[] components = this.skillObj.GetComponents<AudioSource>();
+			if (components != null)
+			{
+				for (int i = 0; i < components.Length; i++)
+				{
+					AudioSource audioSource = components[i];
+					if (!(audioSource == null) && !(audioSource.clip == null))
+					{
+						string name = audioSource.clip.name;
+						if (name != null)
+						{
+							// Clips are matched by exact name; any other clip on the skill object
+							// is ignored.
+							if (!(name == "co013_m_eff_se01"))
+							{
+								if (!(name == "co013_m_eff_se02"))
+								{
+									if (name == "co013_m_eff_se03")
+									{
+										this.arrowMoveSe = audioSource.clip;
+									}
+								}
+								else
+								{
+									this.arrowStartSe = audioSource.clip;
+								}
+							}
+							else
+							{
+								this.magicCircleStartSe = audioSource.clip;
+							}
+						}
+					}
+				}
+			}
+		}
+		this.magicCircleObj = this.CreateMagicCircle();
+		if (this.magicCircleObj != null)
+		{
+			this.magicCircleCtrl = this.magicCircleObj.GetComponent<AdditiveController>();
+			this.magicCircleCtrl.SetAlpha(0f);
+		}
+		if (this.additiveMagicCirclePfb != null)
+		{
+			this.additiveMagicCircleObj = UnityEngine.Object.Instantiate<GameObject>(this.additiveMagicCirclePfb);
+			if (this.additiveMagicCircleObj != null)
+			{
+				GameUtility.ChangeLayersRecursively(this.additiveMagicCircleObj, "Game");
+				Transform transform = this.additiveMagicCircleObj.transform;
+				transform.SetParent(base.gameObject.transform);
+				transform.localPosition = new Vector3(0f, 0f, -62f);
+				transform.localRotation = Quaternion.identity;
+				transform.localScale = new Vector3(1.3f, 1.3f, 1f);
+				this.additiveMagicCircleSprite = this.additiveMagicCircleObj.GetComponent<tk2dSprite>();
+				if (this.additiveMagicCircleSprite != null)
+				{
+					this.additiveMagicCircleSprite.SetSprite(this.spriteCollectionData, "MagicCircle_Additive");
+					this.additiveMagicCircleSprite.color = Color.white;
+				}
+				this.additiveMagicCircleObj.SetActive(false);
+			}
+		}
+	}
+
+	private void DestroyMagicCircle()
+	{
+		if (this.magicCircleObj != null)
+		{
+			GameFactory.Instance.DestroySpriteEffect(this.magicCircleObj, SpriteEffectType.Co013SkillArrow);
+			this.magicCircleObj = null;
+		}
+		this.magicCircleCtrl = null;
+	}
+
+	private void DestroyAdditiveMagicCircle()
+	{
+		if (this.additiveMagicCircleObj != null)
+		{
+			UnityEngine.Object.Destroy(this.additiveMagicCircleObj);
+			this.additiveMagicCircleObj = null;
+		}
+	}
+
+	private void DestroyObjects()
+	{
+		this.DestroyMagicCircle();
+		this.DestroyAdditiveMagicCircle();
+		this.arrowCount = 0;
+		if (this.skillObj != null)
+		{
+			this.spriteCollectionData = null;
+			UnitFactory.Instance.DestroySkillObject(this.assetId, this.skillObj);
+			this.skillObj = null;
+		}
+	}
+
+	private AdditiveController SetupSprite(GameObject obj, SkillArrowEmitter.ObjType type, Color color)
+	{
+		string name = string.Empty;
+		if (type == SkillArrowEmitter.ObjType.MagicCircle)
+		{
+			name = "MagicCircle";
+		}
+		else
+		{
+			name = "Arrow";
+		}
+		AdditiveController additiveController = obj.GetComponent<AdditiveController>();
+		additiveController.Setup(this.spriteCollectionData, name, color, 0.5f, 1f);
+		return additiveController;
+	}
+
+	public void StartEffect(int _assetId, List<UnitController> _targetUnits, tk2dCustomCamera _camera)
+	{
+		base.gameObject.SetActive(true);
+		this.targetUnits = _targetUnits;
+		this.hitUnitIndices.Clear();
+		for (int i = 0; i < this.targetUnits.Count; i++)
+		{
+			this.hitUnitIndices.Add(i);
+		}
+		// Shuffling randomizes which targets are hit first as arrows are released.
+		this.hitUnitIndices.Shuffle<int>();
+		this.hitIndex = 0;
+		if (_camera != null)
+		{
+			Vector2 scaledResolution = _camera.ScaledResolution;
+			float scaledMarginTop = GameManager.Instance.GetScaledMarginTop();
+			this.screenTopY = scaledResolution.y * 0.5f - scaledMarginTop;
+		}
+		else
+		{
+			// Without a camera, the top edge falls back to 750.
+			this.screenTopY = 750f;
+		}
+		this.arrowCount = 0;
+		// Arrows spawn 200 units above the visible top.
+		this.arrowStartPos = new Vector3(0f, this.screenTopY + 200f, -62f);
+		this.assetId = _assetId;
+		this.CreateObjects();
+		this.effectTime = 0f;
+		this.isLightEffectCreated = false;
+		this.isEnd = false;
+		if (this.magicCircleStartSe != null)
+		{
+			SoundManager.Instance.PlayOneShot(this.magicCircleStartSe, 1f);
+		}
+	}
+
+	public void StopEffect()
+	{
+		this.isEnd = true;
+		this.magicCircleStartSe = null;
+		this.arrowStartSe = null;
+		this.arrowMoveSe = null;
+		this.DestroyObjects();
+		this.hitUnitIndices.Clear();
+		this.targetUnits = null;
+		base.gameObject.SetActive(false);
+	}
+
+	private void ReservePlayArrowMoveSe()
+	{
+		base.Invoke("PlayArrowMoveSe", UnityEngine.Random.Range(0.05f, 0.1f));
+	}
+
+	/// <summary>
+	/// Reschedules itself every 0.05 to 0.1s until 120 arrows have gone or the effect ends.
+	/// </summary>
+	private void PlayArrowMoveSe()
+	{
+		if (this.arrowMoveSe != null)
+		{
+			SoundManager.Instance.PlayOneShot(this.arrowMoveSe, 1f);
+		}
+		if (this.arrowCount < 120 && !this.isEnd)
+		{
+			this.ReservePlayArrowMoveSe();
+		}
+	}
+
+	private const float MAX_SCREEN_TOP_Y = 750f;
+
+	private int assetId;
+
+	private GameObject skillObj;
+
+	private tk2dSpriteCollectionData spriteCollectionData;
+
+	private AudioClip magicCircleStartSe;
+
+	private AudioClip arrowStartSe;
+
+	private AudioClip arrowMoveSe;
+
+	private GameObject magicCircleObj;
+
+	private AdditiveController magicCircleCtrl;
+
+	[SerializeField]
+	private GameObject additiveMagicCirclePfb;
+
+	private GameObject additiveMagicCircleObj;
+
+	private tk2dSprite additiveMagicCircleSprite;
+
+	private readonly Color magicCircleColor = new Color(1f, 0.30980393f, 1f, 1f);
+
+	private int arrowCount;
+
+	private Vector3 arrowStartPos = Vector3.zero;
+
+	private float screenTopY = 750f;
+
+	private const float arrowMoveSeIntervalMin = 0.05f;
+
+	private const float arrowMoveSeIntervalMax = 0.1f;
+
+	private const float magicCircleFadeinAlpha = 1f;
+
+	private const float magicCircleFadeinEndTime = 0.33333334f;
+
+	private const float magicCircleAdditiveEndTime = 0.76666665f;
+
+	private const float magicCircleRiseEndTime = 1.1f;
+
+	private const float magicCircleRisePosX = 100f;
+
+	private const float magicCircleRisePosY = 800f;
+
+	private const float magicCircleScaleStart = 1.23f;
+
+	private const float magicCircleScaleFadein = 1.3f;
+
+	private const float magicCircleScaleFadeout = 5f;
+
+	private const float arrowStartTime = 1.1f;
+
+	private const float arrowEndTime = 2.1f;
+
+	private const int arrowNumMax = 120;
+
+	private const float arrowDegreeRange = 45f;
+
+	private const float arrowDistMin = 1600f;
+
+	private const float arrowDistMax = 2400f;
+
+	private const float arrowScaleMin = 0.5f;
+
+	private const float arrowScaleMax = 3f;
+
+	private const float arrowHitTimeMin = 0.2f;
+
+	private const float arrowHitTimeMax = 0.4f;
+
+	private const float arrowScaleTime1 = 0.1f;
+
+	private const float arrowScaleTime2 = 0.2f;
+
+	private const float arrowFadeoutTime = 0.3f;
+
+	private const float effectEndTime = 2.5f;
+
+	private const float basePosZ = -62f;
+
+	private List<UnitController> targetUnits;
+
+	private List<int> hitUnitIndices = new List<int>(4);
+
+	private int hitIndex;
+
+	private float effectTime;
+
+	private bool isLightEffectCreated;
+
+	private bool isEnd = true;
+
+	public enum ObjType
+	{
+		MagicCircle,
+		Arrow
+	}
+}

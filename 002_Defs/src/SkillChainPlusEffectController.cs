@@ -1,0 +1,157 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Banner where "chain" slides in from the left above centre and "plus" from the right below,
+/// holds, then both exit the other way while fading. Timings are 0.4s, 0.6s and 1.0s.
+/// </summary>
+public class SkillChainPlusEffectController : MonoBehaviour
+{
+	private void Awake()
+	{
+		if (this.objChain != null)
+		{
+			this.spriteChain = this.objChain.GetComponent<tk2dSprite>();
+		}
+		if (this.objPlus != null)
+		{
+			this.spritePlus = this.objPlus.GetComponent<tk2dSprite>();
+		}
+		if (this.spriteChain != null)
+		{
+			// Half-extents are taken from the untrimmed bounds max, assuming the sprites are
+			// centred.
+			Vector3 max = this.spriteChain.GetUntrimmedBounds().max;
+			this.spriteChainSizeX = max.x;
+			this.spriteChainSizeY = max.y;
+		}
+		if (this.spritePlus != null)
+		{
+			Vector3 max2 = this.spritePlus.GetUntrimmedBounds().max;
+			this.spritePlusSizeX = max2.x;
+			this.spritePlusSizeY = max2.y;
+		}
+		// Offsets use the larger sprite so both pieces travel the same distance and stay
+		// vertically symmetric.
+		this.moveSizeX = Mathf.Max(this.spriteChainSizeX, this.spritePlusSizeX) * 1f;
+		this.moveSizeY = Mathf.Max(this.spriteChainSizeY, this.spritePlusSizeY) * 1f;
+	}
+
+	private void Update()
+	{
+		if (this.isEnd)
+		{
+			return;
+		}
+		this.effectTime += Time.deltaTime;
+		if (this.effectTime < this.effectPhase1Time)
+		{
+			float num = this.effectTime / this.effectPhase1Time;
+			float a = num;
+			this.SetAlpha(a);
+			// Ease-out cubic: 1 - |(t - 1)^3|. At t = 0.5 the piece is 87.5% of the way in.
+			float num2 = 1f - Mathf.Abs(Mathf.Pow(num - 1f, this.posPower));
+			Vector3 localPosition = new Vector3(-this.moveSizeX * (1f - num2), this.moveSizeY, this.basePosZ);
+			Vector3 localPosition2 = new Vector3(this.moveSizeX * (1f - num2), -this.moveSizeY, this.basePosZ);
+			this.objChain.transform.localPosition = localPosition;
+			this.objPlus.transform.localPosition = localPosition2;
+		}
+		else if (this.effectTime < this.effectPhase2Time)
+		{
+			this.SetAlpha(1f);
+			Vector3 localPosition3 = new Vector3(0f, this.moveSizeY, this.basePosZ);
+			Vector3 localPosition4 = new Vector3(0f, -this.moveSizeY, this.basePosZ);
+			this.objChain.transform.localPosition = localPosition3;
+			this.objPlus.transform.localPosition = localPosition4;
+		}
+		else if (this.effectTime < this.effectEndTime)
+		{
+			float num3 = (this.effectTime - this.effectPhase2Time) / (this.effectEndTime - this.effectPhase2Time);
+			float a2 = 1f - num3;
+			this.SetAlpha(a2);
+			// Ease-in cubic on the way out, mirroring the entry.
+			float num4 = Mathf.Pow(num3, this.posPower);
+			Vector3 localPosition5 = new Vector3(this.moveSizeX * num4, this.moveSizeY, this.basePosZ);
+			Vector3 localPosition6 = new Vector3(-this.moveSizeX * num4, -this.moveSizeY, this.basePosZ);
+			this.objChain.transform.localPosition = localPosition5;
+			this.objPlus.transform.localPosition = localPosition6;
+		}
+		else
+		{
+			this.SetAlpha(0f);
+			// StopEffect sets isEnd, so the end callback fires once per start.
+			this.StopEffect();
+		}
+	}
+
+	private void SetAlpha(float alpha)
+	{
+		// SetAlpha assumes both sprites exist.
+		this.spriteChain.color = new Color(1f, 1f, 1f, alpha);
+		this.spritePlus.color = new Color(1f, 1f, 1f, alpha);
+	}
+
+	public void StartEffect(Action _endAction)
+	{
+		this.endAction = _endAction;
+		this.effectTime = 0f;
+		this.SetAlpha(0f);
+		this.isEnd = false;
+		// The sound is delayed 0.2s so it lands mid-slide; it is not cancelled by StopEffect.
+		base.Invoke("PlaySe", this.sePlayTime);
+	}
+
+	public void StopEffect()
+	{
+		this.isEnd = true;
+		if (this.endAction != null)
+		{
+			this.endAction();
+		}
+	}
+
+	private void PlaySe()
+	{
+		SoundManager.Instance.PlayOneShot(this.se, 1f);
+	}
+
+	public GameObject objChain;
+
+	private tk2dSprite spriteChain;
+
+	private float spriteChainSizeX;
+
+	private float spriteChainSizeY;
+
+	public GameObject objPlus;
+
+	private tk2dSprite spritePlus;
+
+	private float spritePlusSizeX;
+
+	private float spritePlusSizeY;
+
+	private float moveSizeX;
+
+	private float moveSizeY;
+
+	public AudioClip se;
+
+	private Action endAction;
+
+	private float effectTime;
+
+	private readonly float effectPhase1Time = 0.4f;
+
+	private readonly float effectPhase2Time = 0.6f;
+
+	private readonly float effectEndTime = 1f;
+
+	private readonly float posPower = 3f;
+
+	private readonly float sePlayTime = 0.2f;
+
+	private readonly float basePosZ = -125f;
+
+	private bool isEnd = true;
+}

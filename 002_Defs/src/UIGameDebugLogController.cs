@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Network;
+
+public class UIGameDebugLogController : UIGameDebugPageController
+{
+    /// <summary>
+    /// Text element the log page writes into.
+    /// </summary>
+    [SerializeField]
+    private Text logText;
+}

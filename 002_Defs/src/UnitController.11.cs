@@ -1,0 +1,1002 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public partial class UnitController : FactoryProductController, IFriendBuff, ISkillHandler, IAnimationReceiver
+{
+    private void AwakenBonusJudgeForDead(ISkillHandler handler, UnitController attackerUnit, GameUtility.AttackType attackType, bool isTrample, bool isMeleeSkill, bool awakenKillBonusJudge, int totalCombo, int plusTotalCombo, int buffCombo, bool isLowHpAttackers)
+    {
+        // Kill bonuses are judged only on the first death (DeadCount == 1) of a unit that is dead
+        // but not yet in the grave, so a single kill is not counted twice.
+        if (!Grave && Dead && Model.DeadCount == 1)
+        {
+            if (Size == UnitSize.Normal)
+            {
+                Awaken.ActionBonusType actionBonusType = Awaken.ActionBonusType.KILL_1x1;
+                // GetAwakenBonus is taken to be enabled only when its returned type matches the
+                // one requested. This same check guards every bonus below.
+                if (Awaken.GetAwakenBonus(actionBonusType).type == actionBonusType)
+                {
+                    awakenBonusJudge.HitThis(actionBonusType, 0);
+                }
+            }
+            else
+            {
+                Awaken.ActionBonusType actionBonusType2 = Awaken.ActionBonusType.KILL_2x2;
+                if (Awaken.GetAwakenBonus(actionBonusType2).type == actionBonusType2)
+                {
+                    awakenBonusJudge.HitThis(actionBonusType2, 0);
+                }
+            }
+            // The combo-kill bonus is skipped during any counter phase and for trample hits. The
+            // three combo sources are added together before being compared with the prm1
+            // threshold.
+            if (UnityUtility.isCombo(attackType) && unitRoot.CounterPhase == UnitRootController.CounterPhaseType.None && !isTrample)
+            {
+                if (Size == UnitSize.Normal)
+                {
+                    Awaken.ActionBonusType actionBonusType3 = Awaken.ActionBonusType.KILL_1x1_COMBO;
+                    Awaken.Bonus awakenBonus = Awaken.GetAwakenBonus(actionBonusType3);
+                    if (awakenBonus.type == actionBonusType3 && totalCombo + plusTotalCombo + buffCombo >= awakenBonus.prm1)
+                    {
+                        awakenBonusJudge.HitThis(actionBonusType3, 0);
+                    }
+                }
+                else
+                {
+                    Awaken.ActionBonusType actionBonusType4 = Awaken.ActionBonusType.KILL_2x2_COMBO;
+                    Awaken.Bonus awakenBonus2 = Awaken.GetAwakenBonus(actionBonusType4);
+                    if (awakenBonus2.type == actionBonusType4 && totalCombo + plusTotalCombo + buffCombo >= awakenBonus2.prm1)
+                    {
+                        awakenBonusJudge.HitThis(actionBonusType4, 0);
+                    }
+                }
+            }
+            // During the ComboCounter phase, normal and combo kills also count as counter kills.
+            // This is excluded during ChainAddAttack and for trample.
+            if (UnityUtility.isCounter(attackType) || UnityUtility.isCrossCounter(attackType) || (unitRoot.CounterPhase == UnitRootController.CounterPhaseType.ComboCounter && (UnityUtility.isNormal(attackType) || UnityUtility.isCombo(attackType))))
+            {
+                if (!isTrample && unitRoot.CounterPhase != UnitRootController.CounterPhaseType.ChainAddAttack)
+                {
+                    Awaken.ActionBonusType actionBonusType5 = Awaken.ActionBonusType.KILL_COUNTER;
+                    if (Awaken.GetAwakenBonus(actionBonusType5).type == actionBonusType5)
+                    {
+                        awakenBonusJudge.HitThis(actionBonusType5, 0);
+                    }
+                }
+            }
+            if (UnityUtility.isCurse(attackType) || (UnityUtility.isBuff(attackType) && awakenKillBonusJudge))
+            {
+                Awaken.ActionBonusType actionBonusType6 = Awaken.ActionBonusType.KILL_DEBUFF_DMG;
+                if (Awaken.GetAwakenBonus(actionBonusType6).type == actionBonusType6)
+                {
+                    awakenBonusJudge.HitThis(actionBonusType6, 0);
+                }
+            }
+            if (UnityUtility.isNormal(attackType) || (UnityUtility.isCombo(attackType) && isLowHpAttackers))
+            {
+                if (unitRoot.CounterPhase == UnitRootController.CounterPhaseType.None && !isTrample && !isMeleeSkill)
+                {
+                    Awaken.ActionBonusType actionBonusType7 = Awaken.ActionBonusType.KILL_ON_LOWHP;
+                    Awaken.Bonus awakenBonus3 = Awaken.GetAwakenBonus(actionBonusType7);
+                    if (awakenBonus3.type == actionBonusType7 && handler.IsUnit && attackerUnit != null)
+                    {
+                        int hpPercentWithFix = SkillHelper.GetHpPercentWithFix(attackerUnit.Hp, attackerUnit.MaxHp);
+                        // A combo kill always qualifies when the isLowHpAttackers flag is set. A
+                        // normal kill qualifies only when the attacker's HP percent is at or below
+                        // prm1.
+                        if ((UnityUtility.isCombo(attackType) && isLowHpAttackers) || (UnityUtility.isNormal(attackType) && hpPercentWithFix <= awakenBonus3.prm1))
+                        {
+                            awakenBonusJudge.HitThis(actionBonusType7, 0);
+                        }
+                    }
+                }
+            }
+        }
+    }
+    public void GiveAwakenBonusChainSkill()
+    {
+        // Both bonuses apply only to large units, and only when the opposing side has an awakened
+        // unit. The points go to the reverse stand.
+        if (!UnityUtility.isLarge(Size) || !GamePlayManager.Instance.HasAwakenUnit(UnityUtility.GetReverse(Stand)))
+        {
+            return;
+        }
+        Awaken.ActionBonusType actionBonusType = Awaken.ActionBonusType.ATK_CHAINSKILL_TO2x2;
+        int awakenBonusPt = Awaken.GetAwakenBonusPt(actionBonusType);
+        if (awakenBonusPt > 0)
+        {
+            // The area rate is a percentage. For example, 5 points at rate 150 gives 7, and any
+            // positive result below 1 is raised to 1.
+            int num = (int)(awakenBonusPt * Awaken.GetAreaRate() / 100f);
+            if (num <= 0)
+            {
+                num = 1;
+            }
+            DropAwakenPtAction(UnityUtility.GetReverse(Stand), num);
+        }
+    }
+    public void GiveAwakenBonusPartyHp()
+    {
+        if (!UnityUtility.isLarge(Size) || !GamePlayManager.Instance.HasAwakenUnit(UnityUtility.GetReverse(Stand)))
+        {
+            return;
+        }
+        Awaken.ActionBonusType actionBonusType = Awaken.ActionBonusType.ATK_PARTYHPSKILL_TO2x2;
+        int awakenBonusPt = Awaken.GetAwakenBonusPt(actionBonusType);
+        if (awakenBonusPt > 0)
+        {
+            // Party soul TP is added only while this unit is alive or already in the grave. A unit
+            // that is dead but not yet in the grave gets the base points only.
+            if (!Dead || Grave)
+            {
+                int partySoulTP = unitRoot.GetPartySoulTP(UnityUtility.GetReverse(Stand));
+                awakenBonusPt += partySoulTP;
+            }
+            int num = (int)(awakenBonusPt * Awaken.GetAreaRate() / 100f);
+            if (num <= 0)
+            {
+                num = 1;
+            }
+            DropAwakenPtAction(UnityUtility.GetReverse(Stand), num);
+        }
+    }
+    private void AwakenBonusJudgeForTotalDamage(ReceiveAttackParam prm, ISkillHandler handler, UnitController attackerUnit, GameUtility.AttackType attackType, bool isTrample, Dmg totalDamage, int stun, int optionVal)
+    {
+        // This applies only to large targets, and only when at least some damage was dealt.
+        if (totalDamage <= 0 || !UnityUtility.isLarge(Size))
+        {
+            return;
+        }
+        if (UnityUtility.isNormal(attackType) || UnityUtility.isCombo(attackType))
+        {
+            if (!isTrample && handler != null && handler.IsUnit)
+            {
+                UnitController unitController = UnitRoot.GetUnitController(handler.Uid);
+                if (unitController != null && unitController.HasBuff(BuffType.Invincible))
+                {
+                    Awaken.ActionBonusType actionBonusType = Awaken.ActionBonusType.ATK_INVINCIBLE_TO2x2;
+                    int awakenBonusPt = Awaken.GetAwakenBonusPt(actionBonusType);
+                    if (awakenBonusPt > 0)
+                    {
+                        awakenBonusJudge.HitThis(actionBonusType, 0);
+                    }
+                }
+            }
+        }
+        if ((UnityUtility.isNormal(attackType) || UnityUtility.isCombo(attackType)) && !isTrample)
+        {
+            // prm1 records whether the hit stunned, as 1 or 0. The PT_MORE_GET_JUDGE_2x2 roll
+            // later reads it to raise its chance.
+            awakenBonusJudge.HitThis(Awaken.ActionBonusType.ATK_DAMAGE_TO2x2, (stun > 0) ? 1 : 0);
+        }
+    }
+    public bool canFireAwakenSkillCost
+    {
+        get
+        {
+            return Model.canFireAwakenSkill;
+        }
+    }
+    public bool canAwakenTrans
+    {
+        get
+        {
+            return Model.isAwakenDash && GamePlayManager.Instance.AwkPoint != null && Model.canTransAwaken;
+        }
+    }
+    private float GetAwakenArrowRate(GameUtility.AttackType attackType, bool _isAwakenArrow, bool handlerIsUnit)
+    {
+        if (_isAwakenArrow && (UnityUtility.isNormal(attackType) || UnityUtility.isCombo(attackType) || UnityUtility.isCounter(attackType) || (UnityUtility.isAddKnockback(attackType) && handlerIsUnit)))
+        {
+            // The config value is a percentage, so for example 150 becomes a 1.5x multiplier.
+            // Attack types that do not qualify always get 1.
+            return Awaken.Config.AwakenArrowAttackUpPercent / 100f;
+        }
+        return 1f;
+    }
+    private void ResetPtCalcBuffers()
+    {
+        for (int i = 0; i < 2; i++)
+        {
+            killPt[i] = 0;
+            get2x2dmgBonusPt[i] = 0;
+            killActionBonusPt[i] = 0;
+            get2x2actionBonusPt[i] = 0;
+        }
+    }
+    private void GetAwakenPointAction(bool is_judge_timing_of_awaken_bonuses, bool isNormalAttacks, bool isTrample)
+    {
+        // The four point buffers are cleared first, so points from an earlier call are never
+        // counted again.
+        ResetPtCalcBuffers();
+        int areaRate = Awaken.GetAreaRate();
+        int num = 100;
+        int num2 = (int)UnityUtility.GetReverse(Stand);
+        if (is_judge_timing_of_awaken_bonuses)
+        {
+            // KILL and KILL_ACTION hits are reset once they are counted. DMG_2x2 and
+            // PT_MORE_GET_JUDGE_2x2 hits are left set, so they can pay out again on later calls.
+            for (int i = 0; i < Awaken.Config.Bonuses.Length; i++)
+            {
+                Awaken.Bonus bonus = Awaken.Config.Bonuses[i];
+                if (awakenBonusJudge.IsHit(bonus.type))
+                {
+                    switch (bonus.category)
+                    {
+                        case Awaken.BonusCategory.KILL:
+                            killPt[num2] += bonus.getPt;
+                            awakenBonusJudge.Reset(bonus.type);
+                            break;
+                        case Awaken.BonusCategory.KILL_ACTION:
+                            killActionBonusPt[num2] += bonus.getPt;
+                            awakenBonusJudge.Reset(bonus.type);
+                            break;
+                        case Awaken.BonusCategory.DMG_2x2:
+                            if (!UnityUtility.isNotLarge(Size) && isNormalAttacks)
+                            {
+                                get2x2actionBonusPt[num2] += bonus.getPt;
+                            }
+                            break;
+                        case Awaken.BonusCategory.PT_MORE_GET_JUDGE_2x2:
+                            if (UnityUtility.isNotLarge(Size) || !isNormalAttacks)
+                            {
+                                break;
+                            }
+                            Awaken.Bonus awakenBonus = Awaken.GetAwakenBonus(Awaken.ActionBonusType.ATK_DAMAGE_TO2x2);
+                            if (awakenBonus.isEnable)
+                            {
+                                // The chance grows each time a stun-flagged hit is judged, because
+                                // the bonus is added to the stored Model.AwakenPtBonusProb.
+                                // ResetAwakenPtBonusTurnCount sets it back to 0 after a successful
+                                // roll.
+                                int num3 = Model.AwakenPtBonusProb;
+                                bool flag = awakenBonusJudge.m_prm1 == 1;
+                                if (flag)
+                                {
+                                    num3 += awakenBonus.get2x2NoArrowAttackBonusProb;
+                                    Model.AwakenPtBonusProb += awakenBonus.get2x2NoArrowAttackBonusProb;
+                                }
+                                // The roll compares a value from 0 up to but not including 100
+                                // against num3, so num3 works as a percentage chance. At 0 the
+                                // roll never succeeds, and at 100 or more it always does.
+                                if (Mathfx.Range(Mathfx.Rkey.Attacks, 0, 100) < num3)
+                                {
+                                    int getPt = bonus.getPt;
+                                    if (getPt > 0)
+                                    {
+                                        get2x2dmgBonusPt[(int)UnityUtility.GetReverse(Stand)] += getPt;
+                                    }
+                                    ResetAwakenPtBonusTurnCount();
+                                }
+                            }
+                            break;
+                        default:
+                            break;
+                    }
+                }
+            }
+        }
+        // The unit-count rate applies only when kill points were earned on a unit that is not
+        // large. Otherwise num keeps its default of 100, a neutral 100%.
+        if (killPt[num2] > 0 && !UnityUtility.isLarge(Size))
+        {
+            // Index 1 is the reverse stand, the side that receives the points. Its count comes
+            // from the challenge floor's deck list, or else from the active deck's non-zero slots.
+            // An empty deck gives a count of 0 before GetUnitsRate.
+            if (num2 == 1)
+            {
+                if (GamePlayManager.Instance.IsChallenge && !GamePlayManager.Instance.IsTrial)
+                {
+                    num = GamePlayManager.Instance.FloorModel.c_data.decks.Length;
+                }
+                else
+                {
+                    int[] activeDeck = UserManager.Instance.User.Deck.ActiveDeck;
+                    num = 0;
+                    for (int j = 0; j < activeDeck.Length; j++)
+                    {
+                        if (activeDeck[j] != 0)
+                        {
+                            num++;
+                        }
+                    }
+                }
+                num = Awaken.GetUnitsRate(num);
+            }
+            else
+            {
+                List<GameUnitModel> list = new List<GameUnitModel>();
+                int num4 = unitRoot.GetEnemyUnits(false, false).Count;
+                unitRoot.GetEnemyDeadUnits(list);
+                num4 += list.Count;
+                // The enemy count is the live units plus the dead units collected into the list.
+                // It is used only in battle mode. GVM always counts 1, and any other mode uses the
+                // area's unit list length.
+                int unitsCount = GamePlayManager.IsBattle ? num4 : GamePlayManager.IsGVM ? 1 : GamePlayManager.Instance.Area.units.Length;
+                num = Awaken.GetUnitsRate(unitsCount);
+            }
+        }
+        int num5 = killPt[num2] + get2x2dmgBonusPt[num2] + killActionBonusPt[num2] + get2x2actionBonusPt[num2];
+        if (num5 > 0)
+        {
+            // For normal attacks and trample, the party soul TP bonus is added only once, and
+            // haveGotTPSoulBonus records that it was used. For any other attack type it is added
+            // on every call that awards points.
+            bool flag2 = isNormalAttacks || isTrample;
+            if (!flag2 || !haveGotTPSoulBonus)
+            {
+                int partySoulTP = unitRoot.GetPartySoulTP(UnityUtility.GetReverse(Stand));
+                num5 += partySoulTP;
+                if (flag2)
+                {
+                    haveGotTPSoulBonus = true;
+                }
+            }
+            // Worked example: 10 points, areaRate 120 and unit rate 100 give
+            // (int)(10*120*100/10000f) = 12. Both rates are percentages, hence the 10000 divisor.
+            int num6 = (int)(num5 * areaRate * num / 10000f);
+            // A positive point total never yields zero after truncation. If the rates shrink it
+            // below 1 (for example 1*50*100/10000 = 0.5), it is raised to 1.
+            if (num6 <= 0)
+            {
+                num6 = 1;
+            }
+            DropAwakenPtAction(UnityUtility.GetReverse(Stand), num6);
+        }
+    }
+    public int GetSoulTP()
+    {
+        // Levels outside 1 to 99 give no TP, and in that case neither the chance roll nor the
+        // flash happens.
+        int levelByType = soulHelper.GetLevelByType(UnitSoulHelper.SoulType.GetTpUp);
+        if (levelByType <= 0 || levelByType > 99)
+        {
+            return 0;
+        }
+        int value = soulHelper.GetValue(UnitSoulHelper.SoulType.GetTpUp);
+        if (Mathfx.Range(Mathfx.Rkey.Soul, 0, 100) >= value)
+        {
+            return 0;
+        }
+        int result = 0;
+        int soulTPRarity = GetSoulTPRarity();
+        // For rarity 6 and above, level 99 gives 1, and other levels give a random 0 or 1. For
+        // rarity 5 and below, level 99 gives 3, levels 51 to 98 give 2, and lower levels give 1.
+        if (soulTPRarity >= 6)
+        {
+            if (levelByType == 99)
+            {
+                result = 1;
+            }
+            else
+            {
+                result = Mathfx.Range(Mathfx.Rkey.Soul, 0, 2);
+            }
+        }
+        else if (soulTPRarity <= 5)
+        {
+            if (levelByType == 99)
+            {
+                result = 3;
+            }
+            else if (levelByType <= 98 && levelByType >= 51)
+            {
+                result = 2;
+            }
+            else
+            {
+                result = 1;
+            }
+        }
+        // The soul flashes whenever the chance roll succeeds, even if the result is 0.
+        FlashSoul(UnitSoulHelper.SoulType.GetTpUp, true);
+        return result;
+    }
+    private int GetSoulTPRarity()
+    {
+        MasterManager instance = MasterManager.Instance;
+        int num = Model.Rarity;
+        // Before awakening, the rarity is taken from the end of the evolution chain, followed at
+        // most 10 steps, plus its awaken-dash form if one exists. This gives the rarity of the
+        // final form rather than the current one.
+        if (!isAwaken)
+        {
+            int num2 = Id;
+            for (int i = 0; i < 10; i++)
+            {
+                UnitMasterModel evolutionUnit = instance.GetEvolutionUnit(num2);
+                if (evolutionUnit == null)
+                {
+                    break;
+                }
+                num2 = evolutionUnit.id;
+                num = evolutionUnit.rarity;
+            }
+            UnitMasterModel awakenDashUnit = instance.GetAwakenDashUnit(num2);
+            if (awakenDashUnit != null)
+            {
+                num2 = awakenDashUnit.id;
+                num = awakenDashUnit.rarity;
+            }
+        }
+        return num;
+    }
+    public int AwakenMonsterId
+    {
+        get
+        {
+            UnitMasterModel awakenUnit = MasterManager.Instance.GetAwakenUnit(Id);
+            if (awakenUnit != null)
+            {
+                return awakenUnit.Id;
+            }
+            return Id;
+        }
+    }
+    public void AwakenReservedRutin()
+    {
+        if (awakenAfterData.isMaxBoostSkill)
+        {
+            FirstSkillMaxBoost(false, true);
+        }
+        JudgeTskillOk(false);
+        awakenAfterData.isMaxBoostSkill = false;
+    }
+    public void ReplaceAwaken(UnitController beforeUnit, UnitController afterUnit)
+    {
+        // The leader-skill and buff helpers are taken over from the unit before awakening and
+        // pointed at this model, so active buffs carry over.
+        leaderSkillHelper = beforeUnit.leaderSkillHelper;
+        leaderSkillHelper.Model = Model;
+        buffHelper = beforeUnit.buffHelper;
+        buffHelper.Model = Model;
+        friendBuff = null;
+        Model.DoAwaken(beforeUnit.Model, Model, abilityHelper);
+        MasterManager instance = MasterManager.Instance;
+        SkillMasterModel skill = instance.GetSkill(beforeUnit.Model.Skill);
+        SkillMasterModel skill2 = instance.GetSkill(afterUnit.Model.Skill);
+        // If the skill changes to one with skillOK First, it is marked for a max boost in
+        // AwakenReservedRutin. A changed skill with a use limit has its use count reset.
+        bool flag = afterUnit.Model.Skill > 0 && beforeUnit.Model.Skill != afterUnit.Model.Skill;
+        awakenAfterData.isMaxBoostSkill = (flag && skill2 != null && skill2.skillOK == SkillMasterModel.SkillOK.First);
+        if (flag && skill2 != null)
+        {
+            bool flag2 = skill2.useLimit > 0;
+            if (flag2 && skill2.useLimit > 0)
+            {
+                afterUnit.Model.SkillUseCount = 0;
+            }
+        }
+        if (HasAbility(Ability.BarrierSet))
+        {
+            SetAbilityBarrier(true);
+        }
+        SetAttackArrow(true);
+        SetAbilityBarrierIcon();
+        RefreshBuffIcon();
+        if (beforeUnit.FieldItem != null)
+        {
+            FieldItemUnitController fieldItem = beforeUnit.FieldItem;
+            SetFieldItem(fieldItem.Id, fieldItem.SubTarget);
+            FieldItem.SetTurn(fieldItem.RestTerm);
+        }
+        if (beforeUnit.AwkCtrl != null && beforeUnit.AwkCtrl.ItemGenerate != null)
+        {
+            beforeUnit.AwkCtrl.ItemGenerate.CopyAwakenFieldItemUnit(this);
+        }
+        fieldRoot.ReplaceUserUidForAwaken(beforeUnit.Uid, afterUnit.Uid);
+        tskillok_delaytime = 0.1f;
+        tskillok_effect_bootable = true;
+        AwkCtrl.Load();
+        AwkCtrl.ReplaceAwaken(AwakenBase.CALL_TIMING.END_REPLACEAWAKEN);
+    }
+    public void ResetAwakenPtBonusTurnCount()
+    {
+        Awaken.ActionBonusType actionBonusType = Awaken.ActionBonusType.ATK_DAMAGE_TO2x2;
+        if (Awaken.GetAwakenBonus(actionBonusType).type == actionBonusType && UnityUtility.isLarge(Size))
+        {
+            Model.AwakenPtBonusProb = 0;
+        }
+    }
+    public void AbiBarrierBreak(float addDelay)
+    {
+        StartCoroutine(StartAbilityBarrierBreakEffect(0, addDelay));
+        model.AbilityBarrier = 0;
+        SetAbilityBarrierIcon();
+    }
+    private void GetBufDef(GameUtility.AttackType attackType, GameUtility.Attr attr, BuffType[] buffDefs, out int lsDef, out int flsDef, out int skillDef, int initDef, bool isLeaderSkillOn, ref bool lsFlashed, ref bool fsFlashed, bool isReliefPenetration)
+    {
+        // All three outputs start at initDef. For each source, the first buff in buffDefs order
+        // that matches the attribute mask and attack type wins.
+        lsDef = (flsDef = (skillDef = initDef));
+        for (int i = 0; i < buffDefs.Length; i++)
+        {
+            BuffType buffType = buffDefs[i];
+            if (leaderSkillHelper.IsEnable(buffType, UnitLeaderSkillHelper.Order.Leader))
+            {
+                int value = leaderSkillHelper.GetValue(buffType, 1);
+                // A mask of 0 matches every attribute. Otherwise the bit at position (int)attr
+                // must be set, so for example a mask of 5 matches attributes 0 and 2.
+                if ((value == 0 || (value & (1 << (int)attr)) != 0) && IsTargetTypeOfAttackType(attackType, buffType))
+                {
+                    lsDef = leaderSkillHelper.GetValue(buffType, 0);
+                    if (isLeaderSkillOn)
+                    {
+                        lsFlashed = true;
+                    }
+                    break;
+                }
+            }
+        }
+        for (int j = 0; j < buffDefs.Length; j++)
+        {
+            BuffType buffType2 = buffDefs[j];
+            if (leaderSkillHelper.IsEnable(buffType2, UnitLeaderSkillHelper.Order.Friend))
+            {
+                int fValue = leaderSkillHelper.GetFValue(buffType2, 1);
+                if ((fValue == 0 || (fValue & (1 << (int)attr)) != 0) && IsTargetTypeOfAttackType(attackType, buffType2))
+                {
+                    flsDef = leaderSkillHelper.GetFValue(buffType2, 0);
+                    if (isLeaderSkillOn)
+                    {
+                        fsFlashed = true;
+                    }
+                    break;
+                }
+            }
+        }
+        for (int k = 0; k < buffDefs.Length; k++)
+        {
+            BuffType buffType3 = buffDefs[k];
+            if (HasBuffWithIgnoreCheck(buffType3))
+            {
+                SkillMasterModel skillMasterModel = buffHelper.GetSkillMasterModel(buffType3);
+                if (skillMasterModel != null)
+                {
+                    int num = 0;
+                    int num2 = 0;
+                    int num3 = 0;
+                    // Skills with cid 15 hold three buffs. The slot whose buff type matches
+                    // supplies prm3 and prm4. If no slot matches, both stay 0, and a mask of 0
+                    // then matches every attribute.
+                    if (skillMasterModel.cid == 15)
+                    {
+                        for (int l = 0; l < 3; l++)
+                        {
+                            num = (UnityUtility.isLarge(Size) ? LargeSkillTripleBuffController.GetBuffTypeByPrm1(l, skillMasterModel) : SkillTripleBuffController.GetBuffTypeByPrm1(l, skillMasterModel));
+                            if (num == (int)buffType3)
+                            {
+                                if (UnityUtility.isLarge(Size))
+                                {
+                                    LargeSkillTripleBuffController.GetPrm3and4(l, skillMasterModel, out num2, out num3);
+                                }
+                                else
+                                {
+                                    SkillTripleBuffController.GetPrm3and4(l, skillMasterModel, out num2, out num3);
+                                }
+                                break;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        num2 = skillMasterModel.prm3;
+                        num3 = skillMasterModel.prm4;
+                    }
+                    int num4 = num3;
+                    if ((num4 == 0 || (num4 & (1 << (int)attr)) != 0) && IsTargetTypeOfAttackType(attackType, buffType3))
+                    {
+                        skillDef = num2;
+                        break;
+                    }
+                }
+            }
+        }
+        // With relief penetration, no defence value may drop below initDef. A leader-skill flash
+        // is cancelled when its value is lifted back up.
+        if (isReliefPenetration)
+        {
+            if (lsDef < initDef)
+            {
+                lsFlashed = false;
+                lsDef = initDef;
+            }
+            if (flsDef < initDef)
+            {
+                fsFlashed = false;
+                flsDef = initDef;
+            }
+            if (skillDef < initDef)
+            {
+                skillDef = initDef;
+            }
+        }
+    }
+    public bool IsTargetTypeOfAttackType(GameUtility.AttackType attackType, BuffType buffType)
+    {
+        switch (buffType)
+        {
+            case BuffType.DmgDown:
+            case BuffType.DmgUp:
+            case BuffType.DefInc:
+            case BuffType.DefDec:
+            case BuffType.DmgAttr:
+                return IsTargetTypeOfAttackType(attackType, GameUtility.AttackMajorType.All);
+            case BuffType.DmgDownMelee:
+            case BuffType.DmgUpMelee:
+            case BuffType.DefIncMelee:
+            case BuffType.DefDecMelee:
+                return IsTargetTypeOfAttackType(attackType, GameUtility.AttackMajorType.Melee);
+            case BuffType.DmgDownSkill:
+            case BuffType.DmgUpSkill:
+            case BuffType.DefIncSkill:
+            case BuffType.DefDecSkill:
+                return IsTargetTypeOfAttackType(attackType, GameUtility.AttackMajorType.Skill);
+        }
+        return false;
+    }
+    public bool IsTargetTypeOfAttackType(GameUtility.AttackType attackType, GameUtility.AttackMajorType attackAttr)
+    {
+        if (attackAttr == GameUtility.AttackMajorType.All)
+        {
+            return true;
+        }
+        if (attackAttr == GameUtility.AttackMajorType.Melee)
+        {
+            // AddKnockback, Gimmick and Gun attacks count as both Melee and Skill.
+            if (UnityUtility.isNormal(attackType) || UnityUtility.isCombo(attackType) || UnityUtility.isCounter(attackType) || UnityUtility.isCrossCounter(attackType) || UnityUtility.isAddAttack2(attackType) || UnityUtility.isAddKnockback(attackType) || UnityUtility.isGimmick(attackType) || UnityUtility.isGun(attackType))
+            {
+                return true;
+            }
+        }
+        if (attackAttr == GameUtility.AttackMajorType.Skill)
+        {
+            if (UnityUtility.isSkill(attackType) || UnityUtility.isSkillReflect(attackType) || UnityUtility.isCurse(attackType) || UnityUtility.isSoulAddSkill(attackType) || UnityUtility.isAddKnockback(attackType) || UnityUtility.isGimmick(attackType) || UnityUtility.isGun(attackType))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+    public void AddSkillTurn(int turnCount, bool hideEfc = false)
+    {
+        if (model.HasSkill())
+        {
+            // While the skill is charging, only a positive turnCount has an effect. It stops the
+            // charge and sets SkillPoint to turnCount rather than adding to it.
+            if (SkillCharging)
+            {
+                if (turnCount > 0)
+                {
+                    UnsetCharge(true);
+                    SetSkill();
+                    SkillPoint = turnCount;
+                }
+            }
+            else
+            {
+                SkillPoint += turnCount;
+            }
+            // When turns are added while a skill is ready, any pending skill selection is
+            // cancelled unless the skill is ready because of awakening.
+            if (turnCount > 0 && unitRoot != null && unitRoot.GameMain != null && SkillReady > 0)
+            {
+                bool flag = !SkillReadyIsAwaken;
+                if (flag)
+                {
+                    bool flag2 = unitRoot.GameMain.CancelSkill(Uid, false);
+                    if (flag2)
+                    {
+                        unitRoot.GameMain.HideSkillRange();
+                    }
+                }
+            }
+            if (!hideEfc)
+            {
+                if (turnCount < 0)
+                {
+                    PlayEffect(GameFactory.Instance.CreateEffect(GameEffect.SkillTurnDec), Vector2.zero, 0, layer1, null);
+                }
+                else
+                {
+                    PlayEffect(GameFactory.Instance.CreateEffect(GameEffect.SkillTurnInc), Vector2.zero, 0, layer1, null);
+                }
+            }
+        }
+    }
+    public void CheckStunningAttack(bool animated)
+    {
+        if (leaderSkillHelper.IsEnable(BuffType.StunningDmgUp, UnitLeaderSkillHelper.Order.Leader) && animated)
+        {
+            model.IsLeaderSkillOn = true;
+        }
+        if (leaderSkillHelper.IsEnable(BuffType.StunningDmgUp, UnitLeaderSkillHelper.Order.Friend) && animated)
+        {
+            model.IsFriendLeaderSkillOn = true;
+        }
+    }
+    private float AddStunDmg
+    {
+        get
+        {
+            return GetStunDmgUp(false);
+        }
+    }
+    public float GetStunDmgUp(bool onAnim)
+    {
+        float num = 0f;
+        if (leaderSkillHelper.IsEnable(BuffType.StunUp, UnitLeaderSkillHelper.Order.Leader))
+        {
+            if (onAnim)
+            {
+                model.IsLeaderSkillOn = true;
+            }
+            num += (float)leaderSkillHelper.GetValue(BuffType.StunUp, 0);
+        }
+        if (leaderSkillHelper.IsEnable(BuffType.StunUp, UnitLeaderSkillHelper.Order.Friend))
+        {
+            if (onAnim)
+            {
+                model.IsFriendLeaderSkillOn = true;
+            }
+            num += (float)leaderSkillHelper.GetFValue(BuffType.StunUp, 0);
+        }
+        return num;
+    }
+    private void UpdateAttackerTotalDmg(Dmg dmg, int totalComboNum, bool isCombo)
+    {
+        // Leader and friend drains are tracked separately, in totaldmg and totaldmgF of the same
+        // entry for this Uid. Each needs its own minimum combo count.
+        if (isCombo && dmg > 0 && HasDrainL && totalComboNum >= leaderSkillHelper.GetDrainComboNum(false))
+        {
+            SkillCounterData value = UnityUtility.GetValue<int, SkillCounterData>(HpDrainDic, Uid, null);
+            if (value != null)
+            {
+                value.totaldmg = (long)(value.totaldmg + dmg).Val;
+            }
+            else
+            {
+                value = new SkillCounterData();
+                value.totaldmg = (long)dmg.Val;
+            }
+            value.option = totalComboNum;
+            HpDrainDic[Uid] = value;
+        }
+        if (isCombo && dmg > 0 && HasDrainF && totalComboNum >= leaderSkillHelper.GetDrainComboNum(true))
+        {
+            if (HpDrainDic.ContainsKey(Uid))
+            {
+                HpDrainDic[Uid].totaldmgF = (long)(HpDrainDic[Uid].totaldmgF + dmg).Val;
+            }
+            else
+            {
+                HpDrainDic[Uid] = new SkillCounterData();
+                HpDrainDic[Uid].totaldmgF = (long)dmg.Val;
+            }
+            HpDrainDic[Uid].option = totalComboNum;
+        }
+    }
+    private void SumEdgeArmorDmg(GameUtility.AttackType attackType, ISkillHandler handler, Dmg targetCounterDmg, GameUtility.Attr attr)
+    {
+        if (!IsEdgeArmor)
+        {
+            return;
+        }
+        if (handler == null || !handler.IsUnit)
+        {
+            return;
+        }
+        if (UnityUtility.isAddAttack(attackType) || UnityUtility.isAddAttack2(attackType) || UnityUtility.isNormal(attackType) || UnityUtility.isCombo(attackType))
+        {
+            SkillCounterData skillCounterData;
+            // Damage is added up for each attacking unit Uid. The unit registers itself in
+            // EdgeArmorList only once.
+            if (EdgeArmorDic.TryGetValue(handler.Uid, out skillCounterData))
+            {
+                skillCounterData.totaldmg = (long)(skillCounterData.totaldmg + targetCounterDmg).Val;
+            }
+            else
+            {
+                skillCounterData = new SkillCounterData();
+                skillCounterData.totaldmg = (long)targetCounterDmg.Val;
+                EdgeArmorDic.Add(handler.Uid, skillCounterData);
+            }
+            if (!unitRoot.EdgeArmorList.Contains(this))
+            {
+                unitRoot.EdgeArmorList.Add(this);
+            }
+        }
+    }
+    private void SumCrossCounterDmg(ISkillHandler handler, Dmg targetCounterDmg, GameUtility.Attr attr)
+    {
+        if (CrossCounterDic.ContainsKey(handler.Uid))
+        {
+            CrossCounterDic[handler.Uid].totaldmg = (long)(CrossCounterDic[handler.Uid].totaldmg + targetCounterDmg).Val;
+        }
+        else
+        {
+            CrossCounterDic[handler.Uid] = new SkillCounterData();
+            CrossCounterDic[handler.Uid].totaldmg = (long)targetCounterDmg.Val;
+        }
+        CrossCounterDic[handler.Uid].attr = attr;
+    }
+    public int SkillDamageCounterTargetsNum
+    {
+        get
+        {
+            Dictionary<int, SkillCounterData>.Enumerator enumerator = SkillCounterDic.GetEnumerator();
+            int num = 0;
+            while (enumerator.MoveNext())
+            {
+                int key = enumerator.Current.Key;
+                UnitController unitController = unitRoot.GetUnitController(key);
+                // Only targets that are still alive and not in the grave are counted. Entries for
+                // dead targets stay in the dictionary.
+                if (unitController != null && !unitController.Dead && !unitController.Grave)
+                {
+                    num++;
+                }
+            }
+            return num;
+        }
+    }
+    public int EdgeArmorTargetsNum
+    {
+        get
+        {
+            Dictionary<int, SkillCounterData>.Enumerator enumerator = EdgeArmorDic.GetEnumerator();
+            int num = 0;
+            while (enumerator.MoveNext())
+            {
+                int key = enumerator.Current.Key;
+                UnitController unitController = unitRoot.GetUnitController(key);
+                if (unitController != null && !unitController.Dead && !unitController.Grave)
+                {
+                    num++;
+                }
+            }
+            return num;
+        }
+    }
+    public void DoCounterSkillDamage(Action callback)
+    {
+        // The callback is always invoked, even when the unit is dead, so the caller's sequence
+        // keeps going.
+        if (Dead || Grave || IsMultiHpDead)
+        {
+            if (callback != null)
+            {
+                callback();
+            }
+            return;
+        }
+        if (HasBuff(BuffType.DamageSkillCounter))
+        {
+            Dictionary<int, SkillCounterData>.Enumerator enumerator = SkillCounterDic.GetEnumerator();
+            while (enumerator.MoveNext())
+            {
+                int num = enumerator.Current.Key;
+                int value = buffHelper.GetValue<int>(BuffType.DamageSkillCounter);
+                // Each reflected damage is the total damage stored for that attacker, scaled by
+                // the reflect percentage taken from the buff value.
+                Dmg dmg = new Dmg(SkillCounterDic[num].totaldmg) * (UnitBuffHelper.SkillDamageCounterReflectVal(value) / 100.0);
+                UnitController unitController = unitRoot.GetUnitController(num);
+                if (!(unitController == null) && !unitController.Dead && !unitController.Grave)
+                {
+                    GameUtility.Number2 loc = new GameUtility.Number2(unitController.Col, unitController.Row);
+                    SkillCounterData skillCounterData = SkillCounterDic[num];
+                    unitController.ReceiveSkillDamageCounter(dmg, skillCounterData.attr, unitController, loc, skillCounterData.effectLv, true, skillCounterData.isAwakenReflect, GameUtility.Attr.Fire, 0, GameUtility.Attr.Fire, 0);
+                    // A target killed by the reflect is removed from every unit's SkillCounterDic.
+                    // The loop may also remove it from this dictionary while it is still being
+                    // enumerated.
+                    if (unitController.Dead || unitController.Grave)
+                    {
+                        List<UnitController> skillDmgCounterList = UnitRoot.SkillDmgCounterList;
+                        if (skillDmgCounterList != null)
+                        {
+                            for (int i = 0; i < skillDmgCounterList.Count; i++)
+                            {
+                                if (skillDmgCounterList[i].SkillCounterDic != null)
+                                {
+                                    if (UnityUtility.GetValue<int, SkillCounterData>(skillDmgCounterList[i].SkillCounterDic, num, null) != null)
+                                    {
+                                        skillDmgCounterList[i].SkillCounterDic.Remove(num);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        // The dictionary is always cleared afterwards, so damage never carries over to the next
+        // counter.
+        SkillCounterDic.Clear();
+        if (callback != null)
+        {
+            callback();
+        }
+    }
+    public void DoEdgeArmorDamage(Action callback)
+    {
+        if (Dead || Grave)
+        {
+            EdgeArmorDic.Clear();
+            if (callback != null)
+            {
+                callback();
+            }
+            return;
+        }
+        Dmg dmg = new Dmg(0);
+        if (IsEdgeArmorLS || IsEdgeArmorFS)
+        {
+            Dictionary<int, SkillCounterData>.Enumerator enumerator = EdgeArmorDic.GetEnumerator();
+            while (enumerator.MoveNext())
+            {
+                int key = enumerator.Current.Key;
+                dmg = new Dmg(0);
+                UnitController unitController = unitRoot.GetUnitController(key);
+                if (!(unitController == null) && !unitController.Dead && !unitController.Grave)
+                {
+                    // Value type 0 is a percentage of this unit's attack, scaled by the target
+                    // reference when that is positive. Type 1 is a percentage of the stored
+                    // damage, and type 2 is a fixed amount. The leader and friend parts are added
+                    // together.
+                    int num = (!HasBadStatDmgUp) ? 0 : GetTargetAtkRefLSFS(unitController);
+                    if (IsEdgeArmorLS)
+                    {
+                        int value = leaderSkillHelper.GetValue<int>(BuffType.EdgeArmor, 1);
+                        if (value == 0)
+                        {
+                            Dmg dmg2 = AtkWithLSkill * (leaderSkillHelper.GetValue<double>(BuffType.EdgeArmor, 0) / 100.0);
+                            if (num > 0)
+                            {
+                                dmg2 *= num / 100.0;
+                            }
+                            dmg += dmg2;
+                        }
+                        else if (value == 1)
+                        {
+                            dmg += (long)(EdgeArmorDic[key].totaldmg * (leaderSkillHelper.GetValue<double>(BuffType.EdgeArmor, 0) / 100.0));
+                        }
+                        else if (value == 2)
+                        {
+                            dmg += (long)leaderSkillHelper.GetValue<int>(BuffType.EdgeArmor, 0);
+                        }
+                    }
+                    if (IsEdgeArmorFS)
+                    {
+                        int fValue = leaderSkillHelper.GetFValue<int>(BuffType.EdgeArmor, 1);
+                        if (fValue == 0)
+                        {
+                            Dmg dmg3 = AtkWithLSkill * (leaderSkillHelper.GetFValue<double>(BuffType.EdgeArmor, 0) / 100.0);
+                            if (num > 0)
+                            {
+                                dmg3 *= num / 100.0;
+                            }
+                            dmg += dmg3;
+                        }
+                        else if (fValue == 1)
+                        {
+                            dmg += (long)(EdgeArmorDic[key].totaldmg * (leaderSkillHelper.GetFValue<double>(BuffType.EdgeArmor, 0) / 100.0));
+                        }
+                        else if (fValue == 2)
+                        {
+                            dmg += (long)leaderSkillHelper.GetFValue<int>(BuffType.EdgeArmor, 0);
+                        }
+                    }
+                    GameUtility.Number2 loc = new GameUtility.Number2(unitController.Col, unitController.Row);
+                    unitController.EdgeArmorDamageCounter(dmg, GameUtility.Attr.None, unitController, loc, false, GameUtility.Attr.Fire, 0, GameUtility.Attr.Fire, 0);
+                }
+            }
+        }
+        // The stored damage is cleared on every path, so each edge-armor round starts from zero.
+        EdgeArmorDic.Clear();
+        if (callback != null)
+        {
+            callback();
+        }
+    }
+}

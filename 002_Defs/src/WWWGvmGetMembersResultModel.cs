@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class WWWGvmGetMembersResultModel : WWWModel
+{
+    public GvmGetMembersResultModel vals;
+}

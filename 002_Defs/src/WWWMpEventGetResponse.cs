@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class WWWMpEventGetResponse : WWWModel
+{
+	public MpEventDateMasterModel[] vals;
+}

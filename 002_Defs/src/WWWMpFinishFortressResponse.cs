@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class WWWMpFinishFortressResponse : WWWModel
+{
+	public MpResultModel vals;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class WWWMpLobbyGetResponse : WWWModel
+{
+	public MpLobbyListModel[] vals;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class WWWMpLobbyStatusResponse : WWWModel
+{
+	public MpLobbyStatusModel vals;
+}

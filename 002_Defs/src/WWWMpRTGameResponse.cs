@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class WWWMpRTGameResponse : WWWModel
+{
+	public MpRTGameModel vals;
+}

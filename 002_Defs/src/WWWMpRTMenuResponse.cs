@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class WWWMpRTMenuResponse : WWWModel
+{
+	public MpRTMenuModel vals;
+}

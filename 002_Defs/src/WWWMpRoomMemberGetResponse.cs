@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class WWWMpRoomMemberGetResponse : WWWModel
+{
+	public MpRoomMemberGetModel vals;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class WWWMpRoomSearchResponse : WWWModel
+{
+	public MpRoomSearchModel vals;
+}

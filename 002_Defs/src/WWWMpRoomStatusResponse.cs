@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class WWWMpRoomStatusResponse : WWWModel
+{
+	public MpRoomStatusModel vals;
+}

@@ -1,0 +1,37 @@
+using GameInput;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// Fetches user data and tells the server whether a continue hash is saved.
+/// </summary>
+public class WWWUserOperation : WWWOperation
+{
+	public WWWUserModel jsonData;
+
+	private StringBuilder url = new StringBuilder(512);
+
+	public override void Routine()
+	{
+		string text = SaveManager.Instance.LoadContinueHash();
+		// Sends 1 when a continue hash is saved, otherwise 0.
+		int value = (!string.IsNullOrEmpty(text)) ? 1 : 0;
+		// The builder is reused, so it is emptied before each request.
+		this.url.Length = 0;
+		this.url.Append(this.GetCUS());
+		this.url.Append("/");
+		this.url.Append(value);
+		base.StartRequest("getUserData", this.url.ToString());
+	}
+
+	protected override WWW_ERROR_CODE Decode(string json)
+	{
+		this.jsonData = JSONSerializer.Deserialize<WWWUserModel>(json, false);
+		return this.jsonData.code;
+	}
+
+	public override T GetVals<T>()
+	{
+		return this.jsonData.vals as T;
+	}
+}
