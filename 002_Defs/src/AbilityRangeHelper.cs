@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameUtility;
+using static GameUtility;
 
 /// <summary>
 /// Looks up which units hold area abilities and walks the cells they cover, for range guides,

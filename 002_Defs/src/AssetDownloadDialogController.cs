@@ -1,5 +1,4 @@
 using UnityEngine;
-using ModelDBUtil;
 
 /// <summary>
 /// Shows download progress as a count of finished assets over the total and a bar whose width

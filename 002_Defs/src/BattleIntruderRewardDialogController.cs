@@ -1,5 +1,4 @@
 using UnityEngine;
-using ModelDBUtil;
 using System.Collections.Generic;
 
 public class BattleIntruderRewardDialogController : UIDialogViewController

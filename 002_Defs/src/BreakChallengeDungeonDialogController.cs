@@ -1,5 +1,4 @@
 using UnityEngine;
-using ModelDBUtil;
 
 public class BreakChallengeDungeonDialogController : BreakDungeonDialogController
 {

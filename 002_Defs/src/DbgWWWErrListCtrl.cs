@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Network;
 using System.Collections.Generic;
 
 ///////////////////////////////////////////////////////////

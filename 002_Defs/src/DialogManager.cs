@@ -3,7 +3,6 @@ using Ext;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GameParameter;
 
 public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWManagerDelegate {
 	private static readonly string TAG = "DialogManager";

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using GameUtility;
+using static GameUtility;
 
 public class DropPawnController : MonoBehaviour
 {

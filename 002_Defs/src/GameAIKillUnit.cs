@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using GameUtility;
-using Master;
-using ObserverPattern;
+using static GameUtility;
 
 /// <summary>
 /// Picks the moves that leave the most opposing units able to be finished off this turn by adjacent

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using GameUtility;
-using Master;
-using ObserverPattern;
+using static GameUtility;
 
 /// <summary>
 /// Picks the moves that bring the most adjacent units of this side onto the opposing leader,

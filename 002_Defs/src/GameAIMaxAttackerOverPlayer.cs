@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using GameUtility;
-using Master;
-using ObserverPattern;
+using static GameUtility;
 
 /// <summary>
 /// Like GameAIMaxAttacker, but a move scores nothing unless this side has at least as many attack

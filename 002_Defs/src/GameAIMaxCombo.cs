@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using GameUtility;
-using Master;
-using ObserverPattern;
+using static GameUtility;
 
 /// <summary>
 /// Picks the moves giving the largest combo on a single opposing unit, adjusted by that unit's

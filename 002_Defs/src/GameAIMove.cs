@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using GameUtility;
-using Master;
-using ObserverPattern;
+using static GameUtility;
 
 /// <summary>
 /// Returns every square a unit can reach other than where it stands, with no scoring.

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using System.Collections.Generic;
-using GameUtility;
+using static GameUtility;
 
 //コンボ数を１以下にする
 //他により武器の属性有利が出来、コンボが生成される場合

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using System.Collections.Generic;
-using GameUtility;
+using static GameUtility;
 
 //敵リーダーに攻撃出来ない位置に移動
 public sealed class GameAINoLeader : GameAI

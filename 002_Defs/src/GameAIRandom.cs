@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using System.Collections.Generic;
-using GameUtility;
+using static GameUtility;
 
 public sealed class GameAIRandom : GameAI
 {

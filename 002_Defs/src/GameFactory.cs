@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using GameParameter;
-using UnityUtil;
 
 /// <summary>
 /// プレハブ生成の総合ファクトリ

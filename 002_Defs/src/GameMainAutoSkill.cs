@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using TALVORA.Mst;
 
 /// <summary>
 /// Queues every unit of the current side able to fire an auto skill, then fires them one at a time.

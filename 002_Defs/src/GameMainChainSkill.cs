@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using TALVORA.Mst;
 
 /// <summary>
 /// Pushes skill-ready units onto the stack in sorted order, so the unit sorted last acts first;

@@ -65,25 +65,6 @@ public partial class GameMainController : MonoBehaviour,
         GamePlayManager.Instance.ResumeSave(unitRoot, fieldRoot, GimmickCtl, isSkipTurn);
     }
 
-    class Vector2_ {
-        public int x;
-        public int y;
-        public void Set(int x, int y) {
-            this.x = x;
-            this.y = y;
-        }
-        /// <summary>
-        /// A negative coordinate marks the empty state. Empty returns a new (-1,-1) instance each
-        /// time it is read.
-        /// </summary>
-        public bool IsEmpty { get { return (x < 0 || y < 0); } }
-        public static Vector2_ Empty { get { return new Vector2_(-1,-1); } }
-
-        public Vector2_(int x, int y) {
-            this.x = x;
-            this.y = y;
-        }
-    }
     public void CloseMenu() {
         Action DoCloseMenu = delegate() {
             stackPos = Vector2_.Empty;

@@ -1,10 +1,7 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using FieldEffect;
-using Skill_Move;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UI;
 using UnityEngine;
 
 
@@ -81,8 +78,8 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 
 			if (UnityUtility.isPlayer(this.CurrentTurn) || (UnityUtility.isEnemy(this.CurrentTurn) && this.EnemyPlaying))
 			{
-				this.pickupUnit = unitRoot.GetUnitController(col, row);
-				if (this.pickupUnit == null) return;
+				pickupUnit = unitRoot.GetUnitController(col, row);
+				if (pickupUnit == null) return;
 
 				var uids = UnitRoot.GetIndexFromUid(pickupUnit.Uid);
 				// A unit covering several cells is picked up only when it is touched on its own

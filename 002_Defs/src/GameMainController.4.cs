@@ -1,6 +1,5 @@
 using Firebase;
 using Firebase.Messaging;
-using Ninja;
 using SmoothMoves;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using GameUtility;
+using static GameUtility;
 
 /// <summary>
 /// ゲーム全体の管理を行う

@@ -1,4 +1,3 @@
-using TALVORA.Common;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using TALVORA.StageGame.Utility;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using GameDatabase.Enum;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

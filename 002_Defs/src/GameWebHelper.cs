@@ -1,6 +1,5 @@
 using System;
 
-using GameDefine;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Network;
 using System;
 using UnityEngine;
 using System.Text;

@@ -2,7 +2,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GameDataEnum;
 
 /// <summary>
 /// Attack whose damage is a percentage of the party's total hp, queued by range layers and played

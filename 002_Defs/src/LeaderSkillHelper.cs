@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System.Collections.Generic;
 
-using GameDefine;
 
 /// <summary>
 /// Applies leader and friend-leader skills as per-unit buffs, tracks their three interval counters,

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Ext;
-using Monster.Item.StampCapsule;
 using UnityEngine;
 
 public class LoginStampOverViewController : MonoBehaviour, IOverlayView

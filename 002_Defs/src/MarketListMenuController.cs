@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
-using GameUtility;
+using static GameUtility;
 
 /// <summary>
 /// Shop list of purchasable packages for one age bracket. It resolves interrupted purchases before

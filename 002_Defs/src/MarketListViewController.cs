@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using GameUtility;
+using static GameUtility;
 
 /// <summary>
 /// Screen holding the header and the market list. It forwards navigation messages to

@@ -1,4 +1,3 @@
-using MainMenu;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using MainMenu;
 using System;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GameParameter;
 
 /*
 * MenuFactory クラス・・・シーンにのみ存在するオブジェクトの生成、破棄を担う

@@ -18,11 +18,6 @@ using UnityEngine;
 public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWManagerDelegate
 {
 	/// <summary>
-	/// Singleton
-	/// </summary>
-	static MenuManager instance = null;
-
-	/// <summary>
 	/// 初期化時の種別（挙動）切り分け用
 	/// </summary>
 	private enum InitializeType

@@ -4,27 +4,6 @@ using System;
 
 public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWManagerDelegate
 {
-	public enum LastTradeEventType
-	{
-		Lat,
-		Pack,
-		ReleaseDungeonForTab,
-		ReleaseDungeonForButton
-	}
-
-	public enum LastPackageUpdateType
-	{
-		Lat,
-		Pack
-	}
-
-	private enum InitializeType
-	{
-		FirstTime,
-		EveryTime,
-		AfterTitle
-	}
-
 	private const string TAG = "MenuManager";
 
 	private Dictionary<int, int> skillCountDictionary = new Dictionary<int, int>(4096, UnityUtility.IntComparer);
@@ -1126,8 +1105,8 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 
 	/// <summary>
 	/// Reports an event when the current trade list began after the last recorded view.
-	/// ReleaseDungeonForTab and ReleaseDungeonForButton read the release-dungeon list; Lat and Pack
-	/// read the normal list. A null list reports no event.
+	/// ReleaseDungeonForTab and ReleaseDungeonForButton read the release-dungeon list; TradeForTab and
+	/// TradeForButton read the normal list. A null list reports no event.
 	/// </summary>
 	public bool HasTradeEvent(LastTradeEventType eventType, DateTime now)
 	{

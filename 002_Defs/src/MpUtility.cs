@@ -3,8 +3,6 @@ using System.IO;
 using System.Text;
 using System.Collections.Generic;
 using System.Linq;
-using SmartLocalization;
-using Cute;
 
 /// <summary>
 /// マルチプレイ共通の static クラス

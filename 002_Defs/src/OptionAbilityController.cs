@@ -1,5 +1,4 @@
 using UnityEngine;
-using galnoRen.Core;
 
 /// <summary>
 /// Cycles the ability icon display through modes 0, 1, 2. It updates the game setting at once but

@@ -1,5 +1,4 @@
 using UnityEngine;
-using galnoRen.Core;
 
 /// <summary>
 /// Arrow alpha cycles through 0–3; mode 3 is off and plays the cancel sound.

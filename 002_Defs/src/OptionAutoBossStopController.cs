@@ -1,5 +1,4 @@
 using UnityEngine;
-using galnoRen.Core;
 
 /// <summary>
 /// Only Save writes the setting; the button's pressed state is what gets stored.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using galnoRen.Core;
 
 /// <summary>
 /// Tapping changes the in-game flag at once; Save stores the button's pressed state.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using galnoRen.Core;
 
 /// <summary>
 /// Tapping changes battle speed at once; Save stores the button's pressed state.

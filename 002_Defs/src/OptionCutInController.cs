@@ -1,5 +1,4 @@
 using UnityEngine;
-using galnoRen.Core;
 
 public class OptionCutInController : MonoBehaviour, IOptionItem {
 

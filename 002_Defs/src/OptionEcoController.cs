@@ -1,5 +1,4 @@
 using UnityEngine;
-using galnoRen.Core;
 
 /// <summary>
 /// Eco mode cycles 0–2, where 0 is off and plays the cancel sound; it reaches GameManager only in

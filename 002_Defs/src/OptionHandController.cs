@@ -1,5 +1,4 @@
 using UnityEngine;
-using galnoRen.Core;
 
 /// <summary>
 /// Handedness takes effect in GameManager when tapped and is written to storage in Save.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using galnoRen.Core;
 
 /// <summary>
 /// Muting happens at once on tap; Save stores only the button's pressed state.

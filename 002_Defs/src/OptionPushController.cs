@@ -1,5 +1,4 @@
 using UnityEngine;
-using galnoRen.Core;
 
 /// <summary>
 /// The push choice is held locally and applied only in Save.

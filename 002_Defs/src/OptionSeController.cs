@@ -1,5 +1,4 @@
 using UnityEngine;
-using galnoRen.Core;
 
 /// <summary>
 /// Effects are muted at once on tap; Save stores the button's pressed state.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using galnoRen.Core;
 
 /// <summary>
 /// Tapping changes the simple effect flag at once; Save stores the button's pressed state.

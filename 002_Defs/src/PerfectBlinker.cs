@@ -1,4 +1,3 @@
-using MainMenu;
 using UnityEngine;
 
 public class PerfectBlinker : MonoBehaviour

@@ -1,5 +1,3 @@
-using CommonData;
-using Master;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using ServerModel;
 using System;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Networking;
 
 public partial class SkillCo013kh : MonoBehaviour {
 

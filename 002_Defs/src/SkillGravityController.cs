@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using GameDataEnum;
 
 // 重力
 public class SkillGravityController : SkillController

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using GameDataEnum;
 
 // 体力表裏
 public class SkillHpReverseController : SkillController

@@ -1,4 +1,3 @@
-using SRPG;
 using System;
 using UnityEngine;
 

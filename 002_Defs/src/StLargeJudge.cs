@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameUtility;
+using static GameUtility;
 
 /// <summary>
 /// One large attacker's attack in one direction, with defenders grouped by attacker index.

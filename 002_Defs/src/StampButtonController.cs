@@ -1,4 +1,3 @@
-using MagicaCapture;
 using System;
 using UnityEngine;
 

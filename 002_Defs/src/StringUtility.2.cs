@@ -1972,5 +1972,5 @@ public static partial class StringUtility
 	/// of 10240 chars; it grows past that when needed. Any text left from an earlier use stays in
 	/// it until it is cleared.
 	/// </summary>
-	private static System.Text.StringBuilder sb = new System.Text.StringBuilder(10 * 1024);
+	public static System.Text.StringBuilder sb = new System.Text.StringBuilder(10 * 1024);
 }

@@ -1311,7 +1311,7 @@ public class TradeListItemViewController : MonoBehaviour
 	{
 		if(this.tradeListModel != null)
 		{
-			var type = isDungeonList ? MenuManager.LastTradeEventType.Dungeon : MenuManager.LastTradeEventType.Shop;
+			var type = isDungeonList ? MenuManager.LastTradeEventType.ReleaseDungeonForButton : MenuManager.LastTradeEventType.TradeForButton;
 			MenuManager.Instance.SetLastTradeEventAt(type, this.tradeListModel.BeginAt);
 		}
 	}

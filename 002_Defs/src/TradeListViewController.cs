@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using AnimationOrTween;
 
 /// <summary>
 /// Screen listing trade items, optionally in dungeon-release mode, which adds a filter button to

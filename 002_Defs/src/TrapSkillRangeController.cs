@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameDataEnum;
 
 /// <summary>
 /// Shows the trap skill's reach around a tile as a base, a center mark and up to eight direction

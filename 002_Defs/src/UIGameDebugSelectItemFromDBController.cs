@@ -3,8 +3,6 @@ using UnityEngine.UI;
 
 using System.Collections.Generic;
 
-using GameData;
-using GameDataEx;
 
 // =========================================================
 

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 using System;
 
-using GameDataEx;
 
 // =========================================================
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Network;
 
 
 public class UIMenuDebugPage1Controller : UIMenuDebugPageController {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Network;
 
 public class UIMenuDebugPage2Controller : UIMenuDebugPageController {
     GameMainController gameMain = null;

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
-using GameInfo;
-using GameDataEnum;
 
 [Serializable]
 public class TickerInfo

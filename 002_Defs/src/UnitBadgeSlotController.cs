@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Model;
 
 /// <summary>
 /// A badge cell used as a unit slot. It can hold a default badge (defId/defLv), which Clear

@@ -1,5 +1,4 @@
 using Firebase.Messaging;
-using Piece.StateMachine;
 using System;
 using System.Collections;
 using System.Collections.Generic;

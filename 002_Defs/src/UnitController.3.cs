@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 
 using UnityEngine;
-using AppBase;
 
 public partial class UnitController : FactoryProductController, IFriendBuff, ISkillHandler, IAnimationReceiver
 {

@@ -1,4 +1,3 @@
-using dramenix.tools;
 using System;
 using System.Collections;
 using System.Collections.Generic;

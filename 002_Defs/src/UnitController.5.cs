@@ -1,4 +1,3 @@
-using Elements;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using FieldViews;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,3 @@
-using Examples.SpriteList;
-using SgLib;
 using System;
 using System.Linq;
 using System.Text;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CharacterTypeExpand;
 
 /// <summary>
 /// Builds one panel per unit slot in use, blinks the skill-ready markers, slides the skill dialog

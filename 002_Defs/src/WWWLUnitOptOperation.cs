@@ -1,4 +1,3 @@
-using GameInput;
 using System.Collections.Generic;
 using UnityEngine;
 

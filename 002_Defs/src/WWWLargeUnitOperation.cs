@@ -1,4 +1,3 @@
-using GameInput;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;

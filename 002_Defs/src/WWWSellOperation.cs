@@ -1,4 +1,3 @@
-using GameInput;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using GameInput;
 using System.Text;
 using UnityEngine;
 
