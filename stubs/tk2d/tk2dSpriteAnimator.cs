@@ -1,0 +1,41 @@
+// Stands in for 2D Toolkit's tk2dSpriteAnimator: a plain holder of the library and the clip played; no frames are shown.
+using UnityEngine;
+
+public class tk2dSpriteAnimator : MonoBehaviour
+{
+	public tk2dSpriteAnimation Library;
+
+	public int DefaultClipId;
+
+	private tk2dSpriteAnimationClip currentClip;
+
+	private bool playing;
+
+	public void Play()
+	{
+		if (Library != null && DefaultClipId >= 0 && DefaultClipId < Library.clips.Length)
+		{
+			Play(Library.clips[DefaultClipId]);
+		}
+	}
+
+	public void Play(string name)
+	{
+		int id = Library == null ? -1 : Library.GetClipIdByName(name);
+		if (id >= 0)
+		{
+			Play(Library.clips[id]);
+		}
+	}
+
+	public void Play(tk2dSpriteAnimationClip clip)
+	{
+		currentClip = clip;
+		playing = clip != null;
+	}
+
+	public void Stop()
+	{
+		playing = false;
+	}
+}

@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// SaveManager keeps the player's settings and ids in files under persistentDataPath through
+/// Easy Save 2, encrypted with the key of the native library bm.
+/// </summary>
+public class SaveTests : IDisposable
+{
+	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "SaveTests-" + Guid.NewGuid().ToString("N"));
+
+	public SaveTests()
+	{
+		EngineLoop.Reset();
+		EngineLoop.DataPath = dataPath;
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		if (Directory.Exists(dataPath))
+		{
+			Directory.Delete(dataPath, true);
+		}
+	}
+
+	/// <summary>A new SaveManager, as after a restart of the game on the same device.</summary>
+	private void Restart()
+	{
+		EngineLoop.Reset();
+		EngineLoop.DataPath = dataPath;
+	}
+
+	[Fact]
+	public void ValuesSavedComeBackAfterARestartAndAreNotStoredInPlainText()
+	{
+		SaveManager.Instance.SaveUid(73510);
+		SaveManager.Instance.SaveUUID("uuid-d41f");
+		SaveManager.Instance.SaveArrowAlpha(3);
+
+		Restart();
+
+		Assert.Equal(73510, SaveManager.Instance.LoadUid());
+		Assert.Equal("uuid-d41f", SaveManager.Instance.LoadUUID());
+		Assert.Equal(3, SaveManager.Instance.LoadArrowAlpha());
+		string file = File.ReadAllText(Path.Combine(dataPath, "PermanentSaveFile.txt"));
+		Assert.DoesNotContain("73510", file);
+		Assert.DoesNotContain("uuid-d41f", file);
+	}
+
+	[Fact]
+	public void MissingValuesGiveTheDefaults()
+	{
+		Assert.Equal(0, SaveManager.Instance.LoadUid());
+		Assert.Equal(1, SaveManager.Instance.LoadAutoSkill());
+		Assert.Equal(0, SaveManager.Instance.GetCacheVersion(MasterCache.Type.Unit));
+	}
+
+	[Fact]
+	public void TheUuidComesBackFromItsBackupWhenTheSaveFileIsGone()
+	{
+		SaveManager.Instance.SaveUUID("uuid-0b7c");
+		File.Delete(Path.Combine(dataPath, "PermanentSaveFile.txt"));
+
+		Restart();
+
+		Assert.Equal("uuid-0b7c", SaveManager.Instance.LoadUUID());
+		// The uuid found in the backup is written back into the save file.
+		Assert.True(File.Exists(Path.Combine(dataPath, "PermanentSaveFile.txt")));
+	}
+
+	[Fact]
+	public void FilesWrittenWithTheOldKeyStayReadable()
+	{
+		ES2.Save(2046, "PermanentSaveFile.txt?tag=uid", new ES2Settings { encrypt = true, encryptionPassword = "myPassword" });
+
+		Assert.Equal(2046, SaveManager.Instance.LoadUid());
+	}
+
+	[Fact]
+	public void CacheVersionsOfEachTypeAreKeptApart()
+	{
+		SaveManager.Instance.SetCacheVersion(12, MasterCache.Type.Unit);
+		SaveManager.Instance.SetCacheVersion(7, MasterCache.Type.Skill);
+
+		Restart();
+
+		Assert.Equal(12, SaveManager.Instance.GetCacheVersion(MasterCache.Type.Unit));
+		Assert.Equal(7, SaveManager.Instance.GetCacheVersion(MasterCache.Type.Skill));
+		SaveManager.Instance.DeleteCache(MasterCache.Type.Unit);
+		Assert.Equal(0, SaveManager.Instance.GetCacheVersion(MasterCache.Type.Unit));
+	}
+}
