@@ -1,0 +1,88 @@
+// Stand-in for the Unity engine (UnityEngine): Object, the base of every engine object (names, ids, Unity's null, Instantiate, Destroy).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+
+    public class Object
+    {
+        private static int s_NextId;
+        internal int m_InstanceID = --s_NextId;
+        internal bool m_Destroyed;
+        internal bool m_DontDestroyOnLoad;
+        private string m_Name = "";
+
+        public string name { get { return GetName(); } set { SetName(value); } }
+        public HideFlags hideFlags { get; set; }
+
+        internal virtual string GetName() { return m_Name; }
+        internal virtual void SetName(string value) { m_Name = value ?? ""; }
+
+        public int GetInstanceID() { return m_InstanceID; }
+
+        internal static bool IsAlive(Object o) { return (object)o != null && !o.m_Destroyed; }
+
+        public static bool operator ==(Object x, Object y)
+        {
+            bool xNull = !IsAlive(x), yNull = !IsAlive(y);
+            if (xNull || yNull) return xNull && yNull;
+            return ReferenceEquals(x, y);
+        }
+
+        public static bool operator !=(Object x, Object y) { return !(x == y); }
+
+        public static implicit operator bool(Object o) { return IsAlive(o); }
+
+        public override bool Equals(object other)
+        {
+            if (other == null) return m_Destroyed;
+            return ReferenceEquals(this, other);
+        }
+
+        public override int GetHashCode() { return m_InstanceID; }
+
+        public override string ToString() { return name + " (" + GetType().FullName + ")"; }
+
+        /// <summary>A copy of a loose object (not a GameObject or component); the kinds that hold arrays copy them.</summary>
+        internal virtual Object CloneLoose()
+        {
+            var copy = (Object)MemberwiseClone();
+            copy.m_InstanceID = --s_NextId;
+            copy.m_DontDestroyOnLoad = false;
+            return copy;
+        }
+
+        public static Object Instantiate(Object original) { return World.Instantiate(original, null, false, null, null); }
+        public static Object Instantiate(Object original, Transform parent) { return World.Instantiate(original, parent, false, null, null); }
+        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return World.Instantiate(original, parent, instantiateInWorldSpace, null, null); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return World.Instantiate(original, null, true, position, rotation); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return World.Instantiate(original, parent, true, position, rotation); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)World.Instantiate(original, null, false, null, null); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)World.Instantiate(original, parent, false, null, null); }
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)World.Instantiate(original, parent, worldPositionStays, null, null); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)World.Instantiate(original, null, true, position, rotation); }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)World.Instantiate(original, parent, true, position, rotation); }
+
+        public static void Destroy(Object obj) { World.Destroy(obj, 0f); }
+        public static void Destroy(Object obj, float t) { World.Destroy(obj, t); }
+        public static void DestroyImmediate(Object obj) { World.DestroyNow(obj); }
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { World.DestroyNow(obj); }
+        /// <summary>The old name of Destroy, kept as the code calls it.</summary>
+        public static void DestroyObject(Object obj) { World.Destroy(obj, 0f); }
+        public static void DestroyObject(Object obj, float t) { World.Destroy(obj, t); }
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            if (!IsAlive(target)) return;
+            target.m_DontDestroyOnLoad = true;
+        }
+
+        public static Object FindObjectOfType(Type type) { return World.FindObjectOfType(type); }
+        public static T FindObjectOfType<T>() where T : Object { return (T)World.FindObjectOfType(typeof(T)); }
+        public static Object[] FindObjectsOfType(Type type) { return World.FindObjectsOfType(type).ToArray(); }
+        public static T[] FindObjectsOfType<T>() where T : Object { return World.FindObjectsOfType(typeof(T)).ConvertAll(o => (T)o).ToArray(); }
+    }
+
+}

@@ -1,0 +1,83 @@
+// Stand-in for the Unity engine (UnityEngine): WWW and WWWForm (real HTTP; a form posts as application/x-www-form-urlencoded).
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+    public sealed class WWW : CustomYieldInstruction, IDisposable
+    {
+        private readonly HttpJob m_Job;
+
+        public WWW(string url) { this.url = url; m_Job = Http.Start("GET", url, null, null); }
+
+        public WWW(string url, WWWForm form)
+        {
+            this.url = url;
+            m_Job = Http.Start("POST", url, form.data, form.headers);
+        }
+
+        public WWW(string url, byte[] postData)
+        {
+            this.url = url;
+            m_Job = Http.Start(postData == null ? "GET" : "POST", url, postData, new[] { new KeyValuePair<string, string>("Content-Type", "application/x-www-form-urlencoded") });
+        }
+
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+        {
+            this.url = url;
+            m_Job = Http.Start(postData == null ? "GET" : "POST", url, postData, headers);
+        }
+
+        public string url { get; private set; }
+        public bool isDone { get { return m_Job.Done; } }
+        public float progress { get { return m_Job.Done ? 1f : 0f; } }
+        public override bool keepWaiting { get { return !m_Job.Done; } }
+        public string error { get { return m_Job.Done ? m_Job.Error : null; } }
+        public byte[] bytes { get { return m_Job.Done ? m_Job.Response : new byte[0]; } }
+        public string text { get { return m_Job.Done ? Encoding.UTF8.GetString(m_Job.Response) : ""; } }
+        public Dictionary<string, string> responseHeaders { get { return new Dictionary<string, string>(m_Job.ResponseHeaders); } }
+
+        /// <summary>No bundle can be built from the bytes here: null, and the address is reported as a missing asset.</summary>
+        public AssetBundle assetBundle
+        {
+            get
+            {
+                if (m_Job.Done && m_Job.Error == null) EngineLoop.ReportMissing(url);
+                return null;
+            }
+        }
+
+        public void Dispose() { }
+
+        public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
+        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
+    }
+
+    public sealed class WWWForm
+    {
+        private readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
+
+        public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
+        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+
+        public Dictionary<string, string> headers
+        {
+            get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
+        }
+
+        public byte[] data
+        {
+            get
+            {
+                var sb = new StringBuilder();
+                foreach (KeyValuePair<string, string> f in m_Fields)
+                {
+                    if (sb.Length > 0) sb.Append('&');
+                    sb.Append(Uri.EscapeDataString(f.Key)).Append('=').Append(Uri.EscapeDataString(f.Value));
+                }
+                return Encoding.UTF8.GetBytes(sb.ToString());
+            }
+        }
+    }
+}
