@@ -31,6 +31,8 @@ namespace SmoothMoves
 
 		private readonly Dictionary<string, Color> boneColors = new Dictionary<string, Color>();
 
+		private readonly Dictionary<string, string> boneTextures = new Dictionary<string, string>();
+
 		private readonly Dictionary<Material, Material> swappedMaterials = new Dictionary<Material, Material>();
 
 		private UserTriggerDelegate userTriggerDelegate;
@@ -96,6 +98,12 @@ namespace SmoothMoves
 		public void RestoreOriginalMaterials()
 		{
 			swappedMaterials.Clear();
+		}
+
+		/// <summary>Shows another texture (from another atlas) on a bone in place of the one it had.</summary>
+		public void SwapBoneTexture(string boneName, string originalAtlasName, string originalTextureName, string newAtlasName, string newTextureName)
+		{
+			boneTextures[boneName] = newAtlasName + "/" + newTextureName;
 		}
 
 		public void RegisterUserTriggerDelegate(UserTriggerDelegate triggerDelegate)

@@ -9,7 +9,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 
 	private tk2dSpriteAnimationClip currentClip;
 
-	private bool playing;
+	public bool Playing { get; private set; }
 
 	public void Play()
 	{
@@ -31,11 +31,11 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	public void Play(tk2dSpriteAnimationClip clip)
 	{
 		currentClip = clip;
-		playing = clip != null;
+		Playing = clip != null;
 	}
 
 	public void Stop()
 	{
-		playing = false;
+		Playing = false;
 	}
 }

@@ -31,10 +31,38 @@ public class tk2dTextMesh : MonoBehaviour
 
 	public int maxChars = 16;
 
+	/// <summary>Extra space between characters.</summary>
+	public float Spacing;
+
 	public string text
 	{
 		get { return _text; }
 		set { _text = value; }
+	}
+
+	/// <summary>The lines of the text as written.</summary>
+	public int BaseLineCount
+	{
+		get { return (_text ?? string.Empty).Split('\n').Length; }
+	}
+
+	/// <summary>The lines of the text once each written line is wrapped at wordWrapWidth (at the current scale).</summary>
+	public int lineCount
+	{
+		get
+		{
+			if (wordWrapWidth <= 0)
+			{
+				return BaseLineCount;
+			}
+			int count = 0;
+			foreach (string line in (_text ?? string.Empty).Split('\n'))
+			{
+				float width = line.Length * CharSize * Mathf.Max(scale.x, 0.0f);
+				count += Mathf.Max(1, Mathf.CeilToInt(width / wordWrapWidth));
+			}
+			return count;
+		}
 	}
 
 	public void Commit()
