@@ -40,6 +40,7 @@ namespace UnityEngine
             Debug.Log("Application.Quit");
             EngineLoop.QuitRequested = true;
             World.SendToAll("OnApplicationQuit");
+            PlayerPrefs.Save();
         }
 
         /// <summary>A player would open a browser; here the address is logged.</summary>

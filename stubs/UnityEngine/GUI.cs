@@ -115,12 +115,7 @@ namespace UnityEngine
         public bool done { get { return false; } }
         public bool wasCanceled { get { return false; } }
 
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType)
-        {
-            return new TouchScreenKeyboard { text = text };
-        }
-
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder)
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default, bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")
         {
             return new TouchScreenKeyboard { text = text };
         }

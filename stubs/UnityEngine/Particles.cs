@@ -89,5 +89,6 @@ namespace UnityEngine
     public sealed class ParticleSystemRenderer : Renderer
     {
         public Mesh mesh { get; set; }
+        public Material trailMaterial { get; set; }
     }
 }

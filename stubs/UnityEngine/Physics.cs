@@ -42,6 +42,8 @@ namespace UnityEngine
             return false;
         }
 
+        public static bool Raycast(Ray ray, float maxDistance) { return false; }
+
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = new RaycastHit();

@@ -37,9 +37,21 @@ namespace UnityEngine
             return Values.TryGetValue(key, out object v) && v is long l ? (int)l : defaultValue;
         }
 
-        public static void DeleteKey(string key)
+        public static string GetString(string key) { return GetString(key, ""); }
+
+        public static string GetString(string key, string defaultValue)
         {
-            if (Values.Remove(key)) File.WriteAllText(FilePath, JsonConvert.SerializeObject(s_Values));
+            return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+        }
+
+        public static void SetString(string key, string value) { Values[key] = value ?? ""; }
+
+        public static void DeleteKey(string key) { Values.Remove(key); }
+
+        /// <summary>Writes the keys to the file (as Unity does on Save and on quit).</summary>
+        public static void Save()
+        {
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));
         }
     }
 }

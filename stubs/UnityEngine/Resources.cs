@@ -26,6 +26,7 @@ namespace UnityEngine
 
         /// <summary>The old name of LoadAsset, kept as the code calls it.</summary>
         public Object Load(string name) { EngineLoop.ReportMissing(name); return null; }
+        public Object Load(string name, Type type) { return Load(name); }
 
         public void Unload(bool unloadAllLoadedObjects) { m_Destroyed = true; }
     }

@@ -48,6 +48,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Fills the texture from the downloaded image (no image is decoded here: only its bytes are checked).</summary>
+        public void LoadImageIntoTexture(Texture2D texture)
+        {
+            if (texture != null) texture.LoadImage(bytes);
+        }
+
         public void Dispose() { }
 
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
