@@ -24,7 +24,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(Flags))
                 {
-                    if (f.IsInitOnly || f.IsLiteral) continue;
+                    if (f.IsInitOnly || f.IsLiteral || list.Exists(g => g.Name == f.Name)) continue;
                     if (t.Assembly == s_Engine && typeof(Object).IsAssignableFrom(type)) { list.Add(f); continue; }
                     if (f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
                     if (IsSerializable(f.FieldType, true)) list.Add(f);
