@@ -31,7 +31,7 @@ internal sealed class UnityFieldContractResolver : DefaultContractResolver
 				{
 					continue;
 				}
-				if (field.IsPublic || IsSerializeField(field))
+				if (field.IsPublic || field.IsDefined(typeof(UnityEngine.SerializeField), false))
 				{
 					members.Add(field);
 				}
@@ -46,17 +46,5 @@ internal sealed class UnityFieldContractResolver : DefaultContractResolver
 		property.Readable = true;
 		property.Writable = true;
 		return property;
-	}
-
-	private static bool IsSerializeField(FieldInfo field)
-	{
-		foreach (object attribute in field.GetCustomAttributes(false))
-		{
-			if (attribute.GetType().FullName == "UnityEngine.SerializeField")
-			{
-				return true;
-			}
-		}
-		return false;
 	}
 }
