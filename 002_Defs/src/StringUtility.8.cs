@@ -105,29 +105,4 @@ public static partial class StringUtility
         }
     }
     #endregion ユーザー情報関連
-
-    /// <summary>
-    /// Members take their values from their position, so inserting or reordering them shifts every
-    /// later value and Length.
-    /// </summary>
-    public enum FieldObject
-    {
-        /// <summary>
-        /// As the first member, None has the value 0, which is also what an unassigned FieldObject
-        /// holds.
-        /// </summary>
-        None,
-        Rock,           // 岩
-        PoisonSwamp,    // どく沼
-        FlyingStopper,  // 飛行止め
-        AllStopper,     // 退却止め
-        AroundAttack,
-        Lava,           // 溶岩
-        /// <summary>
-        /// Length is not a kind of object. It equals the number of members before it, 7 here, so it
-        /// must stay last for a range from 0 to Length - 1 to cover every kind. New kinds go above
-        /// it.
-        /// </summary>
-        Length
-    }
 }
