@@ -146,7 +146,7 @@ public class CompositUnitBadgeSlotController : UnitBadgeSlotController
 		this.levelupObj.Active();
 		this.levelupSprite.color = new Color(1f, 1f, 1f, 0f);
 		this.levelupObj.transform.localPosition = new Vector3(0f, -CompositUnitBadgeSlotController.levelMoveLen, 0f);
-		global::Singleton<SoundManager>.Instance.PlayOneShot(this.levelUpSe);
+		SoundManager.Instance.PlayOneShot(this.levelUpSe);
 		this.animTimer = 0f;
 		this.animState = 0;
 		this.isAnim = true;
@@ -154,7 +154,7 @@ public class CompositUnitBadgeSlotController : UnitBadgeSlotController
 
 	private void PlayNewBadgeAnimation(int _id, int _lv, Defs.Badge.BadgeSlotType type)
 	{
-		GameObject gameObject = Singleton<MenuFactory>.Instance.CreateEffect(MenuEffect.NewLight);
+		GameObject gameObject = MenuFactory.Instance.CreateEffect(MenuEffect.NewLight);
 		gameObject.transform.parent = base.gameObject.transform;
 		gameObject.transform.localPosition = new Vector3(0f, 0f, -10f);
 		gameObject.transform.localScale = Vector3.one;

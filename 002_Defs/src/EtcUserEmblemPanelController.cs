@@ -140,7 +140,7 @@ public class EtcUserEmblemPanelController : MonoBehaviour
         ((tk2dBaseSprite) this.iconSprite).SetSprite(this.iconDefSpriteData, "meu_frame02");
         break;
       case EtcUserEmblemPanelController.Kind.Acquired:
-        tk2dSpriteCollectionData collectionData = CommonFactory.Instance.GetEmblemIcon(AssetManager.ELEMENT_EX.LOW);
+        tk2dSpriteCollectionData collectionData = CommonFactory.Instance.GetEmblemIcon(1);
         ((tk2dBaseSprite) this.iconSprite).SetSprite(collectionData, this.model.SpriteName);
         break;
     }

@@ -100,7 +100,7 @@ public class EtcUserEmblemSlotController : MonoBehaviour
     else
     {
       UnityUtility.Active(((Component) this.iconSprite).gameObject);
-      tk2dSpriteCollectionData collectionData = CommonFactory.Instance.GetEmblemIcon(AssetManager.ELEMENT_EX.LOW);
+      tk2dSpriteCollectionData collectionData = CommonFactory.Instance.GetEmblemIcon(1);
       ((tk2dBaseSprite) this.iconSprite).SetSprite(collectionData, this.model.SpriteName);
     }
   }

@@ -210,28 +210,28 @@ public class GameAISkillBuffUp : GameAISkill
 
 					// The first buff group the target lacks decides the result by its bit, even if
 					// that bit is off, so the order of these four checks matters.
-					if( i2 == (int)BuffType.DefDown || i2 == (int)BuffType.MetoriaDefDown || i2 == (int)BuffType.METORIA_BUFF21  )
+					if( i2 == (int)BuffType.DefDec || i2 == (int)BuffType.DefDecMelee || i2 == (int)BuffType.DefDecSkill  )
 					{
 						if (!unit.HasBuffOr(GameUtility.BuffTypeDefDecSet))
 						{
 							return ((prm & (int)Constants.Skill.Cid6Prm3.DefDown ) > 0);
 						}
 					}
-					if( i2 == (int)BuffType.AtkUp || i2 == (int)BuffType.MetoriaAtkUp || i2 == (int)BuffType.METORIA_BUFF3 )
+					if( i2 == (int)BuffType.DmgUp || i2 == (int)BuffType.DmgUpMelee || i2 == (int)BuffType.DmgUpSkill )
 					{
 						if (!unit.HasBuffOr(GameUtility.BuffTypeDmgUpSet))
 						{
 							return ((prm & (int)Constants.Skill.Cid6Prm3.AtkUp ) > 0);
 						}
 					}
-					if( i2 == (int)BuffType.DefUp || i2 == (int)BuffType.MetoriaDefUp || i2 == (int)BuffType.METORIA_BUFF20  )
+					if( i2 == (int)BuffType.DefInc || i2 == (int)BuffType.DefIncMelee || i2 == (int)BuffType.DefIncSkill  )
 					{
 						if (!unit.HasBuffOr(GameUtility.BuffTypeDefIncSet))
 						{
 							return ((prm & (int)Constants.Skill.Cid6Prm3.DefUp ) > 0);
 						}
 					}
-					if( i2 == (int)BuffType.AtkDown || i2 == (int)BuffType.MetoriaAtkDown || i2 == (int)BuffType.METORIA_BUFF2 )
+					if( i2 == (int)BuffType.DmgDown || i2 == (int)BuffType.DmgDownMelee || i2 == (int)BuffType.DmgDownSkill )
 					{
 						if (!unit.HasBuffOr(GameUtility.BuffTypeDmgDownSet))
 						{

@@ -121,7 +121,7 @@ public class GameAISkillTripleBuffDebuff : GameAISkill
                   
 
                 //if付与されるトリプルバフで　攻撃デバフ＆防御デバフが、付与対象に  共存していないなら付与 
-                if (ifEffectBT == BuffType.DEFENCE_DOWN_TWO || ifEffectBT == BuffType.DEFENCE_DOWN  || ifEffectBT == BuffType.DEFENCE_DOWN_MIX)
+                if (ifEffectBT == BuffType.DefDec || ifEffectBT == BuffType.DefDecMelee  || ifEffectBT == BuffType.DefDecSkill)
                 {
                     if (x.unit.HasBuffOr(GameUtility.BuffTypeDefDecSet) == false)
                     {
@@ -130,7 +130,7 @@ public class GameAISkillTripleBuffDebuff : GameAISkill
                 }
 
                 //攻撃バフと防御バフが重複かかり問題の例
-                if (ifEffectBT == BuffType.DEFENCE_UP_TWO || ifEffectBT == BuffType.DEFENCE_UP  || ifEffectBT == BuffType.DEFENCE_UP_MIX)
+                if (ifEffectBT == BuffType.DefInc || ifEffectBT == BuffType.DefIncMelee  || ifEffectBT == BuffType.DefIncSkill)
                 {
                     if (x.unit.HasBuffOr(GameUtility.BuffTypeDefIncSet) == false)
                     {
@@ -138,7 +138,7 @@ public class GameAISkillTripleBuffDebuff : GameAISkill
                     }   
                 }
                 // if攻撃バフ 付与で　付与対象に でバフなかったら
-                if (ifEffectBT == BuffType.ATK_UP_TWO ||ifEffectBT == BuffType.DMGUP_MIXATTACK   ||ifEffectBT == BuffType.ATK_UP_TWINS)
+                if (ifEffectBT == BuffType.DmgUp ||ifEffectBT == BuffType.DmgUpMelee   ||ifEffectBT == BuffType.DmgUpSkill)
                 {
                     if (x.unit.HasBuffOr(GameUtility.BuffTypeDmgUpSet) == false)
                     {
@@ -146,7 +146,7 @@ public class GameAISkillTripleBuffDebuff : GameAISkill
                     }
                 }
                 //攻撃デバフ
-                if (ifEffectBT == BuffType.ATK_DOWN_TWO ||ifEffectBT == BuffType.DMGDOW_MIXATTACK    ||ifEffectBT == BuffType.ATK_DOWN_TWINS)
+                if (ifEffectBT == BuffType.DmgDown ||ifEffectBT == BuffType.DmgDownMelee    ||ifEffectBT == BuffType.DmgDownSkill)
                 {
                     if (x.unit.HasBuffOr(GameUtility.BuffTypeDmgDownSet) == false)
                     {
