@@ -26,7 +26,7 @@ public abstract class WWWOperation : MonoBehaviour
 	protected internal WWW www;
 
 	/// <summary>
-	/// Cache version of an asset bundle request.
+	/// Version of the asset bundle an asset bundle request loads.
 	/// </summary>
 	protected int version;
 
@@ -99,11 +99,11 @@ public abstract class WWWOperation : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Loads the bundle at Url through the engine's cache under version.
+	/// Loads the bundle at Url.
 	/// </summary>
 	protected void StartAssetBundleRequest()
 	{
-		this.www = WWW.LoadFromCacheOrDownload(this.Url, this.version);
+		this.www = new WWW(this.Url);
 	}
 
 	/// <summary>
