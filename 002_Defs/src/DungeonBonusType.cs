@@ -1,0 +1,9 @@
+/// <summary>
+/// Bonus of a dungeon run, sent by the server as an int.
+/// </summary>
+public enum DungeonBonusType
+{
+	Standard,
+	Coin,
+	Exp,
+}
