@@ -1,0 +1,272 @@
+// The game server's stand-in: title, account, device move, tutorial and user calls.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public static class Account
+	{
+		public static void Add(Dictionary<string, Func<Call, object>> apis)
+		{
+			apis["register"] = Register;
+			apis["login"] = Login;
+			apis["getReturnTitleVersion"] = c => null;
+			apis["setUserInfo"] = SetUserInfo;
+			apis["recErrLog"] = c => { c.Player.ErrorLogs.Add(c.Str("errMsg")); return null; };
+			apis["changeName"] = ChangeName;
+			apis["getMdCode"] = GetMdCode;
+			apis["certifyMdCode"] = CertifyMdCode;
+			apis["moveDevice"] = MoveDevice;
+			apis["getSecretCode"] = c => new { sCode = c.Player.Uid.ToString("D8") + c.State.NewToken().Substring(0, 4) };
+			apis["saveTutorialHistory"] = c => AddIds(c.Player.User, c, "tutorials", "id");
+			apis["saveDialogHistory"] = SaveDialogHistory;
+			apis["getUserData"] = c => { c.SegInt(0); return c.Player.User; };
+			apis["getUserRTData"] = UserRTData;
+			apis["getUserAchievement"] = c => new { acvs = c.Player.Own["acvs"] };
+			apis["changeCognomen"] = c => { c.Player.User["vCogs"] = new JArray(c.Ints("cogs")); return null; };
+			apis["changeEmblem"] = c => { c.Player.User["vEmbs"] = new JArray(c.Ints("embs")); return null; };
+			apis["recoverSta"] = RecoverStamina;
+			apis["recoverAp"] = RecoverAp;
+			apis["recoverData"] = RecoverData;
+			apis["extMonsterBox"] = ExtMonsterBox;
+		}
+
+		/// <summary>A device registers once; again it gets AddedUserData, and the client goes on to log in.</summary>
+		private static object Register(Call c)
+		{
+			string duid = c.Str("duid");
+			c.Int("otype");
+			c.Cc = (int)c.State.World["cc"];
+			if (c.State.FindDevice(duid) != null)
+			{
+				throw new Fail(Code.AddedUserData);
+			}
+			c.State.Register(duid);
+			return null;
+		}
+
+		private static object Login(Call c)
+		{
+			Player player = c.State.FindDevice(c.Str("duid"));
+			if (player == null)
+			{
+				throw new Fail(Code.NotUserData);
+			}
+			player.Sid = c.State.NewToken();
+			return new { uid = player.Uid, sid = player.Sid, time = c.State.NowText, stg2 = 0, tutorial = Math.Max(player.Tutorial, 0) };
+		}
+
+		/// <summary>The first user info (name, attribute, tutorial state); once set, later calls get AddedUserData.</summary>
+		private static object SetUserInfo(Call c)
+		{
+			Player player = c.State.FindDevice(c.Str("duid"));
+			if (player == null)
+			{
+				throw new Fail(Code.NotUserData);
+			}
+			string name = c.Str("name");
+			int attr = c.Int("attr");
+			int tutorial = c.Int("tutorial");
+			if (player.Tutorial >= 0)
+			{
+				throw new Fail(Code.AddedUserData);
+			}
+			player.User["name"] = name;
+			player.User["attr"] = attr;
+			player.Tutorial = tutorial;
+			return null;
+		}
+
+		private static object ChangeName(Call c)
+		{
+			string name = c.Str("name");
+			if (string.IsNullOrWhiteSpace(name) || name.Length > (int)c.State.World["nameMax"])
+			{
+				throw new Fail(Code.NameChangeFailed);
+			}
+			c.Player.User["name"] = name;
+			return null;
+		}
+
+		/// <summary>Issues a device-move code for this user; it carries the data the old device sends along.</summary>
+		private static object GetMdCode(Call c)
+		{
+			c.Player.MoveCode = c.State.NewToken().Substring(0, 10);
+			c.Player.MoveData = c.Has("mData") ? c.Str("mData") : "";
+			return new { mCode = c.Player.MoveCode };
+		}
+
+		private static Player MoveTarget(Call c)
+		{
+			c.Int("cv");
+			Player player = c.State.FindUser(c.Int("uid"));
+			string code = c.Str("mCode");
+			if (player == null || player.MoveCode == null || player.MoveCode != code)
+			{
+				throw new Fail(Code.MdCodeNotFound);
+			}
+			return player;
+		}
+
+		/// <summary>Checks the code against the user it was issued to and answers who that is, with a hash for moveDevice.</summary>
+		private static object CertifyMdCode(Call c)
+		{
+			Player player = MoveTarget(c);
+			player.Mp["moveHash"] = c.State.NewToken();
+			return new { hash = (string)player.Mp["moveHash"], name = player.User["name"], lv = player.User["lv"], mstone = player.Stone };
+		}
+
+		/// <summary>Binds the user to the new device; the old session and the code end.</summary>
+		private static object MoveDevice(Call c)
+		{
+			Player player = MoveTarget(c);
+			if ((string)player.Mp["moveHash"] != c.Str("hash"))
+			{
+				throw new Fail(Code.MdCodeHashExpired);
+			}
+			string duid = c.Str("duid");
+			Player old = c.State.FindDevice(duid);
+			if (old != null && old != player)
+			{
+				old.Duid = null;
+			}
+			player.Duid = duid;
+			player.Sid = null;
+			player.MoveCode = null;
+			player.Mp.Remove("moveHash");
+			return new { mCv = c.Int("cv"), mData = player.MoveData };
+		}
+
+		/// <summary>Adds the ids of a "[..]" list to a list of the user.</summary>
+		/// <summary>Dialogs the player has seen ([{"id":..,"version":..}]) are not sent again.</summary>
+		private static object SaveDialogHistory(Call c)
+		{
+			JArray seen;
+			try
+			{
+				seen = JArray.Parse(c.Str("histories"));
+			}
+			catch (Newtonsoft.Json.JsonException)
+			{
+				throw c.Missing();
+			}
+			JArray dialogs = (JArray)c.Player.User["dialogs"];
+			foreach (JToken history in seen)
+			{
+				foreach (JToken dialog in dialogs.Where(d => (int)d["id"] == (int)history["id"]).ToList())
+				{
+					dialog.Remove();
+				}
+			}
+			return null;
+		}
+
+		private static object AddIds(JObject holder, Call c, string list, string field)
+		{
+			JArray ids = (JArray)holder[list];
+			foreach (int id in c.Ints(field))
+			{
+				if (!ids.Any(t => (int)t == id))
+				{
+					ids.Add(id);
+				}
+			}
+			return null;
+		}
+
+		/// <summary>Mails since the date in the path, the titles and emblems held, and the stones.</summary>
+		private static object UserRTData(Call c)
+		{
+			DateTime since;
+			if (!DateTime.TryParse(string.Join("/", c.Path), CultureInfo.InvariantCulture, DateTimeStyles.None, out since))
+			{
+				since = DateTime.MinValue;
+			}
+			JArray mails = new JArray(c.Player.Own["mails"].Where(m => DateTime.Parse((string)m["createdAt"], CultureInfo.InvariantCulture) > since));
+			return new
+			{
+				mails, cogs = c.Player.Own["cogs"], embs = c.Player.Own["embs"], pgachas = new JArray(), pckgachas = new JArray(),
+				pgachaFlg = 0, lbgachas = new JArray(), gmgachas = new JArray(), dailyPackageHistories = new JArray(),
+				dailyPackageReceived = 0, mstone = c.Player.Stone,
+			};
+		}
+
+		/// <summary>rType 1 spends a stamina drug, 0 stones; stamina is then full.</summary>
+		private static object RecoverStamina(Call c)
+		{
+			JObject user = c.Player.User;
+			if (c.Int("rType") == 1)
+			{
+				Spend(user, "staDrug", 1, Code.RecoverStaminaLackOfDrug);
+			}
+			else
+			{
+				Spend(user, "mstone", (int)c.State.World["costs"]["recoverSta"], Code.RecoverStaminaLackOfMstone);
+			}
+			user["sta"] = Math.Max((int)user["sta"], (int)user["staMax"]);
+			user["staRecTime"] = c.State.NowText;
+			return new { sta = user["sta"] };
+		}
+
+		/// <summary>rType 1 spends an AP drug, 0 stones; the guild AP is then full.</summary>
+		private static object RecoverAp(Call c)
+		{
+			JObject user = c.Player.User;
+			JObject guildUser = (JObject)c.Player.Own["guildUser"];
+			if (c.Int("rType") == 1)
+			{
+				Spend(user, "apDrug", 1, Code.RecoverApLackOfDrug);
+			}
+			else
+			{
+				Spend(user, "mstone", (int)c.State.World["costs"]["recoverAp"], Code.RecoverStaminaLackOfMstone);
+				guildUser["apPur"] = 0;
+			}
+			guildUser["ap"] = guildUser["apMax"];
+			guildUser["apRecTime"] = c.State.NowText;
+			return null;
+		}
+
+		/// <summary>
+		/// Resuming an interrupted battle: each hash the client sends must be the one the server issued for that
+		/// kind of battle.
+		/// </summary>
+		private static object RecoverData(Call c)
+		{
+			JObject user = c.Player.User;
+			string[] kinds = { "dHash", "bHash", "gHash", "mpDHash", "mpFHash" };
+			int[] codes = { Code.ResumeNotDungeonData, Code.ResumeNotBattleData, Code.GvmBreakFailed, Code.MpDungeonRecoverFailure, Code.MpDungeonRecoverFailure };
+			for (int i = 0; i < kinds.Length; i++)
+			{
+				string sent = c.Str(kinds[i]);
+				if (sent != "" && sent != (string)user[kinds[i]])
+				{
+					throw new Fail(codes[i]);
+				}
+			}
+			return null;
+		}
+
+		private static object ExtMonsterBox(Call c)
+		{
+			JObject user = c.Player.User;
+			Spend(user, "mstone", (int)c.State.World["costs"]["extMonsterBox"], Code.ExtendBoxLackOfMstone);
+			user["monMax"] = (int)user["monMax"] + (int)c.State.World["costs"]["extMonsterBoxAdd"];
+			return new { monMax = user["monMax"] };
+		}
+
+		/// <summary>Takes an amount from a count of the user, or fails with the given code when it is short.</summary>
+		public static void Spend(JObject user, string field, long amount, int code)
+		{
+			long have = (long)user[field];
+			if (have < amount)
+			{
+				throw new Fail(code);
+			}
+			user[field] = have - amount;
+		}
+	}
+}
