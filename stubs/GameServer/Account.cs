@@ -23,7 +23,7 @@ namespace GameServer
 			apis["getSecretCode"] = c => new { sCode = c.Player.Uid.ToString("D8") + c.State.NewToken().Substring(0, 4) };
 			apis["saveTutorialHistory"] = c => AddIds(c.Player.User, c, "tutorials", "id");
 			apis["saveDialogHistory"] = SaveDialogHistory;
-			apis["getUserData"] = c => { c.SegInt(0); return c.Player.User; };
+			apis["getUserData"] = c => { c.SegInt(0); return Shop.LoginBonusToday(c); };
 			apis["getUserRTData"] = UserRTData;
 			apis["getUserAchievement"] = c => new { acvs = c.Player.Own["acvs"] };
 			apis["changeCognomen"] = c => { c.Player.User["vCogs"] = new JArray(c.Ints("cogs")); return null; };
@@ -225,8 +225,7 @@ namespace GameServer
 				Spend(user, "mstone", (int)c.State.World["costs"]["recoverAp"], Code.RecoverStaminaLackOfMstone);
 				guildUser["apPur"] = 0;
 			}
-			guildUser["ap"] = guildUser["apMax"];
-			guildUser["apRecTime"] = c.State.NowText;
+			guildUser["apRecTime"] = "";
 			return null;
 		}
 

@@ -89,12 +89,22 @@ namespace GameServer
 		public const int GachaInconsistence = 20070007;
 		public const int FailedDungeonExpired = 20020003;
 		public const int DungeonEscapeFailure = 20500001;
+		public const int RequestAuthErr = 10000006;
+		public const int GuildNameChangeFailed = 20090006;
+		public const int GuildMasterInviteFailed = 20090012;
+		public const int GuildMasterInviteCancelFailed = 20090017;
+		public const int GuildHasGone = 20090026;
+		public const int GuildDismissStAlreadySet = 20090029;
+		public const int GvmRebreakFailed = 28000007;
 		public const int MpRoomStatusDenyingJoining = 70200200;
 		public const int MpRoomMemberMaxSize = 70300000;
 		public const int MpFortressMonstersCompleted = 70500100;
 
 		/// <summary>GameUtility.BookStatus.Geted: the unit has been owned.</summary>
 		public const int BookGot = 2;
+
+		/// <summary>The mask the bm library stand-in (stubs/bm) encodes battle damage with (_g_enc_dg).</summary>
+		public const long DamageMask = 0x5D3A9C17E2B4F60BL;
 
 		/// <summary>GameUtility.BattleResult.Win.</summary>
 		public const int BattleWin = 0;

@@ -150,7 +150,7 @@ namespace GameServer
 				if (c.State.Roll(100) < (int)reward["prob"])
 				{
 					JObject given = new JObject { ["type"] = reward["type"], ["cnt"] = reward["cnt"] };
-					if (reward["unit"] != null && reward["unit"].Type == JTokenType.Object)
+					if (State.Given(reward["unit"]))
 					{
 						given["id"] = reward["unit"]["mid"];
 						given["monLv"] = reward["unit"]["monLv"];
@@ -260,7 +260,7 @@ namespace GameServer
 			return new
 			{
 				coin = user["coin"], point = user["point"], bTicket = user["bTicket"], muid = explore["muid"],
-				lv = unit?["monLv"], exp = unit?["monExp"], explore = new[] { new { coin, point, ticket = 0, unit = (object)null } },
+				lv = unit?["monLv"] ?? 0, exp = unit?["monExp"] ?? 0, explore = new[] { new { coin, point, ticket = 0, unit = (object)null } },
 				misClear = new JArray(),
 			};
 		}

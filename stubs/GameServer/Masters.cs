@@ -33,6 +33,9 @@ namespace GameServer
 			{ "5", "ex_dungeon" }, { "6", "p_dungeon" }, { "9", "t_dungeon" },
 		};
 
+		/// <summary>The dungeon types the client keeps versions of (DungeonMasterVersion).</summary>
+		private static readonly string[] DungeonVersions = { "t_dungeon", "n_dungeon", "tech_dungeon", "c_dungeon", "ex_dungeon", "mp_dungeon" };
+
 		public static void Add(Dictionary<string, Func<Call, object>> apis)
 		{
 			apis["getAllMaster"] = AllMaster;
@@ -53,7 +56,7 @@ namespace GameServer
 			apis["getLimitedBonusData"] = c => new { bonuses = c.State.Master["bonuses"] };
 			apis["getDungeonData"] = DungeonData;
 			apis["getAssetBundleMaster"] = AssetBundleMaster;
-			apis["mpEventGet"] = c => c.State.Master["mpEvents"].Where(e => Held(c, e));
+			apis["mpEventGet"] = c => new JArray(c.State.Master["mpEvents"].Where(e => Held(c, e)));
 			apis["mpEventRewardMaster"] = MpEventRewardMaster;
 			apis["mpEventMaster"] = MpEventMaster;
 		}
@@ -73,7 +76,7 @@ namespace GameServer
 
 		private static bool Stale(Call c, JObject client, string key)
 		{
-			return (int?)client[key] < (int)c.State.Master["versions"][key] || client[key] == null;
+			return client[key] == null || (int)client[key] < (int)c.State.Master["versions"][key];
 		}
 
 		private static JObject Versions(Call c, params string[] keys)
@@ -136,9 +139,8 @@ namespace GameServer
 		{
 			JObject client = ClientVersions(c);
 			JObject dungeons = (JObject)c.State.Master["dungeons"];
-			string[] versioned = { "t_dungeon", "n_dungeon", "tech_dungeon", "c_dungeon", "ex_dungeon", "mp_dungeon" };
-			JObject vals = new JObject { ["versions"] = Versions(c, versioned) };
-			foreach (string list in versioned)
+			JObject vals = new JObject { ["versions"] = Versions(c, DungeonVersions) };
+			foreach (string list in DungeonVersions)
 			{
 				vals[list] = Stale(c, client, list) ? dungeons[list] : new JArray();
 			}
@@ -164,7 +166,7 @@ namespace GameServer
 				List<int> ids = c.ParseInts(c.Seg(1));
 				dungeons = dungeons.Where(d => ids.Contains((int)d["id"]));
 			}
-			JObject vals = new JObject { ["versions"] = c.State.Master["versions"]["dungeons"] };
+			JObject vals = new JObject { ["versions"] = Versions(c, DungeonVersions) };
 			vals[list] = new JArray(dungeons);
 			return vals;
 		}

@@ -205,7 +205,7 @@ namespace GameServer
 		/// <summary>The products for the age band in the path (0: no cap; else the monthly cap in yen).</summary>
 		private static JArray Cap(Call c, JToken products)
 		{
-			c.Int("otype");
+			c.SegInt(0);
 			int cap = c.SegInt(1);
 			return new JArray(products.Where(p => cap == 0 || (int)p["price"] <= cap));
 		}
@@ -296,7 +296,7 @@ namespace GameServer
 			c.Player.Exchanged[key] = c.Player.Exchanged.GetValueOrDefault(key) + 1;
 			JObject dungeon = null;
 			List<JObject> units = new List<JObject>();
-			if (item["dungeon"] != null)
+			if (State.Given(item["dungeon"]))
 			{
 				dungeon = new JObject
 				{
@@ -306,7 +306,7 @@ namespace GameServer
 				c.Player.Released.RemoveAll(d => (int)d["id"] == (int)dungeon["id"]);
 				c.Player.Released.Add(dungeon);
 			}
-			else if (item["unit"] != null)
+			else if (State.Given(item["unit"]))
 			{
 				units.Add(c.Player.AddUnit((int)item["unit"]["mid"], (int)item["unit"]["monLv"], (int)item["unit"]["monSlv"]));
 			}
@@ -368,18 +368,18 @@ namespace GameServer
 			return new { mstone = c.Player.Stone };
 		}
 
-		/// <summary>Today's login bonus of the given kind (0 normal, 1 start dash, 2 events): the next sheet's item.</summary>
+		/// <summary>Today's login bonus of the given kind (LoginBonusType: 1 normal, 2 start dash, 3 events): the next sheet's item.</summary>
 		private static object ReceiveLoginBonus(Call c)
 		{
-			string[] kinds = { "normal", "startDash", "events" };
+			string[] kinds = { null, "normal", "startDash", "events" };
 			int type = c.Int("type");
-			if (type < 0 || type >= kinds.Length)
+			if (type < 1 || type >= kinds.Length)
 			{
 				throw c.Missing();
 			}
 			JToken master = c.Player.User["loginBonus"]["master"][kinds[type]];
 			JToken user = c.Player.User["loginBonus"]["user"][kinds[type]];
-			if (master == null || user == null || master.Type == JTokenType.Null)
+			if (!State.Given(master) || !State.Given(user))
 			{
 				throw new Fail(Code.LoginBonusNotExists);
 			}
@@ -387,13 +387,37 @@ namespace GameServer
 			{
 				throw new Fail(Code.LoginBonusAlreadyReceived);
 			}
-			int no = (int)user["latest"]["received_no"] % master["items"].Count() + 1;
-			JToken item = master["items"].First(i => (int)i["no"] == no);
-			Give(c, item["content"]);
+			// The sheet's items come round in turn; each full round also gives the round's complete item.
+			JToken latest = user["latest"];
+			int count = master["items"].Count();
+			int no = (int)latest["received_no"] + 1;
+			Give(c, master["items"].First(i => (int)i["no"] == (no - 1) % count + 1)["content"]);
+			latest["received_no"] = no;
+			latest["received_at"] = c.State.NowText;
+			if (no % count == 0)
+			{
+				int round = (int)latest["complete_received_no"] + 1;
+				JToken complete = master["complete"].FirstOrDefault(i => (int)i["no"] == round);
+				if (complete != null)
+				{
+					Give(c, complete["content"]);
+				}
+				latest["complete_received_no"] = round;
+				latest["complete_received_at"] = c.State.NowText;
+			}
 			user["isReceivedToday"] = 1;
-			user["latest"]["received_no"] = no;
-			user["latest"]["received_at"] = c.State.NowText;
 			return null;
+		}
+
+		/// <summary>The user, with each login bonus marked received today or not by the day it was last received.</summary>
+		public static JObject LoginBonusToday(Call c)
+		{
+			foreach (JProperty kind in ((JObject)c.Player.User["loginBonus"]["user"]).Properties().Where(p => State.Given(p.Value)))
+			{
+				string at = (string)kind.Value["latest"]["received_at"];
+				kind.Value["isReceivedToday"] = !string.IsNullOrEmpty(at) && DateTime.Parse(at).Date == c.State.Now.Date ? 1 : 0;
+			}
+			return c.Player.User;
 		}
 
 		/// <summary>The login bonus stamina refill: stamina to full once a day.</summary>

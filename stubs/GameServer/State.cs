@@ -82,6 +82,12 @@ namespace GameServer
 			return (player != null && player.Sid != null && player.Sid == sid) ? player : null;
 		}
 
+		/// <summary>A value that is there and not JSON null.</summary>
+		public static bool Given(JToken token)
+		{
+			return token != null && token.Type != JTokenType.Null;
+		}
+
 		/// <summary>A fresh token: a session id, a battle hash or a code.</summary>
 		public string NewToken()
 		{

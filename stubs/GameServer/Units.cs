@@ -128,8 +128,8 @@ namespace GameServer
 					{
 						exp += id % 5 == baseAttr ? (int)(cnt * 1.2f + 0.5f) : cnt;
 					}
-					count += cnt;
 				}
+				count = sent.Count;
 			}
 			else
 			{
@@ -179,7 +179,7 @@ namespace GameServer
 			return new
 			{
 				upExp = exp, upLv, upSlv = 0, bAttrExp = before, aAttrExp = attrExps, badges, equipBadges = baseUnit["equipBadges"],
-				jewels, extSlot = baseUnit["extSlot"], coin = c.Player.Coin, bonus = (object)null,
+				jewels, extSlot = baseUnit["extSlot"], coin = c.Player.Coin, bonus = 0,
 			};
 		}
 
