@@ -162,7 +162,9 @@ namespace GameServer
 			}
 			if (path.StartsWith("res/"))
 			{
-				return Asset(path, out type);
+				// Asset bundles and banner images: empty placeholders.
+				type = "application/octet-stream";
+				return new byte[0];
 			}
 
 			string[] parts = path.Split('/');
@@ -233,23 +235,6 @@ namespace GameServer
 		{
 			byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(span));
 			return Convert.ToHexStringLower(hash);
-		}
-
-		/// <summary>
-		/// Asset bundle files are empty placeholders; the version lists (the asset bundle masters) are the master's
-		/// asset and mp_asset tables.
-		/// </summary>
-		private byte[] Asset(string path, out string type)
-		{
-			type = "application/json";
-			string name = path.Substring(path.LastIndexOf('/') + 1);
-			if (name.Contains("version"))
-			{
-				JToken table = State.Master[name.StartsWith("mp") ? "mp_asset" : "asset"];
-				return Encoding.UTF8.GetBytes(Envelope(Code.Normal, table, null));
-			}
-			type = "application/octet-stream";
-			return new byte[0];
 		}
 
 		private static Dictionary<string, string> ParseForm(string body)
