@@ -56,10 +56,13 @@ namespace GameServer
 				throw new Fail(Code.NotUserData);
 			}
 			player.Sid = c.State.NewToken();
-			return new { uid = player.Uid, sid = player.Sid, time = c.State.NowText, stg2 = 0, tutorial = Math.Max(player.Tutorial, 0) };
+			return new { uid = player.Uid, sid = player.Sid, time = c.State.NowText, stg2 = 0, tutorial = player.Tutorial };
 		}
 
-		/// <summary>The first user info (name, attribute, tutorial state); once set, later calls get AddedUserData.</summary>
+		/// <summary>
+		/// The first user info: name, attribute, and whether the tutorial is played (tutorial 1000: it begins) or
+		/// skipped (9999). Once set, later calls get AddedUserData.
+		/// </summary>
 		private static object SetUserInfo(Call c)
 		{
 			Player player = c.State.FindDevice(c.Str("duid"));
@@ -70,13 +73,14 @@ namespace GameServer
 			string name = c.Str("name");
 			int attr = c.Int("attr");
 			int tutorial = c.Int("tutorial");
-			if (player.Tutorial >= 0)
+			if (player.InfoSet)
 			{
 				throw new Fail(Code.AddedUserData);
 			}
+			player.InfoSet = true;
 			player.User["name"] = name;
 			player.User["attr"] = attr;
-			player.Tutorial = tutorial;
+			player.Tutorial = tutorial == Code.TutorialBegin ? Code.TutorialBegin : Code.TutorialSkip;
 			return null;
 		}
 
@@ -88,6 +92,11 @@ namespace GameServer
 				throw new Fail(Code.NameChangeFailed);
 			}
 			c.Player.User["name"] = name;
+			// Naming is the tutorial's last step, played or skipped (tutorial -1 comes with it).
+			if (c.Has("tutorial"))
+			{
+				c.Player.Tutorial = Code.TutorialFinish;
+			}
 			return null;
 		}
 

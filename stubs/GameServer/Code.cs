@@ -112,12 +112,18 @@ namespace GameServer
 		// GameUtility.RewardType.
 		public const int RewardCoin = 1;
 		public const int RewardStone = 2;
-		public const int RewardPoint = 3;
-		public const int RewardBTicket = 4;
-		public const int RewardStaDrug = 5;
-		public const int RewardApDrug = 6;
-		public const int RewardBoxExpander = 7;
-		public const int RewardMonster = 8;
-		public const int RewardCrystal = 9;
+		public const int RewardCrystal = 3;
+		public const int RewardMonster = 4;
+		public const int RewardBTicket = 5;
+		public const int RewardStaDrug = 6;
+		public const int RewardApDrug = 7;
+		public const int RewardBoxExpander = 8;
+		public const int RewardPoint = 11;
+
+		// GameUtility.TutorialStateNew.
+		public const int TutorialNone = 0;
+		public const int TutorialBegin = 1000;
+		public const int TutorialFinish = 9000;
+		public const int TutorialSkip = 9100;
 	}
 }

@@ -12,8 +12,8 @@ namespace GameServer
 		/// <summary>GameUtility.GuildStatusJoining: a join request is waiting.</summary>
 		private const int Joining = 1;
 
-		/// <summary>The nurture types in GameUtility.NurtureType order, by the GuildModel arrays that hold them.</summary>
-		private static readonly string[] Nurtures = { "hp", "atk", "critical" };
+		/// <summary>The nurture types by GameUtility.NurtureType (None, HP, Atk, Crit), by the GuildModel arrays that hold them.</summary>
+		private static readonly string[] Nurtures = { null, "hp", "atk", "critical" };
 
 		// The places in a GuildModel nurture array.
 		private const int Exp = 0;
@@ -484,7 +484,7 @@ namespace GameServer
 			JObject guild = Joined(c);
 			int type = c.Int("type");
 			int point = c.Int("point");
-			if (type < 0 || type >= Nurtures.Length || point <= 0)
+			if (type < 1 || type >= Nurtures.Length || point <= 0)
 			{
 				throw c.Missing();
 			}
@@ -501,7 +501,7 @@ namespace GameServer
 			nurture[ExpOfLv] = lv > 0 ? steps[lv - 1] : 0;
 			nurture[ExpOfNextLv] = lv < steps.Count ? steps[lv] : steps.Last;
 			nurture[Buff] = lv;
-			guild["lv"] = 1 + Nurtures.Sum(n => (int)guild[n][Lv]);
+			guild["lv"] = 1 + Nurtures.Skip(1).Sum(n => (int)guild[n][Lv]);
 			guild["bPoint"] = (int)guild["bPoint"] + point;
 			return new
 			{

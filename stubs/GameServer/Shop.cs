@@ -296,7 +296,8 @@ namespace GameServer
 			c.Player.Exchanged[key] = c.Player.Exchanged.GetValueOrDefault(key) + 1;
 			JObject dungeon = null;
 			List<JObject> units = new List<JObject>();
-			if (State.Given(item["dungeon"]))
+			// type: GameUtility.TradeItemType (1 item, 2 monster, 3 dungeon).
+			if ((int)item["type"] == 3)
 			{
 				dungeon = new JObject
 				{
@@ -306,7 +307,7 @@ namespace GameServer
 				c.Player.Released.RemoveAll(d => (int)d["id"] == (int)dungeon["id"]);
 				c.Player.Released.Add(dungeon);
 			}
-			else if (State.Given(item["unit"]))
+			else if ((int)item["type"] == 2)
 			{
 				units.Add(c.Player.AddUnit((int)item["unit"]["mid"], (int)item["unit"]["monLv"], (int)item["unit"]["monSlv"]));
 			}

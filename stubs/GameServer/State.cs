@@ -159,8 +159,11 @@ namespace GameServer
 
 		public string Sid { get; set; }
 
-		/// <summary>The tutorial state setUserInfo and login carry; -1 until setUserInfo.</summary>
-		public int Tutorial { get; set; } = -1;
+		/// <summary>The tutorial state login tells the client (GameUtility.TutorialStateNew); None for a new user.</summary>
+		public int Tutorial { get; set; } = Code.TutorialNone;
+
+		/// <summary>True once setUserInfo has set the name and attribute.</summary>
+		public bool InfoSet { get; set; }
 
 		public JObject User { get; }
 
