@@ -82,6 +82,12 @@ namespace GameServer
 			return (player != null && player.Sid != null && player.Sid == sid) ? player : null;
 		}
 
+		/// <summary>A value that is there and not JSON null.</summary>
+		public static bool Given(JToken token)
+		{
+			return token != null && token.Type != JTokenType.Null;
+		}
+
 		/// <summary>A fresh token: a session id, a battle hash or a code.</summary>
 		public string NewToken()
 		{
@@ -153,8 +159,11 @@ namespace GameServer
 
 		public string Sid { get; set; }
 
-		/// <summary>The tutorial state setUserInfo and login carry; -1 until setUserInfo.</summary>
-		public int Tutorial { get; set; } = -1;
+		/// <summary>The tutorial state login tells the client (GameUtility.TutorialStateNew); None for a new user.</summary>
+		public int Tutorial { get; set; } = Code.TutorialNone;
+
+		/// <summary>True once setUserInfo has set the name and attribute.</summary>
+		public bool InfoSet { get; set; }
 
 		public JObject User { get; }
 
