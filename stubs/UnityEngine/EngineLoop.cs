@@ -98,6 +98,8 @@ namespace UnityEngine
             Application.Reset();
             PlayerPrefs.Unload();
             Camera.main = null;
+            RenderTexture.active = null;
+            Social.Active = Social.Local;
             s_Missing.Clear();
             QuitRequested = false;
         }

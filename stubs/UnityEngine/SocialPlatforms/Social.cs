@@ -36,9 +36,9 @@ namespace UnityEngine
 
     public static class Social
     {
-        private static readonly ISocialPlatform s_Local = new LocalPlatform();
+        internal static readonly ISocialPlatform Local = new LocalPlatform();
 
-        public static ISocialPlatform Active { get; set; } = s_Local;
+        public static ISocialPlatform Active { get; set; } = Local;
         public static ILocalUser localUser { get { return Active.localUser; } }
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { Active.ReportProgress(achievementID, progress, callback); }
         public static void ReportScore(long score, string board, Action<bool> callback) { Active.ReportScore(score, board, callback); }
