@@ -1,4 +1,4 @@
-// Stands in for 2D Toolkit's tk2dSpriteCollectionData: the sprites of a collection by name and id; a name asked for is added.
+// Stands in for 2D Toolkit's tk2dSpriteCollectionData: the sprites of a collection by name and id; a name a sprite is set to is added.
 using UnityEngine;
 
 public class tk2dSpriteCollectionData : MonoBehaviour
@@ -14,5 +14,12 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 	public int GetSpriteIdByName(string name)
 	{
 		return tk2dSpriteDefinition.IdOf(ref spriteDefinitions, name);
+	}
+
+	/// <summary>The id of the sprite of that name if the collection has one, else defaultValue.</summary>
+	public int GetSpriteIdByName(string name, int defaultValue)
+	{
+		int id = System.Array.FindIndex(spriteDefinitions, def => def.name == name);
+		return id < 0 ? defaultValue : id;
 	}
 }
