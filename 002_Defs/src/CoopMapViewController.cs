@@ -1333,7 +1333,7 @@ public class CoopMapViewController : UIViewController
 
       // NG理由を取得.
       GameUtility.TechnicalNgReason res = UserManager.Instance.GetDeckTechnicalNgReason(floorModel.techType, floorModel.techPrm1, floorModel.techPrm2, floorModel.techPrm3, floorModel.techPrm4, floorModel.techPrm5);
-      if(res != GameUtility.TechnicalNgReason.NoProblem) {
+      if(res != GameUtility.TechnicalNgReason.None) {
         // 技系NGダイアログ表示.
         openDialog = (animated) => {
           DialogManager.Instance.ShowTechnicalNgDialog(res, dungeon.id, floorModel.id, (index) => {

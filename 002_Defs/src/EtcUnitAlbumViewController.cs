@@ -261,12 +261,12 @@ public class EtcUnitAlbumViewController : UIViewController
 
 	private static bool UnitListTabFilterComposite(UnitMasterModel unitMaster)
 	{
-		return unitMaster.IsMtype(GameUtility.UnitType.Type1 | GameUtility.UnitType.Type3 | GameUtility.UnitType.Type15 | GameUtility.UnitType.Type16);
+		return unitMaster.IsMtype(GameUtility.UnitType.Composition | GameUtility.UnitType.Attributes | GameUtility.UnitType.SubAttr1 | GameUtility.UnitType.SubAttr2);
 	}
 
 	private static bool UnitListTabFilterEvolution(UnitMasterModel unitMaster)
 	{
-		return unitMaster.IsMtype(GameUtility.UnitType.Type2 | GameUtility.UnitType.Type17);
+		return unitMaster.IsMtype(GameUtility.UnitType.Evolution | GameUtility.UnitType.Awaken);
 	}
 
 	/// <summary>

@@ -246,18 +246,18 @@ public class FieldObjController : MonoBehaviour
 
 	/// <summary>
 	/// The direction is named from the neighbour's side, opposite to the offset, for example a cell
-	/// below (row +1) gives BOT. The centre falls back to enum value 0.
+	/// below (row +1) gives B. The centre falls back to enum value 0.
 	/// </summary>
 	private GameUtility.MoveDir OffsetToMoveDir(int coffset, int roffset)
 	{
-		if      (coffset ==  0 && roffset ==  1) return GameUtility.MoveDir.BOT;
-		else if (coffset ==  0 && roffset == -1) return GameUtility.MoveDir.TOP;
-		else if (coffset == -1 && roffset ==  0) return GameUtility.MoveDir.RIGHT;
-		else if (coffset ==  1 && roffset ==  0) return GameUtility.MoveDir.LEFT;
-		else if (coffset ==  1 && roffset ==  1) return GameUtility.MoveDir.UBL;
-		else if (coffset ==  1 && roffset == -1) return GameUtility.MoveDir.DBL;
-		else if (coffset == -1 && roffset ==  1) return GameUtility.MoveDir.URR;
-		else if (coffset == -1 && roffset == -1) return GameUtility.MoveDir.DRR;
+		if      (coffset ==  0 && roffset ==  1) return GameUtility.MoveDir.B;
+		else if (coffset ==  0 && roffset == -1) return GameUtility.MoveDir.T;
+		else if (coffset == -1 && roffset ==  0) return GameUtility.MoveDir.R;
+		else if (coffset ==  1 && roffset ==  0) return GameUtility.MoveDir.L;
+		else if (coffset ==  1 && roffset ==  1) return GameUtility.MoveDir.BL;
+		else if (coffset ==  1 && roffset == -1) return GameUtility.MoveDir.TL;
+		else if (coffset == -1 && roffset ==  1) return GameUtility.MoveDir.BR;
+		else if (coffset == -1 && roffset == -1) return GameUtility.MoveDir.TR;
 		return 0;
 	}
 

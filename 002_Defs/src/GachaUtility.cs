@@ -82,7 +82,7 @@ public static class GachaUtility
 
         // A positive lv marks a stone gacha labelled with its level; otherwise it is a coin gacha
         // labelled with days.
-        DialogManager.Instance.ShowPremiumGachaDialog(pgacha.lv > 0 ? GameUtility.PremiumGachaType.Stone : GameUtility.PremiumGachaType.Coin, pgacha.lv > 0 ? pgacha.lv : pgacha.days
+        DialogManager.Instance.ShowPremiumGachaDialog(pgacha.lv > 0 ? GameUtility.PremiumGachaType.Rank : GameUtility.PremiumGachaType.Day, pgacha.lv > 0 ? pgacha.lv : pgacha.days
             , () => {
                 RunPremiumGacha(pgacha.id, assetHelper, () =>
                 {

@@ -74,7 +74,7 @@ public sealed class GameAIMaxCombo : GameAI
     {
         base.SetUp(_items, _fields, _stand);
 
-        if (GameUtility.UnityUtility.isPlayer(_stand))
+        if (UnityUtility.isPlayer(_stand))
             ComboMin = 2;
         else
             ComboMin = 1;

@@ -870,12 +870,14 @@ public static partial class GameUtility
 		Guild,
 	}
 
+	/// <summary>討伐ログの種類</summary>
 	public enum GvmLogDetailType
 	{
-		Attacked,
+		Attacked = 1,
 		FirstAttacked,
 		Defeated,
 		Overkill,
+		Rewarded,
 	}
 
 	#endregion

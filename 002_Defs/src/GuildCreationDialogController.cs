@@ -121,7 +121,7 @@ public class GuildCreationDialogController : UIDialogViewController {
 		stanceLabel.Commit();
 		// A non-zero stance indexes the button labels at stance - 1, so stance 1 maps to entry 0.
 		// Stance values must stay within that array.
-		stanceButtonLabel.text = stance == GameUtility.GuildStance.STANCE_NONE ? StringUtility.GUILD_CREATION_STANCE_SELECT : StringUtility.GUILD_STANCE_DIALOG_BUTTONS[(int)(stance - 1)];
+		stanceButtonLabel.text = stance == GameUtility.GuildStance.None ? StringUtility.GUILD_CREATION_STANCE_SELECT : StringUtility.GUILD_STANCE_DIALOG_BUTTONS[(int)(stance - 1)];
 		stanceButtonLabel.Commit();
 		stanceCautionLabel.text = StringUtility.GUILD_CREATION_STANCE_CAUTION;
 		stanceCautionLabel.Commit();
@@ -132,7 +132,7 @@ public class GuildCreationDialogController : UIDialogViewController {
 		policyButtonLabel.text = StringUtility.GUILD_CREATION_POLICY_SELECT;
 		policyButtonLabel.Commit();
 		// Submit stays disabled until a stance is chosen and the policy has at least one entry.
-		yesButton.Disable = stance == GameUtility.GuildStance.STANCE_NONE || message == null || message.Length == 0;
+		yesButton.Disable = stance == GameUtility.GuildStance.None || message == null || message.Length == 0;
 	}
 
 	/// <summary>

@@ -19,8 +19,8 @@ public class HawkController : MonoBehaviour
 			Object.Destroy(hawkObj);
 		}
 		hawkAttr = attr;
-		// Attributes outside None to Light leave no hawk; the old one is already destroyed.
-		if (hawkAttr < GameUtility.Attr.None || GameUtility.Attr.Light < hawkAttr)
+		// Attributes outside None to Dark leave no hawk; the old one is already destroyed.
+		if (hawkAttr < GameUtility.Attr.None || GameUtility.Attr.Dark < hawkAttr)
 		{
 			return;
 		}

@@ -137,12 +137,12 @@ public class JewelAttrInputDialogController : UIDialogViewController
 		string attrArrowStr = StringUtility.Dialogs.JewelConsumeInputDialog.AttrInputArrowInlines[(int)attr];
 
 		string remainStr = string.Format(StringUtility.Dialogs.JewelConsumeInputDialog.AttrInputRemainedExpTitle, 
-			attrStr, GameUtility.GetSubAttrString((int)attr, 3));
+			attrStr, UnitUtility.GetSubAttrString((int)attr, 3));
 		UnityUtility.SetText(this.countTitle, remainStr);
 
 		for (int i = 0; i < 3; i++)
 		{
-			string ss = GameUtility.GetSubAttrString((int)attr, i+1);
+			string ss = UnitUtility.GetSubAttrString((int)attr, i+1);
 
 			string arrowStr = string.Format(StringUtility.Dialogs.JewelConsumeInputDialog.AttrInputArrowBody, attrArrowStr, ss);
 			UnityUtility.SetText(this.arrowLabels[i], arrowStr);

@@ -556,7 +556,7 @@ public class LargeSkillAttackController : SkillController
 
                     unitRoot.AttackKnockBackAction(defender.Uid,
                          dir,
-                         unitPos, (model.prm4 == 1 ? GameUtility.KnockBackType.Brow : GameUtility.KnockBackType.Blow),
+                         unitPos, (model.prm4 == 1 ? GameUtility.KnockBackType.Normal : GameUtility.KnockBackType.Blow),
                          dmg,
                          handler.StunAtk, GameUtility.DamageType.Val, 1, 0, 0, 0, 0,
                          (GameUtility.Attr)attr, handler.Sub1Attr, handler.Sub1AttrLv, handler.Sub2Attr, handler.Sub2AttrLv,

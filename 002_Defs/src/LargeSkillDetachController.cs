@@ -20,12 +20,12 @@ public class LargeSkillDetachController : SkillController
     private float delayTime = 0.3f;
 
     /// <summary>
-    /// The caster's stand, used to split allies from enemies. It is STAND_MAX when there is no
+    /// The caster's stand, used to split allies from enemies. It is MAX when there is no
     /// handler.
     /// </summary>
     public GameUtility.UnitStand Stand
     {
-        get { return this.handler == null ? GameUtility.UnitStand.STAND_MAX : (GameUtility.UnitStand)this.handler.Stand; }
+        get { return this.handler == null ? GameUtility.UnitStand.MAX : (GameUtility.UnitStand)this.handler.Stand; }
     }
 
     /// <summary>

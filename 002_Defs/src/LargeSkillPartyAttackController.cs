@@ -131,7 +131,7 @@ public class LargeSkillPartyAttackController : SkillController
             unitHitCounts[defender.Uid] = hitCount;
 
             // IsBarrierBreak passes -1 instead of the running hit count.
-            unitRoot.AttackKnockBackAction(defData.defender.Uid, dir, unitPos, (model.prm4 == 1) ? GameUtility.KnockBackType.Normal : GameUtility.KnockBackType.BlowDown, atkVal,
+            unitRoot.AttackKnockBackAction(defData.defender.Uid, dir, unitPos, (model.prm4 == 1) ? GameUtility.KnockBackType.Normal : GameUtility.KnockBackType.Blow, atkVal,
                     handler.StunAtk, GameUtility.DamageType.Val, maxCount, 0, 0, 0, 0, (GameUtility.Attr)attr, handler.Sub1Attr, handler.Sub1AttrLv, handler.Sub2Attr, handler.Sub2AttrLv,
                     GameUtility.AttackType.Skill, false, GameManager.Instance.CriticalRate, targetNum, null, false, this.handler, false, IsIgnoreBuff, IsBarrierBreak ? -1 : hitCount,
                     SkillController.GetEffectLv(model, GameUtility.Size.Large, defData.isDerivation), barrierCounts[defender.Uid] > 0, false, false, false, IsReliefPenetration);

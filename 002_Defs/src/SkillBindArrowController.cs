@@ -42,7 +42,7 @@ public class SkillBindArrowController : SkillController
 	{
 		get
 		{
-            return (GameUtility.UnitStand)(handler == null ? GameUtility.UnitStand.NONE : handler.Stand);
+            return (GameUtility.UnitStand)(handler == null ? GameUtility.UnitStand.None : handler.Stand);
 		}
 	}
 

@@ -45,7 +45,7 @@ public class SkillBuffController : SkillController
 	{
 		get
 		{
-            return (GameUtility.UnitStand)(handler == null ? GameUtility.UnitStand.NONE : handler.Stand);
+            return (GameUtility.UnitStand)(handler == null ? GameUtility.UnitStand.None : handler.Stand);
 		}
 	}
 

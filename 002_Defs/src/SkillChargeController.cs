@@ -41,7 +41,7 @@ public class SkillChargeController : SkillController
 	{
 		get
 		{
-            return (GameUtility.UnitStand)(handler == null ? GameUtility.UnitStand.NONE : handler.Stand);
+            return (GameUtility.UnitStand)(handler == null ? GameUtility.UnitStand.None : handler.Stand);
 		}
 	}
 

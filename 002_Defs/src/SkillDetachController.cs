@@ -41,7 +41,7 @@ public class SkillDetachController : SkillController
 	{
 		get
 		{
-            return (GameUtility.UnitStand)(handler == null ? GameUtility.UnitStand.NONE : handler.Stand);
+            return (GameUtility.UnitStand)(handler == null ? GameUtility.UnitStand.None : handler.Stand);
 		}
 	}
 

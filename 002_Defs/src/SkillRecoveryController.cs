@@ -21,7 +21,7 @@ public class SkillRecoveryController : SkillController
 
     public GameUtility.UnitStand Stand
     {
-        get { return (handler == null) ? GameUtility.UnitStand.PC : handler.Stand; }
+        get { return (handler == null) ? GameUtility.UnitStand.Player : handler.Stand; }
     }
 
     public int Uid

@@ -330,7 +330,7 @@ public class UnitBadgeEditViewController
             }
         }
 
-        GameUtility.SetupBadges(this.slots, UnityUtility.ToValueArray(baseBadges), unit.BadgeSlot, unit.ExtSlot, soulSlotOpenUnitCount, unit.EvoBadgeSlot, true, false);
+        BadgeUtility.SetupBadges(this.slots, UnityUtility.ToValueArray(baseBadges), unit.BadgeSlot, unit.ExtSlot, soulSlotOpenUnitCount, unit.EvoBadgeSlot, true, false);
         foreach (BadgeModel badge in badges.Values)
         {
             this.AddList(badge.id, badge.lv);

@@ -137,15 +137,15 @@ public class UnitConfirmDialogController : UIDialogViewController
 					{
 						str.AppendFormat(StringUtility.Dialogs.UnitConfirmDialog.SubAttrLevelUpNewFormat,
 							StringUtility.Dialogs.UnitConfirmDialog.GetSubAttrInline(i, resultLevel),
-							GameUtility.GetSubAttrString(i, resultLevel));
+							UnitUtility.GetSubAttrString(i, resultLevel));
 					}
 					else
 					{
 						str.AppendFormat(StringUtility.Dialogs.UnitConfirmDialog.SubAttrLevelUpFormat,
 							StringUtility.Dialogs.UnitConfirmDialog.GetSubAttrInline(i, itemLevel),
-							GameUtility.GetSubAttrString(i, itemLevel),
+							UnitUtility.GetSubAttrString(i, itemLevel),
 							StringUtility.Dialogs.UnitConfirmDialog.GetSubAttrInline(i, resultLevel),
-							GameUtility.GetSubAttrString(i, resultLevel)
+							UnitUtility.GetSubAttrString(i, resultLevel)
 							);
 					}
 					count++;

@@ -282,7 +282,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			        if( weatherModel != null )
 			        {
 				        // 集団戦のターゲット属性、ターゲット属性2.
-				        int attr = ((int)prm.attr >= (int)GameUtility.Attr.Fire && (int)prm.attr <= (int)GameUtility.Attr.Thunder)? SkillController.AttrToForceAttrId(prm.attr) : 0;
+				        int attr = ((int)prm.attr >= (int)GameUtility.Attr.Fire && (int)prm.attr <= (int)GameUtility.Attr.Dark)? SkillController.AttrToForceAttrId(prm.attr) : 0;
 				        if( attr == weatherModel.target_1 )
 					        mpBonusDef *= weatherModel.damage_ratio_1 * 0.01;
 				        else if( attr == weatherModel.target_2 )
@@ -540,7 +540,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			if(prm.isCalcDodgeOnly == false)
 			{
 				isReadyAnimation = true;
-				GameUtility.MoveDir dir = (prm.colSkill == ColSkill.Co021k ? GameUtility.MoveDir.Left : GameUtility.MoveDir.Right);
+				GameUtility.MoveDir dir = (prm.colSkill == ColSkill.Co021k ? GameUtility.MoveDir.L : GameUtility.MoveDir.R);
 				StartDodgeAnimation(
 					prm.atkDir,
 					handlerUnitCont,

@@ -140,7 +140,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             {
                 // 攻撃側の属性ランク属性が不利となる場合は有利として扱う
                 // ※対抗属性同士の場合のみ獲得するケース用
-                if (aff == GameUtility.Affinity.Week)
+                if (aff == GameUtility.Affinity.Weak)
                     aff = GameUtility.Affinity.Strong;
             }
         }

@@ -573,20 +573,20 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		// area.
 		int direc = beforeArea != null ? beforeArea.nextDirec : area.nextDirec;
 		switch( direc ) {
-			case (int)GameUtility.MoveDir.LEFT:
+			case (int)GameUtility.MoveDir.L:
 			default:
 				DefaultPosition = new Vector3( v.x -= moveFadeOutSpeed, v.y, v.z );
 				break;
 
-			case (int)GameUtility.MoveDir.RIGHT:
+			case (int)GameUtility.MoveDir.R:
 				DefaultPosition = new Vector3( v.x += moveFadeOutSpeed, v.y, v.z );
 				break;
 
-			case (int)GameUtility.MoveDir.UP:
+			case (int)GameUtility.MoveDir.T:
 				DefaultPosition = new Vector3( v.x, v.y += moveFadeOutSpeed, v.z );
 				break;
 
-			case (int)GameUtility.MoveDir.DW:
+			case (int)GameUtility.MoveDir.B:
 				DefaultPosition = new Vector3( v.x, v.y -= moveFadeOutSpeed, v.z );
 				break;
 		}
@@ -596,28 +596,28 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		if( !isMoveFadeOuting ) {
 			float w = unitRoot.FiledDefaultPos[ 0, 0 ].x;
 			switch( direc ) {
-				case (int)GameUtility.MoveDir.LEFT:
+				case (int)GameUtility.MoveDir.L:
 				default:
 					if( DefaultPosition.x < w ) {
 						isMoveFadeOuting = true;
 					}
 					break;
 
-				case (int)GameUtility.MoveDir.RIGHT:
+				case (int)GameUtility.MoveDir.R:
 					w = unitRoot.FiledDefaultPos[ 0, GamePlayManager.F_ROW - 1 ].x;
 					if( DefaultPosition.x > w ) {
 						isMoveFadeOuting = true;
 					}
 					break;
 
-				case (int)GameUtility.MoveDir.UP:
+				case (int)GameUtility.MoveDir.T:
 					w = unitRoot.FiledDefaultPos[ 0, 0 ].y;
 					if( DefaultPosition.y > w ) {
 						isMoveFadeOuting = true;
 					}
 					break;
 
-				case (int)GameUtility.MoveDir.DW:
+				case (int)GameUtility.MoveDir.B:
 					w = unitRoot.FiledDefaultPos[ GamePlayManager.F_COL - 1, 0 ].y;
 					if( DefaultPosition.y < w ) {
 						isMoveFadeOuting = true;

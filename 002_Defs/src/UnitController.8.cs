@@ -526,7 +526,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		{
 			UnitRootController unitRootController = unit.UnitRoot;
 			GameUtility.DamageType dmgType2 = GameUtility.DamageType.Val;
-			GameUtility.KnockBackType knockBackType = GameUtility.KnockBackType.Once;
+			GameUtility.KnockBackType knockBackType = GameUtility.KnockBackType.Normal;
 			int extendParam = 0;
 			if (param1 / 3 == 2)
 			{

@@ -165,7 +165,7 @@ public class UnitEvolutionViewController : UIViewController {
 		if (UserManager.Instance.IsNewUnit(_evo.Id)) { // 新規はだめ
 			return false;
 		}
-		return _base.IsMtype(GameUtility.UnitType.Composition) || _base.IsMtype(GameUtility.UnitType.Attribute);
+		return _base.IsMtype(GameUtility.UnitType.Composition) || _base.IsMtype(GameUtility.UnitType.Attributes);
 	}
 
 	/// <summary>
