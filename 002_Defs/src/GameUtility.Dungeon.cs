@@ -1,98 +1,13 @@
 //***********************************************************
-// ゲームユーティリティ：ダンジョン
+// ゲームユーティリティ：開いているダンジョンとゲリラ
 //***********************************************************
 using System;
 using System.Collections.Generic;
 
 public static partial class GameUtility
 {
-	#region ダンジョン ID
-
-	/// <summary>
-	/// ダンジョン ID の 100000 の位から上は種類を表す：100 通常（最初のチュートリアルを含む）、
-	/// 110 スペシャル、120 ゲリラ、130 技巧派、140 チャレンジ、150 エクストラ、160 プロモ、
-	/// 170 報酬、180 協力（1 対 1）。下の 2 つは getDungeonData の種類の番号と同じ並び。
-	/// </summary>
-	private const int DUNGEON_ID_KIND_UNIT = 100000;
-	private const int DUNGEON_ID_KIND_BASE = 10;
-
-	private enum DungeonIdKind
-	{
-		Normal,
-		Special,
-		Guerrilla,
-		Technical,
-		Challenge,
-		Extra,
-		Promo,
-		Reward,
-		Mp1x1,
-	}
-
-	private static bool IsDungeonIdKind(int dungeonId, DungeonIdKind kind)
-	{
-		return 0 < dungeonId && dungeonId / DUNGEON_ID_KIND_UNIT - DUNGEON_ID_KIND_BASE == (int)kind;
-	}
-
-	public static bool IsNormalDungeon(int dungeonId)
-	{
-		return IsDungeonIdKind(dungeonId, DungeonIdKind.Normal);
-	}
-
-	public static bool IsSpecialDungeon(int dungeonId)
-	{
-		return IsDungeonIdKind(dungeonId, DungeonIdKind.Special);
-	}
-
-	public static bool IsGuerrillaDungeon(int dungeonId)
-	{
-		return IsDungeonIdKind(dungeonId, DungeonIdKind.Guerrilla);
-	}
-
-	public static bool IsTechnicalDungeon(int dungeonId)
-	{
-		return IsDungeonIdKind(dungeonId, DungeonIdKind.Technical);
-	}
-
-	public static bool IsChallengeDungeon(int dungeonId)
-	{
-		return IsDungeonIdKind(dungeonId, DungeonIdKind.Challenge);
-	}
-
-	public static bool IsExtraDungeon(int dungeonId)
-	{
-		return IsDungeonIdKind(dungeonId, DungeonIdKind.Extra);
-	}
-
-	public static bool IsPromoDungeon(int dungeonId)
-	{
-		return IsDungeonIdKind(dungeonId, DungeonIdKind.Promo);
-	}
-
-	public static bool IsRewardDungeon(int dungeonId)
-	{
-		return IsDungeonIdKind(dungeonId, DungeonIdKind.Reward);
-	}
-
-	public static bool IsMp1x1Dungeon(int dungeonId)
-	{
-		return IsDungeonIdKind(dungeonId, DungeonIdKind.Mp1x1);
-	}
-
-	/// <summary>期間で開くダンジョン（スペシャル、ゲリラ、エクストラ、プロモ、報酬）</summary>
-	public static bool IsEventDungeon(int dungeonId)
-	{
-		return IsSpecialDungeon(dungeonId) || IsGuerrillaDungeon(dungeonId) || IsExtraDungeon(dungeonId)
-			|| IsPromoDungeon(dungeonId) || IsRewardDungeon(dungeonId);
-	}
-
-	/// <summary>フロアを順に開いていくダンジョン（通常、技巧派）</summary>
-	public static bool IsSequentialDungeon(int dungeonId)
-	{
-		return IsNormalDungeon(dungeonId) || IsTechnicalDungeon(dungeonId);
-	}
-
 	private static readonly List<int> availableDungeons = new List<int>();
+
 	private static readonly HashSet<int> releasedDungeonIndices = new HashSet<int>();
 
 	/// <summary>
@@ -113,18 +28,6 @@ public static partial class GameUtility
 			}
 		}
 		return false;
-	}
-
-	#endregion
-
-	#region 曜日・ゲリラ
-
-	/// <summary>
-	/// dwDay（曜日のビット、DayOfWeek の値の位置。0 は毎日）に dayOfWeek が入っているか
-	/// </summary>
-	public static bool IsTargetWeek(int dwDay, DayOfWeek dayOfWeek)
-	{
-		return dwDay == (int)Week.None || (dwDay & (1 << (int)dayOfWeek)) != 0;
 	}
 
 	/// <summary>
@@ -208,6 +111,4 @@ public static partial class GameUtility
 		}
 		return false;
 	}
-
-	#endregion
 }

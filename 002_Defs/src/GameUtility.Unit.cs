@@ -1,5 +1,5 @@
 //***********************************************************
-// ゲームユーティリティ：ユニット・報酬・ミッション・ギルド
+// ゲームユーティリティ：ユニット・ミッション・ギルドのモデルを使うもの
 //***********************************************************
 using System;
 using System.Collections.Generic;
@@ -8,94 +8,6 @@ using UnityEngine;
 
 public static partial class GameUtility
 {
-	#region レアリティ・攻撃
-
-	/// <summary>レアリティ 1 から 8 の攻撃回数</summary>
-	private static readonly int[] AtkCntTable = new int[] { 1, 1, 1, 2, 2, 3, 3, 4, 4 };
-	/// <summary>レアリティ 1 から 8 の追加の攻撃回数（+ のレアリティ）</summary>
-	private static readonly int[] PlusAtkCntTable = new int[] { 0, 0, 1, 0, 0, 0, 1, 0, 1 };
-
-	public static int RarityToAtkCnt(int rarity)
-	{
-		return AtkCntTable[Mathf.Clamp(rarity, 0, AtkCntTable.Length - 1)];
-	}
-
-	public static int RarityToPlusAtkCnt(int rarity)
-	{
-		return PlusAtkCntTable[Mathf.Clamp(rarity, 0, PlusAtkCntTable.Length - 1)];
-	}
-
-	/// <summary>
-	/// 宝箱のランク：★5 以上は金、★4 は銀、★3 は銅、それより下は通常
-	/// </summary>
-	public static RarityRank RarityToRarityRank(int rarity)
-	{
-		if (5 <= rarity)
-		{
-			return RarityRank.Gold;
-		}
-		if (4 == rarity)
-		{
-			return RarityRank.Silver;
-		}
-		if (3 == rarity)
-		{
-			return RarityRank.Bronze;
-		}
-		return RarityRank.Normal;
-	}
-
-	/// <summary>
-	/// コンボ数のダメージ倍率。1 コンボごとに 0.1 倍ずつ上がり、0 以下は 1 倍、MaxCombo で止まる。
-	/// </summary>
-	public static float ComboPow(int combo)
-	{
-		int count = Mathf.Clamp(combo, 1, MaxCombo);
-		return 1f + 0.1f * (count - 1);
-	}
-
-	/// <summary>
-	/// ギルドの攻撃力強化（100 倍で持つ）を攻撃力の加算値にする
-	/// </summary>
-	public static int CalcIncreasedAtk(int buff)
-	{
-		return buff / 100;
-	}
-
-	public static string GetHpBuffString(int buff)
-	{
-		return string.Format("+{0}", buff);
-	}
-
-	public static string GetAtkBuffString(int buff)
-	{
-		return string.Format("+{0}", CalcIncreasedAtk(buff));
-	}
-
-	public static string GetCritBuffString(int buff)
-	{
-		return string.Format("+{0}%", buff);
-	}
-
-	/// <summary>ギルド強化の種類の色</summary>
-	public static Color GetNutureColor(NurtureType type)
-	{
-		switch (type)
-		{
-		case NurtureType.HP:
-			return new Color32(96, 224, 96, 255);
-		case NurtureType.Atk:
-			return new Color32(255, 112, 80, 255);
-		case NurtureType.Crit:
-			return new Color32(255, 216, 64, 255);
-		}
-		return Color.white;
-	}
-
-	#endregion
-
-	#region スキル
-
 	/// <summary>
 	/// スキルレベル lv の発動ターン。Lv1 で rqPoint、1 上がるごとに 1 ターン短く、1 より短くならない。
 	/// スキルがなければ 0。
@@ -120,41 +32,6 @@ public static partial class GameUtility
 		return skill != null && skill.maxLv <= model.SLv;
 	}
 
-	#endregion
-
-	#region 対象
-
-	/// <summary>
-	/// ユニットがスキルやリーダースキルの対象か。targetAttr は属性のビット（0 は属性の指定なし）、
-	/// targetType はタイプ（mtype）のビット（0 は指定なし）、targetRarity はレアリティのビット
-	/// （★n はビット n - 1、0 は指定なし）。typeCond は複数のタイプを全部持つか（And）どれかを
-	/// 持つか（Or）、pairCond は属性とタイプの両方か（And）どちらかか（Or）。
-	/// </summary>
-	public static bool IsTargetByTypeAttr(int mtype, Attr attr, int rarity, int targetType, int targetAttr, int targetRarity, Condition pairCond, Condition typeCond)
-	{
-		if (targetRarity != 0 && (rarity < 1 || (targetRarity & (1 << (rarity - 1))) == 0))
-		{
-			return false;
-		}
-		bool hasAttr = targetAttr != 0;
-		bool hasType = targetType != 0;
-		bool attrOk = hasAttr && attr != Attr.None && (targetAttr & (1 << (int)attr)) != 0;
-		bool typeOk = hasType && (typeCond == Condition.And ? (mtype & targetType) == targetType : (mtype & targetType) != 0);
-		if (hasAttr && hasType)
-		{
-			return (pairCond == Condition.And) ? (attrOk && typeOk) : (attrOk || typeOk);
-		}
-		if (hasAttr)
-		{
-			return attrOk;
-		}
-		if (hasType)
-		{
-			return typeOk;
-		}
-		return true;
-	}
-
 	/// <summary>
 	/// useCurrentAttr が偽ならバトル中に変わった属性でなくもとの属性で見る
 	/// </summary>
@@ -165,50 +42,6 @@ public static partial class GameUtility
 			return false;
 		}
 		return IsTargetByTypeAttr(model.Mtype, useCurrentAttr ? model.Attr : model.DefAttr, model.Rarity, targetType, targetAttr, targetRarity, pairCond, typeCond);
-	}
-
-	/// <summary>
-	/// レアリティだけで対象を決める条件か（タイプも属性も指定なし）
-	/// </summary>
-	public static bool IsTargetRareOnly(int targetType, int targetAttr)
-	{
-		return targetType == 0 && targetAttr == 0;
-	}
-
-	#endregion
-
-	#region 属性・副属性
-
-	public static string GetAttrString(int attr)
-	{
-		if (attr < 0 || Markings.Num <= attr)
-		{
-			return string.Empty;
-		}
-		return StringUtility.SUB_ATTR_NAMES[attr * SUB_ATTR_LV_MAX] + StringUtility.ATTR;
-	}
-
-	/// <summary>
-	/// 経験値が一番増えた副属性。どれも増えていなければ None。
-	/// </summary>
-	public static Attr GetIncreasedSubAttr(int[] before, int[] after)
-	{
-		Attr result = Attr.None;
-		int most = 0;
-		if (before == null || after == null)
-		{
-			return result;
-		}
-		for (int i = 0; i < Markings.Num && i < before.Length && i < after.Length; i++)
-		{
-			int diff = after[i] - before[i];
-			if (most < diff)
-			{
-				most = diff;
-				result = (Attr)i;
-			}
-		}
-		return result;
 	}
 
 	/// <summary>
@@ -276,10 +109,6 @@ public static partial class GameUtility
 		sb.Append(StringUtility.SUB_ATTR_UPS[Mathf.Clamp(lv, 1, StringUtility.SUB_ATTR_UPS.Length) - 1]);
 	}
 
-	#endregion
-
-	#region ユニットの表示
-
 	/// <summary>詳細（マスター）のあるユニットか。ないものは大型ボスなどの例外ユニット。</summary>
 	public static bool HasUnitDetail(int unitId)
 	{
@@ -290,14 +119,6 @@ public static partial class GameUtility
 	{
 		UnitMasterModel unit = MasterManager.Instance.GetLargeUnit((int)exceptUnit);
 		return unit != null ? unit.rarity : 1;
-	}
-
-	/// <summary>ランクがこの値以上なら王冠を出す</summary>
-	private const int CROWN_RANK = 1000;
-
-	public static bool IsCrownRank(int rank)
-	{
-		return CROWN_RANK <= rank;
 	}
 
 	/// <summary>
@@ -353,76 +174,6 @@ public static partial class GameUtility
 		label.Commit();
 	}
 
-	/// <summary>
-	/// mtype のビットのうち filter に合うものの位置（StringUtility.UNIT_TYPE_NAMES の添字）
-	/// </summary>
-	private static List<int> GetUnitTypeIndices(int mtype, UnitTypeFilter filter)
-	{
-		var list = new List<int>();
-		for (int i = 0; i < StringUtility.UNIT_TYPE_NAMES.Length; i++)
-		{
-			if ((mtype & (1 << i)) == 0)
-			{
-				continue;
-			}
-			bool isMaterial = i < GetUnitTypeIndex(UnitType.Attacker) || GetUnitTypeIndex(UnitType.Defense) < i;
-			if ((filter == UnitTypeFilter.OnlyMaterials) == isMaterial)
-			{
-				list.Add(i);
-			}
-		}
-		return list;
-	}
-
-	/// <summary>タイプのビットの位置</summary>
-	public static int GetUnitTypeIndex(UnitType type)
-	{
-		int bits = (int)type;
-		for (int i = 0; i < 32; i++)
-		{
-			if ((bits & (1 << i)) != 0)
-			{
-				return i;
-			}
-		}
-		return -1;
-	}
-
-	public static string[] GetUnitTypeString(int mtype, UnitTypeFilter filter)
-	{
-		List<int> indices = GetUnitTypeIndices(mtype, filter);
-		string[] result = new string[indices.Count];
-		for (int i = 0; i < result.Length; i++)
-		{
-			result[i] = StringUtility.UNIT_TYPE_NAMES[indices[i]];
-		}
-		return result;
-	}
-
-	public static string[] GetUnitTypeIconName(int mtype, UnitTypeFilter filter)
-	{
-		List<int> indices = GetUnitTypeIndices(mtype, filter);
-		string[] result = new string[indices.Count];
-		for (int i = 0; i < result.Length; i++)
-		{
-			result[i] = StringUtility.UNIT_TYPE_ICON_NAMES[indices[i]];
-		}
-		return result;
-	}
-
-	/// <summary>[n, 0] が名前、[n, 1] がアイコン</summary>
-	public static string[,] GetUnitTypeStringAndIconName(int mtype, UnitTypeFilter filter)
-	{
-		List<int> indices = GetUnitTypeIndices(mtype, filter);
-		string[,] result = new string[indices.Count, 2];
-		for (int i = 0; i < indices.Count; i++)
-		{
-			result[i, 0] = StringUtility.UNIT_TYPE_NAMES[indices[i]];
-			result[i, 1] = StringUtility.UNIT_TYPE_ICON_NAMES[indices[i]];
-		}
-		return result;
-	}
-
 	/// <summary>ギルドバトルの助っ人のリーダーモンスター</summary>
 	public static UnitModel GvmFriendToUnitModel(GvmMemberModel member)
 	{
@@ -435,16 +186,6 @@ public static partial class GameUtility
 		List<BadgeModel> badges = member.lMonBadges != null ? new List<BadgeModel>(member.lMonBadges) : new List<BadgeModel>();
 		return UnitModel.GetUnitModel(member.lMid, member.uid, member.lMonLv, member.lMonSlv, 0, attr1, attr2,
 			badges, member.lMonEquipBadges, BadgeUtility.GetExtSlotNum(member.lMid, member.lMonEquipBadges), null, false);
-	}
-
-	#endregion
-
-	#region フィールド
-
-	/// <summary>ステージのオブジェクトの絵の番号（"st000_o00" の後ろ）</summary>
-	public static int GetSpriteIdFromFieldObject(FieldObject fieldObject)
-	{
-		return (int)fieldObject;
 	}
 
 	/// <summary>
@@ -472,136 +213,6 @@ public static partial class GameUtility
 		return null;
 	}
 
-	#endregion
-
-	#region アセット名
-
-	public static string FontAssetName(FontDataType type)
-	{
-		return string.Format("font{0:D2}", (int)type);
-	}
-
-	public static string GachaAssetName(GachaId id)
-	{
-		switch (id)
-		{
-		case GachaId.RareAndroid:
-		case GachaId.Rare11Android:
-			return "ga02";
-		case GachaId.SpecialAndroid:
-		case GachaId.Special11Android:
-			return "ga03";
-		case GachaId.ExtraAndroid:
-			return "ga04";
-		}
-		return "ga01";
-	}
-
-	public static string CollaboAssetName()
-	{
-		return "collabo";
-	}
-
-	public static GachaId GachaTabTypeToGachaId(GachaTabType tab)
-	{
-		switch (tab)
-		{
-		case GachaTabType.Rare:
-			return GachaId.RareAndroid;
-		case GachaTabType.Event:
-			return GachaId.SpecialAndroid;
-		case GachaTabType.Extra:
-			return GachaId.ExtraAndroid;
-		}
-		return GachaId.NormalAndroid;
-	}
-
-	public static OSType GetOSType()
-	{
-		return (Application.platform == RuntimePlatform.IPhonePlayer) ? OSType.iOS : OSType.Android;
-	}
-
-	#endregion
-
-	#region 報酬
-
-	/// <summary>
-	/// 見せる数。モンスターBOX拡張は 1 回で EXT_MONSTER_BOX_NUM 枠。
-	/// </summary>
-	public static int GetRewardCount(int type, int cnt)
-	{
-		return (type == (int)RewardType.BoxExpander) ? cnt * EXT_MONSTER_BOX_NUM : cnt;
-	}
-
-	public static int GetLoginBonusCount(int type, int cnt)
-	{
-		return GetRewardCount(type, cnt);
-	}
-
-	public static string GetRewardItemName(RewardType type)
-	{
-		return StringUtility.GetRewardName(type);
-	}
-
-	/// <summary>
-	/// 数と単位（withComma なら 3 けたごとに区切る）
-	/// </summary>
-	public static string GetRewardItemNumber(RewardType type, int cnt, bool withComma = true)
-	{
-		int count = GetRewardCount((int)type, cnt);
-		switch (type)
-		{
-		case RewardType.Coin:
-			return string.Format(withComma ? StringUtility.REWARD_TYPE_COIN_NUM_FORMAT_COMMA : StringUtility.REWARD_TYPE_COIN_NUM_FORMAT, count);
-		case RewardType.Point:
-			return string.Format(withComma ? StringUtility.REWARD_TYPE_POINT_NUM_FORMAT_COMMA : StringUtility.REWARD_TYPE_POINT_NUM_FORMAT, count);
-		case RewardType.BTicket:
-			return string.Format(withComma ? StringUtility.REWARD_TYPE_BTICKET_NUM_FORMAT_COMMA : StringUtility.REWARD_TYPE_BTICKET_NUM_FORMAT, count);
-		case RewardType.Stone:
-			return string.Format(withComma ? StringUtility.REWARD_TYPE_STONE_NUM_FORMAT_COMMA : StringUtility.REWARD_TYPE_STONE_NUM_FORMAT, count);
-		case RewardType.ApDrug:
-			return string.Format(withComma ? StringUtility.REWARD_TYPE_AP_DRUG_NUM_FORMAT_COMMA : StringUtility.REWARD_TYPE_AP_DRUG_NUM_FORMAT, count);
-		case RewardType.StaDrug:
-			return string.Format(withComma ? StringUtility.REWARD_TYPE_STA_DRUG_NUM_FORMAT_COMMA : StringUtility.REWARD_TYPE_STA_DRUG_NUM_FORMAT, count);
-		case RewardType.BoxExpander:
-			return string.Format(withComma ? StringUtility.REWARD_TYPE_BOX_EXPANDER_NUM_FORMAT_COMMA : StringUtility.REWARD_TYPE_BOX_EXPANDER_NUM_FORMAT, count);
-		case RewardType.Crystal:
-			return string.Format(withComma ? StringUtility.REWARD_TYPE_CRYSTAL_NUM_FORMAT_COMMA : StringUtility.REWARD_TYPE_CRYSTAL_NUM_FORMAT, count);
-		case RewardType.Bp:
-			return string.Format(StringUtility.REWARD_TYPE_BP_NUM_FORMAT, count);
-		case RewardType.Monster:
-			return string.Format(StringUtility.REWARD_TYPE_MONSTER_NUM_FORMAT, count);
-		case RewardType.Gacha:
-		case RewardType.MissionGacha:
-		case RewardType.PremiumGacha:
-			return string.Format(StringUtility.REWARD_TYPE_GACHA_NUM_FORMAT, count);
-		}
-		return string.Empty;
-	}
-
-	public static string GetLoginBonusItemName(LoginBonusType type)
-	{
-		return GetRewardItemName((RewardType)type);
-	}
-
-	public static string GetLoginBonusItemNumber(LoginBonusType type, int cnt)
-	{
-		return GetRewardItemNumber((RewardType)type, cnt);
-	}
-
-	public static bool IsLoginBonusTypeUnit(int type)
-	{
-		return type == (int)RewardType.Monster;
-	}
-
-	/// <summary>
-	/// メールのボーナス ID の報酬の種類。10000 より大きい ID はモンスター。
-	/// </summary>
-	public static RewardType BonusTypeToRewardType(int bonusId)
-	{
-		return (10000 < bonusId) ? RewardType.Monster : (RewardType)bonusId;
-	}
-
 	/// <summary>石版の報酬を受け取り済みか</summary>
 	public static bool HasSlateBeenReceived(SlateRewardMasterModel model, int[] receivedSlates)
 	{
@@ -614,83 +225,10 @@ public static partial class GameUtility
 		return model.sCnt <= ownedSlate && !HasSlateBeenReceived(model, receivedSlates);
 	}
 
-	#endregion
-
-	#region ミッション
-
-	public static bool IsCoopMissionCategory(MissionType type)
-	{
-		return type == MissionType.CoopDaily || type == MissionType.CoopEvt;
-	}
-
-	public static bool IsEventMissionCategory(MissionType type)
-	{
-		return type == MissionType.Evt || type == MissionType.CoopEvt;
-	}
-
 	/// <summary>期間のあるミッションか（開始か終了の日時がある）</summary>
 	public static bool IsTimeLimitedMission(MissionMasterModel mission)
 	{
 		return !string.IsNullOrEmpty(mission.beginAt) || !string.IsNullOrEmpty(mission.endAt);
-	}
-
-	#endregion
-
-	#region ギルド
-
-	/// <summary>
-	/// 方針の言葉の page 番目の行
-	/// </summary>
-	public static string[] GetGuildMessages(int page)
-	{
-		if (page < 0 || StringUtility.GUILD_MESSAGE_CANDIDATES.Length <= page)
-		{
-			return new string[0];
-		}
-		return StringUtility.GUILD_MESSAGE_CANDIDATES[page];
-	}
-
-	/// <summary>
-	/// 方針の言葉の番号（1 から、行を続けて数える）をつないだ文
-	/// </summary>
-	public static string MakeGuildMessage(IEnumerable<int> message)
-	{
-		var sb = new StringBuilder();
-		if (message == null)
-		{
-			return string.Empty;
-		}
-		foreach (int id in message)
-		{
-			int index = id - 1;
-			for (int page = 0; 0 <= index && page < StringUtility.GUILD_MESSAGE_CANDIDATES.Length; page++)
-			{
-				string[] words = StringUtility.GUILD_MESSAGE_CANDIDATES[page];
-				if (index < words.Length)
-				{
-					sb.Append(words[index]);
-					break;
-				}
-				index -= words.Length;
-			}
-		}
-		return sb.ToString();
-	}
-
-	/// <summary>
-	/// スタンスごとの、除名できるようになるまでログインしていない期間
-	/// （StringUtility.GUILD_STANCE_DIALOG_EXPLAINS の日数）
-	/// </summary>
-	public static TimeSpan GetGuildKickProbation(GuildStance stance)
-	{
-		switch (stance)
-		{
-		case GuildStance.Active:
-			return TimeSpan.FromDays(3);
-		case GuildStance.MyPace:
-			return TimeSpan.FromDays(30);
-		}
-		return TimeSpan.FromDays(14);
 	}
 
 	/// <summary>
@@ -748,5 +286,29 @@ public static partial class GameUtility
 		return string.Format(StringUtility.GVM_LOG_MONSTER_FORMAT, unit != null ? unit.name : string.Empty, log.prm3);
 	}
 
-	#endregion
+	/// <summary>
+	/// 並べ替えのセル（UnitCellModel か CommonUnitCellController の GameObject）のユニット
+	/// </summary>
+	public static UnitModel ObjectToUnitModel(object obj)
+	{
+		if (obj == null)
+		{
+			throw new ArgumentException("null error", "obj");
+		}
+		if (obj is GameObject)
+		{
+			CommonUnitCellController controller = ((GameObject)obj).GetComponent<CommonUnitCellController>();
+			if (controller == null)
+			{
+				throw new ArgumentException("null error", "obj");
+			}
+			return controller.unitModel;
+		}
+		UnitCellModel cellModel = obj as UnitCellModel;
+		if (cellModel == null)
+		{
+			throw new ArgumentException("type error", "obj");
+		}
+		return cellModel.UnitModel;
+	}
 }

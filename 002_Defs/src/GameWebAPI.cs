@@ -34,7 +34,7 @@ namespace GameWebAPI
 	/// </summary>
 	public enum PasSkillDataArray
 	{
-		/// <summary>アビリティのコードの数</summary>
-		SkillMax = Ability.Num,
+		/// <summary>アビリティのコードの数（Ability.Num）</summary>
+		SkillMax = 105,
 	}
 }
