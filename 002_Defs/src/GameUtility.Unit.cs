@@ -197,22 +197,6 @@ public static partial class GameUtility
 		return data != null && 0 <= data.GetSpriteIdByName(string.Format("st{0:D3}_p", stageId), -1);
 	}
 
-	/// <summary>
-	/// シーンのファクトリーを型の名前で探す
-	/// </summary>
-	public static AbstractFactory GetFactory(string factoryName)
-	{
-		AbstractFactory[] factories = UnityEngine.Object.FindObjectsOfType<AbstractFactory>();
-		for (int i = 0; i < factories.Length; i++)
-		{
-			if (factories[i].GetType().Name == factoryName)
-			{
-				return factories[i];
-			}
-		}
-		return null;
-	}
-
 	/// <summary>石版の報酬を受け取り済みか</summary>
 	public static bool HasSlateBeenReceived(SlateRewardMasterModel model, int[] receivedSlates)
 	{
