@@ -13,6 +13,11 @@ public static partial class GameUtility
 		return IsTargetWeek(dwDay, WWWManager.Instance.Now.DayOfWeek);
 	}
 
+	public static bool IsTargetWeek(Week dwDay)
+	{
+		return IsTargetWeek((int)dwDay);
+	}
+
 	/// <summary>
 	/// サーバーの今から endAt までの残り時間
 	/// </summary>

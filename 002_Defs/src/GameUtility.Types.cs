@@ -140,7 +140,9 @@ public static partial class GameUtility
 		Counter,
 		CrossCounter,
 		Skill,
+		/// <summary>スキルの反射（スキルで受けたダメージを返す）</summary>
 		SkillCounter,
+		SkillReflect = SkillCounter,
 		SoulAddSkill,
 		AddAttack,
 		AddAttack2,
