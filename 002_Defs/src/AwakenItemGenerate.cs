@@ -666,7 +666,7 @@ public class AwakenItemGenerate : AwakenBase
             }
             // Any side's item on this tile is removed when stepped on, but only the owner side's
             // living unit gains its effect; the rate stays 0 otherwise.
-            if ((unit.Stand == stand) && (unit.Grave == false))
+            if (((int)unit.Stand == stand) && (unit.Grave == false))
             {
                 int id = item.Id;
                 powerDamageRate = unit.AwkCtrl.ItemGenerate.GetFieldItem(id);

@@ -493,6 +493,26 @@ public static partial class GameUtility
 		{
 			get { return col < 0 || row < 0; }
 		}
+
+		public static bool operator ==(Number2 a, Number2 b)
+		{
+			return a.col == b.col && a.row == b.row;
+		}
+
+		public static bool operator !=(Number2 a, Number2 b)
+		{
+			return !(a == b);
+		}
+
+		public override bool Equals(object obj)
+		{
+			return obj is Number2 && this == (Number2)obj;
+		}
+
+		public override int GetHashCode()
+		{
+			return (col << 16) ^ row;
+		}
 	}
 
 	/// <summary>

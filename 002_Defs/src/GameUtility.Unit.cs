@@ -194,7 +194,12 @@ public static partial class GameUtility
 	public static bool IsTilingStage(int stageId)
 	{
 		tk2dSpriteCollectionData data = GameFactory.Instance.StageSprite(stageId);
-		return data != null && 0 <= data.GetSpriteIdByName(string.Format("st{0:D3}_p", stageId), -1);
+		if (data == null || data.spriteDefinitions == null)
+		{
+			return false;
+		}
+		string name = string.Format("st{0:D3}_p", stageId);
+		return Array.Exists(data.spriteDefinitions, definition => definition != null && definition.name == name);
 	}
 
 	/// <summary>石版の報酬を受け取り済みか</summary>

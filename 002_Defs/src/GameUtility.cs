@@ -241,6 +241,18 @@ public static partial class GameUtility
 		Vector3.right,
 	};
 
+	/// <summary>
+	/// Dir の順の矢印の向き（z 軸の回転）。下向きの矢印を、対象の上からは下へ、下からは上へ、
+	/// 左からは右へ、右からは左へ向ける。
+	/// </summary>
+	public static readonly Vector3[] DIR_LOTATION = new Vector3[]
+	{
+		new Vector3(0f, 0f, 0f),
+		new Vector3(0f, 0f, 180f),
+		new Vector3(0f, 0f, 90f),
+		new Vector3(0f, 0f, 270f),
+	};
+
 	/// <summary>DialogPosition の順のチュートリアルダイアログの位置</summary>
 	public static readonly Vector3[] TutorialDialogPosition = new Vector3[]
 	{
@@ -633,6 +645,14 @@ public static partial class GameUtility
 			return false;
 		}
 		return true;
+	}
+
+	/// <summary>
+	/// begin から end の前までに now が入っているか。DateTime.MinValue の終わりは限りなし。
+	/// </summary>
+	public static bool IsInPeriod(DateTime begin, DateTime end, DateTime now)
+	{
+		return begin <= now && (end == DateTime.MinValue || now < end);
 	}
 
 	/// <summary>
