@@ -128,9 +128,12 @@ public static partial class UnityUtility
 		return type == GameUtility.AttackType.CrossCounter;
 	}
 
+	/// <summary>
+	/// スキル反射: the reflected skill comes back as a skill counter.
+	/// </summary>
 	public static bool isSkillReflect(this GameUtility.AttackType type)
 	{
-		return type == GameUtility.AttackType.SkillReflect;
+		return type == GameUtility.AttackType.SkillCounter;
 	}
 
 	public static bool isSoulAddSkill(this GameUtility.AttackType type)
