@@ -242,7 +242,7 @@ public class UserInfoPanelController : MonoBehaviour
 			{
 				return;
 			}
-			masterMark.UnityActive(value);
+			masterMark.Active(value);
 		}
 	}
 
@@ -267,20 +267,20 @@ public class UserInfoPanelController : MonoBehaviour
 			{
 				return;
 			}
-			mask.UnityActive(value);
+			mask.Active(value);
 		}
 	}
 
 	public void ShowPoints()
 	{
-		points.UnityActive();
-		achivements.UnityDeactive();
+		points.Active();
+		achivements.Deactive();
 	}
 
 	public void ShowAchievements()
 	{
-		points.UnityDeactive();
-		achivements.UnityActive();
+		points.Deactive();
+		achivements.Active();
 	}
 
 	private void SetLogin(bool enable)
@@ -291,7 +291,7 @@ public class UserInfoPanelController : MonoBehaviour
 		}
 		for (int i = 0; i < logins.Length; ++i)
 		{
-			logins[i].UnityActive(enable);
+			logins[i].Active(enable);
 		}
 	}
 
@@ -439,7 +439,7 @@ public class UserInfoPanelController : MonoBehaviour
 		}
 		else
 		{
-			attr.gameObject.UnityDeactive();
+			attr.gameObject.Deactive();
 			// With no attribute icon the name moves 20 units left into its space. The shift adds
 			// to the current position, so repeated Setup calls keep moving it.
 			userName.gameObject.transform.localPosition += new Vector3(-20, 0);
@@ -455,18 +455,18 @@ public class UserInfoPanelController : MonoBehaviour
 		{
 			if (isExist == false)
 			{
-				emblems[i].gameObject.UnityDeactive();
+				emblems[i].gameObject.Deactive();
 			}
 			else
 			{
 				UserEmblemMasterModel model = UnityUtility.GetValue<int, UserEmblemMasterModel>(embModels, embs[i]);
 				if (model == null)
 				{
-					emblems[i].gameObject.UnityDeactive();
+					emblems[i].gameObject.Deactive();
 				}
 				else
 				{
-					emblems[i].gameObject.UnityActive();
+					emblems[i].gameObject.Active();
 					emblems[i].SetSprite(emblemIcon, model.SpriteName);
 				}
 			}
@@ -596,7 +596,7 @@ public class UserInfoPanelController : MonoBehaviour
 		}
 		else
 		{
-			attr.gameObject.UnityDeactive();
+			attr.gameObject.Deactive();
 			userName.gameObject.transform.localPosition += new Vector3(-20, 0);
 		}
 		SetName(name_);
