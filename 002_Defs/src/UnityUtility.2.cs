@@ -304,23 +304,6 @@ public static partial class UnityUtility
 	}
 	#endregion
 
-	#region 変身演出
-	public static bool isUndefined(this TransformVisualType type)
-	{
-		return type == TransformVisualType.Undefined;
-	}
-
-	public static bool isWave(this TransformVisualType type)
-	{
-		return type == TransformVisualType.Wave;
-	}
-
-	public static bool isFlashChange(this TransformVisualType type)
-	{
-		return type == TransformVisualType.FlashChange;
-	}
-	#endregion
-
 	#region 死霊系 (GameUnitModel.NecroType)
 	/// <summary>
 	/// The values of an enemy's necroType in the enemy data. 0 is an ordinary unit.
@@ -386,11 +369,6 @@ public static partial class UnityUtility
 	{
 		long max = (long)GameUtility.CountStopDamageValue;
 		return Math.Max(-max, Math.Min(max, damage));
-	}
-
-	public static bool IsEmpty(this MpRtUserStampStructModel stamp)
-	{
-		return !stamp.IsValid;
 	}
 	#endregion
 }

@@ -96,20 +96,6 @@ public static partial class UnityUtility
 		SetText(textMesh, NumString(num));
 	}
 
-	public static void SetText(this UIShadowTextController textCtrl, string text)
-	{
-		if (textCtrl == null)
-		{
-			return;
-		}
-		textCtrl.Text = text;
-	}
-
-	public static void SetText(this UIShadowTextController textCtrl, int num)
-	{
-		SetText(textCtrl, NumString(num));
-	}
-
 	/// <summary>
 	/// 数値の文字列化 (カンマ区切りなし)
 	/// The plain decimal form; save keys are built with it, so it must match int.ToString().
@@ -247,19 +233,6 @@ public static partial class UnityUtility
 			}
 			particles[i].Pause();
 		}
-	}
-
-	/// <summary>
-	/// アニメーションのポーズ
-	/// Stops or resumes the bone animation where it stands, without changing the clip queue.
-	/// </summary>
-	public static void PauseAnimation(AnimationController anim, bool pause = true)
-	{
-		if (anim == null || anim.BoneAnim == null)
-		{
-			return;
-		}
-		anim.BoneAnim.enabled = !pause;
 	}
 
 	public static void SafeDispose(IDisposable obj)
