@@ -111,6 +111,14 @@ public class GuildModel
     }
 
     /// <summary>
+    /// True when the type has no next level.
+    /// </summary>
+    public bool IsLvMax(GameUtility.NurtureType type)
+    {
+        return GetExpLeft(type) <= 0;
+    }
+
+    /// <summary>
     /// How far the current level is done, from 0 to 1; 1 when the level has no next one.
     /// </summary>
     public float GetExpRemainderRatio(GameUtility.NurtureType type)

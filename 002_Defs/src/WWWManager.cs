@@ -86,6 +86,11 @@ public class WWWManager : SingletonMonoBehaviour, WWWOperationDelegate
 	private List<WWWOperation> pool = new List<WWWOperation>();
 
 	/// <summary>
+	/// Operations of the running batch that succeeded.
+	/// </summary>
+	private List<WWWOperation> finished = new List<WWWOperation>();
+
+	/// <summary>
 	/// Delegates of the batch that get Complete when it ends.
 	/// </summary>
 	private List<WWWManagerDelegate> managers = new List<WWWManagerDelegate>();
@@ -255,7 +260,6 @@ public class WWWManager : SingletonMonoBehaviour, WWWOperationDelegate
 		if (!this.isLoading)
 		{
 			this.DropAll(this.pool);
-			this.managers.Clear();
 		}
 		this.Run(mgr);
 	}
@@ -294,38 +298,71 @@ public class WWWManager : SingletonMonoBehaviour, WWWOperationDelegate
 	/// </summary>
 	public void Clear()
 	{
-		this.CancelOperations(false);
+		this.generation++;
+		this.isLoading = false;
+		this.managers.Clear();
+		this.DropAll(this.finished);
+		this.DropAll(this.pool);
+		this.DropAll(this.operations);
 	}
 
 	/// <summary>
-	/// Drops every operation; with callback, WWWCancel goes to each and Complete(Cancel) to the
-	/// batch's delegates.
+	/// Cancels the operations queued or running, or with onlyMpRT only the multiplayer polls among
+	/// them: WWWCancel goes to each, and Complete(Cancel) to the delegates left with nothing to
+	/// wait for. What a failed batch left is dropped without a word, as it was reported already.
 	/// </summary>
-	public void CancelOperations(bool callback = false)
+	public void CancelOperations(bool onlyMpRT = false)
 	{
-		List<WWWOperation> ops = new List<WWWOperation>(this.pool);
-		ops.AddRange(this.operations);
-		List<WWWManagerDelegate> mgrs = this.Managers(ops);
-		this.generation++;
-		this.isLoading = false;
-		this.pool.Clear();
-		this.operations.Clear();
-		this.managers.Clear();
-		foreach (WWWOperation op in ops)
+		bool running = this.isLoading;
+		WWWOperation current = (running && 0 < this.pool.Count) ? this.pool[0] : null;
+		List<WWWOperation> cancelled = this.operations.FindAll(op => !onlyMpRT || op.isMpRT());
+		this.operations.RemoveAll(op => cancelled.Contains(op));
+		List<WWWOperation> fromPool = this.pool.FindAll(op => !onlyMpRT || op.isMpRT());
+		this.pool.RemoveAll(op => fromPool.Contains(op));
+		List<WWWManagerDelegate> mgrs = new List<WWWManagerDelegate>();
+		if (running)
+		{
+			cancelled.AddRange(fromPool);
+			if (this.pool.Count == 0)
+			{
+				// Nothing is left of the batch: it ends here.
+				List<WWWOperation> ops = new List<WWWOperation>(this.finished);
+				ops.AddRange(fromPool);
+				mgrs = this.Managers(ops, true);
+				this.generation++;
+				this.isLoading = false;
+				this.managers.Clear();
+				this.DropAll(this.finished);
+			}
+			else
+			{
+				mgrs = this.Managers(fromPool, false);
+				mgrs.RemoveAll(mgr => this.pool.Exists(op => op.manager == mgr));
+				this.managers.RemoveAll(mgr => mgrs.Contains(mgr));
+				if (cancelled.Contains(current))
+				{
+					// The batch goes on with the operation after the cancelled one.
+					this.generation++;
+					StartCoroutine(this.RunOperations(this.generation));
+				}
+			}
+		}
+		else
+		{
+			this.DropAll(fromPool);
+		}
+		foreach (WWWOperation op in cancelled)
 		{
 			op.Abort();
-			if (callback && op.target != null)
+			if (op.target != null)
 			{
 				op.target.WWWCancel(op);
 			}
 			Destroy(op.gameObject);
 		}
-		if (callback)
+		foreach (WWWManagerDelegate mgr in mgrs)
 		{
-			foreach (WWWManagerDelegate mgr in mgrs)
-			{
-				mgr.Complete(WWW_RESULT.Cancel, WWW_ERROR_CODE.Normal);
-			}
+			mgr.Complete(WWW_RESULT.Cancel, WWW_ERROR_CODE.Normal);
 		}
 	}
 
@@ -356,11 +393,11 @@ public class WWWManager : SingletonMonoBehaviour, WWWOperationDelegate
 	}
 
 	/// <summary>
-	/// The batch's delegates: those that started it, then those of its operations.
+	/// The delegates of the operations, after those that started the batch when withStarters.
 	/// </summary>
-	private List<WWWManagerDelegate> Managers(List<WWWOperation> ops)
+	private List<WWWManagerDelegate> Managers(List<WWWOperation> ops, bool withStarters)
 	{
-		List<WWWManagerDelegate> mgrs = new List<WWWManagerDelegate>(this.managers);
+		List<WWWManagerDelegate> mgrs = withStarters ? new List<WWWManagerDelegate>(this.managers) : new List<WWWManagerDelegate>();
 		foreach (WWWOperation op in ops)
 		{
 			if (op.manager != null && !mgrs.Contains(op.manager))
@@ -371,9 +408,29 @@ public class WWWManager : SingletonMonoBehaviour, WWWOperationDelegate
 		return mgrs;
 	}
 
+	/// <summary>
+	/// Ends the batch and tells its delegates how.
+	/// </summary>
+	private void Finish(WWW_RESULT result, WWW_ERROR_CODE code, WWWOperation failed)
+	{
+		List<WWWOperation> ops = new List<WWWOperation>(this.finished);
+		ops.AddRange(this.pool);
+		List<WWWManagerDelegate> mgrs = this.Managers(ops, true);
+		this.isLoading = false;
+		this.managers.Clear();
+		this.DropAll(this.finished);
+		if (failed != null && failed.target != null)
+		{
+			failed.target.WWWFailed(failed);
+		}
+		foreach (WWWManagerDelegate mgr in mgrs)
+		{
+			mgr.Complete(result, code);
+		}
+	}
+
 	private IEnumerator RunOperations(int gen)
 	{
-		List<WWWOperation> done = new List<WWWOperation>();
 		while (0 < this.pool.Count)
 		{
 			WWWOperation op = this.pool[0];
@@ -417,20 +474,7 @@ public class WWWManager : SingletonMonoBehaviour, WWWOperationDelegate
 			}
 			if (result != WWW_RESULT.Success)
 			{
-				List<WWWOperation> ops = new List<WWWOperation>(done);
-				ops.AddRange(this.pool);
-				List<WWWManagerDelegate> mgrs = this.Managers(ops);
-				this.isLoading = false;
-				this.managers.Clear();
-				this.DropAll(done);
-				if (op.target != null)
-				{
-					op.target.WWWFailed(op);
-				}
-				foreach (WWWManagerDelegate mgr in mgrs)
-				{
-					mgr.Complete(result, op.ErrorCode);
-				}
+				this.Finish(result, op.ErrorCode, op);
 				yield break;
 			}
 			bool ended = (op.target == null);
@@ -438,29 +482,18 @@ public class WWWManager : SingletonMonoBehaviour, WWWOperationDelegate
 			{
 				op.target.WWWSuccess(op, () => { ended = true; });
 			}
-			while (!ended)
+			while (!ended && gen == this.generation)
 			{
 				yield return null;
-				if (gen != this.generation)
-				{
-					yield break;
-				}
 			}
 			if (gen != this.generation)
 			{
 				yield break;
 			}
 			this.pool.Remove(op);
-			done.Add(op);
+			this.finished.Add(op);
 		}
-		List<WWWManagerDelegate> batch = this.Managers(done);
-		this.isLoading = false;
-		this.managers.Clear();
-		this.DropAll(done);
-		foreach (WWWManagerDelegate mgr in batch)
-		{
-			mgr.Complete(WWW_RESULT.Success, WWW_ERROR_CODE.Normal);
-		}
+		this.Finish(WWW_RESULT.Success, WWW_ERROR_CODE.Normal, null);
 	}
 
 	/// <summary>

@@ -43,7 +43,7 @@ public class WWWMpBreakFortressOperation : WWWOperationMp
 	public override void Routine()
 	{
 		// Pauses the multiplayer time counters before the request goes out.
-		MpManager.Instance.PauseTimeCounts(isApiRequest: true, isCheckCreateTime: true);
+		MpManager.Instance.PauseTimeCounts(true, true);
 
 		WWWForm w = GetFormWithCUS();
 

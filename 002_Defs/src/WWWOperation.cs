@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
@@ -48,7 +49,21 @@ public abstract class WWWOperation : MonoBehaviour
 	/// </summary>
 	public WWW_ERROR_CODE ErrorCode { get; internal set; }
 
-	public int Id { get; set; }
+	private List<int> ids = new List<int>();
+
+	/// <summary>
+	/// The id last set; every id set is kept in Ids.
+	/// </summary>
+	public int Id
+	{
+		get { return (0 < this.ids.Count) ? this.ids[this.ids.Count - 1] : 0; }
+		set { this.ids.Add(value); }
+	}
+
+	public List<int> Ids
+	{
+		get { return this.ids; }
+	}
 
 	public abstract void Routine();
 
