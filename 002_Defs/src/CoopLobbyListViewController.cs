@@ -360,7 +360,7 @@ public class CoopLobbyListViewController : UIViewController, IContentsHeaderView
             },false);
           }
         }
-        else if (errorCode == WWW_ERROR_CODE.Timeout || errorCode == WWW_ERROR_CODE.None)
+        else if (errorCode == WWW_ERROR_CODE.Timeout || errorCode == WWW_ERROR_CODE.Normal)
         {
           DialogManager.Instance.ShowRetryDialog(
             StringUtility.ERROR_COMMUNICATION_TITLE,

@@ -193,7 +193,7 @@ public class CoopRoomViewController : UIViewController
 								() => this.GotoCoopRoot(), false);
 						}, false);
 					}
-				} else if (errorCode == WWW_ERROR_CODE.Timeout || errorCode == WWW_ERROR_CODE.CommunicateError) {
+				} else if (errorCode == WWW_ERROR_CODE.Timeout || errorCode == WWW_ERROR_CODE.Normal) {
 					DialogManager.Instance.ShowRetryDialog(StringUtility.ERROR_COMMUNICATION_TITLE, StringUtility.COMMUNICATION_RETRY, errorCode, () => {
 						this.RequestCreateRoom(true);
 					}, false);
@@ -351,7 +351,7 @@ public class CoopRoomViewController : UIViewController
 							MpUtility.ErrorHandling(errorCode, () => this.GotoCoopRoot(), false);
 						}, false);
 					}
-                } else if (errorCode == WWW_ERROR_CODE.Timeout || errorCode == WWW_ERROR_CODE.CommunicateError) {
+                } else if (errorCode == WWW_ERROR_CODE.Timeout || errorCode == WWW_ERROR_CODE.Normal) {
                     DialogManager.Instance.ShowRetryDialog(StringUtility.ERROR_COMMUNICATION_TITLE, StringUtility.COMMUNICATION_RETRY, errorCode, () => {
                         this.RequestRoomIn(roomCode, true);
 					}, false);

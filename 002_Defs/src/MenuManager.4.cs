@@ -955,9 +955,9 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 				return;
 			}
 
-			// None and Timeout are marked ignorable and fall through to the retry dialog below,
-			// even when repeatForever is false.
-			if (errorCode == WWW_ERROR_CODE.None || errorCode == WWW_ERROR_CODE.Timeout)
+			// Normal (no answer) and Timeout are marked ignorable and fall through to the retry
+			// dialog below, even when repeatForever is false.
+			if (errorCode == WWW_ERROR_CODE.Normal || errorCode == WWW_ERROR_CODE.Timeout)
 			{
 				isIgnore = true;
 			}

@@ -198,7 +198,7 @@ public class MpConnectManager : SingletonMonoBehaviour, WWWOperationDelegate, WW
 
 			// Game polls pause time counts and set ConnectStatus to 2 for any error except
 			// Timeout, even when a branch below returns early.
-			if(type == typeof(WWWMpRTGameOperation) && op.ErrorCode != WWW_ERROR_CODE.OK && op.ErrorCode != WWW_ERROR_CODE.Timeout) {
+			if(type == typeof(WWWMpRTGameOperation) && op.ErrorCode != WWW_ERROR_CODE.Normal && op.ErrorCode != WWW_ERROR_CODE.Timeout) {
 				MpManager.Instance.PauseTimeCounts(true, false);
 				MpManager.Instance.ConnectStatus = 2;
 			}

@@ -45,13 +45,6 @@ public enum WWW_RESULT
 public enum WWW_ERROR_CODE
 {
 	Normal = 0,
-	/// <summary>
-	/// Other names of Normal used by callers: no server error, as after a request that got no
-	/// answer.
-	/// </summary>
-	None = Normal,
-	OK = Normal,
-	CommunicateError = Normal,
 	ReloadData = 100000,
 	Maintenance = 10000000,
 	Exception = 10000001,
