@@ -59,6 +59,7 @@ public class NetworkTests : IDisposable
     private sealed class Recorder : WWWOperationDelegate, WWWManagerDelegate
     {
         public readonly List<string> Calls = new List<string>();
+        public readonly List<(WWW_RESULT, WWW_ERROR_CODE)> Completes = new List<(WWW_RESULT, WWW_ERROR_CODE)>();
         public LoadUserModel User;
 
         public void WWWSuccess(WWWOperation op, Action whenEnd)
@@ -70,7 +71,11 @@ public class NetworkTests : IDisposable
 
         public void WWWFailed(WWWOperation op) { Calls.Add("failed " + op.GetType().Name + " " + op.ErrorCode); }
         public void WWWCancel(WWWOperation op) { Calls.Add("cancel " + op.GetType().Name); }
-        public void Complete(WWW_RESULT rCode, WWW_ERROR_CODE errorCode) { Calls.Add("complete " + rCode + " " + errorCode); }
+        public void Complete(WWW_RESULT rCode, WWW_ERROR_CODE errorCode)
+        {
+            Calls.Add("complete");
+            Completes.Add((rCode, errorCode));
+        }
     }
 
     public NetworkTests()
@@ -108,7 +113,8 @@ public class NetworkTests : IDisposable
             manager.StartOperations(rec);
             EngineLoop.Run(10);
 
-            Assert.Equal(new[] { "complete Success Normal", "success WWWUserOperation", "complete Success Normal" }, rec.Calls);
+            Assert.Equal(new[] { "complete", "success WWWUserOperation", "complete" }, rec.Calls);
+            Assert.All(rec.Completes, c => Assert.Equal((WWW_RESULT.Success, WWW_ERROR_CODE.Normal), c));
             Assert.Equal(42, manager.Uid);
             Assert.Equal(7, manager.Rt);
             // The server's clock from login, advanced by the frames run since.
@@ -138,21 +144,51 @@ public class NetworkTests : IDisposable
             manager.StartOperations(rec);
             EngineLoop.Run(10);
 
-            Assert.Equal(new[] { "failed WWWUserOperation LimitFreezeUserData", "complete Failed LimitFreezeUserData" }, rec.Calls);
+            Assert.Equal(new[] { "failed WWWUserOperation LimitFreezeUserData", "complete" }, rec.Calls);
+            Assert.Equal((WWW_RESULT.Failed, WWW_ERROR_CODE.LimitFreezeUserData), rec.Completes[0]);
             Assert.True(WWWManager.IsFatalError(WWW_ERROR_CODE.LimitFreezeUserData));
             Assert.Equal(new DateTime(2030, 5, 6, 7, 8, 9), manager.UnfreezedAt);
             Assert.Equal(1, manager.PoolCount);
 
             rec.Calls.Clear();
+            rec.Completes.Clear();
             userAnswer = "{\"code\":0,\"vals\":{\"name\":\"Bob\",\"lv\":3}}";
             manager.Retry(rec);
             EngineLoop.Run(10);
 
-            Assert.Equal(new[] { "success WWWUserOperation", "complete Success Normal" }, rec.Calls);
+            Assert.Equal(new[] { "success WWWUserOperation", "complete" }, rec.Calls);
+            Assert.Equal((WWW_RESULT.Success, WWW_ERROR_CODE.Normal), rec.Completes[0]);
             Assert.Equal(2, server.Requests.Count);
             Assert.Equal(server.Requests[0], server.Requests[1]);
             Assert.Equal("Bob", rec.User.name);
             Assert.Equal(0, manager.PoolCount);
+        }
+    }
+
+    [Fact]
+    public void CancellingThePollsLeavesTheRestOfTheBatchRunning()
+    {
+        // As when an operation's Routine pauses the multiplayer polls (MpManager.PauseTimeCounts).
+        using (var server = new Loopback(api => "{\"code\":0,\"vals\":{\"name\":\"Carol\"}}"))
+        {
+            WWWManager manager = WWWManager.Instance;
+            manager.serverURL = server.BaseUrl;
+            var rec = new Recorder();
+            var poller = new Recorder();
+
+            manager.SetOperation(WWWManager.GetOperation<WWWUserOperation>(rec, rec));
+            manager.StartOperations(rec);
+            manager.AddOperation(WWWManager.GetOperation<WWWMpLobbyStatusOperation>(poller, poller));
+            manager.StartOperations(poller);
+            Assert.False(manager.AreAllCancelableOperations());
+            manager.CancelOperations(true);
+            EngineLoop.Run(10);
+
+            Assert.Equal(new[] { "cancel WWWMpLobbyStatusOperation", "complete" }, poller.Calls);
+            Assert.Equal((WWW_RESULT.Cancel, WWW_ERROR_CODE.Normal), poller.Completes[0]);
+            Assert.Equal(new[] { "success WWWUserOperation", "complete" }, rec.Calls);
+            Assert.Equal((WWW_RESULT.Success, WWW_ERROR_CODE.Normal), rec.Completes[0]);
+            Assert.Single(server.Requests);
         }
     }
 }
