@@ -268,7 +268,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 
 			// The unit follows the finger only onto cells inside its move range; outside the range
 			// it stays on its last valid cell and the cursor is hidden.
-			if (this.CurrentMoveRange[col, row] >= GameUtility.MoveRange.Status.Green1)
+			if (this.CurrentMoveRange[col, row] >= MoveRangeHelper.MoveAREA.MOVE_IN_ROOT_IN)
 			{
 				fieldRoot.OffCurrent();
 				fieldRoot.OnCurrent(col, row, true);
@@ -390,7 +390,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 			touchEndAfterFrame = 18;
 
 
-			if (this.CurrentMoveRange[col, row] >= GameUtility.MoveRange.Status.Green1)
+			if (this.CurrentMoveRange[col, row] >= MoveRangeHelper.MoveAREA.MOVE_IN_ROOT_IN)
 			{
 				if (this.cIndex.col == col && this.cIndex.row == row)
 				{
