@@ -65,7 +65,7 @@ public class AttackArrowController : MonoBehaviour
 				// Mode 2 applies its transparent level only while no unit is picked up and no
 				// skill attack is running; otherwise it falls back to opaque.
 				if(alphaIndex == 2){
-					if(!GameMainController.IsPickupUnit && GamePlayManager.Instance.SkillMovingPhase != SkillMovingPhase.AttackExec){
+					if(!GameMainController.IsPickupUnit && GamePlayManager.Instance.SkillMovingPhase != (int)FieldRootController.SkillMovePhase.Effect){
 						return maxAlpha;
 					}
 				}

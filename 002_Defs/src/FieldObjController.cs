@@ -899,7 +899,7 @@ public class FieldObjController : MonoBehaviour
 		lavaDamageUid = _lavaDamageUid;
 		// Every type other than PoisonSwamp gets the Lava effect.
 		showEffect = GameFactory.Instance.CreateEffect(
-			(id == GameUtility.FieldObject.PoisonSwamp) ? GameEffect.PoisonSwamp : GameEffect.Lava);
+			(id == GameUtility.FieldObject.PoisonSwamp) ? GameEffect.PoisonMarsh : GameEffect.FieldObj);
 		if (showEffect != null)
 		{
 			showEffect.transform.parent = showEffectRoot.transform;

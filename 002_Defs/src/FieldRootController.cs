@@ -12,6 +12,18 @@ using static GameUtility;
 /// </summary>
 public class FieldRootController : GameMainSubController
 {
+    /// <summary>
+    /// Phase of a skill that lets the player move units (SkillMoveExecController), kept as an int
+    /// in GamePlayManager.SkillMovingPhase.
+    /// </summary>
+    public enum SkillMovePhase
+    {
+        None,
+        Select,
+        Move,
+        Effect,
+    }
+
     private static string TAG = "FieldRootController";
     
     [SerializeField] private Camera mainCameraObject;

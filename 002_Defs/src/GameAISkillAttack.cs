@@ -75,7 +75,7 @@ public class GameAISkillAttack : GameAISkill
     /// </summary>
     private bool IsTarget(int col, int row, AIUnit[,] units, int skillId, SkillKind skillKind, int skillRange, GameUtility.UnitStand stand, bool isSecondary, int skillOrder)
     {
-        if (skillId == 0 || skillKind != SkillKind.Attack)
+        if (skillId == 0 || skillKind != SkillKind.Atk)
             return false;
         if (isSecondary)
         {

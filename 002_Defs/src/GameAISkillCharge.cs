@@ -41,14 +41,14 @@ public class GameAISkillCharge : GameAISkill
 
 				if (isChain)
 				{
-					if (playUnit.SType != UnitController.SkillType.CHAIN)
+					if (playUnit.SType != SkillType.Chain)
 					{
 						return false;
 					}
 				}
 				else
 				{
-					if (playUnit.SType == UnitController.SkillType.CHAIN)
+					if (playUnit.SType == SkillType.Chain)
 					{
 						return false;
 					}

@@ -37,14 +37,14 @@ public class GameAISkillGravity : GameAISkill
 
 					if (isChain)
 					{
-						if (playUnit.AWK_SType != UnitController.SkillType.CHAIN)
+						if (playUnit.AWK_SType != SkillType.Chain)
 						{
 							return false;
 						}
 					}
 					else
 					{
-						if (playUnit.AWK_SType == UnitController.SkillType.CHAIN)
+						if (playUnit.AWK_SType == SkillType.Chain)
 						{
 							return false;
 						}
@@ -65,14 +65,14 @@ public class GameAISkillGravity : GameAISkill
 					}
 					if( isChain )
 					{
-						if( playUnit.SType != UnitController.SkillType.CHAIN )
+						if( playUnit.SType != SkillType.Chain )
 						{
 							return false;
 						}
 					}
 					else
 					{
-						if( playUnit.SType == UnitController.SkillType.CHAIN )
+						if( playUnit.SType == SkillType.Chain )
 						{
 							return false;
 						}

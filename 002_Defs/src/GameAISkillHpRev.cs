@@ -39,14 +39,14 @@ public class GameAISkillHpRev : GameAISkill
 
 					if (isChain)
 					{
-						if (playUnit.AWK_SType != UnitController.SkillType.CHAIN)
+						if (playUnit.AWK_SType != SkillType.Chain)
 						{
 							return false;
 						}
 					}
 					else
 					{
-						if (playUnit.AWK_SType == UnitController.SkillType.CHAIN)
+						if (playUnit.AWK_SType == SkillType.Chain)
 						{
 							return false;
 						}
@@ -67,14 +67,14 @@ public class GameAISkillHpRev : GameAISkill
 					}
 					if( isChain )
 					{
-						if( playUnit.SType != UnitController.SkillType.CHAIN )
+						if( playUnit.SType != SkillType.Chain )
 						{
 							return false;
 						}
 					}
 					else
 					{
-						if( playUnit.SType == UnitController.SkillType.CHAIN )
+						if( playUnit.SType == SkillType.Chain )
 						{
 							return false;
 						}

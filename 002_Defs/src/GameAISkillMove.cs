@@ -42,14 +42,14 @@ public class GameAISkillMove : GameAISkill
 
 					if (isChain)
 					{
-						if (playUnit.AWK_SType != UnitController.SkillType.CHAIN)
+						if (playUnit.AWK_SType != SkillType.Chain)
 						{
 							return false;
 						}
 					}
 					else
 					{
-						if (playUnit.AWK_SType == UnitController.SkillType.CHAIN)
+						if (playUnit.AWK_SType == SkillType.Chain)
 						{
 							return false;
 						}
@@ -70,14 +70,14 @@ public class GameAISkillMove : GameAISkill
 					}
 					if( isChain )
 					{
-						if( playUnit.SType != UnitController.SkillType.CHAIN )
+						if( playUnit.SType != SkillType.Chain )
 						{
 							return false;
 						}
 					}
 					else
 					{
-						if( playUnit.SType == UnitController.SkillType.CHAIN )
+						if( playUnit.SType == SkillType.Chain )
 						{
 							return false;
 						}

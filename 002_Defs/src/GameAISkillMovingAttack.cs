@@ -48,14 +48,14 @@ public class GameAISkillMovingAttack : GameAISkill
 
 					if (isChain)
 					{
-						if (playUnit.AWK_SType != UnitController.SkillType.CHAIN)
+						if (playUnit.AWK_SType != SkillType.Chain)
 						{
 							return false;
 						}
 					}
 					else
 					{
-						if (playUnit.AWK_SType == UnitController.SkillType.CHAIN)
+						if (playUnit.AWK_SType == SkillType.Chain)
 						{
 							return false;
 						}
@@ -75,14 +75,14 @@ public class GameAISkillMovingAttack : GameAISkill
 					}
 					if( isChain )
 					{
-						if( playUnit.SType != UnitController.SkillType.CHAIN )
+						if( playUnit.SType != SkillType.Chain )
 						{
 							return false;
 						}
 					}
 					else
 					{
-						if( playUnit.SType == UnitController.SkillType.CHAIN )
+						if( playUnit.SType == SkillType.Chain )
 						{
 							return false;
 						}

@@ -38,10 +38,10 @@ public class GameAISkillTripleBuffDebuff : GameAISkill
 
                     if (isChain)
                     {
-                        if (uo.AWK_SType != SkillType.PoseDependOn)
+                        if (uo.AWK_SType != SkillType.Chain)
                             return false;
                     }
-                    else if (uo.AWK_SType == SkillType.PoseDependOn)
+                    else if (uo.AWK_SType == SkillType.Chain)
                         return false;
 
                     if (IsTarget(i, j, units, uo, false, skillOrder, isAwakenSkill) || IsTarget(i, j, units, uo, true, skillOrder, isAwakenSkill))
@@ -55,10 +55,10 @@ public class GameAISkillTripleBuffDebuff : GameAISkill
 
                     if (isChain)
                     {
-                        if (uo.SType != SkillType.PoseDependOn)
+                        if (uo.SType != SkillType.Chain)
                             return false;
                     }
-                    else if (uo.SType == SkillType.PoseDependOn)
+                    else if (uo.SType == SkillType.Chain)
                         return false;
 
                     if (IsTarget(i, j, units, uo, false, skillOrder, isAwakenSkill) || IsTarget(i, j, units, uo, true, skillOrder, isAwakenSkill))

@@ -27,10 +27,10 @@ public class GameAISkillTurnUp : GameAISkill
 						return false;
 
 					if ( isChain ) {
-						if ( uo.AWK_SType != SkillType.PoseDependOn )
+						if ( uo.AWK_SType != SkillType.Chain )
 							return false;
 					}
-					else if ( uo.AWK_SType == SkillType.PoseDependOn )
+					else if ( uo.AWK_SType == SkillType.Chain )
 						return false;
 
 					// The awaken pair always passes true for isAwakenSkill, which lets the user
@@ -44,10 +44,10 @@ public class GameAISkillTurnUp : GameAISkill
 						return false;
 
 					if ( isChain ) {
-						if ( uo.SType != SkillType.PoseDependOn )
+						if ( uo.SType != SkillType.Chain )
 							return false;
 					}
-					else if ( uo.SType == SkillType.PoseDependOn )
+					else if ( uo.SType == SkillType.Chain )
 						return false;
 
 					if ( IsTarget(i, j, units, uo.Skill, uo.SKind, uo.SkillRange, uo.Stand, skillPlayer, false, skillOrder) ||
@@ -97,7 +97,7 @@ public class GameAISkillTurnUp : GameAISkill
 
             // A PoseDependOn skill moves the counter by 2, so a target needs at least 2 SkillPoint
             // left to benefit.
-            int add = (sm.type == SkillType.PoseDependOn ? 2 : 1);
+            int add = (sm.type == SkillType.Chain ? 2 : 1);
 
             // With prm1 above 0 the skill is worth firing even when the target's counter would not
             // change.

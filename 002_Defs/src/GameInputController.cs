@@ -35,14 +35,14 @@ public class GameInputController : MonoBehaviour {
 	{
 		// When both types are asked for together, both must be locked, matching IsLocked() with no
 		// argument.
-		if( ( type & GameInputType.DestroyNumber ) > 0 && 
-		(type & GameInputType.MenuButton ) > 0 ) {
+		if( ( type & GameInputType.Main ) > 0 && 
+		(type & GameInputType.Gui ) > 0 ) {
 			return main.IsLocked && gui.IsLocked;
 		}
-		if( ( type & GameInputType.DestroyNumber ) > 0 ) {
+		if( ( type & GameInputType.Main ) > 0 ) {
 			return main.IsLocked;
 		}
-		if( ( type & GameInputType.MenuButton ) > 0 ) {
+		if( ( type & GameInputType.Gui ) > 0 ) {
 			return gui.IsLocked;
 		}
 		return false;
@@ -79,10 +79,10 @@ public class GameInputController : MonoBehaviour {
 	/// </summary>
 	public void OnShortLock(GameInputType type)
 	{
-		if( ( type & GameInputType.DestroyNumber ) > 0 ) {
+		if( ( type & GameInputType.Main ) > 0 ) {
 			main.OnLock();
 		}
-		if( ( type & GameInputType.MenuButton ) > 0 ) {
+		if( ( type & GameInputType.Gui ) > 0 ) {
 			gui.OnLock();
 		}
 		// The delayed unlock does not cancel other locks. A longer lock taken meanwhile is still
@@ -95,10 +95,10 @@ public class GameInputController : MonoBehaviour {
 	/// <param name="time"></param>
 	public void OnShortLock(GameInputType type, float time )
 	{
-		if( ( type & GameInputType.DestroyNumber ) > 0 ) {
+		if( ( type & GameInputType.Main ) > 0 ) {
 			main.OnLock();
 		}
-		if( ( type & GameInputType.MenuButton ) > 0 ){
+		if( ( type & GameInputType.Gui ) > 0 ){
 			gui.OnLock();
 		}
 		StartCoroutine( OffLockAfterDelay( type, time ) );
@@ -110,10 +110,10 @@ public class GameInputController : MonoBehaviour {
 	/// <summary>タッチをロックする</summary>
 	public void OnLock( GameInputType type )
 	{
-		if ( (type & GameInputType.DestroyNumber) > 0 ){
+		if ( (type & GameInputType.Main) > 0 ){
 			main.OnLock();
 		}
-		if ( (type & GameInputType.MenuButton) > 0 ){
+		if ( (type & GameInputType.Gui) > 0 ){
 			gui.OnLock();
 		}
 	}
@@ -124,11 +124,11 @@ public class GameInputController : MonoBehaviour {
 	/// <summary>タッチのロックを解除する</summary>
 	public void OffLock( GameInputType type )
 	{
-		if ( (type & GameInputType.DestroyNumber) > 0 ){
+		if ( (type & GameInputType.Main) > 0 ){
 			main.OffLock();
 		}
 		
-		if ( (type & GameInputType.MenuButton) > 0 ){
+		if ( (type & GameInputType.Gui) > 0 ){
 			gui.OffLock();
 		}
 	}

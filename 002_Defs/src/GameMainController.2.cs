@@ -110,7 +110,7 @@ public partial class GameMainController : MonoBehaviour,
         if(GamePlayManager.Instance.IsMpMode) {
             MpManager.Instance.PauseTimeCounts(true, true);
             // index 0 is the only case passed as true in the last Show argument.
-            overlayController.Show(IsCoopFortress ? GameOverlayViewController.OverlayView.CoopMPMenu : GameOverlayViewController.OverlayView.MPMenu, this, null, index==0);
+            overlayController.Show(IsCoopFortress ? GameOverlayViewController.OverlayView.MpFortressMenu : GameOverlayViewController.OverlayView.MpMenu, this, null, index==0);
         }
         else if(IsDungeon) {
             overlayController.Show(GameOverlayViewController.OverlayView.Menu, this, null, index==0);
@@ -396,12 +396,12 @@ public partial class GameMainController : MonoBehaviour,
         GameMainModel.GameEndType gameEnd = IsGameEnd(false);
         // Music is restarted only when play continues or endurance ends; PlayMusic itself returns
         // early if music is already playing.
-        if(gameEnd == GameMainModel.GameEndType.IsContinue || gameEnd == GameMainModel.GameEndType.EnduranceOver) {
+        if(gameEnd == GameMainModel.GameEndType.Normal || gameEnd == GameMainModel.GameEndType.EnduranceOver) {
             PlayMusic();
         }
 
         StartArea(gameEnd != GameMainModel.GameEndType.Normal, delegate() {
-            if(gameEnd == GameMainModel.GameEndType.IsContinue) {
+            if(gameEnd == GameMainModel.GameEndType.Normal) {
                 PrepareStartTurn();
             }
             else {
@@ -680,22 +680,22 @@ public partial class GameMainController : MonoBehaviour,
         TargetMoveIconAnimation(deltaTime);
 
         // Turn-start steps are gathered as flags, and the queue starts only when the full set for
-        // this turn is present. On the player turn, LockReSkill is needed when in a battle or when
-        // turns remain, and otherwise LockAssist; on the enemy turn, both LockReSkill and
-        // DropItemCheck are needed.
-        if((startTurnAction & StartTurnAction.ResetZanTurn) > 0) {
+        // this turn is present. On the player turn, TurnBuff is needed when in a battle or when
+        // turns remain, and otherwise TurnFailed; on the enemy turn, both TurnBuff and TurnAnim are
+        // needed.
+        if((startTurnAction & StartTurnAction.StartTurn) > 0) {
             bool isStarted = false;
             if(UnityUtility.isPlayer(CurrentTurn)) {
                 if(IsBattle || GamePlayManager.Instance.ZanTurn > 0) {
-                    if((startTurnAction & StartTurnAction.LockReSkill) > 0) {
+                    if((startTurnAction & StartTurnAction.TurnBuff) > 0) {
                         isStarted = true;
                     }
                 }
-                else if((startTurnAction & StartTurnAction.LockAssist) > 0) {
+                else if((startTurnAction & StartTurnAction.TurnFailed) > 0) {
                     isStarted = true;
                 }
             }
-            else if((startTurnAction & StartTurnAction.LockReSkill) > 0 && (startTurnAction & StartTurnAction.DropItemCheck) > 0) {
+            else if((startTurnAction & StartTurnAction.TurnBuff) > 0 && (startTurnAction & StartTurnAction.TurnAnim) > 0) {
                 isStarted = true;
             }
 
@@ -777,7 +777,7 @@ public partial class GameMainController : MonoBehaviour,
                 // game-end action, and the item drop still runs first in either case.
                 Action next = DoStartTurn;
                 GameMainModel.GameEndType gameEnd = IsGameEnd(false);
-                if(gameEnd != GameMainModel.GameEndType.IsContinue) {
+                if(gameEnd != GameMainModel.GameEndType.Normal) {
                     next = GetGameEndAction(gameEnd);
                 }
 

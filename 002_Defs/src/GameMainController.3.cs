@@ -169,7 +169,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 		AbilityRange.ShowFieldGuide(unit.Stand, unit.Uid);//まとめて表示
 
 		var exists_ = GamePlayManager.Instance.HasMemoryLS(unit.Skill);
-		unit.ShowMsg(unit.GetFormName(), exists_ ? UnitController.SHOW_MSG_TYPE.MEMORY_LS : UnitController.SHOW_MSG_TYPE.NORMAL);
+		unit.ShowMsg(unit.GetFormName(), exists_ ? UnitController.SHOW_MSG_TYPE.MemoryLS : UnitController.SHOW_MSG_TYPE.Normal);
 		if (exists_ && UnityUtility.isLarge(unit.Size))
 		{
 			HideSkillRange();

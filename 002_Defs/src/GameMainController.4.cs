@@ -143,7 +143,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
             // The game end is checked before any turn setup, so an ended battle never shows turn
             // cut-ins or refills items.
             GameMainModel.GameEndType checkEnd = IsGameEnd(false);
-            if (checkEnd != GameMainModel.GameEndType.None)
+            if (checkEnd != GameMainModel.GameEndType.Normal)
             {
                 UnitWaitPlayAction = GetGameEndAction(checkEnd);
                 return;
@@ -1175,7 +1175,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
         {
             Action nextAction = doAction;
             GameMainModel.GameEndType checkEnd = IsGameEnd(true);
-            if (checkEnd != GameMainModel.GameEndType.None)
+            if (checkEnd != GameMainModel.GameEndType.Normal)
             {
                 nextAction = GetGameEndAction(checkEnd);
             }
@@ -1185,7 +1185,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
         // The end check runs twice. It runs once now to decide whether stomp checks and revives
         // are needed, and again inside waitAction because those steps can themselves end the game.
         GameMainModel.GameEndType notEndOfStage = IsGameEnd(true);
-        if (notEndOfStage == GameMainModel.GameEndType.None)
+        if (notEndOfStage == GameMainModel.GameEndType.Normal)
         {
             Action commonStompOrDeathAction = delegate ()
             {

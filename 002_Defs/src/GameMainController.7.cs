@@ -375,7 +375,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 		yield return new WaitForSeconds(delayTime);
 
 		this.overlayController.Show(
-			GamePlayManager.Instance.isShortAwakenCutin ? GameOverlayViewController.OverlayView.AwakenCutInShort : GameOverlayViewController.OverlayView.AwakenCutIn,
+			GamePlayManager.Instance.isShortAwakenCutin ? GameOverlayViewController.OverlayView.AwakenShort : GameOverlayViewController.OverlayView.Awaken,
 			this, null, true, afterAction);
 	}
 

@@ -66,7 +66,7 @@ public class GameMainStompOnFieldSkill : GameMainStompBase
 		fieldSkillSemapho = 0;
 		fieldSkillStompStack.Clear();
 		
-		var units = (CurrentTurn == BattleTurnType.PLAYER) ? handler.UnitRoot.GetPlayerUnits(false, false) : handler.UnitRoot.GetEnemyUnits(false, false);
+		var units = (CurrentTurn == GameUtility.UnitStand.Player) ? handler.UnitRoot.GetPlayerUnits(false, false) : handler.UnitRoot.GetEnemyUnits(false, false);
 		for (int i=0; i<units.Count; ++i)
 		{
 			var unit = units[i];

@@ -48,7 +48,7 @@ public class GameMenuExplainViewController : GameMenuView {
 
 		// Starts hidden so that Show can slide it in; Show and Hide ignore calls while the slide
 		// is playing.
-		this.slideAnim.Hide();
+		this.slideAnim.Hide(false, null);
 
 		// Counts the field-object slots filled. It also selects the next fObjs, fSprites,
 		// fShadows, explains and fieldObj entry, so those arrays must hold at least three entries

@@ -33,7 +33,7 @@ public class GameMenuOptionViewController : GameMenuView {
 		// Start runs after Awake, so option is already set by the time Hide can run.
 		this.slideAnim = this.gameObject.GetComponent<UISlideAnimController>();
 
-		this.slideAnim.Hide();
+		this.slideAnim.Hide(false, null);
 
 	}
 

@@ -206,7 +206,7 @@ public class GameMenuViewController : MonoBehaviour, WWWManagerDelegate, IGameOv
 		slideAnim.SetCell(slideObjects);
 
 		// Starts hidden without animation so the first Show slides everything in.
-		slideAnim.Hide(0, false);
+		slideAnim.Hide(0, false, null);
 
 		// 常時親達から子を制御するオブジェクトを参照する
 		for (Transform child = gameObject.transform.parent; child != null; child = child.gameObject.transform.parent)
@@ -287,7 +287,7 @@ public class GameMenuViewController : MonoBehaviour, WWWManagerDelegate, IGameOv
 			return;
 		}
 
-		slideAnim.Show(0, animated);
+		slideAnim.Show(0, animated, null);
 
 		if(attrIconFader != null)
 		{
@@ -419,7 +419,7 @@ public class GameMenuViewController : MonoBehaviour, WWWManagerDelegate, IGameOv
 		Next = null;
 		if(index == 0)
 		{
-			slideAnim.Show(0, true);
+			slideAnim.Show(0, true, null);
 		}
 		else
 		{
@@ -486,7 +486,7 @@ public class GameMenuViewController : MonoBehaviour, WWWManagerDelegate, IGameOv
 				() => 
 				{
 					// Declining the retry brings the menu back without quitting.
-					slideAnim.Show(0, true);
+					slideAnim.Show(0, true, null);
 				}, false);
 
 			return;

@@ -240,6 +240,8 @@ public enum SkillKind
 	MoveOpposite,
 	MoveSelf,
 	Num,
+	/// <summary>A cell a skill pillar stands on; its marks are drawn in their own colour.</summary>
+	SkillPillar,
 }
 
 public enum SkillType

@@ -754,7 +754,7 @@ public class GimmickController : MonoBehaviour
 										// recorded; the flag marks which side was exempted.
 										if(effectPictureObj != null && unit.Stand == work.Stand){
 											uint flag = 0;
-											if(unit.Stand == Stand.PLAYER){
+											if(unit.Stand == GameUtility.UnitStand.Player){
 												flag = (uint)GimmickAreaInfo.eFLAG.MeteoInvalid_PL;
 											}else{
 												flag = (uint)GimmickAreaInfo.eFLAG.MeteoInvalid_EN;

@@ -77,7 +77,7 @@ public class UIGameDebugWindowController : MonoBehaviour
         // Next and Prev call Show again, which closes every page and re-locks. The lock and the
         // open flag stay set while paging.
         this.pages[index].Open(
-            OnFinish: () =>{
+            _close: () =>{
                 // Only the first active mode is handled, in this order: item placement, then
                 // object placement, then log.
                 if(DebugManager.Instance.IsActive(DebugManager.GameMode.SetItem))

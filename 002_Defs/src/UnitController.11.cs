@@ -10,7 +10,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         // but not yet in the grave, so a single kill is not counted twice.
         if (!Grave && Dead && Model.DeadCount == 1)
         {
-            if (Size == UnitSize.Normal)
+            if (Size == GameUtility.Size.Normal)
             {
                 Awaken.ActionBonusType actionBonusType = Awaken.ActionBonusType.KILL_1x1;
                 // GetAwakenBonus is taken to be enabled only when its returned type matches the
@@ -33,7 +33,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             // threshold.
             if (UnityUtility.isCombo(attackType) && unitRoot.CounterPhase == UnitRootController.CounterPhaseType.None && !isTrample)
             {
-                if (Size == UnitSize.Normal)
+                if (Size == GameUtility.Size.Normal)
                 {
                     Awaken.ActionBonusType actionBonusType3 = Awaken.ActionBonusType.KILL_1x1_COMBO;
                     Awaken.Bonus awakenBonus = Awaken.GetAwakenBonus(actionBonusType3);

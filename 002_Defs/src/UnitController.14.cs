@@ -231,6 +231,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		HadesFirstAttack,
 		Notorious,
 		LivingTransform,
+		Accessory,
 	}
 
 	public enum SkillPriority
@@ -238,6 +239,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		None = 0,
 		Normal,
 		Hight,
+		Always,
 	}
 
 	private struct StAttackStack

@@ -372,7 +372,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         }
         // Only a Normal state can advance, so a second tag during Atk1 or Atk2 does nothing. Each
         // switch restarts the attack timer at 0.
-        if (this.attackAnimationState == UnitController.AttackAnimationState.Normal)
+        if (this.attackAnimationState == UnitController.AttackAnimationState.Wait)
         {
             if (tag == "atk1")
             {
@@ -696,11 +696,11 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         yield return this.waitAbiBarrierGuardEff;
         if (this.model.Category == GameUtility.CategoryId.Col005)
         {
-            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.Col005AbilityBarrierGuardLarge : GameEffect.Col005AbilityBarrierGuardNormal), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
+            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.Co005LargeAbilityBarrier : GameEffect.Co005AbilityBarrier), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
         }
         else
         {
-            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.AbilityBarrierGuardLarge : GameEffect.AbilityBarrierGuardNormal), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
+            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.LargeAbilityBarrier : GameEffect.AbilityBarrier), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
         }
         this.SetAbilityBarrierIcon();
         yield break;
@@ -711,11 +711,11 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         yield return new WaitForSeconds(addDelay);
         if (model.Category == GameUtility.CategoryId.Col005)
         {
-            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.Col005AbilityBarrierBreakLarge : GameEffect.Col005AbilityBarrierBreakNormal), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
+            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.Co005LargeAbilityBarrierBreak : GameEffect.Co005AbilityBarrierBreak), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
         }
         else
         {
-            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.AbilityBarrierBreakLarge : GameEffect.AbilityBarrierBreakNormal), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
+            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.LargeAbilityBarrierBreak : GameEffect.AbilityBarrierBreak), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
         }
         // Waits again after the break effect before redrawing the icon, so the gray icon appears
         // after the effect.
@@ -726,7 +726,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
     public void StartAbilityMeteoInvalidEffect()
     {
-        this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.AbilityBarrierGuardLarge : GameEffect.AbilityBarrierGuardNormal), Vector2.zero, 0, this.layer1, this.CenterEffectRoot);
+        this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.LargeAbilityBarrier : GameEffect.AbilityBarrier), Vector2.zero, 0, this.layer1, this.CenterEffectRoot);
     }
 
     private void AbilityWait(float deltaTime)

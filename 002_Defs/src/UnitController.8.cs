@@ -109,10 +109,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
 	private void PlayComboEffect(bool isPlus)
 	{
-		GameEffect id = ((!UnityUtility.isLarge(Size)) ? GameEffect.NormalAttack : GameEffect.BossAttack);
+		GameEffect id = ((!UnityUtility.isLarge(Size)) ? GameEffect.Combo : GameEffect.LargeCombo);
 		if (isPlus)
 		{
-			id = ((!UnityUtility.isLarge(Size)) ? GameEffect.Combo4 : GameEffect.Combo3);
+			id = ((!UnityUtility.isLarge(Size)) ? GameEffect.ComboPlus : GameEffect.LargeComboPlus);
 		}
 		GameObject gameObject = GameFactory.Instance.CreateEffect(id);
 		gameObject.transform.parent = SpriteRoot.transform;
@@ -317,7 +317,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		{
 			return true;
 		}
-		if (attackTarget.HasAbility(AbilityType.Invincible) && HasAbility(AbilityType.CriticalNoDamage) && (GamePlayManager.IsBattle || UnityUtility.isPlayer(Stand)))
+		if (attackTarget.HasBuff(BuffType.Invincible) && HasAbility(Ability.AntiIronWall) && (GamePlayManager.IsBattle || UnityUtility.isPlayer(Stand)))
 		{
 			return true;
 		}
@@ -580,7 +580,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			}
 			SetAttackArrow(true);
 			CheckAndHideBlockGauge();
-			GameObject gameObject = GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(Size)) ? GameEffect.BossStun : GameEffect.NormalStun);
+			GameObject gameObject = GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(Size)) ? GameEffect.LargeStun : GameEffect.Stun);
 			gameObject.transform.parent = TopEffectRoot.transform;
 			gameObject.transform.localPosition = Vector3.zero;
 		}

@@ -1018,11 +1018,11 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     /// </summary>
     private int TrampleLv {
         get {
-            if (this.HasAbility(ABILITY.TRAMPLE3))
+            if (this.HasAbility(Ability.Trample3))
                 return 3;
-            if (this.HasAbility(ABILITY.TRAMPLE2) || this.HasAbility(ABILITY.MULTIPLE2))
+            if (this.HasAbility(Ability.Trample2) || this.HasAbility(Ability.Trample2AndGiantKiller))
                 return 2;
-            if (this.HasAbility(ABILITY.TRAMPLE))
+            if (this.HasAbility(Ability.Trample1))
                 return 1;
             return 0;
         }
@@ -1033,11 +1033,11 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     /// </summary>
     private int DodgeUpLv {
         get {
-            if (this.HasAbility(ABILITY.DODGE_UP3) || this.HasAbility(ABILITY.DODGE_CHIP3))
+            if (this.HasAbility(Ability.DodgeUp3) || this.HasAbility(Ability.SpeedMove3))
                 return 3;
-            if (this.HasAbility(ABILITY.DODGE_UP2) || this.HasAbility(ABILITY.DODGE_CHIP2) || this.HasAbility(ABILITY.DOWNATK_DODGE_UP))
+            if (this.HasAbility(Ability.DodgeUp2) || this.HasAbility(Ability.SpeedMove2) || this.HasAbility(Ability.PursuitDodge))
                 return 2;
-            if (this.HasAbility(ABILITY.DODGE_UP) || this.HasAbility(ABILITY.DODGE_CHIP))
+            if (this.HasAbility(Ability.DodgeUp1) || this.HasAbility(Ability.SpeedMove1))
                 return 1;
             return 0;
         }

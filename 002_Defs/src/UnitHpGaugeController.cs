@@ -1277,7 +1277,7 @@ public class UnitHpGaugeController : MonoBehaviour
             reverseEff = null;
         }
 
-        GameObject eff = GameFactory.Instance.CreateEffect(UnityUtility.isNormal(UnitModel.Size) ? GameEffect.HpReverse : GameEffect.HpReverseLarge);
+        GameObject eff = GameFactory.Instance.CreateEffect(UnityUtility.isNormal(UnitModel.Size) ? GameEffect.HpReverse1x1 : GameEffect.HpReverse2x2);
         if (!eff)
             return;
 
