@@ -44,11 +44,11 @@ public interface IGameMain
 	UnitRootController UnitRoot { get; }
 	FieldRootController FieldRoot { get; }
 	DropItemRootController DropItemRoot { get; }
-	void ResumeSave(bool isSkipTurn);
+	void ResumeSave(bool isSkipTurn = false);
 	void ShowTargetSkillRange(int uid, bool isAwakenSkill);
 	void HideTargetSkillRange(int uid);
-	void ReadyUnitSkill(int uid, bool isAwakenSkill);
-	bool CancelSkill(int uid, bool withSave);
+	void ReadyUnitSkill(int uid, bool isAwakenSkill = false);
+	bool CancelSkill(int uid, bool withSave = false);
 	void ShowSkillRange(int uid, bool isAwakenSkill);
 	void HideSkillRange();
 	void ShowUnitCutIn(UnitController unit, Action<UnitController> callback, bool isAwakenSkill, bool isSecondSkill);

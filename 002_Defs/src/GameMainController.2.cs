@@ -61,7 +61,7 @@ public partial class GameMainController : MonoBehaviour,
         ResumeSave(false);
     }
 
-    public void ResumeSave(bool isSkipTurn) {
+    public void ResumeSave(bool isSkipTurn = false) {
         GamePlayManager.Instance.ResumeSave(unitRoot, fieldRoot, GimmickCtl, isSkipTurn);
     }
 
@@ -261,7 +261,7 @@ public partial class GameMainController : MonoBehaviour,
             GameObject prefab = UnitFactory.Instance.GetIntruderCutIn(em.Intruder.Category);
             if(prefab != null) {
                 cutIn.ShowIntruderCutIn(prefab, delegate() { ShowUnitView(); }, delegate() {
-                    unitRoot.ShowIntruder(false, false, delegate() { LeaderSkill.DoSetEnemy(); });
+                    unitRoot.ShowIntruder(false, false, delegate() { LeaderSkill.DoSetEnemy(IsResume); });
                 });
             }
             else {
@@ -276,7 +276,7 @@ public partial class GameMainController : MonoBehaviour,
     IEnumerator ShowIntruder(float delayTime) {
         yield return new WaitForSeconds(delayTime);
         unitRoot.ShowIntruder(false, true, delegate() {
-            LeaderSkill.DoSetEnemy();
+            LeaderSkill.DoSetEnemy(IsResume);
             ShowUnitView();
         });
     }
@@ -306,7 +306,7 @@ public partial class GameMainController : MonoBehaviour,
 
         PlayerModel em = GamePlayManager.Instance.Enemy;
         if(em.HasIntruder && !em.ShowedIntruder) {
-            unitRoot.ShowIntruder(true, false, delegate() { LeaderSkill.DoSetEnemy(); });
+            unitRoot.ShowIntruder(true, false, delegate() { LeaderSkill.DoSetEnemy(IsResume); });
         }
 
         // 退避していたフレンドのバフを再配置する

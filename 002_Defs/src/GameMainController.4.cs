@@ -163,7 +163,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 
             
             //毎ターン生成時の、銅剣/銅盾の処理
-            AwakenItemGenerate.SetAwakenFieldItemForTurnStart(fieldRoot, unitRoot, (int)CurrentTurn);
+            AwakenItemGenerate.SetAwakenFieldItemForTurnStart(fieldRoot, unitRoot, (int)CurrentTurn, false);
             AwakenItemGenerate.ShowAwakenFieldItems();
 
             // 最初の自ターンならアイテムの補充.

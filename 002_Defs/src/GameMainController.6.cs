@@ -440,7 +440,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 			// When a stone bet was involved, a notice is shown first. After a win, the battle
 			// result screen follows the notice; after a loss or a closed bet, the battle bonus is
 			// cleared and the result screen is skipped.
-			if (GameManager.Instance.BetStoneBattleResult != GameManager.BetStoneResultType.NoBattle)
+			if (GameManager.Instance.BetStoneBattleResult != GameManager.BetStoneResultType.NoBet)
 			{
 				string text = string.Empty;
 				if (GameManager.Instance.BetStoneBattleResult == GameManager.BetStoneResultType.WonWithBet)

@@ -42,7 +42,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 	/// ユニットスキル発動準備
 	/// </summary>
 	/// <param name="uid"></param>
-	public void ReadyUnitSkill(int uid, bool isAwakenSkill)
+	public void ReadyUnitSkill(int uid, bool isAwakenSkill = false)
 	{
 		var unit = this.unitRoot.GetUnitController(uid);
 		var skill = MasterManager.Instance.GetSkill(
@@ -117,7 +117,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 							_DoSkill(true);
 						}
 					},
-					null
+					null, false
 				);
 			});
 			// 通常スキルダイアログ
@@ -135,7 +135,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 						{
 							enemyDbgAskill.Invoke();
 						}
-					});
+					}, false);
 			});
 
 			// スキル or スキル2
@@ -256,12 +256,12 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 			UnitViewRootController unitViewRoot = null;
 			if (UnityUtility.isPlayer(unit.Stand))
 			{
-				GamePlayManager.Instance.playerAwakenPt.SetCount(GamePlayManager.Instance.AwkPoint[(int)unit.Stand] - unit.Model.AwakenCost);
+				GamePlayManager.Instance.playerAwakenPt.SetCount(GamePlayManager.Instance.AwkPoint[(int)unit.Stand] - unit.Model.AwakenCost, true);
 				unitViewRoot = this.guiController.GetActiveUnitView();
 			}
 			else
 			{
-				GamePlayManager.Instance.enemyAwakenPt.SetCount(GamePlayManager.Instance.AwkPoint[(int)unit.Stand] - unit.Model.AwakenCost);
+				GamePlayManager.Instance.enemyAwakenPt.SetCount(GamePlayManager.Instance.AwkPoint[(int)unit.Stand] - unit.Model.AwakenCost, true);
 				unitViewRoot = this.guiController.GetEnemyUnitView();
 			}
 
@@ -444,7 +444,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 		return a.SkillReady - b.SkillReady;
 	}
 
-	public bool CancelSkill(int uid, bool withSave)
+	public bool CancelSkill(int uid, bool withSave = false)
 	{
 		var unit = this.unitRoot.GetUnitController(uid);
 		if (unit == null) { return false; }
@@ -726,7 +726,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 	private void ShowTutorialNotMoveUnitDialog()
 	{
 		DialogManager.Instance.ShowTutorialDialog(StringUtility.Tutorial.TUTORIAL_SELECT_NOT_MOVE_UNIT,
-			DialogPosition.GameLower);
+			DialogPosition.GameLower, null);
 	}
 
 	public void DoFlash(Color color)
@@ -770,7 +770,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 					SaveManager.Instance.DeleteResume();
 					SaveManager.Instance.SaveErrorLog(this.GetType().Name, GamePlayManager.Instance.Hash, WWW_ERROR_CODE.MemoryCheatException);
 					SceneManager.Instance.GoToTitle();
-				}
+				}, false
 				);
 		}
 	}
@@ -1157,7 +1157,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 		// 対戦の場合のみ応援ゲージによって動作変更
 		if (GamePlayManager.Instance.IsMpMode && GamePlayManager.Instance.YellGauge != null && this.CurrentTurn == UnitStand.Player)
 		{
-			GamePlayManager.Instance.YellGauge.YellGoAction(needResumeSave, whenEnd);
+			GamePlayManager.Instance.YellGauge.YellGoAction(needResumeSave, whenEnd, YellGaugeViewController.MAX_EFFECT_TIME);
 		}
 		else
 		{

@@ -50,7 +50,7 @@ public class GameMainGetFieldItem : GameMainModule
                     }
                 }
 
-                float awkDelayTime = AwakenItemGenerate.GetAwakenFieldItemAt(col, row, unit);
+                float awkDelayTime = AwakenItemGenerate.GetAwakenFieldItemAt(col, row, unit, false);
                 if (awkDelayTime > 0.0f)
                 {
                     yield return new WaitForSeconds(awkDelayTime);

@@ -12,7 +12,7 @@ public abstract class GameMainModule
     public System.Type type;
     public bool unitWaitToRun;
 
-    public StModule(System.Type _type, bool _unitWaitToRun)
+    public StModule(System.Type _type, bool _unitWaitToRun = false)
     {
       type = _type;
       unitWaitToRun = _unitWaitToRun;
@@ -95,7 +95,7 @@ public abstract class GameMainModule
     }
   }
 
-  protected void Enqueue(System.Type type, bool unitWaitToRun)
+  protected void Enqueue(System.Type type, bool unitWaitToRun = false)
   {
     modules.Enqueue(new StModule(type, unitWaitToRun));
   }

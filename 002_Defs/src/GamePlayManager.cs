@@ -1835,7 +1835,7 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
     /// writes only these fields, so they must be filled first. Null controllers leave their part of
     /// the snapshot as it was, which is how ResumeLoadDisk re-snapshots freshly loaded state.
     /// </summary>
-    public void ResumeSave(UnitRootController unitRoot, FieldRootController fieldRoot, GimmickController gimmick, bool isSkipTurn)
+    public void ResumeSave(UnitRootController unitRoot, FieldRootController fieldRoot, GimmickController gimmick = null, bool isSkipTurn = false)
     {
         // The multiplayer time counters are paused while saving and started again at the end, so
         // the snapshot does not count toward battle time.
@@ -4394,7 +4394,7 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         List<BadgeModel> badgeList = GvmFriendBadgeStringToModels(gvmFriendBadgesInfo);
         int[] eqb = BadgeUtility.CreateEquipBadges(badgeList);
 
-        UnitModel model = UnitModel.GetUnitModel(gvmFriendUnitId, 0, gvmFriendUnitLv, gvmFriendUnitSLv, 0, gvmFriendSubAttr1, gvmFriendSubAttr2, badgeList, eqb);
+        UnitModel model = UnitModel.GetUnitModel(gvmFriendUnitId, 0, gvmFriendUnitLv, gvmFriendUnitSLv, 0, gvmFriendSubAttr1, gvmFriendSubAttr2, badgeList, eqb, 0);
 
         player = PlayerModel.Build(model);
     }

@@ -78,7 +78,7 @@ public class ResultUnitController : MonoBehaviour {
         pawn.In(() => { if (m != null) { m(); m = null; } });
     }
 
-    public void Open(Action opend, Action whenCutInStart, bool playOpenSe = false) {
+    public void Open(Action opend, Action whenCutInStart = null, bool playOpenSe = false) {
         openFinish = opend;
         pawn.Out(() => {
             // The cut-in callback runs for new units, or for units with a badge until tutorial

@@ -554,7 +554,7 @@ public class ResultViewController : MonoBehaviour, IGameOverlayView
 		DialogManager.Instance.ShowDialog(StringUtility.RESULT_RANK_UP_TITLE, message, StringUtility.NEXT, ()=>{
 			isStop=false;
 			StartShowUnit();
-		});
+		}, false);
 	}
 
 	private float expAnimationTime;
@@ -619,7 +619,7 @@ public class ResultViewController : MonoBehaviour, IGameOverlayView
 	{
 		DialogManager.Instance.ShowClearBonusDialog (GameUtility.RewardType.Stone, result.gainMstone, false, () => {
 			ShowUnit ();
-		});
+		}, false);
 	}
 
 	void ShowDungeonClearRewardDialog (Action whenEnd)
@@ -632,9 +632,9 @@ public class ResultViewController : MonoBehaviour, IGameOverlayView
 		GameManager.Instance.UpdateUserRTData = true;
 		RewardModel[] rewards = GamePlayManager.Instance.FloorModel.rewards;
 		if (rewards.Length > 1) {
-			DialogManager.Instance.ShowDialog (StringUtility.Game.Result.REWARD_MUL_TITLE, StringUtility.Game.Result.REWARD_MUL_MESSAGE, StringUtility.OK, whenEnd);
+			DialogManager.Instance.ShowDialog (StringUtility.Game.Result.REWARD_MUL_TITLE, StringUtility.Game.Result.REWARD_MUL_MESSAGE, StringUtility.OK, whenEnd, false);
 		} else {
-			DialogManager.Instance.ShowClearBonusDialog (rewards [0], true, whenEnd);
+			DialogManager.Instance.ShowClearBonusDialog (rewards [0], true, whenEnd, false);
 		}
 	}
 

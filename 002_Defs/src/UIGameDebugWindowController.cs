@@ -117,12 +117,12 @@ public class UIGameDebugWindowController : MonoBehaviour
                     this.Finish();
                 }
             },
-            OnNext: () => {
+            _next: () => {
                 // Next on the last page, or Prev on the first, does nothing.
                 if(pages.Length - 1<= index)return;
                 Show(index + 1);
             },
-            OnPrev: () => {
+            _back: () => {
                 if(index == 0)return;
                 Show(index - 1);
             });

@@ -505,7 +505,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         model.AbilityBarrier = 0;
         SetAbilityBarrierIcon();
     }
-    private void GetBufDef(GameUtility.AttackType attackType, GameUtility.Attr attr, BuffType[] buffDefs, out int lsDef, out int flsDef, out int skillDef, int initDef, bool isLeaderSkillOn, ref bool lsFlashed, ref bool fsFlashed, bool isReliefPenetration)
+    private void GetBufDef(GameUtility.AttackType attackType, GameUtility.Attr attr, BuffType[] buffDefs, out int lsDef, out int flsDef, out int skillDef, int initDef, bool isLeaderSkillOn, ref bool lsFlashed, ref bool fsFlashed, bool isReliefPenetration = false)
     {
         // All three outputs start at initDef. For each source, the first buff in buffDefs order
         // that matches the attribute mask and attack type wins.

@@ -609,11 +609,11 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             // exists.
             if (UnityUtility.isPlayer(Stand) && GamePlayManager.Instance.playerAwakenPt != null)
             {
-                GamePlayManager.Instance.playerAwakenPt.AddCount(-tmptpt);
+                GamePlayManager.Instance.playerAwakenPt.AddCount(-tmptpt, true);
             }
             else if (UnityUtility.isEnemy(Stand) && GamePlayManager.Instance.enemyAwakenPt != null)
             {
-                GamePlayManager.Instance.enemyAwakenPt.AddCount(-tmptpt);
+                GamePlayManager.Instance.enemyAwakenPt.AddCount(-tmptpt, true);
             }
         }
     }

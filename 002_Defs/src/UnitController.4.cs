@@ -696,11 +696,11 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         yield return this.waitAbiBarrierGuardEff;
         if (this.model.Category == GameUtility.CategoryId.Col005)
         {
-            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.Co005LargeAbilityBarrier : GameEffect.Co005AbilityBarrier), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
+            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.Co005LargeAbilityBarrier : GameEffect.Co005AbilityBarrier), Vector2.zero, index, layer1, this.CenterEffectRoot);
         }
         else
         {
-            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.LargeAbilityBarrier : GameEffect.AbilityBarrier), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
+            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.LargeAbilityBarrier : GameEffect.AbilityBarrier), Vector2.zero, index, layer1, this.CenterEffectRoot);
         }
         this.SetAbilityBarrierIcon();
         yield break;
@@ -711,22 +711,22 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         yield return new WaitForSeconds(addDelay);
         if (model.Category == GameUtility.CategoryId.Col005)
         {
-            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.Co005LargeAbilityBarrierBreak : GameEffect.Co005AbilityBarrierBreak), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
+            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.Co005LargeAbilityBarrierBreak : GameEffect.Co005AbilityBarrierBreak), Vector2.zero, index, layer1, this.CenterEffectRoot);
         }
         else
         {
-            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.LargeAbilityBarrierBreak : GameEffect.AbilityBarrierBreak), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
+            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.LargeAbilityBarrierBreak : GameEffect.AbilityBarrierBreak), Vector2.zero, index, layer1, this.CenterEffectRoot);
         }
         // Waits again after the break effect before redrawing the icon, so the gray icon appears
         // after the effect.
-        yield return new WaitForSeconds(this.BarrierBreakEffAfterWaitTime);
+        yield return new WaitForSeconds(BarrierBreakEffAfterWaitTime);
         this.SetAbilityBarrierIcon();
         yield break;
     }
 
     public void StartAbilityMeteoInvalidEffect()
     {
-        this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.LargeAbilityBarrier : GameEffect.AbilityBarrier), Vector2.zero, 0, this.layer1, this.CenterEffectRoot);
+        this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.LargeAbilityBarrier : GameEffect.AbilityBarrier), Vector2.zero, 0, layer1, this.CenterEffectRoot);
     }
 
     private void AbilityWait(float deltaTime)
@@ -1119,7 +1119,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         }
     }
 
-    public virtual void Show(bool isResume, bool isContinue, bool animated, bool intruder = false, bool isAwaken = false)
+    public virtual void Show(bool isResume, bool isContinue, bool animated = true, bool intruder = false, bool isAwaken = false)
     {
         this.showIntruder = intruder;
         this.isVisualTransforming = false;

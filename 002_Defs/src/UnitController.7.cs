@@ -99,7 +99,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 				continue;
 			}
 
-			var atkByBadStatus = leaderSkillHelper.GetBadStatusTargetRate(def.unit, this);
+			var atkByBadStatus = leaderSkillHelper.GetBadStatusTargetRate(def.unit, this, false);
 			// The bad-status rate is a percentage, so 100 leaves damage unchanged and 150 gives
 			// 1.5 times.
 			var rate = atkByBadStatus / 100.0;
@@ -652,7 +652,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
 	void DoBitMove() {
 		bitMoveHelper.StartMove( startMovePos, endMovePos );
-		SetStompChkFlg();
+		SetStompChkFlg(true);
 		moveAnimationTimer = 0;
 		isAnimation |= isBitMoveAnimation;
 		readyMoveTo = false;

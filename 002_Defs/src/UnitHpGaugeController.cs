@@ -616,16 +616,16 @@ public class UnitHpGaugeController : MonoBehaviour
     }
 
     #region 追加ゲージ対応
-    public void OnStunDamage(int dmg, bool withAnimation)
+    public void OnStunDamage(int dmg, bool withAnimation = true)
     {
         stunGauge.OnStunDamage(dmg, withAnimation);
     }
-    public void OnStunRecover(int heal, bool withAnimation)
+    public void OnStunRecover(int heal, bool withAnimation = true)
     {
         stunGauge.OnStunRecover(heal, withAnimation);
     }
 
-    public void OnBlockRecover(long heal, bool withAnimation)
+    public void OnBlockRecover(long heal, bool withAnimation = true)
     {
         if (blockGauge != null && blockGauge.gameObject.activeSelf)
         {
@@ -633,7 +633,7 @@ public class UnitHpGaugeController : MonoBehaviour
         }
     }
 
-    public void OnBlockDamage(long dmg, bool withAnimation)
+    public void OnBlockDamage(long dmg, bool withAnimation = true)
     {
         if (blockGauge != null && blockGauge.gameObject.activeSelf)
         {
@@ -943,7 +943,7 @@ public class UnitHpGaugeController : MonoBehaviour
     }
 
     // 減算をかける
-    public void OnDamage(long dmg, bool animated)
+    public void OnDamage(long dmg, bool animated = true)
     {
         if (isGvmBossGauge)
         {
@@ -983,7 +983,7 @@ public class UnitHpGaugeController : MonoBehaviour
     }
 
     // 回復をかける
-    public void OnRecovery(long val, bool animated)
+    public void OnRecovery(long val, bool animated = true)
     {
         if (isGvmBossGauge)
         {

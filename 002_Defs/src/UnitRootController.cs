@@ -1855,7 +1855,8 @@ public class UnitRootController : MonoBehaviour
 		}
 		if (!unit.Dead && !unit.KnockBackIgnoreFlg && dir != GameUtility.MoveDir.None)
 		{
-			bool once = knockBackType == GameUtility.KnockBackType.Normal || knockBackType == GameUtility.KnockBackType.Once;
+			// Normal pushes one cell; Blow sends the unit as far as the board lets it slide.
+			bool once = knockBackType == GameUtility.KnockBackType.Normal;
 			this.KnockBack(unit, dir, once ? 1 : Mathf.Max(GamePlayManager.F_COL, GamePlayManager.F_ROW));
 		}
 		return (long)dealt.Val;
