@@ -19,11 +19,18 @@ namespace GameServer
 			apis["goExplore"] = GoExplore;
 			apis["getExploreState"] = c => new { eTab = new JArray(c.Player.Explores) };
 			apis["acquireExplore"] = AcquireExplore;
-			apis["getBattleUsers"] = c => new { users = c.State.World["battleUsers"] };
+			apis["getBattleUsers"] = c => new
+			{
+				users = c.State.World["battleUsers"].Select(u => new
+				{
+					id = u["id"], name = u["name"], lv = u["lv"], attr = u["attr"], lMid = u["lMid"], point = u["point"], bPoint = u["rgeBPoint"],
+					vCogs = u["vCogs"], vEmbs = u["vEmbs"],
+				}),
+			};
 			apis["battleFight"] = Fight;
 			apis["battleFightRes"] = c => { Started(c, "bHash", c.Str("hash"), Code.ResumeBreakBattleFailed); return FightStage(c, Foe(c), c.Str("hash")); };
 			apis["finishFight"] = FinishFight;
-			apis["getBattleRanking"] = c => Ranking(c, c.State.World["battleUsers"], c.SegInt(0));
+			apis["getBattleRanking"] = Ranking;
 			apis["getBattleRewardData"] = c => new { rewards = c.State.World["battleRewards"] };
 			apis["getClassRewardData"] = c => new { rewards = c.State.World["classRewards"] };
 		}
@@ -331,19 +338,30 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>One page (20 a page, from 1) of a ranking sorted by points.</summary>
-		public static object Ranking(Call c, JToken entries, int page)
+		/// <summary>One page (20 a page, from 1) of the battle ranking: the other players and this one, by battle points.</summary>
+		private static object Ranking(Call c)
 		{
 			const int per = 20;
-			List<JToken> sorted = entries.OrderByDescending(e => (int)e["rgeBPoint"]).ToList();
-			JArray ranking = new JArray();
-			for (int i = Math.Max(page - 1, 0) * per; i < sorted.Count && ranking.Count < per; i++)
+			int page = Math.Max(c.SegInt(0), 1);
+			JObject user = c.Player.User;
+			JObject me = new JObject
 			{
-				JObject entry = (JObject)sorted[i].DeepClone();
-				entry["rank"] = i + 1;
-				ranking.Add(entry);
+				["id"] = c.Player.Uid, ["name"] = user["name"], ["lv"] = user["lv"], ["attr"] = user["attr"],
+				["lMid"] = c.Player.OwnUnit((int)(user["bDeck"].FirstOrDefault() ?? 0))?["mid"] ?? 0,
+				["rgeBPoint"] = c.Player.Own["guildUser"]["rgeBPoint"], ["dPoint"] = 0, ["vCogs"] = user["vCogs"], ["vEmbs"] = user["vEmbs"],
+			};
+			List<JToken> sorted = c.State.World["battleUsers"].Append(me).OrderByDescending(e => (int)e["rgeBPoint"]).ToList();
+			JArray ranking = new JArray();
+			for (int i = (page - 1) * per; i < sorted.Count && ranking.Count < per; i++)
+			{
+				JToken e = sorted[i];
+				ranking.Add(new JObject
+				{
+					["id"] = e["id"], ["name"] = e["name"], ["lv"] = e["lv"], ["attr"] = e["attr"], ["rank"] = i + 1, ["lMid"] = e["lMid"],
+					["rgeBPoint"] = e["rgeBPoint"], ["dPoint"] = e["dPoint"], ["vCogs"] = e["vCogs"], ["vEmbs"] = e["vEmbs"],
+				});
 			}
-			return new { totFlg = 1, ranking, per, total = sorted.Count, sPage = Math.Max(page, 1) };
+			return new { totFlg = 1, ranking, per, total = sorted.Count, sPage = page };
 		}
 	}
 }

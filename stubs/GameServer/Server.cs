@@ -211,11 +211,11 @@ namespace GameServer
 
 		/// <summary>
 		/// The answer JSON: code, the checksum c of the span from the first "[{" to the last "}]" (the span the client
-		/// checks), the freeze dates, rt, cc where register sends it, and vals.
+		/// checks), the freeze dates, rt, cc where register sends it, and vals when the call has any.
 		/// </summary>
 		private string Envelope(int code, object vals, int? cc)
 		{
-			string json = vals == null ? "{}" : (vals as JToken ?? JToken.FromObject(vals)).ToString(Formatting.None);
+			string json = vals == null ? "" : (vals as JToken ?? JToken.FromObject(vals)).ToString(Formatting.None);
 			string span = new Regex("\\[{.*}\\]", RegexOptions.IgnoreCase).Match(json).Value;
 			StringBuilder sb = new StringBuilder(json.Length + 128);
 			sb.Append("{\"code\":").Append(code);
@@ -226,8 +226,11 @@ namespace GameServer
 			{
 				sb.Append(",\"cc\":").Append(cc.Value);
 			}
-			sb.Append(",\"vals\":").Append(json).Append('}');
-			return sb.ToString();
+			if (vals != null)
+			{
+				sb.Append(",\"vals\":").Append(json);
+			}
+			return sb.Append('}').ToString();
 		}
 
 		/// <summary>The response checksum, computed as WWWOperation.ValidCsum checks it.</summary>
