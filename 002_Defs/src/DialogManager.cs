@@ -359,7 +359,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 	}
 	
 	// loading
-	public void ShowLoadingDialog(string message, bool isMask, bool isAnim = false, bool isOverrideMsg = false)
+	public void ShowLoadingDialog(string message = "", bool isMask = false, bool isAnim = false, bool isOverrideMsg = false)
 	{
 		if( targetDialog != null ){
 			if( isOverrideMsg ){
@@ -383,7 +383,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 	/// doDownload runs only after the show animation ends, through ShowedEvent. The download
 	/// therefore starts with the progress dialog fully visible.
 	/// </summary>
-	public void ShowAssetDownloadDialog(int assetNum, System.Action doDownload, bool isMask, bool isAnim = false)
+	public void ShowAssetDownloadDialog(int assetNum, System.Action doDownload, bool isMask = false, bool isAnim = false)
 	{
 		if( targetDialog != null ){
 			return;
@@ -445,7 +445,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 	/// <param name="okLabel">OKボタンの文字.</param>
 	/// <param name="whenEnd">OK押された後の処理.</param>
 	/// <param name="isMask">trueでマスクを表示する.</param>
-	public void ShowSimpleDialog(string explain, string okLabel, System.Action whenEnd, bool isMask, bool isAnim = true)
+	public void ShowSimpleDialog(string explain, string okLabel, System.Action whenEnd = null, bool isMask = true, bool isAnim = true)
 	{
 		if( targetDialog != null ){
 			return;
@@ -531,7 +531,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 
 
 	// エラーダイアログ
-	public void ShowDialog(string title, string explain, string button1Label, System.Action whenEnd, bool isMask, int errorCode = 0)
+	public void ShowDialog(string title, string explain, string button1Label, System.Action whenEnd = null, bool isMask = true, int errorCode = 0)
 	{
 		if( targetDialog != null ){
 			return;
@@ -619,7 +619,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 
 
 
-	public void ShowYesNoDialog(string title, string explain, string yesLabel, string noLabel, System.Action whenYes, System.Action whenNo, bool isMask, int errorCode = 0)
+	public void ShowYesNoDialog(string title, string explain, string yesLabel, string noLabel, System.Action whenYes, System.Action whenNo = null, bool isMask = true, int errorCode = 0)
 	{
 		if( targetDialog != null ){
 			return;
@@ -676,7 +676,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 
 	public void Show3ButtonDialog(string title, string explain, string button1, string button2, string button3,
 								  bool button1Enabled, bool button2Enabled, bool button3Enabled,
-	                              System.Action whenEnd1, System.Action whenEnd2, System.Action whenEnd3, bool isMask, int errorCode = 0)
+	                              System.Action whenEnd1, System.Action whenEnd2, System.Action whenEnd3, bool isMask = true, int errorCode = 0)
 	{
 		if( targetDialog != null ){
 			return;
@@ -774,7 +774,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 	}
 
 	// リトライ（WWW系エラー）
-	public void ShowRetryDialog(string title, string explain, WWW_ERROR_CODE errorCode, System.Action whenRetry, bool isMask)
+	public void ShowRetryDialog(string title, string explain, WWW_ERROR_CODE errorCode, System.Action whenRetry, bool isMask = true)
 	{
 		if( targetDialog != null ){
 			return;
@@ -799,7 +799,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		} , isMask);
 	}
 	
-	public void ShowRetryDialog(string title, string explain, WWW_ERROR_CODE errorCode, System.Action whenRetry, System.Action whenCanceled, bool isMask)
+	public void ShowRetryDialog(string title, string explain, WWW_ERROR_CODE errorCode, System.Action whenRetry, System.Action whenCanceled, bool isMask = true)
 	{
 		if( targetDialog != null ){
 			return;
@@ -1097,7 +1097,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 	}
 	
 
-	public void ShowSelectDialog(string title, string explain, string select1Label, string select2Label, System.Action whenSelect1, System.Action whenSelect2, bool isMask)
+	public void ShowSelectDialog(string title, string explain, string select1Label, string select2Label, System.Action whenSelect1, System.Action whenSelect2, bool isMask = true)
 	{
 		if( targetDialog != null ){
 			return;
@@ -1444,7 +1444,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		Show(ret, callback, isMask, true);
 	}
 
-	public void ShowSystemOptionDialog(System.Action<int> callback, bool isMask)
+	public void ShowSystemOptionDialog(System.Action<int> callback = null, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -1456,7 +1456,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		Show(ret, callback, isMask, true);
 	}
 
-	public void ShowCoopOptionDialog(System.Action<int> callback, bool isMask)
+	public void ShowCoopOptionDialog(System.Action<int> callback = null, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -1469,7 +1469,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		Show(ret, callback, isMask, true);
 	}
 	
-	public void ShowBattleOptionDialog(System.Action<int> callback, bool isMask)
+	public void ShowBattleOptionDialog(System.Action<int> callback = null, bool isMask = true)
 	{
 		if (targetDialog != null) {
 			return;
@@ -1496,7 +1496,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		} , isMask);
 	}
 
-	public void ShowUnitBoxLimitDialog(int over, UnitBoxLimitType type , bool isMask){
+	public void ShowUnitBoxLimitDialog(int over, UnitBoxLimitType type = UnitBoxLimitType.Info, bool isMask = true){
 		if (targetDialog != null) {
 			return;
 		}
@@ -1711,7 +1711,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		Show(ctr, null, true);
 	}
 
-	public void ShowMenuDialog(string title, string explain, string yesLabel, string noLabel, System.Action whenYes, bool isMask) {
+	public void ShowMenuDialog(string title, string explain, string yesLabel, string noLabel, System.Action whenYes, bool isMask = true) {
 		ShowYesNoDialog(title, explain, yesLabel, noLabel, whenYes, null, isMask);
 	}
 
@@ -1863,7 +1863,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		}, isMask);
 	}
 
-	public void ShowGuildCancelRecruitDialog(GuildRequestMemberModel model, System.Action whenYes, bool isMask) {
+	public void ShowGuildCancelRecruitDialog(GuildRequestMemberModel model, System.Action whenYes, bool isMask = true) {
 		if( targetDialog != null ){
 			return;
 		}
@@ -1879,7 +1879,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		}, isMask);
 	}
 
-	public void ShowGuildPolicyDialog(System.Action whenExpert, System.Action whenNormal, System.Action whenBeginner, bool isMask) {
+	public void ShowGuildPolicyDialog(System.Action whenExpert, System.Action whenNormal, System.Action whenBeginner, bool isMask = true) {
 		if( targetDialog != null ){
 			return;
 		}
@@ -1905,7 +1905,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		}, isMask);
 	}
 
-	public void ShowGuildMessageDialog(int[] message, string yesButton, System.Action<int[]> whenYes, System.Action whenCanceled, bool isMask) {
+	public void ShowGuildMessageDialog(int[] message, string yesButton, System.Action<int[]> whenYes, System.Action whenCanceled, bool isMask = true) {
 		if( targetDialog != null ){
 			return;
 		}
@@ -1977,7 +1977,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		}, isMask);
 	}
 	
-	public void ShowTimeSelectDialog(System.Action<int> whenEnd, bool isMask) {
+	public void ShowTimeSelectDialog(System.Action<int> whenEnd, bool isMask = true) {
 		if (targetDialog != null) {
 			return;
 		}
@@ -2411,7 +2411,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		return c;
 	}
 
-	public void ShowApConfirmDialog(int apPur, GvmGetBattleResultModel model, Action<bool> whenNormal , Action<bool> whenNormal2, Action<bool> whenAll, bool isMask) {
+	public void ShowApConfirmDialog(int apPur, GvmGetBattleResultModel model, Action<bool> whenNormal , Action<bool> whenNormal2, Action<bool> whenAll, bool isMask = true) {
 		if (targetDialog != null) {
 			return;
 		}
@@ -2422,7 +2422,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		Show(c, null, isMask);
 	}
 
-	public void ShowApConfirmDialogProduction(int apPur, GvmGetBattleResultModel model, int ap, System.Action whenEnd, bool isMask) {
+	public void ShowApConfirmDialogProduction(int apPur, GvmGetBattleResultModel model, int ap, System.Action whenEnd, bool isMask = true) {
 		if (targetDialog != null) {
 			return;
 		}
@@ -2439,7 +2439,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		}, isMask);
 	}
 
-	public void ShowGvmLogDialog(int page, bool isPrevious, bool isMask) {
+	public void ShowGvmLogDialog(int page, bool isPrevious, bool isMask = true) {
 		if (targetDialog != null) {
 			return;
 		}
@@ -2468,7 +2468,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		}, isMask);
 	}
 
-	public void ShowDungeonDialog(int dungeonId, string title, string topText, string bottomText, string yesText, bool isReward, System.Action whenEnd, bool isMask) {
+	public void ShowDungeonDialog(int dungeonId, string title, string topText, string bottomText, string yesText, bool isReward, System.Action whenEnd = null, bool isMask = true) {
 		if (targetDialog != null) {
 			return;
 		}
@@ -2489,7 +2489,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 	/// 20. Button 3 reports Over20 directly. Cancel, button 0, reports AgeType.None through whenOK,
 	/// not whenNG.
 	/// </summary>
-	public void ShowConfirmAgeDialog(System.Action<GameUtility.AgeType> whenOK, System.Action<GameUtility.AgeType> whenNG) {
+	public void ShowConfirmAgeDialog(System.Action<GameUtility.AgeType> whenOK, System.Action<GameUtility.AgeType> whenNG = null) {
 		this.ShowPurchaseDialog(() => {
 			this.ShowYesNoDialog(StringUtility.PUCHASE_CONFIRM_TITLE, StringUtility.PUCHASE_CONFIRM_EXPLAIN, StringUtility.YES, StringUtility.NO,
 			                     () => { if (whenOK != null) { whenOK(GameUtility.AgeType.Under16); } },
@@ -2905,7 +2905,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		}, true);
 	}
 
-	public void ShowTutorialGachaNoticeDialog(string title, string body, System.Action onCompleted) {
+	public void ShowTutorialGachaNoticeDialog(string title, string body, System.Action onCompleted = null) {
 		if (targetDialog != null) {
 			return;
 		}
@@ -2951,7 +2951,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		}, true);
 	}
 
-	public void ShowJewelizeConfirmDialog(IList<UnitModel> units, System.Action onDecided, System.Action onCanceled) {
+	public void ShowJewelizeConfirmDialog(IList<UnitModel> units, System.Action onDecided, System.Action onCanceled = null) {
 		if (targetDialog != null) {
 			return;
 		}

@@ -72,7 +72,7 @@ public class GachaPawnWindowController : MonoBehaviour {
 
 			// Any new unit, or a badge shown before that tutorial is cleared, turns on one-by-one
 			// opening with cut-ins.
-			if (models[i].IsNew || (models[i].HasBadge && !TutorialManager.Instance.IsExtTutorialClear((int)TutorialExtType.MAX_GACHA_BADGE))) {
+			if (models[i].IsNew || (models[i].HasBadge && !TutorialManager.Instance.IsExtTutorialClear(1050))) {
 				this.insertNewUnitCutIn = true;
 			}
 		}
@@ -228,7 +228,7 @@ public class GachaPawnWindowController : MonoBehaviour {
 				
 				ctrl = this.pawns[this.openCnt];
 			}
-			if (ctrl.IsNew || (ctrl.HasSoul && !TutorialManager.Instance.IsExtTutorialClear((int)TutorialExtType.MAX_GACHA_BADGE))) {
+			if (ctrl.IsNew || (ctrl.HasSoul && !TutorialManager.Instance.IsExtTutorialClear(1050))) {
 				// One shared effect instance is created lazily and moved to each new unit.
 				if(this.getUnitEffect == null) {
 					GameObject effect = UnityEngine.Object.Instantiate<GameObject>(this.getUnitEffectPrefab);

@@ -183,7 +183,7 @@ public class GachaTopController : UIViewController
 				ShowTabView(null);
 				// This restores the background from 0.5 grey to full colour, the reverse of the
 				// dimming applied when a list view opens.
-				bgColorAnimation.StartChange(new Color(0.5f, 0.5f, 0.5f), new Color(1, 1, 1), 0.1f);
+				bgColorAnimation.StartChange(new Color(0.5f, 0.5f, 0.5f), new Color(1, 1, 1), 0.1f, null);
 			});
 			return false;
 		}
@@ -191,7 +191,7 @@ public class GachaTopController : UIViewController
 		{
 			HideMission(() => {
 				ShowTabView(null);
-				bgColorAnimation.StartChange(new Color(0.5f, 0.5f, 0.5f), new Color(1, 1, 1), 0.1f);
+				bgColorAnimation.StartChange(new Color(0.5f, 0.5f, 0.5f), new Color(1, 1, 1), 0.1f, null);
 			});
 			return false;
 		}
@@ -505,7 +505,7 @@ public class GachaTopController : UIViewController
 
 		if (state == State.Initialize)
 		{
-			alphaAnimation.StartAppear(SpriteAppearProductionTime);
+			alphaAnimation.StartAppear(SpriteAppearProductionTime, null);
 
 			if (transToTab)
 			{
@@ -819,7 +819,7 @@ public class GachaTopController : UIViewController
 				});
 			});
 
-			bgColorAnimation.StartChange(new Color(1, 1, 1), new Color(0.5f, 0.5f, 0.5f), 0.1f);
+			bgColorAnimation.StartChange(new Color(1, 1, 1), new Color(0.5f, 0.5f, 0.5f), 0.1f, null);
 		}, false);
 	}
 
@@ -845,7 +845,7 @@ public class GachaTopController : UIViewController
 			return;
 		}
 
-		mScrollController.Top();
+		mScrollController.Top(false, true);
 	}
 
 	private void MissionBannerMessage(int arg)
@@ -870,7 +870,7 @@ public class GachaTopController : UIViewController
 			return;
 		}
 
-		missionScrollController.Top();
+		missionScrollController.Top(false, true);
 	}
 
 	/// <summary>
@@ -885,7 +885,7 @@ public class GachaTopController : UIViewController
 	{
 		SetupGacha();
 
-		alphaAnimation.StartAppear(SpriteAppearProductionTime);
+		alphaAnimation.StartAppear(SpriteAppearProductionTime, null);
 	}
 
 	private GameUtility.GachaId ButtonGachaIdToGachaId(GameUtility.GachaId buttonGachaId)
@@ -999,7 +999,7 @@ public class GachaTopController : UIViewController
 			var skillMasterModel = MasterManager.Instance.GetSkill(unitMasterModel.skill);
 			// Lineup units are shown at max level and max skill level. A missing skill falls back
 			// to skill level 1.
-			var unitModel = UnitModel.GetUnitModel(recommendModel.mid, 0, unitMasterModel.lvMax, skillMasterModel == null ? 1 : skillMasterModel.maxLv, 0, 0, 0, null);
+			var unitModel = UnitModel.GetUnitModel(recommendModel.mid, 0, unitMasterModel.lvMax, skillMasterModel == null ? 1 : skillMasterModel.maxLv, 0, 0, 0, null, null, 0);
 			item.Setup(unitModel, recommendModel);
 			gachaUnitList.Add(item);
 			var cell = itemObj.GetComponent<UIScrollCellController>();
@@ -1079,7 +1079,7 @@ public class GachaTopController : UIViewController
 
 	private void ShowButton(GameUtility.GachaTabType tab)
 	{
-		GetButtonController(tab).Show();
+		GetButtonController(tab).Show(null);
 	}
 
 	private void ShowButton()
@@ -1089,7 +1089,7 @@ public class GachaTopController : UIViewController
 
 	private void HideButton(GameUtility.GachaTabType tab)
 	{
-		GetButtonController(tab).Hide();
+		GetButtonController(tab).Hide(null);
 	}
 
 	private void HideButton()
@@ -1477,9 +1477,9 @@ public class GachaTopController : UIViewController
 		SetState(State.LineUpShowing);
 
 		bannerObj.SetActive(true);
-		bannerCutin.StartCutin(new Vector3(0, 150, 0), SpriteAppearProductionTime);
+		bannerCutin.StartCutin(new Vector3(0, 150, 0), SpriteAppearProductionTime, null);
 		lineupNoticeObj.SetActive(true);
-		lineupNoticeCutin.StartCutin(new Vector3(0, -30, 0), SpriteAppearProductionTime);
+		lineupNoticeCutin.StartCutin(new Vector3(0, -30, 0), SpriteAppearProductionTime, null);
 
 		scrollViewObj.SetActive(true);
 
@@ -1872,7 +1872,7 @@ public class GachaTopController : UIViewController
 										});
 									}, null);
 							});
-					});
+					}, true, true);
 				return;
 			}
 
@@ -2509,7 +2509,7 @@ public class GachaTopController : UIViewController
 				SetState(State.Mission);
 			});
 		});
-		bgColorAnimation.StartChange(new Color(1, 1, 1), new Color(0.5f, 0.5f, 0.5f), 0.1f);
+		bgColorAnimation.StartChange(new Color(1, 1, 1), new Color(0.5f, 0.5f, 0.5f), 0.1f, null);
 	}
 
 	#region ガチャミッション一覧
@@ -2562,10 +2562,10 @@ public class GachaTopController : UIViewController
 		SetState(State.MissionShowing);
 
 		missionTitleBannerObj.SetActive(true);
-		missionTitleBannerCutin.StartCutin(new Vector3(0, 150, 0), SpriteAppearProductionTime);
+		missionTitleBannerCutin.StartCutin(new Vector3(0, 150, 0), SpriteAppearProductionTime, null);
 		missionScrollViewObj.SetActive(true);
 
-		missionScrollController.GoToIndex(missionFocusIndex);
+		missionScrollController.GoToIndex(missionFocusIndex, false);
 		missionScrollController.OnLock();
 
 		mSlideAnimController.Hide(missionScrollController.GetShowTopIndex(), false, null);
@@ -2658,7 +2658,7 @@ public class GachaTopController : UIViewController
 		}
 
 		RefreshGachaMissionBanner();
-		missionBanner.Cutin.StartCutin(new Vector3(0, 200, 0), SpriteAppearProductionTime);
+		missionBanner.Cutin.StartCutin(new Vector3(0, 200, 0), SpriteAppearProductionTime, null);
 	}
 
 	private void CutoutMissionBanner(Action whenEnd)
@@ -2719,7 +2719,7 @@ public class GachaTopController : UIViewController
 
 		if (unitDetailView != null)
 		{
-			unitDetailView.OpenWithMaxLv(unitModel);
+			unitDetailView.OpenWithMaxLv(unitModel, null);
 		}
 	}
 	#endregion
@@ -2959,7 +2959,7 @@ public class GachaTopController : UIViewController
 					HideLineup(() =>
 					{
 						ShowTabView(null);
-						bgColorAnimation.StartChange(new Color(0.5f, 0.5f, 0.5f), new Color(1, 1, 1), 0.1f);
+						bgColorAnimation.StartChange(new Color(0.5f, 0.5f, 0.5f), new Color(1, 1, 1), 0.1f, null);
 					});
 				}, true, true);
 			}

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Partytrack.Unity;
 
 public class Initializer : MonoBehaviour
 {

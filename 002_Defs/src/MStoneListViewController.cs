@@ -45,10 +45,10 @@ public class MStoneListViewController : MonoBehaviour {
 	}
 
 	public void Top(bool page) {
-		mScrollController.Top (page);
+		mScrollController.Top (page, true);
 	}
 	public void Bottom(bool page) {
-		mScrollController.Bottom (page);
+		mScrollController.Bottom (page, true);
 	}
 	
 	///////////////////////////////////////////////
@@ -61,9 +61,9 @@ public class MStoneListViewController : MonoBehaviour {
 		Action success,
 		Action error,
 		Func<bool> _animPlaying) {
-		// The unit detail view exists only in the CollectionDetail scene; elsewhere it stays null
+		// The unit detail view exists only in the menu scene; elsewhere it stays null
 		// and BackMessage lets the back key through.
-		if(SceneManager.Instance.Scene == SceneState.CollectionDetail) {
+		if(SceneManager.Instance.Scene == SceneName.Menu) {
 			unitDetailView = new UnitDetailViewDelegate (gameObject.transform);
 		}
 		
@@ -182,7 +182,7 @@ public class MStoneListViewController : MonoBehaviour {
 		}
 		mSlideAnimController.SetCell (mScrollController.CellArray);
 		// Cells start hidden; RefreshList shows them with animation afterwards.
-		mSlideAnimController.Hide (0, false);
+		mSlideAnimController.Hide (0, false, null);
 	}
 	
 	private void AddList(UIScrollCellController cell) {
@@ -482,8 +482,8 @@ public class MStoneListViewController : MonoBehaviour {
 	
 	private void SuccessAction(bool hadBonus, bool hadPointExchange) {
 		// A bonus or point exchange changes user data elsewhere, so cached data is cleared, or
-		// reloaded in the CollectionDetail scene, before the list is refreshed.
-		if(SceneManager.Instance.Scene != SceneState.CollectionDetail) {
+		// reloaded in the menu scene, before the list is refreshed.
+		if(SceneManager.Instance.Scene != SceneName.Menu) {
 			if(hadBonus || hadPointExchange) {
 				MenuManager.Instance.ClearWWWRequestRTDataCache();
 			}
@@ -520,7 +520,7 @@ public class MStoneListViewController : MonoBehaviour {
 	}
 	
 	public void OpenUnitDetail(UnitModel bonusUnit) {
-		if(SceneManager.Instance.Scene != SceneState.CollectionDetail || unitDetailView == null) {
+		if(SceneManager.Instance.Scene != SceneName.Menu || unitDetailView == null) {
 			return;
 		}
 

@@ -567,7 +567,7 @@ public class MarketListMenuController : MonoBehaviour, WWWManagerDelegate {
     /// </summary>
     private void SuccessAction(bool bonus, bool hadPointExchange) {        
         // メニュー画面からでないプレゼント表示がないので、プレゼント一覧を再取得しない
-        if (SceneManager.Instance.Scene != SceneDefine.sMenu) {
+        if (SceneManager.Instance.Scene != SceneName.Menu) {
 
             if (bonus || hadPointExchange) {
                 MenuManager.Instance.ClearWWWRequestRTDataCache();

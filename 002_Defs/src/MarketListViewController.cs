@@ -90,7 +90,7 @@ public class MarketListViewController : UIViewController, IContentsHeaderView {
         this.listView.SetupSimple();
         CreateHeader();
         this.headerView.Show(animated);
-        this.alphaAnimation.StartAppear();
+        this.alphaAnimation.StartAppear(null);
         this.SetUp(this.ageType);
     }
 
@@ -102,7 +102,7 @@ public class MarketListViewController : UIViewController, IContentsHeaderView {
         if (this.headerView != null) {
             this.headerView.Hide(animated);
         }
-        this.alphaAnimation.StartDisappear();
+        this.alphaAnimation.StartDisappear(null);
         this.marketListMenu.Dispose(() => {
             this.FinishHideAnimation();
         }, animated);

@@ -657,14 +657,14 @@ public class MasterManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
         // The sprite id is cached per jewel type on first use. Later calls reuse it for any
         // sprite, so every caller is expected to use the same sprite collection.
         if(!this.jewelFrameDic.TryGetValue(jewelType, out spriteId)) {
-            switch((CalcBadgeEquipParam.Type)jewelType) {
-            case CalcBadgeEquipParam.Type.Atk:
+            switch((JewelType)jewelType) {
+            case JewelType.Exp:
                 spriteId = sprite.GetSpriteIdByName("mmg_flame01");
                 break;
-            case CalcBadgeEquipParam.Type.Hp:
+            case JewelType.SubAttr:
                 spriteId = sprite.GetSpriteIdByName("mmg_flame02");
                 break;
-            case CalcBadgeEquipParam.Type.all:
+            case JewelType.Badge:
                 spriteId = sprite.GetSpriteIdByName("mmg_flame04");
                 break;
             default:
@@ -679,14 +679,14 @@ public class MasterManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
     public void SetJewelMaskSprite(tk2dBaseSprite sprite, int jewelType) {
         int spriteId = -1;
         if(!this.jewelMaskDic.TryGetValue(jewelType, out spriteId)) {
-            switch((CalcBadgeEquipParam.Type)jewelType) {
-            case CalcBadgeEquipParam.Type.Atk:
+            switch((JewelType)jewelType) {
+            case JewelType.Exp:
                 spriteId = sprite.GetSpriteIdByName("mmg_flame01_d");
                 break;
-            case CalcBadgeEquipParam.Type.Hp:
+            case JewelType.SubAttr:
                 spriteId = sprite.GetSpriteIdByName("mmg_flame02_d");
                 break;
-            case CalcBadgeEquipParam.Type.all:
+            case JewelType.Badge:
                 spriteId = sprite.GetSpriteIdByName("mmg_flame04_d");
                 break;
             default:

@@ -110,7 +110,7 @@ public class RewardSlotItemController : MonoBehaviour {
 			if(IsSameUnit(unitModel, id, lv, slv, sub1attr, sub2attr, badges)) {
 			}
 			else {
-				unitModel = UnitModel.GetUnitModel(id, 0, lv, slv, 0, sub1attr, sub2attr, badges);
+				unitModel = UnitModel.GetUnitModel(id, 0, lv, slv, 0, sub1attr, sub2attr, badges, null, 0);
 			}
 
 			if(unitCell != null) {

@@ -121,7 +121,7 @@ public class ShopListItemController : MonoBehaviour
 	/// </summary>
 	private void RecievedCellLongMessage(GameObject obj)
 	{
-		if(SceneManager.Instance.Scene != Scenes.MENU) { return; }
+		if(SceneManager.Instance.Scene != SceneName.Menu) { return; }
 
 
 		UIScrollCellController cell = this.gameObject.GetComponent<UIScrollCellController>();

@@ -42,14 +42,14 @@ public class ShopListViewController : UIViewController, IContentsHeaderView
 
 	public void SetUp(GameUtility.AgeType aType)
 	{
-		// Network error and quit both pop the navigation; only end and error finish the show
-		// animation, cancel does nothing.
+		// A set-up error and a later error both pop the navigation; only the set-up callbacks
+		// finish the show animation, a later success does nothing.
 		mstoneListView.SetUp(aType,
-			OnEndEvent		: delegate () { FinishShowAnimation(); },
-			OnNetworkError	: delegate () { FinishShowAnimation(); navigation.PopViewController(true, 1); },
-			OnCanceled		: delegate () { },
-			OnQuit			: delegate () { navigation.PopViewController(true, 1); },
-			IsAnimation		: IsAnimation
+			setUpSuccess	: delegate () { FinishShowAnimation(); },
+			setUpError		: delegate () { FinishShowAnimation(); navigation.PopViewController(true, 1); },
+			success			: delegate () { },
+			error			: delegate () { navigation.PopViewController(true, 1); },
+			_animPlaying	: IsAnimation
 		);
 	}
 
@@ -81,7 +81,7 @@ public class ShopListViewController : UIViewController, IContentsHeaderView
 
 		CreateHeader();
 		headerView.Show(animated);
-		alphaAnimation.StartAppear();
+		alphaAnimation.StartAppear(null);
 		// Uses the age type assigned through AgeType beforehand; it keeps its default if never
 		// set.
 		SetUp(ageType);
@@ -91,7 +91,7 @@ public class ShopListViewController : UIViewController, IContentsHeaderView
 	{
 		base.Finish(animated);
 		if(headerView != null) headerView.Hide(animated);
-		alphaAnimation.StartDisappear();
+		alphaAnimation.StartDisappear(null);
 
 		// The hide animation finishes only when the list view reports its dispose is done.
 		mstoneListView.Dispose(delegate(){ FinishHideAnimation(); }, animated);

@@ -19,7 +19,7 @@ public class TutorialGachaButton : MonoBehaviour {
         onDecide = onDecide_;
         onRetry = onRetry_;
 
-        uiAnimator.StartShowAnimation(uiAnimations);
+        uiAnimator.StartShowAnimation(uiAnimations, null);
     }
 
     /// <summary>

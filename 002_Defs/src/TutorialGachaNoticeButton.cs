@@ -15,7 +15,7 @@ public class TutorialGachaNoticeButton : MonoBehaviour {
     /// The show animation plays at Start, after Awake has collected the child animations.
     /// </summary>
     void Start() {
-        uiAnimator.StartShowAnimation(uiAnimations);
+        uiAnimator.StartShowAnimation(uiAnimations, null);
     }
 
     private void TriggerPress() {

@@ -121,7 +121,7 @@ public class TutorialViewController : MonoBehaviour, WWWManagerDelegate, WWWOper
 			GuildManager.Instance.LoadHasBecomeMaster();
 			// Queues the guild user request on the same manager, so one StartOperations call sends
 			// it together with the user data.
-			GuildManager.Instance.RequestGuildUser (null, null, null, false, this);
+			GuildManager.Instance.RequestGuildUser (null, null, null, false, this, false);
 			// 開始
 			apiMng.StartOperations ( this );
 		}

@@ -4148,7 +4148,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		MasterManager.Instance.ClearAlbumAbilityHolder();
 		// Owned badges are rebuilt on the next read of OwnedBadges, not here.
 		requestOwnedBadgeUpdate = true;
-		if (checkAbilityDecrement && SceneManager.Instance.Scene == SceneManager.SceneType.Menu)
+		if (checkAbilityDecrement && SceneManager.Instance.Scene == SceneName.Menu)
 		{
 			MenuManager.Instance.ForceOffAbility();
 			MenuManager.Instance.ForceOffBadge();
