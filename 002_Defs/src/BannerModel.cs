@@ -18,7 +18,7 @@ public class BannerModel : IDisposable
 	public float time;				//!< 表示秒数 (0以下は切り替えない)
 	public string beginAt;
 	public string endAt;
-	public int dwDay;				//!< 表示する曜日
+	public GameUtility.Week dwDay;	//!< 表示する曜日
 
 	/// <summary>
 	/// Seconds shown so far in the current round.
