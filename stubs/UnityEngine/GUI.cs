@@ -57,6 +57,12 @@ namespace UnityEngine
         internal GUILayoutOption() { }
     }
 
+    public static class GUIUtility
+    {
+        /// <summary>The system clipboard: here a plain holder of the last text copied.</summary>
+        public static string systemCopyBuffer { get; set; } = "";
+    }
+
     public static class GUI
     {
         public delegate void WindowFunction(int id);
