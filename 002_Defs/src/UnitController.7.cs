@@ -99,7 +99,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 				continue;
 			}
 
-			var atkByBadStatus = leaderSkillHelper.GetBadStatusTargetRate(def.unit, this);
+			var atkByBadStatus = leaderSkillHelper.GetBadStatusTargetRate(def.unit, this, false);
 			// The bad-status rate is a percentage, so 100 leaves damage unchanged and 150 gives
 			// 1.5 times.
 			var rate = atkByBadStatus / 100.0;
@@ -573,20 +573,20 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		// area.
 		int direc = beforeArea != null ? beforeArea.nextDirec : area.nextDirec;
 		switch( direc ) {
-			case (int)GameUtility.MoveDir.LEFT:
+			case (int)GameUtility.MoveDir.L:
 			default:
 				DefaultPosition = new Vector3( v.x -= moveFadeOutSpeed, v.y, v.z );
 				break;
 
-			case (int)GameUtility.MoveDir.RIGHT:
+			case (int)GameUtility.MoveDir.R:
 				DefaultPosition = new Vector3( v.x += moveFadeOutSpeed, v.y, v.z );
 				break;
 
-			case (int)GameUtility.MoveDir.UP:
+			case (int)GameUtility.MoveDir.T:
 				DefaultPosition = new Vector3( v.x, v.y += moveFadeOutSpeed, v.z );
 				break;
 
-			case (int)GameUtility.MoveDir.DW:
+			case (int)GameUtility.MoveDir.B:
 				DefaultPosition = new Vector3( v.x, v.y -= moveFadeOutSpeed, v.z );
 				break;
 		}
@@ -596,28 +596,28 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		if( !isMoveFadeOuting ) {
 			float w = unitRoot.FiledDefaultPos[ 0, 0 ].x;
 			switch( direc ) {
-				case (int)GameUtility.MoveDir.LEFT:
+				case (int)GameUtility.MoveDir.L:
 				default:
 					if( DefaultPosition.x < w ) {
 						isMoveFadeOuting = true;
 					}
 					break;
 
-				case (int)GameUtility.MoveDir.RIGHT:
+				case (int)GameUtility.MoveDir.R:
 					w = unitRoot.FiledDefaultPos[ 0, GamePlayManager.F_ROW - 1 ].x;
 					if( DefaultPosition.x > w ) {
 						isMoveFadeOuting = true;
 					}
 					break;
 
-				case (int)GameUtility.MoveDir.UP:
+				case (int)GameUtility.MoveDir.T:
 					w = unitRoot.FiledDefaultPos[ 0, 0 ].y;
 					if( DefaultPosition.y > w ) {
 						isMoveFadeOuting = true;
 					}
 					break;
 
-				case (int)GameUtility.MoveDir.DW:
+				case (int)GameUtility.MoveDir.B:
 					w = unitRoot.FiledDefaultPos[ GamePlayManager.F_COL - 1, 0 ].y;
 					if( DefaultPosition.y < w ) {
 						isMoveFadeOuting = true;
@@ -652,7 +652,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
 	void DoBitMove() {
 		bitMoveHelper.StartMove( startMovePos, endMovePos );
-		SetStompChkFlg();
+		SetStompChkFlg(true);
 		moveAnimationTimer = 0;
 		isAnimation |= isBitMoveAnimation;
 		readyMoveTo = false;

@@ -128,9 +128,12 @@ public static partial class UnityUtility
 		return type == GameUtility.AttackType.CrossCounter;
 	}
 
+	/// <summary>
+	/// スキル反射: the reflected skill comes back as a skill counter.
+	/// </summary>
 	public static bool isSkillReflect(this GameUtility.AttackType type)
 	{
-		return type == GameUtility.AttackType.SkillReflect;
+		return type == GameUtility.AttackType.SkillCounter;
 	}
 
 	public static bool isSoulAddSkill(this GameUtility.AttackType type)
@@ -301,23 +304,6 @@ public static partial class UnityUtility
 	}
 	#endregion
 
-	#region 変身演出
-	public static bool isUndefined(this TransformVisualType type)
-	{
-		return type == TransformVisualType.Undefined;
-	}
-
-	public static bool isWave(this TransformVisualType type)
-	{
-		return type == TransformVisualType.Wave;
-	}
-
-	public static bool isFlashChange(this TransformVisualType type)
-	{
-		return type == TransformVisualType.FlashChange;
-	}
-	#endregion
-
 	#region 死霊系 (GameUnitModel.NecroType)
 	/// <summary>
 	/// The values of an enemy's necroType in the enemy data. 0 is an ordinary unit.
@@ -383,11 +369,6 @@ public static partial class UnityUtility
 	{
 		long max = (long)GameUtility.CountStopDamageValue;
 		return Math.Max(-max, Math.Min(max, damage));
-	}
-
-	public static bool IsEmpty(this MpRtUserStampStructModel stamp)
-	{
-		return !stamp.IsValid;
 	}
 	#endregion
 }
