@@ -2101,7 +2101,7 @@ public class FieldRootController : GameMainSubController
         }
     }
 
-    public void ShowFieldObject(int col, int row, bool animated)
+    public void ShowFieldObject(int col, int row, bool animated = true)
     {
         FieldController field = this.GetFieldController(col, row);
         field.ShowFieldObject(animated);

@@ -5952,6 +5952,18 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         set { this.isShowingGameMenu = value; }
     }
 
+    /// <summary>
+    /// Values of SkillMovingPhase, as ints (the phase is kept as an int): the numbers of
+    /// FieldRootController.SkillMovePhase.
+    /// </summary>
+    public static class SkillMoving
+    {
+        public const int NONE = (int)FieldRootController.SkillMovePhase.None;
+        public const int SELECT = (int)FieldRootController.SkillMovePhase.Select;
+        public const int MOVE = (int)FieldRootController.SkillMovePhase.Move;
+        public const int EFFECT = (int)FieldRootController.SkillMovePhase.Effect;
+    }
+
     public int SkillMovingPhase
     {
         get { return this.skillMovingPhase; }

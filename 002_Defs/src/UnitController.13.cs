@@ -745,7 +745,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     /// <summary>
     /// 効果アイコンを表示する
     /// </summary>
-    public void ShowGetFieldItemText(int id, bool subTarget, int val1, int val2)
+    public void ShowGetFieldItemText(int id, bool subTarget = false, int val1 = 0, int val2 = 0)
     {
         GameObject go = GameFactory.Instance.CreateGameText(GameText.GetFItem, 0);
         go.transform.parent = TopEffectRoot.transform;

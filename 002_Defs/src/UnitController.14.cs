@@ -487,6 +487,14 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 				case (int)BuffType.TurnStartNoCount:
 					optFlags |= 2;
 					break;
+				// The detach lists name the bind and the charge by these two kinds, which have no
+				// status slot; they go through optFlags as a detach skill's prm4 does.
+				case (int)BuffType.BindDeleteForNewDetach:
+					optFlags |= (int)Constants.Skill.Cid6Prm4.NoneBind;
+					break;
+				case (int)BuffType.ChargeDeleteForNewDetach:
+					optFlags |= (int)Constants.Skill.Cid6Prm4.NoneCharge;
+					break;
 				default:
 					// Buff types 0 to 31 go into the first bit mask, 32 to 63 into the second with
 					// an offset of 32, and anything higher is detached one at a time. For example,
@@ -499,7 +507,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 					{
 						flags2 |= (1 << (bt - 32));
 					}
-					else if (HasBuff((BuffType)bt)) { DetachBuff(bt); }
+					else if (HasBuffFixed((BuffType)bt)) { DetachBuff(bt); }
 					break;
 			}			
 		}

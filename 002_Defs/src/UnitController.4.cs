@@ -1091,7 +1091,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         return true;
     }
 
-    public void UnsetCharge(bool withSkillPointReset)
+    public void UnsetCharge(bool withSkillPointReset = false)
     {
         this.model.ResetCharge();
         this.RefreshBuffIcon();

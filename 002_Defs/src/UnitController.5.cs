@@ -303,7 +303,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
 	public void SyncHpGauge()
 	{
-		var skillMasterModel = SkillController.GetSkillMasterModel( this );
+		var skillMasterModel = SkillController.GetSkillMasterModel( this, false );
 
 		hpGauge.SetStunValue( model.Stun );
 		// -1 is passed when the unit has no skill turn or its count-limited skill can no longer be
@@ -778,7 +778,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		// HPゲージ
 		if( showState >= 0 && InitHpGaugeIfNeed() == false )
 		{
-			var skillMasterModel = SkillController.GetSkillMasterModel( this );
+			var skillMasterModel = SkillController.GetSkillMasterModel( this, false );
 			// Unlike SyncHpGauge, a null skill master also gives -1 here.
 			hpGauge.SetSkillCount( ( skillMasterModel == null || model.SkillTurn == 0 || ( HasCountLimitSkill( skillMasterModel ) == true && CanCountLimitSkill( skillMasterModel ) == false ) ) ? -1 : model.SkillPoint );
 			hpGauge.SetSkillSeal( HasBuff( BuffType.SealSkill ) || HasBuff( BuffType.Paralysis ) || model.IsChargeSealed );

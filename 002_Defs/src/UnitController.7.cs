@@ -825,7 +825,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	}
 
 
-	public void AttachCharge(int chargeSkillId, int chargeSkillId2)
+	public void AttachCharge(int chargeSkillId, int chargeSkillId2 = 0)
 	{
 		// Charge is not attached while a hyper boot is registered or while charge or effect seals
 		// are present.

@@ -13,14 +13,14 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 										  GameUtility.AttackType attackType,
 										  GameUtility.MoveDir atkDir,
 										  GameUtility.Attr attr,
-										  GameUtility.Attr sub1Attr,
-										  int sub1AttrLv,
-										  GameUtility.Attr sub2Attr,
-										  int sub2AttrLv,
-										  int index,
-										  ISkillHandler handler,
-										  bool isIgnoreBuff,
-										  bool isReliefPenetration)
+										  GameUtility.Attr sub1Attr = GameUtility.Attr.None,
+										  int sub1AttrLv = 0,
+										  GameUtility.Attr sub2Attr = GameUtility.Attr.None,
+										  int sub2AttrLv = 0,
+										  int index = 0,
+										  ISkillHandler handler = null,
+										  bool isIgnoreBuff = false,
+										  bool isReliefPenetration = false)
 	{
 		// Dodge is always ignored here, passed as true instead of taken from the caller, so a flag
 		// set by the combo attack skill cannot switch on its correction for this attack.

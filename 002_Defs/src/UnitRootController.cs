@@ -22,6 +22,68 @@ public class UnitRootController : MonoBehaviour
 		ComboCounter,
 		CrossCounter,
 		ChainAddAttack,
+		/// <summary>The combo counter that answers a cross counter (AwakenComboCounter).</summary>
+		AntiCrossCounter,
+	}
+
+	/// <summary>
+	/// Per AttackType (by its number): may a hit of that type be critical. Only the hits of the
+	/// unit's own weapon can: plain, combo, counter and cross counter strikes and the add attacks.
+	/// Skills, buffs, curses, gimmicks, gravity, guns, traps, edge armour and forced zero cannot.
+	/// </summary>
+	public readonly bool[] AtkTypeOK = BuildAttackTypeTable(
+		GameUtility.AttackType.Same, GameUtility.AttackType.Normal, GameUtility.AttackType.Combo,
+		GameUtility.AttackType.Counter, GameUtility.AttackType.CrossCounter,
+		GameUtility.AttackType.AddAttack, GameUtility.AttackType.AddAttack2, GameUtility.AttackType.AddKnockBack);
+
+	/// <summary>
+	/// Per DamageType: may damage of that kind be critical. Only a plain value can; damage given as
+	/// a share of HP stays that share.
+	/// </summary>
+	public readonly bool[] DmgTypeOK = BuildDamageTypeTable(GameUtility.DamageType.Val);
+
+	/// <summary>
+	/// Per AttackType: does the defender's defence (defence, damage cut buffs, shields, bonuses)
+	/// apply. Poison and paralysis ticks, curses, gravity, defence-through traps and forced zero
+	/// go straight through.
+	/// </summary>
+	public readonly bool[] AtkTypeDefOK = BuildAttackTypeTableExcept(
+		GameUtility.AttackType.Buff, GameUtility.AttackType.Curse, GameUtility.AttackType.Gravity,
+		GameUtility.AttackType.DefThroughTrap, GameUtility.AttackType.ForceZero);
+
+	/// <summary>
+	/// Per DamageType: does defence apply. Only to a plain value; a share of HP is taken whole.
+	/// </summary>
+	public readonly bool[] DmgTypeDefOK = BuildDamageTypeTable(GameUtility.DamageType.Val);
+
+	private static bool[] BuildAttackTypeTable(params GameUtility.AttackType[] types)
+	{
+		bool[] table = new bool[Enum.GetValues(typeof(GameUtility.AttackType)).Length];
+		foreach (GameUtility.AttackType t in types)
+		{
+			table[(int)t] = true;
+		}
+		return table;
+	}
+
+	private static bool[] BuildAttackTypeTableExcept(params GameUtility.AttackType[] types)
+	{
+		bool[] table = new bool[Enum.GetValues(typeof(GameUtility.AttackType)).Length];
+		for (int i = 0; i < table.Length; i++)
+		{
+			table[i] = Array.IndexOf(types, (GameUtility.AttackType)i) < 0;
+		}
+		return table;
+	}
+
+	private static bool[] BuildDamageTypeTable(params GameUtility.DamageType[] types)
+	{
+		bool[] table = new bool[Enum.GetValues(typeof(GameUtility.DamageType)).Length];
+		foreach (GameUtility.DamageType t in types)
+		{
+			table[(int)t] = true;
+		}
+		return table;
 	}
 
 	/// <summary>
