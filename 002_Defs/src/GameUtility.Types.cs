@@ -140,7 +140,9 @@ public static partial class GameUtility
 		Counter,
 		CrossCounter,
 		Skill,
+		/// <summary>スキルの反射（スキルで受けたダメージを返す）</summary>
 		SkillCounter,
+		SkillReflect = SkillCounter,
 		SoulAddSkill,
 		AddAttack,
 		AddAttack2,
@@ -490,6 +492,26 @@ public static partial class GameUtility
 		public bool IsEmpty
 		{
 			get { return col < 0 || row < 0; }
+		}
+
+		public static bool operator ==(Number2 a, Number2 b)
+		{
+			return a.col == b.col && a.row == b.row;
+		}
+
+		public static bool operator !=(Number2 a, Number2 b)
+		{
+			return !(a == b);
+		}
+
+		public override bool Equals(object obj)
+		{
+			return obj is Number2 && this == (Number2)obj;
+		}
+
+		public override int GetHashCode()
+		{
+			return (col << 16) ^ row;
 		}
 	}
 

@@ -194,23 +194,12 @@ public static partial class GameUtility
 	public static bool IsTilingStage(int stageId)
 	{
 		tk2dSpriteCollectionData data = GameFactory.Instance.StageSprite(stageId);
-		return data != null && 0 <= data.GetSpriteIdByName(string.Format("st{0:D3}_p", stageId), -1);
-	}
-
-	/// <summary>
-	/// シーンのファクトリーを型の名前で探す
-	/// </summary>
-	public static AbstractFactory GetFactory(string factoryName)
-	{
-		AbstractFactory[] factories = UnityEngine.Object.FindObjectsOfType<AbstractFactory>();
-		for (int i = 0; i < factories.Length; i++)
+		if (data == null || data.spriteDefinitions == null)
 		{
-			if (factories[i].GetType().Name == factoryName)
-			{
-				return factories[i];
-			}
+			return false;
 		}
-		return null;
+		string name = string.Format("st{0:D3}_p", stageId);
+		return Array.Exists(data.spriteDefinitions, definition => definition != null && definition.name == name);
 	}
 
 	/// <summary>石版の報酬を受け取り済みか</summary>
