@@ -13,7 +13,7 @@ namespace GameServer
 		{
 			apis["register"] = Register;
 			apis["login"] = Login;
-			apis["getReturnTitleVersion"] = c => null;
+			apis["getReturnTitleVersion"] = c => { c.Int("otype"); return null; };
 			apis["setUserInfo"] = SetUserInfo;
 			apis["recErrLog"] = c => { c.Player.ErrorLogs.Add(c.Str("errMsg")); return null; };
 			apis["changeName"] = ChangeName;
@@ -21,13 +21,13 @@ namespace GameServer
 			apis["certifyMdCode"] = CertifyMdCode;
 			apis["moveDevice"] = MoveDevice;
 			apis["getSecretCode"] = c => new { sCode = c.Player.Uid.ToString("D8") + c.State.NewToken().Substring(0, 4) };
-			apis["saveTutorialHistory"] = c => AddIds(c.Player.User, c, "tutorials", "id");
+			apis["saveTutorialHistory"] = SaveTutorialHistory;
 			apis["saveDialogHistory"] = SaveDialogHistory;
 			apis["getUserData"] = c => { c.SegInt(0); return Shop.LoginBonusToday(c); };
 			apis["getUserRTData"] = UserRTData;
 			apis["getUserAchievement"] = c => new { acvs = c.Player.Own["acvs"] };
-			apis["changeCognomen"] = c => { c.Player.User["vCogs"] = new JArray(c.Ints("cogs")); return null; };
-			apis["changeEmblem"] = c => { c.Player.User["vEmbs"] = new JArray(c.Ints("embs")); return null; };
+			apis["changeCognomen"] = c => Show(c, "vCogs", "cogs");
+			apis["changeEmblem"] = c => Show(c, "vEmbs", "embs");
 			apis["recoverSta"] = RecoverStamina;
 			apis["recoverAp"] = RecoverAp;
 			apis["recoverData"] = RecoverData;
@@ -124,15 +124,15 @@ namespace GameServer
 		private static object CertifyMdCode(Call c)
 		{
 			Player player = MoveTarget(c);
-			player.Mp["moveHash"] = c.State.NewToken();
-			return new { hash = (string)player.Mp["moveHash"], name = player.User["name"], lv = player.User["lv"], mstone = player.Stone };
+			player.MoveHash = c.State.NewToken();
+			return new { hash = player.MoveHash, name = player.User["name"], lv = player.User["lv"], mstone = player.Stone };
 		}
 
 		/// <summary>Binds the user to the new device; the old session and the code end.</summary>
 		private static object MoveDevice(Call c)
 		{
 			Player player = MoveTarget(c);
-			if ((string)player.Mp["moveHash"] != c.Str("hash"))
+			if (player.MoveHash != c.Str("hash"))
 			{
 				throw new Fail(Code.MdCodeHashExpired);
 			}
@@ -145,11 +145,10 @@ namespace GameServer
 			player.Duid = duid;
 			player.Sid = null;
 			player.MoveCode = null;
-			player.Mp.Remove("moveHash");
+			player.MoveHash = null;
 			return new { mCv = c.Int("cv"), mData = player.MoveData };
 		}
 
-		/// <summary>Adds the ids of a "[..]" list to a list of the user.</summary>
 		/// <summary>Dialogs the player has seen ([{"id":..,"version":..}]) are not sent again.</summary>
 		private static object SaveDialogHistory(Call c)
 		{
@@ -173,10 +172,23 @@ namespace GameServer
 			return null;
 		}
 
-		private static object AddIds(JObject holder, Call c, string list, string field)
+		/// <summary>Titles or emblems to show: ones the user holds (0: an empty place).</summary>
+		private static object Show(Call c, string shown, string held)
 		{
-			JArray ids = (JArray)holder[list];
-			foreach (int id in c.Ints(field))
+			List<int> ids = c.Ints(held);
+			if (ids.Any(id => id != 0 && !c.Player.Own[held].Any(h => (int)h == id)))
+			{
+				throw c.Missing();
+			}
+			c.Player.User[shown] = new JArray(ids);
+			return null;
+		}
+
+		/// <summary>In-menu tutorials seen ("[..]" of ids) are kept in the user's tutorials.</summary>
+		private static object SaveTutorialHistory(Call c)
+		{
+			JArray ids = (JArray)c.Player.User["tutorials"];
+			foreach (int id in c.Ints("id"))
 			{
 				if (!ids.Any(t => (int)t == id))
 				{
@@ -189,12 +201,7 @@ namespace GameServer
 		/// <summary>Mails since the date in the path, the titles and emblems held, and the stones.</summary>
 		private static object UserRTData(Call c)
 		{
-			DateTime since;
-			if (!DateTime.TryParse(string.Join("/", c.Path), CultureInfo.InvariantCulture, DateTimeStyles.None, out since))
-			{
-				since = DateTime.MinValue;
-			}
-			JArray mails = new JArray(c.Player.Own["mails"].Where(m => DateTime.Parse((string)m["createdAt"], CultureInfo.InvariantCulture) > since));
+			JArray mails = new JArray(Shop.MailsSince(c, c.Path.Length));
 			return new
 			{
 				mails, cogs = c.Player.Own["cogs"], embs = c.Player.Own["embs"], pgachas = new JArray(), pckgachas = new JArray(),
@@ -207,7 +214,12 @@ namespace GameServer
 		private static object RecoverStamina(Call c)
 		{
 			JObject user = c.Player.User;
-			if (c.Int("rType") == 1)
+			int rType = c.Int("rType");
+			if (Dungeons.Stamina(c) >= (int)user["staMax"])
+			{
+				throw new Fail(Code.RecoverStaminaFull);
+			}
+			if (rType == 1)
 			{
 				Spend(user, "staDrug", 1, Code.RecoverStaminaLackOfDrug);
 			}
@@ -220,7 +232,7 @@ namespace GameServer
 			return new { sta = user["sta"] };
 		}
 
-		/// <summary>rType 1 spends an AP drug, 0 stones; the guild AP is then full.</summary>
+		/// <summary>rType 1 spends an AP drug, 0 stones (which also refills the bought AP, apPur); the guild AP is then full.</summary>
 		private static object RecoverAp(Call c)
 		{
 			JObject user = c.Player.User;
@@ -232,7 +244,7 @@ namespace GameServer
 			else
 			{
 				Spend(user, "mstone", (int)c.State.World["costs"]["recoverAp"], Code.RecoverStaminaLackOfMstone);
-				guildUser["apPur"] = 0;
+				guildUser["apPur"] = guildUser["apMax"];
 			}
 			guildUser["apRecTime"] = "";
 			return null;

@@ -38,6 +38,7 @@ namespace GameServer
 		public const int BattleLackOfVsTicket = 20100003;
 		public const int BattleCantContinue = 20200001;
 		public const int RecoverStaminaLackOfMstone = 20300001;
+		public const int RecoverStaminaFull = 20300002;
 		public const int RecoverStaminaLackOfDrug = 20300003;
 		public const int RecoverApLackOfDrug = 20300004;
 		public const int ExtendBoxLackOfMstone = 20400001;

@@ -40,7 +40,7 @@ namespace GameServer
 		{
 			JObject user = c.Player.User;
 			int max = (int)user["staMax"];
-			DateTime full = DateTime.Parse((string)user["staRecTime"]);
+			DateTime full = State.Time((string)user["staRecTime"]);
 			if (full <= c.State.Now)
 			{
 				return Math.Max((int)user["sta"], max);
@@ -79,8 +79,8 @@ namespace GameServer
 			{
 				throw new Fail(Code.FailedBreakDungeon);
 			}
-			bool released = c.Player.Released.Any(d => (int)d["id"] == dungeonId && DateTime.Parse((string)d["endAt"]) > c.State.Now);
-			if (!released && (DateTime.Parse((string)dungeon["beginAt"]) > c.State.Now || DateTime.Parse((string)dungeon["endAt"]) <= c.State.Now))
+			bool released = c.Player.Released.Any(d => (int)d["id"] == dungeonId && State.Time((string)d["endAt"]) > c.State.Now);
+			if (!released && (State.Time((string)dungeon["beginAt"]) > c.State.Now || State.Time((string)dungeon["endAt"]) <= c.State.Now))
 			{
 				throw new Fail(Code.FailedDungeonExpired);
 			}
@@ -247,7 +247,7 @@ namespace GameServer
 			{
 				throw new Fail(Code.ExploreDataNotFound);
 			}
-			if (DateTime.Parse((string)explore["endAt"]) > c.State.Now)
+			if (State.Time((string)explore["endAt"]) > c.State.Now)
 			{
 				throw new Fail(Code.ExploreNowProcessing);
 			}

@@ -129,7 +129,7 @@ namespace GameServer
 
 		private static long Epoch(Call c, string date)
 		{
-			return new DateTimeOffset(DateTime.Parse(date)).ToUnixTimeSeconds();
+			return new DateTimeOffset(State.Time(date)).ToUnixTimeSeconds();
 		}
 
 		/// <summary>A guild as getUserGuild answers it (GuildModel), with what this player may do in it.</summary>
@@ -534,11 +534,11 @@ namespace GameServer
 			JObject guildUser = (JObject)c.Player.Own["guildUser"];
 			string recTime = (string)guildUser["apRecTime"];
 			int max = (int)guildUser["apMax"];
-			if (string.IsNullOrEmpty(recTime) || DateTime.Parse(recTime) <= c.State.Now)
+			if (string.IsNullOrEmpty(recTime) || State.Time(recTime) <= c.State.Now)
 			{
 				return max;
 			}
-			return max - (int)Math.Ceiling((DateTime.Parse(recTime) - c.State.Now).TotalMinutes / (int)c.State.World["apRecoverMin"]);
+			return max - (int)Math.Ceiling((State.Time(recTime) - c.State.Now).TotalMinutes / (int)c.State.World["apRecoverMin"]);
 		}
 
 		private static object GvmBattle(Call c, JObject guild)
@@ -635,6 +635,7 @@ namespace GameServer
 			JObject guildUser = (JObject)c.Player.Own["guildUser"];
 			int missing = (int)guildUser["apMax"] - (now - ap);
 			guildUser["apRecTime"] = State.Date(c.State.Now.AddMinutes(missing * (int)c.State.World["apRecoverMin"]));
+			guildUser["apPur"] = Math.Max((int)guildUser["apPur"] - ap, 0);
 			guild["gvm"]["usedAp"] = (int)guild["gvm"]["usedAp"] + ap;
 			string hash = c.State.NewToken();
 			c.Player.User["gHash"] = hash;

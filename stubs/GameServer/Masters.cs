@@ -197,7 +197,7 @@ namespace GameServer
 		private static bool Held(Call c, JToken mpEvent)
 		{
 			DateTime now = c.State.Now;
-			return DateTime.Parse((string)mpEvent["beginAt"]) <= now && now < DateTime.Parse((string)mpEvent["endAt"]);
+			return State.Time((string)mpEvent["beginAt"]) <= now && now < State.Time((string)mpEvent["endAt"]);
 		}
 
 		private static object MpEventRewardMaster(Call c)

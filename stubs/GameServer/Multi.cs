@@ -49,7 +49,7 @@ namespace GameServer
 		{
 			int id = c.Int("event_id");
 			JObject held = c.State.Master["mpEvents"].Children<JObject>().FirstOrDefault(e => (int)e["id"] == id
-				&& DateTime.Parse((string)e["beginAt"]) <= c.State.Now && c.State.Now < DateTime.Parse((string)e["endAt"]));
+				&& State.Time((string)e["beginAt"]) <= c.State.Now && c.State.Now < State.Time((string)e["endAt"]));
 			if (held == null)
 			{
 				throw new Fail(Code.MpEventNotBeingHeld);

@@ -50,12 +50,6 @@ namespace GameServer
 			get { return "http://127.0.0.1:" + Port + "/"; }
 		}
 
-		/// <summary>The API names this server answers.</summary>
-		public ICollection<string> ApiNames
-		{
-			get { return apis.Keys; }
-		}
-
 		/// <summary>Starts listening on 127.0.0.1 at the given port; 0 takes a free one.</summary>
 		public void Start(int port)
 		{

@@ -25,7 +25,7 @@ namespace GameServer
 			apis["adrReceivePlayReward"] = c => Purchase(c, true);
 			apis["getShopList"] = TradeList;
 			apis["exchangeShopItem"] = Exchange;
-			apis["getUserLimitedDungeons"] = c => new JArray(c.Player.Released.Where(d => DateTime.Parse((string)d["endAt"]) > c.State.Now));
+			apis["getUserLimitedDungeons"] = c => new JArray(c.Player.Released.Where(d => State.Time((string)d["endAt"]) > c.State.Now));
 			apis["getUserMails"] = c => new { mails = MailsSince(c, c.Path.Length - 1).Take(c.SegInt(c.Path.Length - 1)) };
 			apis["receiveNoticeBonus"] = ReceiveMail;
 			apis["receiveGift"] = ReceiveGift;
@@ -283,7 +283,7 @@ namespace GameServer
 			JToken list = c.State.World["trades"][c.Int("stype") == 0 ? "dungeon" : "item"].Children<JProperty>()
 				.SelectMany(p => p.Value).FirstOrDefault(l => (int)l["eid"] == eid);
 			JToken item = list?["items"].FirstOrDefault(i => (int)i["id"] == iid);
-			if (item == null || DateTime.Parse((string)list["endAt"]) <= c.State.Now)
+			if (item == null || State.Time((string)list["endAt"]) <= c.State.Now)
 			{
 				throw new Fail(Code.TradeItemExpired);
 			}
@@ -319,19 +319,14 @@ namespace GameServer
 		}
 
 		/// <summary>Mails created after the date the path holds (its segments before the given index).</summary>
-		private static IEnumerable<JToken> MailsSince(Call c, int end)
+		public static IEnumerable<JToken> MailsSince(Call c, int end)
 		{
 			DateTime since;
 			if (!DateTime.TryParse(string.Join("/", c.Path.Take(end)), CultureInfo.InvariantCulture, DateTimeStyles.None, out since))
 			{
 				since = DateTime.MinValue;
 			}
-			return c.Player.Own["mails"].Where(m => DateTime.Parse((string)m["createdAt"], CultureInfo.InvariantCulture) > since);
-		}
-
-		public static JArray Mails(Call c, int end)
-		{
-			return new JArray(MailsSince(c, end));
+			return c.Player.Own["mails"].Where(m => State.Time((string)m["createdAt"]) > since);
 		}
 
 		/// <summary>The bonus a mail carries (its type, bonusId and cnt), once, while it may be received.</summary>
@@ -347,7 +342,7 @@ namespace GameServer
 			{
 				throw new Fail(Code.MailBonusAlreadyReceived);
 			}
-			if (DateTime.Parse((string)mail["recEndAt"]) <= c.State.Now)
+			if (State.Time((string)mail["recEndAt"]) <= c.State.Now)
 			{
 				throw new Fail(Code.MailBonusAlreadyExpired);
 			}
@@ -416,7 +411,7 @@ namespace GameServer
 			foreach (JProperty kind in ((JObject)c.Player.User["loginBonus"]["user"]).Properties().Where(p => State.Given(p.Value)))
 			{
 				string at = (string)kind.Value["latest"]["received_at"];
-				kind.Value["isReceivedToday"] = !string.IsNullOrEmpty(at) && DateTime.Parse(at).Date == c.State.Now.Date ? 1 : 0;
+				kind.Value["isReceivedToday"] = !string.IsNullOrEmpty(at) && State.Time(at).Date == c.State.Now.Date ? 1 : 0;
 			}
 			return c.Player.User;
 		}

@@ -1,6 +1,7 @@
 // The game server's stand-in: the state it keeps in memory, seeded from the data files beside it (data/*.json).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -41,17 +42,20 @@ namespace GameServer
 
 		public List<Player> Players { get; } = new List<Player>();
 
-		/// <summary>The server's clock in the client's date format; tests may set an offset.</summary>
-		public TimeSpan ClockOffset { get; set; }
-
 		public DateTime Now
 		{
-			get { return DateTime.Now + ClockOffset; }
+			get { return DateTime.Now; }
 		}
 
+		/// <summary>A time in the client's date format.</summary>
 		public static string Date(DateTime time)
 		{
-			return time.ToString("yyyy-MM-dd HH:mm:ss");
+			return time.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+		}
+
+		public static DateTime Time(string date)
+		{
+			return DateTime.Parse(date, CultureInfo.InvariantCulture);
 		}
 
 		public string NowText
@@ -101,10 +105,10 @@ namespace GameServer
 			return random.Next(max);
 		}
 
-		/// <summary>A row of a master table by its id field.</summary>
-		public JObject Row(string table, int id, string idField = "id")
+		/// <summary>A row of a master table by its id.</summary>
+		public JObject Row(string table, int id)
 		{
-			return Master[table].Children<JObject>().FirstOrDefault(r => (int)r[idField] == id);
+			return Master[table].Children<JObject>().FirstOrDefault(r => (int)r["id"] == id);
 		}
 
 		public JObject Unit(int mid)
@@ -112,7 +116,7 @@ namespace GameServer
 			return Row("units", mid);
 		}
 
-		/// <summary>A dungeon of any type, and the floor of it with the given id when fid is not 0.</summary>
+		/// <summary>A dungeon of any type.</summary>
 		public JObject Dungeon(int dungeonId)
 		{
 			return Master["dungeons"].Children<JProperty>().SelectMany(p => p.Value.Children<JObject>())
@@ -174,16 +178,15 @@ namespace GameServer
 
 		public List<string> ErrorLogs { get; } = new List<string>();
 
-		/// <summary>The code getMdCode issued for a device move, and the data it carries.</summary>
+		/// <summary>The code getMdCode issued for a device move, the data it carries, and the hash certifyMdCode gave for it.</summary>
 		public string MoveCode { get; set; }
 
 		public string MoveData { get; set; }
 
+		public string MoveHash { get; set; }
+
 		/// <summary>Timed expeditions: seq, hour, muid, hash, beginAt, endAt.</summary>
 		public List<JObject> Explores { get; } = new List<JObject>();
-
-		/// <summary>Mission ids received, with the time.</summary>
-		public JObject Received { get; } = new JObject();
 
 		/// <summary>Trade items exchanged: "eid/iid" to count.</summary>
 		public Dictionary<string, int> Exchanged { get; } = new Dictionary<string, int>();
@@ -237,16 +240,6 @@ namespace GameServer
 				book["status"] = Code.BookGot;
 			}
 			return unit;
-		}
-
-		public void RemoveUnit(int muid)
-		{
-			JObject unit = OwnUnit(muid);
-			if (unit == null)
-			{
-				throw new Fail(Code.RequestParamErr);
-			}
-			unit.Remove();
 		}
 	}
 }
