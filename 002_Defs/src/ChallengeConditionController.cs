@@ -57,7 +57,7 @@ public class ChallengeConditionController : MonoBehaviour {
 		}
 		this.turnLimitLabel.Commit();
 
-		this.areaSizeSprite.SetSprite( floor.mType.GetAreaSize() );
+		this.areaSizeSprite.SetSprite( SpriteNameHelper.GetAreaSize(floor.mType) );
 
 		var ruleStr = this.floor.c_data.GetRuleString();
 		// A single line's height is the baseline; only text taller than one line enlarges the

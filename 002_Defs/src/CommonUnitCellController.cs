@@ -544,17 +544,17 @@ public class CommonUnitCellController : MonoBehaviour
 		// other text gets the full badge refresh.
 		if (Label != null && unitCell.GetShowBadgeType == UnitCellController.ShowBadgeType.Simple && (string.IsNullOrEmpty(Label.text) || Label.text == "NEW"))
 		{
-			unitCell.OnUpdateBadges(simple: true);
+			unitCell.OnUpdateBadges(detail: false);
 		}
 		if (Label != null && unitCell.GetShowBadgeType == UnitCellController.ShowBadgeType.Detail && !string.IsNullOrEmpty(Label.text))
 		{
 			if (Label.text == "NEW")
 			{
-				unitCell.OnUpdateBadges(simple: true);
+				unitCell.OnUpdateBadges(detail: false);
 			}
 			else
 			{
-				unitCell.OnUpdateBadges(simple: false);
+				unitCell.OnUpdateBadges(detail: true);
 			}
 		}
 		// Damped shake: the amplitude is shakeTimer*20, so it starts at 6 units for the 0.3 s

@@ -103,6 +103,31 @@ public class DeckModel
 	}
 
 	/// <summary>
+	/// 進化や覚醒で uid が変わったユニットを、すべてのデッキ（ギルドバトルのデッキも）で新しい uid に置き換えて保存する
+	/// </summary>
+	public void ReplaceUnit(int oldUid, int newUid)
+	{
+		for (int i = 0; i < DECK_NUM_MAX; i++)
+		{
+			for (int j = 0; j < DECK_SLOT_NUM_MAX; j++)
+			{
+				if (decks[i, j] == oldUid)
+				{
+					decks[i, j] = newUid;
+				}
+			}
+		}
+		for (int i = 0; i < gvmDeck.Length; i++)
+		{
+			if (gvmDeck[i] == oldUid)
+			{
+				gvmDeck[i] = newUid;
+			}
+		}
+		UserManager.Instance.SaveDecks();
+	}
+
+	/// <summary>
 	/// 編成を書き換える（保存は呼び出し側がまとめて行う）
 	/// </summary>
 	public void SetFormation(int deckIndex, int formation)

@@ -53,7 +53,7 @@ public class EtcMailBoxViewController : UIViewController, IContentsHeaderView
             return;
         }
 
-        mScrollController.Top(page);
+        mScrollController.Top(page, true);
     }
 
     public void BottomMessage(bool page)
@@ -63,7 +63,7 @@ public class EtcMailBoxViewController : UIViewController, IContentsHeaderView
             return;
         }
 
-        mScrollController.Bottom(page);
+        mScrollController.Bottom(page, true);
     }
 
     #endregion
@@ -93,9 +93,9 @@ public class EtcMailBoxViewController : UIViewController, IContentsHeaderView
             isInitialized = true;
         }
 
-        headerView.Show();
+        headerView.Show(true);
         mScrollController.OnLock();
-        alphaAnimation.StartAppear();
+        alphaAnimation.StartAppear(null);
 
         // Both buttons stay disabled until the latest data has arrived and the rows are built. The
         // receive button is then set by CheckMailCount.
@@ -114,7 +114,7 @@ public class EtcMailBoxViewController : UIViewController, IContentsHeaderView
 
                 mSlideAnimController.Show(0, true, showedCallback);
             });
-        });
+        }, true, true);
     }
 
     /// <summary>
@@ -129,7 +129,7 @@ public class EtcMailBoxViewController : UIViewController, IContentsHeaderView
             headerView.Hide(animated);
         }
 
-        alphaAnimation.StartDisappear();
+        alphaAnimation.StartDisappear(null);
         mScrollController.OnLock();
         // The hide animation starts from the top row currently visible, so rows slide out from
         // where the list is scrolled.
@@ -176,7 +176,7 @@ public class EtcMailBoxViewController : UIViewController, IContentsHeaderView
 
     private void CreateItems()
     {
-        mScrollController.Initialize();
+        mScrollController.Initialize(true);
 
         Dictionary<int, MailModel> mails = MenuManager.Instance.Mails;
         List<MailModel> mailList = new List<MailModel>(mails.Count);
@@ -212,7 +212,7 @@ public class EtcMailBoxViewController : UIViewController, IContentsHeaderView
 
         mSlideAnimController.SetCell(mScrollController.CellList);
         // Rows start hidden, so the slide-in in Initialize can animate them in.
-        mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), false);
+        mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), false, null);
         // An empty list shows the notice label instead of rows.
         if (mScrollController.Count == 0)
         {
@@ -248,11 +248,11 @@ public class EtcMailBoxViewController : UIViewController, IContentsHeaderView
         DialogManager.Instance.ShowMailDialog(mail, detailMsgData, () =>
         {
 
-            // Survey mails open their link only while still receivable. They are marked read
-            // whether or not the link opened.
-            if (mail.mail.type == (int)AdminMailType.ENQUETE && detailMsgData.HasUri())
+            // Survey mails (type 11) open their link only when the dialog's access button (index 1)
+            // was pressed. They are marked read whether or not the link opened.
+            if (mail.mail.type == 11 && detailMsgData.HasUri())
             {
-                if (mail.receiveState == (int)AdminMailReceiveState.ReceiveEnabled)
+                if (mail.receiveState == 1)
                 {
                     string str = null;
                     str = detailMsgData.aUri;
@@ -283,7 +283,7 @@ public class EtcMailBoxViewController : UIViewController, IContentsHeaderView
             }
             else if (mail.HasBonus
                         && !mail.HasReceived
-                        && mail.receiveState == (int)AdminMailReceiveState.ReceiveEnabled)
+                        && mail.receiveState == 1)
             {
                 // Before the receive window opens: the mail is marked read and the start time is
                 // shown, and no request is sent.
@@ -464,7 +464,7 @@ public class EtcMailBoxViewController : UIViewController, IContentsHeaderView
             {
                 CheckMailState(mail, ctrl);
             }
-        });
+        }, true);
     }
 
     private void CheckMailState(MailModel mail, MailItemController ctrl)
@@ -891,7 +891,7 @@ public class EtcMailBoxViewController : UIViewController, IContentsHeaderView
             return;
         }
 
-        OverlayManager.Instance.ShowLoginStampPreview();
+        OverlayManager.Instance.ShowLoginStampPreview(null);
     }
 
     #region Sorter

@@ -237,7 +237,7 @@ public class EtcMissionListViewController : UIViewController, IContentsHeaderVie
         mScrollController.OnLock();
 
         // 見た目を出す
-        alphaAnimation.StartAppear();
+        alphaAnimation.StartAppear(null);
 
         // 通信して受け取る
         RequestMissionUser(
@@ -289,7 +289,7 @@ public class EtcMissionListViewController : UIViewController, IContentsHeaderVie
         }
 
         // 見た目を消す
-        alphaAnimation.StartDisappear();
+        alphaAnimation.StartDisappear(null);
 
         unitDetailView.Close();
 
@@ -662,7 +662,7 @@ public class EtcMissionListViewController : UIViewController, IContentsHeaderVie
        
         // Cells start in their hidden slide position so the next Show can slide them in.
         mSlideAnimController.SetCell(mScrollController.CellArray);
-        mSlideAnimController.Hide(mScrollController.GetShowTopIndex());
+        mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), true, null);
 
         // セルが0だったら
         if (0 == mScrollController.CellArray.Count)
@@ -870,7 +870,7 @@ public class EtcMissionListViewController : UIViewController, IContentsHeaderVie
     /// <param name="model">Model.</param>
     void OpenUnitDetail(UnitModel model)
     {
-        unitDetailView.OpenWithMaxLv(model);
+        unitDetailView.OpenWithMaxLv(model, null);
     }
 
     #region / 更新
@@ -943,7 +943,7 @@ public class EtcMissionListViewController : UIViewController, IContentsHeaderVie
 
                     return;
                 }
-                else if(unit.HasBadge && !TutorialManager.Instance.IsExtTutorialClear(ExtTutorialManager.TutorialType.FAVORITE_UNIT))
+                else if(unit.HasBadge && !TutorialManager.Instance.IsExtTutorialClear(1050))
                 {
                     OverlayManager.Instance.ShowOverlay(
                         (start) =>
@@ -1038,7 +1038,7 @@ public class EtcMissionListViewController : UIViewController, IContentsHeaderVie
         noticeLabelObj.SetActive(false);
 
         mScrollController.OnLock();
-        mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), true);
+        mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), true, null);
     }
 
     /// <summary>

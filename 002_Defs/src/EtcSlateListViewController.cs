@@ -70,7 +70,7 @@ public class EtcSlateListViewController : UIViewController, IContentsHeaderView
 		// The scroll stays locked until showedCallback, so the list cannot move while cells slide
 		// in.
 		mScrollController.OnLock();
-		alphaAnimation.StartAppear();
+		alphaAnimation.StartAppear(null);
 		mSlideAnimController.Show(
 			cue,
 			true,
@@ -81,7 +81,7 @@ public class EtcSlateListViewController : UIViewController, IContentsHeaderView
 	void showedCallback()
 	{
 		MenuManager.Instance.RenewalReceivableSlateRewardCount();
-		MenuManager.Instance.CheckSlateListTutorial();
+		MenuManager.Instance.CheckSlateListTutorial(null);
 		mScrollController.OffLock();
 		FinishShowAnimation();
 	}
@@ -93,7 +93,7 @@ public class EtcSlateListViewController : UIViewController, IContentsHeaderView
 		{
 			headerView.Hide (animated);
 		}
-		alphaAnimation.StartDisappear();
+		alphaAnimation.StartDisappear(null);
 		unitDetailView.Close();
 		mScrollController.OnLock();
 		mSlideAnimController.Hide(
@@ -180,7 +180,8 @@ public class EtcSlateListViewController : UIViewController, IContentsHeaderView
 		mSlideAnimController.SetCell(mScrollController.CellArray);
 		mSlideAnimController.Hide( 
 			mScrollController.GetShowTopIndex(), 
-			false
+			false,
+			null
 		);
 		// With an empty reward list no cell exists, so a notice replaces the list.
 		if( mScrollController.CellArray.Count == 0)
@@ -275,9 +276,9 @@ public class EtcSlateListViewController : UIViewController, IContentsHeaderView
 						() => {
 							ShowNewUnit(res.unit, () => { 
 								ctrl.Receive();
-								MenuManager.Instance.CheckBattleTicketTutorial();
+								MenuManager.Instance.CheckBattleTicketTutorial(null);
 							});
-						});
+						}, true);
 				});
 			},
 			(errorCode) =>
@@ -344,7 +345,7 @@ public class EtcSlateListViewController : UIViewController, IContentsHeaderView
 		{
 			return;
 		}
-		mScrollController.Top(page);
+		mScrollController.Top(page, true);
 	}
 	
 	public void BottomMessage(bool page)
@@ -357,7 +358,7 @@ public class EtcSlateListViewController : UIViewController, IContentsHeaderView
 		{
 			return;
 		}
-		mScrollController.Bottom(page);
+		mScrollController.Bottom(page, true);
 	}
 
 	/// <summary>

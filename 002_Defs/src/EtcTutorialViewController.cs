@@ -89,7 +89,7 @@ public class EtcTutorialViewController : UIViewController, IContentsHeaderView
 	{
 		CreateHeader();
 		CreateItems();
-		mSlideAnimController.Hide(0, false);
+		mSlideAnimController.Hide(0, false, null);
 	}
 	
 	/// <summary>
@@ -99,7 +99,7 @@ public class EtcTutorialViewController : UIViewController, IContentsHeaderView
 	{
 		return new MenuItemDescription(
 			() => { return title; },
-			() => { DialogManager.Instance.ShowTutorialImages(tutorialIds); },
+			() => { DialogManager.Instance.ShowTutorialImages(tutorialIds, true, GameUtility.DialogPosition.Middle, null); },
 			() => { return 0; });
 
 	}
@@ -122,7 +122,7 @@ public class EtcTutorialViewController : UIViewController, IContentsHeaderView
 		{
 			return;
 		}
-		mScrollController.Top(page);
+		mScrollController.Top(page, true);
 	}
 	
 	public void BottomMessage(bool page)
@@ -131,7 +131,7 @@ public class EtcTutorialViewController : UIViewController, IContentsHeaderView
 		{
 			return;
 		}
-		mScrollController.Bottom(page);
+		mScrollController.Bottom(page, true);
 	}
 
 	void CreateHeader()

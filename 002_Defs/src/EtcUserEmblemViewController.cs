@@ -114,8 +114,8 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
     gameObject.transform.parent = ((Component) this).gameObject.transform;
     gameObject.transform.localPosition = Vector3.zero;
     this.headerView = gameObject.GetComponent<ContentsHeaderViewController>();
-    this.headerView.Build((EventDelegate.Callback) null, ContentsHeaderViewController.ChangeType.None, ContentsHeaderViewController.ChangeType.None);
-    this.headerView.SetTilte("meu_f_kss", false, (Color?) null, (Color?) null, (Color?) null);
+    this.headerView.Build((IContentsHeaderView) null, ContentsHeaderViewController.ChangeType.None, ContentsHeaderViewController.ChangeType.None);
+    this.headerView.SetTilte("meu_f_kss", false, null, null, null);
     this.headerView.SetOffset((float) Defs.Menu.ContentsHeaderCameraOffsetX, (float) Defs.Menu.ContentsHeaderCameraOffsetY);
   }
 
@@ -143,7 +143,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
     this.OnLock(true);
     GameManager.Instance.SetBackType(GameManager.BackType.Decision);
     this.CreateHeader();
-    ((ContentsHeaderViewController) this.headerView).Show(true, (EventDelegate.Callback) null);
+    ((ContentsHeaderViewController) this.headerView).Show(true, null);
     this.InitSlots();
     this.CreatePanels(true);
     this.alphaAnimation.StartAppear((System.Action) null);
@@ -487,7 +487,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
     {
       DialogManager.Instance.ShowLoadingDialog(StringUtility.SAVE, false, false, false);
       WWWManager instance = WWWManager.Instance;
-      WWWChangeEmblemOperation object1 = WWWManager.GetOperation<WWWChangeEmblemOperation>((WWWManagerDelegate) null, (WWWManagerDelegate) this);
+      WWWChangeEmblemOperation object1 = WWWManager.GetOperation<WWWChangeEmblemOperation>((WWWOperationDelegate) null, (WWWManagerDelegate) this);
       // The request always carries exactly six ids, so slots must hold at least six entries.
       object1.Setup(this.slots[0].Id, this.slots[1].Id, this.slots[2].Id, this.slots[3].Id, this.slots[4].Id, this.slots[5].Id);
       instance.SetOperation((WWWOperation) object1);

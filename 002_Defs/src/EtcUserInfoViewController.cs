@@ -209,7 +209,7 @@ public class EtcUserInfoViewController : UIViewController {
 					GameObject   obj      = MenuFactory.Instance.CreateUserAchievementView();
 					EtcUserAchievementListViewController instance = obj.GetComponent< EtcUserAchievementListViewController >();
 					
-					navigation.PushViewController( instance, Vector3.zero );
+					navigation.PushViewController( instance, Vector3.zero, true );
 				})
 				;
 			},
@@ -245,7 +245,7 @@ public class EtcUserInfoViewController : UIViewController {
 		GameObject   obj      = MenuFactory.Instance.CreateUserCognomenView();
 		EtcUserCognomenViewController instance = obj.GetComponent< EtcUserCognomenViewController >();
 		
-		navigation.PushViewController( instance, Vector3.zero );
+		navigation.PushViewController( instance, Vector3.zero, true );
 	}
 	
 	// エンブレム一覧へ
@@ -254,7 +254,7 @@ public class EtcUserInfoViewController : UIViewController {
 		GameObject   obj      = MenuFactory.Instance.CreateUserEmblemView();
 		EtcUserEmblemViewController instance = obj.GetComponent< EtcUserEmblemViewController >();
 		
-		navigation.PushViewController( instance, Vector3.zero );
+		navigation.PushViewController( instance, Vector3.zero, true );
 	}
 	
 	/// <summary>
@@ -281,7 +281,7 @@ public class EtcUserInfoViewController : UIViewController {
 		//初期化完了フラグを建てる
 		isInitialized = true;
 		
-		alphaAnimation.StartAppear();
+		alphaAnimation.StartAppear(null);
 		
 		//アニメーションでリストを表示
 		mSlideAnimController.Show( animated, showedCallback );
@@ -306,7 +306,7 @@ public class EtcUserInfoViewController : UIViewController {
 		// hidedCallBack disposes the cells and unlocks it.
 		scrollView.OnLock();
 
-		alphaAnimation.StartDisappear();
+		alphaAnimation.StartDisappear(null);
 		
 		//アニメーションでリストを非表示
 		mSlideAnimController.Hide( animated, hidedCallBack );
@@ -502,7 +502,7 @@ public class EtcUserInfoViewController : UIViewController {
                                                       // leaving the screen.
                                                       if( GameUtility.IsNgWord( user_name ) )
                                                       {
-                                                          DialogManager.Instance.ShowSimpleDialog( StringUtility.USER_NAME_INVALID, StringUtility.YES, TryChangeName, animated: true, cancelable: true );
+                                                          DialogManager.Instance.ShowSimpleDialog( StringUtility.USER_NAME_INVALID, StringUtility.YES, TryChangeName, isMask: true, isAnim: true );
                                                       }
                                                       else
                                                       {
@@ -524,7 +524,7 @@ public class EtcUserInfoViewController : UIViewController {
 		                                                          {
 		                                                              // ユーザー名が変更されたことをMessageBox表示
 		                                                              DialogManager.Instance.ShowOkDialog( StringUtility.DIALOG_NAME_CHANGED_TITLE,
-		                                                                                                   StringUtility.DIALOG_NAME_CHANGED_DONE, StringUtility.YES, null );
+		                                                                                                   StringUtility.DIALOG_NAME_CHANGED_DONE, StringUtility.YES, null , true);
 		                                                          } );
 		                                                      },
 		                                                      delegate( WWW_ERROR_CODE errorCode )
@@ -537,13 +537,13 @@ public class EtcUserInfoViewController : UIViewController {
 		                                                                                                      delegate()
 		                                                                                                      {
 		                                                                                                          attempt( true );
-		                                                                                                      }, null, fade: true );
+		                                                                                                      }, null, isMask: true );
 		                                                          } );
 		                                                      }, retry );
 		                                                  };
 		                                                  attempt( false );
                                                       }
-		                                           }, animated: true );
+		                                           }, isMask: true );
 	}
 
 	public void CreateEtcMdDeviceView()
@@ -585,7 +585,7 @@ public class EtcUserInfoViewController : UIViewController {
 		// The pushed view starts inactive; the navigation push is expected to activate it.
 		obj.SetActive( false );
 
-		navigation.PushViewController( instance, Vector3.zero );
+		navigation.PushViewController( instance, Vector3.zero, true );
 	}
 
 	// 機種変更用の遷移MDコードを発行する
@@ -617,7 +617,7 @@ public class EtcUserInfoViewController : UIViewController {
 			                                                    MenuManager.Instance.CheckRTDataNoMp( ()=>
 			                                                	{
 			                                                		DialogManager.Instance.Hide( null );
-			                                                	});
+			                                                	}, true, true);
 			                                                }, false, true );
 				} );
 			},
@@ -641,7 +641,7 @@ public class EtcUserInfoViewController : UIViewController {
 						                                        delegate()
 						                                        {
 						                                            attempt( true );
-						                                        }, null, fade: true );
+						                                        }, null, isMask: true );
 					}
 				} );
 			}, retry );

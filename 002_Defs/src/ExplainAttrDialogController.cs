@@ -11,6 +11,11 @@ public class ExplainAttrDialogController : UIDialogViewController {
 
   private int receiveCnt = 0;
 
+  /// <summary>
+  /// 一ページずつ出す説明（属性のチュートリアルの文）
+  /// </summary>
+  private static readonly string[] ExplainPages = { StringUtility.Tutorial.TUTORIAL_ATTR_EXPLAIN1 };
+
   [SerializeField]
   private TextLabel textLabel;
 
@@ -21,9 +26,9 @@ public class ExplainAttrDialogController : UIDialogViewController {
 
   protected override void Start() {
     // Shows the first page; the button reads OK instead of NEXT when this is the only page.
-    explainText.text = StringUtility.Tutorial.TUTORIAL_BATTLE_ATTR_EXPLAIN[receiveCnt];
+    explainText.text = ExplainPages[receiveCnt];
     explainText.Commit();
-    btnText.text = (receiveCnt + 1 == StringUtility.Tutorial.TUTORIAL_BATTLE_ATTR_EXPLAIN.Length) ? StringUtility.OK : StringUtility.NEXT;
+    btnText.text = (receiveCnt + 1 == ExplainPages.Length) ? StringUtility.OK : StringUtility.NEXT;
     btnText.Commit();
     base.Start();
 
@@ -36,12 +41,12 @@ public class ExplainAttrDialogController : UIDialogViewController {
   /// <param name="index">押されたインデックス番号</param>
   private void ReceiveMessage(int index) {
     receiveCnt++;
-    if (StringUtility.Tutorial.TUTORIAL_BATTLE_ATTR_EXPLAIN.Length == receiveCnt) {
+    if (ExplainPages.Length == receiveCnt) {
       ReceivedMessage(index);
     } else {
-      explainText.text = StringUtility.Tutorial.TUTORIAL_BATTLE_ATTR_EXPLAIN[receiveCnt];
+      explainText.text = ExplainPages[receiveCnt];
       explainText.Commit();
-      if (receiveCnt + 1 == StringUtility.Tutorial.TUTORIAL_BATTLE_ATTR_EXPLAIN.Length) {
+      if (receiveCnt + 1 == ExplainPages.Length) {
         btnText.text = StringUtility.OK;
         btnText.Commit();
       }

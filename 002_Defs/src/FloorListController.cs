@@ -136,7 +136,7 @@ public class FloorListController : UIViewController,
 	private void CreateFloor()
 	{
 		//スクロールを初期化
-		mScrollController.Initialize();
+		mScrollController.Initialize(true);
 
 		Defs.FloorType floorType = DungeonUtility.GetDungeonFloorType(dungeonId);
 		DungeonMasterModel dungeonMaster = MasterManager.Instance.GetDungeon(dungeonId);
@@ -196,7 +196,7 @@ public class FloorListController : UIViewController,
 	private void CreateTutorialFloor()
 	{
 		//スクロールを初期化
-		mScrollController.Initialize();
+		mScrollController.Initialize(true);
 
 		// フロアモデルのリストからセルのオブジェクトを作る
 		DungeonMasterModel dungeon = MasterManager.Instance.GetDungeon(dungeonId);
@@ -373,7 +373,8 @@ public class FloorListController : UIViewController,
 								}
 							});
 						},
-						selectUnit:(unitModel)=>
+						isMask: true,
+						whenUnitSelected:(unitModel)=>
 						{
 							// Finish sets unitDetailView to null, so a tap that arrives after
 							// closing does nothing here.
@@ -391,7 +392,7 @@ public class FloorListController : UIViewController,
 								});
 							});
 						},
-						selectUnitMaster: (unitMasterModel) => {
+						whenUnitMasterSelected: (unitMasterModel) => {
 							if (unitDetailView == null)
 							{
 								return;
@@ -440,7 +441,8 @@ public class FloorListController : UIViewController,
 			{
 				DialogManager.Instance.ShowBreakChallengeDungeonDialog(dungeonId, floorId,
 					action,
-					selectUnit: (unitModel) =>
+					isMask: true,
+					whenUnitSelected: (unitModel) =>
 					{
 						if (unitDetailView == null)
 						{
@@ -466,7 +468,8 @@ public class FloorListController : UIViewController,
 			{
 				DialogManager.Instance.ShowBreakTechnicalDungeonDialog(dungeonId, floorId,
 					action,
-					selectUnit: (unitMasterModel) =>
+					isMask: true,
+					whenUnitSelected: (unitMasterModel) =>
 					{
 						if (unitDetailView == null)
 						{
@@ -487,7 +490,8 @@ public class FloorListController : UIViewController,
 			}
 			DialogManager.Instance.ShowBreakDungeonDialog(dungeonId, floorId,
 				action,
-				selectUnit: (unitMasterModel) =>
+				isMask: true,
+				whenUnitSelected: (unitMasterModel) =>
 				{
 					if (unitDetailView == null)
 					{

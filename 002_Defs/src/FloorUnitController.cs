@@ -154,7 +154,7 @@ public class FloorUnitController : MonoBehaviour
 					continue;
 				}
 				UnitModel unit = user.GetUnit(num);
-				units[i].Setup(unit, isDetailBadge: false);
+				units[i].Setup(unit, _isDetailBadge: false);
 			}
 			else
 			{

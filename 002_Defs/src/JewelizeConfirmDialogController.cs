@@ -286,7 +286,7 @@ public class JewelizeConfirmDialogController : UIDialogViewController
 	/// </summary>
 	private void OnShowed(UIDialogViewController ctrl)
 	{
-		this.mScrollController.Initialize();
+		this.mScrollController.Initialize(true);
 
 		// ジュエルのScrollLIST
 		for (int i = 0; i < jewels.Count; i++)

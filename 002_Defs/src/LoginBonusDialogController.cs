@@ -116,7 +116,7 @@ public class LoginBonusDialogController : UIDialogViewController, IAnimationRece
 					anim.Play("loginstar");
 
 					var alpha = currentItems[index].GetComponent<AlphaAnimationController>();
-					alpha.StartAppear(0.25f);
+					alpha.StartAppear(0.25f, null);
 
 					// The star is destroyed when its animation reaches the clearlight_in event.
 					hnd.AddHandle("clearlight_in", () =>

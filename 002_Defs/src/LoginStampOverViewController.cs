@@ -794,7 +794,7 @@ public class LoginStampOverViewController : MonoBehaviour, IOverlayView
 	{
 		int itemIndex = loginBonuses.GetItemIndex(loginUserData.ReceivedNo);
 		LoginBonusMasterModel.Bonuses.Item item = loginBonuses.GetItem(itemIndex);
-		DialogManager.Instance.ShowLoginBonusDialog(item.content, false, onCompleted, disableTapToSkip: true);
+		DialogManager.Instance.ShowLoginBonusDialog(item.content, false, onCompleted, isMask: true);
 	}
 
 	private void ShowCompleteBonus(Action onCompleted)
@@ -806,7 +806,7 @@ public class LoginStampOverViewController : MonoBehaviour, IOverlayView
 			{
 				int completeIndex = loginBonuses.GetCompleteIndex(loginUserData.ReceivedCompNo);
 				LoginBonusMasterModel.Bonuses.CompleteItem completeItem = loginBonuses.GetCompleteItem(completeIndex);
-				DialogManager.Instance.ShowLoginBonusDialog(completeItem.content, true, onCompleted, disableTapToSkip: true);
+				DialogManager.Instance.ShowLoginBonusDialog(completeItem.content, true, onCompleted, isMask: true);
 			}));
 		}
 		else
@@ -843,7 +843,7 @@ public class LoginStampOverViewController : MonoBehaviour, IOverlayView
 		if (item != null)
 		{
 			PurchaseBonusData content = item.content;
-			DialogManager.Instance.ShowRewardDialog(content.RewardType, content.id, content.aid, content.cnt, 1, content.badges, StringUtility.Dialogs.NextLoginBonusDialog.Title, StringUtility.Dialogs.NextLoginBonusDialog.Explain, StringUtility.OK, onCompleted, disableTapToSkip: true);
+			DialogManager.Instance.ShowRewardDialog(content.RewardType, content.id, content.aid, content.cnt, 1, content.badges, StringUtility.Dialogs.NextLoginBonusDialog.Title, StringUtility.Dialogs.NextLoginBonusDialog.Explain, StringUtility.OK, onCompleted, isMask: true);
 		}
 		else
 		{

@@ -217,7 +217,7 @@ public class MenuBattleTopViewController : UIViewController
 			CreateTeamView();
 		}
 		if (teamViewAlphaAnimation != null) {
-			teamViewAlphaAnimation.StartAppear(0.2f);
+			teamViewAlphaAnimation.StartAppear(0.2f, null);
 		}
 		headerView.Build(null, ContentsHeaderViewController.ChangeType.None, ContentsHeaderViewController.ChangeType.None);
 		headerView.SetOffset(Defs.Menu.ContentsHeaderCameraOffsetX, Defs.Menu.ContentsHeaderCameraOffsetY);
@@ -266,7 +266,7 @@ public class MenuBattleTopViewController : UIViewController
 			teamViewController.Disabled = true;
 			teamViewController.Finish ();
 			if (teamViewAlphaAnimation != null) {
-				teamViewAlphaAnimation.StartDisappear();
+				teamViewAlphaAnimation.StartDisappear(null);
 			}
 		}
 		unitDetailView.Close ();

@@ -82,6 +82,6 @@ public class MenuContentsController : MonoBehaviour {
 
 	private void StartFadeIn()
 	{
-		fadeMask.FadeIn(null);
+		fadeMask.FadeIn(null, Color.black);
 	}
 }

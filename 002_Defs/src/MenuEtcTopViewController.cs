@@ -149,7 +149,7 @@ public class MenuEtcTopViewController : UIViewController, IContentsHeaderView
 
 		CreateItems();
 
-		mSlideAnimController.Hide(0);
+		mSlideAnimController.Hide(0, false, null);
 		alphaAnimation.SetAlpha(0.0f);
 
 		base.Start();
@@ -175,7 +175,7 @@ public class MenuEtcTopViewController : UIViewController, IContentsHeaderView
 	/// </summary>
 	void CreateItems()
 	{
-		mScrollController.Initialize();
+		mScrollController.Initialize(true);
 
 		foreach(MenuItemDescription description in menuInfo) {
 			GameObject item = MenuFactory.Instance.CreateEtcMenuItem();
@@ -214,7 +214,7 @@ public class MenuEtcTopViewController : UIViewController, IContentsHeaderView
 			controller.Update();
 		}
 
-		alphaAnimation.StartAppear();
+		alphaAnimation.StartAppear(null);
 
 		mSlideAnimController.Show(mScrollController.GetShowTopIndex(), animated, () => {
 			mScrollController.OffLock();
@@ -238,7 +238,7 @@ public class MenuEtcTopViewController : UIViewController, IContentsHeaderView
 		mScrollController.Stop();
 		mScrollController.OnLock();
 
-		alphaAnimation.StartDisappear();
+		alphaAnimation.StartDisappear(null);
 		mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), animated, hidedCallBack); 
 	}
 
@@ -288,7 +288,7 @@ public class MenuEtcTopViewController : UIViewController, IContentsHeaderView
 
 		viewObj.SetActive(false);
 
-		navigation.PushViewController(viewCtl);
+		navigation.PushViewController(viewCtl, Vector3.zero, true);
 	}
 
 
@@ -302,7 +302,7 @@ public class MenuEtcTopViewController : UIViewController, IContentsHeaderView
 
 		viewObj.SetActive(false);
 
-		navigation.PushViewController(viewCtl);
+		navigation.PushViewController(viewCtl, Vector3.zero, true);
 	}
 
 
@@ -353,7 +353,7 @@ public class MenuEtcTopViewController : UIViewController, IContentsHeaderView
 
 		viewObj.SetActive(false);
 
-		navigation.PushViewController(viewCtl);
+		navigation.PushViewController(viewCtl, Vector3.zero, true);
 	}
 
 
@@ -409,7 +409,7 @@ public class MenuEtcTopViewController : UIViewController, IContentsHeaderView
 					});
 				}
 			});
-		});
+		}, true);
 	}
 
 
@@ -423,7 +423,7 @@ public class MenuEtcTopViewController : UIViewController, IContentsHeaderView
 
 		viewObj.SetActive(false);
 
-		navigation.PushViewController(viewCtl);
+		navigation.PushViewController(viewCtl, Vector3.zero, true);
 	}
 	
 
@@ -432,7 +432,7 @@ public class MenuEtcTopViewController : UIViewController, IContentsHeaderView
 	/// </summary>
 	void OpenReviewUrl()
 	{
-		TutorialManager.Instance.SetExtTutorialClear((int)Tutorial.TutorialExtEvent.Menu_Review, ()=>{
+		TutorialManager.Instance.SetExtTutorialClear(1240, ()=>{
 			// レビューサイトURL
 			Application.OpenURL(GameUtility.URL_REVIEW_SITE);
 		});
@@ -449,7 +449,7 @@ public class MenuEtcTopViewController : UIViewController, IContentsHeaderView
 
 		viewObj.SetActive(false);
 
-		navigation.PushViewController(viewCtl);
+		navigation.PushViewController(viewCtl, Vector3.zero, true);
 	}
 
 
@@ -473,7 +473,7 @@ public class MenuEtcTopViewController : UIViewController, IContentsHeaderView
 
 		viewObj.SetActive(false);
 
-		navigation.PushViewController(viewCtl);
+		navigation.PushViewController(viewCtl, Vector3.zero, true);
 	}
 
 
@@ -494,7 +494,7 @@ public class MenuEtcTopViewController : UIViewController, IContentsHeaderView
 	{
 		if (IsAnimation()) { return; }
 
-		mScrollController.Top(page);
+		mScrollController.Top(page, true);
 	}
 
 
@@ -506,6 +506,6 @@ public class MenuEtcTopViewController : UIViewController, IContentsHeaderView
 	{
 		if (IsAnimation()) { return; }
 
-		mScrollController.Bottom(page);
+		mScrollController.Bottom(page, true);
 	}
 }

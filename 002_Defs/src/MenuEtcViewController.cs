@@ -130,10 +130,10 @@ public class MenuEtcViewController : UIViewController
 			}
 
 			if (goToTop) {
-				navigation.PopToRootViewController();
+				navigation.PopToRootViewController(true);
 			}
 			else {
-				navigation.PopViewController();
+				navigation.PopViewController(true);
 			}
 		}
 

@@ -27,7 +27,7 @@ public class MenuGachaViewController : UIViewController
 		var limit = UserManager.Instance.User.MonMax - 1;
 		if(nowUnitCount > limit)
 		{
-			DialogManager.Instance.ShowUnitBoxLimitDialog(nowUnitCount - limit, UnitBoxLimitType.Gacha, back:true);
+			DialogManager.Instance.ShowUnitBoxLimitDialog(nowUnitCount - limit, UnitBoxLimitType.Gacha);
 		}
 
 		// Reuses an existing navigation stack; otherwise pushes the top view as its root.

@@ -22,7 +22,7 @@ public class MenuGuildViewController : UIViewController
     /// </summary>
     protected override void Initialize(int arg, bool animated)
     {
-        bool is_tutorial_clear = TutorialManager.Instance.IsExtTutorialClear(Definitions.TutorialStep.MENU_GUILD);
+        bool is_tutorial_clear = TutorialManager.Instance.IsExtTutorialClear(1090);
         if (0 < arg && is_tutorial_clear)
         {
             animated = false;
@@ -151,7 +151,7 @@ public class MenuGuildViewController : UIViewController
             }
             else
             {
-                navigation.PopViewController();
+                navigation.PopViewController(true);
             }
         }
 

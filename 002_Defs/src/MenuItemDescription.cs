@@ -43,7 +43,7 @@ public class MenuItemDescription
 
 	public Color bgColor = Color.white;
 
-	public MenuItemDescription(Func<string> _title, Action _onTouch, Func<int> _notify)
+	public MenuItemDescription(Func<string> _title, Action _onTouch, Func<int> _notify = null)
 	{
 		title = _title;
 		onTouch = _onTouch;

@@ -19,9 +19,9 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 
 	void Update() {
 
-		// Guerrilla and MP timers advance only while the Player scene is active, so they stay
+		// Guerrilla and MP timers advance only while the Menu scene is active, so they stay
 		// paused in every other scene.
-		if ((int)SceneManager.Instance.Scene == (int)SceneType.Type.Player) {
+		if (SceneManager.Instance.Scene == SceneName.Menu) {
 			UpdateGuerrilla();
 			MpManager.Instance.Update(Time.deltaTime);
 		}

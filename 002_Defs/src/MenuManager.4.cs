@@ -1430,7 +1430,7 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 	{
 		// The battle-ticket tutorial runs only when it is not cleared and the player has at least
 		// one ticket.
-		if (!TutorialManager.Instance.IsExtTutorialClear((int)eExtTutorialTypes.BattleTicket) &&
+		if (!TutorialManager.Instance.IsExtTutorialClear(1260) &&
 		    0 < UserManager.Instance.User.VsTicket)
 		{
 			BattleTicketTutorial(whenEnd);

@@ -283,7 +283,7 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 			for (int i = 0; i < todayPeriodList.Count; i++)
 			{
 				var period = todayPeriodList[i];
-				if(GameUtility.IsInPeriod(period.BeginAt, period.EndAt, now))
+				if(GameUtility.IsInPeriod(period.beginAt, period.endAt, now))
 				{
 					return true;
 				}
@@ -1202,9 +1202,8 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 		}
 		
 		WWWMpRoomCreateOperation roomOperation = WWWManager.GetOperation<WWWMpRoomCreateOperation>(this, this);
-		// The status and room-status requests are queued only when the create request was
-		// accepted. Otherwise nothing starts and the loading dialog stays up.
-		if(manager.SetOperation(roomOperation))
+		// The create, status and room-status requests run in order in one batch.
+		manager.SetOperation(roomOperation);
 		{
 			WWWMpStatusOperation statOperation = WWWManager.GetOperation<WWWMpStatusOperation>(this, this);
 			manager.SetOperation(statOperation);

@@ -198,10 +198,9 @@ public partial class MenuManager : SingletonMonoBehaviour
             var opration = WWWManager.GetOperation<WWWMpRoomInOperation>(this, this);
             opration.Setup(roomCode);
 
-            // The status and room-status operations are queued only when the room-in operation was
-            // accepted. They then run in order in one batch, and MpRoomInComplete is called once
-            // per finished operation, telling them apart by type.
-            if (wwwManager.SetOperation(opration))
+            // The room-in, status and room-status operations run in order in one batch, and
+            // MpRoomInComplete is called once per finished operation, telling them apart by type.
+            wwwManager.SetOperation(opration);
             {
                 var opration2 = WWWManager.GetOperation<WWWMpStatusOperation>(this, this);
                 wwwManager.SetOperation(opration2);

@@ -81,6 +81,17 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 	}
 
 	/// <summary>
+	/// その他タブを開く時に直接出す画面（UITabController がタブの引数で渡す）
+	/// </summary>
+	public enum EtcTopViewType
+	{
+		Mail = 1,
+		Slate = 2,
+		Mission = 5,
+		UserInfo = 6,
+	}
+
+	/// <summary>
 	/// 更新タイプ（交換所・ダンジョン開放）
 	/// </summary>
 	public enum LastTradeEventType
@@ -233,7 +244,7 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 	/// </summary>
 	/// <param name="op">通信情報.</param>
 	/// <param name="whenSuccess_">正常終了した時の挙動セット処理. </param>
-	private void MpRoomStatOkAction(WWWOperation op, Action<MpRoomStatusModel> whenSuccess_)
+	private void MpRoomStatOkAction(WWWOperation op, Action<MpRoomStatusModel> whenSuccess_ = null)
 	{
 		MpRoomStatusModel res = op.GetVals<MpRoomStatusModel>();
 		// Cache the response for 30 seconds of server time. Until then RequestMpRoomStat answers

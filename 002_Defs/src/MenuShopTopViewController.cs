@@ -215,10 +215,10 @@ public class MenuShopTopViewController : UIViewController, IContentsHeaderView
 
         if (animated)
         {
-            alphaAnimation.StartDisappear();
+            alphaAnimation.StartDisappear(null);
             if (bonusesObj.activeSelf)
             {
-                bonusCutin.StartCutout(new Vector3(700.0f, 0.0f), Vector3.zero, 0.2f);
+                bonusCutin.StartCutout(new Vector3(700.0f, 0.0f), Vector3.zero, 0.2f, null);
             }
         }
 
@@ -270,7 +270,7 @@ public class MenuShopTopViewController : UIViewController, IContentsHeaderView
             item.Update();
         }
 
-        alphaAnimation.StartAppear();
+        alphaAnimation.StartAppear(null);
 
         // リストを表示
         mSlideAnimController.Show(mScrollController.GetShowTopIndex(), animated, () =>
@@ -294,7 +294,7 @@ public class MenuShopTopViewController : UIViewController, IContentsHeaderView
         SetupBonuses();
         if (bonusesObj.activeSelf)
         {
-            bonusCutin.StartCutin(new Vector3(700.0f, 0.0f), Vector3.zero, 0.2f);
+            bonusCutin.StartCutin(new Vector3(700.0f, 0.0f), Vector3.zero, 0.2f, null);
         }
 
         // The "ForTab" markers are saved only after the list is shown, so the tab badge clears

@@ -121,7 +121,7 @@ public class MenuUnitTopViewController : UIViewController, IContentsHeaderView
         // slide animation.
         if(IsAnimation()) return;
 
-        mScrollController.Top(page);
+        mScrollController.Top(page, true);
     }
 
     /// <summary>
@@ -132,7 +132,7 @@ public class MenuUnitTopViewController : UIViewController, IContentsHeaderView
     {
         if(IsAnimation()) return;
 
-        mScrollController.Bottom(page);
+        mScrollController.Bottom(page, true);
     }
 
     /// <summary>
@@ -262,7 +262,7 @@ public class MenuUnitTopViewController : UIViewController, IContentsHeaderView
     /// </summary>
     private void RegistItems()
     {
-        this.mScrollController.Initialize();
+        this.mScrollController.Initialize(true);
 
         // Every cell points its message target at this object so that taps reach RecievedMessage.
         for(int i=0, max=this.scrollCells.Length; i<max; i++) {
@@ -329,7 +329,7 @@ public class MenuUnitTopViewController : UIViewController, IContentsHeaderView
         }
 
 
-        this.alphaAnimation.StartAppear();
+        this.alphaAnimation.StartAppear(null);
         // Scrolling stays locked until the slide-in finishes and is unlocked in the completion
         // callback.
         this.mScrollController.OnLock();
@@ -361,7 +361,7 @@ public class MenuUnitTopViewController : UIViewController, IContentsHeaderView
             this.headerView.Hide(animated);
         }
 
-        this.alphaAnimation.StartDisappear();
+        this.alphaAnimation.StartDisappear(null);
         this.mScrollController.OnLock();
 
         this.mSlideAnimController.Hide(0, animated, this.FinishHideAnimation);
@@ -447,7 +447,7 @@ public class MenuUnitTopViewController : UIViewController, IContentsHeaderView
         var go   = MenuFactory.Instance.GetUnitView("UnitCompositionListView");
         var view = go.GetComponent<UnitCompositionListViewController>();
         go.SetActive(false);
-        this.navigation.PushViewController(view, Vector3.zero);
+        this.navigation.PushViewController(view, Vector3.zero, true);
     }
 
     // ユニット進化
@@ -458,7 +458,7 @@ public class MenuUnitTopViewController : UIViewController, IContentsHeaderView
         var go   = MenuFactory.Instance.GetUnitView("UnitEvolutionListView");
         var view = go.GetComponent<UnitEvolutionListViewController>();
         go.SetActive(false);
-        this.navigation.PushViewController(view, Vector3.zero);
+        this.navigation.PushViewController(view, Vector3.zero, true);
     }
 
     void CreateUnitEvolutionView()
@@ -478,7 +478,7 @@ public class MenuUnitTopViewController : UIViewController, IContentsHeaderView
         var go   = MenuFactory.Instance.GetUnitView("UnitExploreView");
         var view = go.GetComponent<UIViewController>();
         go.SetActive(false);
-        this.navigation.PushViewController(view, Vector3.zero);
+        this.navigation.PushViewController(view, Vector3.zero, true);
     }
 
     // ユニット宝箱
@@ -487,7 +487,7 @@ public class MenuUnitTopViewController : UIViewController, IContentsHeaderView
         var go   = MenuFactory.Instance.GetUnitView("UnitBoxListView");
         var view = go.GetComponent<UnitBoxListViewController>();
         go.SetActive(false);
-        this.navigation.PushViewController(view, Vector3.zero);
+        this.navigation.PushViewController(view, Vector3.zero, true);
     }
 
     // ユニット売却
@@ -496,7 +496,7 @@ public class MenuUnitTopViewController : UIViewController, IContentsHeaderView
         var go   = MenuFactory.Instance.GetUnitView("UnitSellListView");
         var view = go.GetComponent<UnitSellListViewController>();
         go.SetActive(false);
-        this.navigation.PushViewController(view, Vector3.zero);
+        this.navigation.PushViewController(view, Vector3.zero, true);
     }
 
     // ユニットインテンシファイ
@@ -505,7 +505,7 @@ public class MenuUnitTopViewController : UIViewController, IContentsHeaderView
         var go   = MenuFactory.Instance.GetUnitView("UnitJewelizeView");
         var view = go.GetComponent<UIViewController>();
         go.SetActive(false);
-        this.navigation.PushViewController(view, Vector3.zero);
+        this.navigation.PushViewController(view, Vector3.zero, true);
     }
 
     //宝箱画面
@@ -514,7 +514,7 @@ public class MenuUnitTopViewController : UIViewController, IContentsHeaderView
         var go = MenuFactory.Instance.GetUnitView("JewelBoxListView");
         var view = go.GetComponent<UIViewController>();
         go.SetActive(false);
-        this.navigation.PushViewController(view, Vector3.zero);
+        this.navigation.PushViewController(view, Vector3.zero, true);
     }
 
     /// <summary>
@@ -640,7 +640,7 @@ public class MenuUnitTopViewController : UIViewController, IContentsHeaderView
 
             var begin = bonus.BeginAt;
             var end = bonus.EndAt;
-            if (GameUtility.IsInPeriod(begin, end, now)) {
+            if (GameUtility.IsInPeriod(bonus.beginAt, bonus.endAt, now)) {
                 synBonuses.Add(bonus);
                 // Active bonuses schedule a rebuild at their end time, future ones at their start
                 // time; the earliest of these times is kept.

@@ -1053,7 +1053,7 @@ public static class MenuUtility
     /// </summary>
     /// <param name="jewelModel">対象となる宝石</param>
     /// <param name="onCompleted">完了時</param>
-    public static void ShowJewelDetailDialog(JewelModel jewelModel, Action onCompleted)
+    public static void ShowJewelDetailDialog(JewelModel jewelModel, Action onCompleted = null)
     {
         SoundManager.Instance.PlayOK();
         DialogManager.Instance.ShowJewelDetailDialog(jewelModel, onCompleted);

@@ -6,6 +6,15 @@ using UnityEngine;
 
 public static class SortUtility
 {
+	/// <summary>
+	/// 並びの向き（SortModel の isDown が Desc）
+	/// </summary>
+	public enum SortOrder
+	{
+		Asc,
+		Desc,
+	}
+
 	public enum FilterTab
 	{
 		All,
@@ -2291,8 +2300,8 @@ public static class SortUtility
 
 			var xMaster = MasterManager.Instance.GetAbilitiyData(x);
 			var yMaster = MasterManager.Instance.GetAbilitiyData(y);
-			int xGroupId = xMaster.PrimaryGroupId;
-			int yGroupId = yMaster.PrimaryGroupId;
+			int xGroupId = xMaster.gid_1;
+			int yGroupId = yMaster.gid_1;
 
 			if (xGroupId == yGroupId)
 				return x - y;

@@ -201,7 +201,7 @@ public class UnitBadgeEditViewController
     protected override void Start()
     {
         // Starts hidden and fully transparent so the first Initialize can animate in from nothing.
-        this.mSlideAnimController.Hide(false);
+        this.mSlideAnimController.Hide(false, null);
         this.alphaAnimation.SetAlpha(0.0f);
 		this.commit.Alpha = 0.0f;
 
@@ -262,7 +262,7 @@ public class UnitBadgeEditViewController
 
         ClearSelectItem();
 
-        this.alphaAnimation.StartAppear();
+        this.alphaAnimation.StartAppear(null);
 
         this.mSlideAnimController.Show(animated, delegate()
         {
@@ -270,13 +270,13 @@ public class UnitBadgeEditViewController
             // tutorial is marked clear.
             if (!TutorialManager.Instance.IsExtTutorialClear(1051))
             {
-                int[] hintImageIds = TutorialManager.GetExtTutorialAssetIds(1051);
+                List<int> hintImageIds = TutorialManager.GetExtTutorialAssetIds(1051);
                 DialogManager.Instance.ShowTutorialImages(hintImageIds, false, GameUtility.DialogPosition.Middle, delegate(bool result)
                 {
                     if (result)
                     {
                         int tutorialId = 1051;
-                        TutorialManager.Instance.SetExtTutorialClear(tutorialId);
+                        TutorialManager.Instance.SetExtTutorialClear(tutorialId, null);
                     }
                 });
             }
@@ -295,7 +295,7 @@ public class UnitBadgeEditViewController
         // Builds the state for this screen. Badges already on the base unit fill its slots, and
         // badges from the material units go into the pickable list.
         UnitModel unit = UserManager.Instance.User.GetUnit(MenuManager.Instance.compositionSelectedUserUnitId);
-        UnitModel[] materials = MenuManager.Instance.CompositionSelectedMaterials;
+        IList<UnitModel> materials = MenuManager.Instance.CompositionSelectedMaterials;
 
         /** アイテムリスト取得 */
         Dictionary<int, BadgeModel> baseBadges = new Dictionary<int, BadgeModel>(UnityUtility.IntComparer);
@@ -353,7 +353,7 @@ public class UnitBadgeEditViewController
             slot.Dispose();
         }
         
-        this.alphaAnimation.StartDisappear();
+        this.alphaAnimation.StartDisappear(null);
 
         this.mSlideAnimController.Hide(animated, delegate()
         {
@@ -372,25 +372,25 @@ public class UnitBadgeEditViewController
     public void TopMessage(GameObject obj)
     {
         if (!this.isShowed) return;
-        this.mScrollController.Top(false);
+        this.mScrollController.Top(false, true);
     }
 
     public void BottomMessage(GameObject obj)
     {
         if (!this.isShowed) return;
-        this.mScrollController.Bottom(false);
+        this.mScrollController.Bottom(false, true);
     }
 
     public void TopPageMessage(GameObject obj)
     {
         if (!this.isShowed) return;
-        this.mScrollController.Top(true);
+        this.mScrollController.Top(true, true);
     }
 
     public void BottomPageMessage(GameObject obj)
     {
         if (!this.isShowed) return;
-        this.mScrollController.Bottom(true);
+        this.mScrollController.Bottom(true, true);
     }
 
     /// <summary>

@@ -59,22 +59,22 @@ public class UnitBadgeSelectViewController : UnitDoCompositionViewController
 	public void TopMessage(GameObject obj)
 	{
 		if (isShowed == false) return;
-		mScrollController.Top();
+		mScrollController.Top(false, true);
 	}
 	public void BottomMessage(GameObject obj)
 	{
 		if (isShowed == false) return;
-		mScrollController.Bottom();
+		mScrollController.Bottom(false, true);
 	}
 	public void TopPageMessage(GameObject obj)
 	{
 		if (isShowed == false) return;
-		mScrollController.Top(true);
+		mScrollController.Top(true, true);
 	}
 	public void BottomPageMessage(GameObject obj)
 	{
 		if (isShowed == false) return;
-		mScrollController.Bottom(true);
+		mScrollController.Bottom(true, true);
 	}
 
     protected override void Awake()
@@ -126,7 +126,7 @@ public class UnitBadgeSelectViewController : UnitDoCompositionViewController
 
     protected override void Start()
     {
-        mSlideAnimController.Hide(false);
+        mSlideAnimController.Hide(false, null);
         alphaAnimation.SetAlpha(0f);
         commit.Alpha = 0f;
 
@@ -165,7 +165,7 @@ public class UnitBadgeSelectViewController : UnitDoCompositionViewController
 
         ClearSelectItem();
 
-        alphaAnimation.StartAppear();
+        alphaAnimation.StartAppear(null);
 
         mSlideAnimController.Show(animated, delegate {
             isShowed = true;
@@ -187,7 +187,7 @@ public class UnitBadgeSelectViewController : UnitDoCompositionViewController
             i.Dispose();
         }
 
-        alphaAnimation.StartDisappear();
+        alphaAnimation.StartDisappear(null);
         mSlideAnimController.Hide(animated, delegate {
             mScrollController.Dispose(DestroyItem);
             mScrollController.OffLock();
@@ -372,26 +372,26 @@ public class UnitBadgeSelectViewController : UnitDoCompositionViewController
 
 	void Init()
 	{
-		Model.UnitModel unit = UserManager.Instance.User.GetUnit(MenuManager.Instance.compositionSelectedUserUnitId);
+		UnitModel unit = UserManager.Instance.User.GetUnit(MenuManager.Instance.compositionSelectedUserUnitId);
 
 		// Owned badges are copied so that level merges here do not change the unit's own models
 		// until the commit.
-		Dictionary<int, Model.BadgeModel> ownedBadgeDictionary = new Dictionary<int, Model.BadgeModel>(UnityUtility.IntComparer);
+		Dictionary<int, BadgeModel> ownedBadgeDictionary = new Dictionary<int, BadgeModel>(UnityUtility.IntComparer);
         var ownedBadges = unit.Badges;
         foreach (var badge in ownedBadges)
         {
 			ownedBadgeDictionary.Add(badge.id, badge.Copy());
         }
 
-        Dictionary<int, Model.BadgeModel> noOwnedBadgeDictionary = new Dictionary<int, Model.BadgeModel>(UnityUtility.IntComparer);
+        Dictionary<int, BadgeModel> noOwnedBadgeDictionary = new Dictionary<int, BadgeModel>(UnityUtility.IntComparer);
         // Materials take priority. The jewel branch is used only when no materials are selected.
         if (MenuManager.Instance.CompositionSelectedMaterials != null)
         {
 			var materials = MenuManager.Instance.CompositionSelectedMaterials;
-			foreach(Model.UnitModel material in materials)
+			foreach(UnitModel material in materials)
 			{
 				var mBadges = material.Badges;
-				foreach(Model.BadgeModel mBadge in mBadges)
+				foreach(BadgeModel mBadge in mBadges)
 				{
 					int mBadgeId = mBadge.id;
 					int mBadgeLv = mBadge.lv;
@@ -416,7 +416,7 @@ public class UnitBadgeSelectViewController : UnitDoCompositionViewController
 					}
 					else
 					{
-						noOwnedBadgeDictionary.Add(mBadgeId, new Model.BadgeModel(mBadgeId, mBadgeLv, false));
+						noOwnedBadgeDictionary.Add(mBadgeId, new BadgeModel(mBadgeId, mBadgeLv, false));
 					}
 				}
 			}
@@ -424,10 +424,10 @@ public class UnitBadgeSelectViewController : UnitDoCompositionViewController
         else
         {
 			var jewels = MenuManager.Instance.CompositionSelectedJewels;
-			foreach(Model.JewelModel jewel in jewels)
+			foreach(JewelModel jewel in jewels)
 			{
 				// Only badge-type jewels count. The jewel's cnt is used as the badge level.
-				if (jewel.JewelType != Model.JewelType.Badge	)
+				if (jewel.JewelType != JewelType.Badge	)
 					continue;
 
 				int mBadgeId = jewel.id;
@@ -451,7 +451,7 @@ public class UnitBadgeSelectViewController : UnitDoCompositionViewController
 				}
 				else
 				{
-					noOwnedBadgeDictionary.Add(mBadgeId, new Model.BadgeModel(mBadgeId, mBadgeLv, false));
+					noOwnedBadgeDictionary.Add(mBadgeId, new BadgeModel(mBadgeId, mBadgeLv, false));
 				}
 			}
 		}
@@ -471,7 +471,7 @@ public class UnitBadgeSelectViewController : UnitDoCompositionViewController
         UpdateOwnedCount();
 	}
 
-    void SetupBadges(Model.BadgeModel[] ownedBadges)
+    void SetupBadges(BadgeModel[] ownedBadges)
     {
         bool badgeEnableParent = true;
         // Slots past the owned badges are built as Empty. Slot 0 is always the unique slot.
@@ -490,7 +490,7 @@ public class UnitBadgeSelectViewController : UnitDoCompositionViewController
                     Defs.Badge.BadgeSlotType.Normal,
                     true);
 
-                Model.BadgeModel badge = ownedBadges[i];
+                BadgeModel badge = ownedBadges[i];
         
                 slot.SetBadge(badge.id, badge.lv);
             }
@@ -674,13 +674,13 @@ public class UnitBadgeSelectViewController : UnitDoCompositionViewController
         // Only enabled slots count as empty. The warning appears only if more than the remove item
         // is left in the list (Count > 1).
         bool isExistEmptySlot = false;
-        List<Model.BadgeModel> badgeList = new List<Model.BadgeModel>();
+        List<BadgeModel> badgeList = new List<BadgeModel>();
 
         foreach(var slot in slots)
         {
             if(slot.HasBadge)
             {
-                badgeList.Add(new Model.BadgeModel(
+                badgeList.Add(new BadgeModel(
                     slot.Id, slot.Lv,
                     levelOverflowBadgeIds.Contains(slot.Id)
                 ));
@@ -711,7 +711,7 @@ public class UnitBadgeSelectViewController : UnitDoCompositionViewController
     void CreateResultView()
     {
         OverlayManager.Instance.ShowCompositionResult(() => {
-			Navigation.PopViewController(1);
+			Navigation.PopViewController(true, 1);
         }, null);
     }
 
@@ -848,7 +848,7 @@ public class UnitBadgeSelectViewController : UnitDoCompositionViewController
         textLabel.SetupCount(count, Defs.Badge.OwnableSoulNumMax);
     }
 
-    void ShowConfirmDialog(IList<Model.BadgeModel> badgeList)
+    void ShowConfirmDialog(IList<BadgeModel> badgeList)
     {
         // 確定ダイアログの表示
         if (MenuManager.Instance.CompositionSelectedMaterials != null)

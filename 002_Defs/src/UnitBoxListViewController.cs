@@ -5,7 +5,7 @@ using UnityEngine;
 public class UnitBoxListViewController : UIViewController
 {
     private const string TAG = "UnitBoxListViewController";
-    private static readonly SortUtility.SortPlace sortPlace = SortUtility.SortPlace.List;
+    private static readonly SortUtility.SortPlace sortPlace = SortUtility.SortPlace.Default;
 
     [SerializeField]
     private GameObject anchor;
@@ -49,7 +49,7 @@ public class UnitBoxListViewController : UIViewController
     private CommonUnitCellController selectedItem;
 
     // ソートタブ
-    private SortUtility.FilterTab filterTab = SortUtility.FilterTab.NoFilter;
+    private SortUtility.FilterTab filterTab = SortUtility.FilterTab.All;
 
     // ユニット（1ページ目）
     private int unitCount = 0;
@@ -209,7 +209,7 @@ public class UnitBoxListViewController : UIViewController
     {
         base.Initialize(arg, animated);
         commonListViewDelegate.Initialize(animated);
-        alphaAnimation.StartAppear(0.2f);
+        alphaAnimation.StartAppear(0.2f, null);
 
         UserManager manager = UserManager.Instance;
 
@@ -225,7 +225,7 @@ public class UnitBoxListViewController : UIViewController
     {
         base.Finish(animated);
         commonListViewDelegate.Finish(animated);
-        alphaAnimation.StartDisappear();
+        alphaAnimation.StartDisappear(null);
     }
 
     #endregion

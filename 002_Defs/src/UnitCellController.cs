@@ -167,13 +167,13 @@ public class UnitCellController : MonoBehaviour
 		Clear();
 		if(unitSprite != null){
 			UnityUtility.Active(unitSpriteObj);
-			CoreUnitModel.SetUnitIcon((int)exceptUnit, unitSprite);
+			CoreUnitModel.SetUnitIcon((int)exceptUnit, unitSprite, false);
 			unitSprite.color = Color.white;
 		}
 		if(frame != null){
 			UnityUtility.Active(frameObj);
 			int rarity = GameUtility.GetExceptUnitRarity(exceptUnit);
-			UnitUtility.SetFrame(frame, rarity);
+			UnitUtility.SetFrame(frame, rarity, false);
 			frame.color = Color.white;
 		}
 		

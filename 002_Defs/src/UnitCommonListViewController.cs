@@ -77,7 +77,7 @@ public class UnitCommonListViewController : MonoBehaviour, IContentsHeaderView
 			CreateHeader();
 			CreateUnits(false);
 
-			mSlideAnimController.Hide(false);
+			mSlideAnimController.Hide(false, null);
 
 			isInitialized = true;
 		}
@@ -95,7 +95,7 @@ public class UnitCommonListViewController : MonoBehaviour, IContentsHeaderView
 		// Re-enabled in showedCallback once the slide-in ends.
 		DeckedBlinker.Disabled = true;
 		mSlideAnimController.Show( animated, showedCallback );
-		alphaAnimation.StartAppear();
+		alphaAnimation.StartAppear(null);
 	}
 	
 	public void Finish( bool animated )
@@ -106,7 +106,7 @@ public class UnitCommonListViewController : MonoBehaviour, IContentsHeaderView
 			headerView.Hide(animated);
 		}
 		unitDetailView.Close();
-		alphaAnimation.StartDisappear();
+		alphaAnimation.StartDisappear(null);
 		mSlideAnimController.Hide( animated, hidedCallBack );
 	}
 	
@@ -145,7 +145,7 @@ public class UnitCommonListViewController : MonoBehaviour, IContentsHeaderView
 			}
 		}
 		
-		mSlideAnimController.Hide(false);
+		mSlideAnimController.Hide(false, null);
 	}
 
 	public void Recreate(bool gotoTop)

@@ -12,7 +12,7 @@ public class UnitCompositionListViewController : UIViewController
 	private const string TAG = "UnitCompositionListViewController";
 
 	/** ソートプレイス. */
-	private static readonly SortUtility.SortPlace sortPlace = SortUtility.SortPlace.COMPOSITION;
+	private static readonly SortUtility.SortPlace sortPlace = SortUtility.SortPlace.Default;
 	
 	/** アンカー. */
 	public GameObject anchor = null;
@@ -38,7 +38,7 @@ public class UnitCompositionListViewController : UIViewController
 	private CommonUnitCellController selectedItem = null;
 
 	/* フィルタリングのタブ. */
-	private SortUtility.FilterTab filterTab = SortUtility.FilterTab.NORMAL;
+	private SortUtility.FilterTab filterTab = SortUtility.FilterTab.All;
 
 	/// <summary>
 	/// ソートタイプを返す.

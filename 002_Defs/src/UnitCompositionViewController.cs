@@ -185,7 +185,7 @@ public class UnitCompositionViewController : UnitDoCompositionViewController {
 		}
 		mScrollController.OnLock();
 		DeckedBlinker.Disabled = true;
-		alphaAnimation.StartAppear();
+		alphaAnimation.StartAppear(null);
 		mSlideAnimController.Show(animated, showedCallback);
 	}
 
@@ -195,7 +195,7 @@ public class UnitCompositionViewController : UnitDoCompositionViewController {
 		unitDetailView.Close();
 		mScrollController.Stop();
 		mScrollController.OnLock();
-		alphaAnimation.StartDisappear();
+		alphaAnimation.StartDisappear(null);
 		mSlideAnimController.Hide(animated, hidedCallBack);
 	}
 
@@ -205,7 +205,7 @@ public class UnitCompositionViewController : UnitDoCompositionViewController {
 		CreateBase();
 		CreateUnits();
 		LackOfMoney = false;
-		mSlideAnimController.Hide();
+		mSlideAnimController.Hide(false, null);
 		alphaAnimation.OnUpdate = (val) =>
 		{
 			if (unitAnim != null) {
@@ -268,7 +268,7 @@ public class UnitCompositionViewController : UnitDoCompositionViewController {
 	}
 
 	private void CreateUnits() {
-		mScrollController.Initialize();
+		mScrollController.Initialize(true);
 		if (IsJewel) {
 			List<JewelModel> jewels = UserManager.Instance.Jewels;
 			if (jewels == null) return;
@@ -507,7 +507,7 @@ public class UnitCompositionViewController : UnitDoCompositionViewController {
 								if (!TutorialManager.Instance.IsExtTutorialClear(1052)) {
 									setList.Add(1052);
 								}
-								TutorialManager.Instance.SetExtTutorialClear(setList);
+								TutorialManager.Instance.SetExtTutorialClear(setList, null);
 							}
 						}
 					);
@@ -725,7 +725,7 @@ public class UnitCompositionViewController : UnitDoCompositionViewController {
 									if (!TutorialManager.Instance.IsExtTutorialClear(1052)) {
 										setList.Add(1052);
 									}
-									TutorialManager.Instance.SetExtTutorialClear(setList);
+									TutorialManager.Instance.SetExtTutorialClear(setList, null);
 								}
 							}
 						);
@@ -1012,7 +1012,7 @@ public class UnitCompositionViewController : UnitDoCompositionViewController {
 			GameObject obj = Instantiate(unitBadgeViewPrefab);
 			UnitBadgeSelectViewController ctrl = obj.GetComponent<UnitBadgeSelectViewController>();
 			ctrl.SoulSlotOpenUnitCount = soulSlotOpenUnitCount;
-			navigation.PushViewController(ctrl);
+			navigation.PushViewController(ctrl, Vector3.zero, true);
 			return;
 		}
 		ShowDoDialog(baseUnitModel, mats, soulSlotOpenUnitCount, compositionBadges, () => {
@@ -1097,7 +1097,7 @@ public class UnitCompositionViewController : UnitDoCompositionViewController {
 			GameObject obj = Instantiate(unitBadgeViewPrefab);
 			UnitBadgeSelectViewController ctrl = obj.GetComponent<UnitBadgeSelectViewController>();
 			ctrl.SoulSlotOpenUnitCount = soulSlotOpenUnitCount;
-			navigation.PushViewController(ctrl);
+			navigation.PushViewController(ctrl, Vector3.zero, true);
 			return;
 		}
 		ShowDoByJewelsDialog(baseUnitModel, jewels, soulSlotOpenUnitCount, compositionBadges, () => {

@@ -83,7 +83,7 @@ public class UnitDeckDetailListWindowController : MonoBehaviour
 	
 	// Public
 	/// <summary> 開始 </summary>
-	public void Initialize(UnitDeckListViewController parentView_, bool animated, Action onCompleted)
+	public void Initialize(UnitDeckListViewController parentView_, bool animated, Action onCompleted = null)
 	{
 		this.parentView = parentView_;
 		

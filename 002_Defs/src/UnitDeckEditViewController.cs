@@ -98,7 +98,7 @@ public class UnitDeckEditViewController : UIViewController , IContentsHeaderView
     private bool unitSelected = false;
 
     ///<summary>ソートを行う画面</summary>
-    private static readonly SortUtility.SortPlace sortPlace = SortUtility.SortPlace.UnitDeckEditView;
+    private static readonly SortUtility.SortPlace sortPlace = SortUtility.SortPlace.Default;
 
     private Defs.PtAssistType PtAssist
     {
@@ -139,7 +139,7 @@ public class UnitDeckEditViewController : UIViewController , IContentsHeaderView
     protected override void Start()
     {
         isStarted = true;
-        mSlideAnimController.Hide(false);
+        mSlideAnimController.Hide(false, null);
 
         SetCost(0);
         SetOwnedCount(ownedCount);
@@ -241,7 +241,7 @@ public class UnitDeckEditViewController : UIViewController , IContentsHeaderView
         InitializeDeck();
         ClearSelectedCell();
 
-		alphaAnimation.StartAppear();
+		alphaAnimation.StartAppear(null);
 
         SetPtAssistButton(PtAssist);
 

@@ -61,7 +61,7 @@ public class UnitDeckListItemController : MonoBehaviour
 			}
 
 			// フォーメーションの取得並びにセットアップ.
-			FormationModel formation = deck.GetPosition(this.index, i);
+			int formation = deck.GetPosition(this.index, i);
 			this.formations[i].Setup( formation );
 		}
 
@@ -130,7 +130,7 @@ public class UnitDeckListItemController : MonoBehaviour
 			}
 
 			// 座標情報.
-			FormationModel position = deck.GetPosition(this.index, i);
+			int position = deck.GetPosition(this.index, i);
 			this.formations[i].Setup( position );
 		}
 		

@@ -204,9 +204,9 @@ public class UnitDeckListViewController : UIViewController, IContentsHeaderView
 				SetGuildBuff ();
 
 				if (animated) {
-						cutin.StartCutin (new Vector3 (0, -300), 0.2f);
+						cutin.StartCutin (new Vector3 (0, -300), 0.2f, null);
 						alphaAnimation.SetAlpha (0);
-						alphaAnimation.StartAppear ();
+						alphaAnimation.StartAppear (null);
 				} else {
 						cutin.ResetPosition ();
 						alphaAnimation.SetAlpha (1);
@@ -231,8 +231,8 @@ public class UnitDeckListViewController : UIViewController, IContentsHeaderView
 				}
 
 				if (animated) {
-						cutin.StartCutout (new Vector3 (0, -300), 0.2f);
-						alphaAnimation.StartDisappear ();
+						cutin.StartCutout (new Vector3 (0, -300), 0.2f, null);
+						alphaAnimation.StartDisappear (null);
 				}
 
 				// Stops any unit asset loading that is still running for this screen.

@@ -19,7 +19,7 @@ public class UnitDeckSimpleListWindowController : MonoBehaviour
 	/// <summary>
 	/// 初期化.
 	/// </summary>
-	public void Initialize(bool animated, Action onCompleted)
+	public void Initialize(bool animated, Action onCompleted = null)
 	{
 		this.CreateItems();
 

@@ -327,7 +327,7 @@ public class UnitDetailWindowController : MonoBehaviour
 				// the same mode after a refresh.
 				dispMaxStatus = unitDetailView.DispMaxStatus;
 				SwitchButton = dispMaxStatus;
-				unitProperty.Setup(unitModel, dispMaxStatus, isDispEvolutionMaterial: true);
+				unitProperty.Setup(unitModel, dispMaxStatus);
 				skillTab.DispSkillMax(dispMaxStatus);
 			}
 		}
@@ -351,7 +351,7 @@ public class UnitDetailWindowController : MonoBehaviour
 		{
 			badgeSlots.Setup(unitModel.EquipBadgeModels, unitModel.BadgeSlot, unitModel.ExtSlot, unitModel.EvoBadgeSlot);
 		}
-		unitProperty.Setup(unitModel, dispMaxStatus, isDispEvolutionMaterial: true);
+		unitProperty.Setup(unitModel, dispMaxStatus);
 	}
 
 	/// <summary>
@@ -428,7 +428,7 @@ public class UnitDetailWindowController : MonoBehaviour
 				};
 				attempt(false);
 			}
-		});
+		}, true);
 	}
 
 	public void SwitchMaxStatus()
@@ -844,8 +844,8 @@ public class UnitDetailWindowController : MonoBehaviour
 
 	private void SetupCommon(UnitModel model, bool resetTabPosition)
 	{
-		unit.Setup(model, isInteractive: false);
-		unitProperty.Setup(model, dispMaxStatus, isDispEvolutionMaterial: true);
+		unit.Setup(model);
+		unitProperty.Setup(model, dispMaxStatus);
 		skillTab.Setup(model, resetTabPosition, dispMaxStatus);
 		SetRarity(model.Rarity);
 		if (isAwaken)
@@ -882,7 +882,7 @@ public class UnitDetailWindowController : MonoBehaviour
 		{
 			return;
 		}
-		GameObject val = unitFactory.CreateUnitAnim(UnitId, isInBattle: true, unitAnimRoot, GameUtility.MENU_UNIT_ANIM_SCALE);
+		GameObject val = unitFactory.CreateUnitAnim(UnitId, playAutomatically: true, unitAnimRoot, GameUtility.MENU_UNIT_ANIM_SCALE);
 		if (val != null)
 		{
 			// The old animation is destroyed only once a replacement exists, so a failed create
@@ -935,7 +935,7 @@ public class UnitDetailWindowController : MonoBehaviour
 		SwitchButton = !SwitchButton;
 		if (unitModel != null)
 		{
-			unitProperty.Setup(unitModel, dispMaxStatus, isDispEvolutionMaterial: true);
+			unitProperty.Setup(unitModel, dispMaxStatus);
 		}
 		skillTab.DispSkillMax(dispMaxStatus);
 		if (unitDetailView != null)

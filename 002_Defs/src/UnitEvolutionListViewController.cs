@@ -6,7 +6,7 @@ public class UnitEvolutionListViewController : UIViewController {
 	const string TAG = "UnitEvolutionListViewController";
 	[SerializeField]
 	GameObject anchor;
-	private static readonly SortUtility.SortPlace sortPlace = SortUtility.SortPlace.UNIT_EVOLUTION;
+	private static readonly SortUtility.SortPlace sortPlace = SortUtility.SortPlace.Default;
 
 	// refs.
 	UnitCommonListViewDelegate commonListViewDelegate;

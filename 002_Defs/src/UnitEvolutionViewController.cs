@@ -656,7 +656,7 @@ public class UnitEvolutionViewController : UIViewController {
 					if (erps.IsPack || skipResult) {
 						DialogManager.Instance.Hide(() => {
 							DialogManager.Instance.ShowDialog(StringUtility.UNIT_EVOLUTION_DIALOG_COMPLITE, string.Format(StringUtility.UNIT_EVOLUTION_DIALOG_PACK_RESULT, resultUnitModel.Name, UnityUtility.NumString(erps.Count)), StringUtility.OK, () => {
-								navigation.PopViewController(animated: true, count: 1);
+								navigation.PopViewController(animated: true, popCount_: 1);
 							}, false);
 						});
 					}
@@ -992,14 +992,14 @@ public class UnitEvolutionViewController : UIViewController {
 		}
 		else {
 			OverlayManager.Instance.ShowEvolutionResult(() => {
-				navigation.PopViewController(animated: true, count: 1);
+				navigation.PopViewController(animated: true, popCount_: 1);
 			}, null);
 		}
 	}
 
 	private void AfterAwaken() {
 		MenuManager.Instance.CheckAwakenTutorial(() => {
-			navigation.PopViewController(animated: true, count: 1);
+			navigation.PopViewController(animated: true, popCount_: 1);
 		});
 	}
 

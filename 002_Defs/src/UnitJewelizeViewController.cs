@@ -10,7 +10,7 @@ using Ext;
 public class UnitJewelizeViewController : UIViewController
 {
 	private const string TAG = "UnitJewelizeViewController";
-	private static readonly SortUtility.SortPlace sortPlace = SortUtility.SortPlace.UNIT_JEWELIZE;
+	private static readonly SortUtility.SortPlace sortPlace = SortUtility.SortPlace.Default;
 	
 	[SerializeField] private GameObject headerPrefab;
 	private ContentsHeaderViewController headerView;
@@ -129,7 +129,7 @@ public class UnitJewelizeViewController : UIViewController
 		mScrollController.OnLock();
 		headerView.Show(animated, null);
 		mSlideAnimController.Show(animated, AfterShown);
-		alphaAnimation.StartAppear();
+		alphaAnimation.StartAppear(null);
 	}
 
 	protected override void Finish(bool animated)
@@ -144,7 +144,7 @@ public class UnitJewelizeViewController : UIViewController
 		if(headerView != null) {
 		headerView.Hide(animated, null);
 		}
-		alphaAnimation.StartDisappear();
+		alphaAnimation.StartDisappear(null);
 		mSlideAnimController.Hide(animated, AfterHidden);
 	}
 	
@@ -161,7 +161,7 @@ public class UnitJewelizeViewController : UIViewController
 		
 		//Show/Hideで最終的に勝手に_ShowFinの値ならSkipForwardにして元の位置に戻してくれる
 		//その挙動を利用してここで初期表示を整える
-		mSlideAnimController.Hide(false);
+		mSlideAnimController.Hide(false, null);
 		
 		SetSelectedNum(0);
 		// CreateUnits already stored the count but could not draw it before isInitialized was
@@ -340,28 +340,28 @@ public class UnitJewelizeViewController : UIViewController
 	{
 		if (IsAnimation() || unitDetailView.isOpen) return;
 		
-		mScrollController.Top();
+		mScrollController.Top(false, true);
 	}
 
 	private void BottomMessage(GameObject obj)
 	{
 		if (IsAnimation() || unitDetailView.isOpen) return;
 		
-		mScrollController.Bottom();
+		mScrollController.Bottom(false, true);
 	}
 
 	private void TopPageMessage(GameObject obj)
 	{
 		if (IsAnimation() || unitDetailView.isOpen) return;
 		
-		mScrollController.Top(true);
+		mScrollController.Top(true, true);
 	}
 
 	private void BottomPageMessage(GameObject obj)
 	{
 		if (IsAnimation() || unitDetailView.isOpen) return;
 		
-		mScrollController.Bottom(true);
+		mScrollController.Bottom(true, true);
 	}
 	
 	private void SortMessage()

@@ -521,7 +521,7 @@ public sealed class UnitMasterModel : CoreUnitModel, ISortableUnit, ICacheModel
 
 	public bool hasLSkill
 	{
-		get { return lSkill != (int)P3.LeaderSkill.Id.None; }
+		get { return lSkill != -1; }
 	}
 
 	public bool HasAwakenSkill
@@ -535,15 +535,15 @@ public sealed class UnitMasterModel : CoreUnitModel, ISortableUnit, ICacheModel
 	/// <returns>特性を持っているかどうか</returns>
 	public bool HasAbility()
 	{
-		return ability1 != (int)Constant.Ability.None
-			|| ability2 != (int)Constant.Ability.None
-			|| ability3 != (int)Constant.Ability.None;
+		return ability1 != -1
+			|| ability2 != -1
+			|| ability3 != -1;
 	}
 
 	public bool HasAbility(int abid)
 	{
 		// A query for None always returns false, even though empty ability slots hold None.
-		if (abid != (int)Constant.Ability.None)
+		if (abid != -1)
 		{
 			return abid == ability1
 				|| abid == ability2
@@ -691,13 +691,13 @@ public sealed class UnitMasterModel : CoreUnitModel, ISortableUnit, ICacheModel
 	/// <summary>闇覚醒ダッシュ</summary>
 	public bool IsAwakenDash
 	{
-		get { return this.awakening == (int)Constant.Awakening.Dash; }
+		get { return this.awakening == (int)UnitAwakenType.AwakenDash; }
 	}
 
 	/// <summary>闇覚醒</summary>
 	public bool IsAwaken
 	{
-		get { return this.awakening == (int)Constant.Awakening.Awaken; }
+		get { return this.awakening == (int)UnitAwakenType.Awakenning; }
 	}
 
 	public bool IsMtype(GameUtility.UnitType unitType)

@@ -11,7 +11,7 @@ using Ext;
 public class UnitSelectListViewController : UIViewController
 {
 	private const string TAG = "UnitSelectListViewController";
-	private static readonly SortUtility.SortPlace sortPlace = SortUtility.SortPlace.SELECT;
+	private static readonly SortUtility.SortPlace sortPlace = SortUtility.SortPlace.Default;
 
 	public GameObject commonListViewPrefab;
 	UnitCommonListViewDelegate		commonListViewDelegate;

@@ -9,7 +9,7 @@ using System;
 /// </summary>
 public class UnitSellListViewController : UIViewController
 {
-	static readonly SortUtility.SortPlace sortPlace = SortUtility.SortPlace.UnitSellList;
+	static readonly SortUtility.SortPlace sortPlace = SortUtility.SortPlace.Default;
 
 	const string TAG = "UnitBoxListViewController";
 #pragma warning disable 0649
@@ -91,7 +91,7 @@ public class UnitSellListViewController : UIViewController
 	UnitDetailViewDelegate unitDetailView;
 
 	// リストタブ
-	SortUtility.FilterTab filterTab = SortUtility.FilterTab.ALL;
+	SortUtility.FilterTab filterTab = SortUtility.FilterTab.All;
 #pragma warning disable 0649
 	[SerializeField]
 	GameObject listTabRoot;
@@ -394,7 +394,7 @@ public class UnitSellListViewController : UIViewController
 		if (unitDetailView.isOpen) {
 			return;
 		}
-		mScrollController.Top (false);
+		mScrollController.Top (false, true);
 	}
 
 	public void BottomMessage (GameObject obj)
@@ -405,7 +405,7 @@ public class UnitSellListViewController : UIViewController
 		if (unitDetailView.isOpen) {
 			return;
 		}
-		mScrollController.Bottom (false);
+		mScrollController.Bottom (false, true);
 	}
 
 	public void TopPageMessage (GameObject obj)
@@ -416,7 +416,7 @@ public class UnitSellListViewController : UIViewController
 		if (unitDetailView.isOpen) {
 			return;
 		}
-		mScrollController.Top (true);
+		mScrollController.Top (true, true);
 	}
 
 	public void BottomPageMessage (GameObject obj)
@@ -427,7 +427,7 @@ public class UnitSellListViewController : UIViewController
 		if (unitDetailView.isOpen) {
 			return;
 		}
-		mScrollController.Bottom (true);
+		mScrollController.Bottom (true, true);
 	}
 
 	public void SortMessage ()

@@ -429,7 +429,7 @@ public class UserInfoPanelController : MonoBehaviour
 	{
 		if (unitCell != null)
 		{
-			unitCell.SetupMaster(_id, unitLevel: 1);
+			unitCell.SetupMaster(_id);
 		}
 
 		SetName(_name);
@@ -588,7 +588,7 @@ public class UserInfoPanelController : MonoBehaviour
 	{
 		if (unitCell != null)
 		{
-			unitCell.SetupMaster(id_, unitLevel: 1);
+			unitCell.SetupMaster(id_);
 		}
 		if (attr_ != GameUtility.Attr.None)
 		{
