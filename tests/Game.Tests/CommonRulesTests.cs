@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -36,5 +37,46 @@ public class CommonRulesTests
 		Assert.Equal(new[] { 5 }, steps[1]["jewels"].ToObject<int[]>());
 		Assert.Equal(3000003, (int)steps[1]["evo"]);
 		Assert.Equal(string.Empty, new EvolutionRequestParams(new List<EvolutionRequestParam>()).ToString());
+	}
+
+	/// <summary>
+	/// A menu badge shows how many things wait, up to its maximum (999), widens with the digits and
+	/// hides when nothing waits.
+	/// </summary>
+	[Fact]
+	public void ABadgeShowsTheCountUpToItsMaximumAndHidesAtZero()
+	{
+		var badge = new GameObject("Badge");
+		badge.SetActive(false);
+		var label = new GameObject("Label");
+		tk2dTextMesh text = label.AddComponent<tk2dTextMesh>();
+		label.AddComponent<MeshRenderer>();
+		var bg = new GameObject("Bg");
+		tk2dSlicedSprite sprite = bg.AddComponent<tk2dSlicedSprite>();
+		bg.AddComponent<MeshRenderer>();
+		var ctrl = badge.AddComponent<NotificationController>();
+		SetSerialized(ctrl, "labelObj", label);
+		SetSerialized(ctrl, "bgObj", bg);
+		badge.SetActive(true);
+		EngineLoop.Step();
+		Assert.False(ctrl.Enable);
+
+		ctrl.Setup(42);
+		Assert.True(ctrl.Enable);
+		Assert.Equal("42", text.text);
+		Assert.Equal(39f, sprite.dimensions.x);
+
+		ctrl.Setup(5000);
+		Assert.Equal("999", text.text);
+		Assert.Equal(51f, sprite.dimensions.x);
+
+		ctrl.Setup(0);
+		Assert.False(ctrl.Enable);
+	}
+
+	/// <summary>What the scene sets in a [SerializeField] field.</summary>
+	private static void SetSerialized(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 }
