@@ -11,15 +11,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         {
             // Checks the highest level first, so a unit holding several levels of this ability
             // gets the level 3 rate. Returns 0 when it has none.
-            if (HasAbility(Ability.Id.CounterSkillLock3))
+            if (HasAbility(Ability.SkillTurnStopAttack3))
             {
                 return MasterManager.Instance.SkillTurnStopCntrProbLv3;
             }
-            if (HasAbility(Ability.Id.CounterSkillLock2))
+            if (HasAbility(Ability.SkillTurnStopAttack2))
             {
                 return MasterManager.Instance.SkillTurnStopCntrProbLv2;
             }
-            if (HasAbility(Ability.Id.CounterSkillLock1))
+            if (HasAbility(Ability.SkillTurnStopAttack1))
             {
                 return MasterManager.Instance.SkillTurnStopCntrProbLv1;
             }
@@ -32,15 +32,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         get
         {
             // Highest level first, as with the skill-lock counter; 0 without the ability.
-            if (HasAbility(Ability.Id.CounterSleep3))
+            if (HasAbility(Ability.SleepAttack3))
             {
                 return MasterManager.Instance.SleepCntrProbLv3;
             }
-            if (HasAbility(Ability.Id.CounterSleep2))
+            if (HasAbility(Ability.SleepAttack2))
             {
                 return MasterManager.Instance.SleepCntrProbLv2;
             }
-            if (HasAbility(Ability.Id.CounterSleep1))
+            if (HasAbility(Ability.SleepAttack1))
             {
                 return MasterManager.Instance.SleepCntrProbLv1;
             }
@@ -54,15 +54,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         {
             // The level checks run 1, 2, 3 here, the reverse of the two counters above, so a unit
             // holding several levels gets the level 1 rate rather than the highest.
-            if (HasAbility(Ability.Id.CounterHpRecoveryLimitDown1))
+            if (HasAbility(Ability.HpRcvLimitDownCounter1))
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrProbLv1;
             }
-            if (HasAbility(Ability.Id.CounterHpRecoveryLimitDown2))
+            if (HasAbility(Ability.HpRcvLimitDownCounter2))
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrProbLv2;
             }
-            if (HasAbility(Ability.Id.CounterHpRecoveryLimitDown3))
+            if (HasAbility(Ability.HpRcvLimitDownCounter3))
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrProbLv3;
             }
@@ -507,7 +507,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         // Only large enemy units keep the hyper-resist pool. A negative value means it has not
         // been set; it is then filled to max HP, or refilled whenever isReset is true.
-        if (this.HasAbility(Ability.Id.HyperRegist) && UnityUtility.isEnemy(this.Stand) && UnityUtility.isLarge(this.Size))
+        if (this.HasAbility(Ability.HyperRegist) && UnityUtility.isEnemy(this.Stand) && UnityUtility.isLarge(this.Size))
         {
             if (this.model.HyperRegistAbilityHp < 0L || isReset)
             {
@@ -570,7 +570,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     /// </summary>
     public int GetHyperRegistBreakStep()
     {
-        if (!this.HasAbility(Ability.Id.HyperRegist))
+        if (!this.HasAbility(Ability.HyperRegist))
         {
             return -1;
         }
@@ -624,21 +624,21 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             white.r = (white.g = (white.b = Ability.Config.Barrier.IconColGray0));
             blinkStep = 0;
         }
-        if (this.HasAbility(Ability.Id.HyperRegist))
+        if (this.HasAbility(Ability.HyperRegist))
         {
-            this.abilityIcons.SetColor(Ability.Id.HyperRegist, white);
+            this.abilityIcons.SetColor(Ability.HyperRegist, white);
             // blinkStep indexes BlinkRate, so only 1 and 2 are used as indices.
             if (blinkStep > 0 && blinkStep < 3)
             {
-                this.abilityIcons.SetBlink(Ability.Id.HyperRegist, Color.white, new Color(white.r, white.g, white.b), Ability.Config.HyperRegist.BlinkRate[blinkStep]);
+                this.abilityIcons.SetBlink(Ability.HyperRegist, Color.white, new Color(white.r, white.g, white.b), Ability.Config.HyperRegist.BlinkRate[blinkStep]);
             }
             else
             {
-                this.abilityIcons.StopBlink(Ability.Id.HyperRegist);
+                this.abilityIcons.StopBlink(Ability.HyperRegist);
             }
             if (isPop && this.abilityObj.activeSelf)
             {
-                this.abilityIcons.SetAddScale(Ability.Id.HyperRegist, Color.white, new Color(white.r, white.g, white.b), 2f, false, false);
+                this.abilityIcons.SetAddScale(Ability.HyperRegist, Color.white, new Color(white.r, white.g, white.b), 2f, false, false);
             }
         }
     }
@@ -662,29 +662,29 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                 white.r = num;
                 break;
         }
-        // Only one barrier icon is updated; BarrierWaveDec takes priority over BarrierBraveUp.
-        if (this.HasAbility(Ability.Id.BarrierWaveDec))
+        // Only one barrier icon is updated; Barrier takes priority over PursuitBarrier.
+        if (this.HasAbility(Ability.Barrier))
         {
-            this.abilityIcons.SetColor(Ability.Id.BarrierWaveDec, white);
+            this.abilityIcons.SetColor(Ability.Barrier, white);
             if (this.model.AbilityBarrier == 1)
             {
-                this.abilityIcons.SetBlink(Ability.Id.BarrierWaveDec, Color.white, new Color(white.r, white.g, white.b), 1f);
+                this.abilityIcons.SetBlink(Ability.Barrier, Color.white, new Color(white.r, white.g, white.b), 1f);
             }
             else
             {
-                this.abilityIcons.StopBlink(Ability.Id.BarrierWaveDec);
+                this.abilityIcons.StopBlink(Ability.Barrier);
             }
         }
-        else if (this.HasAbility(Ability.Id.BarrierBraveUp))
+        else if (this.HasAbility(Ability.PursuitBarrier))
         {
-            this.abilityIcons.SetColor(Ability.Id.BarrierBraveUp, white);
+            this.abilityIcons.SetColor(Ability.PursuitBarrier, white);
             if (this.model.AbilityBarrier == 1)
             {
-                this.abilityIcons.SetBlink(Ability.Id.BarrierBraveUp, Color.white, new Color(white.r, white.g, white.b), 1f);
+                this.abilityIcons.SetBlink(Ability.PursuitBarrier, Color.white, new Color(white.r, white.g, white.b), 1f);
             }
             else
             {
-                this.abilityIcons.StopBlink(Ability.Id.BarrierBraveUp);
+                this.abilityIcons.StopBlink(Ability.PursuitBarrier);
             }
         }
     }

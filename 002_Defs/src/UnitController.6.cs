@@ -366,7 +366,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                 // the extra phase ends.
                 if (!isStartAddAttackAnimation) {
                     if (leaderSkillHelper.IsEnable(BuffType.AddAtk, UnitLeaderSkillHelper.Order.All)
-                      || ((HasAbility(Ability.Type.DamageBarrier) && model.AbilityBarrier > 0) || HasAbility(Ability.Type.ElectricalDamageBarrier))) {
+                      || ((HasAbility(Ability.PursuitBarrier) && model.AbilityBarrier > 0) || HasAbility(Ability.PursuitDodge))) {
                         this.addAttackAnimationTimer = 0F;
                         isAddAttackAnimation = true;
                         isStartAddAttackAnimation = true;
@@ -413,7 +413,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         System.Action finish = () => {
             if (!isStartAddAttackAnimation) {
                 if (leaderSkillHelper.IsEnable(BuffType.AddAtk, UnitLeaderSkillHelper.Order.All)
-                  || ((HasAbility(Ability.Type.DamageBarrier) && model.AbilityBarrier > 0) || HasAbility(Ability.Type.ElectricalDamageBarrier))) {
+                  || ((HasAbility(Ability.PursuitBarrier) && model.AbilityBarrier > 0) || HasAbility(Ability.PursuitDodge))) {
                     this.addAttackAnimationTimer = 0F;
                     isAddAttackAnimation = true;
                     isStartAddAttackAnimation = true;
@@ -524,7 +524,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                     SkillCounterData ccdata = UnityUtility.GetValue<int, SkillCounterData>(CrossCounterDic, target.unit.Uid, null);
                     long baseDmg = ccdata != null ? ccdata.totaldmg : 0L;
                     double antiAirRate = 1.0;
-                    if (IsFKillerDmgUpEnemy && target.unit.HasAbility(Ability.Type.AntiAir) && HasAbility(Ability.Type.Antifighter)) {
+                    if (IsFKillerDmgUpEnemy && target.unit.HasAbility(Ability.Flying) && HasAbility(Ability.FlyingKiller)) {
                         antiAirRate = Ability.Config.AntiAir.DmgRate;
                     }
                     defdmg = new Dmg(baseDmg * value * antiAirRate);
@@ -685,7 +685,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             if (soulHelper.IsEnable(UnitSoulHelper.SoulType.CounterAtkUp)) FlashSoul(UnitSoulHelper.SoulType.CounterAtkUp, false);
         }
         // ability check. ai no sentou
-        if (IsFKillerDmgUpEnemy && defenderUnit.HasAbility(Ability.Type.AntiAir) && HasAbility(Ability.Type.Antifighter)) {
+        if (IsFKillerDmgUpEnemy && defenderUnit.HasAbility(Ability.Flying) && HasAbility(Ability.FlyingKiller)) {
             dmg *= Ability.Config.AntiAir.DmgRate;
         }
 

@@ -35,14 +35,14 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 					model.IsFriendLeaderSkillOn = true;
 				}
 
-				// Pursuit needs a positive AbilityBarrier, while ShieldBack triggers without one;
+				// PursuitBarrier needs a positive AbilityBarrier, while PursuitDodge triggers without one;
 				// a unit with both rolls the pursuit chain twice, and each hit adds to
 				// addAttack2Count.
-				if( HasAbility( Ability.Type.Pursuit ) && model.AbilityBarrier > 0 ) {
+				if( HasAbility( Ability.PursuitBarrier ) && model.AbilityBarrier > 0 ) {
 					pursuitAttackAnimation( d, ref addAttack2Count );
 				}
 
-				if( HasAbility( Ability.Type.ShieldBack ) ) {
+				if( HasAbility( Ability.PursuitDodge ) ) {
 					pursuitAttackAnimation( d, ref addAttack2Count );
 				}
 
@@ -62,7 +62,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 						}
 
 						// 空中(F-キラー持ち):威力上昇が有効
-						if( IsFKillerDmgUpEnemy && def.unit.HasAbility( Ability.Type.Air ) && this.HasAbility( Ability.Type.AntiAir ) ) {
+						if( IsFKillerDmgUpEnemy && def.unit.HasAbility( Ability.Flying ) && this.HasAbility( Ability.FlyingKiller ) ) {
 							dmg *= Ability.Config.AntiAir.DmgRate;
 						}
 
@@ -112,7 +112,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 				// the chain, so later entries are only reached after every earlier roll succeeds.
 				if( Mathfx.Range( Mathfx.Rkey.Attacks, 0, 100 ) < countRate_pursuitAttackAnimation[ j ] ) {
 					Dmg dmg = this.AtkWithLSkill * awakenRate * rate;
-					if( IsFKillerDmgUpEnemy && def.unit.HasAbility( Ability.Type.Air ) && this.HasAbility( Ability.Type.AntiAir ) ) {
+					if( IsFKillerDmgUpEnemy && def.unit.HasAbility( Ability.Flying ) && this.HasAbility( Ability.FlyingKiller ) ) {
 						dmg *= Ability.Config.AntiAir.DmgRate;
 					}
 					def.unit.ReceiveAttackAddAttack2( dmg, GameUtility.DamageType.Val, GameUtility.AttackType.AddAttack2, attackData.dir, Attr, Sub1Attr, Sub1AttrLv, Sub2Attr, Sub2AttrLv, this );
@@ -142,7 +142,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			Dmg trampleDmg = new Dmg(model.Atk) * leaderSkillHelper.GetAddAtkRate() * (isAwakenTrample ? 2.0f : 1.0f);
 
 			// 空中(F-キラー持ち):威力上昇が有効
-			if( IsFKillerDmgUpEnemy && target.unit.HasAbility( Ability.Type.Air ) && this.HasAbility( Ability.Type.AntiAir ) ) {
+			if( IsFKillerDmgUpEnemy && target.unit.HasAbility( Ability.Flying ) && this.HasAbility( Ability.FlyingKiller ) ) {
 				trampleDmg *= Ability.Config.AntiAir.DmgRate;
 			}
 
