@@ -366,7 +366,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                 // the extra phase ends.
                 if (!isStartAddAttackAnimation) {
                     if (leaderSkillHelper.IsEnable(BuffType.AddAtk, UnitLeaderSkillHelper.Order.All)
-                      || ((HasAbility(Ability.PursuitBarrier) && model.AbilityBarrier > 0) || HasAbility(Ability.PursuitDodge))) {
+                      || ((HasAbility(Ability.PursuitBarrier) && model.AbilityBarrier > 0) || HasAbility(Ability.AddAttackGroup))) {
                         this.addAttackAnimationTimer = 0F;
                         isAddAttackAnimation = true;
                         isStartAddAttackAnimation = true;
@@ -413,7 +413,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         System.Action finish = () => {
             if (!isStartAddAttackAnimation) {
                 if (leaderSkillHelper.IsEnable(BuffType.AddAtk, UnitLeaderSkillHelper.Order.All)
-                  || ((HasAbility(Ability.PursuitBarrier) && model.AbilityBarrier > 0) || HasAbility(Ability.PursuitDodge))) {
+                  || ((HasAbility(Ability.PursuitBarrier) && model.AbilityBarrier > 0) || HasAbility(Ability.AddAttackGroup))) {
                     this.addAttackAnimationTimer = 0F;
                     isAddAttackAnimation = true;
                     isStartAddAttackAnimation = true;

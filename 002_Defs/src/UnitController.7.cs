@@ -35,14 +35,14 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 					model.IsFriendLeaderSkillOn = true;
 				}
 
-				// PursuitBarrier needs a positive AbilityBarrier, while PursuitDodge triggers without one;
+				// PursuitBarrier needs a positive AbilityBarrier, while AddAttackGroup triggers without one;
 				// a unit with both rolls the pursuit chain twice, and each hit adds to
 				// addAttack2Count.
 				if( HasAbility( Ability.PursuitBarrier ) && model.AbilityBarrier > 0 ) {
 					pursuitAttackAnimation( d, ref addAttack2Count );
 				}
 
-				if( HasAbility( Ability.PursuitDodge ) ) {
+				if( HasAbility( Ability.AddAttackGroup ) ) {
 					pursuitAttackAnimation( d, ref addAttack2Count );
 				}
 
