@@ -80,7 +80,7 @@ namespace GameServer
 				throw new Fail(Code.FailedBreakDungeon);
 			}
 			bool released = c.Player.Released.Any(d => (int)d["id"] == dungeonId && State.Time((string)d["endAt"]) > c.State.Now);
-			if (!released && (State.Time((string)dungeon["beginAt"]) > c.State.Now || State.Time((string)dungeon["endAt"]) <= c.State.Now))
+			if (!released && !c.State.Open(dungeon))
 			{
 				throw new Fail(Code.FailedDungeonExpired);
 			}

@@ -56,7 +56,7 @@ namespace GameServer
 			apis["getLimitedBonusData"] = c => new { bonuses = c.State.Master["bonuses"] };
 			apis["getDungeonData"] = DungeonData;
 			apis["getAssetBundleMaster"] = AssetBundleMaster;
-			apis["mpEventGet"] = c => new JArray(c.State.Master["mpEvents"].Where(e => Held(c, e)));
+			apis["mpEventGet"] = c => new JArray(c.State.Master["mpEvents"].Where(c.State.Open));
 			apis["mpEventRewardMaster"] = MpEventRewardMaster;
 			apis["mpEventMaster"] = MpEventMaster;
 		}
@@ -192,12 +192,6 @@ namespace GameServer
 			JObject vals = (JObject)c.State.Master["asset"].DeepClone();
 			vals.Merge(c.State.Master["mp_asset"]);
 			return vals;
-		}
-
-		private static bool Held(Call c, JToken mpEvent)
-		{
-			DateTime now = c.State.Now;
-			return State.Time((string)mpEvent["beginAt"]) <= now && now < State.Time((string)mpEvent["endAt"]);
 		}
 
 		private static object MpEventRewardMaster(Call c)

@@ -48,8 +48,7 @@ namespace GameServer
 		private static JObject Event(Call c)
 		{
 			int id = c.Int("event_id");
-			JObject held = c.State.Master["mpEvents"].Children<JObject>().FirstOrDefault(e => (int)e["id"] == id
-				&& State.Time((string)e["beginAt"]) <= c.State.Now && c.State.Now < State.Time((string)e["endAt"]));
+			JObject held = c.State.Master["mpEvents"].Children<JObject>().FirstOrDefault(e => (int)e["id"] == id && c.State.Open(e));
 			if (held == null)
 			{
 				throw new Fail(Code.MpEventNotBeingHeld);

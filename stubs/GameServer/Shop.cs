@@ -283,7 +283,7 @@ namespace GameServer
 			JToken list = c.State.World["trades"][c.Int("stype") == 0 ? "dungeon" : "item"].Children<JProperty>()
 				.SelectMany(p => p.Value).FirstOrDefault(l => (int)l["eid"] == eid);
 			JToken item = list?["items"].FirstOrDefault(i => (int)i["id"] == iid);
-			if (item == null || State.Time((string)list["endAt"]) <= c.State.Now)
+			if (item == null || !c.State.Open(list))
 			{
 				throw new Fail(Code.TradeItemExpired);
 			}

@@ -86,6 +86,14 @@ namespace GameServer
 			return (player != null && player.Sid != null && player.Sid == sid) ? player : null;
 		}
 
+		/// <summary>Whether something with a period (beginAt, endAt; empty: no limit) is open now.</summary>
+		public bool Open(JToken period)
+		{
+			string begin = (string)period["beginAt"];
+			string end = (string)period["endAt"];
+			return (string.IsNullOrEmpty(begin) || Time(begin) <= Now) && (string.IsNullOrEmpty(end) || Now < Time(end));
+		}
+
 		/// <summary>A value that is there and not JSON null.</summary>
 		public static bool Given(JToken token)
 		{
