@@ -3,8 +3,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Confirmation dialog for a points-paid draw. Button 0 goes back, button 1 pulls once and button 2
-/// pulls gachaCount times.
+/// Confirmation dialog for a points-paid draw. Button 0 goes back, button 1 pulls gachaCount times
+/// and button 2 pulls once.
 /// </summary>
 public class GachaDialogController : UIDialogViewController {
 	public GameObject titleLabelObj;
@@ -82,8 +82,7 @@ public class GachaDialogController : UIDialogViewController {
 		else {
 			SetExplain2Text(StringUtility.ARE_YOU_SURE);
 			buttons[0].SetLabel(StringUtility.BACK);
-			// Button 1 is labelled with the multi-pull count, but a MIDDLE press still invokes
-			// whenGacha(1).
+			// Button 1 (RIGHT) pulls gachaCount times, button 2 (MIDDLE) once.
 			buttons[1].SetLabel(gachaCount.ToString() + StringUtility.CONTINUOUS);
 			buttons[2].SetLabel(StringUtility.GACHA_SUBMIT);
 		}
