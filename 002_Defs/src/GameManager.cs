@@ -432,6 +432,14 @@ public class GameManager : SingletonMonoBehaviour
     }
 
     /// <summary>
+    /// Debug buttons and panels; off in this build, like DebugManager's switches.
+    /// </summary>
+    public bool EnableDebugParts
+    {
+        get { return false; }
+    }
+
+    /// <summary>
     /// Finish and SkipTutorial are the only states counted as not in the tutorial.
     /// </summary>
     public bool IsTutorial() {
