@@ -37,6 +37,11 @@ public static class Ability
 	public const int Reserved2 = 20;
 	public const int Reserved3 = 21;
 	public const int Reserved4 = 22;
+	/// <summary>
+	/// An awaken field item picked up reaches the picker's whole side (AwakenItemGenerate). This
+	/// version's ability table gives it no code of its own, so it stands on a reserved one.
+	/// </summary>
+	public const int GlobalForceAwakenFlg = Reserved2;
 	public const int Barrier = 23; // バリア
 	public const int PursuitBarrier = 24; // バリア:追い打ち
 	public const int SkillTurnStopAttack1 = 25; // 行動封印攻撃:雑魚

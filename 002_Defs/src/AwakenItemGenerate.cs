@@ -694,7 +694,7 @@ public class AwakenItemGenerate : AwakenBase
         List<UnitController> sameSideUnits = null;
         // With this ability the item affects every unit on the picking unit's side, otherwise only
         // the picking unit.
-        if (m_cmnInfo.unit.HasAbility(CharAbilityData.Param.GlobalForceAwakenFlg))
+        if (m_cmnInfo.unit.HasAbility(Ability.GlobalForceAwakenFlg))
         {
             sameSideUnits = UnityUtility.isPlayer(m_cmnInfo.unit.Stand) ? m_cmnInfo.unitRoot.GetPlayerUnits() : m_cmnInfo.unitRoot.GetEnemyUnits();
         }

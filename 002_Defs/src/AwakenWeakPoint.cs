@@ -201,7 +201,7 @@ public class AwakenWeakPoint : AwakenBase
     public override void StartTurn(CALL_TIMING ct) {
 
         switch (ct) {
-        case CALL_TIMING.STARTTURN:
+        case CALL_TIMING.BEGIN_STARTTURN:
             {
                 if (GamePlayManager.Instance.CurrentTurn == m_cmnInfo.unit.Stand) {
                     for (int i = 0; i < m_wknMax; i++) {

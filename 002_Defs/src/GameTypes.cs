@@ -179,6 +179,7 @@ public enum HomingType
 	Holy,
 	Dark,
 	Co05,
+	TOTAL,
 }
 
 /// <summary>

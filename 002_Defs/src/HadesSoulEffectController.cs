@@ -168,9 +168,9 @@ public class HadesSoulEffectController : MonoBehaviour
             tr.enabled = false;
         }
 
-        // The pool type is found by offsetting from HadesSoulSlime by attr, so the attribute order
+        // The pool type is found by offsetting from HadesSoulFire by attr, so the attribute order
         // must match the SpriteEffectType order and must be the same value used at creation.
-        GameFactory.Instance.DestroySpriteEffect(this.gameObject, (SpriteEffectType)((int)SpriteEffectType.HadesSoulSlime + attr));
+        GameFactory.Instance.DestroySpriteEffect(this.gameObject, (SpriteEffectType)((int)SpriteEffectType.HadesSoulFire + attr));
     }
 
     /// <summary>
@@ -212,7 +212,7 @@ public class HadesSoulEffectController : MonoBehaviour
 
     public static void CreateHadesSoulOutEffect(FieldRootController fieldRoot, Vector2 startPos, int attr, float delayTime = 0f)
     {
-        SpriteEffectType spriteEffectType = (SpriteEffectType)((int)SpriteEffectType.HadesSoulSlime + attr);
+        SpriteEffectType spriteEffectType = (SpriteEffectType)((int)SpriteEffectType.HadesSoulFire + attr);
         GameObject go = GameFactory.Instance.CreateSpriteEffect(spriteEffectType);
         if (go == null)
         {
@@ -291,7 +291,7 @@ public class HadesSoulEffectController : MonoBehaviour
     /// </summary>
     static void CreateHadesSoulInEffect(FieldRootController fieldRoot, Vector2 endPos, int attr, bool isLargeUnit)
     {
-        SpriteEffectType spriteEffectType = (SpriteEffectType)((int)SpriteEffectType.HadesSoulSlime + attr);
+        SpriteEffectType spriteEffectType = (SpriteEffectType)((int)SpriteEffectType.HadesSoulFire + attr);
         GameObject go = GameFactory.Instance.CreateSpriteEffect(spriteEffectType);
         if (go == null)
         {

@@ -578,7 +578,7 @@ public class LargeSkillAttackController : SkillController
                     {
                         // Homing stun applies the stun here at once instead of through the delayed
                         // effect path used by the per-shot branch.
-                        dmg += StunUpValue;
+                        dmg += (int)StunUpValue;
                         defData.defender.AddStunWithEffect((int)dmg.Val, index, true, false, false, (GameUtility.Attr)attr);
                     }
                 }

@@ -53,7 +53,7 @@ public class LargeSkillBuffController : SkillController
     {
         CheckAndDoBuff(col, row, this.model.prm1, this.model.prm2, this.model.prm3,
             this.model.prm4, this.model.prm5, this.model.prm6, this.model.prm7, this.model.prm8,
-            checkTable);
+            checkTable, true);
     }
     /// <summary>
     /// The anchor cell itself is the only target.

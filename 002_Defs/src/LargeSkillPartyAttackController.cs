@@ -25,7 +25,7 @@ public class LargeSkillPartyAttackController : SkillController
 		// emptied first.
 		hitCountStacks.Clear();
 		base.Play(m, param);
-		handler.PlaySkillPreAnimation(true, model.prm2, model.prm3, model.pairCond, model.typeCond, !secondary);
+		handler.PlaySkillPreAnimation(true, model.prm2, model.prm3, model.pairCond, model.typeCond, !secondary, false);
 		StartCoroutine(InitPlayAction(model.cid, GameUtility.PARTYSKILL_EFF_DELAY));
 	}
 	

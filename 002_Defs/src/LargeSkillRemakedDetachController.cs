@@ -93,7 +93,7 @@ public class LargeSkillRemakedDetachController : SkillController
                 }
             }
         }
-        target.DetachBuffList (bufTypeList);
+        target.DetachBuffList (bufTypeList, target.Stand == handler.Stand);
     }
 
     protected override void SelfAction (int col, int row, int option = 0)

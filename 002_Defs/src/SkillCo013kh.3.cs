@@ -71,6 +71,11 @@ public partial class SkillCo013kh : MonoBehaviour {
         ColBlend,
 
         Num,
+
+        // The same slots under the names the wing animation (SkillCo013kh.cs) reads them by.
+        FRM = Frame, POSX = LPosX, POSY = LPosY, ROTZ = LRot, SCLX = LSclX, SCLY = LSclY, SCLZ = LSclZ,
+        PVTX = ImgSclX, PVTY = ImgSclY, COLR = ColR, COLG = ColG, COLB = ColB, COLA = ColA, PRIORITY = ColBlend,
+        MAX = Num,
     }
     private delegate void stateFunc( cState _st );
 
@@ -295,21 +300,21 @@ public partial class SkillCo013kh : MonoBehaviour {
             return true;
         }
     }
-    private enum eWingBone {
-        Anchor=0,
-        LAll,
-        L01,
-        L01a,
-        L01b,
-        L01c,
-        RAll,
-        R01,
-        R01a,
-        R01b,
-        R01c,
-        Eff01,
-        Eff02,
-        Num,
+    private enum eBone {
+        WING_ANCHOR=0,
+        WING_L_ALL,
+        WING_L01,
+        WING_L01A,
+        WING_L01B,
+        WING_L01C,
+        WING_R_ALL,
+        WING_R01,
+        WING_R01A,
+        WING_R01B,
+        WING_R01C,
+        WING_EFF1,
+        WING_EFF2,
+        MAX,
     }
 
     //--------------------------------------------------------

@@ -16,7 +16,7 @@ public partial class SkillCo013kh : MonoBehaviour
 	private eState m_ePreState = eState.None;
 	private eState m_eNowState = eState.None;
 	private eState m_eNxtState = eState.None;
-	private cState[] m_state = new cState[(int)eState.MAX];
+	private cState[] m_state = new cState[(int)eState.Num];
 
 	private int m_assetId;
 	private GameObject m_skillObj;

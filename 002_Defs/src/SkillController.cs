@@ -127,28 +127,28 @@ public abstract class SkillController : MonoBehaviour
         /// <summary>
         /// コンストラクタ
         /// </summary>
-        /// <param name="unit">ユニット</param>
+        /// <param name="defender">ユニット</param>
         /// <param name="dir">5x5移動方向</param>
         /// <param name="col">ユニットの列</param>
         /// <param name="row">ユニットの行</param>
         /// <param name="index">エフェクトのインデックス</param>
-        /// <param name="derivation">派生条件かどうか</param>
-        /// <param name="delayFireIndex">ユニットのインデックス</param>
-        public StDefData(UnitController unit, GameUtility.MoveDir dir, int col, int row, int index, bool derivation = false, int delayFireIndex = 0, SkillMasterModel smodel = null, ISkillHandler atker = null, bool isTrapForceSet = false, int forceNrapid = 0, GameUtility.CmnDir dmgDir = GameUtility.CmnDir.None, bool _isSkillPillar = false)
+        /// <param name="isDerivation">派生条件かどうか</param>
+        /// <param name="delayIndex">ユニットのインデックス</param>
+        public StDefData(UnitController defender, GameUtility.MoveDir dir, int col, int row, int index, bool isDerivation = false, int delayIndex = 0, SkillMasterModel model = null, ISkillHandler atker = null, bool isTrapForceSet = false, int forceNrapid = 0, GameUtility.CmnDir dmgDir = GameUtility.CmnDir.None, bool isSkillPillar = false)
         {
-            this.defender = unit;
+            this.defender = defender;
             this.dir = dir;
             this.col = col;
             this.row = row;
             this.index = index;
-            this.delayIndex = delayFireIndex;
-            this.trapModel = smodel;
-            this.isDerivation = derivation;
+            this.delayIndex = delayIndex;
+            this.trapModel = model;
+            this.isDerivation = isDerivation;
             this.attacker = atker;
             this.isForcePlaceTrap = isTrapForceSet;
             this.nForceRapid = forceNrapid;
             this.dmgDir = dmgDir;
-            this.isSkillPillar = _isSkillPillar;
+            this.isSkillPillar = isSkillPillar;
         }
 
         public StDefData GetCloneWithAddedRapid(int addRapid)
@@ -168,7 +168,7 @@ public abstract class SkillController : MonoBehaviour
     public static readonly int DerivationRate = 100000;
     public static float IgnoreEffectWaitTime = 0.4f;
     protected bool[,] checkFlg = null;
-    protected System.Collections.Queue[] queLayer;
+    protected Queue<StDefData>[] queLayer;
     protected GameUtility.UnitStand targetStand = GameUtility.UnitStand.None;
     protected GameUtility.Number2 unitPos = GameUtility.Number2.zero;
     private SkillColType skillColType = SkillColType.Normal;
@@ -620,7 +620,7 @@ public abstract class SkillController : MonoBehaviour
 	{
         get
         {
-            if (this.model.kind == SkillKind.Attack && this.Range == 65536)
+            if (this.model.kind == SkillKind.Atk && this.Range == 65536)
             {
                 if (!UnitFactory.Instance.HasUnitSkillObject<GameObject>(handler.AssetId))
                 {
@@ -639,7 +639,7 @@ public abstract class SkillController : MonoBehaviour
     {
         get
         {
-            if (this.model.kind == SkillKind.Attack && this.Range == 8192)
+            if (this.model.kind == SkillKind.Atk && this.Range == 8192)
             {
                 if (this.model.prm2 == 9 || this.model.prm2 == 10)
                 {
@@ -654,7 +654,7 @@ public abstract class SkillController : MonoBehaviour
     {
         get
         {
-            if (this.model.kind == SkillKind.Attack && this.Range == 16384)
+            if (this.model.kind == SkillKind.Atk && this.Range == 16384)
             {
                 if (this.model.prm2 == 9 || this.model.prm2 == 10)
                 {
@@ -684,7 +684,7 @@ public abstract class SkillController : MonoBehaviour
 	{
         get
         {
-            if (this.model.kind == SkillKind.Attack)
+            if (this.model.kind == SkillKind.Atk)
             {
                 if (this.model.prm2 == 11 || this.model.prm2 == 12)
                 {
@@ -727,7 +727,7 @@ public abstract class SkillController : MonoBehaviour
 	{
         get
         {
-            if (this.model.kind == SkillKind.Attack)
+            if (this.model.kind == SkillKind.Atk)
             {
                 if (this.model.prm2 == 13 || this.model.prm2 == 14)
                 {
@@ -757,7 +757,7 @@ public abstract class SkillController : MonoBehaviour
     {
         get
         {
-            if (this.model.kind == SkillKind.Attack)
+            if (this.model.kind == SkillKind.Atk)
             {
                 if (this.model.prm2 == 15 || this.model.prm2 == 16)
                 {
@@ -795,7 +795,7 @@ public abstract class SkillController : MonoBehaviour
 	{
         get
         {
-            if (this.model.kind == SkillKind.Attack)
+            if (this.model.kind == SkillKind.Atk)
             {
                 if (!UnitFactory.Instance.HasUnitSkillObject<GameObject>(handler.AssetId))
                 {
@@ -815,7 +815,7 @@ public abstract class SkillController : MonoBehaviour
 	{
         get
         {
-            if (this.model.kind == SkillKind.Attack)
+            if (this.model.kind == SkillKind.Atk)
             {
                 if (!UnitFactory.Instance.HasUnitSkillObject<GameObject>(handler.AssetId))
                 {
@@ -835,7 +835,7 @@ public abstract class SkillController : MonoBehaviour
 	{
         get
         {
-            if (this.model.kind == SkillKind.Attack)
+            if (this.model.kind == SkillKind.Atk)
             {
                 if (!UnitFactory.Instance.HasUnitSkillObject<GameObject>(handler.AssetId))
                 {
@@ -855,7 +855,7 @@ public abstract class SkillController : MonoBehaviour
     {
         get
         {
-            if (this.model.kind == SkillKind.Attack)
+            if (this.model.kind == SkillKind.Atk)
             {
                 if (!UnitFactory.Instance.HasUnitSkillObject<GameObject>(handler.AssetId))
                 {
@@ -898,7 +898,7 @@ public abstract class SkillController : MonoBehaviour
 
     public static bool IsCo020rSkill(SkillMasterModel model, int assetId)
     {
-        if (model.kind == SkillKind.Attack)
+        if (model.kind == SkillKind.Atk)
         {
             if (!UnitFactory.Instance.HasUnitSkillObject<GameObject>(assetId))
             {
@@ -917,7 +917,7 @@ public abstract class SkillController : MonoBehaviour
 	{
         get
         {
-            if (this.model.kind == SkillKind.Attack)
+            if (this.model.kind == SkillKind.Atk)
             {
                 if (!UnitFactory.Instance.HasUnitSkillObject<GameObject>(handler.AssetId))
                 {
@@ -941,7 +941,7 @@ public abstract class SkillController : MonoBehaviour
     {
         get
         {
-            if (this.model.kind == SkillKind.Attack)
+            if (this.model.kind == SkillKind.Atk)
             {
                 if (!UnitFactory.Instance.HasUnitSkillObject<GameObject>(handler.AssetId))
                 {
@@ -961,7 +961,7 @@ public abstract class SkillController : MonoBehaviour
     {
         get
         {
-            if (this.model.kind == SkillKind.Attack)
+            if (this.model.kind == SkillKind.Atk)
             {
                 if (!UnitFactory.Instance.HasUnitSkillObject<GameObject>(handler.AssetId))
                 {
@@ -981,7 +981,7 @@ public abstract class SkillController : MonoBehaviour
     {
         get
         {
-            if (this.model.kind == SkillKind.Attack)
+            if (this.model.kind == SkillKind.Atk)
             {
                 if (!UnitFactory.Instance.HasUnitSkillObject<GameObject>(handler.AssetId))
                 {
@@ -2190,10 +2190,10 @@ public abstract class SkillController : MonoBehaviour
     {
         // One queue per layer, as many as the larger board side.
         int nSize = Mathf.Max(GamePlayManager.F_COL, GamePlayManager.F_ROW);
-        this.queLayer = new Queue[nSize];
+        this.queLayer = new Queue<StDefData>[nSize];
         for (int index = 0; index < nSize; index++)
         {
-            this.queLayer[index] = new Queue();
+            this.queLayer[index] = new Queue<StDefData>();
         }
         // The melee option turns a skill attack into a normal one; Init runs on every Build, so
         // this is checked each time.
@@ -2516,7 +2516,7 @@ public abstract class SkillController : MonoBehaviour
         // A fresh grid per play, so the once-per-cell check in CheckAndDoBuff starts clear.
         this.checkFlg = new bool[GamePlayManager.F_COL, GamePlayManager.F_ROW];
 
-        foreach (Queue q in this.queLayer)
+        foreach (Queue<StDefData> q in this.queLayer)
         {
             q.Clear();
         }
@@ -2936,7 +2936,7 @@ public abstract class SkillController : MonoBehaviour
         yield return new WaitForSeconds(0.1f);
 
         // 炸裂エフェクト設定
-        GameObject effObj = GameFactory.Instance.CreateEffect((GameEffect)(GameEffect.HissatsuBomb1 + (int)attr));
+        GameObject effObj = GameFactory.Instance.CreateEffect((GameEffect)(GameEffect.MeleeSkillFire + (int)attr));
         effObj.transform.localPosition = new Vector3(pos.x, pos.y, -775f + offsetZ);
 
         EffectController effect = effObj.GetComponent<EffectController>();

@@ -117,7 +117,7 @@ public class SkillMasterModel : ICacheModel
 	/// </summary>
 	public int GetChargeMaxLv()
 	{
-		if (this.cid != (int)SkillKind.Charge) {
+		if (this.cid != (int)GameUtility.NormalSkillComponentID.AttackCharge) {
 			return 0;
 		}
 
@@ -148,7 +148,7 @@ public class SkillMasterModel : ICacheModel
 	{
 		// Level 0 through the max level is valid; anything outside returns 0, as do non-charge
 		// skills.
-		if (this.cid != (int)SkillKind.Charge || lv >= GetChargeMaxLv()+1 || lv < 0) {
+		if (this.cid != (int)GameUtility.NormalSkillComponentID.AttackCharge || lv >= GetChargeMaxLv()+1 || lv < 0) {
 			return 0;
 		}
 	

@@ -1537,7 +1537,7 @@ public class SkillMoveExecController : MonoBehaviour
 			return false;
 		}
 
-		if(targetUnit.HasAbility((int)AbilityDataManager.AbilityIndex.NONE_KNOCKBACK))
+		if(targetUnit.HasAbility(Ability.KnockBackIgnoreSet))
 		{
 			if(playAbiEffect)
 			{

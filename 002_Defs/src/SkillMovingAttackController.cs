@@ -559,7 +559,7 @@ public class SkillMovingAttackController : SkillController
             // Co015n（グリズリー）のみ技の攻撃アニメーションの再生を行わない
             if (!this.isCo015n)
             {
-                unit.PlaySkillPreAnimation(true, 0L, 0, 0, 0, true, true, 0);
+                unit.PlaySkillPreAnimation(true, 0, 0, 0, 0, true, true, 0);
             }
         }
 

@@ -325,7 +325,7 @@ public class SkillPillarController : ISkillHandler
 	{
 		SkillPillarFieldItemController skillpillar = item as SkillPillarFieldItemController;
 		if( skillpillar != null ) {
-			skillpillar.SetColor( Attr );
+			skillpillar.SetColor( Attr, 0f );
 		}
 	}
 }

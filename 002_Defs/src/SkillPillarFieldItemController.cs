@@ -312,7 +312,7 @@ public class SkillPillarFieldItemController : AwakenFieldItemController
 
 		if (animated)
 		{
-			GameEffect type = (this.Stand == 0) ? GameEffect.SPILLAR_CREATE_PLAYER : GameEffect.SPILLAR_CREATE_ENEMY;
+			GameEffect type = (this.Stand == 0) ? GameEffect.SkillPillarCreatePlayer : GameEffect.SkillPillarCreateEnemy;
 			this.CreateEffect(type, new Vector3(0f, -40f, SkillPillarFieldItemController.st_effectPosZ));
 
 			animationType = AnimationType.Create;
@@ -513,7 +513,7 @@ public class SkillPillarFieldItemController : AwakenFieldItemController
 		{
 			this.isCreateDestroyEffect = false;
 
-			this.CreateEffect((this.Stand == 0) ? GameEffect.SPILLAR_DESTROY_PLAYER : GameEffect.SPILLAR_DESTROY_ENEMY,
+			this.CreateEffect((this.Stand == 0) ? GameEffect.SkillPillarDestroyPlayer : GameEffect.SkillPillarDestroyEnemy,
 							  new Vector3(0f, this.iconObj.transform.localPosition.y, st_destroyEffectPosZ));
 			if (this.effObj != null)
 			{

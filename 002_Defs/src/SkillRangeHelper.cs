@@ -121,12 +121,12 @@ public class SkillRangeHelper
 	}
 
 	/// <summary>
-	/// A trap counts only for AbsoluteDamage or Gravity skills that SkillController also reports as
+	/// A trap counts only for Atk or Gravity skills that SkillController also reports as
 	/// trap skills.
 	/// </summary>
 	private bool HasTrap(SkillMasterModel skl)
 	{
-		if (skl != null && (skl.kind == SkillKind.AbsoluteDamage || skl.kind == SkillKind.Gravity))
+		if (skl != null && (skl.kind == SkillKind.Atk || skl.kind == SkillKind.Gravity))
 		{
 			return SkillController.HasTrapSkill(skl);
 		}
@@ -143,7 +143,7 @@ public class SkillRangeHelper
 		{
 			return false;
 		}
-		if ((m.kind == SkillKind.AbsoluteDamage || m.kind == SkillKind.Gravity) && m.prm2 == 8)
+		if ((m.kind == SkillKind.Atk || m.kind == SkillKind.Gravity) && m.prm2 == 8)
 		{
 			return true;
 		}

@@ -146,7 +146,7 @@ public class SkillThrowObjEmitter : MonoBehaviour {
 				Action reachCallback2 = delegate () {
 					//hit effect
 					if(withHitEff) {
-						GameObject effect = GameFactory.Instance.CreateEffect(typeA ? GameEffect.Co011SkillHit : GameEffect.Co011SkillHit2);
+						GameObject effect = GameFactory.Instance.CreateEffect(typeA ? GameEffect.Co011SkillHit : GameEffect.Co011SkillHitB);
 						if(effect) {
 							if(fieldRoot != null && !fieldRoot.IsShaking()) {
 								fieldRoot.StartShake(0.5f, 2.0f);

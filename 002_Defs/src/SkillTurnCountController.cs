@@ -98,7 +98,7 @@ public class SkillTurnCountController : SkillController {
 			return;
 		}
 		// 複数回ターゲットにならないようにチェック
-		if((Range & (int) Right.MultiHit) > 0 && targetUnit == handler) {
+		if((Range & 0x40000000) > 0 && targetUnit == handler) {
 			return;
 		}
 		// スキルを持っていない敵には効果がない
