@@ -219,7 +219,7 @@ public class SkillAreaController : MonoBehaviour {
 		return sb.ToString();
 	}
 
-	public void Setup( SkillMasterModel model, int _skillRange, int _bitoption, bool isAttackSkill, bool isSecondary ) {
+	public void Setup( SkillMasterModel model, int _skillRange, int _bitoption, bool isAttackSkill, bool isRight ) {
 		string str = GetCaption(model);
 		skillRange = _skillRange;
 		bitOption = _bitoption;
