@@ -121,16 +121,16 @@ public class BattleIntruderRewardDialogController : UIDialogViewController
 
 				if ( data.type != GameUtility.RewardType.Monster )
 				{
-					reward.Setup(data.type, 0, data.cnt);
+					reward.Setup(data.type, 0, data.cnt, 0, null);
 				}
 				else
 				{
-					reward.Setup(data.type, data.mid, data.cnt, data.mslv);
+					reward.Setup(data.type, data.mid, data.cnt, data.mslv, null);
 				}
 			}
 			else
 			{
-				reward.Setup(GameUtility.RewardType.None, 0, 0);
+				reward.Setup(GameUtility.RewardType.None, 0, 0, 0, null);
 				continue;
 			}
 		}

@@ -120,11 +120,11 @@ public class BattleMatchingListViewController : UIViewController, IContentsHeade
 				// directly.
 				if(errorCode == WWW_ERROR_CODE.BattleOutOfPeriod) {
 					DialogManager.Instance.ShowSimpleDialog(StringUtility.BATTLE_TERM_EMPTY, StringUtility.YES, () => {
-						navigation.PopViewController();
+						navigation.PopViewController(true);
 					});
 				}
 				else {
-					navigation.PopViewController();
+					navigation.PopViewController(true);
 				}
 			});
 		}
@@ -148,7 +148,7 @@ public class BattleMatchingListViewController : UIViewController, IContentsHeade
 		SetButton(userInfoBp);
 
 		headerView.Show(animated);
-		alphaAnimation.StartAppear();
+		alphaAnimation.StartAppear(null);
 	}
 
 	// 
@@ -165,7 +165,7 @@ public class BattleMatchingListViewController : UIViewController, IContentsHeade
 			headerView.Hide(animated);
 		}
 
-		alphaAnimation.StartDisappear();
+		alphaAnimation.StartDisappear(null);
 
 		mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), animated, hidedCallback);
 	}
@@ -324,11 +324,11 @@ public class BattleMatchingListViewController : UIViewController, IContentsHeade
 				}, (WWW_ERROR_CODE errorCode) => {
 					if(errorCode == WWW_ERROR_CODE.BattleOutOfPeriod) {
 						DialogManager.Instance.ShowSimpleDialog(StringUtility.BATTLE_TERM_EMPTY, StringUtility.YES, () => {
-							navigation.PopViewController();
+							navigation.PopViewController(true);
 						});
 					}
 					else {
-						navigation.PopViewController();
+						navigation.PopViewController(true);
 					}
 				});
 			}
@@ -392,7 +392,7 @@ public class BattleMatchingListViewController : UIViewController, IContentsHeade
 						CreateList();
 						// Hide without animation first so Show can play the slide-in from the top
 						// for the new cells.
-						mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), false );
+						mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), false, null);
 						mSlideAnimController.Show(0, true, () => {
 							if(whenEnd != null) {
 								whenEnd();
@@ -431,7 +431,7 @@ public class BattleMatchingListViewController : UIViewController, IContentsHeade
 		// Slide the current cells out first; the list is rebuilt only after that hide finishes.
 		mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), true, () => {
 			CreateList();
-			mSlideAnimController.Hide(0, false);
+			mSlideAnimController.Hide(0, false, null);
 			mSlideAnimController.Show(0, true, () => {
 				mScrollController.OffLock();
 			});

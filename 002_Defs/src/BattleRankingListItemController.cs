@@ -140,7 +140,7 @@ public class BattleRankingListItemController : MonoBehaviour
 	public void Setup(RankingUserModel model) {
 		rankingUserModel = model;
 		// The ranking data has only the leader id, so a generic level 1 unit model is built.
-		UnitModel unitModel = UnitModel.GetUnitModel(model.lMid, 0, 1, 1, 0, 0, 0); // 個体情報はもっていない.
+		UnitModel unitModel = UnitModel.GetUnitModel(model.lMid, 0, 1, 1, 0, 0, 0, null, null, 0); // 個体情報はもっていない.
 		unitCell.Setup(unitModel);
 		// 順位はねんどろいどを使うので、直接テキストをいじれない(下にずれちゃう).
 		int ranking = rankingUserModel.rank;

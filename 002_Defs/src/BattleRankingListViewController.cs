@@ -86,7 +86,7 @@ public class BattleRankingListViewController : UIViewController, IContentsHeader
 		listView.onNext = OnNext;
 		listView.onPrev = OnPrev;
 
-		mSlideAnimController.Hide(0, false);
+		mSlideAnimController.Hide(0, false, null);
 
 		noticeLabelObj.SetActive(false);
 		noteLabel.Text = string.Empty;
@@ -118,7 +118,7 @@ public class BattleRankingListViewController : UIViewController, IContentsHeader
 				FinishShowAnimation();
 			}, () => {
 				FinishShowAnimation();
-				navigation.PopViewController();
+				navigation.PopViewController(true);
 			});
 		}
 		else
@@ -129,7 +129,7 @@ public class BattleRankingListViewController : UIViewController, IContentsHeader
 			});
 		}
 
-		alphaAnimation.StartAppear();
+		alphaAnimation.StartAppear(null);
 	}
 
 	//
@@ -155,7 +155,7 @@ public class BattleRankingListViewController : UIViewController, IContentsHeader
 			headerView.Hide(animated);
 		}
 
-		alphaAnimation.StartDisappear();
+		alphaAnimation.StartDisappear(null);
 
 		mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), animated, hidedCallBack);
 	}
@@ -504,7 +504,7 @@ public class BattleRankingListViewController : UIViewController, IContentsHeader
 		SetButton(mode);
 		CreateList();
 
-		mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), false);
+		mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), false, null);
 		mSlideAnimController.Show(0, true, () => {
 
 			if(whenEnd != null)

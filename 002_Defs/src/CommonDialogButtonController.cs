@@ -17,6 +17,16 @@ public class CommonDialogButtonController : MonoBehaviour
 
 	tk2dUIButton button = null;
 
+	/// <summary>
+	/// The index a dialog button sends: 0 the left (cancel), 1 the right (submit), 2 a third in the middle.
+	/// </summary>
+	public enum Index
+	{
+		LEFT,
+		RIGHT,
+		MIDDLE,
+	}
+
 	#region 初期化
 
 	void Awake()

@@ -35,7 +35,7 @@ public class CoomMemberDetailViewImpl : CommonPlayerDetailViewImpl
 	public override void OnCreateHeader(ContentsHeaderViewController headerView)
 	{
 		contentsHeaderView = headerView;
-		contentsHeaderView.Build(this.view);
+		contentsHeaderView.Build(this.view, ContentsHeaderViewController.ChangeType.Static);
 		// The header title is passed as a fixed resource key.
 		contentsHeaderView.SetTilte("mbg_f_pss");
 		contentsHeaderView.SetOffset(Defs.Menu.ContentsHeaderCameraOffsetX, Defs.Menu.ContentsHeaderCameraOffsetY);

@@ -196,6 +196,6 @@ public class CoopCommonListDialogController : UIDialogViewController
         {
             this.implementation.OnCreateItem();
         }
-        mSlideAnimController.Show();
+        mSlideAnimController.Show(true, null);
     }
 }

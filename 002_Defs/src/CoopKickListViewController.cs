@@ -46,7 +46,7 @@ public class CoopKickListViewController : UIViewController
 
   private void OnCreateHeader(ContentsHeaderViewController headerView)
   {
-    headerView.SetTilte("map_f_mbr", false, (Transform) null, (Action) null, (UISprite) null);
+    headerView.SetTilte("map_f_mbr", false);
   }
 
   private void OnCreateItems()
@@ -70,7 +70,7 @@ public class CoopKickListViewController : UIViewController
 
   private void OnCellTouch(GameObject obj)
   {
-    SoundManager.Instance.PlayOK((AudioClip) null, 0.0f);
+    SoundManager.Instance.PlayOK();
     MpRoomStatusMemberInfo model = obj.GetComponent<UserInfoPanelController>().GetModel<MpRoomStatusMemberInfo>();
     this.ShowKickMemberDialog(model);
   }
@@ -91,7 +91,7 @@ public class CoopKickListViewController : UIViewController
     {
       if (WWWManager.IsFatalError(errorCode))
       {
-        DialogManager.Instance.ShowFatalErrorDialog(errorCode, (Action) (() => SceneManager.Instance.GoToTitle((SceneManager.FadeInfo) null)), (Action) null);
+        DialogManager.Instance.ShowFatalErrorDialog(errorCode, (Action) (() => SceneManager.Instance.GoToTitle()));
       }
       else
       {
@@ -122,7 +122,7 @@ public class CoopKickListViewController : UIViewController
     {
       if (WWWManager.IsFatalError(errorCode))
       {
-        DialogManager.Instance.ShowFatalErrorDialog(errorCode, (Action) (() => SceneManager.Instance.GoToTitle((SceneManager.FadeInfo) null)), (Action) null);
+        DialogManager.Instance.ShowFatalErrorDialog(errorCode, (Action) (() => SceneManager.Instance.GoToTitle()));
       }
       else
       {
@@ -139,7 +139,7 @@ public class CoopKickListViewController : UIViewController
           if (WWWManager.IsNeedBackToTitleOrCoopTop(errorCode) || errorCode == WWW_ERROR_CODE.MpRoomNotFound)
           {
             if (WWWManager.isMpNeedReturnToTitle(errorCode) || errorCode == WWW_ERROR_CODE.MpRoomNotFound)
-              DialogManager.Instance.ShowMpErrorDialog(errorCode, (Action) (() => MpUtility.ErrorHandling(errorCode, (Action) (() => SceneManager.Instance.GoToTitle((SceneManager.FadeInfo) null)), false)), false);
+              DialogManager.Instance.ShowMpErrorDialog(errorCode, (Action) (() => MpUtility.ErrorHandling(errorCode, (Action) (() => SceneManager.Instance.GoToTitle()), false)), false);
             else
               DialogManager.Instance.ShowMpErrorDialog(errorCode, (Action) (() => MpUtility.ErrorHandling(errorCode, new Action(this.GotoCoopRoot), false)), false);
           }
@@ -155,6 +155,6 @@ public class CoopKickListViewController : UIViewController
     UIViewController coopTopView = MenuManager.Instance.CreateCoopTopView();
     // The new view starts inactive; the navigation change is left to show it.
     coopTopView.gameObject.SetActive(false);
-    this.navigation.ChangeViewController(coopTopView, Vector3.zero, true, 4, (IEnumerator) null);
+    this.navigation.ChangeViewController(coopTopView, Vector3.zero, true, 4, null);
   }
 }

@@ -70,7 +70,7 @@ public class CoopLobbyListViewController : UIViewController, IContentsHeaderView
     headerView.Show(animated, null);
     if (animated)
     {
-      alphaAnimation.StartAppear();
+      alphaAnimation.StartAppear(null);
     }
     else
     {
@@ -101,7 +101,7 @@ public class CoopLobbyListViewController : UIViewController, IContentsHeaderView
     // does not leave scrolling locked.
     mScrollController.OffLock();
 
-    alphaAnimation.StartDisappear();
+    alphaAnimation.StartDisappear(null);
     mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), animated, HidedCallBack);
   }
 
@@ -225,9 +225,7 @@ public class CoopLobbyListViewController : UIViewController, IContentsHeaderView
                 // its animating state.
                 FinishShowAnimation();
                 navigation.PopViewController(true, 1);
-              },
-            buttonAnimation: true,
-            markComplete: true);
+              });
         }
         else
         {
@@ -277,9 +275,7 @@ public class CoopLobbyListViewController : UIViewController, IContentsHeaderView
           MpManager.Instance.UpdateLobbyName(lobbyModel.name);
 
           RequestMpLobbyIn(lobbyModel.type,false);
-        },
-      buttonAnimation : true
-      );
+        });
   }
 
   void TriggerTop(GameObject obj)
@@ -328,7 +324,7 @@ public class CoopLobbyListViewController : UIViewController, IContentsHeaderView
                       // The list is refreshed with a null callback, so only the server data is
                       // fetched and the cells are not rebuilt.
                       RefreshList(false, null);
-                    }, buttonAnimation: true, markComplete: true);
+                    });
         }
         else if (errorCode == WWW_ERROR_CODE.MpRoomConditionNotPass)
         {
@@ -338,7 +334,7 @@ public class CoopLobbyListViewController : UIViewController, IContentsHeaderView
           {
             // If the room conditions are not met, the player is sent back to the previous screen.
             navigation.PopViewController(true, 1);
-          }, buttonAnimation: true, markComplete: true);
+          });
         }
         else if (WWWManager.IsNeedBackToTitleOrCoopTop(errorCode))
         {

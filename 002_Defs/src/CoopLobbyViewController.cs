@@ -206,8 +206,7 @@ public class CoopLobbyViewController : UIViewController
       () =>
       {
         RequestMpLobbyOut(false);
-      },
-      buttonAnimation: true);
+      });
   }
 
   void TriggerReward(int index)

@@ -67,7 +67,7 @@ public class CoopManageViewController : UIViewController
     MenuItemDescription desc = null;
 
     desc = new MenuItemDescription(
-        StringUtility.Menu.Coop.Button.Kick,
+        () => StringUtility.Menu.Coop.Button.Kick,
         () =>
         {
           CreateMemberKickListView();
@@ -136,9 +136,7 @@ public class CoopManageViewController : UIViewController
         StringUtility.Dialogs.CoopRoomStatusDialog.BodyRoomClose;
       DialogManager.Instance.ShowSimpleDialog(body,
                                               StringUtility.YES,
-                                              null,
-                                              buttonAnimation: true,
-                                              markComplete: true);
+                                              null);
     }, errorCode =>
     {
       if (WWWManager.IsFatalError(errorCode))
@@ -180,9 +178,7 @@ public class CoopManageViewController : UIViewController
           {
             // The retry sends the same requested state, not a toggle of the current flag.
             RequestChangeRoomStatus(roomOpen, true);
-          },
-          errorStayable : false
-          );
+          });
       }
     }, retry);
   }
@@ -214,8 +210,7 @@ public class CoopManageViewController : UIViewController
         () =>
         {
           RequestRoomOut(false);
-        },
-        buttonAnimation: true);
+        });
     }
   }
 
@@ -279,9 +274,7 @@ public class CoopManageViewController : UIViewController
             () =>
             {
               RequestRoomOut(true);
-            },
-            errorStayable: false
-            );
+            });
         }
       },
       retry

@@ -1808,7 +1808,7 @@ public class CoopMapViewController : UIViewController
     // 属性タイル撤去チュートリアル
     int tutorialId = 1350;
     FmNodeInfo.eAttr attr = node.m_info.GetAttr();
-    if(attr != FmNodeInfo.eAttr.Non && attr != FmNodeInfo.eAttr.Nothing && !TutorialManager.Instance.IsExtTutorialClear(tutorialId)) {
+    if(attr != FmNodeInfo.eAttr.None && attr != FmNodeInfo.eAttr.Nothing && !TutorialManager.Instance.IsExtTutorialClear(tutorialId)) {
       MenuUtility.CancelWWWOperationIfNeeded();
       DialogManager.Instance.ShowTutorialImages(TutorialManager.GetExtTutorialAssetIds(tutorialId), false, GameUtility.DialogPosition.Middle, (bool result) => {
         if(result) {

@@ -79,25 +79,25 @@ public class CoopMenuViewController : UIAnimationViewController
 		MenuItemDescription description = null;
 
 		description = new MenuItemDescription(
-			StringUtility.Menu.Coop.Button.MemberList,
+			() => StringUtility.Menu.Coop.Button.MemberList,
 			CreateMemberListView
 			);
 		commonListViewDelegate.AddList(description);
 
 		description = new MenuItemDescription(
-			StringUtility.Menu.Coop.Button.Reward,
+			() => StringUtility.Menu.Coop.Button.Reward,
 			CreateRewardView
 			);
 		commonListViewDelegate.AddList(description);
 
 		description = new MenuItemDescription(
-			StringUtility.Menu.Coop.Button.Option,
+			() => StringUtility.Menu.Coop.Button.Option,
 			ShowOptionDialog
 			);
 		commonListViewDelegate.AddList(description);
 
 		description = new MenuItemDescription(
-			StringUtility.Menu.Coop.Button.HowTo,
+			() => StringUtility.Menu.Coop.Button.HowTo,
 			ShowHowToDialog
 			);
 		commonListViewDelegate.AddList(description);
@@ -107,7 +107,7 @@ public class CoopMenuViewController : UIAnimationViewController
 		if(MpUtility.IsRoomMaster())
 		{
 			description = new MenuItemDescription(
-				StringUtility.Menu.Coop.Button.Manage,
+				() => StringUtility.Menu.Coop.Button.Manage,
 				CreateManageView
 				);
 			commonListViewDelegate.AddList(description);
@@ -130,7 +130,7 @@ public class CoopMenuViewController : UIAnimationViewController
 		GameObject uiObject = MenuFactory.Instance.CreateCoopMemberView();
 		CoopMemberViewController controller = uiObject.GetComponent<CoopMemberViewController>();
 		uiObject.SetActive(false);
-		navigation.PushViewController(controller);
+		navigation.PushViewController(controller, Vector3.zero, true);
 	}
 
 	private void CreateRewardView()
@@ -138,7 +138,7 @@ public class CoopMenuViewController : UIAnimationViewController
 		GameObject uiObject = MenuFactory.Instance.CreateCoopRewardView();
 		CoopRewardViewController controller = uiObject.GetComponent<CoopRewardViewController>();
 		uiObject.SetActive(false);
-		navigation.PushViewController(controller);
+		navigation.PushViewController(controller, Vector3.zero, true);
 	}
 
 	private void ShowOptionDialog()
@@ -156,7 +156,7 @@ public class CoopMenuViewController : UIAnimationViewController
 		GameObject uiObject = MenuFactory.Instance.CreateCoopManageView();
 		CoopManageViewController controller = uiObject.GetComponent<CoopManageViewController>();
 		uiObject.SetActive(false);
-		navigation.PushViewController(controller);
+		navigation.PushViewController(controller, Vector3.zero, true);
 	}
 
 	private void ShowQuitMapDialog()

@@ -154,7 +154,7 @@ public class CoopNewViewController : UIViewController {
 		if (!this.isInitialized) this.Init();
 		this.headerView.Show(animated);
 		// Hides the cells at once so they can slide in after Refresh has filled them.
-		this.slideAnim.Hide( 0 ,false); 
+		this.slideAnim.Hide( 0 ,false, null); 
 
 	   	MenuManager.Instance.PlayMusic(Defs.Sound.Bgm.Menu);
 
@@ -257,7 +257,7 @@ public class CoopNewViewController : UIViewController {
 		obj.transform.parent = gameObject.transform;
 		obj.transform.localPosition = Vector3.zero;
 		this.headerView = obj.GetComponent<ContentsHeaderViewController>();
-		this.headerView.Build();
+		this.headerView.Build(null, ContentsHeaderViewController.ChangeType.None);
 		this.headerView.SetOffset(Defs.Menu.ContentsHeaderCameraOffsetX, Defs.Menu.ContentsHeaderCameraOffsetY);
 		this.headerView.SetTilte("mcm_f_cmap");
 	}
@@ -360,11 +360,10 @@ public class CoopNewViewController : UIViewController {
 	{
 		MenuManager.Instance.CheckRTData(
 			onCompleted,
-			needRankingRefresh:true,
-			needPeriodRefresh:true, 
+			needLoadingDialog:true,
+			cacheClear:true,
 			timeout:0.0f,
-			isShowErrorDialog:true,
-			mode:needMpUpdate ? CheckRTMode.RtAll :  CheckRTMode.None
+			useApi:needMpUpdate ? CheckRTMode.RtAll :  CheckRTMode.None
 		);
 	}
 }

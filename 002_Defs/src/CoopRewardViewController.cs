@@ -82,7 +82,7 @@ public class CoopRewardViewController : UIViewController
 		//現在の所有CP値をもとに、達成状態を再表示
 		this.commonListViewDelegate.Initialize(animated);
 		if (animated) {
-			this.alphaAnimation.StartAppear();
+			this.alphaAnimation.StartAppear(null);
 		} else {
 			this.alphaAnimation.SetAlpha(1.0f);
 		}
@@ -94,7 +94,7 @@ public class CoopRewardViewController : UIViewController
 		base.Finish(animated);
 		this.unitDetailView.Close();
 		if (animated) {
-			this.alphaAnimation.StartDisappear();
+			this.alphaAnimation.StartDisappear(null);
 		}
 		this.commonListViewDelegate.Finish(animated);
 	}
@@ -145,6 +145,6 @@ public class CoopRewardViewController : UIViewController
 
 	private void OpenUnitDetail(UnitModel model)
 	{
-		this.unitDetailView.OpenWithMaxLv(model);
+		this.unitDetailView.OpenWithMaxLv(model, null);
 	}
 }

@@ -49,7 +49,7 @@ public class CoopRoomViewController : UIViewController
 
 		this.headerView.Show(animated);
 		//コンテンツを非表示にしている。
-		this.slideAnim.Hide(0, false);
+		this.slideAnim.Hide(0, false, null);
 		// The tutorial check runs only after the slide in, and FinishShowAnimation waits until the
 		// tutorial has ended.
 		this.slideAnim.Show(animated, () => {
@@ -91,7 +91,7 @@ public class CoopRoomViewController : UIViewController
 		obj.transform.parent = gameObject.transform;
 		obj.transform.localPosition = Vector3.zero;
 		this.headerView = obj.GetComponent<ContentsHeaderViewController>();
-		this.headerView.Build();
+		this.headerView.Build(null, ContentsHeaderViewController.ChangeType.None);
 		this.headerView.SetOffset(Defs.Menu.ContentsHeaderCameraOffsetX, Defs.Menu.ContentsHeaderCameraOffsetY);
 		this.headerView.SetTilte("mcm_f_rcm");
 	}

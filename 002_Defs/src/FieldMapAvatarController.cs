@@ -196,7 +196,7 @@ public class FieldMapAvatarController : MonoBehaviour
 		}
 		// 通信停止状態かどうか更新.
 		var sleep = (!this.rtMember.updatedat.IsNullOrEmpty()) &&
-			(this.rtMember.updatedat.ParseDate().AddMinutes(MinutesUntilSleepStart) <= WWWManager.Instance.Now);
+			(GameUtility.ParseDate(this.rtMember.updatedat).AddMinutes(MinutesUntilSleepStart) <= WWWManager.Instance.Now);
 		// Both values are pushed every frame; the comm controller applies them only between
 		// cycles.
 		this.commAnimation.SetSleep(sleep);

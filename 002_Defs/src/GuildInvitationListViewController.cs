@@ -49,7 +49,7 @@ public class GuildInvitationListViewController : UIViewController, IContentsHead
     }
 
     private void CreateList(GuildListModel[] guilds, long ignoreGid) {
-        mScrollController.Initialize();
+        mScrollController.Initialize(true);
 
         MenuFactory factory = MenuFactory.Instance;
         foreach(GuildListModel guild in guilds) {
@@ -103,7 +103,7 @@ public class GuildInvitationListViewController : UIViewController, IContentsHead
             });
         }
         headerView.Show(animated);
-        alphaAnimation.StartAppear();
+        alphaAnimation.StartAppear(null);
     }
 
     private void showedCallback() {
@@ -119,7 +119,7 @@ public class GuildInvitationListViewController : UIViewController, IContentsHead
         if(headerView != null) {
             headerView.Hide(animated);
         }
-        alphaAnimation.StartDisappear();
+        alphaAnimation.StartDisappear(null);
         mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), animated, hidedCallback);
     }
 
@@ -231,14 +231,14 @@ public class GuildInvitationListViewController : UIViewController, IContentsHead
         if(IsAnimation()) {
             return;
         }
-        mScrollController.Top(page);
+        mScrollController.Top(page, true);
     }
 
     public void BottomMessage(bool page) {
         if(IsAnimation()) {
             return;
         }
-        mScrollController.Bottom(page);
+        mScrollController.Bottom(page, true);
     }
 
     private void RefreshList(long ignoreGid, System.Action whenEnd, System.Action whenFailed) {

@@ -74,7 +74,7 @@ public class GuildKickViewController : UIViewController, IContentsHeaderView {
 	/// cells.
 	/// </summary>
 	private void CreateList() {
-		mScrollController.Initialize();
+		mScrollController.Initialize(true);
 
 		MenuFactory menu = MenuFactory.Instance;
 		GuildManager guildManager = GuildManager.Instance;
@@ -126,7 +126,7 @@ public class GuildKickViewController : UIViewController, IContentsHeaderView {
 		}
 
 		headerView.Show(animated);
-		alphaAnimation.StartAppear();
+		alphaAnimation.StartAppear(null);
 		// Scrolling stays locked until the member fetch and show animation finish; on fetch
 		// failure the lock is released before the view is popped.
 		mScrollController.OnLock();
@@ -145,7 +145,7 @@ public class GuildKickViewController : UIViewController, IContentsHeaderView {
 		if(headerView != null) {
 			headerView.Hide(animated);
 		}
-		alphaAnimation.StartDisappear();
+		alphaAnimation.StartDisappear(null);
 		mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), animated,
 			hidedCallBack);
 	}
@@ -243,7 +243,7 @@ public class GuildKickViewController : UIViewController, IContentsHeaderView {
 		UserInfoPanelController ctrl = obj.GetComponent<UserInfoPanelController>();
 		GameObject detailObj = MenuFactory.Instance.CreatePlayerDetailView(ctrl.Model);
 		UIViewController detailCtrl = detailObj.GetComponent<UIViewController>();
-		navigation.PushViewController(detailCtrl, Vector3.zero);
+		navigation.PushViewController(detailCtrl, Vector3.zero, true);
 	}
 
 	/// <summary>
@@ -264,14 +264,14 @@ public class GuildKickViewController : UIViewController, IContentsHeaderView {
 		if(IsAnimation()) {
 			return;
 		}
-		mScrollController.Top(page);
+		mScrollController.Top(page, true);
 	}
 
 	public void BottomMessage(bool page) {
 		if(IsAnimation()) {
 			return;
 		}
-		mScrollController.Bottom(page);
+		mScrollController.Bottom(page, true);
 	}
 
 	/// <summary>

@@ -150,13 +150,13 @@ public class GuildListViewController : UIViewController {
 	private void CreateGuildMemberView() {
 		GameObject obj = Instantiate(guildMemberPrefab) as GameObject;
 		UIViewController ctrl = obj.GetComponent<UIViewController>();
-		navigation.PushViewController(ctrl, Vector3.zero);
+		navigation.PushViewController(ctrl, Vector3.zero, true);
 	}
 
 	private void CreateGuildGrowView() {
 		GameObject obj = Instantiate(guildGrowPrefab) as GameObject;
 		UIViewController ctrl = obj.GetComponent<UIViewController>();
-		navigation.PushViewController(ctrl, Vector3.zero);
+		navigation.PushViewController(ctrl, Vector3.zero, true);
 	}
 
 	/// <summary>
@@ -167,30 +167,30 @@ public class GuildListViewController : UIViewController {
 		if(flag) {
 			GameObject obj = Instantiate(guildManagePrefab) as GameObject;
 			UIViewController ctrl = obj.GetComponent<UIViewController>();
-			navigation.PushViewController(ctrl, Vector3.zero);
+			navigation.PushViewController(ctrl, Vector3.zero, true);
 		} else {
 			GameObject obj = Instantiate(guildLeavePrefab) as GameObject;
 			UIViewController ctrl = obj.GetComponent<UIViewController>();
-			navigation.PushViewController(ctrl, Vector3.zero);
+			navigation.PushViewController(ctrl, Vector3.zero, true);
 		}
 	}
 
 	private void CreateGuildContributorView() {
 		GameObject obj = Instantiate(guildContributorPrefab) as GameObject;
 		UIViewController ctrl = obj.GetComponent<UIViewController>();
-		navigation.PushViewController(ctrl, Vector3.zero);
+		navigation.PushViewController(ctrl, Vector3.zero, true);
 	}
 
 	private void CreateGuildRankingView() {
 		GameObject obj = Instantiate(guildRankingPrefab) as GameObject;
 		UIViewController ctrl = obj.GetComponent<UIViewController>();
-		navigation.PushViewController(ctrl, Vector3.zero);
+		navigation.PushViewController(ctrl, Vector3.zero, true);
 	}
 
 	private void CreateGuildRewardView() {
 		GameObject obj = Instantiate(guildRewardPrefab) as GameObject;
 		UIViewController ctrl = obj.GetComponent<UIViewController>();
-		navigation.PushViewController(ctrl, Vector3.zero);
+		navigation.PushViewController(ctrl, Vector3.zero, true);
 	}
 
 	/// <summary>

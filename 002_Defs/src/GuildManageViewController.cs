@@ -457,7 +457,7 @@ public class GuildManageViewController : UIViewController, IContentsHeaderView
 			return;
 		}
 		
-		mScrollController.Top(page);
+		mScrollController.Top(page, true);
 	}
 	
 	public void BottomMessage( bool page )
@@ -466,7 +466,7 @@ public class GuildManageViewController : UIViewController, IContentsHeaderView
 			return;
 		}
 		
-		mScrollController.Bottom(page);
+		mScrollController.Bottom(page, true);
 	}
 	
 	void ChangeListShowCallBack()
@@ -716,7 +716,7 @@ public class GuildManageViewController : UIViewController, IContentsHeaderView
 					
 					attempt (false);
 				}
-		} );
+		}, true );
 	}
 
 	/// <summary>

@@ -278,13 +278,13 @@ public class GuildManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMan
     /// </summary>
     /// <param name="member"></param>
     public bool IsKickable(GuildMemberModel member) {
-        // Kicking requires both the guild's flag and a non-automatic dismiss setting. The member
+        // Kicking requires both the guild's flag and a stance chosen (not None). The member
         // must also have been inactive for at least the probation span of the current setting.
         if (!Guild.Kickable) {
             return false;
         }
 
-        if (Guild.DismissSt == Defs.GuildDismissType.Auto) {
+        if (Guild.DismissSt == GameUtility.GuildStance.None) {
             return false;
         }
         System.DateTime accessedAt = GameUtility.ParseDate(member.accessedAt);
@@ -310,7 +310,7 @@ public class GuildManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMan
     /// <param name="member"></param>
     /// <returns></returns>
     public bool IsMasterChangable(GuildMemberModel member) {
-        if (Guild.DismissSt == Defs.GuildDismissType.Auto) {
+        if (Guild.DismissSt == GameUtility.GuildStance.None) {
             return false;
         }
 

@@ -228,7 +228,7 @@ public class GuildMemberListViewController : UIViewController, IContentsHeaderVi
 			return;
 		}
 		
-		mScrollController.Top(page);
+		mScrollController.Top(page, true);
 	}
 	
 	public void BottomMessage( bool page )
@@ -237,7 +237,7 @@ public class GuildMemberListViewController : UIViewController, IContentsHeaderVi
 			return;
 		}
 		
-		mScrollController.Bottom(page);
+		mScrollController.Bottom(page, true);
 	}
 	
 	void ChangeListShowCallBack()

@@ -313,7 +313,7 @@ public class GuildMemberSelectViewController : UIViewController, IContentsHeader
 		guildDeckListObject.SetActive(false);
 
 		//ナビゲーションへ遷移申請
-		navigation.PushViewController(guildDeckListViewController, Vector3.zero);
+		navigation.PushViewController(guildDeckListViewController, Vector3.zero, true);
 	}
 
 	// セルタップイベント(詳細)
@@ -382,7 +382,7 @@ public class GuildMemberSelectViewController : UIViewController, IContentsHeader
 			return;
 		}
 
-		mScrollController.Top(page);
+		mScrollController.Top(page, true);
 	}
 
 	//UI入力イベント(Bottom)
@@ -400,7 +400,7 @@ public class GuildMemberSelectViewController : UIViewController, IContentsHeader
 			return;
 		}
 
-		mScrollController.Bottom(page);
+		mScrollController.Bottom(page, true);
 	}
 
 	// ListShowチェンジ後のコールバック

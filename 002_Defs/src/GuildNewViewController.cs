@@ -245,7 +245,7 @@ public class GuildNewViewController : UIViewController {
 				// それ以外は遷移するだけ
 				GameObject newViewObject = Instantiate(menu.prefab);
 				UIViewController newViewcontroller = newViewObject.GetComponent<UIViewController>();
-				navigation.PushViewController(newViewcontroller, Vector3.zero);
+				navigation.PushViewController(newViewcontroller, Vector3.zero, true);
 				break;
 		}
 	}
@@ -282,7 +282,7 @@ public class GuildNewViewController : UIViewController {
 					//確認と作成完了
 					ShowGuildCreationDialog(guildName, GameUtility.GuildStance.None, new int[] { 6 });
 				}
-			});
+			}, true);
 	}
 
 	/// <summary>
@@ -364,7 +364,7 @@ public class GuildNewViewController : UIViewController {
 				{
 					ShowGuildCreationDialog(guildName, stance, message);
 				});			
-			});
+			}, true);
 	}
 
 	/// <summary>
@@ -462,7 +462,7 @@ public class GuildNewViewController : UIViewController {
 	{
 		GameObject newViewObject = MenuFactory.Instance.CreateGuildTopView();
 		UIViewController newViewcontroller = newViewObject.GetComponent<UIViewController>();
-		navigation.ChangeRootViewController(newViewcontroller, Vector3.zero);
+		navigation.ChangeRootViewController(newViewcontroller, Vector3.zero, true);
 	}
 
 	/// <summary>
@@ -541,7 +541,7 @@ public class GuildNewViewController : UIViewController {
 	{
 		GameObject newViewObject = MenuFactory.Instance.CreateGuildNewView();
 		GuildNewViewController newViewcontroller = newViewObject.GetComponent<GuildNewViewController>();
-		navigation.ChangeRootViewController(newViewcontroller, Vector3.zero);
+		navigation.ChangeRootViewController(newViewcontroller, Vector3.zero, true);
 	}
 
 	/// <summary>

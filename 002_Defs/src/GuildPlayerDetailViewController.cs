@@ -85,7 +85,7 @@ public class GuildPlayerDetailViewController
 	/// </summary>
 	protected override void Start()
 	{
-		this.mSlideAnimController.Hide(false);
+		this.mSlideAnimController.Hide(false, null);
 		base.Start();
 	}
 
@@ -151,14 +151,14 @@ public class GuildPlayerDetailViewController
 		
 		// The leader slot is always filled; sub slots with id 0 are hidden and their properties
 		// cleared.
-		this.unitModels[0] = UnitModel.GetUnitModel(model.lMid, 0, model.lMonLv, model.lMonSlv);
+		this.unitModels[0] = UnitModel.GetUnitModel(model.lMid, 0, model.lMonLv, model.lMonSlv, 0, 0, 0, null, null, 0);
 		this.unitProperties[0].SetupWithDetailBadge(this.unitModels[0]);
 		ids.Add(model.lMid);
 
 
 		if (model.sub1Mid != 0) {
 			this.unitObjs[1].SetActive(true);
-			this.unitModels[1] = UnitModel.GetUnitModel(model.sub1Mid, 0, model.sub1Lv, model.sub1Slv);
+			this.unitModels[1] = UnitModel.GetUnitModel(model.sub1Mid, 0, model.sub1Lv, model.sub1Slv, 0, 0, 0, null, null, 0);
 			this.unitProperties[1].SetupWithDetailBadge(this.unitModels[1]);
 			ids.Add(model.sub1Mid);
 		} else {
@@ -168,7 +168,7 @@ public class GuildPlayerDetailViewController
 		
 		if (model.sub2Mid != 0) {
 			this.unitObjs[2].SetActive(true);
-			this.unitModels[2] = UnitModel.GetUnitModel(model.sub2Mid, 0, model.sub2Lv, model.sub2Slv);
+			this.unitModels[2] = UnitModel.GetUnitModel(model.sub2Mid, 0, model.sub2Lv, model.sub2Slv, 0, 0, 0, null, null, 0);
 			this.unitProperties[2].SetupWithDetailBadge(this.unitModels[2]);
 			ids.Add(model.sub2Mid);
 		} else {
@@ -178,7 +178,7 @@ public class GuildPlayerDetailViewController
 
 		if (model.sub3Mid != 0) {
 			this.unitObjs[3].SetActive(true);
-			this.unitModels[3] = UnitModel.GetUnitModel(model.sub3Mid, 0, model.sub3Lv, model.sub3Slv);
+			this.unitModels[3] = UnitModel.GetUnitModel(model.sub3Mid, 0, model.sub3Lv, model.sub3Slv, 0, 0, 0, null, null, 0);
 			this.unitProperties[3].SetupWithDetailBadge(this.unitModels[3]);
 			ids.Add(model.sub3Mid);
 		} else {

@@ -102,7 +102,7 @@ public class GuildRankingListViewController : UIViewController, IContentsHeaderV
 				FinishShowAnimation();
 			}, () => {
 				FinishShowAnimation();
-				navigation.PopViewController();
+				navigation.PopViewController(true);
 			});
 		} else {
 			headerView.Show(animated, null);
@@ -112,7 +112,7 @@ public class GuildRankingListViewController : UIViewController, IContentsHeaderV
 			});
 		}
 
-		alphaAnimation.StartAppear();
+		alphaAnimation.StartAppear(null);
 	}
 
 
@@ -125,7 +125,7 @@ public class GuildRankingListViewController : UIViewController, IContentsHeaderV
 		if (headerView != null) {
 			headerView.Hide(animated, null);
 		}
-		alphaAnimation.StartDisappear();
+		alphaAnimation.StartDisappear(null);
 		mSlideAnimController.Hide(mScrollController.GetShowTopIndex(),animated, hidedCallBack);
 	}
 
@@ -147,7 +147,7 @@ public class GuildRankingListViewController : UIViewController, IContentsHeaderV
 
 	private void CreateList()
 	{
-		mScrollController.Initialize();
+		mScrollController.Initialize(true);
 
 		if (!resultModel.HasData) {
 			noticeLabelObj.SetActive(true);
@@ -237,7 +237,7 @@ public class GuildRankingListViewController : UIViewController, IContentsHeaderV
 			return;
 		}
 
-		mScrollController.Top(page);
+		mScrollController.Top(page, true);
 	}
 
 
@@ -247,7 +247,7 @@ public class GuildRankingListViewController : UIViewController, IContentsHeaderV
 			return;
 		}
 
-		mScrollController.Bottom(page);
+		mScrollController.Bottom(page, true);
 	}
 
 

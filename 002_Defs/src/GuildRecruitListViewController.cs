@@ -66,7 +66,7 @@ public class GuildRecruitListViewController : UIViewController, IContentsHeaderV
 
 	private void CreateList(GuildRequestMemberModel[] members)
 	{
-		mScrollController.Initialize();
+		mScrollController.Initialize(true);
 
 		// Newest access first. The long difference is cast to int, so gaps beyond the int range
 		// would wrap and flip the order.
@@ -129,7 +129,7 @@ public class GuildRecruitListViewController : UIViewController, IContentsHeaderV
 		// Shown right away, not after loading, unlike the ranking screen.
 		headerView.Show(animated, null);
 
-		alphaAnimation.StartAppear();
+		alphaAnimation.StartAppear(null);
 	}
 
 
@@ -142,7 +142,7 @@ public class GuildRecruitListViewController : UIViewController, IContentsHeaderV
 		if (headerView != null) {
 			headerView.Hide(animated, null);
 		}
-		alphaAnimation.StartDisappear();
+		alphaAnimation.StartDisappear(null);
 		mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), animated, hidedCallBack);
 	}
 
@@ -208,7 +208,7 @@ public class GuildRecruitListViewController : UIViewController, IContentsHeaderV
 			return;
 		}
 
-		mScrollController.Top(page);
+		mScrollController.Top(page, true);
 	}
 
 
@@ -218,7 +218,7 @@ public class GuildRecruitListViewController : UIViewController, IContentsHeaderV
 			return;
 		}
 
-		mScrollController.Bottom(page);
+		mScrollController.Bottom(page, true);
 	}
 
 

@@ -289,7 +289,7 @@ public class GuildRecruitSearchViewController : UIViewController
 
                 attempt(false);
             },
-            null);
+            null, true);
     }
     /// <summary>
     /// Asks for confirmation to invite the member and then sends the invite. Errors here only show
@@ -363,6 +363,6 @@ public class GuildRecruitSearchViewController : UIViewController
                 };
 
                 attempt(false);
-            });
+            }, true);
     }
 }

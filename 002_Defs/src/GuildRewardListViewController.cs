@@ -146,7 +146,7 @@ public class GuildRewardListViewController : UIViewController, IContentsHeaderVi
 		MenuFactory factory = MenuFactory.Instance;
 		
 		// Scroll Controller
-		mScrollController.Initialize();
+		mScrollController.Initialize(true);
 		
 		// Rewardʬ
 		for (int i = 0; i < result.rewards.Length; i++)
@@ -342,7 +342,7 @@ public class GuildRewardListViewController : UIViewController, IContentsHeaderVi
 	// ڥ⡼
 	private void OpenUnitDetail(UnitModel model)
 	{
-		unitDetailView.OpenWithMaxLv(model);
+		unitDetailView.OpenWithMaxLv(model, null);
 	}
 
 	private void UpdateHeaderTitle()

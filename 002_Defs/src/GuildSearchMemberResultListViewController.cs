@@ -96,7 +96,7 @@ public class GuildSearchMemberResultListViewController : UIViewController, ICont
 	{
 		MenuFactory factory = MenuFactory.Instance;
 
-		mScrollController.Initialize();
+		mScrollController.Initialize(true);
 
 		// ʤ򸫤䤹¤
 		members.Sort((GuildSimpleMemberListModel x, GuildSimpleMemberListModel y) => 
@@ -289,7 +289,7 @@ public class GuildSearchMemberResultListViewController : UIViewController, ICont
 				};
 
 				attempt(false);
-			});
+			}, true);
 	}
 	// Ĺ
 	public void RecievedCellLongMessage(GameObject obj)

@@ -67,7 +67,7 @@ public class GuildSearchResultListViewController : UIViewController
 
     private void CreateList()
     {
-        mScrollController.Initialize();
+        mScrollController.Initialize(true);
         MenuFactory f = MenuFactory.Instance;
         // Sorting happens on each rebuild, so a stance change reorders the current page without a
         // new request.
@@ -113,7 +113,7 @@ public class GuildSearchResultListViewController : UIViewController
             });
         }
         headerView.Show(animated);
-        alphaAnimation.StartAppear();
+        alphaAnimation.StartAppear(null);
     }
 
     protected override void Finish(bool animated)
@@ -126,7 +126,7 @@ public class GuildSearchResultListViewController : UIViewController
         {
             headerView.Hide(animated);
         }
-        alphaAnimation.StartDisappear();
+        alphaAnimation.StartDisappear(null);
         mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), animated, hidedCallBack);
     }
 
@@ -231,14 +231,14 @@ public class GuildSearchResultListViewController : UIViewController
         {
             return;
         }
-        mScrollController.Top(page);
+        mScrollController.Top(page, true);
     }
 
     private void ChangeNewView()
     {
         GameObject uiObj = MenuFactory.Instance.CreateGuildNewView();
         UIViewController controller = uiObj.GetComponent<UIViewController>();
-        navigation.ChangeRootViewController(controller, Vector3.zero);
+        navigation.ChangeRootViewController(controller, Vector3.zero, true);
     }
 
     private void RefreshList(Action whenEnd)
@@ -258,7 +258,7 @@ public class GuildSearchResultListViewController : UIViewController
                     CreateList();
                     // Hides the cells instantly at the current top index before the animated show
                     // from index 0, so the new list slides in from a hidden state.
-                    mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), false);
+                    mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), false, null);
                     mSlideAnimController.Show(0, true, delegate()
                     {
                         DisableButton(false);
@@ -296,7 +296,7 @@ public class GuildSearchResultListViewController : UIViewController
         mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), true, delegate()
         {
             CreateList();
-            mSlideAnimController.Hide(0, false);
+            mSlideAnimController.Hide(0, false, null);
             mSlideAnimController.Show(0, true, delegate()
             {
                 mScrollController.OffLock();

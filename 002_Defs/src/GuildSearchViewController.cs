@@ -46,7 +46,7 @@ public class GuildSearchViewController : UIViewController
 
         textLabel.Setup();
 
-        mSlideAnimController.Hide(0, false);
+        mSlideAnimController.Hide(0, false, null);
     }
 
     private void CreateHeader()
@@ -122,14 +122,14 @@ public class GuildSearchViewController : UIViewController
         // Search type 3 with an empty parameter asks for recommended guilds.
         GameObject uiObj = MenuFactory.Instance.CreateGuildSearchResultView(3, string.Empty);
         UIViewController controller = uiObj.GetComponent<UIViewController>();
-        navigation.PushViewController(controller, Vector3.zero);
+        navigation.PushViewController(controller, Vector3.zero, true);
     }
 
     private void CreateGuildSearchLevel()
     {
         GameObject uiObj = UnityEngine.Object.Instantiate(guildSearchLevelPrefabs) as GameObject;
         UIViewController controller = uiObj.GetComponent<UIViewController>();
-        navigation.PushViewController(controller, Vector3.zero);
+        navigation.PushViewController(controller, Vector3.zero, true);
     }
 
     public void TabMessage(int index)
@@ -145,14 +145,14 @@ public class GuildSearchViewController : UIViewController
         {
             Debug.LogError("GuildViewController not found");
         }
-        navigation.ChangeRootViewController(controller, Vector3.zero);
+        navigation.ChangeRootViewController(controller, Vector3.zero, true);
     }
 
     private void ChangeNewView()
     {
         GameObject uiObj = MenuFactory.Instance.CreateGuildNewView();
         UIViewController controller = uiObj.GetComponent<UIViewController>();
-        navigation.ChangeRootViewController(controller, Vector3.zero);
+        navigation.ChangeRootViewController(controller, Vector3.zero, true);
     }
 
     private void ShowInputIdDialog()

@@ -228,7 +228,7 @@ public class MpBattlerController : MonoBehaviour
 		DestroySweatEffect();
 		
 		GameEffect effEnum = (type == SweatType.SOME) ?
-			GameEffect.EFF_MFLAG_SWEAT : GameEffect.EFF_MFLAG_ASEASE;
+			GameEffect.SweatSome : GameEffect.SweatAlot;
 		
 		if (!GameFactory.IsNullInstance)
 		{

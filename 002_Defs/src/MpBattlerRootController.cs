@@ -928,7 +928,7 @@ public class MpBattlerRootController : MonoBehaviour
 					if (users[lineIndex].IsBattler)
 					{
 						SoundManager.Instance.PlayOneShot(seBattlerJoin);
-						UITickerController.Request(isInitCall ? UITickerController.eType.BTL_MEMBER_FIGHT_START : UITickerController.eType.BTL_MEMBER_COME, 0,
+						UITickerController.Request(isInitCall ? UITickerController.eType.BTL_IN_MEMBER_FIGHT_START : UITickerController.eType.BTL_ADD_MEMBER_FIGHT_START, 0,
 							MpUtility.GetUserName(users[lineIndex].Uid), string.Empty, string.Empty, string.Empty);
 					}
 				}
@@ -969,7 +969,7 @@ public class MpBattlerRootController : MonoBehaviour
 				if (solidBattler.IsBattler || otherBattler.IsBattler)
 				{
 					SoundManager.Instance.PlayOneShot(seBattlerJoin);
-					UITickerController.Request(isInitCall ? UITickerController.eType.BTL_MEMBER_FIGHT_START : UITickerController.eType.BTL_MEMBER_COME, 0,
+					UITickerController.Request(isInitCall ? UITickerController.eType.BTL_IN_MEMBER_FIGHT_START : UITickerController.eType.BTL_ADD_MEMBER_FIGHT_START, 0,
 						MpUtility.GetUserName((solidBattler.IsBattler) ? solidBattler.Uid : otherBattler.Uid), string.Empty, string.Empty, string.Empty);
 				}
 			}
@@ -1033,7 +1033,7 @@ public class MpBattlerRootController : MonoBehaviour
 	{
 		if (isFortress)
 		{
-			if (users[lineIndex].Status == MpBattlerController.BattlerStatus.EMPTY)
+			if (users[lineIndex].Status == MpBattlerController.BattlerStatus.NONE)
 			{
 				users[lineIndex].LeaveFlag = false;
 				userStatus[lineIndex] = UserStatus.NONE;
@@ -1041,8 +1041,8 @@ public class MpBattlerRootController : MonoBehaviour
 		}
 		else
 		{
-			if (users[lineIndex].Status == MpBattlerController.BattlerStatus.EMPTY &&
-				enemies[lineIndex].Status == MpBattlerController.BattlerStatus.EMPTY)
+			if (users[lineIndex].Status == MpBattlerController.BattlerStatus.NONE &&
+				enemies[lineIndex].Status == MpBattlerController.BattlerStatus.NONE)
 			{
 				users[lineIndex].LeaveFlag = false;
 				userStatus[lineIndex] = UserStatus.NONE;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Ext;
 
 /// <summary>
 /// MpManager用の通信用クラス
@@ -461,7 +462,7 @@ public class MpConnectManager : SingletonMonoBehaviour, WWWOperationDelegate, WW
 				MpManager.Instance.Callback.FinishedLobbyMatch.SafeInvoke(m);
 			}
 		}
-		else if(m.status == MpMatchingLobbyStat.Matching)
+		else if(m.status == MpMatchingLobbyStat.Waiting)
 		{
 			MpManager.Instance.Callback.UpdatedLobbyMatch.SafeInvoke(m);
 		}

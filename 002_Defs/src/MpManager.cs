@@ -864,7 +864,7 @@ public class MpManager : IDisposable
 		SaveManager.Instance.SaveMyJoinedEventId(Instance.event_id);
 		Instance.currentRoomCode					= string.Empty;
 		Instance.enteredRoomCodeForInRoomAndSearch	= string.Empty;
-		Instance.m_mp_status.status	= isKicked ? MpPlayStat.Kicked : MpPlayStat.NotParticipate;
+		Instance.m_mp_status.status	= isKicked ? MpPlayStat.Kicked : MpPlayStat.Default;
 		Instance.m_room_stat.Dispose();
 
 		ClearRoomBuffers();
@@ -1494,7 +1494,7 @@ public class MpManager : IDisposable
 
 	void UpdateStampCallback(Dictionary<int, MpRtUserStampStructModel> stampDic)
 	{
-		if (SceneManager.Instance.Scene == SceneName.Home)
+		if (SceneManager.Instance.Scene == SceneName.Menu)
 		{
 			// レスキュースタンプを受け取った場合は送信したユーザーをレスキューのティッカーで表示
 			foreach (int uid in stampDic.Keys)
@@ -1648,9 +1648,9 @@ public class MpManager : IDisposable
 	// 通信の実行可能状態の場合適切な時間を経過していたら実施
 	public void Update(float deltaTime)
 	{
-		// Only the Home and Game scenes poll, and only while the status is InRoom or Waiting.
+		// Only the Menu (home) and Game scenes poll, and only while the status is InRoom or Waiting.
 		// Every other state returns without touching the wait time.
-		if ((SceneManager.Instance.Scene != SceneName.Home && SceneManager.Instance.Scene != SceneName.Game)		// ネットワークを制御するシーンでなければストップ
+		if ((SceneManager.Instance.Scene != SceneName.Menu && SceneManager.Instance.Scene != SceneName.Game)		// ネットワークを制御するシーンでなければストップ
 			|| (Instance.m_mp_status.status != MpPlayStat.InRoom && Instance.m_mp_status.status != MpPlayStat.Waiting))
 		{
 			return;
@@ -1658,24 +1658,24 @@ public class MpManager : IDisposable
 
 		// 通信禁止中は時間も停止（復帰直後に間隔分ラグを作らない）
 		bool isStop = false;
-		// While waiting in the lobby, polling runs only on Home with isLobbyCheckable set and no
+		// While waiting in the lobby, polling runs only on the Menu scene with isLobbyCheckable set and no
 		// WWW request in flight.
 		if (Instance.mp_status.status == MpPlayStat.Waiting)
 		{
 			if (isWWWConnecting				// WWW実行中であるか
 				|| !isLobbyCheckable		// 許可されているシーンではない
-				|| SceneManager.Instance.Scene != SceneName.Home)
+				|| SceneManager.Instance.Scene != SceneName.Menu)
 			{
 				isStop = true;
 			}
 		}
 		else
 		{
-			// In a room on the Home scene, polling needs MpRate or the one-shot allow flag. It
+			// In a room on the Menu scene, polling needs MpRate or the one-shot allow flag. It
 			// also needs isStayMap. Because && binds tighter than ||, either missing condition
 			// stops polling.
 			if (isWWWConnecting				// WWW実行中であるか
-				|| (SceneManager.Instance.Scene == SceneName.Home
+				|| (SceneManager.Instance.Scene == SceneName.Menu
                     && (!GameManager.Instance.MpRate && !isAllowOnceConnect
 						|| Instance.m_mp_status.status == MpPlayStat.InRoom && !isStayMap)))
 			{

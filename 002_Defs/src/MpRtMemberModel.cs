@@ -155,7 +155,7 @@ public class MpRtMemberModel : IRecyclable, IDisposable
 		if (this.uid != WWWManager.Instance.Uid) {
 			dest.connectionRate = this.connectionRate;
 		} else {
-			dest.connectionRate = GameManager.Instance.MpRate ? MpConnectionRate.Middle : MpConnectionRate.Low;
+			dest.connectionRate = GameManager.Instance.MpRate ? MpConnectionRate.High : MpConnectionRate.Low;
 		}
 
 		dest.pcol_id = this.pcol_id;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Collections.Generic;
 using System.Linq;
+using Ext;
 
 /// <summary>
 /// マルチプレイ共通の static クラス
@@ -760,7 +761,7 @@ public static class MpUtility
     /// </summary>
     public static bool IsOutOfMatching(this MpPlayStat self)
     {
-        return self == MpPlayStat.Unknown ||
+        return self == MpPlayStat.Disconnected ||
                self == MpPlayStat.Default ||
                self == MpPlayStat.Kicked;
     }

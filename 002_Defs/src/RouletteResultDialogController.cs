@@ -87,13 +87,13 @@ public class RouletteResultDialogController : UIDialogViewController, IAnimation
           ScaleController scaleCtrl = currentItems[index].GetComponent<ScaleController>();
           scaleCtrl.StartScaling(new Vector3(0.5f, 0.5f, 0.5f), new Vector3(1.5f, 1.5f, 1.5f), 0.25f, () => {
             scaleCtrl.StartScaling(new Vector3(1.5f, 1.5f, 1.5f), new Vector3(1.25f, 1.25f, 1.25f), 0.1f, () => {
-              scaleCtrl.StartScaling(new Vector3(1.25f, 1.25f, 1.25f), new Vector3(1.4f, 1.4f, 1.4f), 0.02f);
+              scaleCtrl.StartScaling(new Vector3(1.25f, 1.25f, 1.25f), new Vector3(1.4f, 1.4f, 1.4f), 0.02f, null);
             });
           });
           // 開始
           ctrl.Play("loginstar");
           AlphaAnimationController alpha = currentItems[index].GetComponent<AlphaAnimationController>();
-          alpha.StartAppear(0.25f);
+          alpha.StartAppear(0.25f, null);
           aeh.AddHandle("clearlight_in", () => {
             MenuFactory.Instance.DestroyLoginStar(ctrl.gameObject);
           });

@@ -119,7 +119,7 @@ public class StampItemController : MonoBehaviour {
 		if(bonus.isMonster) {
 			this.itemObj.SetActive(false);
 			this.unitCellObj.SetActive(true);
-			UnitModel unit = UnitModel.GetUnitModel( bonus.id, 0, bonus.monLv, bonus.monSlv, 0, bonus.sub1Attr, bonus.sub2Attr, bonus.badges );
+			UnitModel unit = UnitModel.GetUnitModel( bonus.id, 0, bonus.monLv, bonus.monSlv, 0, bonus.sub1Attr, bonus.sub2Attr, bonus.badges, null, 0 );
 			this.unitCell.Setup(unit, true);
 		    // A count of one or less hides the count label.
 		    if(1 < bonus.cnt) {

@@ -31,8 +31,8 @@ public class StampListDialogImpl : CoopCommonListDialogImpl
 		{
 			var model = list[i];
 
-			// Stamps with send type None are never listed; MenuAndBattle stamps always are.
-			if (model.send_type == StampSendType.None)
+			// Stamps with send type CantSend are never listed; MenuAndBattle stamps always are.
+			if (model.send_type == StampSendType.CantSend)
 				continue;
 
 			if (model.send_type != StampSendType.MenuAndBattle)

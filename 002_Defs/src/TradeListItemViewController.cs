@@ -94,7 +94,7 @@ public class TradeListItemViewController : MonoBehaviour
 	/// </summary>
 	public void Top(bool page)
 	{
-		this.mScrollController.Top(page);
+		this.mScrollController.Top(page, true);
 	}
 
 	/// <summary>
@@ -102,7 +102,7 @@ public class TradeListItemViewController : MonoBehaviour
 	/// </summary>
 	public void Bottom(bool page)
 	{
-		this.mScrollController.Bottom(page);
+		this.mScrollController.Bottom(page, true);
 	}
 
 	/// <summary>
@@ -332,7 +332,7 @@ public class TradeListItemViewController : MonoBehaviour
 		// アニメーション初期化
 		this.mSlideAnimController.SetCell(this.mScrollController.CellArray);
 		// New cells start hidden so that the slide-in animation in RefreshList can show them.
-		this.mSlideAnimController.Hide(0, false);
+		this.mSlideAnimController.Hide(0, false, null);
 	}
 
 	/// <summary>

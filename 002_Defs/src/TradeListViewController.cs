@@ -118,7 +118,7 @@ public class TradeListViewController : UIViewController, IContentsHeaderView
 		CreateHeader();
 		headerView.Show(animated);
 		
-		alphaAnimation.StartAppear ();
+		alphaAnimation.StartAppear (null);
 
         // SetUp runs after the header is built, so item callbacks that pop the view find the
         // header in place.
@@ -132,7 +132,7 @@ public class TradeListViewController : UIViewController, IContentsHeaderView
 		// ヘッダー
 		if(headerView != null) headerView.Hide(animated);
 
-        alphaAnimation.StartDisappear();
+        alphaAnimation.StartDisappear(null);
 
         // The hide animation completes only when the item view reports it has been disposed.
         tradeListItemView.Dispose( () => {

@@ -138,7 +138,7 @@ public class UnitExploreDialogController : UIDialogViewController , IAnimationRe
 								{
 									this.expLabelObj.SetActive(true);
 									AlphaAnimationController alpha = expLabelObj.GetComponent<AlphaAnimationController>();
-									alpha.StartAppear(0.2f);
+									alpha.StartAppear(0.2f, null);
 									CutinController cutin = this.expLabelObj.GetComponent<CutinController>();
 									cutin.StartCutin(new Vector3(200.0f,0.0f,0.0f), 0.2f, finishAnimation);
 								}
@@ -147,7 +147,7 @@ public class UnitExploreDialogController : UIDialogViewController , IAnimationRe
 					});
 					anim.Play("loginstar");
                     AlphaAnimationController itemAlpha = this.itemObjs[index].GetComponent<AlphaAnimationController>();
-					itemAlpha.StartAppear(0.25f);
+					itemAlpha.StartAppear(0.25f, null);
 					// The star is destroyed when its animation sends the "clearlight_in" event,
 					// which reaches hnd through ReceiveMessage.
 					hnd.AddHandle("clearlight_in", () =>

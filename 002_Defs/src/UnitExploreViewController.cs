@@ -649,7 +649,7 @@ public class UnitExploreViewController : UIViewController
 			}
 		};
 
-		navigation.PushViewController(controller, Vector3.zero);
+		navigation.PushViewController(controller, Vector3.zero, true);
 	}
 
 	/// <summary>
