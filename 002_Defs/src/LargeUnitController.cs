@@ -1519,11 +1519,11 @@ public sealed class LargeUnitController : UnitController
 					continue;
 				}
 
-				// Entries are checked in table order. In loop mode, the first used entry that
+				// Entries are checked in table order. In Priority mode, the first used entry that
 				// applies to this form stops the search, so the ones after it never fire.
 				if (model.OptOneTimes[i])
 				{
-					if (OptModel.oneTimeMode == LUnitOptModel.OneTimeMode.Loop)
+					if (OptModel.oneTimeMode == LUnitOptMasterModel.OneTimeMode.Priority)
 					{
 						// 1回きり条件が終わっていて、ループ設定ならここで終了(誘発しない)
 						break;

@@ -221,7 +221,7 @@ public class UIAspectFitController2 : MonoBehaviour
                 Vector2 forceResolution = tk2dCamera.forceResolution;
                 //ここで引っ張ってくる値は 非純粋関数なので注意する必要があり
                 //Prefab同士の共有をしている場合は同じProjection Sizeの所を使用すること
-                tk2dCamera.SetForceResolution(forceResolution.x, forceResolution.y + AspectDifference);
+                tk2dCamera.SetForceResolution(forceResolution.x, forceResolution.y + AspectDifference, tk2dCamera.DefOffset.x, tk2dCamera.DefOffset.y);
             }
 
 
