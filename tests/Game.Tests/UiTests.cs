@@ -1,0 +1,329 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Rules that the shared UI decides (dialogs one at a time, list paging, tab switching), through the
+/// game classes that use it, under the engine stand-in's player loop.
+/// </summary>
+public class UiTests : IDisposable
+{
+	private readonly List<string> errors = new List<string>();
+
+	public UiTests()
+	{
+		EngineLoop.Reset();
+		GameManager.RequestRecalcScreenSize();
+		Application.logMessageReceived += (condition, stackTrace, type) =>
+		{
+			if (type == LogType.Exception || type == LogType.Error)
+			{
+				errors.Add(condition + "\n" + stackTrace);
+			}
+		};
+	}
+
+	public void Dispose()
+	{
+		GameManager.RequestRecalcScreenSize();
+	}
+
+	/// <summary>
+	/// DialogManager shows one dialog at a time: a request while one is up is dropped, and the next
+	/// dialog, asked for in the first one's whenEnd, comes up once the first has closed.
+	/// </summary>
+	[Fact]
+	public void DialogsComeOneAfterAnother()
+	{
+		DialogManager dialogs = MakeManagers();
+		SetCachedPrefab(dialogs, "Simple", MakeSimpleDialogPrefab());
+		EngineLoop.Step();
+
+		dialogs.ShowSimpleDialog("first", "OK", () => dialogs.ShowSimpleDialog("second", "OK"));
+		dialogs.ShowSimpleDialog("dropped", "OK");
+		EngineLoop.Run(10);
+		SimpleDialogController first = ShownDialog(dialogs);
+		Assert.Equal("first", ExplainOf(first));
+		Assert.True(dialogs.mask.activeSelf);
+		Assert.Equal(1, dialogs.Anchor.transform.childCount);
+
+		first.ReceivedMessage(0);
+		EngineLoop.Run(10);
+		SimpleDialogController second = ShownDialog(dialogs);
+		Assert.True(first == null);
+		Assert.Equal("second", ExplainOf(second));
+		Assert.True(dialogs.IsShowDialog);
+
+		second.ReceivedMessage(0);
+		EngineLoop.Run(10);
+		Assert.False(dialogs.IsShowDialog);
+		Assert.False(dialogs.mask.activeSelf);
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	/// <summary>
+	/// The achievement list pages by one view height, stops at the last page and jumps back to the
+	/// top; only the rows in view are shown, and the list takes no touch while it moves.
+	/// </summary>
+	[Fact]
+	public void AListPagesByOneViewAndShowsOnlyTheRowsInView()
+	{
+		MakeManagers();
+		var view = new GameObject("AchievementList");
+		view.SetActive(false);
+		view.AddComponent<UISlideAnimController>();
+		var list = view.AddComponent<EtcUserAchievementListViewController>();
+		UIScrollViewController scroll = MakeScrollView(view.transform, new Vector3(600f, 300f, 1f));
+		view.SetActive(true);
+		EngineLoop.Step();
+		var cells = new List<GameObject>();
+		for (int i = 0; i < 10; i++)
+		{
+			var cell = new GameObject("Panel" + i);
+			cell.AddComponent<UIScrollCellController>();
+			scroll.AddCell(cell, null);
+			cells.Add(cell);
+		}
+		EngineLoop.Step();
+		Assert.True(scroll.IsTop);
+		Assert.Equal(new[] { 0, 1, 2 }, ActiveIndexes(cells));
+
+		list.BottomMessage(true);
+		Assert.True(scroll.IsLock);
+		EngineLoop.Run(10);
+		Assert.False(scroll.IsLock);
+		Assert.Equal(-300f, scroll.ListCamera.transform.localPosition.y, 3);
+		Assert.Equal(3, scroll.GetShowTopIndex());
+		Assert.Equal(new[] { 3, 4, 5 }, ActiveIndexes(cells));
+
+		list.BottomMessage(true);
+		EngineLoop.Run(10);
+		list.BottomMessage(true);
+		EngineLoop.Run(10);
+		Assert.True(scroll.IsBottom);
+		Assert.Equal(-710f, scroll.ListCamera.transform.localPosition.y, 3);
+		Assert.Equal(new[] { 7, 8, 9 }, ActiveIndexes(cells));
+
+		list.TopMessage(false);
+		EngineLoop.Run(10);
+		Assert.True(scroll.IsTop);
+		Assert.Equal(new[] { 0, 1, 2 }, ActiveIndexes(cells));
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	/// <summary>
+	/// The menu's tab bar keeps one tab open: the chosen tab's button and view come on and the last
+	/// one's go off; a press while a switch settles, or on a locked tab, is refused and its button
+	/// pops back up.
+	/// </summary>
+	[Fact]
+	public void TheMenuTabBarKeepsOneTabOpen()
+	{
+		MakeManagers();
+		UITabController tabs = MakeMenuTabs(3, out tk2dUIButton[] buttons, out UITabViewController[] views);
+		EngineLoop.Step();
+		Assert.True(tabs.IsActive(GameUtility.TabType.Gacha));
+		Assert.True(buttons[0].Pressed);
+		Assert.Same(views[0], tabs.GetActiveView());
+
+		tabs.GoToTab(GameUtility.TabType.Monster);
+		Assert.True(buttons[2].Pressed);
+		Assert.False(buttons[0].Pressed);
+		Assert.True(views[2].gameObject.activeSelf);
+		Assert.False(views[0].gameObject.activeSelf);
+		Assert.Same(views[2], tabs.GetActiveView());
+
+		buttons[1].On();
+		tabs.GoToTab(GameUtility.TabType.Home);
+		Assert.False(buttons[1].Pressed);
+		Assert.True(tabs.IsActive(GameUtility.TabType.Monster));
+
+		EngineLoop.Run(10);
+		tabs.OnLockTab(GameUtility.TabType.Home);
+		buttons[1].On();
+		tabs.GoToTab(GameUtility.TabType.Home);
+		Assert.False(buttons[1].Pressed);
+		Assert.True(buttons[1].Disable);
+		Assert.True(tabs.IsActive(GameUtility.TabType.Monster));
+
+		tabs.GoToTab(GameUtility.TabType.Gacha);
+		Assert.True(tabs.IsActive(GameUtility.TabType.Gacha));
+		Assert.Same(views[0], tabs.GetActiveView());
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	/// <summary>
+	/// The window size GameManager measures through the Android activity, which the engine
+	/// stand-in's Java bridge does not answer: the test sets the measured size as a device would
+	/// report it.
+	/// </summary>
+	private static void MeasuredWindow(float width, float height)
+	{
+		typeof(GameManager).GetField("actualScreenSize", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GameManager.Instance, new Vector2(width, height));
+		typeof(GameManager).GetField("isActualScreenInitialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
+	}
+
+	/// <summary>The scene's managers that the UI asks (dialogs, overlays, the screen), with the window measured.</summary>
+	private static DialogManager MakeManagers()
+	{
+		var managers = new GameObject("ManagerCollection");
+		managers.SetActive(false);
+		DialogManager dialogs = managers.AddComponent<DialogManager>();
+		dialogs.mask = new GameObject("Mask");
+		dialogs.mask.AddComponent<tk2dSlicedSprite>();
+		dialogs.Anchor = new GameObject("Anchor");
+		dialogs.pool = new GameObject("Pool");
+		OverlayManager overlays = managers.AddComponent<OverlayManager>();
+		overlays.mask = new GameObject("OverlayMask");
+		overlays.mask.AddComponent<tk2dReverseSlicedSprite>();
+		GameObject overlayCamera = new GameObject("OverlayCamera");
+		overlayCamera.AddComponent<Camera>();
+		overlays.Anchor = Child(overlayCamera, "Anchor");
+		managers.AddComponent<SceneManager>().firstScene = SceneName.None;
+		managers.AddComponent<AudioSource>();
+		managers.AddComponent<SoundManager>();
+		managers.SetActive(true);
+		MeasuredWindow(640f, 960f);
+		return dialogs;
+	}
+
+	/// <summary>
+	/// The menu's tab bar as the scene holds it: a view (with contents) and a right- and a
+	/// left-hand toggle button a tab, and the overlay parts that it moves.
+	/// </summary>
+	private static UITabController MakeMenuTabs(int count, out tk2dUIButton[] buttons, out UITabViewController[] views)
+	{
+		var root = new GameObject("MenuTab");
+		root.SetActive(false);
+		UITabController tabs = root.AddComponent<UITabController>();
+		var viewObjs = new GameObject[count];
+		var rights = new GameObject[count];
+		var lefts = new GameObject[count];
+		buttons = new tk2dUIButton[count];
+		views = new UITabViewController[count];
+		for (int i = 0; i < count; i++)
+		{
+			viewObjs[i] = Child(root, "TabView" + i);
+			views[i] = viewObjs[i].AddComponent<UITabViewController>();
+			views[i].ContentsView = Child(viewObjs[i], "Contents");
+			views[i].ContentsView.AddComponent<MenuDebugViewController>();
+			rights[i] = TabButton(root, "RightTab" + i, out buttons[i]);
+			lefts[i] = TabButton(root, "LeftTab" + i, out _);
+		}
+		GameObject camera = Child(root, "TabCamera");
+		SetSerialized(tabs, "tabCamera", camera.AddComponent<Camera>());
+		SetSerialized(tabs, "tabViews", viewObjs);
+		SetSerialized(tabs, "rightTabButtons", rights);
+		SetSerialized(tabs, "leftTabButtons", lefts);
+		SetSerialized(tabs, "homeViewObj", Child(root, "HomeView"));
+		foreach (string side in new[] { "RightFrames", "LeftFrames" })
+		{
+			GameObject frame = Child(Child(root, side), "TabView");
+			Part(frame, "DetailSwitch").AddComponent<UnitDetailSwitchController>().gameObject.AddComponent<tk2dUIButton>();
+			Part(frame, "MatchingStatus").AddComponent<MatchingStatusIconController>();
+			Part(frame, "LoadingIcon").AddComponent<MenuLoadingIconController>();
+		}
+		Part(root, "PtAssistAdvice").AddComponent<PtAssistAdviceController>();
+		root.SetActive(true);
+		return tabs;
+	}
+
+	private static GameObject TabButton(GameObject root, string name, out tk2dUIButton button)
+	{
+		GameObject obj = Child(root, name);
+		button = obj.AddComponent<tk2dUIButton>();
+		button.Type = tk2dUIButton.SwitchType.switching;
+		obj.AddComponent<UITabButtonController>();
+		return obj;
+	}
+
+	/// <summary>An overlay part that stays hidden (and so asleep) while the menu shows no unit.</summary>
+	private static GameObject Part(GameObject parent, string name)
+	{
+		GameObject part = Child(parent, name);
+		part.SetActive(false);
+		return part;
+	}
+
+	/// <summary>A prefab as the scene's resources hold it: kept under an inactive shelf, so it does not run.</summary>
+	private static GameObject MakeSimpleDialogPrefab()
+	{
+		var shelf = new GameObject("Prefabs");
+		shelf.SetActive(false);
+		var prefab = new GameObject("SimpleDialog");
+		prefab.transform.parent = shelf.transform;
+		SimpleDialogController dialog = prefab.AddComponent<SimpleDialogController>();
+		dialog.explainTextObj = Child(prefab, "Explain");
+		dialog.explainTextObj.AddComponent<tk2dTextMesh>();
+		dialog.buttonLabelObj = Child(prefab, "ButtonLabel");
+		dialog.buttonLabelObj.AddComponent<tk2dTextMesh>();
+		dialog.anchorObj = Child(prefab, "Anchor");
+		return prefab;
+	}
+
+	/// <summary>DialogManager keeps each prefab it has loaded; the test puts the prefab there, as Resources would give it.</summary>
+	private static void SetCachedPrefab(DialogManager dialogs, string type, GameObject prefab)
+	{
+		var prefabs = (GameObject[])typeof(DialogManager).GetField("loadPrefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialogs);
+		Type dialogType = typeof(DialogManager).GetNestedType("eDialogType", BindingFlags.NonPublic);
+		prefabs[(int)Enum.Parse(dialogType, type)] = prefab;
+	}
+
+	private static SimpleDialogController ShownDialog(DialogManager dialogs)
+	{
+		return dialogs.Anchor.GetComponentInChildren<SimpleDialogController>();
+	}
+
+	private static string ExplainOf(SimpleDialogController dialog)
+	{
+		return dialog.explainTextObj.GetComponent<tk2dTextMesh>().text;
+	}
+
+	/// <summary>A vertical list of one column of 100-high cells in a view of the given size, with no footer.</summary>
+	private static UIScrollViewController MakeScrollView(Transform parent, Vector3 viewSize)
+	{
+		var root = new GameObject("ScrollView");
+		root.transform.parent = parent;
+		UIScrollViewController scroll = root.AddComponent<UIScrollViewController>();
+		GameObject camera = Child(root, "ListCamera");
+		camera.AddComponent<Camera>();
+		camera.AddComponent<tk2dCustomCamera>();
+		GameObject selectView = Child(root, "SelectView");
+		selectView.AddComponent<BoxCollider>().size = viewSize;
+		SetSerialized(scroll, "listCameraObject", camera);
+		SetSerialized(scroll, "selectView", selectView);
+		SetSerialized(scroll, "cellRoot", Child(camera, "CellRoot"));
+		scroll.cellNum = 1;
+		scroll.cellSize = new Vector2(viewSize.x, 100f);
+		scroll.hasFooter = false;
+		return scroll;
+	}
+
+	private static int[] ActiveIndexes(List<GameObject> cells)
+	{
+		var shown = new List<int>();
+		for (int i = 0; i < cells.Count; i++)
+		{
+			if (cells[i].activeSelf)
+			{
+				shown.Add(i);
+			}
+		}
+		return shown.ToArray();
+	}
+
+	private static GameObject Child(GameObject parent, string name)
+	{
+		var child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		return child;
+	}
+
+	/// <summary>What the scene sets in a [SerializeField] field.</summary>
+	private static void SetSerialized(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+}
