@@ -46,6 +46,8 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	private Dictionary<int, AssetData> stageIconAnimDictionary = new Dictionary<int, AssetData>(1, UnityUtility.IntComparer);
 
+	private AssetData collaboData = AssetData.Empty;
+
 	private Dictionary<int, AssetData> emblemDictionary = new Dictionary<int, AssetData>(1, UnityUtility.IntComparer);
 
 	private Dictionary<int, AssetData> soulDic = new Dictionary<int, AssetData>(1, UnityUtility.IntComparer);
@@ -176,6 +178,18 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 			return false;
 		}
 		return true;
+	}
+
+	/// <summary>
+	/// The sprites of the collabo bundle last loaded; null until one is loaded.
+	/// </summary>
+	public tk2dSpriteCollectionData GetCollaboData()
+	{
+		if (collaboData.IsEmpty)
+		{
+			return null;
+		}
+		return collaboData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public tk2dSpriteCollectionData GetEmblemIcon(int _id)
@@ -697,6 +711,33 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 				else
 				{
 					emblemDictionary[id] = new AssetData(gameObject2, version);
+				}
+			});
+		}
+		else if (type == GameUtility.AssetBundleType.Collabo)
+		{
+			// One collabo bundle at a time; a newer download replaces the held one.
+			string name = GameUtility.CollaboAssetName();
+			if (!asset.Contains(name))
+			{
+				SaveManager.Instance.SaveAssetError(true);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
+				onLoadEnd();
+				return;
+			}
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest obj = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(obj, delegate
+			{
+				GameObject gameObject2 = obj.asset as GameObject;
+				if (gameObject2 == null)
+				{
+					SaveManager.Instance.SaveAssetError(true);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+				}
+				else
+				{
+					collaboData = new AssetData(gameObject2, version);
 				}
 			});
 		}
