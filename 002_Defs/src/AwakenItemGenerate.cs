@@ -666,7 +666,7 @@ public class AwakenItemGenerate : AwakenBase
             }
             // Any side's item on this tile is removed when stepped on, but only the owner side's
             // living unit gains its effect; the rate stays 0 otherwise.
-            if ((unit.Stand == stand) && (unit.Grave == false))
+            if (((int)unit.Stand == stand) && (unit.Grave == false))
             {
                 int id = item.Id;
                 powerDamageRate = unit.AwkCtrl.ItemGenerate.GetFieldItem(id);
@@ -694,7 +694,7 @@ public class AwakenItemGenerate : AwakenBase
         List<UnitController> sameSideUnits = null;
         // With this ability the item affects every unit on the picking unit's side, otherwise only
         // the picking unit.
-        if (m_cmnInfo.unit.HasAbility(CharAbilityData.Param.GlobalForceAwakenFlg))
+        if (m_cmnInfo.unit.HasAbility(Ability.GlobalForceAwakenFlg))
         {
             sameSideUnits = UnityUtility.isPlayer(m_cmnInfo.unit.Stand) ? m_cmnInfo.unitRoot.GetPlayerUnits() : m_cmnInfo.unitRoot.GetEnemyUnits();
         }

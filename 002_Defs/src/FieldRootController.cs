@@ -12,6 +12,18 @@ using static GameUtility;
 /// </summary>
 public class FieldRootController : GameMainSubController
 {
+    /// <summary>
+    /// Phase of a skill that lets the player move units (SkillMoveExecController), kept as an int
+    /// in GamePlayManager.SkillMovingPhase.
+    /// </summary>
+    public enum SkillMovePhase
+    {
+        None,
+        Select,
+        Move,
+        Effect,
+    }
+
     private static string TAG = "FieldRootController";
     
     [SerializeField] private Camera mainCameraObject;
@@ -2089,7 +2101,7 @@ public class FieldRootController : GameMainSubController
         }
     }
 
-    public void ShowFieldObject(int col, int row, bool animated)
+    public void ShowFieldObject(int col, int row, bool animated = true)
     {
         FieldController field = this.GetFieldController(col, row);
         field.ShowFieldObject(animated);

@@ -179,6 +179,7 @@ public enum HomingType
 	Holy,
 	Dark,
 	Co05,
+	TOTAL,
 }
 
 /// <summary>
@@ -240,6 +241,8 @@ public enum SkillKind
 	MoveOpposite,
 	MoveSelf,
 	Num,
+	/// <summary>A cell a skill pillar stands on; its marks are drawn in their own colour.</summary>
+	SkillPillar,
 }
 
 public enum SkillType

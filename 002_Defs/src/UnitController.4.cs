@@ -11,15 +11,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         {
             // Checks the highest level first, so a unit holding several levels of this ability
             // gets the level 3 rate. Returns 0 when it has none.
-            if (HasAbility(Ability.Id.CounterSkillLock3))
+            if (HasAbility(Ability.SkillTurnStopAttack3))
             {
                 return MasterManager.Instance.SkillTurnStopCntrProbLv3;
             }
-            if (HasAbility(Ability.Id.CounterSkillLock2))
+            if (HasAbility(Ability.SkillTurnStopAttack2))
             {
                 return MasterManager.Instance.SkillTurnStopCntrProbLv2;
             }
-            if (HasAbility(Ability.Id.CounterSkillLock1))
+            if (HasAbility(Ability.SkillTurnStopAttack1))
             {
                 return MasterManager.Instance.SkillTurnStopCntrProbLv1;
             }
@@ -32,15 +32,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         get
         {
             // Highest level first, as with the skill-lock counter; 0 without the ability.
-            if (HasAbility(Ability.Id.CounterSleep3))
+            if (HasAbility(Ability.SleepAttack3))
             {
                 return MasterManager.Instance.SleepCntrProbLv3;
             }
-            if (HasAbility(Ability.Id.CounterSleep2))
+            if (HasAbility(Ability.SleepAttack2))
             {
                 return MasterManager.Instance.SleepCntrProbLv2;
             }
-            if (HasAbility(Ability.Id.CounterSleep1))
+            if (HasAbility(Ability.SleepAttack1))
             {
                 return MasterManager.Instance.SleepCntrProbLv1;
             }
@@ -54,15 +54,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         {
             // The level checks run 1, 2, 3 here, the reverse of the two counters above, so a unit
             // holding several levels gets the level 1 rate rather than the highest.
-            if (HasAbility(Ability.Id.CounterHpRecoveryLimitDown1))
+            if (HasAbility(Ability.HpRcvLimitDownCounter1))
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrProbLv1;
             }
-            if (HasAbility(Ability.Id.CounterHpRecoveryLimitDown2))
+            if (HasAbility(Ability.HpRcvLimitDownCounter2))
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrProbLv2;
             }
-            if (HasAbility(Ability.Id.CounterHpRecoveryLimitDown3))
+            if (HasAbility(Ability.HpRcvLimitDownCounter3))
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrProbLv3;
             }
@@ -372,7 +372,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         }
         // Only a Normal state can advance, so a second tag during Atk1 or Atk2 does nothing. Each
         // switch restarts the attack timer at 0.
-        if (this.attackAnimationState == UnitController.AttackAnimationState.Normal)
+        if (this.attackAnimationState == UnitController.AttackAnimationState.Wait)
         {
             if (tag == "atk1")
             {
@@ -507,7 +507,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         // Only large enemy units keep the hyper-resist pool. A negative value means it has not
         // been set; it is then filled to max HP, or refilled whenever isReset is true.
-        if (this.HasAbility(Ability.Id.HyperRegist) && UnityUtility.isEnemy(this.Stand) && UnityUtility.isLarge(this.Size))
+        if (this.HasAbility(Ability.HyperRegist) && UnityUtility.isEnemy(this.Stand) && UnityUtility.isLarge(this.Size))
         {
             if (this.model.HyperRegistAbilityHp < 0L || isReset)
             {
@@ -570,7 +570,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     /// </summary>
     public int GetHyperRegistBreakStep()
     {
-        if (!this.HasAbility(Ability.Id.HyperRegist))
+        if (!this.HasAbility(Ability.HyperRegist))
         {
             return -1;
         }
@@ -624,21 +624,21 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             white.r = (white.g = (white.b = Ability.Config.Barrier.IconColGray0));
             blinkStep = 0;
         }
-        if (this.HasAbility(Ability.Id.HyperRegist))
+        if (this.HasAbility(Ability.HyperRegist))
         {
-            this.abilityIcons.SetColor(Ability.Id.HyperRegist, white);
+            this.abilityIcons.SetColor(Ability.HyperRegist, white);
             // blinkStep indexes BlinkRate, so only 1 and 2 are used as indices.
             if (blinkStep > 0 && blinkStep < 3)
             {
-                this.abilityIcons.SetBlink(Ability.Id.HyperRegist, Color.white, new Color(white.r, white.g, white.b), Ability.Config.HyperRegist.BlinkRate[blinkStep]);
+                this.abilityIcons.SetBlink(Ability.HyperRegist, Color.white, new Color(white.r, white.g, white.b), Ability.Config.HyperRegist.BlinkRate[blinkStep]);
             }
             else
             {
-                this.abilityIcons.StopBlink(Ability.Id.HyperRegist);
+                this.abilityIcons.StopBlink(Ability.HyperRegist);
             }
             if (isPop && this.abilityObj.activeSelf)
             {
-                this.abilityIcons.SetAddScale(Ability.Id.HyperRegist, Color.white, new Color(white.r, white.g, white.b), 2f, false, false);
+                this.abilityIcons.SetAddScale(Ability.HyperRegist, Color.white, new Color(white.r, white.g, white.b), 2f, false, false);
             }
         }
     }
@@ -662,29 +662,29 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                 white.r = num;
                 break;
         }
-        // Only one barrier icon is updated; BarrierWaveDec takes priority over BarrierBraveUp.
-        if (this.HasAbility(Ability.Id.BarrierWaveDec))
+        // Only one barrier icon is updated; Barrier takes priority over PursuitBarrier.
+        if (this.HasAbility(Ability.Barrier))
         {
-            this.abilityIcons.SetColor(Ability.Id.BarrierWaveDec, white);
+            this.abilityIcons.SetColor(Ability.Barrier, white);
             if (this.model.AbilityBarrier == 1)
             {
-                this.abilityIcons.SetBlink(Ability.Id.BarrierWaveDec, Color.white, new Color(white.r, white.g, white.b), 1f);
+                this.abilityIcons.SetBlink(Ability.Barrier, Color.white, new Color(white.r, white.g, white.b), 1f);
             }
             else
             {
-                this.abilityIcons.StopBlink(Ability.Id.BarrierWaveDec);
+                this.abilityIcons.StopBlink(Ability.Barrier);
             }
         }
-        else if (this.HasAbility(Ability.Id.BarrierBraveUp))
+        else if (this.HasAbility(Ability.PursuitBarrier))
         {
-            this.abilityIcons.SetColor(Ability.Id.BarrierBraveUp, white);
+            this.abilityIcons.SetColor(Ability.PursuitBarrier, white);
             if (this.model.AbilityBarrier == 1)
             {
-                this.abilityIcons.SetBlink(Ability.Id.BarrierBraveUp, Color.white, new Color(white.r, white.g, white.b), 1f);
+                this.abilityIcons.SetBlink(Ability.PursuitBarrier, Color.white, new Color(white.r, white.g, white.b), 1f);
             }
             else
             {
-                this.abilityIcons.StopBlink(Ability.Id.BarrierBraveUp);
+                this.abilityIcons.StopBlink(Ability.PursuitBarrier);
             }
         }
     }
@@ -696,11 +696,11 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         yield return this.waitAbiBarrierGuardEff;
         if (this.model.Category == GameUtility.CategoryId.Col005)
         {
-            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.Col005AbilityBarrierGuardLarge : GameEffect.Col005AbilityBarrierGuardNormal), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
+            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.Co005LargeAbilityBarrier : GameEffect.Co005AbilityBarrier), Vector2.zero, index, layer1, this.CenterEffectRoot);
         }
         else
         {
-            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.AbilityBarrierGuardLarge : GameEffect.AbilityBarrierGuardNormal), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
+            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.LargeAbilityBarrier : GameEffect.AbilityBarrier), Vector2.zero, index, layer1, this.CenterEffectRoot);
         }
         this.SetAbilityBarrierIcon();
         yield break;
@@ -711,22 +711,22 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         yield return new WaitForSeconds(addDelay);
         if (model.Category == GameUtility.CategoryId.Col005)
         {
-            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.Col005AbilityBarrierBreakLarge : GameEffect.Col005AbilityBarrierBreakNormal), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
+            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.Co005LargeAbilityBarrierBreak : GameEffect.Co005AbilityBarrierBreak), Vector2.zero, index, layer1, this.CenterEffectRoot);
         }
         else
         {
-            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.AbilityBarrierBreakLarge : GameEffect.AbilityBarrierBreakNormal), Vector2.zero, index, this.layer1, this.CenterEffectRoot);
+            this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.LargeAbilityBarrierBreak : GameEffect.AbilityBarrierBreak), Vector2.zero, index, layer1, this.CenterEffectRoot);
         }
         // Waits again after the break effect before redrawing the icon, so the gray icon appears
         // after the effect.
-        yield return new WaitForSeconds(this.BarrierBreakEffAfterWaitTime);
+        yield return new WaitForSeconds(BarrierBreakEffAfterWaitTime);
         this.SetAbilityBarrierIcon();
         yield break;
     }
 
     public void StartAbilityMeteoInvalidEffect()
     {
-        this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.AbilityBarrierGuardLarge : GameEffect.AbilityBarrierGuardNormal), Vector2.zero, 0, this.layer1, this.CenterEffectRoot);
+        this.PlayEffect(GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(this.Size)) ? GameEffect.LargeAbilityBarrier : GameEffect.AbilityBarrier), Vector2.zero, 0, layer1, this.CenterEffectRoot);
     }
 
     private void AbilityWait(float deltaTime)
@@ -1091,7 +1091,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         return true;
     }
 
-    public void UnsetCharge(bool withSkillPointReset)
+    public void UnsetCharge(bool withSkillPointReset = false)
     {
         this.model.ResetCharge();
         this.RefreshBuffIcon();
@@ -1119,7 +1119,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         }
     }
 
-    public virtual void Show(bool isResume, bool isContinue, bool animated, bool intruder = false, bool isAwaken = false)
+    public virtual void Show(bool isResume, bool isContinue, bool animated = true, bool intruder = false, bool isAwaken = false)
     {
         this.showIntruder = intruder;
         this.isVisualTransforming = false;

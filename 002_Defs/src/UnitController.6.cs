@@ -366,7 +366,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                 // the extra phase ends.
                 if (!isStartAddAttackAnimation) {
                     if (leaderSkillHelper.IsEnable(BuffType.AddAtk, UnitLeaderSkillHelper.Order.All)
-                      || ((HasAbility(Ability.Type.DamageBarrier) && model.AbilityBarrier > 0) || HasAbility(Ability.Type.ElectricalDamageBarrier))) {
+                      || ((HasAbility(Ability.PursuitBarrier) && model.AbilityBarrier > 0) || HasAbility(Ability.AddAttackGroup))) {
                         this.addAttackAnimationTimer = 0F;
                         isAddAttackAnimation = true;
                         isStartAddAttackAnimation = true;
@@ -413,7 +413,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         System.Action finish = () => {
             if (!isStartAddAttackAnimation) {
                 if (leaderSkillHelper.IsEnable(BuffType.AddAtk, UnitLeaderSkillHelper.Order.All)
-                  || ((HasAbility(Ability.Type.DamageBarrier) && model.AbilityBarrier > 0) || HasAbility(Ability.Type.ElectricalDamageBarrier))) {
+                  || ((HasAbility(Ability.PursuitBarrier) && model.AbilityBarrier > 0) || HasAbility(Ability.AddAttackGroup))) {
                     this.addAttackAnimationTimer = 0F;
                     isAddAttackAnimation = true;
                     isStartAddAttackAnimation = true;
@@ -524,7 +524,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                     SkillCounterData ccdata = UnityUtility.GetValue<int, SkillCounterData>(CrossCounterDic, target.unit.Uid, null);
                     long baseDmg = ccdata != null ? ccdata.totaldmg : 0L;
                     double antiAirRate = 1.0;
-                    if (IsFKillerDmgUpEnemy && target.unit.HasAbility(Ability.Type.AntiAir) && HasAbility(Ability.Type.Antifighter)) {
+                    if (IsFKillerDmgUpEnemy && target.unit.HasAbility(Ability.Flying) && HasAbility(Ability.FlyingKiller)) {
                         antiAirRate = Ability.Config.AntiAir.DmgRate;
                     }
                     defdmg = new Dmg(baseDmg * value * antiAirRate);
@@ -657,7 +657,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             float rate = (UnityUtility.isNormal(this.Size)) ? 0.75f : 0.8f;
             Vector3 pos = prevPos + (nextPos - prevPos) * rate;
             float angle = GameUtility.GetAngle(prevPos, nextPos);
-            GameObject text = GameFactory.Instance.CreateGameText(GameText.Trample, prio.FRONT);
+            GameObject text = GameFactory.Instance.CreateGameText(GameText.Trample);
             text.transform.localPosition = new Vector3(pos.x, pos.y, layer3);
             TrampleTextController trampleText = text.GetComponent<TrampleTextController>();
             trampleText.Play(angle, TrampleLv);
@@ -685,7 +685,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             if (soulHelper.IsEnable(UnitSoulHelper.SoulType.CounterAtkUp)) FlashSoul(UnitSoulHelper.SoulType.CounterAtkUp, false);
         }
         // ability check. ai no sentou
-        if (IsFKillerDmgUpEnemy && defenderUnit.HasAbility(Ability.Type.AntiAir) && HasAbility(Ability.Type.Antifighter)) {
+        if (IsFKillerDmgUpEnemy && defenderUnit.HasAbility(Ability.Flying) && HasAbility(Ability.FlyingKiller)) {
             dmg *= Ability.Config.AntiAir.DmgRate;
         }
 
@@ -698,7 +698,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     private IEnumerator TrampleEffPlay(Vector3 pos, float angle, float delayTime, int overrideLv = 0)
     {
         yield return new WaitForSeconds(delayTime);
-        GameObject obj = GameFactory.Instance.CreateGameText(GameText.Trample, prio.FRONT);
+        GameObject obj = GameFactory.Instance.CreateGameText(GameText.Trample);
         obj.transform.localPosition = new Vector3(pos.x, pos.y, layer3);
         TrampleTextController text = obj.GetComponent<TrampleTextController>();
         text.Play(angle, ((overrideLv > 0) ? overrideLv : TrampleLv));
