@@ -800,12 +800,12 @@ public class UnitDetailWindowController : MonoBehaviour
 		{
 			int skillRange2 = SkillHelper.GetSkillRange(unitModel, awakenSkill: true);
 			int skillOptionBit2 = SkillHelper.GetSkillOptionBit(unitModel, awakenSkill: true);
-			skillAreaDouble.Setup(MasterManager.Instance.GetSkill(unitModel.Skill), skillRange, skillOptionBit, SkillHelper.IsAttackSkill(unitModel), isSecondary: false);
-			skillAreaDouble2.Setup(MasterManager.Instance.GetSkill(unitModel.Skill2), skillRange2, skillOptionBit2, SkillHelper.IsAttackSkill(unitModel, awakenSkill: true), isSecondary: true);
+			skillAreaDouble.Setup(MasterManager.Instance.GetSkill(unitModel.Skill), skillRange, skillOptionBit, SkillHelper.IsAttackSkill(unitModel), isRight: false);
+			skillAreaDouble2.Setup(MasterManager.Instance.GetSkill(unitModel.Skill2), skillRange2, skillOptionBit2, SkillHelper.IsAttackSkill(unitModel, awakenSkill: true), isRight: true);
 		}
 		else
 		{
-			skillAreaSingle.Setup(MasterManager.Instance.GetSkill(unitModel.Skill), skillRange, skillOptionBit, SkillHelper.IsAttackSkill(unitModel), isSecondary: false);
+			skillAreaSingle.Setup(MasterManager.Instance.GetSkill(unitModel.Skill), skillRange, skillOptionBit, SkillHelper.IsAttackSkill(unitModel), isRight: false);
 		}
 		if (isAwaken)
 		{
@@ -816,12 +816,12 @@ public class UnitDetailWindowController : MonoBehaviour
 			{
 				int skillRange4 = SkillHelper.GetAwakenSkillRange(unitModel, awakenSkill: true);
 				int skillOptionBit4 = SkillHelper.GetAwakenSkillOptionBit(unitModel, awakenSkill: true);
-				awakenSkillAreaDouble.Setup(MasterManager.Instance.GetSkill(unitModel.AwakenSkill1), skillRange3, skillOptionBit3, SkillHelper.IsAttackAwakenSkill(unitModel), isSecondary: false);
-				awakenSkillAreaDouble2.Setup(MasterManager.Instance.GetSkill(unitModel.AwakenSkill2), skillRange4, skillOptionBit4, SkillHelper.IsAttackAwakenSkill(unitModel, awakenSkill: true), isSecondary: true);
+				awakenSkillAreaDouble.Setup(MasterManager.Instance.GetSkill(unitModel.AwakenSkill1), skillRange3, skillOptionBit3, SkillHelper.IsAttackAwakenSkill(unitModel), isRight: false);
+				awakenSkillAreaDouble2.Setup(MasterManager.Instance.GetSkill(unitModel.AwakenSkill2), skillRange4, skillOptionBit4, SkillHelper.IsAttackAwakenSkill(unitModel, awakenSkill: true), isRight: true);
 			}
 			else
 			{
-				awakenSkillAreaSingle.Setup(MasterManager.Instance.GetSkill(unitModel.AwakenSkill1), skillRange3, skillOptionBit3, SkillHelper.IsAttackAwakenSkill(unitModel), isSecondary: false);
+				awakenSkillAreaSingle.Setup(MasterManager.Instance.GetSkill(unitModel.AwakenSkill1), skillRange3, skillOptionBit3, SkillHelper.IsAttackAwakenSkill(unitModel), isRight: false);
 			}
 		}
 		UpdateBadgeButton();
