@@ -64,8 +64,6 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	private Dictionary<int, AssetData> gachaMissionDic = new Dictionary<int, AssetData>(32, UnityUtility.IntComparer);
 
-	private AssetData collaboData = AssetData.Empty;
-
 	public GameObject budgeObj;
 
 	public GameObject budgeCellObj;
@@ -456,18 +454,6 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 	public void AssetBundleGachaMissionItemDownload(int _version, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
 	{
 		AssetBundleDownload(1, _version, GameUtility.AssetBundleType.GachaMission, mgrTarget, callback);
-	}
-
-	/// <summary>
-	/// The collabo bundle holds one sprite collection (GameUtility.CollaboAssetName); null until it is loaded.
-	/// </summary>
-	public tk2dSpriteCollectionData GetCollaboData()
-	{
-		if (collaboData.IsEmpty)
-		{
-			return null;
-		}
-		return collaboData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	/// <summary>
@@ -895,33 +881,6 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 				else
 				{
 					soulDic[id] = new AssetData(gameObject2, version);
-				}
-			});
-		}
-		else if (type == GameUtility.AssetBundleType.Collabo)
-		{
-			string name10 = GameUtility.CollaboAssetName();
-			if (!asset.Contains(name10))
-			{
-				asset.Unload(false);
-				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name10, WWW_ERROR_CODE.AssetBundleNoContents);
-				onLoadEnd();
-				return;
-			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation10 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj10 = asset.LoadAssetAsync<GameObject>(name10);
-			loadOperation10.AddOperation(obj10, delegate
-			{
-				GameObject gameObject2 = obj10.asset as GameObject;
-				if (gameObject2 == null)
-				{
-					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name10, WWW_ERROR_CODE.AssetBundleNoPrefabs);
-				}
-				else
-				{
-					collaboData = new AssetData(gameObject2, version);
 				}
 			});
 		}
