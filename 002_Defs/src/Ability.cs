@@ -37,6 +37,11 @@ public static class Ability
 	public const int Reserved2 = 20;
 	public const int Reserved3 = 21;
 	public const int Reserved4 = 22;
+	/// <summary>
+	/// An awaken field item picked up reaches the picker's whole side (AwakenItemGenerate). This
+	/// version's ability table gives it no code of its own, so it stands on a reserved one.
+	/// </summary>
+	public const int GlobalForceAwakenFlg = Reserved2;
 	public const int Barrier = 23; // バリア
 	public const int PursuitBarrier = 24; // バリア:追い打ち
 	public const int SkillTurnStopAttack1 = 25; // 行動封印攻撃:雑魚
@@ -99,6 +104,41 @@ public static class Ability
 	
 	
 
+
+	/// <summary>
+	/// The same codes under the names the unit's counter, barrier and hyper-regist code reads them
+	/// by. This version's attack codes also counter (see SkillTurnStopCounterSet, SleepCounterSet).
+	/// </summary>
+	public static class Id
+	{
+		public const int CounterSkillLock1 = SkillTurnStopAttack1;
+		public const int CounterSkillLock2 = SkillTurnStopAttack2;
+		public const int CounterSkillLock3 = SkillTurnStopAttack3;
+		public const int CounterSleep1 = SleepAttack1;
+		public const int CounterSleep2 = SleepAttack2;
+		public const int CounterSleep3 = SleepAttack3;
+		public const int CounterHpRecoveryLimitDown1 = HpRcvLimitDownCounter1;
+		public const int CounterHpRecoveryLimitDown2 = HpRcvLimitDownCounter2;
+		public const int CounterHpRecoveryLimitDown3 = HpRcvLimitDownCounter3;
+		public const int HyperRegist = Ability.HyperRegist;
+		public const int BarrierWaveDec = Barrier;
+		public const int BarrierBraveUp = PursuitBarrier;
+	}
+
+	/// <summary>
+	/// The same codes under the names the unit's attack code reads them by: flying, anti-air, and
+	/// the pursuit attacks (with a barrier left, or the pursuit group).
+	/// </summary>
+	public static class Type
+	{
+		public const int Air = Flying;
+		public const int AntiAir = FlyingKiller;
+		public const int Antifighter = FlyingKiller;
+		public const int Pursuit = PursuitBarrier;
+		public const int DamageBarrier = PursuitBarrier;
+		public const int ShieldBack = AddAttackGroup;
+		public const int ElectricalDamageBarrier = AddAttackGroup;
+	}
 
 	public static class Config
 	{
