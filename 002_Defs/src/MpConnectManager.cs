@@ -345,7 +345,7 @@ public class MpConnectManager : SingletonMonoBehaviour, WWWOperationDelegate, WW
 		// request is made.
 		if( !(MpManager.Instance.isNotUpdatable) || ignoreCheck ) {
 			if(MpManager.Instance.mp_status.status == MpPlayStat.Waiting) {
-				if(SceneManager.Instance.Scene == SceneName.Title) {
+				if(SceneManager.Instance.Scene == SceneName.Menu) {
 					this.whenSuccess = callback_ok;
 					this.whenFailed = callback_err;
 					this.whenFinalize = callback_finalize;
@@ -353,7 +353,7 @@ public class MpConnectManager : SingletonMonoBehaviour, WWWOperationDelegate, WW
 					DoConnectForMatching();
 				}
 			} else if(MpManager.Instance.mp_status.status == MpPlayStat.InRoom) {
-				if(SceneManager.Instance.Scene == SceneName.Title) {
+				if(SceneManager.Instance.Scene == SceneName.Menu) {
 					this.whenSuccess = callback_ok;
 					this.whenFailed = callback_err;
 					this.whenFinalize = callback_finalize;
@@ -369,7 +369,7 @@ public class MpConnectManager : SingletonMonoBehaviour, WWWOperationDelegate, WW
 			}
 			//キックされていたら、処理を止める
 			if(MpManager.Instance.mp_status.status == MpPlayStat.Kicked) {
-				if(SceneManager.Instance.Scene == SceneName.Title) {
+				if(SceneManager.Instance.Scene == SceneName.Menu) {
 					this.whenSuccess = callback_ok;
 					this.whenFailed = callback_err;
 					this.whenFinalize = callback_finalize;
