@@ -105,7 +105,8 @@ public static class Program
 
 	/// <summary>
 	/// The objects of the game's one scene with the values the scene sets; the game adds the rest itself. They are made
-	/// inactive and then woken, ManagerCollection first, so that each Awake finds the scene whole, as on a scene load.
+	/// inactive and then woken, ManagerCollection first, so that each Awake finds the scene whole, as on a scene load;
+	/// Initializer is added first, so its Start runs before SceneManager's.
 	/// </summary>
 	private static SceneManager MakeScene(string serverUrl)
 	{
