@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -36,7 +37,7 @@ public class SocialTests : IDisposable
 		EngineLoop.Reset();
 	}
 
-	/// <summary>Registers this device, logs in, loads the user, its guild and the masters, as the title does.</summary>
+	/// <summary>Registers this device, logs in, skips the tutorial, loads the user, its guild and the masters, as the title does.</summary>
 	private static void Login()
 	{
 		var batch = new Batch();
@@ -44,6 +45,11 @@ public class SocialTests : IDisposable
 		WWWManager.Instance.StartOperations(batch);
 		EngineLoop.Run(3);
 		WWWManager.Instance.StartLogin(batch);
+		EngineLoop.Run(3);
+		// A new player who skips the tutorial, as the title lets one.
+		GameManager.Instance.FinishTutorial(GameUtility.TutorialStateNew.SkipTutorial);
+		WWWManager.Instance.SetOperation(WWWManager.GetOperation<WWWSetUserInfoOperation>(batch, batch));
+		WWWManager.Instance.StartOperations(batch);
 		EngineLoop.Run(3);
 		UserManager.Instance.SetOperation(batch);
 		GuildManager.Instance.RequestGuildUser(null, null, null, false, batch, false);
@@ -205,5 +211,128 @@ public class SocialTests : IDisposable
 		Assert.Equal(code, MpManager.Instance.currentRoomCode);
 		Assert.Equal(MpPlayStat.InRoom, MpManager.Instance.mp_status.status);
 		Assert.True(MpUtility.IsRoomMaster(WWWManager.Instance.Uid));
+	}
+
+	// Job 42: a collaboration period from the masters is held for today when the menu initializes, and marks its own type only.
+	[Fact]
+	public void CollaborationPeriodFromTheMastersMarksItsType()
+	{
+		server.State.Master["collabo"] = Newtonsoft.Json.Linq.JArray.FromObject(new[]
+		{
+			new { id = 1, type = (int)CollaboPeriodType.Gacha, beginAt = GameServer.State.Date(DateTime.Now.AddDays(-1)), endAt = GameServer.State.Date(DateTime.Now.AddDays(1)) },
+		});
+		Login();
+		MenuManager.Instance.OnInitialize();
+
+		Assert.True(MenuManager.Instance.HasCollaboEvent(CollaboPeriodType.Gacha, WWWManager.Instance.Now));
+		Assert.False(MenuManager.Instance.HasCollaboEvent(CollaboPeriodType.Battle, WWWManager.Instance.Now));
+	}
+
+	// Guild roles: a member away longer than the stance's probation (Active: 3 days) may be dismissed, one seen since may
+	// take the mastership; with no stance chosen neither.
+	[Fact]
+	public void GuildKickAndHandoverSplitMembersAtTheStanceProbation()
+	{
+		Login();
+		GuildManager guilds = JoinNewGuild();
+		DateTime now = WWWManager.Instance.Now;
+		var away = new GuildMemberModel { accessedAt = GameServer.State.Date(now.AddDays(-3).AddMinutes(-1)) };
+		var seen = new GuildMemberModel { accessedAt = GameServer.State.Date(now.AddDays(-3).AddMinutes(1)) };
+		Assert.True(guilds.IsKickable(away));
+		Assert.False(guilds.IsMasterChangable(away));
+		Assert.False(guilds.IsKickable(seen));
+		Assert.True(guilds.IsMasterChangable(seen));
+
+		guilds.RequestGuildChangeDismissStRequest((int)GameUtility.GuildStance.None, new[] { 2 }, null, null, false);
+		EngineLoop.Run(3);
+		var gone = new GuildMemberModel { accessedAt = GameServer.State.Date(now.AddDays(-60)) };
+		Assert.False(guilds.IsKickable(gone));
+		Assert.False(guilds.IsMasterChangable(seen));
+	}
+
+	// Ranking battle: a stone bet sends no tickets and keeps the player's tickets; the server takes the stones.
+	[Fact]
+	public void RankingBattleBetWithStonesKeepsTheTickets()
+	{
+		Login();
+		MenuManager.Instance.VsTicketBet = GameUtility.BetStoneTicketNum;
+		Assert.True(GamePlayManager.Instance.BreakBattle(2001, "foe", 1));
+		DownloadGame();
+
+		Assert.Equal(3, UserManager.Instance.User.VsTicket);
+		Assert.Equal(3, (int)server.State.Players[0].User["bTicket"]);
+		Assert.Equal(20 - GameUtility.COST_RANKINGBATTLE_STONE, (int)server.State.Players[0].User["mstone"]);
+	}
+
+	// Explore: an expedition still under way can't be acquired; the failure asks for the slots to be restored from the server.
+	[Fact]
+	public void ExpeditionAcquiredBeforeItsEndFailsAndAsksForARestore()
+	{
+		Login();
+		MenuManager menu = MenuManager.Instance;
+		menu.LoadExplore();
+		ExploreStateModel slot = menu.Explore[0];
+		slot.muid = UserManager.Instance.User.Units[0].Uid;
+		slot.hour = 1;
+		menu.RequestExploreGo(slot, null, null, false);
+		EngineLoop.Run(3);
+
+		WWW_ERROR_CODE? failed = null;
+		menu.RequestExploreAcquire(slot, null, e => failed = e, false);
+		EngineLoop.Run(3);
+		Assert.Equal(WWW_ERROR_CODE.ExploreNowProcessing, failed);
+		Assert.True(SaveManager.Instance.LoadRestoreExplore());
+		Assert.False(slot.HasFinished);
+		Assert.False(slot.HasReceived);
+	}
+
+	// Trade: the bonus list in its period comes before the normal one (its bounds excluded), and a list that began after
+	// the last look is news until it is marked seen.
+	[Fact]
+	public void TradePrefersTheBonusListInItsPeriodAndMarksItNewUntilSeen()
+	{
+		var item = server.State.World["trades"]["item"];
+		var bonus = (Newtonsoft.Json.Linq.JObject)item["normal"][0].DeepClone();
+		bonus["eid"] = 3;
+		bonus["beginAt"] = GameServer.State.Date(DateTime.Now.AddHours(-1));
+		bonus["endAt"] = GameServer.State.Date(DateTime.Now.AddHours(1));
+		item["bonus"] = new Newtonsoft.Json.Linq.JArray(bonus);
+		Login();
+		TradeManager trade = TradeManager.Instance;
+		trade.RequestGetList(false, null, null, null, false, false);
+		EngineLoop.Run(3);
+		DateTime now = WWWManager.Instance.Now;
+
+		TradeListModel current = trade.GetCurrentListItems(false, TradeManager.TradeListType.All, now);
+		Assert.Equal(3, current.eid);
+		Assert.Equal(2, trade.GetCurrentListItems(false, TradeManager.TradeListType.Normal, now).eid);
+		Assert.Null(trade.GetCurrentListItems(false, TradeManager.TradeListType.Bonus, current.BeginAt));
+
+		MenuManager menu = MenuManager.Instance;
+		Assert.True(menu.HasTradeEvent(MenuManager.LastTradeEventType.TradeForTab, now));
+		menu.SetLastTradeEventAt(MenuManager.LastTradeEventType.TradeForTab, current.BeginAt);
+		Assert.False(menu.HasTradeEvent(MenuManager.LastTradeEventType.TradeForTab, now));
+		Assert.Equal(current.BeginAt.Ticks, SaveManager.Instance.LoadLastTradeEventAt((int)MenuManager.LastTradeEventType.TradeForTab));
+	}
+
+	// Co-op map: a node's distance is the number of parents up to the start; the end node is the map's; a warp to the
+	// node's own parent is an exit, any other warp an entrance.
+	[Fact]
+	public void MapNodesKnowTheirDistanceEndAndWarps()
+	{
+		var core = new FmMapCore(Vector3.zero);
+		Assert.True(core.LoadNodeDataFromJson(@"{""m_stNodeIdx"":0,""m_edNodeIdx"":3,""m_header"":[{""m_ctrlId"":0,""m_rootIdx"":0,""m_node"":[
+			{""m_index"":0,""m_parent"":-1,""m_next"":[1,2]},
+			{""m_index"":1,""m_parent"":0,""m_next"":[3],""m_warp"":2},
+			{""m_index"":2,""m_parent"":0,""m_warp"":0},
+			{""m_index"":3,""m_parent"":1}]}]}"));
+
+		Assert.Equal(new[] { 0, 1, 1, 2 }, new[] { 0, 1, 2, 3 }.Select(i => core.GetNode(i).GetDistance()));
+		Assert.True(core.GetNode(0).IsStartNode());
+		Assert.True(core.GetNode(3).IsEndNode());
+		Assert.False(core.GetNode(2).IsEndNode());
+		Assert.True(core.GetNode(1).IsWarpOrigin());
+		Assert.True(core.GetNode(2).IsWarpDestination());
+		Assert.False(core.GetNode(3).IsWarp());
 	}
 }
