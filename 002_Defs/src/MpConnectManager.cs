@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Ext;
 
 /// <summary>
 /// MpManager用の通信用クラス
@@ -344,7 +345,7 @@ public class MpConnectManager : SingletonMonoBehaviour, WWWOperationDelegate, WW
 		// request is made.
 		if( !(MpManager.Instance.isNotUpdatable) || ignoreCheck ) {
 			if(MpManager.Instance.mp_status.status == MpPlayStat.Waiting) {
-				if(SceneManager.Instance.Scene == SceneName.Title) {
+				if(SceneManager.Instance.Scene == SceneName.Menu) {
 					this.whenSuccess = callback_ok;
 					this.whenFailed = callback_err;
 					this.whenFinalize = callback_finalize;
@@ -352,7 +353,7 @@ public class MpConnectManager : SingletonMonoBehaviour, WWWOperationDelegate, WW
 					DoConnectForMatching();
 				}
 			} else if(MpManager.Instance.mp_status.status == MpPlayStat.InRoom) {
-				if(SceneManager.Instance.Scene == SceneName.Title) {
+				if(SceneManager.Instance.Scene == SceneName.Menu) {
 					this.whenSuccess = callback_ok;
 					this.whenFailed = callback_err;
 					this.whenFinalize = callback_finalize;
@@ -368,7 +369,7 @@ public class MpConnectManager : SingletonMonoBehaviour, WWWOperationDelegate, WW
 			}
 			//キックされていたら、処理を止める
 			if(MpManager.Instance.mp_status.status == MpPlayStat.Kicked) {
-				if(SceneManager.Instance.Scene == SceneName.Title) {
+				if(SceneManager.Instance.Scene == SceneName.Menu) {
 					this.whenSuccess = callback_ok;
 					this.whenFailed = callback_err;
 					this.whenFinalize = callback_finalize;
@@ -461,7 +462,7 @@ public class MpConnectManager : SingletonMonoBehaviour, WWWOperationDelegate, WW
 				MpManager.Instance.Callback.FinishedLobbyMatch.SafeInvoke(m);
 			}
 		}
-		else if(m.status == MpMatchingLobbyStat.Matching)
+		else if(m.status == MpMatchingLobbyStat.Waiting)
 		{
 			MpManager.Instance.Callback.UpdatedLobbyMatch.SafeInvoke(m);
 		}
