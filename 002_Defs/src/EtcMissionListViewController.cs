@@ -662,7 +662,7 @@ public class EtcMissionListViewController : UIViewController, IContentsHeaderVie
        
         // Cells start in their hidden slide position so the next Show can slide them in.
         mSlideAnimController.SetCell(mScrollController.CellArray);
-        mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), true, null);
+        mSlideAnimController.Hide(mScrollController.GetShowTopIndex(), false, null);
 
         // セルが0だったら
         if (0 == mScrollController.CellArray.Count)
