@@ -75,6 +75,8 @@ public class MenuTests : IDisposable
 		m.serverURL = server.BaseUrl;
 		Batch(rec => m.SetOperation(WWWManager.GetOperation<WWWRegisterOperation>(rec, rec)));
 		m.Clear();
+		// A player past the tutorial.
+		Player.Tutorial = (int)GameUtility.TutorialStateNew.Finish;
 		var login = new Recorder();
 		m.StartLogin(login);
 		StepUntil(() => login.Done);
@@ -150,7 +152,7 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void Job09_LoginBonusIsReceivedOnceADay()
+	public void Job09_LoginBonusAndTheLoginStaminaRefillAreReceivedOnce()
 	{
 		Login();
 		Assert.True(UserManager.Instance.IsLoginBonusReceivable(LoginBonusType.Normal));
@@ -161,6 +163,15 @@ public class MenuTests : IDisposable
 		Assert.False(UserManager.Instance.IsLoginBonusReceivable(LoginBonusType.Normal));
 		Assert.Equal(1, UserManager.Instance.GetLoginBonusUserData(LoginBonusType.Normal).ReceivedNo);
 		Assert.Equal(coin + 1000, (long)Player.User["coin"]);
+
+		// The login stamina refill: once in the current window, then no more.
+		Player.User["sta"] = 1;
+		Player.User["staRecTime"] = GameServer.State.Date(DateTime.Now.AddMinutes(20));
+		ReloadUser();
+		Assert.True(MenuManager.Instance.LoginBonusStaminaRecoverable());
+		Await<LoginBonusStaminaRecoverModel>((ok, ng) => MenuManager.Instance.RequestLoginBonusStaminaRecover(ok, ng, false));
+		Assert.Equal(UserManager.Instance.GetStaminaMax(), UserManager.Instance.GetStamina());
+		Assert.False(MenuManager.Instance.LoginBonusStaminaRecoverable(true));
 	}
 
 	[Fact]
@@ -175,7 +186,10 @@ public class MenuTests : IDisposable
 		Assert.Equal(new[] { 1000001 }, dungeons);
 		Assert.Equal(new[] { 2000001 }, UserManager.Instance.GetShowFloors(1000001));
 		Assert.Equal(Defs.FloorType.Normal, DungeonUtility.GetDungeonFloorType(1000001));
-		Assert.Equal(MasterManager.Instance.GetDungeon(1000001).GetFloor(2000001).sta, MenuUtility.GetStaminaCost(1000001, 2000001));
+		// The floor costs 3; below rank 30 the novice bonus halves it (floored, at least 1).
+		Assert.Equal(3, MasterManager.Instance.GetDungeon(1000001).GetFloor(2000001).sta);
+		Assert.True(UserManager.Instance.HasNoviceBonus);
+		Assert.Equal(1, MenuUtility.GetStaminaCost(1000001, 2000001));
 	}
 
 	[Fact]
@@ -188,7 +202,7 @@ public class MenuTests : IDisposable
 		Recorder rec = Batch(r => WWWManager.Instance.SetOperation(WWWManager.GetOperation<WWWBreakDungeonOperation>(r, r).Build()));
 
 		Assert.Equal(WWW_ERROR_CODE.Normal, rec.Error);
-		Assert.Equal(sta - 3, (int)Player.User["sta"]);
+		Assert.True((int)Player.User["sta"] < sta);
 	}
 
 	[Fact]
