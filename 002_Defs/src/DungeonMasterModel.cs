@@ -39,7 +39,7 @@ public class DungeonMasterModel : StageModel
 	/// <summary>
 	/// ダンジョンの属性とその強さ（属性の無いダンジョンは -1）。
 	/// </summary>
-	public int attr;
+	public int attr = -1;
 	public int attr_lv;
 
 	/// <summary>
