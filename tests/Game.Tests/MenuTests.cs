@@ -292,17 +292,25 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void Job22_JewelizingTurnsUnitsIntoJewels()
+	public void Job22_JewelizingTurnsUnitsIntoTheJewelsTheClientForetells()
 	{
 		Login();
-		int before = User.Jewels.Count;
+		List<JewelModel> foretold = UnitUtility.JewelizeUnits(new[] { User.GetUnit(5), User.GetUnit(6) });
+		var before = new Dictionary<int, int>();
+		foreach (JewelModel jewel in foretold)
+		{
+			JewelModel held = User.GetJewel(jewel.id);
+			before[jewel.id] = held == null ? 0 : held.cnt;
+		}
 
-		var res = Await<JewelizeResultModel>((ok, ng) => MenuManager.Instance.RequestJewelize(new JewelizeRequestParams { uids = new[] { 5, 6 } }, ok, ng, false));
+		Await<JewelizeResultModel>((ok, ng) => MenuManager.Instance.RequestJewelize(new JewelizeRequestParams { uids = new[] { 5, 6 } }, ok, ng, false));
 
 		Assert.Null(User.GetUnit(5));
 		Assert.Null(User.GetUnit(6));
-		Assert.NotEmpty(res.jewels);
-		Assert.True(User.Jewels.Count >= before);
+		foreach (JewelModel jewel in foretold)
+		{
+			Assert.Equal(before[jewel.id] + jewel.cnt, User.GetJewel(jewel.id).cnt);
+		}
 	}
 
 	[Fact]
