@@ -5,10 +5,17 @@ namespace Firebase.Messaging
 {
 	public static class FirebaseMessaging
 	{
-		public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
+		private static EventHandler<TokenReceivedEventArgs> tokenReceived;
+
+		public static event EventHandler<TokenReceivedEventArgs> TokenReceived
+		{
+			add { tokenReceived += value; UnityEngine.Debug.Log("FirebaseMessaging: waiting for a push token"); }
+			remove { tokenReceived -= value; }
+		}
 
 		public static void Subscribe(string topic)
 		{
+			UnityEngine.Debug.Log("FirebaseMessaging: subscribed to " + topic);
 		}
 
 		public static void Unsubscribe(string topic)

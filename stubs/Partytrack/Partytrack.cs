@@ -3,6 +3,7 @@ public static class Partytrack
 {
 	public static void start(int appId, string appKey)
 	{
+		UnityEngine.Debug.Log("Partytrack: started for app " + appId);
 	}
 
 	public static void sendEvent(int eventId)
