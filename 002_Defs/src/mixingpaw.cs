@@ -528,6 +528,21 @@ public class MpStampMasterModel : ICacheModel
 [System.Serializable]
 public class MpTickerMasterModel : ICacheModel
 {
+	/// <summary>
+	/// Where a ticker of this master shows, as its type holds it: the title and menus
+	/// (TITLE_GLOBAL), the home screen (HOME), home and menus (HOME_AND_MENU), every battle
+	/// (BATTLE_GLOBAL) or the player's own battle (BATTLE). 0 shows it nowhere.
+	/// </summary>
+	public enum eType
+	{
+		NONE,
+		TITLE_GLOBAL,
+		HOME,
+		HOME_AND_MENU,
+		BATTLE_GLOBAL,
+		BATTLE,
+	}
+
 	public int	id;				// [apply] チッカー番号.
 	public int	type;			// [apply] 表示種別（1：独占、2：併記可、3：即時表示単発、4：即時表示継続）.
 	public int	prio_btl;	    // [apply] バトル中の優先度.
