@@ -552,19 +552,6 @@ public class MpTickerMasterModel : ICacheModel
 	public string se;			// 表示時に鳴らすシード名.
 	public string content;		// messages.content に埋め込んで表示する文字列，参照IDを含むことを想定.
 
-	/// <summary>
-	/// The scenes a ticker shows in, compared with type by UITickerController.Request: the first
-	/// three show in the menu, the last two in battle.
-	/// </summary>
-	public enum eType
-	{
-		TITLE_GLOBAL,
-		HOME,
-		HOME_AND_MENU,
-		BATTLE_GLOBAL,
-		BATTLE,
-	}
-
 	public MpTickerMasterModel()
 	{
 
