@@ -105,41 +105,6 @@ public static class Ability
 	
 
 
-	/// <summary>
-	/// The same codes under the names the unit's counter, barrier and hyper-regist code reads them
-	/// by. This version's attack codes also counter (see SkillTurnStopCounterSet, SleepCounterSet).
-	/// </summary>
-	public static class Id
-	{
-		public const int CounterSkillLock1 = SkillTurnStopAttack1;
-		public const int CounterSkillLock2 = SkillTurnStopAttack2;
-		public const int CounterSkillLock3 = SkillTurnStopAttack3;
-		public const int CounterSleep1 = SleepAttack1;
-		public const int CounterSleep2 = SleepAttack2;
-		public const int CounterSleep3 = SleepAttack3;
-		public const int CounterHpRecoveryLimitDown1 = HpRcvLimitDownCounter1;
-		public const int CounterHpRecoveryLimitDown2 = HpRcvLimitDownCounter2;
-		public const int CounterHpRecoveryLimitDown3 = HpRcvLimitDownCounter3;
-		public const int HyperRegist = Ability.HyperRegist;
-		public const int BarrierWaveDec = Barrier;
-		public const int BarrierBraveUp = PursuitBarrier;
-	}
-
-	/// <summary>
-	/// The same codes under the names the unit's attack code reads them by: flying, anti-air, and
-	/// the pursuit attacks (with a barrier left, or the pursuit group).
-	/// </summary>
-	public static class Type
-	{
-		public const int Air = Flying;
-		public const int AntiAir = FlyingKiller;
-		public const int Antifighter = FlyingKiller;
-		public const int Pursuit = PursuitBarrier;
-		public const int DamageBarrier = PursuitBarrier;
-		public const int ShieldBack = AddAttackGroup;
-		public const int ElectricalDamageBarrier = AddAttackGroup;
-	}
-
 	public static class Config
 	{
 		public static class AntiAir
