@@ -528,6 +528,21 @@ public class MpStampMasterModel : ICacheModel
 [System.Serializable]
 public class MpTickerMasterModel : ICacheModel
 {
+	/// <summary>
+	/// Where a ticker of this master shows, as its type holds it: the title and menus
+	/// (TITLE_GLOBAL), the home screen (HOME), home and menus (HOME_AND_MENU), every battle
+	/// (BATTLE_GLOBAL) or the player's own battle (BATTLE). 0 shows it nowhere.
+	/// </summary>
+	public enum eType
+	{
+		NONE,
+		TITLE_GLOBAL,
+		HOME,
+		HOME_AND_MENU,
+		BATTLE_GLOBAL,
+		BATTLE,
+	}
+
 	public int	id;				// [apply] チッカー番号.
 	public int	type;			// [apply] 表示種別（1：独占、2：併記可、3：即時表示単発、4：即時表示継続）.
 	public int	prio_btl;	    // [apply] バトル中の優先度.
@@ -536,19 +551,6 @@ public class MpTickerMasterModel : ICacheModel
 	public int	cli_ver;		// 表示可能なバージョン.
 	public string se;			// 表示時に鳴らすシード名.
 	public string content;		// messages.content に埋め込んで表示する文字列，参照IDを含むことを想定.
-
-	/// <summary>
-	/// The scenes a ticker shows in, compared with type by UITickerController.Request: the first
-	/// three show in the menu, the last two in battle.
-	/// </summary>
-	public enum eType
-	{
-		TITLE_GLOBAL,
-		HOME,
-		HOME_AND_MENU,
-		BATTLE_GLOBAL,
-		BATTLE,
-	}
 
 	public MpTickerMasterModel()
 	{
