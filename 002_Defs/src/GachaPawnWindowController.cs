@@ -170,7 +170,7 @@ public class GachaPawnWindowController : MonoBehaviour {
 
 		private IEnumerator PlayExplosionEffect(ResultUnitController pawn, float delayTime) {
 			yield return new WaitForSeconds(delayTime);
-			GameObject obj = MenuFactory.Instance.CreateEffect(pawn.IsSuperExplosion ? MenuEffect.GachaExplosionSuper : MenuEffect.GachaExplosion);
+			GameObject obj = MenuFactory.Instance.CreateEffect(pawn.IsSuperExplosion ? MenuEffect.GachaExplosion2 : MenuEffect.GachaExplosion);
 			obj.transform.parent = this.getUnitEffectAnchor.transform;
 			GameUtility.ChangeLayersRecursively(obj, "Overlay");
 			

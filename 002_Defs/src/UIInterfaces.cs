@@ -95,6 +95,7 @@ public enum MenuEffect
 	GachaCharge,
 	GachaCircle,
 	GachaExplosion2,
+	GachaCircle2,
 }
 
 public enum TickerDir
