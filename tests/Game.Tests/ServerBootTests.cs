@@ -1,0 +1,161 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Jobs 1 and 2 (boot, register and login): the title's own login chain against the game server stand-in, on a
+/// device that played before, up to the point where the game goes to the menu.
+/// </summary>
+public class ServerBootTests : IDisposable
+{
+	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "ServerBootTests-" + Guid.NewGuid().ToString("N"));
+	private readonly GameServer.Server server = new GameServer.Server();
+
+	public ServerBootTests()
+	{
+		EngineLoop.Reset();
+		EngineLoop.DataPath = dataPath;
+		server.Start(0);
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		server.Stop();
+		if (Directory.Exists(dataPath))
+		{
+			Directory.Delete(dataPath, true);
+		}
+	}
+
+	[Fact]
+	public void TheTitlesLoginChainLoadsTheUserFromTheServerAndGoesToTheMenu()
+	{
+		TitleController title = MakeTitleScene();
+		title.SetUp(false);
+		// The flag the title fetches at its start is 3. An earlier run registered this device, and its player has
+		// finished the tutorial.
+		server.State.World["ralnebex"] = 3;
+		WWWManager.Instance.SetOperation(WWWManager.GetOperation<WWWRegisterOperation>(null, null));
+		WWWManager.Instance.StartOperations(null);
+		EngineLoop.Run(3);
+		GameServer.Player player = server.State.Players[0];
+		player.Tutorial = (int)GameUtility.TutorialStateNew.Finish;
+		player.User["name"] = "Rei";
+		player.User["coin"] = 12345L;
+		// The game font is in memory as an earlier download left it: the engine stand-in builds no asset bundle from
+		// the server's placeholder bytes, and the game's loader needs one.
+		var fonts = (IDictionary)typeof(CommonFactory).GetField("fontAssetData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CommonFactory.Instance);
+		fonts[GameUtility.FontDataType.Game] = new Dictionary<int, GameObject> { { 1, new GameObject("font") } };
+		EngineLoop.Run(5);
+
+		// The start button: register (the device is known already), log in, user data, guild, masters, trade, assets.
+		typeof(TitleController).GetMethod("Login", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(title, null);
+		for (int i = 0; i < 600 && SceneManager.Instance.GoToMenuTab != GameUtility.TabType.Home; i++)
+		{
+			EngineLoop.Step();
+		}
+
+		Assert.Equal(GameUtility.TabType.Home, SceneManager.Instance.GoToMenuTab);
+		Assert.Equal(SceneName.Title, SceneManager.Instance.FromScene);
+		Assert.Equal(3, Od.sendFlag);
+		Assert.Equal(player.Uid, WWWManager.Instance.Uid);
+		UserModel user = UserManager.Instance.User;
+		Assert.Equal("Rei", user.Name);
+		Assert.Equal(12345, user.Coin);
+		Assert.Equal((int)player.User["lv"], user.Lv);
+		Assert.Equal((int)player.User["mstone"], user.Mstone);
+		Assert.Equal(player.Units.Count, user.UnitCount);
+		Assert.Equal(3000004, user.GetUnit(2).Id);
+		Assert.Equal("Fire Pup", MasterManager.Instance.GetUnit(3000001).name);
+		Assert.Equal(GameUtility.TutorialStateNew.Finish, GameManager.Instance.TutorialStateNew);
+	}
+
+	/// <summary>
+	/// What the game's scene holds for the title: the managers (the server's address set), the scenes with the title
+	/// first, and the title's own objects; the loading and asset download dialogs as Resources would give them.
+	/// </summary>
+	private TitleController MakeTitleScene()
+	{
+		GameObject managers = Inactive("ManagerCollection");
+		managers.AddComponent<WWWManager>().serverURL = server.BaseUrl;
+		DialogManager dialogs = managers.AddComponent<DialogManager>();
+		dialogs.viewCameraObj = Child(managers, "DialogCamera");
+		dialogs.viewCameraObj.AddComponent<Camera>();
+		dialogs.Anchor = Child(dialogs.viewCameraObj, "Anchor");
+		dialogs.mask = Child(dialogs.viewCameraObj, "Mask");
+		dialogs.mask.AddComponent<tk2dSlicedSprite>();
+		dialogs.pool = Child(managers, "Pool");
+		GameObject shelf = Inactive("Prefabs");
+		GameObject loading = Child(shelf, "LoadingDialog");
+		loading.AddComponent<LoadingController>().MessageDetail = Text(loading, "Message");
+		dialogs.LoadingDialogPrefab = loading;
+		GameObject download = Child(shelf, "AssetDownloadDialog");
+		AssetDownloadDialogController downloadDialog = download.AddComponent<AssetDownloadDialogController>();
+		downloadDialog.DownloadNum = Text(download, "Num");
+		downloadDialog.ProgressBarObj = Child(download, "ProgressBar");
+		downloadDialog.ProgressBarObj.AddComponent<tk2dSlicedSprite>();
+		managers.AddComponent<AudioSource>();
+		SceneManager scenes = managers.AddComponent<SceneManager>();
+		scenes.scenes = new[] { Scene<MenuSceneController>("Menu"), Scene<GameSceneController>("Game"), Scene<TitleSceneController>("Title"), Scene<TutorialSceneController>("Tutorial") };
+		scenes.firstScene = SceneName.Title;
+		scenes.backgroundRoot = new GameObject("Main Camera");
+
+		GameObject root = Inactive("TitleContents");
+		TitleController title = root.AddComponent<TitleController>();
+		title.BundleVersion = Text(root, "BundleVersion");
+		title.startBtnObj = Child(root, "StartButton");
+		title.startBtnObj.AddComponent<TitleStartBtnController>();
+		title.GoogleSignIn = Child(root, "GoogleSignIn");
+		title.GoogleSignOut = Child(root, "GoogleSignOut");
+		title.transferBtnObj = Child(root, "TransferButton");
+		title.bannerRoot = Child(root, "BannerRoot");
+		title.bannerObj = Child(title.bannerRoot, "Banner");
+		title.bannerObj.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+		title.InstructionView = Child(root, "InstructionView");
+		managers.SetActive(true);
+		// DialogManager keeps the prefabs it loads by dialog type (1: the asset download dialog).
+		var prefabs = (GameObject[])typeof(DialogManager).GetField("loadPrefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialogs);
+		prefabs[1] = download;
+		foreach (GameObject scene in scenes.scenes)
+		{
+			scene.SetActive(true);
+		}
+		root.SetActive(true);
+		return title;
+	}
+
+	private static GameObject Inactive(string name)
+	{
+		var o = new GameObject(name);
+		o.SetActive(false);
+		return o;
+	}
+
+	private static GameObject Child(GameObject parent, string name)
+	{
+		var o = new GameObject(name);
+		o.transform.parent = parent.transform;
+		return o;
+	}
+
+	private static GameObject Text(GameObject parent, string name)
+	{
+		GameObject o = Child(parent, name);
+		o.AddComponent<tk2dTextMesh>();
+		return o;
+	}
+
+	private static GameObject Scene<T>(string name) where T : SceneController
+	{
+		GameObject scene = Inactive(name);
+		T controller = scene.AddComponent<T>();
+		controller.contentsName = name;
+		controller.backgroundName = name;
+		return scene;
+	}
+}
