@@ -48,7 +48,8 @@ namespace GameServer
 			return max - (int)Math.Ceiling((full - c.State.Now).TotalMinutes / (int)c.State.Master["recover_min"]);
 		}
 
-		private static void SetStamina(Call c, int sta)
+		/// <summary>Sets stamina now; it is full again after one recover_min a missing point.</summary>
+		public static void SetStamina(Call c, int sta)
 		{
 			JObject user = c.Player.User;
 			int missing = Math.Max(0, (int)user["staMax"] - sta);
@@ -146,8 +147,8 @@ namespace GameServer
 			c.Int("turn");
 			End(c, "dHash");
 			JToken his = user["dHis"].First(h => (int)h["fid"] == (int)floor["id"]);
-			bool first = (int)his["cleared"] == 0;
 			his["cleared"] = 1;
+			bool rewarded = false;
 			long coin = (long)user["coin"];
 			int mstone = (int)user["mstone"];
 			int bTicket = (int)user["bTicket"];
@@ -163,6 +164,7 @@ namespace GameServer
 						given["monLv"] = reward["unit"]["monLv"];
 					}
 					units.AddRange(Shop.Give(c, given));
+					rewarded = true;
 				}
 			}
 			user["slate"] = (int)user["slate"] + slate;
@@ -174,7 +176,7 @@ namespace GameServer
 				["coin"] = user["coin"], ["gainCoin"] = (long)user["coin"] - coin, ["mstone"] = user["mstone"], ["gainMstone"] = (int)user["mstone"] - mstone,
 				["bTicket"] = user["bTicket"], ["gainBTicket"] = (int)user["bTicket"] - bTicket, ["slate"] = user["slate"], ["gainSlate"] = slate,
 				["units"] = new JArray(units), ["bonuses"] = null, ["misClear"] = new JArray(), ["emblems"] = new JArray(),
-				["reward"] = first && units.Count > 0 ? 1 : 0,
+				["reward"] = rewarded ? 1 : 0,
 				["nDungId"] = next == null ? 0 : (int)c.State.DungeonOfFloor((int)next["id"])["id"], ["nFid"] = next == null ? 0 : (int)next["id"],
 				["floorLimitation"] = null, ["bpBonusFlg"] = 0, ["bpBonusEnd"] = "",
 			};

@@ -305,9 +305,7 @@ namespace GameServer
 			{
 				throw new Fail(Code.MpUserInsufficientStamina);
 			}
-			JObject user = c.Player.User;
-			user["sta"] = sta;
-			user["staRecTime"] = State.Date(c.State.Now.AddMinutes(Math.Max(0, (int)user["staMax"] - sta) * (int)c.State.Master["recover_min"]));
+			Dungeons.SetStamina(c, sta);
 		}
 
 		private static JObject Stage(Call c, JObject dungeon, string hash, JObject boss)

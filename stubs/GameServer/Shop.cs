@@ -138,7 +138,7 @@ namespace GameServer
 			string pay = (string)gacha["pay"];
 			if (c.Long("mstone") != (long)user["mstone"] || c.Long("point") != (long)user["point"] || c.Long("coin") != (long)user["coin"])
 			{
-				throw new Fail(Code.GachaFailed);
+				throw new Fail(Code.GachaInconsistence);
 			}
 			c.Int("oType");
 			if (count <= 0 || c.Player.Units.Count + count > (int)user["monMax"])
