@@ -49,6 +49,15 @@ namespace UnityEngine
 
         private static void Send(HttpJob job)
         {
+            if (job.Url != null && job.Url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            {
+                string path = new Uri(job.Url).LocalPath;
+                if (System.IO.File.Exists(path)) job.Response = System.IO.File.ReadAllBytes(path);
+                else job.Error = "Couldn't open file " + path;
+                job.Done = true;
+                job.OnDone?.Invoke();
+                return;
+            }
             try
             {
                 using (var msg = new HttpRequestMessage(new HttpMethod(job.Method), job.Url))

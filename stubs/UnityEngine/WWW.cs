@@ -38,13 +38,16 @@ namespace UnityEngine
         public string text { get { return m_Job.Done ? Encoding.UTF8.GetString(m_Job.Response) : ""; } }
         public Dictionary<string, string> responseHeaders { get { return new Dictionary<string, string>(m_Job.ResponseHeaders); } }
 
-        /// <summary>No bundle can be built from the bytes here: null, and the address is reported as a missing asset.</summary>
+        private AssetBundle m_Bundle;
+
+        /// <summary>No bundle is built from the bytes here: a downloaded bundle is a blank placeholder that holds no
+        /// asset (each asset asked of it is reported missing); a failed download has none.</summary>
         public AssetBundle assetBundle
         {
             get
             {
-                if (m_Job.Done && m_Job.Error == null) EngineLoop.ReportMissing(url);
-                return null;
+                if (m_Job.Done && m_Job.Error == null && m_Bundle == null) m_Bundle = new AssetBundle();
+                return m_Bundle;
             }
         }
 

@@ -47,8 +47,8 @@ public class ServerBootTests : IDisposable
 		player.Tutorial = (int)GameUtility.TutorialStateNew.Finish;
 		player.User["name"] = "Rei";
 		player.User["coin"] = 12345L;
-		// The game font is in memory as an earlier download left it: the engine stand-in builds no asset bundle from
-		// the server's placeholder bytes, and the game's loader needs one.
+		// The game font is in memory as an earlier download left it: the server's bundles are blank placeholders, and
+		// a bundle without the font sends the title down its asset-error path.
 		var fonts = (IDictionary)typeof(CommonFactory).GetField("fontAssetData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CommonFactory.Instance);
 		fonts[GameUtility.FontDataType.Game] = new Dictionary<int, GameObject> { { 1, new GameObject("font") } };
 		EngineLoop.Run(5);
