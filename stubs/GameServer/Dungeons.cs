@@ -219,13 +219,13 @@ namespace GameServer
 			};
 		}
 
-		/// <summary>Sends a unit on an expedition of the given hours in a free slot.</summary>
+		/// <summary>Sends a unit on an expedition of the given hours in a free slot (seq 1 to slots, as the client counts them).</summary>
 		private static object GoExplore(Call c)
 		{
 			int seq = c.Int("seq");
 			int hour = c.Int("hour");
 			int muid = c.Int("muid");
-			if (c.Player.OwnUnit(muid) == null || hour <= 0 || seq < 0 || seq >= (int)c.State.World["explore"]["slots"]
+			if (c.Player.OwnUnit(muid) == null || hour <= 0 || seq < 1 || seq > (int)c.State.World["explore"]["slots"]
 				|| c.Player.Explores.Any(e => (int)e["seq"] == seq || (int)e["muid"] == muid))
 			{
 				throw new Fail(Code.ExploreFailed);
@@ -239,7 +239,7 @@ namespace GameServer
 			return new { hash = explore["hash"], endAt = explore["endAt"] };
 		}
 
-		/// <summary>Ends a finished expedition: coins and points by the hour, and experience for the unit.</summary>
+		/// <summary>Ends a finished expedition: coins and points by the hour, and experience for the unit; a reward with no unit has muid 0.</summary>
 		private static object AcquireExplore(Call c)
 		{
 			int seq = c.Int("seq");
@@ -269,7 +269,7 @@ namespace GameServer
 			return new
 			{
 				coin = user["coin"], point = user["point"], bTicket = user["bTicket"], muid = explore["muid"],
-				lv = unit?["monLv"] ?? 0, exp = unit?["monExp"] ?? 0, explore = new[] { new { coin, point, ticket = 0, unit = (object)null } },
+				lv = unit?["monLv"] ?? 0, exp = unit?["monExp"] ?? 0, explore = new[] { new { coin, point, ticket = 0, unit = new { mid = 0, muid = 0 } } },
 				misClear = new JArray(),
 			};
 		}

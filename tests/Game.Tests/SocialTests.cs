@@ -165,10 +165,18 @@ public class SocialTests : IDisposable
 
 		server.State.Players[0].Explores[0]["endAt"] = GameServer.State.Date(DateTime.Now.AddMinutes(-1));
 		long coin = UserManager.Instance.User.Coin;
-		menu.RequestExploreAcquire(slot, null, null, false);
+		ExploreAcquireResultModel got = null;
+		int expGain = -1, lvGain = -1;
+		menu.RequestExploreAcquire(slot, (r, exp, lv, mis) => { got = r; expGain = exp; lvGain = lv; }, null, false);
 		EngineLoop.Run(3);
 		Assert.True(slot.HasReceived);
 		Assert.Equal(coin + 100, UserManager.Instance.User.Coin);
+		// The view's own callback gets the result, the unit's experience gain and its level gain.
+		Assert.Equal(coin + 100, got.coin);
+		Assert.Equal(500, got.explore[0].Type);
+		Assert.Equal(100, got.explore[0].Count);
+		Assert.Equal(50, expGain);
+		Assert.Equal(0, lvGain);
 	}
 
 	// Job 30: the trade list in its period is read, a unit is exchanged, and the exchange makes the list be read again.
