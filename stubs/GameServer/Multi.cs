@@ -91,6 +91,7 @@ namespace GameServer
 			return room;
 		}
 
+		/// <summary>A room made by its creator, whom the others join by its code (create_type 1; 0 would be auto-matching).</summary>
 		private static object RoomCreate(Call c)
 		{
 			Event(c);
@@ -99,7 +100,7 @@ namespace GameServer
 			Rooms(c)[code] = new JObject
 			{
 				["created_by"] = c.Player.Uid, ["code"] = code, ["points"] = 0, ["deny_joining"] = 0, ["createdAt"] = c.State.NowText,
-				["create_type"] = 0, ["members"] = new JArray(), ["treasures"] = new JArray(),
+				["create_type"] = 1, ["members"] = new JArray(), ["treasures"] = new JArray(),
 			};
 			Join(c, code);
 			return new { code };

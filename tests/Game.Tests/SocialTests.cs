@@ -218,7 +218,7 @@ public class SocialTests : IDisposable
 		Assert.False(string.IsNullOrEmpty(code));
 		Assert.Equal(code, MpManager.Instance.currentRoomCode);
 		Assert.Equal(MpPlayStat.InRoom, MpManager.Instance.mp_status.status);
-		Assert.True(MpUtility.IsRoomMaster(WWWManager.Instance.Uid));
+		Assert.True(MpUtility.IsRoomMaster());
 	}
 
 	// Job 42: a collaboration period from the masters is held for today when the menu initializes, and marks its own type only.
