@@ -322,7 +322,7 @@ namespace GameServer
 		public static IEnumerable<JToken> MailsSince(Call c, int end)
 		{
 			DateTime since;
-			if (!DateTime.TryParse(string.Join("/", c.Path.Take(end)), CultureInfo.InvariantCulture, DateTimeStyles.None, out since))
+			if (!DateTime.TryParseExact(string.Join("/", c.Path.Take(end)), State.DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out since))
 			{
 				since = DateTime.MinValue;
 			}

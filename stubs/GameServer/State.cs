@@ -47,15 +47,21 @@ namespace GameServer
 			get { return DateTime.Now; }
 		}
 
+		/// <summary>
+		/// The client's date format (GameUtility.ParseDate): digits only, so that a cache that keeps 12 characters
+		/// (CollaboPeriodMasterModel, UserAchievedMisModel) still holds a date to the minute.
+		/// </summary>
+		public const string DateFormat = "yyyyMMddHHmmss";
+
 		/// <summary>A time in the client's date format.</summary>
 		public static string Date(DateTime time)
 		{
-			return time.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+			return time.ToString(DateFormat, CultureInfo.InvariantCulture);
 		}
 
 		public static DateTime Time(string date)
 		{
-			return DateTime.Parse(date, CultureInfo.InvariantCulture);
+			return DateTime.ParseExact(date, DateFormat, CultureInfo.InvariantCulture);
 		}
 
 		public string NowText

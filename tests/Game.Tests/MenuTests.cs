@@ -389,12 +389,12 @@ public class MenuTests : IDisposable
 		Assert.DoesNotContain(User.Mission.AchievedWithoutReceived, m => m.id == achieved.id);
 
 		// Mission 2 achieved and received on another device: the refusal marks it received here too.
-		Player.Own["mission"]["achieved"] = Newtonsoft.Json.Linq.JArray.Parse("[{\"id\":1,\"achieved\":\"2024-01-01 00:00:00\"},{\"id\":2,\"achieved\":\"2024-01-02 00:00:00\"}]");
+		Player.Own["mission"]["achieved"] = Newtonsoft.Json.Linq.JArray.Parse("[{\"id\":1,\"achieved\":\"20240101000000\"},{\"id\":2,\"achieved\":\"20240102000000\"}]");
 		Await<MissionUserResultModel>((ok, ng) => MenuManager.Instance.RequestMissionUser(MissionListType.All, ok, ng, false));
-		((Newtonsoft.Json.Linq.JArray)Player.Own["mission"]["received"]).Add(Newtonsoft.Json.Linq.JObject.Parse("{\"id\":2,\"received\":\"2024-01-03 00:00:00\",\"achieved\":\"2024-01-02 00:00:00\"}"));
+		((Newtonsoft.Json.Linq.JArray)Player.Own["mission"]["received"]).Add(Newtonsoft.Json.Linq.JObject.Parse("{\"id\":2,\"received\":\"20240103000000\",\"achieved\":\"20240102000000\"}"));
 		bool done = false;
 		WWW_ERROR_CODE error = WWW_ERROR_CODE.Normal;
-		MenuManager.Instance.RequestReceiveMissionReward(2, "2024-01-02 00:00:00", false, r => done = true, e => { error = e; done = true; }, false);
+		MenuManager.Instance.RequestReceiveMissionReward(2, "20240102000000", false, r => done = true, e => { error = e; done = true; }, false);
 		StepUntil(() => done);
 		Assert.Equal(WWW_ERROR_CODE.MissionAlreadyReceived, error);
 		Assert.Empty(User.Mission.AchievedWithoutReceived);

@@ -234,6 +234,13 @@ public class SocialTests : IDisposable
 
 		Assert.True(MenuManager.Instance.HasCollaboEvent(CollaboPeriodType.Gacha, WWWManager.Instance.Now));
 		Assert.False(MenuManager.Instance.HasCollaboEvent(CollaboPeriodType.Battle, WWWManager.Instance.Now));
+
+		// A restart: the masters are unchanged, so the period comes back from the disk cache.
+		EngineLoop.Reset();
+		WWWManager.Instance.serverURL = server.BaseUrl;
+		Login();
+		MenuManager.Instance.OnInitialize();
+		Assert.True(MenuManager.Instance.HasCollaboEvent(CollaboPeriodType.Gacha, WWWManager.Instance.Now));
 	}
 
 	// Guild roles: a member away longer than the stance's probation (Active: 3 days) may be dismissed, one seen since may

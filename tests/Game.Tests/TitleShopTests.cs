@@ -141,7 +141,7 @@ public class TitleShopTests : IDisposable
 
 	private static string ServerDate(DateTime at)
 	{
-		return at.ToString("yyyy-MM-dd HH:mm:ss");
+		return GameServer.State.Date(at);
 	}
 
 	#endregion
