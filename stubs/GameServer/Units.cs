@@ -237,11 +237,15 @@ namespace GameServer
 			return new { coin = c.Player.Coin, units, jewels };
 		}
 
-		/// <summary>Awakening: the base becomes its master's awakened unit (awakenId); the materials go.</summary>
+		/// <summary>
+		/// Awakening: the base becomes its awaken-dash unit, as the client finds it (MasterManager.GetAwakenDashUnit:
+		/// the unit with awakening 1 whose gupm is the base's id); the materials go.
+		/// </summary>
 		private static object Awaken(Call c)
 		{
 			JObject baseUnit = Own(c, c.Int("base_muid"), Code.EvolutionFailed);
-			int awakenId = (int)Master(c, baseUnit)["awakenId"];
+			int awakenId = c.State.Master["units"].Where(u => (int)u["gupm"] == (int)baseUnit["mid"] && (int)u["awakening"] == 1)
+				.Select(u => (int)u["id"]).FirstOrDefault();
 			List<JObject> materials = c.Ints("material_muids").Select(m => Own(c, m, Code.EvolutionFailed)).ToList();
 			long cost = (long)c.State.World["costs"]["awaken"];
 			if (c.State.Unit(awakenId) == null || c.Player.Coin < cost || materials.Contains(baseUnit))

@@ -264,7 +264,7 @@ public class MenuTests : IDisposable
 	{
 		Login();
 		User.Deck.SetDeck(0, 0, 1);
-		var param = new EvolutionRequestParam(1, 3000002, new int[5]);
+		var param = new EvolutionRequestParam(1, MasterManager.Instance.GetEvolutionUnit(User.GetUnit(1).Id).id, new int[5]);
 		param.materialUids.Add(5);
 
 		var res = Await<EvolutionResultModel>((ok, ng) => MenuManager.Instance.RequestEvolution(
