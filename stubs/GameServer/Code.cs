@@ -107,6 +107,12 @@ namespace GameServer
 		/// <summary>The mask the bm library stand-in (stubs/bm) encodes battle damage with (_g_enc_dg).</summary>
 		public const long DamageMask = 0x5D3A9C17E2B4F60BL;
 
+		/// <summary>GameUtility.NOVICE_BOOST_LV: up to this rank a floor costs half its stamina.</summary>
+		public const int NoviceBoostLv = 30;
+
+		/// <summary>GameUtility.BonusType.Stamina.</summary>
+		public const int BonusStamina = 1;
+
 		/// <summary>GameUtility.BattleResult.Win.</summary>
 		public const int BattleWin = 0;
 

@@ -57,6 +57,25 @@ namespace GameServer
 			user["staRecTime"] = State.Date(c.State.Now.AddMinutes(missing * (int)c.State.Master["recover_min"]));
 		}
 
+		/// <summary>
+		/// A floor's stamina as the client shows it (MenuUtility.GetStaminaCost): a stamina bonus of the dungeon open now
+		/// takes its arg percent, then a player past the tutorial up to rank 30 (NOVICE_BOOST_LV) pays half; each at least 1.
+		/// </summary>
+		public static int Cost(Call c, int dungeonId, int sta)
+		{
+			JToken bonus = c.State.Master["bonuses"].FirstOrDefault(b => (int)b["dungId"] == dungeonId && (int)b["type"] == Code.BonusStamina && c.State.Open(b));
+			if (sta > 0 && bonus != null)
+			{
+				sta = Math.Max((int)(sta * ((int)bonus["arg"] / 100f)), 1);
+			}
+			bool tutorial = c.Player.Tutorial != Code.TutorialFinish && c.Player.Tutorial != Code.TutorialSkip;
+			if (sta > 0 && !tutorial && (int)c.Player.User["lv"] <= Code.NoviceBoostLv)
+			{
+				sta = Math.Max(sta / 2, 1);
+			}
+			return sta;
+		}
+
 		/// <summary>The battle the hash names, when it is the one the server issued for this kind of battle.</summary>
 		private static JObject Started(Call c, string kind, string hash, int code)
 		{
@@ -95,7 +114,7 @@ namespace GameServer
 			c.Str("time");
 			c.Ints("deck");
 			c.Ints("pos");
-			int sta = Stamina(c) - (int)floor["sta"];
+			int sta = Stamina(c) - Cost(c, c.Int("dung"), (int)floor["sta"]);
 			if (sta < 0)
 			{
 				throw new Fail(Code.FailedDecStamina);

@@ -291,7 +291,7 @@ namespace GameServer
 			{
 				throw c.Missing();
 			}
-			TakeStamina(c, (int)floor["sta"]);
+			TakeStamina(c, Dungeons.Cost(c, (int)dungeon["id"], (int)floor["sta"]));
 			string hash = c.State.NewToken();
 			c.Player.User["mpDHash"] = hash;
 			c.Player.User["mpEventId"] = c.Int("event_id");
@@ -416,7 +416,7 @@ namespace GameServer
 			{
 				throw new Fail(Code.MpFortressMonstersCompleted);
 			}
-			TakeStamina(c, (int)fortress["sta"]);
+			TakeStamina(c, Dungeons.Cost(c, (int)fortress["dungeon"], (int)fortress["sta"]));
 			string hash = c.State.NewToken();
 			c.Player.User["mpFHash"] = hash;
 			return Stage(c, c.State.Dungeon((int)fortress["dungeon"]), hash, boss);

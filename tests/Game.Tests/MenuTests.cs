@@ -202,7 +202,8 @@ public class MenuTests : IDisposable
 		Recorder rec = Batch(r => WWWManager.Instance.SetOperation(WWWManager.GetOperation<WWWBreakDungeonOperation>(r, r).Build()));
 
 		Assert.Equal(WWW_ERROR_CODE.Normal, rec.Error);
-		Assert.True((int)Player.User["sta"] < sta);
+		// The server takes what the floor list shows (the novice bonus halves it).
+		Assert.Equal(sta - MenuUtility.GetStaminaCost(1000001, 2000001), (int)Player.User["sta"]);
 	}
 
 	[Fact]
