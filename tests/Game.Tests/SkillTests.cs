@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -12,70 +12,85 @@ using Xunit;
 /// </summary>
 public class SkillTests : IDisposable
 {
-	private const int FireUnit = 3000001;
-	private const int WaterUnit = 3000011;
+	/// <summary>The player's units in the server's seed: two Fire Pups (the leader skill Power Lead) and a Water Imp.</summary>
+	private const int FirePup = 1;
+	private const int FirePup2 = 5;
+	private const int WaterImp = 2;
+
+	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "SkillTests-" + Guid.NewGuid().ToString("N"));
+	private readonly GameServer.Server server = new GameServer.Server();
+
+	/// <summary>The caller's side of a batch: it only records how the batch ended.</summary>
+	private sealed class Batch : WWWOperationDelegate, WWWManagerDelegate
+	{
+		public WWW_RESULT? Result;
+		public void WWWSuccess(WWWOperation op, Action whenEnd) { whenEnd(); }
+		public void WWWFailed(WWWOperation op) { }
+		public void WWWCancel(WWWOperation op) { }
+		public void Complete(WWW_RESULT rCode, WWW_ERROR_CODE errorCode) { Result = rCode; }
+	}
 
 	public SkillTests()
 	{
 		EngineLoop.Reset();
+		EngineLoop.DataPath = dataPath;
+		server.Start(0);
 	}
 
 	public void Dispose()
 	{
+		server.Stop();
 		EngineLoop.Reset();
-	}
-
-	/// <summary>
-	/// The master data of the party: a fire and a water unit, the fire leader's skill raising the
-	/// attack of fire units (type1) and, for everyone, the HP (type2).
-	/// </summary>
-	private static void LoadMasters(int cond)
-	{
-		var units = new[] {
-			new UnitMasterModel { id = FireUnit, name = "Fire Pup", attr = GameUtility.Attr.Fire, rarity = 1, lvMax = 20, hpMax = 1000, atkMax = 500, lSkill = 1 },
-			new UnitMasterModel { id = WaterUnit, name = "Water Pup", attr = GameUtility.Attr.Water, rarity = 1, lvMax = 20, hpMax = 1000, atkMax = 500, lSkill = 0 },
-		};
-		var leaderSkills = new[] {
-			new LeaderSkillMasterModel { id = 1, name = "Power Lead", ivl1 = 3, cond = cond,
-				type1 = BuffType.AtkUp, target1 = 1 << (int)GameUtility.Attr.Fire, val11 = 120,
-				type2 = BuffType.HpUp, target2 = 0x1f, val21 = 150 },
-		};
-		MasterManager master = MasterManager.Instance;
-		Invoke(master, "SetUnitData", units, true);
-		Invoke(master, "SetLeaderSkillData", leaderSkills, true);
-	}
-
-	private static void Invoke(object target, string name, params object[] args)
-	{
-		MethodInfo method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)
-			.First(m => m.Name == name && m.GetParameters().Length == args.Length && (args.Length == 0 || m.GetParameters()[0].ParameterType == args[0].GetType()));
-		method.Invoke(target, args);
-	}
-
-	private static void SetField(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-	}
-
-	/// <summary>
-	/// The user's active deck: uid 1 leads, then the given units.
-	/// </summary>
-	private static PlayerModel BuildParty(params int[] unitIds)
-	{
-		string units = string.Join(",", unitIds.Select((id, i) => "{\"mid\":" + id + ",\"muid\":" + (i + 1) + ",\"monLv\":1,\"monSlv\":1}"));
-		UserManager.Instance.UpdateUser(JSONSerializer.Deserialize<LoadUserModel>(
-			"{\"name\":\"Alice\",\"lv\":10,\"mission\":{},\"units\":[" + units + "]}"));
-		// Not in a guild: its buffs (level, buff, limit break of each) are all zero.
-		SetField(GuildManager.Instance, "user", JSONSerializer.Deserialize<GuildUserModel>("{\"guildSt\":0}"));
-		SetField(GuildManager.Instance, "guild", JSONSerializer.Deserialize<GuildModel>("{\"hp\":[0,0,0,0,0,0],\"atk\":[0,0,0,0,0,0],\"critical\":[0,0,0,0,0,0]}"));
-		DeckModel deck = UserManager.Instance.User.Deck;
-		for (int i = 0; i < unitIds.Length; i++)
+		if (Directory.Exists(dataPath))
 		{
-			deck.SetDeck(deck.ActiveDeckIndex, i, i + 1);
+			Directory.Delete(dataPath, true);
 		}
-		GamePlayManager play = GamePlayManager.Instance;
-		Invoke(play, "CreatePlayer");
-		return play.Player;
+	}
+
+	/// <summary>
+	/// The masters as the title loads them from the game server stand-in, after registering, logging in and
+	/// loading the user and its guild (not in one: its buffs are all zero). The fire leader's skill, Power Lead,
+	/// raises the attack of fire units (type1) and, for everyone, the HP (type2); cond is its all-or-nothing flag.
+	/// </summary>
+	private void LoadMasters(int cond)
+	{
+		server.State.Master["leaderSkills"][0]["cond"] = cond;
+		var batch = new Batch();
+		WWWManager.Instance.serverURL = server.BaseUrl;
+		WWWManager.Instance.SetOperation(WWWManager.GetOperation<WWWRegisterOperation>(batch, batch));
+		WWWManager.Instance.StartOperations(batch);
+		EngineLoop.Run(3);
+		server.State.Players[0].Tutorial = (int)GameUtility.TutorialStateNew.Finish;
+		WWWManager.Instance.StartLogin(batch);
+		EngineLoop.Run(3);
+		UserManager.Instance.SetOperation(batch);
+		GuildManager.Instance.RequestGuildUser(null, null, null, false, batch, false);
+		WWWManager.Instance.StartOperations(batch);
+		EngineLoop.Run(3);
+		MasterManager.Instance.SetMasterOperation(batch);
+		WWWManager.Instance.StartOperations(batch);
+		EngineLoop.Run(5);
+		Assert.Equal(WWW_RESULT.Success, batch.Result);
+		UserManager.Instance.SetUpUserModel();
+	}
+
+	/// <summary>
+	/// The user's active deck: the given units in order, the first leading.
+	/// </summary>
+	private static PlayerModel BuildParty(params int[] uids)
+	{
+		DeckModel deck = UserManager.Instance.User.Deck;
+		for (int i = 0; i < 4; i++)
+		{
+			deck.SetDeck(deck.ActiveDeckIndex, i, i < uids.Length ? uids[i] : 0);
+		}
+		// The floor is broken and the game scene downloads it, as SceneManager.GoToGame starts it: the party is built.
+		Assert.True(GamePlayManager.Instance.BreakDungeon(1000001, 2000001, false));
+		var scene = new GameObject("Game").AddComponent<GameSceneController>();
+		scene.Initialize();
+		scene.DownLoadData(null, false);
+		EngineLoop.Run(5);
+		return GamePlayManager.Instance.Player;
 	}
 
 	private static GameUnitModel Unit(PlayerModel player, int uid)
@@ -87,18 +102,18 @@ public class SkillTests : IDisposable
 	public void TheLeadersSkillBuffsThePartyUnitsItTargets()
 	{
 		LoadMasters(0);
-		PlayerModel player = BuildParty(FireUnit, FireUnit, WaterUnit);
+		PlayerModel player = BuildParty(FirePup, FirePup2, WaterImp);
 
 		LeaderSkillHelper.Build().DoSetPlayer(false);
 
 		int atkUp = GameUtility.GetBuffTypeIndex(BuffType.AtkUp);
 		int hpUp = GameUtility.GetBuffTypeIndex(BuffType.HpUp);
-		Assert.True(Unit(player, 1).LeaderStatus.IsEnable(BuffType.AtkUp));
-		Assert.True(Unit(player, 2).LeaderStatus.IsEnable(BuffType.AtkUp));
-		Assert.Equal(120, Unit(player, 2).LeaderStatusVal[atkUp, 0]);
-		Assert.False(Unit(player, 3).LeaderStatus.IsEnable(BuffType.AtkUp));
-		Assert.True(Unit(player, 3).LeaderStatus.IsEnable(BuffType.HpUp));
-		Assert.Equal(150, Unit(player, 3).LeaderStatusVal[hpUp, 0]);
+		Assert.True(Unit(player, FirePup).LeaderStatus.IsEnable(BuffType.AtkUp));
+		Assert.True(Unit(player, FirePup2).LeaderStatus.IsEnable(BuffType.AtkUp));
+		Assert.Equal(120, Unit(player, FirePup2).LeaderStatusVal[atkUp, 0]);
+		Assert.False(Unit(player, WaterImp).LeaderStatus.IsEnable(BuffType.AtkUp));
+		Assert.True(Unit(player, WaterImp).LeaderStatus.IsEnable(BuffType.HpUp));
+		Assert.Equal(150, Unit(player, WaterImp).LeaderStatusVal[hpUp, 0]);
 		Assert.Equal(3, player.LeaderSkillInterval);
 	}
 
@@ -110,18 +125,18 @@ public class SkillTests : IDisposable
 	public void AnAllOrNothingLeaderSkillSkipsAUnitOutsideOneTargetAndAResumeWritesNone()
 	{
 		LoadMasters(1);
-		PlayerModel player = BuildParty(FireUnit, WaterUnit);
+		PlayerModel player = BuildParty(FirePup, WaterImp);
 		LeaderSkillHelper helper = LeaderSkillHelper.Build();
 
 		helper.DoSetPlayer(true);
-		Assert.False(Unit(player, 1).LeaderStatus.IsEnable(BuffType.HpUp));
+		Assert.False(Unit(player, FirePup).LeaderStatus.IsEnable(BuffType.HpUp));
 		Assert.Equal(0, player.LeaderSkillInterval);
 
 		helper.DoSetPlayer(false);
-		Assert.True(Unit(player, 1).LeaderStatus.IsEnable(BuffType.AtkUp));
-		Assert.True(Unit(player, 1).LeaderStatus.IsEnable(BuffType.HpUp));
-		Assert.False(Unit(player, 2).LeaderStatus.IsEnable(BuffType.AtkUp));
-		Assert.False(Unit(player, 2).LeaderStatus.IsEnable(BuffType.HpUp));
+		Assert.True(Unit(player, FirePup).LeaderStatus.IsEnable(BuffType.AtkUp));
+		Assert.True(Unit(player, FirePup).LeaderStatus.IsEnable(BuffType.HpUp));
+		Assert.False(Unit(player, WaterImp).LeaderStatus.IsEnable(BuffType.AtkUp));
+		Assert.False(Unit(player, WaterImp).LeaderStatus.IsEnable(BuffType.HpUp));
 	}
 
 	/// <summary>
@@ -139,7 +154,7 @@ public class SkillTests : IDisposable
 		Assert.False(UnitBuffHelper.IsTargetAtkRefCounter(99999));
 
 		LoadMasters(0);
-		UnitBuffHelper buffs = UnitBuffHelper.Build(Unit(BuildParty(FireUnit), 1));
+		UnitBuffHelper buffs = UnitBuffHelper.Build(Unit(BuildParty(FirePup), FirePup));
 		buffs.Attach(1, 2, BuffType.Counter, 12030, 2);
 		Assert.Equal(2, buffs.GetRefreshCount(BuffType.Counter, BuffTypeOnlyIcon.None));
 		buffs.Dec();
