@@ -91,6 +91,7 @@ namespace GameServer
 			return room;
 		}
 
+		/// <summary>A room made by its creator, whom the others join by its code (create_type 1; 0 would be auto-matching).</summary>
 		private static object RoomCreate(Call c)
 		{
 			Event(c);
@@ -99,7 +100,7 @@ namespace GameServer
 			Rooms(c)[code] = new JObject
 			{
 				["created_by"] = c.Player.Uid, ["code"] = code, ["points"] = 0, ["deny_joining"] = 0, ["createdAt"] = c.State.NowText,
-				["create_type"] = 0, ["members"] = new JArray(), ["treasures"] = new JArray(),
+				["create_type"] = 1, ["members"] = new JArray(), ["treasures"] = new JArray(),
 			};
 			Join(c, code);
 			return new { code };
@@ -290,7 +291,7 @@ namespace GameServer
 			{
 				throw c.Missing();
 			}
-			TakeStamina(c, (int)floor["sta"]);
+			TakeStamina(c, Dungeons.Cost(c, (int)dungeon["id"], (int)floor["sta"]));
 			string hash = c.State.NewToken();
 			c.Player.User["mpDHash"] = hash;
 			c.Player.User["mpEventId"] = c.Int("event_id");
@@ -415,7 +416,7 @@ namespace GameServer
 			{
 				throw new Fail(Code.MpFortressMonstersCompleted);
 			}
-			TakeStamina(c, (int)fortress["sta"]);
+			TakeStamina(c, Dungeons.Cost(c, (int)fortress["dungeon"], (int)fortress["sta"]));
 			string hash = c.State.NewToken();
 			c.Player.User["mpFHash"] = hash;
 			return Stage(c, c.State.Dungeon((int)fortress["dungeon"]), hash, boss);

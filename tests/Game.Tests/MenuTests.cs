@@ -202,7 +202,8 @@ public class MenuTests : IDisposable
 		Recorder rec = Batch(r => WWWManager.Instance.SetOperation(WWWManager.GetOperation<WWWBreakDungeonOperation>(r, r).Build()));
 
 		Assert.Equal(WWW_ERROR_CODE.Normal, rec.Error);
-		Assert.True((int)Player.User["sta"] < sta);
+		// The server takes what the floor list shows (the novice bonus halves it).
+		Assert.Equal(sta - MenuUtility.GetStaminaCost(1000001, 2000001), (int)Player.User["sta"]);
 	}
 
 	[Fact]
@@ -264,7 +265,7 @@ public class MenuTests : IDisposable
 	{
 		Login();
 		User.Deck.SetDeck(0, 0, 1);
-		var param = new EvolutionRequestParam(1, 3000002, new int[5]);
+		var param = new EvolutionRequestParam(1, MasterManager.Instance.GetEvolutionUnit(User.GetUnit(1).Id).id, new int[5]);
 		param.materialUids.Add(5);
 
 		var res = Await<EvolutionResultModel>((ok, ng) => MenuManager.Instance.RequestEvolution(
@@ -389,12 +390,12 @@ public class MenuTests : IDisposable
 		Assert.DoesNotContain(User.Mission.AchievedWithoutReceived, m => m.id == achieved.id);
 
 		// Mission 2 achieved and received on another device: the refusal marks it received here too.
-		Player.Own["mission"]["achieved"] = Newtonsoft.Json.Linq.JArray.Parse("[{\"id\":1,\"achieved\":\"2024-01-01 00:00:00\"},{\"id\":2,\"achieved\":\"2024-01-02 00:00:00\"}]");
+		Player.Own["mission"]["achieved"] = Newtonsoft.Json.Linq.JArray.Parse("[{\"id\":1,\"achieved\":\"20240101000000\"},{\"id\":2,\"achieved\":\"20240102000000\"}]");
 		Await<MissionUserResultModel>((ok, ng) => MenuManager.Instance.RequestMissionUser(MissionListType.All, ok, ng, false));
-		((Newtonsoft.Json.Linq.JArray)Player.Own["mission"]["received"]).Add(Newtonsoft.Json.Linq.JObject.Parse("{\"id\":2,\"received\":\"2024-01-03 00:00:00\",\"achieved\":\"2024-01-02 00:00:00\"}"));
+		((Newtonsoft.Json.Linq.JArray)Player.Own["mission"]["received"]).Add(Newtonsoft.Json.Linq.JObject.Parse("{\"id\":2,\"received\":\"20240103000000\",\"achieved\":\"20240102000000\"}"));
 		bool done = false;
 		WWW_ERROR_CODE error = WWW_ERROR_CODE.Normal;
-		MenuManager.Instance.RequestReceiveMissionReward(2, "2024-01-02 00:00:00", false, r => done = true, e => { error = e; done = true; }, false);
+		MenuManager.Instance.RequestReceiveMissionReward(2, "20240102000000", false, r => done = true, e => { error = e; done = true; }, false);
 		StepUntil(() => done);
 		Assert.Equal(WWW_ERROR_CODE.MissionAlreadyReceived, error);
 		Assert.Empty(User.Mission.AchievedWithoutReceived);

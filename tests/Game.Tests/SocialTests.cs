@@ -165,10 +165,18 @@ public class SocialTests : IDisposable
 
 		server.State.Players[0].Explores[0]["endAt"] = GameServer.State.Date(DateTime.Now.AddMinutes(-1));
 		long coin = UserManager.Instance.User.Coin;
-		menu.RequestExploreAcquire(slot, null, null, false);
+		ExploreAcquireResultModel got = null;
+		int expGain = -1, lvGain = -1;
+		menu.RequestExploreAcquire(slot, (r, exp, lv, mis) => { got = r; expGain = exp; lvGain = lv; }, null, false);
 		EngineLoop.Run(3);
 		Assert.True(slot.HasReceived);
 		Assert.Equal(coin + 100, UserManager.Instance.User.Coin);
+		// The view's own callback gets the result, the unit's experience gain and its level gain.
+		Assert.Equal(coin + 100, got.coin);
+		Assert.Equal(500, got.explore[0].Type);
+		Assert.Equal(100, got.explore[0].Count);
+		Assert.Equal(50, expGain);
+		Assert.Equal(0, lvGain);
 	}
 
 	// Job 30: the trade list in its period is read, a unit is exchanged, and the exchange makes the list be read again.
@@ -210,7 +218,7 @@ public class SocialTests : IDisposable
 		Assert.False(string.IsNullOrEmpty(code));
 		Assert.Equal(code, MpManager.Instance.currentRoomCode);
 		Assert.Equal(MpPlayStat.InRoom, MpManager.Instance.mp_status.status);
-		Assert.True(MpUtility.IsRoomMaster(WWWManager.Instance.Uid));
+		Assert.True(MpUtility.IsRoomMaster());
 	}
 
 	// Job 42: a collaboration period from the masters is held for today when the menu initializes, and marks its own type only.
@@ -226,6 +234,13 @@ public class SocialTests : IDisposable
 
 		Assert.True(MenuManager.Instance.HasCollaboEvent(CollaboPeriodType.Gacha, WWWManager.Instance.Now));
 		Assert.False(MenuManager.Instance.HasCollaboEvent(CollaboPeriodType.Battle, WWWManager.Instance.Now));
+
+		// A restart: the masters are unchanged, so the period comes back from the disk cache.
+		EngineLoop.Reset();
+		WWWManager.Instance.serverURL = server.BaseUrl;
+		Login();
+		MenuManager.Instance.OnInitialize();
+		Assert.True(MenuManager.Instance.HasCollaboEvent(CollaboPeriodType.Gacha, WWWManager.Instance.Now));
 	}
 
 	// Guild roles: a member away longer than the stance's probation (Active: 3 days) may be dismissed, one seen since may
