@@ -293,7 +293,11 @@ namespace GameServer
 			int type = c.Int("type");
 			string prm = type == 3 ? null : c.Str("prm");
 			IEnumerable<JObject> found = All(c).Where(g => g["members"].Count() < (int)g["maxMCnt"]);
-			if (prm != null)
+			if (type == 2)
+			{
+				found = All(c).Where(g => g["members"].Any(u => ((string)u) == prm));
+			}
+			else if (prm != null)
 			{
 				found = All(c).Where(g => ((string)g["id"]) == prm || ((string)g["name"]).Contains(prm));
 			}

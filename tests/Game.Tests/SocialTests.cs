@@ -38,7 +38,7 @@ public class SocialTests : IDisposable
 	}
 
 	/// <summary>Registers this device, logs in, skips the tutorial, loads the user, its guild and the masters, as the title does.</summary>
-	private static void Login()
+	internal static void Login()
 	{
 		var batch = new Batch();
 		WWWManager.Instance.SetOperation(WWWManager.GetOperation<WWWRegisterOperation>(batch, batch));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using Prime31;
 using UnityEngine;
@@ -142,6 +143,47 @@ public class TitleShopTests : IDisposable
 	private static string ServerDate(DateTime at)
 	{
 		return GameServer.State.Date(at);
+	}
+
+	/// <summary>
+	/// The scene's dialog manager, set up before the managers start; the simple and common dialogs as Resources
+	/// would give them (the asset data dialog has the common dialog's layout).
+	/// </summary>
+	private static DialogManager Dialogs()
+	{
+		DialogManager dialogs = UiTests.AddDialogManager(GameObject.Find("/ManagerCollection"));
+		var shelf = new GameObject("Prefabs");
+		shelf.SetActive(false);
+		GameObject common = Child(shelf, "CommonDialog", typeof(CommonDialogController));
+		GameObject explain = Child(Child(common, "Base"), "Explain", typeof(tk2dTextMesh));
+		Child(Child(explain.transform.parent.gameObject, "Title"), "Text", typeof(tk2dTextMesh));
+		// The two-button row; its No and Yes share one button here.
+		GameObject row = Child(common, "TwoButtons", typeof(DialogButtonController));
+		GameObject button = Child(row, "Button", typeof(CommonDialogButtonController), typeof(tk2dUIButton));
+		UiTests.SetSerialized(button.GetComponent<CommonDialogButtonController>(), "buttonLabelObj", Child(button, "Label", typeof(tk2dTextMesh)));
+		row.GetComponent<DialogButtonController>().Buttons = new[] { button, button };
+		UiTests.SetSerialized(common.GetComponent<CommonDialogController>(), "explainLabelObj", explain);
+		UiTests.SetSerialized(common.GetComponent<CommonDialogController>(), "ButtonObjects", new GameObject[] { null, row, null });
+		UiTests.SetCachedPrefab(dialogs, "Common", common);
+		UiTests.SetCachedPrefab(dialogs, "RecoveryAssetData", common);
+		UiTests.SetCachedPrefab(dialogs, "Simple", UiTests.MakeSimpleDialogPrefab());
+		return dialogs;
+	}
+
+	/// <summary>The common dialog up now and its explanation.</summary>
+	private static CommonDialogController Shown(DialogManager dialogs, out string explain)
+	{
+		CommonDialogController dialog = dialogs.Anchor.GetComponentInChildren<CommonDialogController>();
+		explain = dialog != null ? dialog.transform.Find("Base/Explain").GetComponent<tk2dTextMesh>().text : null;
+		return dialog;
+	}
+
+	/// <summary>A handler of the title's buttons or chain, on a title that sleeps (it needs none of its own objects).</summary>
+	private static void TitleDoes(string method)
+	{
+		var root = new GameObject("TitleContents");
+		root.SetActive(false);
+		typeof(TitleController).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(root.AddComponent<TitleController>(), null);
 	}
 
 	#endregion
@@ -307,6 +349,45 @@ public class TitleShopTests : IDisposable
 		Assert.Equal("Swifter", MasterManager.Instance.GetAbilitiyData(0).name);
 	}
 
+	/// <summary>
+	/// The end of the title's chain (GoToNextScene) with several interrupted battles in the user data and a resume
+	/// file: the one of highest priority (dungeon, battle, guild battle, co-op dungeon, co-op fortress) is offered,
+	/// and the player's yes resumes it with its own hash and mode.
+	/// </summary>
+	[Theory]
+	[InlineData(0)]
+	[InlineData(1)]
+	[InlineData(2)]
+	[InlineData(3)]
+	[InlineData(4)]
+	public void TheTitleResumesTheInterruptedBattleOfHighestPriority(int first)
+	{
+		string[] kinds = { "dHash", "bHash", "gHash", "mpDHash", "mpFHash" };
+		string[] messages = { StringUtility.RESUME_DUNGEON_MESSAGE, StringUtility.RESUME_BATTLE_MESSAGE, StringUtility.RESUME_GVM_MESSAGE, StringUtility.RESUME_COOP1x1_MESSAGE, StringUtility.RESUME_COOP_FORTRESS_MESSAGE };
+		Login();
+		GameServer.Player player = server.State.Players.Single();
+		player.Tutorial = (int)GameUtility.TutorialStateNew.Finish;
+		foreach (string kind in kinds.Skip(first))
+		{
+			player.User[kind] = "hash-" + kind;
+		}
+		Restart();
+		DialogManager dialogs = Dialogs();
+		Login();
+		SaveManager.Instance.SaveResumeVersion(1);
+
+		TitleDoes("GoToNextScene");
+		string explain = null;
+		RunUntil(() => Shown(dialogs, out explain) != null);
+		Assert.Equal(messages[first], explain);
+		Shown(dialogs, out explain).ReceivedMessage(1);
+		RunUntil(() => GamePlayManager.Instance.ResumeHash != null);
+
+		Assert.Equal("hash-" + kinds[first], GamePlayManager.Instance.ResumeHash);
+		Assert.Equal(first >= 3, GamePlayManager.Instance.IsMpMode);
+		Assert.Equal(first == 4, GamePlayManager.Instance.IsFortress);
+	}
+
 	#endregion
 
 	#region 3. Account transfer
@@ -381,6 +462,28 @@ public class TitleShopTests : IDisposable
 		Assert.Equal(uid, WWWManager.Instance.Uid);
 		Assert.Equal(1, SaveManager.Instance.GetCacheVersion(MasterCache.Type.Unit));
 		Assert.NotNull(MasterManager.Instance.GetUnit(3000001));
+	}
+
+	/// <summary>
+	/// The title's full asset download (AllAssetDownload, its Download button) asks with the number of batches of 120
+	/// bundles, rounded up: 121 bundles not cached make 2.
+	/// </summary>
+	[Fact]
+	public void TheTitlesFullDownloadCountsTheBundlesInBatchesOf120()
+	{
+		// 117 unit bundles, and one each of unit icons, stages, stage icons and sounds.
+		server.State.Master["asset"]["units"] = new JArray(Enumerable.Range(3000001, 117).Select(aid => new JObject { ["aid"] = aid, ["ver"] = 1, ["size"] = 0 }));
+		DialogManager dialogs = Dialogs();
+		Login();
+
+		TitleDoes("AllAssetDownload");
+		string explain;
+		CommonDialogController choice = Shown(dialogs, out explain);
+		choice.ReceivedMessage(2);
+		RunUntil(() => Shown(dialogs, out explain) != choice);
+
+		Assert.Equal(121, WWWManager.Instance.AssetBundleCount);
+		Assert.Equal(string.Format(StringUtility.Title.AssetBundle.DO_DOWNLOAD_MESSAGE, 2), explain);
 	}
 
 	#endregion

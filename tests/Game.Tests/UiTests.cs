@@ -170,11 +170,7 @@ public class UiTests : IDisposable
 	{
 		var managers = new GameObject("ManagerCollection");
 		managers.SetActive(false);
-		DialogManager dialogs = managers.AddComponent<DialogManager>();
-		dialogs.mask = new GameObject("Mask");
-		dialogs.mask.AddComponent<tk2dSlicedSprite>();
-		dialogs.Anchor = new GameObject("Anchor");
-		dialogs.pool = new GameObject("Pool");
+		DialogManager dialogs = AddDialogManager(managers);
 		OverlayManager overlays = managers.AddComponent<OverlayManager>();
 		overlays.mask = new GameObject("OverlayMask");
 		overlays.mask.AddComponent<tk2dReverseSlicedSprite>();
@@ -186,6 +182,35 @@ public class UiTests : IDisposable
 		managers.AddComponent<SoundManager>();
 		managers.SetActive(true);
 		MeasuredWindow(640f, 960f);
+		return dialogs;
+	}
+
+	/// <summary>
+	/// The scene's DialogManager on the managers' object, set up before it wakes: its mask, anchor, pool and camera,
+	/// and the one loading dialog it makes and keeps, with the animation that dialog loads from Resources.
+	/// </summary>
+	internal static DialogManager AddDialogManager(GameObject managers)
+	{
+		bool active = managers.activeSelf;
+		managers.SetActive(false);
+		DialogManager dialogs = managers.AddComponent<DialogManager>();
+		dialogs.mask = Child(managers, "Mask");
+		dialogs.mask.AddComponent<tk2dSlicedSprite>();
+		dialogs.viewCameraObj = Child(managers, "DialogCamera");
+		dialogs.viewCameraObj.AddComponent<Camera>();
+		dialogs.Anchor = Child(dialogs.viewCameraObj, "Anchor");
+		dialogs.pool = Child(managers, "Pool");
+		var loading = new GameObject("Loading");
+		loading.SetActive(false);
+		LoadingController controller = loading.AddComponent<LoadingController>();
+		controller.MessageDetail = Child(loading, "Message");
+		controller.MessageDetail.AddComponent<tk2dTextMesh>();
+		GameObject animation = Child(loading, "LoadingAnim");
+		animation.AddComponent<SmoothMoves.BoneAnimation>();
+		animation.AddComponent<AnimationController>();
+		SetSerialized(controller, "animObj", animation);
+		SetSerialized(dialogs, "loadingDialog", loading);
+		managers.SetActive(active);
 		return dialogs;
 	}
 
@@ -248,7 +273,7 @@ public class UiTests : IDisposable
 	}
 
 	/// <summary>A prefab as the scene's resources hold it: kept under an inactive shelf, so it does not run.</summary>
-	private static GameObject MakeSimpleDialogPrefab()
+	internal static GameObject MakeSimpleDialogPrefab()
 	{
 		var shelf = new GameObject("Prefabs");
 		shelf.SetActive(false);
@@ -264,19 +289,19 @@ public class UiTests : IDisposable
 	}
 
 	/// <summary>DialogManager keeps each prefab it has loaded; the test puts the prefab there, as Resources would give it.</summary>
-	private static void SetCachedPrefab(DialogManager dialogs, string type, GameObject prefab)
+	internal static void SetCachedPrefab(DialogManager dialogs, string type, GameObject prefab)
 	{
 		var prefabs = (GameObject[])typeof(DialogManager).GetField("loadPrefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialogs);
 		Type dialogType = typeof(DialogManager).GetNestedType("eDialogType", BindingFlags.NonPublic);
 		prefabs[(int)Enum.Parse(dialogType, type)] = prefab;
 	}
 
-	private static SimpleDialogController ShownDialog(DialogManager dialogs)
+	internal static SimpleDialogController ShownDialog(DialogManager dialogs)
 	{
 		return dialogs.Anchor.GetComponentInChildren<SimpleDialogController>();
 	}
 
-	private static string ExplainOf(SimpleDialogController dialog)
+	internal static string ExplainOf(SimpleDialogController dialog)
 	{
 		return dialog.explainTextObj.GetComponent<tk2dTextMesh>().text;
 	}
@@ -314,7 +339,7 @@ public class UiTests : IDisposable
 		return shown.ToArray();
 	}
 
-	private static GameObject Child(GameObject parent, string name)
+	internal static GameObject Child(GameObject parent, string name)
 	{
 		var child = new GameObject(name);
 		child.transform.parent = parent.transform;
@@ -322,7 +347,7 @@ public class UiTests : IDisposable
 	}
 
 	/// <summary>What the scene sets in a [SerializeField] field.</summary>
-	private static void SetSerialized(object target, string field, object value)
+	internal static void SetSerialized(object target, string field, object value)
 	{
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
