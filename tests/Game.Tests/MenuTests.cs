@@ -47,21 +47,12 @@ public class MenuTests : IDisposable
 		get { return UserManager.Instance.User; }
 	}
 
-	private static void StepUntil(Func<bool> done)
-	{
-		for (int i = 0; i < 600 && !done(); i++)
-		{
-			EngineLoop.Step();
-		}
-		Assert.True(done(), "no answer");
-	}
-
 	private static Recorder Batch(Action<Recorder> queue)
 	{
 		var rec = new Recorder();
 		queue(rec);
 		WWWManager.Instance.StartOperations(rec);
-		StepUntil(() => rec.Done);
+		TitleShopTests.RunUntil(() => rec.Done);
 		return rec;
 	}
 
@@ -79,7 +70,7 @@ public class MenuTests : IDisposable
 		Player.Tutorial = (int)GameUtility.TutorialStateNew.Finish;
 		var login = new Recorder();
 		m.StartLogin(login);
-		StepUntil(() => login.Done);
+		TitleShopTests.RunUntil(() => login.Done);
 		Assert.Equal(WWW_ERROR_CODE.Normal, Batch(rec =>
 		{
 			UserManager.Instance.SetOperation(rec);
@@ -115,7 +106,7 @@ public class MenuTests : IDisposable
 		T result = default(T);
 		WWW_ERROR_CODE error = WWW_ERROR_CODE.Normal;
 		request(r => { result = r; done = true; }, e => { error = e; done = true; });
-		StepUntil(() => done);
+		TitleShopTests.RunUntil(() => done);
 		Assert.Equal(WWW_ERROR_CODE.Normal, error);
 		return result;
 	}
@@ -126,7 +117,7 @@ public class MenuTests : IDisposable
 		bool done = false;
 		WWW_ERROR_CODE error = WWW_ERROR_CODE.Normal;
 		request(() => done = true, e => { error = e; done = true; });
-		StepUntil(() => done);
+		TitleShopTests.RunUntil(() => done);
 		return error;
 	}
 
@@ -143,7 +134,7 @@ public class MenuTests : IDisposable
 		Login();
 		bool done = false;
 		MenuManager.Instance.CheckRTDataNoMp(() => done = true, false, true);
-		StepUntil(() => done);
+		TitleShopTests.RunUntil(() => done);
 
 		Assert.Equal(2, MenuManager.Instance.Mails.Count);
 		Assert.Equal(2, MenuManager.Instance.GetUnreadMailCount());
@@ -367,7 +358,7 @@ public class MenuTests : IDisposable
 		Login();
 		bool done = false;
 		MenuManager.Instance.CheckRTDataNoMp(() => done = true, false, true);
-		StepUntil(() => done);
+		TitleShopTests.RunUntil(() => done);
 		long stone = (long)Player.User["mstone"];
 
 		Await<BonusReceiveResultModel>((ok, ng) => MenuManager.Instance.RequestBonusReceive(1, ok, ng, false));
@@ -396,7 +387,7 @@ public class MenuTests : IDisposable
 		bool done = false;
 		WWW_ERROR_CODE error = WWW_ERROR_CODE.Normal;
 		MenuManager.Instance.RequestReceiveMissionReward(2, "20240102000000", false, r => done = true, e => { error = e; done = true; }, false);
-		StepUntil(() => done);
+		TitleShopTests.RunUntil(() => done);
 		Assert.Equal(WWW_ERROR_CODE.MissionAlreadyReceived, error);
 		Assert.Empty(User.Mission.AchievedWithoutReceived);
 	}
@@ -540,7 +531,7 @@ public class MenuTests : IDisposable
 		}
 		bool done = false;
 		MenuManager.Instance.CheckRTDataNoMp(() => done = true, false, true);
-		StepUntil(() => done);
+		TitleShopTests.RunUntil(() => done);
 
 		// One over the limit: the oldest (smallest id) goes.
 		Assert.Equal(GameUtility.MAIL_NUM_MAX, MenuManager.Instance.Mails.Count);

@@ -55,10 +55,7 @@ public class ServerBootTests : IDisposable
 
 		// The start button: register (the device is known already), log in, user data, guild, masters, trade, assets.
 		typeof(TitleController).GetMethod("Login", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(title, null);
-		for (int i = 0; i < 600 && SceneManager.Instance.GoToMenuTab != GameUtility.TabType.Home; i++)
-		{
-			EngineLoop.Step();
-		}
+		TitleShopTests.RunUntil(() => SceneManager.Instance.GoToMenuTab == GameUtility.TabType.Home);
 
 		Assert.Equal(GameUtility.TabType.Home, SceneManager.Instance.GoToMenuTab);
 		Assert.Equal(SceneName.Title, SceneManager.Instance.FromScene);
@@ -84,20 +81,20 @@ public class ServerBootTests : IDisposable
 		GameObject managers = Inactive("ManagerCollection");
 		managers.AddComponent<WWWManager>().serverURL = server.BaseUrl;
 		DialogManager dialogs = managers.AddComponent<DialogManager>();
-		dialogs.viewCameraObj = Child(managers, "DialogCamera");
+		dialogs.viewCameraObj = UiTests.Child(managers, "DialogCamera");
 		dialogs.viewCameraObj.AddComponent<Camera>();
-		dialogs.Anchor = Child(dialogs.viewCameraObj, "Anchor");
-		dialogs.mask = Child(dialogs.viewCameraObj, "Mask");
+		dialogs.Anchor = UiTests.Child(dialogs.viewCameraObj, "Anchor");
+		dialogs.mask = UiTests.Child(dialogs.viewCameraObj, "Mask");
 		dialogs.mask.AddComponent<tk2dSlicedSprite>();
-		dialogs.pool = Child(managers, "Pool");
+		dialogs.pool = UiTests.Child(managers, "Pool");
 		GameObject shelf = Inactive("Prefabs");
-		GameObject loading = Child(shelf, "LoadingDialog");
+		GameObject loading = UiTests.Child(shelf, "LoadingDialog");
 		loading.AddComponent<LoadingController>().MessageDetail = Text(loading, "Message");
 		dialogs.LoadingDialogPrefab = loading;
-		GameObject download = Child(shelf, "AssetDownloadDialog");
+		GameObject download = UiTests.Child(shelf, "AssetDownloadDialog");
 		AssetDownloadDialogController downloadDialog = download.AddComponent<AssetDownloadDialogController>();
 		downloadDialog.DownloadNum = Text(download, "Num");
-		downloadDialog.ProgressBarObj = Child(download, "ProgressBar");
+		downloadDialog.ProgressBarObj = UiTests.Child(download, "ProgressBar");
 		downloadDialog.ProgressBarObj.AddComponent<tk2dSlicedSprite>();
 		managers.AddComponent<AudioSource>();
 		SceneManager scenes = managers.AddComponent<SceneManager>();
@@ -108,19 +105,17 @@ public class ServerBootTests : IDisposable
 		GameObject root = Inactive("TitleContents");
 		TitleController title = root.AddComponent<TitleController>();
 		title.BundleVersion = Text(root, "BundleVersion");
-		title.startBtnObj = Child(root, "StartButton");
+		title.startBtnObj = UiTests.Child(root, "StartButton");
 		title.startBtnObj.AddComponent<TitleStartBtnController>();
-		title.GoogleSignIn = Child(root, "GoogleSignIn");
-		title.GoogleSignOut = Child(root, "GoogleSignOut");
-		title.transferBtnObj = Child(root, "TransferButton");
-		title.bannerRoot = Child(root, "BannerRoot");
-		title.bannerObj = Child(title.bannerRoot, "Banner");
+		title.GoogleSignIn = UiTests.Child(root, "GoogleSignIn");
+		title.GoogleSignOut = UiTests.Child(root, "GoogleSignOut");
+		title.transferBtnObj = UiTests.Child(root, "TransferButton");
+		title.bannerRoot = UiTests.Child(root, "BannerRoot");
+		title.bannerObj = UiTests.Child(title.bannerRoot, "Banner");
 		title.bannerObj.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-		title.InstructionView = Child(root, "InstructionView");
+		title.InstructionView = UiTests.Child(root, "InstructionView");
 		managers.SetActive(true);
-		// DialogManager keeps the prefabs it loads by dialog type (1: the asset download dialog).
-		var prefabs = (GameObject[])typeof(DialogManager).GetField("loadPrefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialogs);
-		prefabs[1] = download;
+		UiTests.SetCachedPrefab(dialogs, "AssetDownLoad", download);
 		foreach (GameObject scene in scenes.scenes)
 		{
 			scene.SetActive(true);
@@ -136,16 +131,9 @@ public class ServerBootTests : IDisposable
 		return o;
 	}
 
-	private static GameObject Child(GameObject parent, string name)
-	{
-		var o = new GameObject(name);
-		o.transform.parent = parent.transform;
-		return o;
-	}
-
 	private static GameObject Text(GameObject parent, string name)
 	{
-		GameObject o = Child(parent, name);
+		GameObject o = UiTests.Child(parent, name);
 		o.AddComponent<tk2dTextMesh>();
 		return o;
 	}

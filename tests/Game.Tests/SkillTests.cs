@@ -20,16 +20,6 @@ public class SkillTests : IDisposable
 	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "SkillTests-" + Guid.NewGuid().ToString("N"));
 	private readonly GameServer.Server server = new GameServer.Server();
 
-	/// <summary>The caller's side of a batch: it only records how the batch ended.</summary>
-	private sealed class Batch : WWWOperationDelegate, WWWManagerDelegate
-	{
-		public WWW_RESULT? Result;
-		public void WWWSuccess(WWWOperation op, Action whenEnd) { whenEnd(); }
-		public void WWWFailed(WWWOperation op) { }
-		public void WWWCancel(WWWOperation op) { }
-		public void Complete(WWW_RESULT rCode, WWW_ERROR_CODE errorCode) { Result = rCode; }
-	}
-
 	public SkillTests()
 	{
 		EngineLoop.Reset();
@@ -55,23 +45,8 @@ public class SkillTests : IDisposable
 	private void LoadMasters(int cond)
 	{
 		server.State.Master["leaderSkills"][0]["cond"] = cond;
-		var batch = new Batch();
 		WWWManager.Instance.serverURL = server.BaseUrl;
-		WWWManager.Instance.SetOperation(WWWManager.GetOperation<WWWRegisterOperation>(batch, batch));
-		WWWManager.Instance.StartOperations(batch);
-		EngineLoop.Run(3);
-		server.State.Players[0].Tutorial = (int)GameUtility.TutorialStateNew.Finish;
-		WWWManager.Instance.StartLogin(batch);
-		EngineLoop.Run(3);
-		UserManager.Instance.SetOperation(batch);
-		GuildManager.Instance.RequestGuildUser(null, null, null, false, batch, false);
-		WWWManager.Instance.StartOperations(batch);
-		EngineLoop.Run(3);
-		MasterManager.Instance.SetMasterOperation(batch);
-		WWWManager.Instance.StartOperations(batch);
-		EngineLoop.Run(5);
-		Assert.Equal(WWW_RESULT.Success, batch.Result);
-		UserManager.Instance.SetUpUserModel();
+		SocialTests.Login();
 	}
 
 	/// <summary>

@@ -72,7 +72,7 @@ public class TitleShopTests : IDisposable
 		Managers();
 	}
 
-	private static void RunUntil(Func<bool> done, int frames = 600)
+	internal static void RunUntil(Func<bool> done, int frames = 600)
 	{
 		for (int i = 0; i < frames && !done(); i++)
 		{

@@ -61,7 +61,7 @@ public class UtilityTests : IDisposable
 		SocialTests.Login();
 
 		TypeAndSearch(SearchById(dialogs), GameUtility.UserIdEncode(2102).ToString());
-		RunUntil(() => dialogs.Anchor.GetComponentInChildren<GuildListItemController>() != null);
+		TitleShopTests.RunUntil(() => dialogs.Anchor.GetComponentInChildren<GuildListItemController>() != null);
 
 		Assert.Equal(501, dialogs.Anchor.GetComponentInChildren<GuildListItemController>().Model.gid);
 	}
@@ -80,19 +80,10 @@ public class UtilityTests : IDisposable
 		TypeAndSearch(input, "12ab");
 		// The dialog's Search stays off for it; pressed all the same, the view's own check refuses it.
 		Assert.True(input.yesButtonObj.GetComponent<tk2dUIButton>().Disable);
-		RunUntil(() => UiTests.ShownDialog(dialogs) != null);
+		TitleShopTests.RunUntil(() => UiTests.ShownDialog(dialogs) != null);
 
 		Assert.Equal(StringUtility.ERROR_INVALID_USER_ID, UiTests.ExplainOf(UiTests.ShownDialog(dialogs)));
 		Assert.Equal(0, WWWManager.Instance.Count);
-	}
-
-	private static void RunUntil(Func<bool> done)
-	{
-		for (int i = 0; i < 600 && !done(); i++)
-		{
-			EngineLoop.Step();
-		}
-		Assert.True(done(), "timed out");
 	}
 
 	/// <summary>
