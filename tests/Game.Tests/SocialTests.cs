@@ -143,9 +143,8 @@ public class SocialTests : IDisposable
 		Assert.Equal(2, SaveManager.Instance.LoadVsTicketBet());
 	}
 
-	// Job 25: a unit is sent on a one-hour expedition; the slot is restored from the server into the save; once ended, it is acquired.
-	[Fact]
-	public void ExpeditionGoesIsRestoredAndIsAcquired()
+	/// <summary>After the login, the first unit goes on a one-hour expedition from the first slot.</summary>
+	private static ExploreStateModel SendOnOneHourExpedition()
 	{
 		Login();
 		MenuManager menu = MenuManager.Instance;
@@ -155,6 +154,15 @@ public class SocialTests : IDisposable
 		slot.hour = 1;
 		menu.RequestExploreGo(slot, null, null, false);
 		EngineLoop.Run(3);
+		return slot;
+	}
+
+	// Job 25: a unit is sent on a one-hour expedition; the slot is restored from the server into the save; once ended, it is acquired.
+	[Fact]
+	public void ExpeditionGoesIsRestoredAndIsAcquired()
+	{
+		MenuManager menu = MenuManager.Instance;
+		ExploreStateModel slot = SendOnOneHourExpedition();
 		Assert.True(slot.IsExploring);
 		Assert.InRange(slot.GetTimeLeft().TotalMinutes, 59, 61);
 
@@ -283,14 +291,8 @@ public class SocialTests : IDisposable
 	[Fact]
 	public void ExpeditionAcquiredBeforeItsEndFailsAndAsksForARestore()
 	{
-		Login();
 		MenuManager menu = MenuManager.Instance;
-		menu.LoadExplore();
-		ExploreStateModel slot = menu.Explore[0];
-		slot.muid = UserManager.Instance.User.Units[0].Uid;
-		slot.hour = 1;
-		menu.RequestExploreGo(slot, null, null, false);
-		EngineLoop.Run(3);
+		ExploreStateModel slot = SendOnOneHourExpedition();
 
 		WWW_ERROR_CODE? failed = null;
 		menu.RequestExploreAcquire(slot, null, e => failed = e, false);
