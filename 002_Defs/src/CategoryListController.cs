@@ -46,17 +46,6 @@ public class CategoryListController : UIViewController,
 		base.Start();
 	}
 
-	protected override void Update()
-	{
-		base.Update();
-
-		if (IsAnimation())
-		{
-			return;
-		}
-		mSlideAnimController.SetCell(mScrollController.CellArray);
-	}
-
 	/// <summary>
 	/// 出す種類：通常と協力はいつも、イベントは開いているものがある時、テクニカルは開放後、道場はあれば（ランク不足なら押せない）。
 	/// </summary>

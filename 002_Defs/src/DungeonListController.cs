@@ -66,7 +66,6 @@ public class DungeonListController : UIViewController,
 			CreateDungeon();
 			mScrollController.OffLock();
 		}
-		mSlideAnimController.SetCell(mScrollController.CellArray);
 	}
 
 	/// <summary>

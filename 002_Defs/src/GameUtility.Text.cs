@@ -97,7 +97,7 @@ public static partial class GameUtility
 		{
 			return string.Empty;
 		}
-		return StringUtility.SUB_ATTR_NAMES[attr * SUB_ATTR_LV_MAX] + StringUtility.ATTR;
+		return UnitUtility.GetSubAttrString(attr, 1) + StringUtility.ATTR;
 	}
 
 	/// <summary>

@@ -153,7 +153,6 @@ public static class PtAssistUtility
 			result.lsCount = model.GetSkillCount(false);
 			model.GetMatches(unitModel, false, ref result.lsMatches);
 		}
-		result.ls2Exists = 0 < result.lsCount && 0 < result.gvmLsCount;
 	}
 
 	/// <summary>

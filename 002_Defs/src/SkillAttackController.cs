@@ -171,7 +171,7 @@ public class SkillAttackController : SkillController
 			{
 				while (queLayer[i].Count > 0)
 				{
-					StDefData work = (StDefData)queLayer[i].Dequeue();
+					StDefData work = queLayer[i].Dequeue();
 					int forceRapid = work.nForceRapid;
 					if (forceRapid <= 0)
 					{
@@ -234,7 +234,7 @@ public class SkillAttackController : SkillController
 			}
 			while (queLayer[i].Count > 0)
 			{
-				StDefData work = (StDefData)queLayer[i].Dequeue();
+				StDefData work = queLayer[i].Dequeue();
 				float hitTime = addDelay + unitDelay + (count + work.delayIndex) * 0.2f;
 				StartCoroutine(AttackExec(work, hitTime, i));
 
@@ -580,10 +580,6 @@ public class SkillAttackController : SkillController
 	//=========================================================================
 	private void PushQueue(int col, int row, int layer, GameUtility.MoveDir dir, int delayIndex = 0, bool isDerivation = false)
 	{
-		if (col < 0 || GamePlayManager.F_COL <= col || row < 0 || GamePlayManager.F_ROW <= row)
-		{
-			return;
-		}
 		// 派生は同じマスにもう一度当たる
 		if (checkFlg[col, row] && !isDerivation)
 		{
@@ -672,7 +668,7 @@ public class SkillAttackController : SkillController
 	/// </summary>
 	private void PreparePushQueue(int c, int r, int layer, GameUtility.MoveDir dir, int option)
 	{
-		if (c < 0 || GamePlayManager.F_COL <= c || r < 0 || GamePlayManager.F_ROW <= r)
+		if (!GamePlayManager.IsInArea(c, r))
 		{
 			return;
 		}

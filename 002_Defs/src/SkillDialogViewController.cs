@@ -1,4 +1,5 @@
 using System;
+using Ext;
 using UnityEngine;
 
 /// <summary>
@@ -116,16 +117,16 @@ public class SkillDialogViewController : MonoBehaviour
 		switch (index)
 		{
 		case 0:
-			Invoke(onFire, IsSelectedAwakenSkillPage(tabIndex));
+			onFire.SafeInvoke(IsSelectedAwakenSkillPage(tabIndex));
 			break;
 		case 1:
-			Invoke(onNo);
+			onNo.SafeInvoke();
 			break;
 		case 2:
-			Invoke(onCancel, tabIndex);
+			onCancel.SafeInvoke(tabIndex);
 			break;
 		case 3:
-			Invoke(onAwaken);
+			onAwaken.SafeInvoke();
 			break;
 		}
 	}
@@ -137,22 +138,6 @@ public class SkillDialogViewController : MonoBehaviour
 			return;
 		}
 		SelectTab((byte)index);
-		Invoke(onTabChanged, tabIndex);
-	}
-
-	private static void Invoke(Action action)
-	{
-		if (action != null)
-		{
-			action();
-		}
-	}
-
-	private static void Invoke<T>(Action<T> action, T arg)
-	{
-		if (action != null)
-		{
-			action(arg);
-		}
+		onTabChanged.SafeInvoke(tabIndex);
 	}
 }

@@ -26,11 +26,6 @@ public class UnitGetCutinViewController : MonoBehaviour
 	private bool isPlaying;
 	private bool tapped;
 
-	public bool IsPlaying
-	{
-		get { return isPlaying; }
-	}
-
 	/// <summary>
 	/// uid のユーザーのユニットで中身を作る。覚醒や進化で手に入ったものには NEW を出さない。
 	/// </summary>

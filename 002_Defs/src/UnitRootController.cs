@@ -574,24 +574,12 @@ public class UnitRootController : MonoBehaviour
 	/// </summary>
 	public long GetPartyMaxHp(GameUtility.UnitStand stand, int targetAttr, int targetType, int pairCond, int typeCond)
 	{
-		long total = 0;
-		List<UnitController> list = this.GetPartyTargets(stand, targetAttr, targetType, pairCond, typeCond);
-		for (int i = 0; i < list.Count; i++)
-		{
-			total += list[i].MaxHp;
-		}
-		return total;
+		return this.SumPartyTargets(stand, targetAttr, targetType, pairCond, typeCond, u => u.MaxHp);
 	}
 
 	public long GetPartyHp(GameUtility.UnitStand stand, int targetAttr, int targetType, int pairCond, int typeCond)
 	{
-		long total = 0;
-		List<UnitController> list = this.GetPartyTargets(stand, targetAttr, targetType, pairCond, typeCond);
-		for (int i = 0; i < list.Count; i++)
-		{
-			total += list[i].Hp;
-		}
-		return total;
+		return this.SumPartyTargets(stand, targetAttr, targetType, pairCond, typeCond, u => u.Hp);
 	}
 
 	/// <summary>
@@ -599,11 +587,16 @@ public class UnitRootController : MonoBehaviour
 	/// </summary>
 	public long GetPartyHpDmg(GameUtility.UnitStand stand, int targetAttr, int targetType, int pairCond, int typeCond)
 	{
+		return this.SumPartyTargets(stand, targetAttr, targetType, pairCond, typeCond, u => u.MaxHp - u.Hp);
+	}
+
+	private long SumPartyTargets(GameUtility.UnitStand stand, int targetAttr, int targetType, int pairCond, int typeCond, Func<UnitController, long> value)
+	{
 		long total = 0;
 		List<UnitController> list = this.GetPartyTargets(stand, targetAttr, targetType, pairCond, typeCond);
 		for (int i = 0; i < list.Count; i++)
 		{
-			total += list[i].MaxHp - list[i].Hp;
+			total += value(list[i]);
 		}
 		return total;
 	}

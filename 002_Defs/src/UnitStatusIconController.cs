@@ -69,34 +69,10 @@ public class UnitStatusIconController : MonoBehaviour
 		}
 	}
 
-	/// <summary>Where the shared blink stands, 0 to BlinkTime.</summary>
-	public static float SharedTimer
-	{
-		get { return sharedTimer; }
-	}
-
 	/// <summary>The buff this icon shows (None for a state shown only as an icon).</summary>
 	public BuffType Type
 	{
 		get { return this.type; }
-	}
-
-	/// <summary>The icon-only state this icon shows (None for a buff icon).</summary>
-	public BuffTypeOnlyIcon OnlyIconType
-	{
-		get { return this.onlyIconType; }
-	}
-
-	/// <summary>True when the icon stands for a seal rather than the buff itself.</summary>
-	public bool IsSeal
-	{
-		get { return this.isSeal; }
-	}
-
-	/// <summary>True while a pop is playing.</summary>
-	public bool IsPopping
-	{
-		get { return this.popTimer >= 0f; }
 	}
 
 	/// <summary>

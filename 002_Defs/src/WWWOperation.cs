@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Security.Cryptography;
-using System.Text;
 using UnityEngine;
 
 /// <summary>
@@ -156,27 +154,12 @@ public abstract class WWWOperation : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The check code of a reply: the MD5 of the text's UTF-8 bytes in 32 lower-case hex digits.
-	/// The server puts it in c, taken over the reply's text from the first "[{" to the last "}]"
-	/// on one line (the whole of the empty string when there is none).
+	/// Whether c is the check code of a reply: the MD5 (GameUtility.MD5) of the reply's text from
+	/// the first "[{" to the last "}]" on one line (the whole of the empty string when there is none).
 	/// </summary>
-	public static string Csum(string text)
-	{
-		using (MD5 md5 = MD5.Create())
-		{
-			byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(text));
-			StringBuilder sb = new StringBuilder(32);
-			foreach (byte b in hash)
-			{
-				sb.Append(b.ToString("x2"));
-			}
-			return sb.ToString();
-		}
-	}
-
 	public static bool ValidCsum(string text, string c)
 	{
-		return Csum(text) == c;
+		return GameUtility.MD5(text) == c;
 	}
 
 	/// <summary>
