@@ -575,8 +575,8 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
 	/// <summary>
 	/// Called by each skill controller when its part of the skill has played. While parts remain
-	/// the next (secondary) part plays; after the last one the skill's use is counted, a charge
-	/// the skill replaced is let go, and the caller of OnSkill is told.
+	/// the next (secondary) part plays; after the last one a charge the skill replaced is let go,
+	/// and the caller of OnSkill is told. (SkillController.Play counts the use.)
 	/// </summary>
 	public void SkillCallBack(int[] param)
 	{
@@ -590,17 +590,6 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			return;
 		}
 
-		if (usedSkill)
-		{
-			if (doingAwakenSkill)
-			{
-				model.AwakenSkillUseCount++;
-			}
-			else if (!doingAutoSkill)
-			{
-				model.SkillUseCount++;
-			}
-		}
 		if (needDetachCharge)
 		{
 			needDetachCharge = false;
