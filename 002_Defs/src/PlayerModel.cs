@@ -109,14 +109,6 @@ public class PlayerModel
 		List<GameUnitModel> units = model.AddArea();
 		for (int i = 0; i < gvmDeck.Length; i++)
 		{
-			if (i == DeckModel.GVM_FRIEND_SLOT_INDEX)
-			{
-				if (friend != null)
-				{
-					model.AddPlayerUnit(units, friend, i, i == DeckModel.LEADER_SLOT_INDEX, true);
-				}
-				continue;
-			}
 			if (gvmDeck[i] == GameUtility.INVALID_UID)
 			{
 				continue;
@@ -127,6 +119,11 @@ public class PlayerModel
 				continue;
 			}
 			model.AddPlayerUnit(units, unit, i, i == DeckModel.LEADER_SLOT_INDEX, false);
+		}
+		// The friend slot comes after the GvM deck's own slots.
+		if (friend != null)
+		{
+			model.AddPlayerUnit(units, friend, DeckModel.GVM_FRIEND_SLOT_INDEX, false, true);
 		}
 		return model;
 	}
