@@ -152,15 +152,7 @@ namespace GameServer
 		/// <summary>Dialogs the player has seen ([{"id":..,"version":..}]) are not sent again.</summary>
 		private static object SaveDialogHistory(Call c)
 		{
-			JArray seen;
-			try
-			{
-				seen = JArray.Parse(c.Str("histories"));
-			}
-			catch (Newtonsoft.Json.JsonException)
-			{
-				throw c.Missing();
-			}
+			JArray seen = c.Json("histories", JArray.Parse);
 			JArray dialogs = (JArray)c.Player.User["dialogs"];
 			foreach (JToken history in seen)
 			{
@@ -227,8 +219,7 @@ namespace GameServer
 			{
 				Spend(user, "mstone", (int)c.State.World["costs"]["recoverSta"], Code.RecoverStaminaLackOfMstone);
 			}
-			user["sta"] = Math.Max((int)user["sta"], (int)user["staMax"]);
-			user["staRecTime"] = c.State.NowText;
+			Dungeons.SetStamina(c, Math.Max((int)user["sta"], (int)user["staMax"]));
 			return new { sta = user["sta"] };
 		}
 

@@ -11,9 +11,9 @@ namespace GameServer
 		public static void Add(Dictionary<string, Func<Call, object>> apis)
 		{
 			apis["breakDungeon"] = Break;
-			apis["breakDungeonRes"] = c => Stage(c, Started(c, "dHash", c.Str("hash"), Code.ResumeBreakDungeonFailed), c.Str("hash"));
+			apis["breakDungeonRes"] = c => Stage(c, Started(c, c.Str("hash"), Code.ResumeBreakDungeonFailed), c.Str("hash"));
 			apis["clearDungeon"] = Clear;
-			apis["quitDungeon"] = c => { Started(c, "dHash", c.Str("hash"), Code.DungeonEscapeFailure); End(c, "dHash"); return null; };
+			apis["quitDungeon"] = c => { Started(c, c.Str("hash"), Code.DungeonEscapeFailure); c.Player.EndHash("dHash"); return null; };
 			apis["doContinue"] = Continue;
 			apis["receiveSlateReward"] = SlateReward;
 			apis["goExplore"] = GoExplore;
@@ -28,7 +28,7 @@ namespace GameServer
 				}),
 			};
 			apis["battleFight"] = Fight;
-			apis["battleFightRes"] = c => { Started(c, "bHash", c.Str("hash"), Code.ResumeBreakBattleFailed); return FightStage(c, Foe(c), c.Str("hash")); };
+			apis["battleFightRes"] = c => { c.Player.CheckHash("bHash", c.Str("hash"), Code.ResumeBreakBattleFailed); return FightStage(c, Foe(c), c.Str("hash")); };
 			apis["finishFight"] = FinishFight;
 			apis["getBattleRanking"] = Ranking;
 			apis["getBattleRewardData"] = c => new { rewards = c.State.World["battleRewards"] };
@@ -57,6 +57,17 @@ namespace GameServer
 			user["staRecTime"] = State.Date(c.State.Now.AddMinutes(missing * (int)c.State.Master["recover_min"]));
 		}
 
+		/// <summary>Takes the stamina a battle costs, or fails with the code when there is not enough.</summary>
+		public static void TakeStamina(Call c, int cost, int code)
+		{
+			int sta = Stamina(c) - cost;
+			if (sta < 0)
+			{
+				throw new Fail(code);
+			}
+			SetStamina(c, sta);
+		}
+
 		/// <summary>
 		/// A floor's stamina as the client shows it (MenuUtility.GetStaminaCost): a stamina bonus of the dungeon open now
 		/// takes its arg percent, then a player past the tutorial up to rank 30 (NOVICE_BOOST_LV) pays half; each at least 1.
@@ -76,19 +87,11 @@ namespace GameServer
 			return sta;
 		}
 
-		/// <summary>The battle the hash names, when it is the one the server issued for this kind of battle.</summary>
-		private static JObject Started(Call c, string kind, string hash, int code)
+		/// <summary>The floor the hash names, when it is the dungeon battle hash (dHash) the server issued.</summary>
+		private static JObject Started(Call c, string hash, int code)
 		{
-			if (string.IsNullOrEmpty(hash) || hash != (string)c.Player.User[kind])
-			{
-				throw new Fail(code);
-			}
-			return kind == "dHash" ? c.State.Floor((int)c.Player.User["dFid"]) : null;
-		}
-
-		private static void End(Call c, string kind)
-		{
-			c.Player.User[kind] = "";
+			c.Player.CheckHash("dHash", hash, code);
+			return c.State.Floor((int)c.Player.User["dFid"]);
 		}
 
 		/// <summary>The open floor of the dungeon asked for, or FailedBreakDungeon.</summary>
@@ -114,12 +117,7 @@ namespace GameServer
 			c.Str("time");
 			c.Ints("deck");
 			c.Ints("pos");
-			int sta = Stamina(c) - Cost(c, c.Int("dung"), (int)floor["sta"]);
-			if (sta < 0)
-			{
-				throw new Fail(Code.FailedDecStamina);
-			}
-			SetStamina(c, sta);
+			TakeStamina(c, Cost(c, c.Int("dung"), (int)floor["sta"]), Code.FailedDecStamina);
 			JObject user = c.Player.User;
 			string hash = c.State.NewToken();
 			user["dHash"] = hash;
@@ -138,10 +136,15 @@ namespace GameServer
 			return Stage(c, floor, hash);
 		}
 
-		/// <summary>The stage of a floor: its dungeon with the floors and areas, the hash, and the stamina left.</summary>
+		/// <summary>The stage of a floor: its dungeon's stage.</summary>
 		private static JObject Stage(Call c, JObject floor, string hash)
 		{
-			JObject dungeon = c.State.DungeonOfFloor((int)floor["id"]);
+			return DungeonStage(c, c.State.DungeonOfFloor((int)floor["id"]), hash);
+		}
+
+		/// <summary>The stage of a dungeon (also the start of a multiplayer one): the dungeon with its floors and areas, the hash, and the stamina left.</summary>
+		public static JObject DungeonStage(Call c, JObject dungeon, string hash)
+		{
 			return new JObject
 			{
 				["sId"] = dungeon["sId"], ["abCnt"] = dungeon["abCnt"], ["bgm"] = dungeon["bgm"], ["bgm2"] = dungeon["bgm2"], ["hash"] = hash,
@@ -157,14 +160,14 @@ namespace GameServer
 		private static object Clear(Call c)
 		{
 			JObject user = c.Player.User;
-			JObject floor = Started(c, "dHash", c.Str("hash"), Code.FailedClearDungeon);
+			JObject floor = Started(c, c.Str("hash"), Code.FailedClearDungeon);
 			if (c.Int("dung") != (int)user["dDungId"] || c.Int("floor") != (int)floor["id"])
 			{
 				throw new Fail(Code.FailedClearDungeon);
 			}
 			int slate = Math.Min(Math.Max(c.Int("slate"), 0), (int)floor["slateMax"]);
 			c.Int("turn");
-			End(c, "dHash");
+			c.Player.EndHash("dHash");
 			JToken his = user["dHis"].First(h => (int)h["fid"] == (int)floor["id"]);
 			his["cleared"] = 1;
 			bool rewarded = false;
@@ -204,7 +207,7 @@ namespace GameServer
 		/// <summary>Continuing a lost battle of the floor the hash names costs stones.</summary>
 		private static object Continue(Call c)
 		{
-			Started(c, "dHash", c.Str("dHash"), Code.NoContinueError);
+			Started(c, c.Str("dHash"), Code.NoContinueError);
 			c.Str("hash");
 			Account.Spend(c.Player.User, "mstone", (int)c.State.World["costs"]["continue"], Code.BattleCantContinue);
 			return null;
@@ -338,14 +341,14 @@ namespace GameServer
 		private static object FinishFight(Call c)
 		{
 			JObject user = c.Player.User;
-			Started(c, "bHash", c.Str("hash"), Code.BattleCantClear);
+			c.Player.CheckHash("bHash", c.Str("hash"), Code.BattleCantClear);
 			JObject battle = (JObject)c.Player.Own["battle"];
 			if (c.Int("buid") != (int)battle["buid"])
 			{
 				throw new Fail(Code.BattleCantClear);
 			}
 			bool win = c.Int("rslt") == Code.BattleWin;
-			End(c, "bHash");
+			c.Player.EndHash("bHash");
 			JObject guildUser = (JObject)c.Player.Own["guildUser"];
 			int up = win ? (int)c.State.World["battleWinPoint"] : 0;
 			guildUser["avblBPoint"] = (int)guildUser["avblBPoint"] + up;
@@ -368,7 +371,7 @@ namespace GameServer
 			JObject me = new JObject
 			{
 				["id"] = c.Player.Uid, ["name"] = user["name"], ["lv"] = user["lv"], ["attr"] = user["attr"],
-				["lMid"] = c.Player.OwnUnit((int)(user["bDeck"].FirstOrDefault() ?? 0))?["mid"] ?? 0,
+				["lMid"] = c.Player.Leader?["mid"] ?? 0,
 				["rgeBPoint"] = c.Player.Own["guildUser"]["rgeBPoint"], ["dPoint"] = 0, ["vCogs"] = user["vCogs"], ["vEmbs"] = user["vEmbs"],
 			};
 			List<JToken> sorted = c.State.World["battleUsers"].Append(me).OrderByDescending(e => (int)e["rgeBPoint"]).ToList();

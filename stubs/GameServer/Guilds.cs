@@ -118,7 +118,7 @@ namespace GameServer
 			}
 			JObject user = player.User;
 			JObject guildUser = (JObject)player.Own["guildUser"];
-			JToken leader = player.OwnUnit((int)(user["bDeck"].FirstOrDefault() ?? 0));
+			JToken leader = player.Leader;
 			return new JObject
 			{
 				["uid"] = uid, ["name"] = user["name"], ["lv"] = user["lv"], ["attr"] = user["attr"], ["lMid"] = leader?["mid"] ?? 0,
@@ -215,9 +215,15 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>Whether the uid is a member of some guild.</summary>
+		private static bool InGuild(Call c, int uid)
+		{
+			return All(c).Any(g => g["members"].Any(u => (int)u == uid));
+		}
+
 		private static void NotInGuild(Call c, Player player)
 		{
-			if (All(c).Any(g => g["members"].Any(u => (int)u == player.Uid)))
+			if (InGuild(c, player.Uid))
 			{
 				throw new Fail(Code.GuildAlreadyJoined);
 			}
@@ -367,7 +373,7 @@ namespace GameServer
 		{
 			JObject guild = Mastered(c);
 			int iuid = c.Int("iuid");
-			if (Person(c, iuid) == null || All(c).Any(g => g["members"].Any(u => (int)u == iuid)) || guild["invites"].Any(i => (int)i["uid"] == iuid))
+			if (Person(c, iuid) == null || InGuild(c, iuid) || guild["invites"].Any(i => (int)i["uid"] == iuid))
 			{
 				throw new Fail(Code.GuildMasterInviteFailed);
 			}
@@ -381,7 +387,7 @@ namespace GameServer
 			Mastered(c);
 			int type = c.Int("type");
 			IEnumerable<int> uids = c.State.Players.Select(p => p.Uid).Concat(c.State.World["people"].Select(p => (int)p["uid"]))
-				.Where(u => !All(c).Any(g => g["members"].Any(m => (int)m == u)));
+				.Where(u => !InGuild(c, u));
 			if (type == 1)
 			{
 				int prm = c.Int("prm");
@@ -648,8 +654,8 @@ namespace GameServer
 
 		private static void Hashed(Call c)
 		{
-			string hash = c.Str("hash");
-			if (hash == "" || hash != (string)c.Player.User["gHash"] || Mine(c) == null)
+			c.Player.CheckHash("gHash", c.Str("hash"), Code.GvmRebreakFailed);
+			if (Mine(c) == null)
 			{
 				throw new Fail(Code.GvmRebreakFailed);
 			}
@@ -661,11 +667,7 @@ namespace GameServer
 		/// </summary>
 		private static object FinishGvm(Call c)
 		{
-			string hash = c.Str("hash");
-			if (hash == "" || hash != (string)c.Player.User["gHash"])
-			{
-				throw new Fail(Code.GvmClearFailed);
-			}
+			c.Player.CheckHash("gHash", c.Str("hash"), Code.GvmClearFailed);
 			JObject guild = Joined(c);
 			c.Int("turn");
 			c.Int("rslt");
@@ -685,7 +687,7 @@ namespace GameServer
 			{
 				["type"] = 0, ["prm1"] = c.Player.User["name"], ["prm2"] = damage, ["prm3"] = gvm["hp"], ["prm4"] = 0, ["createdAt"] = c.State.NowText,
 			});
-			c.Player.User["gHash"] = "";
+			c.Player.EndHash("gHash");
 			JObject guildUser = (JObject)c.Player.Own["guildUser"];
 			return new { ap = Ap(c), apPur = guildUser["apPur"], apRecTime = guildUser["apRecTime"], hp = gvm["hp"], misClear = new JArray() };
 		}

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -64,14 +63,7 @@ namespace GameServer
 		/// <summary>The versions the client sent (a JSON object), by key; 0 where it sent none.</summary>
 		private static JObject ClientVersions(Call c)
 		{
-			try
-			{
-				return JObject.Parse(c.Str("versions"));
-			}
-			catch (JsonException)
-			{
-				throw c.Missing();
-			}
+			return c.Json("versions", JObject.Parse);
 		}
 
 		private static bool Stale(Call c, JObject client, string key)

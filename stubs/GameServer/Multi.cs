@@ -167,7 +167,7 @@ namespace GameServer
 		private static JObject Member(Player player)
 		{
 			JObject user = player.User;
-			JToken leader = player.OwnUnit((int)(user["bDeck"].FirstOrDefault() ?? 0));
+			JToken leader = player.Leader;
 			return new JObject
 			{
 				["uid"] = player.Uid, ["name"] = user["name"], ["lv"] = user["lv"], ["attr"] = user["attr"],
@@ -182,22 +182,25 @@ namespace GameServer
 			return room["members"].Select(u => Member(c.State.FindUser((int)u)));
 		}
 
-		private static object RoomStatus(Call c, JObject room)
+		/// <summary>The room as its answers show it: a copy without its members and treasures.</summary>
+		private static JObject Info(JObject room)
 		{
 			JObject info = (JObject)room.DeepClone();
 			info.Remove("members");
 			info.Remove("treasures");
-			return new { room = info, members = new JArray(Members(c, room)), treasures = room["treasures"] };
+			return info;
+		}
+
+		private static object RoomStatus(Call c, JObject room)
+		{
+			return new { room = Info(room), members = new JArray(Members(c, room)), treasures = room["treasures"] };
 		}
 
 		private static object MemberGet(Call c)
 		{
 			JObject room = Room(c);
 			List<int> ids = c.Ints("ids");
-			JObject info = (JObject)room.DeepClone();
-			info.Remove("members");
-			info.Remove("treasures");
-			return new { room = info, members = new JArray(Members(c, room).Where(m => ids.Contains((int)m["uid"]))) };
+			return new { room = Info(room), members = new JArray(Members(c, room).Where(m => ids.Contains((int)m["uid"]))) };
 		}
 
 		/// <summary>The room's creator may send a member out.</summary>
@@ -291,7 +294,7 @@ namespace GameServer
 			{
 				throw c.Missing();
 			}
-			TakeStamina(c, Dungeons.Cost(c, (int)dungeon["id"], (int)floor["sta"]));
+			Dungeons.TakeStamina(c, Dungeons.Cost(c, (int)dungeon["id"], (int)floor["sta"]), Code.MpUserInsufficientStamina);
 			string hash = c.State.NewToken();
 			c.Player.User["mpDHash"] = hash;
 			c.Player.User["mpEventId"] = c.Int("event_id");
@@ -299,35 +302,19 @@ namespace GameServer
 			return Stage(c, dungeon, hash, null);
 		}
 
-		private static void TakeStamina(Call c, int cost)
-		{
-			int sta = Dungeons.Stamina(c) - cost;
-			if (sta < 0)
-			{
-				throw new Fail(Code.MpUserInsufficientStamina);
-			}
-			Dungeons.SetStamina(c, sta);
-		}
-
+		/// <summary>A dungeon's stage, then the fortress boss (null in a map dungeon) and the paths.</summary>
 		private static JObject Stage(Call c, JObject dungeon, string hash, JObject boss)
 		{
-			return new JObject
-			{
-				["sId"] = dungeon["sId"], ["abCnt"] = dungeon["abCnt"], ["bgm"] = dungeon["bgm"], ["bgm2"] = dungeon["bgm2"], ["hash"] = hash,
-				["bType"] = 0, ["bArgs"] = 0, ["staRecTime"] = c.Player.User["staRecTime"], ["sta"] = c.Player.User["sta"], ["misClear"] = new JArray(),
-				["memoryLS"] = new JArray(), ["dungeon"] = dungeon, ["weather"] = 0, ["boss"] = boss,
-				["paths"] = new JObject { ["succeeded"] = 0, ["failed"] = 0 },
-			};
+			JObject stage = Dungeons.DungeonStage(c, dungeon, hash);
+			stage["boss"] = boss;
+			stage["paths"] = new JObject { ["succeeded"] = 0, ["failed"] = 0 };
+			return stage;
 		}
 
 		private static void Hashed(Call c, string kind)
 		{
 			Event(c);
-			string hash = c.Str("hash");
-			if (hash == "" || hash != (string)c.Player.User[kind])
-			{
-				throw new Fail(Code.MpDungeonFinishNotMatchedHash);
-			}
+			c.Player.CheckHash(kind, c.Str("hash"), Code.MpDungeonFinishNotMatchedHash);
 		}
 
 		private static object Restart(Call c, string kind)
@@ -356,7 +343,7 @@ namespace GameServer
 				JObject fortress = Fortress(c);
 				fortress["damage"] = (long)fortress["damage"] + Math.Max(damage, 0);
 			}
-			c.Player.User[kind] = "";
+			c.Player.EndHash(kind);
 			int points = (int)c.State.World["mp"]["clearPoints"];
 			room["points"] = (int)room["points"] + points;
 			c.Player.Mp["point"] = ((int?)c.Player.Mp["point"] ?? 0) + points;
@@ -376,7 +363,7 @@ namespace GameServer
 			Hashed(c, "mpDHash");
 			c.Int("dung");
 			c.Int("floor");
-			c.Player.User["mpDHash"] = "";
+			c.Player.EndHash("mpDHash");
 			return new { misClear = new JArray() };
 		}
 
@@ -416,7 +403,7 @@ namespace GameServer
 			{
 				throw new Fail(Code.MpFortressMonstersCompleted);
 			}
-			TakeStamina(c, Dungeons.Cost(c, (int)fortress["dungeon"], (int)fortress["sta"]));
+			Dungeons.TakeStamina(c, Dungeons.Cost(c, (int)fortress["dungeon"], (int)fortress["sta"]), Code.MpUserInsufficientStamina);
 			string hash = c.State.NewToken();
 			c.Player.User["mpFHash"] = hash;
 			return Stage(c, c.State.Dungeon((int)fortress["dungeon"]), hash, boss);

@@ -26,6 +26,9 @@ namespace GameServer
 			"register", "login", "getReturnTitleVersion", "setUserInfo", "moveDevice", "certifyMdCode",
 		};
 
+		/// <summary>The span of an answer's JSON that the checksum covers: from the first "[{" to the last "}]".</summary>
+		private static readonly Regex ChecksumSpan = new Regex("\\[{.*}\\]", RegexOptions.IgnoreCase);
+
 		private readonly Dictionary<string, Func<Call, object>> apis = new Dictionary<string, Func<Call, object>>();
 		private HttpListener listener;
 
@@ -210,7 +213,7 @@ namespace GameServer
 		private string Envelope(int code, object vals, int? cc)
 		{
 			string json = vals == null ? "" : (vals as JToken ?? JToken.FromObject(vals)).ToString(Formatting.None);
-			string span = new Regex("\\[{.*}\\]", RegexOptions.IgnoreCase).Match(json).Value;
+			string span = ChecksumSpan.Match(json).Value;
 			StringBuilder sb = new StringBuilder(json.Length + 128);
 			sb.Append("{\"code\":").Append(code);
 			sb.Append(",\"c\":\"").Append(Checksum(span)).Append('"');
@@ -312,6 +315,19 @@ namespace GameServer
 		public List<int> Ints(string name)
 		{
 			return ParseInts(Str(name));
+		}
+
+		/// <summary>A parameter sent as JSON, read by parse (JArray.Parse, JObject.Parse); unreadable JSON is a missing parameter.</summary>
+		public T Json<T>(string name, Func<string, T> parse)
+		{
+			try
+			{
+				return parse(Str(name));
+			}
+			catch (JsonException)
+			{
+				throw Missing();
+			}
 		}
 
 		public string Seg(int index)

@@ -425,8 +425,7 @@ namespace GameServer
 			if ((string)c.Player.Own["staminaRecoverDay"] != day)
 			{
 				c.Player.Own["staminaRecoverDay"] = day;
-				user["sta"] = Math.Max((int)user["sta"], (int)user["staMax"]);
-				user["staRecTime"] = c.State.NowText;
+				Dungeons.SetStamina(c, Math.Max((int)user["sta"], (int)user["staMax"]));
 				status = 0;
 			}
 			return new { status, sta = user["sta"], time = c.State.NowText };

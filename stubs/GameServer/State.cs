@@ -133,20 +133,23 @@ namespace GameServer
 		/// <summary>A dungeon of any type.</summary>
 		public JObject Dungeon(int dungeonId)
 		{
-			return Master["dungeons"].Children<JProperty>().SelectMany(p => p.Value.Children<JObject>())
-				.FirstOrDefault(d => (int)d["id"] == dungeonId);
+			return AllDungeons().FirstOrDefault(d => (int)d["id"] == dungeonId);
 		}
 
 		public JObject Floor(int floorId)
 		{
-			return Master["dungeons"].Children<JProperty>().SelectMany(p => p.Value.Children<JObject>())
-				.SelectMany(d => d["floors"].Children<JObject>()).FirstOrDefault(f => (int)f["id"] == floorId);
+			return AllDungeons().SelectMany(d => d["floors"].Children<JObject>()).FirstOrDefault(f => (int)f["id"] == floorId);
 		}
 
 		public JObject DungeonOfFloor(int floorId)
 		{
-			return Master["dungeons"].Children<JProperty>().SelectMany(p => p.Value.Children<JObject>())
-				.FirstOrDefault(d => d["floors"].Children<JObject>().Any(f => (int)f["id"] == floorId));
+			return AllDungeons().FirstOrDefault(d => d["floors"].Children<JObject>().Any(f => (int)f["id"] == floorId));
+		}
+
+		/// <summary>The dungeons of every type, type by type.</summary>
+		private IEnumerable<JObject> AllDungeons()
+		{
+			return Master["dungeons"].Children<JProperty>().SelectMany(p => p.Value.Children<JObject>());
 		}
 
 		private static JObject Load(string name)
@@ -231,6 +234,27 @@ namespace GameServer
 		public JObject OwnUnit(int muid)
 		{
 			return Units.Children<JObject>().FirstOrDefault(u => (int)u["muid"] == muid);
+		}
+
+		/// <summary>The leader of the deck (the first unit of bDeck), or null.</summary>
+		public JObject Leader
+		{
+			get { return OwnUnit((int)(User["bDeck"].FirstOrDefault() ?? 0)); }
+		}
+
+		/// <summary>Fails with the code unless the hash is the one the server issued for this kind of battle (dHash, bHash, ...).</summary>
+		public void CheckHash(string kind, string hash, int code)
+		{
+			if (string.IsNullOrEmpty(hash) || hash != (string)User[kind])
+			{
+				throw new Fail(code);
+			}
+		}
+
+		/// <summary>The battle of this kind is over: its hash is no longer good.</summary>
+		public void EndHash(string kind)
+		{
+			User[kind] = "";
 		}
 
 		/// <summary>A new unit of the given master id, added to the box and the book.</summary>

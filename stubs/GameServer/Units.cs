@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -108,14 +107,7 @@ namespace GameServer
 			List<JToken> sent = new List<JToken>();
 			if (c.Has("jewels"))
 			{
-				try
-				{
-					sent = JArray.Parse(c.Str("jewels")).ToList();
-				}
-				catch (JsonException)
-				{
-					throw c.Missing();
-				}
+				sent = c.Json("jewels", JArray.Parse).ToList();
 				foreach (JToken jewel in sent)
 				{
 					int id = (int)jewel["id"];
@@ -186,15 +178,7 @@ namespace GameServer
 		/// <summary>Evolution: each base and its materials go, and a unit of the result id comes, at the rarity's coin cost.</summary>
 		private static object Evolve(Call c)
 		{
-			JArray requests;
-			try
-			{
-				requests = JArray.Parse(c.Str("units"));
-			}
-			catch (JsonException)
-			{
-				throw c.Missing();
-			}
+			JArray requests = c.Json("units", JArray.Parse);
 			JArray costs = (JArray)c.State.World["costs"]["evolveByRarity"];
 			JArray units = new JArray();
 			List<int> jewelIds = new List<int>();
