@@ -5,12 +5,10 @@ namespace Firebase.Messaging
 {
 	public static class FirebaseMessaging
 	{
-		private static EventHandler<TokenReceivedEventArgs> tokenReceived;
-
 		public static event EventHandler<TokenReceivedEventArgs> TokenReceived
 		{
-			add { tokenReceived += value; UnityEngine.Debug.Log("FirebaseMessaging: waiting for a push token"); }
-			remove { tokenReceived -= value; }
+			add { UnityEngine.Debug.Log("FirebaseMessaging: waiting for a push token"); }
+			remove { }
 		}
 
 		public static void Subscribe(string topic)

@@ -1,4 +1,4 @@
-// Stands in for the field rules of Unity's serializer, shared by the JSON stand-ins (JSONSerializer, MiniJSON) and Easy Save 2.
+// Stands in for the field rules of Unity's serializer, shared by the JSON stand-in JSONSerializer and Easy Save 2.
 using System;
 using System.Collections.Generic;
 using System.Reflection;

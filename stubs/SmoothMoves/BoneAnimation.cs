@@ -1,4 +1,4 @@
-// Stands in for SmoothMoves' BoneAnimation (bone animation for Unity): a plain holder of the clip played and the colours and materials set; nothing is drawn.
+// Stands in for SmoothMoves' BoneAnimation (bone animation for Unity): a plain holder of the clip played and the mesh colour; bone colours, swaps and trigger delegates are taken and dropped, as nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -28,14 +28,6 @@ namespace SmoothMoves
 
 		/// <summary>The names of the clips played so far; a clip's index is its place here.</summary>
 		private readonly List<string> clipNames = new List<string>();
-
-		private readonly Dictionary<string, Color> boneColors = new Dictionary<string, Color>();
-
-		private readonly Dictionary<string, string> boneTextures = new Dictionary<string, string>();
-
-		private readonly Dictionary<Material, Material> swappedMaterials = new Dictionary<Material, Material>();
-
-		private UserTriggerDelegate userTriggerDelegate;
 
 		private string currentClip;
 
@@ -87,28 +79,24 @@ namespace SmoothMoves
 
 		public void SetBoneColor(string boneName, Color color, float blendingWeight)
 		{
-			boneColors[boneName] = color;
 		}
 
 		public void SwapMaterial(Material fromMaterial, Material toMaterial)
 		{
-			swappedMaterials[fromMaterial] = toMaterial;
 		}
 
 		public void RestoreOriginalMaterials()
 		{
-			swappedMaterials.Clear();
 		}
 
 		/// <summary>Shows another texture (from another atlas) on a bone in place of the one it had.</summary>
 		public void SwapBoneTexture(string boneName, string originalAtlasName, string originalTextureName, string newAtlasName, string newTextureName)
 		{
-			boneTextures[boneName] = newAtlasName + "/" + newTextureName;
 		}
 
+		/// <summary>No clip fires trigger events here, so the delegate is never called.</summary>
 		public void RegisterUserTriggerDelegate(UserTriggerDelegate triggerDelegate)
 		{
-			userTriggerDelegate += triggerDelegate;
 		}
 	}
 

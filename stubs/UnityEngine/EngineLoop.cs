@@ -17,7 +17,7 @@ namespace UnityEngine
         private static readonly List<string> s_Missing = new List<string>();
 
         /// <summary>Seconds of game time one frame lasts (before Time.timeScale).</summary>
-        public static float FrameSeconds { get; set; } = 1f / 30f;
+        public static float FrameSeconds { get; } = 1f / 30f;
 
         /// <summary>Application.persistentDataPath: env var GAME_DATA_PATH, else a folder under the temp dir.</summary>
         public static string DataPath
@@ -54,15 +54,15 @@ namespace UnityEngine
         public static void Step()
         {
             Time.BeginFrame(FrameSeconds);
-            Input.BeginFrame();
             Http.CompletePending();
             World.RunStarts();
-            World.RunUpdate("FixedUpdate");
+            MonoBehaviour[] behaviours = World.Behaviours();
+            World.RunUpdate(behaviours, "FixedUpdate");
             Coroutines.Resume(Coroutines.Wait.FixedUpdate);
-            World.RunUpdate("Update");
+            World.RunUpdate(behaviours, "Update");
             Coroutines.Resume(Coroutines.Wait.Frame);
             Invokes.Run();
-            World.RunUpdate("LateUpdate");
+            World.RunUpdate(behaviours, "LateUpdate");
             Coroutines.Resume(Coroutines.Wait.EndOfFrame);
             World.RunDestroys();
         }
@@ -71,18 +71,6 @@ namespace UnityEngine
         {
             for (int i = 0; i < frames; i++) Step();
         }
-
-        /// <summary>Sends OnApplicationPause(paused) to every behaviour, as when the app goes to or comes from the background.</summary>
-        public static void Pause(bool paused) { World.SendToAll("OnApplicationPause", paused); }
-
-        /// <summary>Presses or releases a key for the frames that follow.</summary>
-        public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
-
-        /// <summary>Presses or releases a mouse button at a screen position for the frames that follow.</summary>
-        public static void SetMouse(int button, bool down, Vector3 position) { Input.SetMouse(button, down, position); }
-
-        /// <summary>The touches the following frames report (none by default).</summary>
-        public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
 
         /// <summary>Destroys every object at once (no callbacks) and resets time, input and the stand-in's statics.</summary>
         public static void Reset()

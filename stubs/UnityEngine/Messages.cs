@@ -39,8 +39,6 @@ namespace UnityEngine
             if (r is IEnumerator e && Object.IsAlive(b) && b.gameObject.activeInHierarchy) b.StartCoroutine(e);
         }
 
-        internal static bool Has(MonoBehaviour b, string name) { return FindMethod(b.GetType(), name, 0) != null; }
-
         internal static object Invoke(Object target, MethodInfo m, object[] args)
         {
             try { return m.Invoke(target, args); }
@@ -73,7 +71,6 @@ namespace UnityEngine
             public MonoBehaviour Owner;
             public string Name;
             public float Due;
-            public float Repeat;
             public bool Done;
         }
 
@@ -81,14 +78,14 @@ namespace UnityEngine
 
         internal static void Clear() { s_All.Clear(); }
 
-        internal static void Add(MonoBehaviour owner, string name, float time, float repeat)
+        internal static void Add(MonoBehaviour owner, string name, float time)
         {
             if (Messages.FindMethod(owner.GetType(), name, 0) == null)
             {
                 Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + name + " couldn't be called.");
                 return;
             }
-            s_All.Add(new Entry { Owner = owner, Name = name, Due = Time.time + time, Repeat = repeat });
+            s_All.Add(new Entry { Owner = owner, Name = name, Due = Time.time + time });
         }
 
         internal static void Cancel(MonoBehaviour owner, string name)
@@ -98,13 +95,6 @@ namespace UnityEngine
             s_All.RemoveAll(e => e.Done);
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string name)
-        {
-            foreach (Entry e in s_All)
-                if (!e.Done && e.Owner == (object)owner && (name == null || e.Name == name)) return true;
-            return false;
-        }
-
         internal static void Run()
         {
             foreach (Entry e in s_All.ToArray())
@@ -112,8 +102,7 @@ namespace UnityEngine
                 if (e.Done) continue;
                 if (!Object.IsAlive(e.Owner)) { e.Done = true; continue; }
                 if (Time.time < e.Due) continue;
-                if (e.Repeat > 0f) e.Due += e.Repeat;
-                else e.Done = true;
+                e.Done = true;
                 Messages.Call(e.Owner, e.Name);
             }
             s_All.RemoveAll(e => e.Done);

@@ -4,18 +4,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
     public class Object
     {
         private static int s_NextId;
         internal int m_InstanceID = --s_NextId;
         internal bool m_Destroyed;
-        internal bool m_DontDestroyOnLoad;
         private string m_Name = "";
 
         public string name { get { return GetName(); } set { SetName(value); } }
-        public HideFlags hideFlags { get; set; }
 
         internal virtual string GetName() { return m_Name; }
         internal virtual void SetName(string value) { m_Name = value ?? ""; }
@@ -50,7 +46,6 @@ namespace UnityEngine
         {
             var copy = (Object)MemberwiseClone();
             copy.m_InstanceID = --s_NextId;
-            copy.m_DontDestroyOnLoad = false;
             return copy;
         }
 
@@ -73,11 +68,8 @@ namespace UnityEngine
         public static void DestroyObject(Object obj) { World.Destroy(obj, 0f); }
         public static void DestroyObject(Object obj, float t) { World.Destroy(obj, t); }
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            if (!IsAlive(target)) return;
-            target.m_DontDestroyOnLoad = true;
-        }
+        /// <summary>Nothing: no scene is ever unloaded here, so every object already outlives loads.</summary>
+        public static void DontDestroyOnLoad(Object target) { }
 
         public static Object FindObjectOfType(Type type) { return World.FindObjectOfType(type); }
         public static T FindObjectOfType<T>() where T : Object { return (T)World.FindObjectOfType(typeof(T)); }

@@ -15,17 +15,6 @@ namespace UnityEngine
         internal static GameObject[] AllObjects() { return s_Objects.ToArray(); }
         internal static MonoBehaviour[] Behaviours() { return s_Behaviours.ToArray(); }
 
-        internal static int RootIndex(GameObject go)
-        {
-            int i = 0;
-            foreach (GameObject g in s_Objects)
-            {
-                if (g == (object)go) return i;
-                if (g.m_Transform.m_Parent == null) i++;
-            }
-            return -1;
-        }
-
         /// <summary>The object and every object below it, parents before children.</summary>
         internal static List<GameObject> Subtree(GameObject root)
         {
@@ -39,28 +28,18 @@ namespace UnityEngine
             return list;
         }
 
+        /// <summary>"name" or "name/child/...": the first active match; "/name/...": the same, from root objects only.</summary>
         internal static GameObject Find(string name)
         {
             if (string.IsNullOrEmpty(name)) return null;
-            if (name[0] == '/')
-            {
-                string rest = name.Substring(1);
-                int slash = rest.IndexOf('/');
-                string first = slash < 0 ? rest : rest.Substring(0, slash);
-                foreach (GameObject go in s_Objects)
-                {
-                    if (go.m_Transform.m_Parent != null || go.name != first) continue;
-                    Transform t = slash < 0 ? go.m_Transform : go.m_Transform.Find(rest.Substring(slash + 1));
-                    if (t != null && t.m_GameObject.activeInHierarchy) return t.m_GameObject;
-                }
-                return null;
-            }
-            int s = name.IndexOf('/');
-            string head = s < 0 ? name : name.Substring(0, s);
+            bool rooted = name[0] == '/';
+            string path = rooted ? name.Substring(1) : name;
+            int slash = path.IndexOf('/');
+            string head = slash < 0 ? path : path.Substring(0, slash);
             foreach (GameObject go in s_Objects)
             {
-                if (go.name != head) continue;
-                Transform t = s < 0 ? go.m_Transform : go.m_Transform.Find(name.Substring(s + 1));
+                if ((rooted && go.m_Transform.m_Parent != null) || go.name != head) continue;
+                Transform t = slash < 0 ? go.m_Transform : go.m_Transform.Find(path.Substring(slash + 1));
                 if (t != null && t.m_GameObject.activeInHierarchy) return t.m_GameObject;
             }
             return null;
@@ -167,9 +146,10 @@ namespace UnityEngine
             }
         }
 
-        internal static void RunUpdate(string method)
+        /// <summary>Calls method on each behaviour of a snapshot taken after RunStarts that has started and is still alive, active and enabled (only RunStarts starts behaviours, so the snapshot misses none).</summary>
+        internal static void RunUpdate(MonoBehaviour[] behaviours, string method)
         {
-            foreach (MonoBehaviour b in Behaviours())
+            foreach (MonoBehaviour b in behaviours)
             {
                 if (b.m_Started && !b.m_Destroyed && b.isActiveAndEnabled) Messages.Call(b, method);
             }
@@ -219,13 +199,7 @@ namespace UnityEngine
             {
                 foreach (Component c in go.m_Components.ToArray())
                 {
-                    if (c is MonoBehaviour b && !b.m_Destroyed)
-                    {
-                        b.StopAllCoroutines();
-                        Invokes.Cancel(b, null);
-                        if (b.m_Awoken) Messages.Call(b, "OnDestroy");
-                        s_Behaviours.Remove(b);
-                    }
+                    if (c is MonoBehaviour b && !b.m_Destroyed) Teardown(b);
                     c.m_Destroyed = true;
                 }
                 go.m_Destroyed = true;
@@ -240,13 +214,19 @@ namespace UnityEngine
             if (c is MonoBehaviour b)
             {
                 Disable(b);
-                b.StopAllCoroutines();
-                Invokes.Cancel(b, null);
-                if (b.m_Awoken) Messages.Call(b, "OnDestroy");
-                s_Behaviours.Remove(b);
+                Teardown(b);
             }
             c.m_Destroyed = true;
             c.m_GameObject?.m_Components.Remove(c);
+        }
+
+        /// <summary>Stops a dying behaviour's coroutines and Invokes, sends OnDestroy if it woke, and drops it from the loop.</summary>
+        private static void Teardown(MonoBehaviour b)
+        {
+            b.StopAllCoroutines();
+            Invokes.Cancel(b, null);
+            if (b.m_Awoken) Messages.Call(b, "OnDestroy");
+            s_Behaviours.Remove(b);
         }
 
         /// <summary>Forgets every object at once, with no callbacks (EngineLoop.Reset).</summary>

@@ -1,4 +1,4 @@
-// Stands in for 2D Toolkit's tk2dSpriteAnimator: a plain holder of the library and the clip played; no frames are shown.
+// Stands in for 2D Toolkit's tk2dSpriteAnimator: a plain holder of the library and whether a clip plays; no frames are shown.
 using UnityEngine;
 
 public class tk2dSpriteAnimator : MonoBehaviour
@@ -6,8 +6,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	public tk2dSpriteAnimation Library;
 
 	public int DefaultClipId;
-
-	private tk2dSpriteAnimationClip currentClip;
 
 	public bool Playing { get; private set; }
 
@@ -30,7 +28,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 
 	public void Play(tk2dSpriteAnimationClip clip)
 	{
-		currentClip = clip;
 		Playing = clip != null;
 	}
 
