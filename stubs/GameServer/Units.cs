@@ -92,7 +92,11 @@ namespace GameServer
 			return lv - start;
 		}
 
-		/// <summary>Power-up: the materials (units or jewels) are used up for experience, at base level x 100 coins each.</summary>
+		/// <summary>
+		/// Power-up: the materials (units or jewels) are used up for experience, at base level x 100 coins each. Jewels
+		/// are of the kind the client's JewelModel.IdToJewelType tells by id: experience up to 104, sub-attribute
+		/// experience up to 204, a badge up to 99999.
+		/// </summary>
 		private static object Composite(Call c)
 		{
 			JObject baseUnit = Own(c, c.Int("base"), Code.CompositeFailed);
@@ -116,7 +120,7 @@ namespace GameServer
 					{
 						throw new Fail(Code.CompositeFailed);
 					}
-					if (id < 200)
+					if (id <= 104)
 					{
 						exp += id % 5 == baseAttr ? (int)(cnt * 1.2f + 0.5f) : cnt;
 					}
@@ -143,16 +147,29 @@ namespace GameServer
 				throw new Fail(Code.CompositeFailed);
 			}
 			List<JObject> jewels = new List<JObject>();
+			JArray badges = (JArray)baseUnit["badges"];
 			foreach (JToken jewel in sent)
 			{
 				int id = (int)jewel["id"];
-				jewels.Add(SetJewel(c, id, JewelCount(c, id) - (int)jewel["cnt"]));
-				if (id >= 200)
+				int cnt = (int)jewel["cnt"];
+				jewels.Add(SetJewel(c, id, JewelCount(c, id) - cnt));
+				if (id > 104 && id <= 204)
 				{
-					attrExps[id % 5] = (int)attrExps[id % 5] + (int)jewel["cnt"];
+					attrExps[id % 5] = (int)attrExps[id % 5] + cnt;
+				}
+				else if (id > 204 && id <= 99999 && badgeIds.Contains(id))
+				{
+					// A badge jewel kept (in badgeIds) adds its count to the badge's level, up to its maxLv, as the
+					// client's composition foretells it (CheckBadge, BadgeModel.AddValidLv).
+					JObject badge = badges.Children<JObject>().FirstOrDefault(b => (int)b["id"] == id);
+					if (badge == null)
+					{
+						badge = new JObject { ["id"] = id, ["lv"] = 0 };
+						badges.Add(badge);
+					}
+					badge["lv"] = Math.Min((int)badge["lv"] + cnt, (int)c.State.Row("badges", id)["maxLv"]);
 				}
 			}
-			JArray badges = (JArray)baseUnit["badges"];
 			foreach (JObject material in materials)
 			{
 				// Badges the player chose to carry over come from the materials.

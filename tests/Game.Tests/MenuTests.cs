@@ -306,19 +306,27 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void Job23_BadgesTheUnitHoldsAreEquippedAndOthersRefused()
+	public void Job23_ABadgeJewelComposedIsHeldAndEquippedAndOthersRefused()
 	{
 		Login();
-		Player.User["units"][0]["badges"] = Newtonsoft.Json.Linq.JArray.Parse("[{\"id\":11,\"lv\":1},{\"id\":12,\"lv\":2}]");
+		((Newtonsoft.Json.Linq.JArray)Player.User["jewels"]).Add(Newtonsoft.Json.Linq.JObject.Parse("{\"id\":1001,\"cnt\":3}"));
 		ReloadUser();
 
-		Assert.Equal(WWW_ERROR_CODE.Normal, Await((ok, ng) => MenuManager.Instance.RequestChangeEquipBadges(1, new[] { 12, 0 }, ok, ng, false)));
-		Assert.Equal(new[] { 12, 0 }, User.GetUnit(1).EquipBadges);
-		Assert.Equal(12, (int)Player.User["units"][0]["equipBadges"][0]);
+		// The composition dialog sends two levels of the badge jewel, with the badge in badgeIds.
+		var badgeJewel = CompositeJewelModel.Create(JewelModel.Create(1001, 2), User.GetJewelCount(1001));
+		Await<CompositeResultModel>((ok, ng) => MenuManager.Instance.RequestComposite(
+			new CompositeRequestParams { baseUid = 1, materialJewels = new[] { badgeJewel }, badgeIds = new[] { 1001 } }, ok, ng, false));
+		Assert.Equal(1, User.GetJewelCount(1001));
+		Assert.Equal(2, User.GetUnit(1).Badges.Find(b => b.id == 1001).lv);
+		Assert.Equal(new int[5], User.GetUnit(1).SubAttrExp);
+
+		Assert.Equal(WWW_ERROR_CODE.Normal, Await((ok, ng) => MenuManager.Instance.RequestChangeEquipBadges(1, new[] { 1001, 0 }, ok, ng, false)));
+		Assert.Equal(new[] { 1001, 0 }, User.GetUnit(1).EquipBadges);
+		Assert.Equal(1001, (int)Player.User["units"][0]["equipBadges"][0]);
 
 		// A badge the unit does not hold: the server refuses and the unit keeps its badges.
 		Assert.NotEqual(WWW_ERROR_CODE.Normal, Await((ok, ng) => MenuManager.Instance.RequestChangeEquipBadges(1, new[] { 99, 0 }, ok, ng, false)));
-		Assert.Equal(new[] { 12, 0 }, User.GetUnit(1).EquipBadges);
+		Assert.Equal(new[] { 1001, 0 }, User.GetUnit(1).EquipBadges);
 	}
 
 	[Fact]
