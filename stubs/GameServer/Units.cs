@@ -284,7 +284,10 @@ namespace GameServer
 			return new { coin = c.Player.Coin, scoin = c.Player.User["scoin"] };
 		}
 
-		/// <summary>The units become jewels: attribute experience (100 + attribute) and sub-attribute experience (200 + attribute).</summary>
+		/// <summary>
+		/// The units become jewels: attribute experience (100 + attribute), sub-attribute experience (200 + attribute),
+		/// and one jewel per badge (its id, its level), as the client's UnitUtility.JewelizeUnit foretells them.
+		/// </summary>
 		private static object MakeJewel(Call c)
 		{
 			List<JObject> units = c.Ints("muids").Select(m => Own(c, m, Code.MakeJewelItemFailed)).ToList();
@@ -301,6 +304,10 @@ namespace GameServer
 				if ((int)master["attrExp"] > 0)
 				{
 					made[200 + attr] = made.GetValueOrDefault(200 + attr) + (int)master["attrExp"];
+				}
+				foreach (JToken badge in unit["badges"])
+				{
+					made[(int)badge["id"]] = made.GetValueOrDefault((int)badge["id"]) + (int)badge["lv"];
 				}
 				unit.Remove();
 			}

@@ -287,7 +287,11 @@ public class MenuTests : IDisposable
 	public void Job22_JewelizingTurnsUnitsIntoTheJewelsTheClientForetells()
 	{
 		Login();
+		// A unit with a badge: the badge is foretold as a jewel of its id, as many as its level.
+		Player.User["units"][4]["badges"] = Newtonsoft.Json.Linq.JArray.Parse("[{\"id\":1001,\"lv\":2}]");
+		ReloadUser();
 		List<JewelModel> foretold = UnitUtility.JewelizeUnits(new[] { User.GetUnit(5), User.GetUnit(6) });
+		Assert.Contains(foretold, j => j.id == 1001 && j.cnt == 2);
 		var before = new Dictionary<int, int>();
 		foreach (JewelModel jewel in foretold)
 		{
