@@ -287,6 +287,7 @@ namespace GameServer
 			if (unit != null)
 			{
 				unit["monExp"] = (int)unit["monExp"] + (int)perHour["exp"] * hour;
+				Units.LevelUps(c.State.Unit((int)unit["mid"]), unit);
 			}
 			return new
 			{

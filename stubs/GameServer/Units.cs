@@ -80,7 +80,7 @@ namespace GameServer
 		}
 
 		/// <summary>Raises the level while the experience reaches the next level's total: floor((lv+1)^3 * cexp / 100).</summary>
-		private static int LevelUps(JObject master, JObject unit)
+		public static int LevelUps(JObject master, JObject unit)
 		{
 			int lv = (int)unit["monLv"];
 			int start = lv;

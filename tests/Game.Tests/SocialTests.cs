@@ -143,14 +143,14 @@ public class SocialTests : IDisposable
 		Assert.Equal(2, SaveManager.Instance.LoadVsTicketBet());
 	}
 
-	/// <summary>After the login, the first unit goes on a one-hour expedition from the first slot.</summary>
+	/// <summary>After the login, a unit at level 1 (muid 5) goes on a one-hour expedition from the first slot.</summary>
 	private static ExploreStateModel SendOnOneHourExpedition()
 	{
 		Login();
 		MenuManager menu = MenuManager.Instance;
 		menu.LoadExplore();
 		ExploreStateModel slot = menu.Explore[0];
-		slot.muid = UserManager.Instance.User.Units[0].Uid;
+		slot.muid = UserManager.Instance.User.GetUnit(5).Uid;
 		slot.hour = 1;
 		menu.RequestExploreGo(slot, null, null, false);
 		EngineLoop.Run(3);
@@ -184,7 +184,9 @@ public class SocialTests : IDisposable
 		Assert.Equal(500, got.explore[0].Type);
 		Assert.Equal(100, got.explore[0].Count);
 		Assert.Equal(50, expGain);
-		Assert.Equal(0, lvGain);
+		// 50 experience takes level 1 to 2 by the client's table (27 for level 2, 64 for level 3).
+		Assert.Equal(1, lvGain);
+		Assert.Equal(2, UserManager.Instance.User.GetUnit(5).Lv);
 	}
 
 	// Job 30: the trade list in its period is read, a unit is exchanged, and the exchange makes the list be read again.
