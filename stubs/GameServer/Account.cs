@@ -61,7 +61,9 @@ namespace GameServer
 
 		/// <summary>
 		/// The first user info: name, attribute, and whether the tutorial is played (tutorial 1000: it begins) or
-		/// skipped (9999). Once set, later calls get AddedUserData.
+		/// skipped (9999). The attribute brings the first unit the client's SelectFirstUnitViewController offers
+		/// for it, into the box and at the head of the deck; another attribute is refused. Once set, later calls get
+		/// AddedUserData.
 		/// </summary>
 		private static object SetUserInfo(Call c)
 		{
@@ -73,13 +75,19 @@ namespace GameServer
 			string name = c.Str("name");
 			int attr = c.Int("attr");
 			int tutorial = c.Int("tutorial");
+			int[] firstUnits = { 3000003, 3000006, 3000009 };
 			if (player.InfoSet)
 			{
 				throw new Fail(Code.AddedUserData);
 			}
+			if (attr < 0 || attr >= firstUnits.Length)
+			{
+				throw c.Missing();
+			}
 			player.InfoSet = true;
 			player.User["name"] = name;
 			player.User["attr"] = attr;
+			((JArray)player.User["bDeck"]).Insert(0, player.AddUnit(firstUnits[attr])["muid"]);
 			player.Tutorial = tutorial == Code.TutorialBegin ? Code.TutorialBegin : Code.TutorialSkip;
 			return null;
 		}

@@ -518,9 +518,16 @@ public class TitleShopTests : IDisposable
 		Assert.True(game.IsPlayTutorial);
 
 		var caller = new Caller();
-		Assert.Equal(WWW_ERROR_CODE.Normal, Send<WWWSetUserInfoOperation>(caller, op => op.Build(GameUtility.Attr.Fire)));
+		// The first-unit screen offers fire, water and wood; another attribute is refused and sets nothing.
+		Assert.Equal(WWW_ERROR_CODE.RequestParamErr, Send<WWWSetUserInfoOperation>(caller, op => op.Build(GameUtility.Attr.Holy)));
+		WWWManager.Instance.Clear();
+		Assert.Equal(WWW_ERROR_CODE.Normal, Send<WWWSetUserInfoOperation>(caller, op => op.Build(GameUtility.Attr.Water)));
 		Restart();
 		Login();
+		// The water unit the screen showed is in the box and leads the server's deck.
+		UnitModel first = UserManager.Instance.User.Units.Find(u => u.Id == 3000006);
+		Assert.NotNull(first);
+		Assert.Equal(first.Uid, (int)server.State.Players[0].User["bDeck"][0]);
 		game = GameManager.Instance;
 		Assert.Equal(GameUtility.TutorialStateNew.Begin, game.TutorialStateNew);
 		Assert.False(game.IsFinishTutorial(GameUtility.TutorialStateNew.RuleExplain));
