@@ -92,9 +92,9 @@ public class MpConnectManager : SingletonMonoBehaviour, WWWOperationDelegate, WW
 
 		// メンバー詳細取得の通信だった場合
 		if( type == typeof(WWWMpRoomMemberGetOperation) ) {
-			// Member details are applied only in Title or Game; in any other scene the response is
+			// Member details are applied only in Menu or Game; in any other scene the response is
 			// dropped, but whenSuccess and whenEnd below still run.
-			if( SceneManager.Instance.Scene == SceneName.Title ||
+			if( SceneManager.Instance.Scene == SceneName.Menu ||
 				SceneManager.Instance.Scene == SceneName.Game) {
 				this.ParseMemberDetails(op.GetVals<MpRoomMemberGetModel>());
 				MpManager.Instance.Callback.OnGetMemberDetailSuccess.SafeInvoke(MpManager.Instance.UsersList);
@@ -102,7 +102,7 @@ public class MpConnectManager : SingletonMonoBehaviour, WWWOperationDelegate, WW
 		}
 		// メニュー用の通信だった場合
 		else if( type == typeof(WWWMpRTMenuOperation) ) {
-			if( SceneManager.Instance.Scene == SceneName.Title) {
+			if( SceneManager.Instance.Scene == SceneName.Menu) {
 				isNeedGetMemberDetail = this.ParseMenu(op.GetVals<MpRTMenuModel>());
 
 				MpManager.Instance.Callback.OnSuccess.SafeInvoke(MpManager.Instance.UsersList);
@@ -124,7 +124,7 @@ public class MpConnectManager : SingletonMonoBehaviour, WWWOperationDelegate, WW
 		}
 		// マッチング中ステータスの通信だった場合
 		else if( type == typeof(WWWMpLobbyStatusOperation) ) {
-			if( SceneManager.Instance.Scene == SceneName.Title ) {
+			if( SceneManager.Instance.Scene == SceneName.Menu ) {
 				this.ParseLobbyStatus(op.GetVals<MpLobbyStatusModel>());
 				MpManager.Instance.Callback.OnSuccess.SafeInvoke(null);
 			} else {
@@ -284,10 +284,10 @@ public class MpConnectManager : SingletonMonoBehaviour, WWWOperationDelegate, WW
 								System.Action callback_cancel,
 								System.Action callback_finalize)
 	{
-		// Nothing is sent and no callback fires unless the status is InRoom and the scene is Title
+		// Nothing is sent and no callback fires unless the status is InRoom and the scene is Menu
 		// or Game; callers then get no completion.
 		if(MpManager.Instance.mp_status.status == MpPlayStat.InRoom) {
-			if(SceneManager.Instance.Scene == SceneName.Title || SceneManager.Instance.Scene == SceneName.Game) {
+			if(SceneManager.Instance.Scene == SceneName.Menu || SceneManager.Instance.Scene == SceneName.Game) {
 				this.whenSuccess = callback_ok;
 				this.whenFailed = callback_err;
 				this.whenFinalize = callback_finalize;

@@ -210,9 +210,10 @@ public class SocialTests : IDisposable
 
 	// Job 41: a co-op room is created with the three calls MenuManager.RequestMpRoomCreate sends, each answer going to
 	// MenuManager's own handler (the request itself first shows a loading dialog, whose prefab the engine stand-in lacks);
-	// MpManager enters the room, and the player is its master.
+	// MpManager enters the room, and the player is its master. In the menu, MpManager's poll tells it of a player who joins
+	// (whose details it then fetches) and of one sent out, and the request queue goes on.
 	[Fact]
-	public void CoopRoomCreatedMakesThePlayerItsMaster()
+	public void CoopRoomCreatedMakesThePlayerItsMasterAndTheMenuPollFollowsItsMembers()
 	{
 		Login();
 		string code = null;
@@ -227,6 +228,32 @@ public class SocialTests : IDisposable
 		Assert.Equal(code, MpManager.Instance.currentRoomCode);
 		Assert.Equal(MpPlayStat.InRoom, MpManager.Instance.mp_status.status);
 		Assert.True(MpUtility.IsRoomMaster());
+
+		// The menu is the scene SceneManager holds, as after GoToMenu, which also clears MpManager's callbacks (an earlier
+		// test's menu may have left its own there); another player joins the room by its code.
+		typeof(SceneManager).GetField("activeScene", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(SceneManager.Instance, new GameObject("Menu").AddComponent<MenuSceneController>());
+		MpManager.Instance.Callback.Clear();
+		GameServer.Player guest = server.State.Register("guest-device");
+		guest.Sid = "guest";
+		server.Answer("mpRoomIn", new System.Collections.Generic.Dictionary<string, string> { ["uid"] = guest.Uid.ToString(), ["sid"] = "guest", ["event_id"] = MpManager.Instance.event_id.ToString(), ["room_code"] = code, ["netmode"] = "1" }, out _);
+		int polls = 0;
+		Assert.True(MpManager.Instance.StartConnect(true, op => polls++));
+		EngineLoop.Run(5);
+		Assert.Equal(1, polls);
+		Assert.True(MpManager.Instance.GetMpUser(guest.Uid).isDetailLoaded);
+
+		// The master sends the guest out; the next poll drops them.
+		var sent = new Batch();
+		var kick = WWWManager.GetOperation<WWWMpRoomKickMemberOperation>(sent, sent);
+		kick.Setup(guest.Uid);
+		WWWManager.Instance.SetAndStartOperation(kick, sent);
+		EngineLoop.Run(3);
+		Assert.Equal(WWW_RESULT.Success, sent.Result);
+		Assert.True(MpManager.Instance.StartConnect(true, op => polls++));
+		EngineLoop.Run(5);
+		Assert.Equal(2, polls);
+		Assert.Null(MpManager.Instance.GetMpUser(guest.Uid));
+		Assert.False(WWWManager.Instance.IsLoading);
 	}
 
 	// Job 42: a collaboration period from the masters is held for today when the menu initializes, and marks its own type only.
