@@ -3,6 +3,8 @@
 using System;
 using System.Diagnostics.Tracing;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public static class Program
@@ -59,7 +61,7 @@ public static class Program
 		{
 			using (new ServerCalls(log))
 			{
-				SceneManager sceneManager = MakeScene(serverUrl);
+				SceneManager sceneManager = MakeScene(serverUrl, log);
 				SceneName scene = SceneName.None;
 				string end = "the frame limit (" + frames + ") was reached";
 				for (int frame = 1; frame <= frames; frame++)
@@ -108,7 +110,7 @@ public static class Program
 	/// inactive and then woken, ManagerCollection first, so that each Awake finds the scene whole, as on a scene load;
 	/// Initializer is added first, so its Start runs before SceneManager's.
 	/// </summary>
-	private static SceneManager MakeScene(string serverUrl)
+	private static SceneManager MakeScene(string serverUrl, Action<string> log)
 	{
 		GameObject initializer = Root("Initializer");
 		initializer.AddComponent<Initializer>();
@@ -118,6 +120,16 @@ public static class Program
 		GameObject managers = Root("ManagerCollection");
 		WWWManager www = managers.AddComponent<WWWManager>();
 		www.serverURL = serverUrl;
+		// The pages the game opens (GameUtility's and WWWManager's URL_* and REBOOT_URL): each a page under the server's
+		// address, named after its field.
+		foreach (FieldInfo field in typeof(GameUtility).GetFields().Concat(typeof(WWWManager).GetFields()).Where(f => f.Name.StartsWith("URL_") || f.Name == "REBOOT_URL"))
+		{
+			object owner = field.IsStatic ? null : www;
+			string page = serverUrl + "pages/" + field.Name;
+			string[] pages = field.FieldType == typeof(string) ? new[] { page } : ((string[])field.GetValue(owner)).Select((s, i) => page + "_" + (i + 1)).ToArray();
+			field.SetValue(owner, field.FieldType == typeof(string) ? pages[0] : pages);
+			log("start: page " + field.Name + ": " + string.Join(", ", pages));
+		}
 		www.environment = WWWManager.Environment.Distribution0;
 		DialogManager dialogs = managers.AddComponent<DialogManager>();
 		dialogs.viewCameraObj = Child(managers, "DialogCamera");

@@ -58,5 +58,8 @@ public class StartTests : IDisposable
 		Assert.Equal(new[] { "Prefabs/Scene/Backgrounds/Title" }, EngineLoop.MissingAssets);
 		Assert.StartsWith("frame 1: the Title scene's prefab Prefabs/Scene/Backgrounds/Title is not there", end);
 		Assert.Contains("start: frame 1: SceneManager is making the Title scene", log);
+		// The pages the game opens are pages of the server on this machine.
+		Assert.Contains(log, line => line.StartsWith("start: page URL_HELP: http://127.0.0.1:") && line.EndsWith("/pages/URL_HELP"));
+		Assert.EndsWith("/pages/URL_HELP", GameUtility.URL_HELP);
 	}
 }
