@@ -1,45 +1,30 @@
 //***********************************************************
 // ゲームユーティリティ：機種変更で持っていく端末のデータ
 //***********************************************************
-using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class GameUtility
 {
 	/// <summary>
-	/// 端末にだけ保存しているデッキのデータ（移行コードと一緒にサーバーに預ける）
-	/// </summary>
-	[Serializable]
-	private class TransferBackup
-	{
-		public int[] decks;
-		public int activeDeckIndex;
-		public string[] deckNames;
-		public int[] formations;
-		public int[] gvmDeck;
-		public int gvmFormation;
-		public int[] favorites;
-	}
-
-	/// <summary>
-	/// 端末のデッキのデータを移行用の文字列にする
+	/// 端末にだけ保存しているデータ（TransferBackupModelVer1）を移行用の文字列にする（移行コードと一緒にサーバーに預ける）
 	/// </summary>
 	public static string ExportTransferBackup()
 	{
 		SaveManager save = SaveManager.Instance;
-		TransferBackup backup = new TransferBackup();
+		TransferBackupModelVer1 backup = new TransferBackupModelVer1();
 		backup.decks = save.LoadDecks();
-		backup.activeDeckIndex = save.LoadActiveDeckIndex();
 		backup.deckNames = save.LoadDeckNames();
 		backup.formations = save.LoadFormations();
-		backup.gvmDeck = save.LoadGvmDeck();
-		backup.gvmFormation = save.LoadGvmFormation();
-		backup.favorites = save.LoadFavoriteUnit();
+		backup.favoriteUnits = save.LoadFavoriteUnit();
+		backup.newUnits = save.LoadNewUnit();
+		backup.readMails = save.LoadReadMails().ToArray();
+		backup.extTutorialFlag = save.LoadExtTutorialFlag();
 		return JsonUtility.ToJson(backup);
 	}
 
 	/// <summary>
-	/// 移行で受け取った端末のデッキのデータを保存する。データがなければ何もしない。
+	/// 移行で受け取った端末のデータを保存する。データがなければ何もしない。
 	/// </summary>
 	public static void ImportTransferBackup(MoveDeviceResultModel result)
 	{
@@ -47,7 +32,7 @@ public static partial class GameUtility
 		{
 			return;
 		}
-		TransferBackup backup = JsonUtility.FromJson<TransferBackup>(result.mData);
+		TransferBackupModelVer1 backup = JsonUtility.FromJson<TransferBackupModelVer1>(result.mData);
 		if (backup == null)
 		{
 			return;
@@ -56,7 +41,6 @@ public static partial class GameUtility
 		if (backup.decks != null && 0 < backup.decks.Length)
 		{
 			save.SaveDecks(backup.decks);
-			save.SaveActiveDeckIndex(backup.activeDeckIndex);
 		}
 		if (backup.deckNames != null && 0 < backup.deckNames.Length)
 		{
@@ -66,14 +50,18 @@ public static partial class GameUtility
 		{
 			save.SaveFormations(backup.formations);
 		}
-		if (backup.gvmDeck != null && 0 < backup.gvmDeck.Length)
+		if (backup.favoriteUnits != null)
 		{
-			save.SaveGvmDeck(backup.gvmDeck);
-			save.SaveGvmFormation(backup.gvmFormation);
+			save.SaveFavoriteUnit(backup.favoriteUnits);
 		}
-		if (backup.favorites != null)
+		if (backup.newUnits != null)
 		{
-			save.SaveFavoriteUnit(backup.favorites);
+			save.SaveNewUnit(backup.newUnits);
 		}
+		if (backup.readMails != null)
+		{
+			save.SaveReadMail(new List<int>(backup.readMails));
+		}
+		save.SaveExtTutorialFlag(backup.extTutorialFlag);
 	}
 }

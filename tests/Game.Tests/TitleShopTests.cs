@@ -393,17 +393,33 @@ public class TitleShopTests : IDisposable
 	#region 3. Account transfer
 
 	[Fact]
-	public void Job3_ATransferCodeMovesTheAccountAndItsDeckDataToANewDevice()
+	public void Job3_ATransferCodeMovesTheAccountAndItsDeviceDataToANewDevice()
 	{
 		Login();
 		int uid = WWWManager.Instance.Uid;
-		SaveManager.Instance.SaveFavoriteUnit(new[] { 1, 2 });
+		string oldDevice = server.State.FindUser(uid).Duid;
+		// What only the device keeps, every field of TransferBackupModelVer1: the first deck led by unit 2, with its first
+		// two slots swapped (the default formation is 0x3210) and renamed; favourites, new units, read mails, tutorial flags.
+		SaveManager save = SaveManager.Instance;
+		int[] decks = save.LoadDecks(), formations = save.LoadFormations();
+		string[] deckNames = save.LoadDeckNames();
+		decks[0] = 2;
+		formations[0] = 0x3201;
+		deckNames[0] = "Front";
+		save.SaveDecks(decks);
+		save.SaveFormations(formations);
+		save.SaveDeckNames(deckNames);
+		save.SaveFavoriteUnit(new[] { 1, 2 });
+		save.SaveNewUnit(new[] { 5 });
+		save.SaveReadMail(new List<int> { 7, 8 });
+		save.SaveExtTutorialFlag(0x20000);
 		string code = Request<MdCodeGetResultModel>((ok, ng) =>
 			MenuManager.Instance.RequestGetMdCode(GameUtility.ExportTransferBackup(), ok, ng, false)).mCode;
 		int shownId = GameUtility.UserIdEncode(uid);
 
-		// The new device: another data folder, so another device id.
+		// The new device: another data folder, so another device id, in a new process, which has not read one yet.
 		EngineLoop.Reset();
+		typeof(WWWSessionOperation).GetField("uuid", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		EngineLoop.DataPath = dataPath + "-new";
 		Managers();
 		try
@@ -415,12 +431,20 @@ public class TitleShopTests : IDisposable
 			MoveDeviceResultModel moved = Request<MoveDeviceResultModel>((ok, ng) =>
 				MenuManager.Instance.RequestMoveDevice(userId, code, owner.hash, ok, ng, false));
 			GameUtility.ImportTransferBackup(moved);
+			Assert.NotEqual(oldDevice, server.State.FindUser(uid).Duid);
 
 			Restart();
 			EngineLoop.DataPath = dataPath + "-new";
 			Assert.Equal(WWW_ERROR_CODE.AddedUserData, Login());
 			Assert.Equal(uid, WWWManager.Instance.Uid);
-			Assert.Equal(new[] { 1, 2 }, SaveManager.Instance.LoadFavoriteUnit());
+			save = SaveManager.Instance;
+			Assert.Equal(decks, save.LoadDecks());
+			Assert.Equal(formations, save.LoadFormations());
+			Assert.Equal(deckNames, save.LoadDeckNames());
+			Assert.Equal(new[] { 1, 2 }, save.LoadFavoriteUnit());
+			Assert.Equal(new[] { 5 }, save.LoadNewUnit());
+			Assert.Equal(new[] { 7, 8 }, save.LoadReadMails());
+			Assert.Equal(0x20000, save.LoadExtTutorialFlag());
 
 			// A code moves an account once.
 			Assert.Equal(WWW_ERROR_CODE.MdCodeNotFound, Refused<CertifyMdCodeResultModel>((ok, ng) =>
