@@ -146,6 +146,7 @@ public static class PtAssistUtility
 		if (isGvm)
 		{
 			result.gvmLsCount = model.GetSkillCount(false);
+			result.ls2Exists = 0 < result.gvmLsCount;
 			model.GetMatches(unitModel, true, ref result.gvmLsMatches);
 		}
 		else
