@@ -22,16 +22,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return value.value;
 		}
 
-		public static ObscuredLong operator ++(ObscuredLong input)
-		{
-			return new ObscuredLong(input.value + 1);
-		}
-
-		public static ObscuredLong operator --(ObscuredLong input)
-		{
-			return new ObscuredLong(input.value - 1);
-		}
-
 		public override string ToString()
 		{
 			return value.ToString();

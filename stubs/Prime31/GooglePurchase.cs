@@ -5,9 +5,7 @@ namespace Prime31
 	{
 		public enum GooglePurchaseState
 		{
-			Purchased,
-			Canceled,
-			Refunded
+			Purchased
 		}
 
 		public string productId;

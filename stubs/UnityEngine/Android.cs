@@ -73,8 +73,7 @@ namespace UnityEngine
     /// <summary>A C# object standing for a Java interface; no Java side calls it here.</summary>
     public class AndroidJavaProxy
     {
-        public readonly string javaInterfaceName;
-        public AndroidJavaProxy(string javaInterface) { javaInterfaceName = javaInterface; }
+        public AndroidJavaProxy(string javaInterface) { }
     }
 
     public static class AndroidJNI

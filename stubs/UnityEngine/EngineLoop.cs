@@ -54,7 +54,6 @@ namespace UnityEngine
         public static void Step()
         {
             Time.BeginFrame(FrameSeconds);
-            Input.BeginFrame();
             Http.CompletePending();
             World.RunStarts();
             MonoBehaviour[] behaviours = World.Behaviours();
@@ -72,15 +71,6 @@ namespace UnityEngine
         {
             for (int i = 0; i < frames; i++) Step();
         }
-
-        /// <summary>Presses or releases a key for the frames that follow.</summary>
-        public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
-
-        /// <summary>Presses or releases a mouse button at a screen position for the frames that follow.</summary>
-        public static void SetMouse(int button, bool down, Vector3 position) { Input.SetMouse(button, down, position); }
-
-        /// <summary>The touches the following frames report (none by default).</summary>
-        public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
 
         /// <summary>Destroys every object at once (no callbacks) and resets time, input and the stand-in's statics.</summary>
         public static void Reset()

@@ -5,11 +5,10 @@ namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
 
-    public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
+    public enum FontStyle { Normal = 0, Bold = 1 }
 
     public class GUIContent
     {
-        public GUIContent() { }
         public GUIContent(string text) { this.text = text; }
         public string text { get; set; }
     }
@@ -47,7 +46,6 @@ namespace UnityEngine
         public GUIStyle box { get; } = new GUIStyle();
         public GUIStyle button { get; } = new GUIStyle();
         public GUIStyle window { get; } = new GUIStyle();
-        public GUIStyle label { get; } = new GUIStyle();
         public GUIStyle horizontalScrollbar { get; } = new GUIStyle();
         public GUIStyle verticalScrollbar { get; } = new GUIStyle();
     }
@@ -68,7 +66,6 @@ namespace UnityEngine
         public delegate void WindowFunction(int id);
 
         public static GUISkin skin { get; set; } = new GUISkin();
-        public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
         public static void DragWindow() { }
     }
@@ -119,7 +116,6 @@ namespace UnityEngine
         public string text { get; set; }
         public bool active { get; set; }
         public bool done { get { return false; } }
-        public bool wasCanceled { get { return false; } }
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default, bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")
         {

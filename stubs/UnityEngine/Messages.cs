@@ -71,7 +71,6 @@ namespace UnityEngine
             public MonoBehaviour Owner;
             public string Name;
             public float Due;
-            public float Repeat;
             public bool Done;
         }
 
@@ -79,14 +78,14 @@ namespace UnityEngine
 
         internal static void Clear() { s_All.Clear(); }
 
-        internal static void Add(MonoBehaviour owner, string name, float time, float repeat)
+        internal static void Add(MonoBehaviour owner, string name, float time)
         {
             if (Messages.FindMethod(owner.GetType(), name, 0) == null)
             {
                 Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + name + " couldn't be called.");
                 return;
             }
-            s_All.Add(new Entry { Owner = owner, Name = name, Due = Time.time + time, Repeat = repeat });
+            s_All.Add(new Entry { Owner = owner, Name = name, Due = Time.time + time });
         }
 
         internal static void Cancel(MonoBehaviour owner, string name)
@@ -103,8 +102,7 @@ namespace UnityEngine
                 if (e.Done) continue;
                 if (!Object.IsAlive(e.Owner)) { e.Done = true; continue; }
                 if (Time.time < e.Due) continue;
-                if (e.Repeat > 0f) e.Due += e.Repeat;
-                else e.Done = true;
+                e.Done = true;
                 Messages.Call(e.Owner, e.Name);
             }
             s_All.RemoveAll(e => e.Done);

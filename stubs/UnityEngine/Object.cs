@@ -50,30 +50,20 @@ namespace UnityEngine
         }
 
         public static Object Instantiate(Object original) { return World.Instantiate(original, null, false, null, null); }
-        public static Object Instantiate(Object original, Transform parent) { return World.Instantiate(original, parent, false, null, null); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return World.Instantiate(original, parent, instantiateInWorldSpace, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return World.Instantiate(original, null, true, position, rotation); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return World.Instantiate(original, parent, true, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)World.Instantiate(original, null, false, null, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)World.Instantiate(original, parent, false, null, null); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)World.Instantiate(original, parent, worldPositionStays, null, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)World.Instantiate(original, null, true, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)World.Instantiate(original, parent, true, position, rotation); }
 
         public static void Destroy(Object obj) { World.Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { World.Destroy(obj, t); }
         public static void DestroyImmediate(Object obj) { World.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { World.DestroyNow(obj); }
         /// <summary>The old name of Destroy, kept as the code calls it.</summary>
         public static void DestroyObject(Object obj) { World.Destroy(obj, 0f); }
-        public static void DestroyObject(Object obj, float t) { World.Destroy(obj, t); }
 
         /// <summary>Nothing: no scene is ever unloaded here, so every object already outlives loads.</summary>
         public static void DontDestroyOnLoad(Object target) { }
 
         public static Object FindObjectOfType(Type type) { return World.FindObjectOfType(type); }
         public static T FindObjectOfType<T>() where T : Object { return (T)World.FindObjectOfType(typeof(T)); }
-        public static Object[] FindObjectsOfType(Type type) { return World.FindObjectsOfType(type).ToArray(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return World.FindObjectsOfType(typeof(T)).ConvertAll(o => (T)o).ToArray(); }
     }
 

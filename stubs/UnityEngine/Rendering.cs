@@ -1,12 +1,11 @@
 // Stand-in for the Unity engine (UnityEngine): cameras, renderers, materials, meshes, textures and sprites, plain holders that draw nothing.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
-    public enum ReflectionProbeUsage { Off = 0, BlendProbes = 1, BlendProbesAndSkybox = 2, Simple = 3 }
-    public enum LightProbeUsage { Off = 0, BlendProbes = 1, UseProxyVolume = 2 }
+    public enum ShadowCastingMode { Off = 0 }
+    public enum ReflectionProbeUsage { Off = 0 }
+    public enum LightProbeUsage { Off = 0 }
 }
 
 namespace UnityEngine
@@ -15,7 +14,7 @@ namespace UnityEngine
 
     public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
     public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+    public enum FilterMode { Point = 0, Bilinear = 1 }
 
     /// <summary>A camera with a fixed orthographic view of the screen: world units map to pixels around its position.</summary>
     public class Camera : Behaviour
@@ -40,14 +39,9 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
-        public Color backgroundColor { get; set; }
         public Matrix4x4 projectionMatrix { get; set; } = Matrix4x4.identity;
         public RenderTexture targetTexture { get; set; }
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
 
         private float UnitsPerPixel { get { return orthographicSize * 2f / Screen.height; } }
 
@@ -76,15 +70,11 @@ namespace UnityEngine
         private Material[] m_Materials = new Material[0];
 
         public bool enabled { get; set; } = true;
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public ShadowCastingMode shadowCastingMode { get; set; }
         public bool receiveShadows { get; set; }
         public ReflectionProbeUsage reflectionProbeUsage { get; set; }
         public LightProbeUsage lightProbeUsage { get; set; }
         public bool useLightProbes { get; set; }
-        public Bounds bounds { get; set; }
 
         public Material sharedMaterial
         {
@@ -123,13 +113,11 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public Bounds localBounds { get; set; }
-        public Mesh sharedMesh { get; set; }
     }
 
     public sealed class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public sealed class TrailRenderer : Renderer
@@ -142,21 +130,13 @@ namespace UnityEngine
 
     public sealed class LineRenderer : Renderer
     {
-        private Vector3[] m_Positions = new Vector3[0];
-
         public bool useWorldSpace { get; set; } = true;
-        public int positionCount { get { return m_Positions.Length; } set { Array.Resize(ref m_Positions, value); } }
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
 
-        public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-        public Vector3 GetPosition(int index) { return m_Positions[index]; }
+        public void SetPosition(int index, Vector3 position) { }
         /// <summary>The old setters, kept as the code calls them.</summary>
-        public void SetVertexCount(int count) { positionCount = count; }
-        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+        public void SetVertexCount(int count) { }
+        public void SetColors(Color start, Color end) { }
+        public void SetWidth(float start, float end) { }
     }
 
     public sealed class Shader : Object
@@ -186,7 +166,6 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-        public int renderQueue { get; set; } = 2000;
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
@@ -195,14 +174,10 @@ namespace UnityEngine
 
         private T Get<T>(string key, T fallback) { return m_Values.TryGetValue(key, out object v) && v is T t ? t : fallback; }
 
-        public bool HasProperty(string name) { return m_Values.ContainsKey(name); }
         public void SetColor(string name, Color value) { m_Values[name] = value; }
         public Color GetColor(string name) { return Get(name, Color.white); }
         public void SetFloat(string name, float value) { m_Values[name] = value; }
-        public float GetFloat(string name) { return Get(name, 0f); }
-        public void SetInt(string name, int value) { m_Values[name] = (float)value; }
         public void SetVector(string name, Vector4 value) { m_Values[name] = value; }
-        public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
         public void SetTexture(string name, Texture value) { m_Values[name] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name, null); }
         public void SetTextureOffset(string name, Vector2 value) { m_Values[name + "_offset"] = value; }
@@ -214,22 +189,17 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
-        public Vector3[] normals { get; set; } = new Vector3[0];
         public int[] triangles { get; set; } = new int[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
-        public Vector2[] uv2 { get; set; } = new Vector2[0];
         public Color[] colors { get; set; } = new Color[0];
-        public Color32[] colors32 { get; set; } = new Color32[0];
         public Bounds bounds { get; set; }
-        public int vertexCount { get { return vertices.Length; } }
 
         public void Clear()
         {
-            vertices = new Vector3[0]; normals = new Vector3[0]; triangles = new int[0];
-            uv = new Vector2[0]; uv2 = new Vector2[0]; colors = new Color[0]; colors32 = new Color32[0];
+            vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors = new Color[0];
         }
 
-        public void RecalculateNormals() { var n = new Vector3[vertices.Length]; for (int i = 0; i < n.Length; i++) n[i] = Vector3.back; normals = n; }
+        public void RecalculateNormals() { }
 
         public void RecalculateBounds()
         {
@@ -243,8 +213,7 @@ namespace UnityEngine
         {
             var m = new Mesh
             {
-                vertices = (Vector3[])vertices.Clone(), normals = (Vector3[])normals.Clone(), triangles = (int[])triangles.Clone(),
-                uv = (Vector2[])uv.Clone(), uv2 = (Vector2[])uv2.Clone(), colors = (Color[])colors.Clone(), colors32 = (Color32[])colors32.Clone(),
+                vertices = (Vector3[])vertices.Clone(), triangles = (int[])triangles.Clone(), uv = (Vector2[])uv.Clone(), colors = (Color[])colors.Clone(),
                 bounds = bounds
             };
             return m;
@@ -298,41 +267,32 @@ namespace UnityEngine
         public TextureFormat format { get; private set; }
 
         public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
-        public void SetPixels32(Color32[] colors) { m_Pixels = (Color32[])colors.Clone(); }
         /// <summary>Nothing is drawn, so the pixels read from the screen are black.</summary>
         public void ReadPixels(Rect source, int destX, int destY) { }
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
         public void Apply() { }
         public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
         public byte[] EncodeToJPG() { return EncodeToJPG(75); }
         public byte[] EncodeToJPG(int quality) { return new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 }; }
-        public byte[] EncodeToPNG() { return new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }; }
     }
 
     public sealed class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-        public int depth { get; set; }
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public static RenderTexture active { get; set; }
-        public bool Create() { return true; }
-        public void Release() { }
     }
 
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot };
+            return new Sprite { texture = texture };
         }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+            return Create(texture, rect, pivot);
         }
     }
 }

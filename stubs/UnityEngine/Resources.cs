@@ -7,8 +7,6 @@ namespace UnityEngine
     {
         /// <summary>There are no prefabs or assets: null, and the path is reported through EngineLoop.MissingAsset.</summary>
         public static Object Load(string path) { EngineLoop.ReportMissing(path); return null; }
-        public static Object Load(string path, Type systemTypeInstance) { return Load(path); }
-        public static T Load<T>(string path) where T : Object { return (T)Load(path); }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
     }
 

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): SystemInfo, the plain values of one Android phone.
 namespace UnityEngine
 {
-    public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
+    public enum DeviceType { Unknown = 0, Handheld = 1 }
 
     public static class SystemInfo
     {

@@ -9,34 +9,18 @@ namespace UnityEngine
     {
         private readonly HttpJob m_Job;
 
-        public WWW(string url) { this.url = url; m_Job = Http.Start("GET", url, null, null); }
+        public WWW(string url) { m_Job = Http.Start("GET", url, null, null); }
 
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             m_Job = Http.Start("POST", url, form.data, form.headers);
         }
 
-        public WWW(string url, byte[] postData)
-        {
-            this.url = url;
-            m_Job = Http.Start(postData == null ? "GET" : "POST", url, postData, new[] { new KeyValuePair<string, string>("Content-Type", "application/x-www-form-urlencoded") });
-        }
-
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
-        {
-            this.url = url;
-            m_Job = Http.Start(postData == null ? "GET" : "POST", url, postData, headers);
-        }
-
-        public string url { get; private set; }
         public bool isDone { get { return m_Job.Done; } }
-        public float progress { get { return m_Job.Done ? 1f : 0f; } }
         public override bool keepWaiting { get { return !m_Job.Done; } }
         public string error { get { return m_Job.Done ? m_Job.Error : null; } }
         public byte[] bytes { get { return m_Job.Done ? m_Job.Response : new byte[0]; } }
         public string text { get { return m_Job.Done ? Encoding.UTF8.GetString(m_Job.Response) : ""; } }
-        public Dictionary<string, string> responseHeaders { get { return new Dictionary<string, string>(m_Job.ResponseHeaders); } }
 
         private AssetBundle m_Bundle;
 
@@ -58,9 +42,6 @@ namespace UnityEngine
         }
 
         public void Dispose() { }
-
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
     }
 
     public sealed class WWWForm

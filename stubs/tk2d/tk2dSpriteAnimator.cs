@@ -17,15 +17,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		}
 	}
 
-	public void Play(string name)
-	{
-		int id = Library == null ? -1 : Library.GetClipIdByName(name);
-		if (id >= 0)
-		{
-			Play(Library.clips[id]);
-		}
-	}
-
 	public void Play(tk2dSpriteAnimationClip clip)
 	{
 		Playing = clip != null;

@@ -7,8 +7,6 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 
 	public Texture[] textures = new Texture[0];
 
-	public Material material;
-
 	public Material[] materials = new Material[0];
 
 	public int GetSpriteIdByName(string name)

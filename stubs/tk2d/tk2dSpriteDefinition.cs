@@ -6,7 +6,6 @@ public class tk2dSpriteDefinition
 	public enum ColliderType
 	{
 		Unset,
-		None,
 		Box,
 		Mesh
 	}

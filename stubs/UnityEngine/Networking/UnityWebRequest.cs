@@ -10,15 +10,12 @@ namespace UnityEngine.Networking
         private readonly List<KeyValuePair<string, string>> m_Headers = new List<KeyValuePair<string, string>>();
         private HttpJob m_Job;
 
-        public UnityWebRequest() { }
-        public UnityWebRequest(string url) { this.url = url; }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
         public string url { get; set; }
         public string method { get; set; } = "GET";
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        public int timeout { get; set; }
 
         public void SetRequestHeader(string name, string value) { m_Headers.Add(new KeyValuePair<string, string>(name, value)); }
 
@@ -27,7 +24,7 @@ namespace UnityEngine.Networking
         {
             var headers = new List<KeyValuePair<string, string>>(m_Headers);
             if (uploadHandler != null && !headers.Exists(h => h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)))
-                headers.Add(new KeyValuePair<string, string>("Content-Type", uploadHandler.contentType ?? "application/octet-stream"));
+                headers.Add(new KeyValuePair<string, string>("Content-Type", "application/octet-stream"));
             m_Job = Http.Start(method, url, uploadHandler?.data, headers);
             m_Job.OnDone = () => { if (downloadHandler != null) downloadHandler.m_Data = m_Job.Response; };
             return new Operation(this);
@@ -36,15 +33,9 @@ namespace UnityEngine.Networking
         public bool isDone { get { return m_Job != null && m_Job.Done; } }
         public long responseCode { get { return isDone ? m_Job.Status : 0; } }
         public bool isNetworkError { get { return isDone && m_Job.Status == 0; } }
-        public bool isHttpError { get { return isDone && m_Job.Status >= 400; } }
         public string error { get { return isNetworkError ? m_Job.Error : null; } }
 
         public Dictionary<string, string> GetResponseHeaders() { return isDone ? new Dictionary<string, string>(m_Job.ResponseHeaders) : null; }
-
-        public string GetResponseHeader(string name)
-        {
-            return isDone && m_Job.ResponseHeaders.TryGetValue(name, out string v) ? v : null;
-        }
 
         public void Dispose() { }
 
@@ -60,7 +51,6 @@ namespace UnityEngine.Networking
     {
         internal byte[] m_Data;
         public byte[] data { get { return m_Data; } }
-        public string contentType { get; set; }
         public void Dispose() { }
     }
 
@@ -72,7 +62,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler : IDisposable
     {
         internal byte[] m_Data;
-        public byte[] data { get { return m_Data; } }
         public string text { get { return m_Data == null ? null : Encoding.UTF8.GetString(m_Data); } }
         public void Dispose() { }
     }

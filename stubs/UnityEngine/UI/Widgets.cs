@@ -6,26 +6,19 @@ namespace UnityEngine.UI
 {
     public class Graphic : Behaviour
     {
-        public Color color { get; set; } = Color.white;
     }
 
     public class Text : Graphic
     {
         public string text { get; set; } = "";
-        public int fontSize { get; set; } = 14;
-        public TextAnchor alignment { get; set; }
     }
 
-    public class Selectable : Behaviour
-    {
-        public bool interactable { get; set; } = true;
-    }
+    public class Selectable : Behaviour { }
 
     public class Button : Selectable
     {
         public sealed class ButtonClickedEvent : UnityEvent { }
 
-        /// <summary>Invoke it to press the button.</summary>
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
     }
 
@@ -60,8 +53,6 @@ namespace UnityEngine.UI
     public class ToggleGroup : Behaviour
     {
         internal readonly List<Toggle> m_Toggles = new List<Toggle>();
-
-        public bool allowSwitchOff { get; set; }
 
         internal void NotifyOn(Toggle on)
         {
