@@ -14,12 +14,6 @@ public class DungeonMapViewController : MonoBehaviour
 	private Vector3 toPosition;
 	private Vector3 toScale;
 	private float timer = 0f;
-	private bool isZoomed = false;
-
-	public bool IsZoomed
-	{
-		get { return isZoomed; }
-	}
 
 	private Transform MapTransform
 	{
@@ -31,13 +25,11 @@ public class DungeonMapViewController : MonoBehaviour
 	/// </summary>
 	public void OnZoom(Vector2 pos, bool animated)
 	{
-		isZoomed = true;
 		MoveTo(new Vector3(-pos.x * zoomScale, -pos.y * zoomScale, MapTransform.localPosition.z), new Vector3(zoomScale, zoomScale, 1f), animated);
 	}
 
 	public void OffZoom(bool animated)
 	{
-		isZoomed = false;
 		MoveTo(new Vector3(0f, 0f, MapTransform.localPosition.z), Vector3.one, animated);
 	}
 

@@ -5953,15 +5953,11 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
     }
 
     /// <summary>
-    /// Values of SkillMovingPhase, as ints (the phase is kept as an int): the numbers of
-    /// FieldRootController.SkillMovePhase.
+    /// SkillMovingPhase (kept as an int) when no skill move runs: FieldRootController.SkillMovePhase.None.
     /// </summary>
     public static class SkillMoving
     {
         public const int NONE = (int)FieldRootController.SkillMovePhase.None;
-        public const int SELECT = (int)FieldRootController.SkillMovePhase.Select;
-        public const int MOVE = (int)FieldRootController.SkillMovePhase.Move;
-        public const int EFFECT = (int)FieldRootController.SkillMovePhase.Effect;
     }
 
     public int SkillMovingPhase

@@ -302,11 +302,6 @@ public class PlayerModel
 		return this.list_Units;
 	}
 
-	public int AreaCount
-	{
-		get { return this.areas.Count; }
-	}
-
 	public GameUnitModel GetLeader(int area, bool withIntruder)
 	{
 		List<GameUnitModel> units = this.Units(area, withIntruder);

@@ -83,12 +83,6 @@ public class SkillDialogViewController : MonoBehaviour
 		return true;
 	}
 
-	public void Hide()
-	{
-		gameObject.SetActive(false);
-		unit = null;
-	}
-
 	private void Update()
 	{
 		if (0f < animationTimer)
