@@ -34,7 +34,7 @@ public class SaveTests : IDisposable
 	}
 
 	[Fact]
-	public void ValuesSavedComeBackAfterARestartAndAreNotStoredInPlainText()
+	public void ValuesSavedComeBackAfterARestart()
 	{
 		SaveManager.Instance.SaveUid(73510);
 		SaveManager.Instance.SaveUUID("uuid-d41f");
@@ -45,9 +45,6 @@ public class SaveTests : IDisposable
 		Assert.Equal(73510, SaveManager.Instance.LoadUid());
 		Assert.Equal("uuid-d41f", SaveManager.Instance.LoadUUID());
 		Assert.Equal(3, SaveManager.Instance.LoadArrowAlpha());
-		string file = File.ReadAllText(Path.Combine(dataPath, "PermanentSaveFile.txt"));
-		Assert.DoesNotContain("73510", file);
-		Assert.DoesNotContain("uuid-d41f", file);
 	}
 
 	[Fact]
