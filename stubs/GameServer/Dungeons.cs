@@ -166,7 +166,9 @@ namespace GameServer
 				throw new Fail(Code.FailedClearDungeon);
 			}
 			int slate = Math.Min(Math.Max(c.Int("slate"), 0), (int)floor["slateMax"]);
-			c.Int("turn");
+			// The turn counts of each area, as lists "[0,0]" (GamePlayManager.GetTurns, GetDisplayTurns).
+			c.Ints("turn");
+			c.Ints("turnRemained");
 			c.Player.EndHash("dHash");
 			JToken his = user["dHis"].First(h => (int)h["fid"] == (int)floor["id"]);
 			his["cleared"] = 1;
