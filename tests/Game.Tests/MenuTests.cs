@@ -409,12 +409,23 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void Job34_TheNameIsChanged()
+	public void Job34_TheNameAndTheEmblemsAreChanged()
 	{
 		Login();
 		Assert.Equal(WWW_ERROR_CODE.Normal, Await((ok, ng) => MenuManager.Instance.RequestChangeName("Ayame", ok, ng, false)));
 		Assert.Equal("Ayame", User.Name);
 		Assert.Equal("Ayame", (string)Player.User["name"]);
+
+		// The emblem screen reads six slots and saves all six, as EtcUserEmblemViewController does.
+		Assert.Equal(new[] { 1, 0, 0, 0, 0, 0 }, UserManager.Instance.GetVEmbs());
+		Assert.Equal(WWW_ERROR_CODE.Normal, Batch(r =>
+		{
+			var op = WWWManager.GetOperation<WWWChangeEmblemOperation>(r, r);
+			op.Setup(0, 1, 0, 0, 0, 0);
+			WWWManager.Instance.SetOperation(op);
+		}).Error);
+		ReloadUser();
+		Assert.Equal(new[] { 0, 1, 0, 0, 0, 0 }, UserManager.Instance.GetVEmbs());
 	}
 
 	[Fact]
