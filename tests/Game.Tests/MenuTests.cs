@@ -129,17 +129,22 @@ public class MenuTests : IDisposable
 	// ---- the jobs ----
 
 	[Fact]
-	public void Job08_HomeUpdateCheckBringsTheMailsAndTitles()
+	public void Job08_HomeUpdateCheckBringsTheMailsTitlesAndTheCoopMap()
 	{
 		Login();
 		bool done = false;
-		MenuManager.Instance.CheckRTDataNoMp(() => done = true, false, true);
+		// As CheckUpdate calls it: the RT data, then the co-op event's map and status.
+		MenuManager.Instance.CheckRTData(() => done = true, false, true, GameUtility.CHECK_UPDATE_TIMEOUT);
 		TitleShopTests.RunUntil(() => done);
 
 		Assert.Equal(2, MenuManager.Instance.Mails.Count);
 		Assert.Equal(2, MenuManager.Instance.GetUnreadMailCount());
 		Assert.True(MenuManager.Instance.HasCognomen(1));
 		Assert.True(MenuManager.Instance.IsNewCognomen(1));
+		// The map's end node is two steps from the start and is the map's last path.
+		int end = MpUtility.GetEndNodeIndex();
+		Assert.Equal(2, MpUtility.GetMapCore().GetNode(end).GetDistance());
+		Assert.Equal(3, MpManager.Instance.GetMapPathId(end));
 	}
 
 	[Fact]
