@@ -416,19 +416,23 @@ namespace GameServer
 			return c.Player.User;
 		}
 
-		/// <summary>The login bonus stamina refill: stamina to full once a day.</summary>
+		/// <summary>
+		/// The login bonus stamina refill: stamina to full once a window, the windows opening at 04:00, 12:00 and 20:00
+		/// (MenuManager.GetPrevLoginBonusStaminaRecoverTime). A refusal (status 1, Done) answers no amount: the client
+		/// takes sta as stamina recovered.
+		/// </summary>
 		private static object LoginStaminaRecover(Call c)
 		{
 			JObject user = c.Player.User;
-			string day = c.State.Now.ToString("yyyyMMdd");
-			int status = 1;
-			if ((string)c.Player.Own["staminaRecoverDay"] != day)
+			DateTime shifted = c.State.Now.AddHours(-4);
+			string window = State.Date(shifted.Date.AddHours(4 + shifted.Hour / 8 * 8));
+			if ((string)c.Player.Own["staminaRecoverWindow"] == window)
 			{
-				c.Player.Own["staminaRecoverDay"] = day;
-				Dungeons.SetStamina(c, Math.Max((int)user["sta"], (int)user["staMax"]));
-				status = 0;
+				return new { status = 1, sta = 0, time = c.State.NowText };
 			}
-			return new { status, sta = user["sta"], time = c.State.NowText };
+			c.Player.Own["staminaRecoverWindow"] = window;
+			Dungeons.SetStamina(c, Math.Max((int)user["sta"], (int)user["staMax"]));
+			return new { status = 0, sta = user["sta"], time = c.State.NowText };
 		}
 
 		/// <summary>Mission progress: those achieved and those received.</summary>

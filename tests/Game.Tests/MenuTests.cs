@@ -168,6 +168,15 @@ public class MenuTests : IDisposable
 		Await<LoginBonusStaminaRecoverModel>((ok, ng) => MenuManager.Instance.RequestLoginBonusStaminaRecover(ok, ng, false));
 		Assert.Equal(UserManager.Instance.GetStaminaMax(), UserManager.Instance.GetStamina());
 		Assert.False(MenuManager.Instance.LoginBonusStaminaRecoverable(true));
+
+		// Asked again in the same window (stamina spent since): refused, and the client's stamina stays the server's.
+		Player.User["sta"] = 5;
+		Player.User["staRecTime"] = GameServer.State.Date(DateTime.Now.AddMinutes(20));
+		ReloadUser();
+		int sta = UserManager.Instance.GetStamina();
+		var again = Await<LoginBonusStaminaRecoverModel>((ok, ng) => MenuManager.Instance.RequestLoginBonusStaminaRecover(ok, ng, false));
+		Assert.Equal(LoginBonusStaminaRecoverStatus.Done, again.Status);
+		Assert.Equal(sta, UserManager.Instance.GetStamina());
 	}
 
 	[Fact]
