@@ -127,14 +127,15 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// gCnt draws from the gacha gType, paid in the gacha's currency; the counts the client sends must be the
-		/// server's, and the box must have room.
+		/// gCnt draws from the gacha gType (none sent, as the Rare tab's GachaTopController.TryStoneGacha sends: the
+		/// gacha's own count, cnt), paid in the gacha's currency; the counts the client sends must be the server's,
+		/// and the box must have room.
 		/// </summary>
 		private static object RunGacha(Call c)
 		{
 			JObject user = c.Player.User;
 			JObject gacha = Gacha(c, c.Int("gType"));
-			int count = c.Int("gCnt");
+			int count = c.Int("gCnt") == 0 ? (int)gacha["cnt"] : c.Int("gCnt");
 			string pay = (string)gacha["pay"];
 			if (c.Long("mstone") != (long)user["mstone"] || c.Long("point") != (long)user["point"] || c.Long("coin") != (long)user["coin"])
 			{
