@@ -330,7 +330,10 @@ namespace GameServer
 			return c.Player.Own["mails"].Where(m => State.Time((string)m["createdAt"]) > since);
 		}
 
-		/// <summary>The bonus a mail carries (its type, bonusId and cnt), once, while it may be received.</summary>
+		/// <summary>
+		/// The bonus a mail carries, once, while it may be received: cnt of what bonusId names, as the client reads a gift
+		/// mail (UserMailModel.HasBonus, GameUtility.BonusTypeToRewardType): a reward type, or above 10000 a unit's id.
+		/// </summary>
 		private static object ReceiveMail(Call c)
 		{
 			int id = c.Int("mid");
@@ -348,7 +351,8 @@ namespace GameServer
 				throw new Fail(Code.MailBonusAlreadyExpired);
 			}
 			mail["offered"] = 1;
-			List<JObject> units = Give(c, new JObject { ["type"] = mail["type"], ["id"] = mail["bonusId"], ["cnt"] = mail["cnt"] });
+			int bonusId = (int)mail["bonusId"];
+			List<JObject> units = Give(c, new JObject { ["type"] = bonusId > 10000 ? Code.RewardMonster : bonusId, ["id"] = bonusId, ["cnt"] = mail["cnt"] });
 			JObject vals = Counts(c, units);
 			vals["pDungId"] = 0;
 			vals["rDungId"] = 0;

@@ -374,11 +374,14 @@ public class MenuTests : IDisposable
 		MenuManager.Instance.CheckRTDataNoMp(() => done = true, false, true);
 		TitleShopTests.RunUntil(() => done);
 		long stone = (long)Player.User["mstone"];
+		// Both gift mails (stones, a unit) count as receivable.
+		Assert.Equal(2, MenuManager.Instance.GetReceivableMailCount());
 
 		Await<BonusReceiveResultModel>((ok, ng) => MenuManager.Instance.RequestBonusReceive(1, ok, ng, false));
 
 		Assert.Equal(stone + 5, (long)Player.User["mstone"]);
 		Assert.True(MenuManager.Instance.Mails[1].mail.HasReceived);
+		Assert.Equal(1, MenuManager.Instance.GetReceivableMailCount());
 	}
 
 	[Fact]
