@@ -15,8 +15,8 @@ namespace GameServer
 {
 	/// <summary>
 	/// Answers the client's calls in the layout its WWWManager uses: <c>POST {base}{api}</c> with a urlencoded form,
-	/// <c>GET {base}{api}/{cv}/{uid}/{sid}/...</c> for path operations, plus <c>{base}banner</c>, <c>{base}ralnebex</c>
-	/// and the asset bundle files under <c>{base}res/</c>.
+	/// <c>GET {base}{api}/{cv}/{uid}/{sid}/...</c> for path operations, plus <c>{base}banner</c>, <c>{base}ralnebex</c>,
+	/// the asset bundle files under <c>{base}res/</c> and the game's web pages under <c>{base}pages/</c>.
 	/// </summary>
 	public class Server
 	{
@@ -162,6 +162,13 @@ namespace GameServer
 				// Asset bundles and banner images: empty placeholders.
 				type = "application/octet-stream";
 				return new byte[0];
+			}
+			if (path.StartsWith("pages/"))
+			{
+				// The game's web pages (help, rules, policy, credit, ...) as the start points them here: a plain page naming each.
+				type = "text/html";
+				string page = WebUtility.HtmlEncode(Uri.UnescapeDataString(path.Substring("pages/".Length)));
+				return Encoding.UTF8.GetBytes("<!DOCTYPE html><title>" + page + "</title><p>" + page + "</p>");
 			}
 
 			string[] parts = path.Split('/');
