@@ -127,14 +127,15 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// gCnt draws from the gacha gType, paid in the gacha's currency; the counts the client sends must be the
-		/// server's, and the box must have room.
+		/// gCnt draws from the gacha gType (none sent, as the Rare tab's GachaTopController.TryStoneGacha sends: the
+		/// gacha's own count, cnt), paid in the gacha's currency; the counts the client sends must be the server's,
+		/// and the box must have room.
 		/// </summary>
 		private static object RunGacha(Call c)
 		{
 			JObject user = c.Player.User;
 			JObject gacha = Gacha(c, c.Int("gType"));
-			int count = c.Int("gCnt");
+			int count = c.Int("gCnt") == 0 ? (int)gacha["cnt"] : c.Int("gCnt");
 			string pay = (string)gacha["pay"];
 			if (c.Long("mstone") != (long)user["mstone"] || c.Long("point") != (long)user["point"] || c.Long("coin") != (long)user["coin"])
 			{
@@ -329,7 +330,10 @@ namespace GameServer
 			return c.Player.Own["mails"].Where(m => State.Time((string)m["createdAt"]) > since);
 		}
 
-		/// <summary>The bonus a mail carries (its type, bonusId and cnt), once, while it may be received.</summary>
+		/// <summary>
+		/// The bonus a mail carries, once, while it may be received: cnt of what bonusId names, as the client reads a gift
+		/// mail (UserMailModel.HasBonus, GameUtility.BonusTypeToRewardType): a reward type, or above 10000 a unit's id.
+		/// </summary>
 		private static object ReceiveMail(Call c)
 		{
 			int id = c.Int("mid");
@@ -347,7 +351,8 @@ namespace GameServer
 				throw new Fail(Code.MailBonusAlreadyExpired);
 			}
 			mail["offered"] = 1;
-			List<JObject> units = Give(c, new JObject { ["type"] = mail["type"], ["id"] = mail["bonusId"], ["cnt"] = mail["cnt"] });
+			int bonusId = (int)mail["bonusId"];
+			List<JObject> units = Give(c, new JObject { ["type"] = bonusId > 10000 ? Code.RewardMonster : bonusId, ["id"] = bonusId, ["cnt"] = mail["cnt"] });
 			JObject vals = Counts(c, units);
 			vals["pDungId"] = 0;
 			vals["rDungId"] = 0;
@@ -416,19 +421,23 @@ namespace GameServer
 			return c.Player.User;
 		}
 
-		/// <summary>The login bonus stamina refill: stamina to full once a day.</summary>
+		/// <summary>
+		/// The login bonus stamina refill: stamina to full once a window, the windows opening at 04:00, 12:00 and 20:00
+		/// (MenuManager.GetPrevLoginBonusStaminaRecoverTime). A refusal (status 1, Done) answers no amount: the client
+		/// takes sta as stamina recovered.
+		/// </summary>
 		private static object LoginStaminaRecover(Call c)
 		{
 			JObject user = c.Player.User;
-			string day = c.State.Now.ToString("yyyyMMdd");
-			int status = 1;
-			if ((string)c.Player.Own["staminaRecoverDay"] != day)
+			DateTime shifted = c.State.Now.AddHours(-4);
+			string window = State.Date(shifted.Date.AddHours(4 + shifted.Hour / 8 * 8));
+			if ((string)c.Player.Own["staminaRecoverWindow"] == window)
 			{
-				c.Player.Own["staminaRecoverDay"] = day;
-				Dungeons.SetStamina(c, Math.Max((int)user["sta"], (int)user["staMax"]));
-				status = 0;
+				return new { status = 1, sta = 0, time = c.State.NowText };
 			}
-			return new { status, sta = user["sta"], time = c.State.NowText };
+			c.Player.Own["staminaRecoverWindow"] = window;
+			Dungeons.SetStamina(c, Math.Max((int)user["sta"], (int)user["staMax"]));
+			return new { status = 0, sta = user["sta"], time = c.State.NowText };
 		}
 
 		/// <summary>Mission progress: those achieved and those received.</summary>

@@ -129,17 +129,22 @@ public class MenuTests : IDisposable
 	// ---- the jobs ----
 
 	[Fact]
-	public void Job08_HomeUpdateCheckBringsTheMailsAndTitles()
+	public void Job08_HomeUpdateCheckBringsTheMailsTitlesAndTheCoopMap()
 	{
 		Login();
 		bool done = false;
-		MenuManager.Instance.CheckRTDataNoMp(() => done = true, false, true);
+		// As CheckUpdate calls it: the RT data, then the co-op event's map and status.
+		MenuManager.Instance.CheckRTData(() => done = true, false, true, GameUtility.CHECK_UPDATE_TIMEOUT);
 		TitleShopTests.RunUntil(() => done);
 
 		Assert.Equal(2, MenuManager.Instance.Mails.Count);
 		Assert.Equal(2, MenuManager.Instance.GetUnreadMailCount());
 		Assert.True(MenuManager.Instance.HasCognomen(1));
 		Assert.True(MenuManager.Instance.IsNewCognomen(1));
+		// The map's end node is two steps from the start and is the map's last path.
+		int end = MpUtility.GetEndNodeIndex();
+		Assert.Equal(2, MpUtility.GetMapCore().GetNode(end).GetDistance());
+		Assert.Equal(3, MpManager.Instance.GetMapPathId(end));
 	}
 
 	[Fact]
@@ -163,6 +168,15 @@ public class MenuTests : IDisposable
 		Await<LoginBonusStaminaRecoverModel>((ok, ng) => MenuManager.Instance.RequestLoginBonusStaminaRecover(ok, ng, false));
 		Assert.Equal(UserManager.Instance.GetStaminaMax(), UserManager.Instance.GetStamina());
 		Assert.False(MenuManager.Instance.LoginBonusStaminaRecoverable(true));
+
+		// Asked again in the same window (stamina spent since): refused, and the client's stamina stays the server's.
+		Player.User["sta"] = 5;
+		Player.User["staRecTime"] = GameServer.State.Date(DateTime.Now.AddMinutes(20));
+		ReloadUser();
+		int sta = UserManager.Instance.GetStamina();
+		var again = Await<LoginBonusStaminaRecoverModel>((ok, ng) => MenuManager.Instance.RequestLoginBonusStaminaRecover(ok, ng, false));
+		Assert.Equal(LoginBonusStaminaRecoverStatus.Done, again.Status);
+		Assert.Equal(sta, UserManager.Instance.GetStamina());
 	}
 
 	[Fact]
@@ -372,11 +386,14 @@ public class MenuTests : IDisposable
 		MenuManager.Instance.CheckRTDataNoMp(() => done = true, false, true);
 		TitleShopTests.RunUntil(() => done);
 		long stone = (long)Player.User["mstone"];
+		// Both gift mails (stones, a unit) count as receivable.
+		Assert.Equal(2, MenuManager.Instance.GetReceivableMailCount());
 
 		Await<BonusReceiveResultModel>((ok, ng) => MenuManager.Instance.RequestBonusReceive(1, ok, ng, false));
 
 		Assert.Equal(stone + 5, (long)Player.User["mstone"]);
 		Assert.True(MenuManager.Instance.Mails[1].mail.HasReceived);
+		Assert.Equal(1, MenuManager.Instance.GetReceivableMailCount());
 	}
 
 	[Fact]
@@ -421,12 +438,23 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void Job34_TheNameIsChanged()
+	public void Job34_TheNameAndTheEmblemsAreChanged()
 	{
 		Login();
 		Assert.Equal(WWW_ERROR_CODE.Normal, Await((ok, ng) => MenuManager.Instance.RequestChangeName("Ayame", ok, ng, false)));
 		Assert.Equal("Ayame", User.Name);
 		Assert.Equal("Ayame", (string)Player.User["name"]);
+
+		// The emblem screen reads six slots and saves all six, as EtcUserEmblemViewController does.
+		Assert.Equal(new[] { 1, 0, 0, 0, 0, 0 }, UserManager.Instance.GetVEmbs());
+		Assert.Equal(WWW_ERROR_CODE.Normal, Batch(r =>
+		{
+			var op = WWWManager.GetOperation<WWWChangeEmblemOperation>(r, r);
+			op.Setup(0, 1, 0, 0, 0, 0);
+			WWWManager.Instance.SetOperation(op);
+		}).Error);
+		ReloadUser();
+		Assert.Equal(new[] { 0, 1, 0, 0, 0, 0 }, UserManager.Instance.GetVEmbs());
 	}
 
 	[Fact]
