@@ -8,7 +8,7 @@ using Xunit;
 /// The menu, units, quests and Etc pages: each job through MenuManager, UserManager and the models, with the
 /// game server stand-in answering; then the rules those jobs rest on.
 /// </summary>
-public class MenuTests : IDisposable
+public class MenuTests : ServerTestBase
 {
 	/// <summary>The caller's side of a batch of operations: it only records how the batch ended.</summary>
 	private sealed class Recorder : WWWOperationDelegate, WWWManagerDelegate
@@ -20,26 +20,6 @@ public class MenuTests : IDisposable
 		public void WWWFailed(WWWOperation op) { }
 		public void WWWCancel(WWWOperation op) { }
 		public void Complete(WWW_RESULT rCode, WWW_ERROR_CODE errorCode) { Done = true; Error = errorCode; }
-	}
-
-	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "MenuTests-" + Guid.NewGuid().ToString("N"));
-	private readonly GameServer.Server server = new GameServer.Server();
-
-	public MenuTests()
-	{
-		EngineLoop.Reset();
-		EngineLoop.DataPath = dataPath;
-		server.Start(0);
-	}
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		server.Stop();
-		if (Directory.Exists(dataPath))
-		{
-			Directory.Delete(dataPath, true);
-		}
 	}
 
 	private static UserModel User

@@ -10,28 +10,8 @@ using Xunit;
 /// Jobs 1 and 2 (boot, register and login): the title's own login chain against the game server stand-in, on a
 /// device that played before, up to the point where the game goes to the menu.
 /// </summary>
-public class ServerBootTests : IDisposable
+public class ServerBootTests : ServerTestBase
 {
-	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "ServerBootTests-" + Guid.NewGuid().ToString("N"));
-	private readonly GameServer.Server server = new GameServer.Server();
-
-	public ServerBootTests()
-	{
-		EngineLoop.Reset();
-		EngineLoop.DataPath = dataPath;
-		server.Start(0);
-	}
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		server.Stop();
-		if (Directory.Exists(dataPath))
-		{
-			Directory.Delete(dataPath, true);
-		}
-	}
-
 	[Fact]
 	public void TheTitlesLoginChainLoadsTheUserFromTheServerAndGoesToTheMenu()
 	{

@@ -10,32 +10,12 @@ using Xunit;
 /// LeaderSkillHelper, then the rules under it: the target of a leader skill, the counter and
 /// reflect values packed into a buff, buff turns, ability areas and the HP rules of skills.
 /// </summary>
-public class SkillTests : IDisposable
+public class SkillTests : ServerTestBase
 {
 	/// <summary>The player's units in the server's seed: two Fire Pups (the leader skill Power Lead) and a Water Imp.</summary>
 	private const int FirePup = 1;
 	private const int FirePup2 = 5;
 	private const int WaterImp = 2;
-
-	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "SkillTests-" + Guid.NewGuid().ToString("N"));
-	private readonly GameServer.Server server = new GameServer.Server();
-
-	public SkillTests()
-	{
-		EngineLoop.Reset();
-		EngineLoop.DataPath = dataPath;
-		server.Start(0);
-	}
-
-	public void Dispose()
-	{
-		server.Stop();
-		EngineLoop.Reset();
-		if (Directory.Exists(dataPath))
-		{
-			Directory.Delete(dataPath, true);
-		}
-	}
 
 	/// <summary>
 	/// The masters as the title loads them from the game server stand-in, after registering, logging in and

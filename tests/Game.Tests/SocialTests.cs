@@ -8,10 +8,8 @@ using Xunit;
 /// Guild, guild battle, ranking battle, co-op, trade, explore and roulette/collaboration: the game's own managers
 /// against the game server stand-in, then the rules they rest on.
 /// </summary>
-public class SocialTests : IDisposable
+public class SocialTests : ServerTestBase
 {
-	private readonly GameServer.Server server = new GameServer.Server();
-
 	/// <summary>The caller's side of a batch: passes each success on and records how the batch ended.</summary>
 	private sealed class Batch : WWWOperationDelegate, WWWManagerDelegate
 	{
@@ -25,16 +23,7 @@ public class SocialTests : IDisposable
 
 	public SocialTests()
 	{
-		EngineLoop.Reset();
-		EngineLoop.DataPath = Path.Combine(Path.GetTempPath(), "social-tests-" + Guid.NewGuid().ToString("N"));
-		server.Start(0);
 		WWWManager.Instance.serverURL = server.BaseUrl;
-	}
-
-	public void Dispose()
-	{
-		server.Stop();
-		EngineLoop.Reset();
 	}
 
 	/// <summary>Registers this device, logs in, skips the tutorial, loads the user, its guild and the masters, as the title does.</summary>

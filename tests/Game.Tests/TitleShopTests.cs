@@ -12,20 +12,14 @@ using Xunit;
 /// Title, tutorial, master data, gacha and shop: each job of the area through the managers, models and
 /// operations its screens call, under the engine's player loop, against the game server stand-in.
 /// </summary>
-public class TitleShopTests : IDisposable
+public class TitleShopTests : ServerTestBase
 {
-	private readonly string dataPath = Path.Combine(Path.GetTempPath(), "TitleShopTests-" + Guid.NewGuid().ToString("N"));
-	private readonly GameServer.Server server = new GameServer.Server();
-
 	public TitleShopTests()
 	{
-		EngineLoop.Reset();
-		EngineLoop.DataPath = dataPath;
-		server.Start(0);
 		Managers();
 	}
 
-	public void Dispose()
+	public override void Dispose()
 	{
 		// The billing plugin's events are static: the purchase manager leaves them as it goes, which a reset skips.
 		GameObject managers = GameObject.Find("/ManagerCollection");
@@ -34,14 +28,9 @@ public class TitleShopTests : IDisposable
 		{
 			purchases.enabled = false;
 		}
-		EngineLoop.Reset();
-		server.Stop();
+		base.Dispose();
 		ELANManager.Scheduled.Clear();
 		ELANManager.Cancelled.Clear();
-		if (Directory.Exists(dataPath))
-		{
-			Directory.Delete(dataPath, true);
-		}
 	}
 
 	#region The scene and the server

@@ -8,23 +8,8 @@ using Xunit;
 /// The game's utilities as its models and screens use them: the server's dates and the periods read from them; the
 /// user code a player types, as the guild search turns it back into a user id (against the game server stand-in).
 /// </summary>
-public class UtilityTests : IDisposable
+public class UtilityTests : ServerTestBase
 {
-	private readonly GameServer.Server server = new GameServer.Server();
-
-	public UtilityTests()
-	{
-		EngineLoop.Reset();
-		EngineLoop.DataPath = Path.Combine(Path.GetTempPath(), "UtilityTests-" + Guid.NewGuid().ToString("N"));
-		server.Start(0);
-	}
-
-	public void Dispose()
-	{
-		EngineLoop.Reset();
-		server.Stop();
-	}
-
 	[Fact]
 	public void AServerDateIsReadByTheModelAndBoundsItsPeriod()
 	{
