@@ -16,7 +16,6 @@ namespace UnityEngine
 
     public static class Input
     {
-        private static readonly bool[] s_Mouse = new bool[3];
         private static readonly Touch[] s_Touches = new Touch[0];
 
         public static Vector3 mousePosition { get { return Vector3.zero; } }
@@ -26,8 +25,8 @@ namespace UnityEngine
         public static string compositionString { get { return ""; } }
 
         public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetMouseButton(int button) { return s_Mouse[button]; }
-        public static bool GetMouseButtonDown(int button) { return s_Mouse[button]; }
+        public static bool GetMouseButton(int button) { return false; }
+        public static bool GetMouseButtonDown(int button) { return false; }
         public static Touch GetTouch(int index) { return s_Touches[index]; }
 
         internal static void Reset()
