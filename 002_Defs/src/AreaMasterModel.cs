@@ -45,6 +45,7 @@ public class AreaMasterModel : StageModel
 	public int type;
 }
 
+[Serializable]
 public class FieldItemModel
 {
 	public int fItemId;
