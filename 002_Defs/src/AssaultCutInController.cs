@@ -158,9 +158,10 @@ public class AssaultCutInController : MonoBehaviour
 
 				if (whenEnd != null)
 				{
-					whenEnd();
-					// Cleared after the call, so each Show fires its callback at most once.
+					Action callback = whenEnd;
+					// Cleared before the call, so each Show fires its callback at most once.
 					whenEnd = null;
+					callback();
 				}
 
 			}
