@@ -260,11 +260,42 @@ public class AwakenItemGenerate : AwakenBase
        
         for( int i = 0; i < st_hideAwakenFieldItems.Count; i++)
         {
-            st_hideAwakenFieldItems[i].Show(true);
+            if (IsPlacedAwakenFieldItem(st_hideAwakenFieldItems[i]))
+            {
+                st_hideAwakenFieldItems[i].Show(true);
+            }
         }
         // Items created with onShow false wait in this list until shown; clearing it makes each
         // one shown only once.
         st_hideAwakenFieldItems.Clear();
+    }
+
+    // 配置情報に残っているアイテムか
+    private static bool IsPlacedAwakenFieldItem(FieldItemController item)
+    {
+        if (st_awakenFieldItems == null || item == null)
+        {
+            return false;
+        }
+        for (int stand = 0; stand < UnitController.STAND_NUM; ++stand)
+        {
+            FieldItemController[,] items = st_awakenFieldItems[stand];
+            if (items == null)
+            {
+                continue;
+            }
+            for (int i = 0; i < items.GetLength(0); ++i)
+            {
+                for (int j = 0; j < items.GetLength(1); ++j)
+                {
+                    if (items[i, j] == item)
+                    {
+                        return true;
+                    }
+                }
+            }
+        }
+        return false;
     }
 
     //-------------------------------------------------
