@@ -22,10 +22,13 @@ public class AwakenPtController : MonoBehaviour
     private bool m_hasAwakenReady = false;
 
     private float m_orbScale = 1f;
+
+    private float m_numberLabelBaseX;
     
     void Awake()
     {
         m_numberLabel = m_objNumberLabel.GetComponent<tk2dTextMesh>();
+        m_numberLabelBaseX = m_objNumberLabel.transform.localPosition.x;
         m_sp_orb = m_obj_orb.GetComponent<tk2dCustomSprite>();
         
     }
@@ -86,9 +89,8 @@ public class AwakenPtController : MonoBehaviour
 
             // MPモードなら数字表示位置を調整
             var pos = m_objNumberLabel.transform.localPosition;
-            // Moves the label 7 units left in MP mode. It adds to the current x, so each MP-mode
-            // Setup shifts it again.
-            m_objNumberLabel.transform.localPosition = new Vector3(pos.x - (isMpMode ? 7f : 0f), offsetPosY, pos.z);
+            // Moves the label 7 units left of its original x in MP mode.
+            m_objNumberLabel.transform.localPosition = new Vector3(m_numberLabelBaseX - (isMpMode ? 7f : 0f), offsetPosY, pos.z);
 
             m_sp_orb.spriteId = m_sp_orb.GetSpriteIdByName(spriteName);
             
