@@ -1208,15 +1208,16 @@ public class AwakenWeakPoint : AwakenBase
                 }
             }
             else if (_dir == GameUtility.CmnDir.B0) {
-                if (dmgDirFlag == GameUtility.CmnDir.B0) {
-                    break;
-                }
-            }
-            else if (_dir == GameUtility.CmnDir.B1) {
                 if (dmgDirFlag == GameUtility.CmnDir.B1) {
                     break;
                 }
             }
+            else if (_dir == GameUtility.CmnDir.B1) {
+                if (dmgDirFlag == GameUtility.CmnDir.B0) {
+                    break;
+                }
+            }
+            dmgDirFlag = GameUtility.CmnDir.None;
         }
         if (dmgDirFlag == GameUtility.CmnDir.None) {
             return false;
@@ -1469,7 +1470,7 @@ public class AwakenWeakPoint : AwakenBase
     }
 
     /// <summary>
-    /// dir is a bit value: the table maps each neighbour cell to one of 1, 2, 4, 8, 16, 32 or 128,
+    /// dir is a bit value: the table maps each neighbour cell to one of 1, 2, 4, 8, 16, 32, 64 or 128,
     /// with -1 at the centre. For a normal defender k is forced to -1 before the side lookup.
     /// </summary>
     public static GameUtility.CmnDir DamageRangeJudge(
@@ -1481,7 +1482,7 @@ public class AwakenWeakPoint : AwakenBase
         int[,] CMN_DIR_INT_TAB = new[,]{
             {1,  2, 4},
             {8, -1, 16},
-            {32, 2, 128}
+            {32, 64, 128}
         };
 
         if (UnityUtility.isNormal(defUnit.Size)) {
