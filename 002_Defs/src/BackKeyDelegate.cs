@@ -16,11 +16,11 @@ public class BackKeyDelegate : MonoBehaviour
 	}
 
 	/// <summary>
-	/// GetKey is true every frame the key is held, so the callback can fire many times per press.
+	/// GetKeyDown is true only on the frame the key is pressed, so the callback fires once per press.
 	/// </summary>
 	void Update ()
 	{
-		if (Input.GetKey(KeyCode.Escape))
+		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 		    Ext.ActionUtility.SafeInvoke(onReturnKey);
 		}

@@ -25,6 +25,7 @@ namespace UnityEngine
         public static string compositionString { get { return ""; } }
 
         public static bool GetKey(KeyCode key) { return false; }
+        public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static Touch GetTouch(int index) { return s_Touches[index]; }
