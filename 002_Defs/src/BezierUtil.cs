@@ -14,7 +14,7 @@ public static class BezierUtil
 		for (int i = 0; i < n; i++)
 		{
 			float k = Mathf.Pow(rate, i);
-			float k1 = Mathf.Pow(1 - rate, n - i);
+			float k1 = Mathf.Pow(1 - rate, n - 1 - i);
 			if (i == 0)
 			{
 				// 始点
@@ -30,10 +30,20 @@ public static class BezierUtil
 			else
 			{
 				// 中間の制御点
-				x += points[i].x * n * k * k1;
-				y += points[i].y * n * k * k1;
+				x += points[i].x * Binomial(n - 1, i) * k * k1;
+				y += points[i].y * Binomial(n - 1, i) * k * k1;
 			}
 		}
 		return new Vector2(x, y);
+	}
+
+	private static float Binomial(int n, int k)
+	{
+		float r = 1;
+		for (int j = 1; j <= k; j++)
+		{
+			r = r * (n - k + j) / j;
+		}
+		return r;
 	}
 }
