@@ -133,17 +133,14 @@ public class BigInt
 	public static BigInt operator *(long b, BigInt a) { return Mul(a, b); }
 
 
-	/// <summary>
-	/// The reversed-argument overloads divide a by b as well, not b by a.
-	/// </summary>
 	public static BigInt operator /(BigInt a, double  b) { return new BigInt((long)(a.Val / b)); }
-	public static BigInt operator /(double  b, BigInt a) { return new BigInt((long)(a.Val / b)); }
+	public static BigInt operator /(double  b, BigInt a) { return new BigInt((long)(b / a.Val)); }
 
 	/// <summary>
 	/// Integer division truncates toward zero; b equal to 0 throws DivideByZeroException.
 	/// </summary>
 	public static BigInt operator /(BigInt a, int b) { return new BigInt(a.Val / b); }
-	public static BigInt operator /(int b, BigInt a) { return new BigInt(a.Val / b); }
+	public static BigInt operator /(int b, BigInt a) { return new BigInt(b / a.Val); }
 
 
 	public static BigInt operator +(BigInt a, BigInt b) { return Add( a.Val , b.Val ); }
@@ -151,7 +148,7 @@ public class BigInt
 	public static BigInt operator +(BigInt a, long b) { return Add( a.Val , b ); }
 	public static BigInt operator +(long b, BigInt a) { return Add( a.Val , b ); }
 
-	public static BigInt operator /(long b, BigInt a) { return Add( a.Val , b ); }//入力ミス？
+	public static BigInt operator /(long b, BigInt a) { return new BigInt(b / a.Val); }
 
 
 	public static bool operator <=(BigInt a, BigInt b) { return a.Val <= b.Val; }
