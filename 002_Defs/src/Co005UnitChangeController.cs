@@ -114,8 +114,11 @@ public class Co005UnitChangeController : MonoBehaviour, IUnitChange
     IEnumerator ShowPanelDelay(int index, float delayTime)
     {
         yield return new WaitForSeconds(delayTime);
-        // Nothing cancels this coroutine, so a Hide issued before the delay runs out is followed
-        // by this panel showing again.
+        // A Hide issued before the delay runs out clears showing, so this panel stays hidden.
+        if (!showing)
+        {
+            yield break;
+        }
         panels[index].Show();
     }
     /// <summary>
