@@ -44,9 +44,8 @@ public class ComboBuffTextController : MonoBehaviour {
 
 	void UpdatePump()
 	{
-        // StopPump sets reservedStop and nothing clears it, so after the first StopPump the pump
-        // loops without end.
-        if (!reservedStop && !isPumpAnimation)
+        // StopPump sets reservedStop; the pump keeps running until the current cycle ends.
+        if (!isPumpAnimation)
         {
             return;
         }
@@ -64,9 +63,9 @@ public class ComboBuffTextController : MonoBehaviour {
 		{
             transform.localScale = Vector3.one;
             pumpAnimationTimer = 0;
-            // The end of a cycle decides whether another cycle runs; it depends on reservedStop,
-            // not on the last StartPump.
-            isPumpAnimation = reservedStop;
+            // The end of a cycle decides whether another cycle runs; a reserved stop ends the pump.
+            isPumpAnimation = !reservedStop;
+            reservedStop = false;
 		}
         else if (pumpAnimationTimer >= pumpAnimationTime)
         {
@@ -120,6 +119,7 @@ public class ComboBuffTextController : MonoBehaviour {
 	public void StartPump()
 	{
 		isPumpAnimation = true;
+		reservedStop = false;
 	}
     public void StopPump()
     {
