@@ -399,8 +399,8 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public bool CachedLoginBonusItem(int _version)
 	{
-		// The lookup key is fixed at 1, while loading stores entries under their version.
-		AssetData value = UnityUtility.GetValue(loginBonusDic, 1, AssetData.Empty);
+		// The lookup key is the version, matching how loading stores entries.
+		AssetData value = UnityUtility.GetValue(loginBonusDic, _version, AssetData.Empty);
 		if (value.IsEmpty)
 		{
 			return false;
@@ -429,7 +429,7 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public bool CachedGachaMissionItem(int _version)
 	{
-		AssetData value = UnityUtility.GetValue(gachaMissionDic, 1, AssetData.Empty);
+		AssetData value = UnityUtility.GetValue(gachaMissionDic, _version, AssetData.Empty);
 		if (value.IsEmpty)
 		{
 			return false;
