@@ -222,6 +222,7 @@ public class CommonPlayerDetailViewController : UIViewController, IContentsHeade
 		}
 		else
 		{
+			unitModels[1] = null;
 			unitProperties[1].Clear();
 			unitObjs[1].SetActive(false);
 		}
@@ -235,6 +236,7 @@ public class CommonPlayerDetailViewController : UIViewController, IContentsHeade
 		}
 		else
 		{
+			unitModels[2] = null;
 			unitProperties[2].Clear();
 			unitObjs[2].SetActive(false);
 		}
@@ -248,6 +250,7 @@ public class CommonPlayerDetailViewController : UIViewController, IContentsHeade
 		}
 		else
 		{
+			unitModels[3] = null;
 			unitProperties[3].Clear();
 			unitObjs[3].SetActive(false);
 		}
