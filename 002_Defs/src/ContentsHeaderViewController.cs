@@ -93,6 +93,7 @@ public class ContentsHeaderViewController : MonoBehaviour
 	private float btnAnimationTime = 0.2f;
 	private float btnAnimationTimer;
 	private bool btnAnimation;
+	private bool isShown;
 	private AnimationHandler[] actions;
 
 	private bool topButtonEnable = true;
@@ -131,6 +132,7 @@ public class ContentsHeaderViewController : MonoBehaviour
 	{
 		this.target = target;
 		this.type = type;
+		this.isShown = false;
 		
 		if (type == ChangeType.None)
 		{
@@ -345,6 +347,7 @@ public class ContentsHeaderViewController : MonoBehaviour
                 this.Change2ButtonObjet.transform.localPosition = Vector3.zero;
             }
             this.SetAlpha(1);
+            this.isShown = true;
             onCompleted_.SafeInvoke();
         }
     }
@@ -361,6 +364,7 @@ public class ContentsHeaderViewController : MonoBehaviour
         }
         
         this.isShowAnimation = false;
+        this.isShown = false;
         this.animationTimer = 0;
         
         if(animated)
@@ -438,8 +442,8 @@ public class ContentsHeaderViewController : MonoBehaviour
         this.HideAnimation(deltaTime);
 
         AnimationHandler action = UnityUtility.IsNullOrEmpty(this.actions) ? null : this.actions[(int)this.type];
-        // The idle animation only runs while the header is not sliding in or out.
-        if (action != null && !this.isShowAnimation && !this.isHideAnimation)
+        // The idle animation only runs while the header is shown and not sliding in or out.
+        if (action != null && this.isShown && !this.isShowAnimation && !this.isHideAnimation)
         {
             action(deltaTime);
         }
@@ -569,6 +573,7 @@ public class ContentsHeaderViewController : MonoBehaviour
             this.SetAlpha(1);
             this.animationTimer = 0;
             this.isShowAnimation = false;
+            this.isShown = true;
 
             // The field is cleared before the call, so a callback that starts a new show or hide
             // can store its own callback.
