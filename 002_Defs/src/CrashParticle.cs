@@ -16,13 +16,13 @@ public class CrashEmitter : MonoBehaviour
             if (obj != null)
             {
                 CrashParticle particle = obj.GetComponent<CrashParticle>();
-                // Parenting before Shoot so the emitter's local position is the spawn point in the
-                // same space as the particle.
+                // Parenting before Shoot so the emitter's origin is the spawn point in the
+                // particle's local space.
                 obj.transform.parent = transform;
 
                 if (particle != null)
                 {
-                    particle.Shoot(transform.localPosition, TOTAL_N * i / NUM, attr);
+                    particle.Shoot(Vector3.zero, TOTAL_N * i / NUM, attr);
                 }
             }
         }
