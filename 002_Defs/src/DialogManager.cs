@@ -486,6 +486,7 @@ public class DialogManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 		var cnt = 0;
 		
 		ctr.Setup(explains[0], ok, GameUtility.TutorialDialogPosition[(int)pos]);
+		ctr.SetImage(imageNames[0]);
 		Action onClick = null;
 		// Each click either shows the next text and image or, on the last page, hides the dialog
 		// and queues whenEnd. With one text the first click closes the dialog. explains and
