@@ -143,9 +143,9 @@ public struct Dmg {
     /// Division goes through the constructor, so the quotient is truncated and clamped.
     /// </summary>
     public static Dmg operator /(Dmg a, double b) { return new Dmg(a.Val / b); }
-    public static Dmg operator /(double b, Dmg a) { return new Dmg(a.Val / b); }
+    public static Dmg operator /(double b, Dmg a) { return new Dmg(b / a.Val); }
     public static Dmg operator /(Dmg a, int b) { return new Dmg(a.Val / b); }
-    public static Dmg operator /(int b, Dmg a) { return new Dmg(a.Val / b); }
+    public static Dmg operator /(int b, Dmg a) { return new Dmg(b / a.Val); }
 
     /// <summary>
     /// Re-caps at this instance's own max bound.
@@ -173,25 +173,29 @@ public struct Dmg {
     static Dmg Add(long a,long b, Dmg src) {
         if (0 < a && 0 < b) {
             try {
-                return new Dmg(a + b);
+                return WithBounds(a + b, src);
             } catch(Exception) {
                 return src.OverFlowBigInt;
             }
         }
         else if (a <0 && b < 0) {
             try {
-                return new Dmg(a + b);
+                return WithBounds(a + b, src);
             } catch (Exception) {
                 return src.UnderFlowBigInt;
             }
         }
         else {
             try {
-                return new Dmg(a + b);
+                return WithBounds(a + b, src);
             } catch (Exception) {
                 return src.OverFlowBigInt;
             }
         }
+    }
+    static Dmg WithBounds(long value, Dmg src) {
+        src.Val = value;
+        return src;
     }
     public static Dmg operator +(Dmg a, Dmg b) { return Add(a.Val, b.Val, a); }
     public static Dmg operator +(Dmg a , long b) { return Add(a.Val, b, a); }
