@@ -297,6 +297,7 @@ public class EfcGodRay : MonoBehaviour {
         Destroy(GetComponent<MeshRenderer>());
         //MeshFilter.
 		Destroy(GetComponent<MeshFilter>());
+		transform.position = (new Vector3(transform.position.x, transform.position.y - m_clipOff, transform.position.z));
 		m_init = false;
         m_state = eState.EXE;
 	}
