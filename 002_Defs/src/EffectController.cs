@@ -28,9 +28,8 @@ public class EffectController : MonoBehaviour
   {
     particles = GetComponentsInChildren<ParticleSystem>();
     animControllers = GetComponentsInChildren<AnimationController>();
-    // GetComponentsInChildren returns an empty array rather than null, so this branch is not
-    // expected to run and animSprites may stay null.
-    if(animControllers == null)
+    // Collect the sprite animators in the children once.
+    if(animSprites == null)
     {
       animSprites = GetComponentsInChildren<tk2dSpriteAnimator>();
     }
