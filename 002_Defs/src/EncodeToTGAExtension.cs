@@ -98,9 +98,9 @@ public static class EncodeToTGAExtension
 				#endregion
 			}
 
-			// GetBuffer returns the whole backing array, which can extend past the written bytes
-			// when the compressed data is smaller than the initial capacity.
-			return memoryStream.GetBuffer();
+			// ToArray copies only the written bytes, even though the compressed data can be
+			// smaller than the initial capacity.
+			return memoryStream.ToArray();
 		}
 	}
 
