@@ -219,6 +219,10 @@ public class EtcMailBoxViewController : UIViewController, IContentsHeaderView
             noticeLabelObj.SetActive(true);    // おしらせ・メッセージ
             noticeLabel.Text = StringUtility.MAIL_LIST_EMPTY;
         }
+        else
+        {
+            noticeLabelObj.SetActive(false);    // おしらせ・メッセージ
+        }
 
         CheckMailCount();
     }
