@@ -680,6 +680,10 @@ public class EtcMissionListViewController : UIViewController, IContentsHeaderVie
                 headerView.SetChange2ButtonDisable(true);
             }
         }
+        else if (eMode == eMODE.Achieve)
+        {
+            headerView.SetChange2ButtonDisable(false);
+        }
     }
 
     #endregion
