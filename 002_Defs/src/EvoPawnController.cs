@@ -298,9 +298,10 @@ public class EvoPawnController : MonoBehaviour
 
 			if(null != playEnd)
 			{
-				playEnd();
-				// Cleared after the call so the callback runs once per Play.
+				// Cleared before the call so the callback runs once per Play.
+				Action end = playEnd;
 				playEnd = null;
+				end();
 			}
 		}
 	}
@@ -433,9 +434,9 @@ public class EvoPawnController : MonoBehaviour
 	{
 		if (pawnAnimationTimer < pawnAnimationTime)
 		{
-			// Cos runs from 1 to 0, so each Lerp goes from its end value back toward its start:
-			// scale 1.0 to 1.2 and height 0 to 60 over the step.
-			float r = Mathf.Cos(90f * pawnAnimationTimer / pawnAnimationTime * Mathf.PI / 180f);
+			// 1 - cos runs from 0 to 1, so each Lerp goes from its start value to its end:
+			// scale 1.2 to 1.0 and height 60 to 0 over the step.
+			float r = 1f - Mathf.Cos(90f * pawnAnimationTimer / pawnAnimationTime * Mathf.PI / 180f);
 			
 			float scale = Mathf.Lerp(1.2f, 1f, r);
 			pawnObj.transform.localScale = Vector3.one * scale;
@@ -491,12 +492,12 @@ public class EvoPawnController : MonoBehaviour
 			// Lifts the token 120 units over 0.6 seconds while its shadow shrinks to 0.8.
 			float py = Mathf.Lerp(0f, 120f, r);
 			float shadowScale = Mathf.Lerp(1f, 0.8f, r);
-			pawnObj.transform.localPosition = new Vector3(pawnDefPos.z, pawnDefPos.y + py, pawnDefPos.z);
+			pawnObj.transform.localPosition = new Vector3(pawnDefPos.x, pawnDefPos.y + py, pawnDefPos.z);
 			shadowSprite.scale = Vector3.one * shadowScale;
 		}
 		else
 		{
-			pawnObj.transform.localPosition = new Vector3(pawnDefPos.z, pawnDefPos.y + 120f, pawnDefPos.z);
+			pawnObj.transform.localPosition = new Vector3(pawnDefPos.x, pawnDefPos.y + 120f, pawnDefPos.z);
 			shadowSprite.scale = Vector3.one * 0.8f;
 
 			// Fires when the token reaches the top, before the tilt and shake, and only once per
@@ -544,7 +545,7 @@ public class EvoPawnController : MonoBehaviour
 			float shakeSin = Mathf.Abs(Mathf.Sin(180f * openPawnAnim03ShakeCnt * pawnAnimationTimer / pawnAnimationTime * Mathf.PI / 180f));
 			float pRot = Mathf.Lerp(-6f, 6f, shakeSin);
 			
-			pawnObj.transform.localPosition = new Vector3(pawnDefPos.z, pawnDefPos.y + py, pawnDefPos.z);
+			pawnObj.transform.localPosition = new Vector3(pawnDefPos.x, pawnDefPos.y + py, pawnDefPos.z);
 			pawnSprite.gameObject.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, pRot));
 			shadowSprite.scale = Vector3.one * sScale;
 		}
