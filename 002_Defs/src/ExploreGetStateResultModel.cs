@@ -98,9 +98,9 @@ public class ExploreStateModel
 	/// <value><c>true</c> if this instance now explore; otherwise, <c>false</c>.</value>
 	public bool NowExplore {
 		get {
-			// Returns false only when not exploring and finished at once, and HasFinished is
-			// already false when not exploring, so this always returns true.
-			if (this.IsExploring == false && this.HasFinished) {
+			// Returns false when not exploring or already finished, so this is true only while
+			// an exploration is still running.
+			if (this.IsExploring == false || this.HasFinished) {
 				return false;
 			}
 			return true;
