@@ -126,14 +126,16 @@ public class FadeMaskController : MonoBehaviour
             sprite.color = new Color(this.fadeColor.r, this.fadeColor.g, this.fadeColor.b, 0.0f);
             this.fadeInTimer = 0f;
             isFadeIn = false;
-            if (fadeInFinish != null)
-            {
-                fadeInFinish();
-                fadeInFinish = null;
-            }
 
             // After a fade in the mask is hidden so it no longer draws over the screen.
             gameObject.SetActive(false);
+
+            if (fadeInFinish != null)
+            {
+                System.Action finish = fadeInFinish;
+                fadeInFinish = null;
+                finish();
+            }
         }
     }
 
@@ -246,6 +248,10 @@ public class FadeMaskController : MonoBehaviour
             return;
 
         if (isFlash == true)
+            return;
+
+        // フェードアウト中、またはフェードアウト済みならフラッシュしない
+        if (isFadeOut || (gameObject.activeSelf && !isFadeIn && sprite.color.a > 0f))
             return;
 
         flashTimer = 0f;
