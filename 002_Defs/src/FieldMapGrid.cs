@@ -72,12 +72,12 @@ public class FieldMapGrid : MonoBehaviour {
 		
 		if (m_mesh != null) {
 			m_mesh.Clear ();
-			Destroy (GetComponent<MeshFilter>());
+			DestroyImmediate (GetComponent<MeshFilter>());
 		}
 
 		if (m_renderer != null) {
 			DestroyImmediate (m_renderer.material);
-			Destroy (GetComponent<MeshRenderer> ());
+			DestroyImmediate (GetComponent<MeshRenderer> ());
 		}
 
 		destroyTxt ();
@@ -317,7 +317,7 @@ public class FieldMapGrid : MonoBehaviour {
 			// Each letter sits at the centre of its column, moved 30 units left, and 30 units
 			// below the top edge.
 			basePosX = m_blk_W * (float)x + m_blk_W / 2.0f - 30.0f ;
-			t.transform.position = new Vector3 (pos.x + basePosX, pos.y + basePosY, _pos.z);
+			t.transform.position = new Vector3 (_pos.x + pos.x + basePosX, _pos.y + pos.y + basePosY, _pos.z);
 
 			m_txtList.Add (t);
 		}
@@ -336,7 +336,7 @@ public class FieldMapGrid : MonoBehaviour {
 
 			// Each number sits at the vertical centre of its row, 4 units right of the left edge.
 			basePosY = (0 - m_blk_H * (float)y) - m_blk_H/2.0f;
-			t.transform.position = new Vector3 (pos.x+basePosX, pos.y + basePosY, _pos.z);
+			t.transform.position = new Vector3 (_pos.x + pos.x+basePosX, _pos.y + pos.y + basePosY, _pos.z);
 
 			m_txtList.Add (t);
 		}
