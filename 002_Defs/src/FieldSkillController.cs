@@ -618,6 +618,10 @@ public class FieldSkillController : MonoBehaviour, ISkillHandler
 	private SkillMasterModel SetSkill(int skillid, FieldRootController fieldRoot)
 	{
 		SkillMasterModel skill = MasterManager.Instance.GetSkill(skillid);
+		if (skill == null)
+		{
+			return null;
+		}
 		if (null != this.skillCtl)
 		{
 			// Removes the component from an earlier build so that repeated builds do not stack
