@@ -144,6 +144,9 @@ public class FlagController : MonoBehaviour
 			return;
 		}
 
+		isHideAnimation = false;
+		whenEnd = null;
+
 		if (gameObject.activeSelf == false) {
 			gameObject.SetActive(true);
 		}
@@ -174,6 +177,7 @@ public class FlagController : MonoBehaviour
 
 		if (animated) {
 			whenEnd = _whenEnd;
+			isShowAnimation = false;
 			state = 0;
 			animationTimer = 0.0f;
 			isHideAnimation = true;
