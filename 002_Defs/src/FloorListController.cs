@@ -253,6 +253,10 @@ public class FloorListController : UIViewController,
 	{
 		//表示を始めるまでスクロールの更新を停止しておく
 		mScrollController.OnLock();
+		if (unitDetailView == null)
+		{
+			unitDetailView = new UnitDetailViewDelegate(base.gameObject.transform);
+		}
 		//タブを非表示に
 		headerView.SetUp(this, ContentsHeaderViewController.ChangeType.None, ContentsHeaderViewController.ChangeType.None);
 		// Passes the header title as a string key.
