@@ -261,13 +261,13 @@ public class FloorMasterModel : MasterModel
 			if( st.mons4 > 0 ) ++monsLen;
 			if( st.mons5 > 0 ) ++monsLen;
 			model.monsters = new int[monsLen];
-			// Indices follow the slot numbers, not the count; if an earlier slot is empty, a later
-			// one writes past the shortened array.
-			if( st.mons1 > 0 ) model.monsters[0] = st.mons1;
-			if( st.mons2 > 0 ) model.monsters[1] = st.mons2;
-			if( st.mons3 > 0 ) model.monsters[2] = st.mons3;
-			if( st.mons4 > 0 ) model.monsters[3] = st.mons4;
-			if( st.mons5 > 0 ) model.monsters[4] = st.mons5;
+			// Filled slots are packed in order, so empty slots are skipped rather than left as gaps.
+			int monsIdx = 0;
+			if( st.mons1 > 0 ) model.monsters[monsIdx++] = st.mons1;
+			if( st.mons2 > 0 ) model.monsters[monsIdx++] = st.mons2;
+			if( st.mons3 > 0 ) model.monsters[monsIdx++] = st.mons3;
+			if( st.mons4 > 0 ) model.monsters[monsIdx++] = st.mons4;
+			if( st.mons5 > 0 ) model.monsters[monsIdx++] = st.mons5;
 		}
 		// The challenge must be read before the rewards, since both pull from the same byte stream
 		// in sequence.
