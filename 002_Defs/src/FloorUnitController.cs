@@ -36,7 +36,7 @@ public class FloorUnitController : MonoBehaviour
 		int num = floorMasterModel.MonsterCount;
 		for (int i = 0; i < units.Length; i++)
 		{
-			if (i < num)
+			if (floorMasterModel.monsters != null && i < floorMasterModel.monsters.Length)
 			{
 				int unitId = GetUnitId(floorMasterModel, i);
 				// Id 0 means an empty slot. Ids without detail data are special placeholders drawn
