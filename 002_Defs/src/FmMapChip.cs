@@ -174,6 +174,7 @@ public class FmMapChip
 
     public FmMapChip( FmMapChip _chip )
     {
+        m_core = _chip.m_core;
         Copy( _chip );
     }
 
