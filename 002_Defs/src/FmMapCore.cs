@@ -145,12 +145,12 @@ public class FmMapCore {
 	//! 全削除
 	public void DestroyAll() {
 		// Chip objects are destroyed before the list is cleared, since after clearing nothing
-		// refers to them any more. m_mapLayer must be set or this throws.
+		// refers to them any more. The layer is destroyed only when one is set.
 		DestroyMapChipObj();
 		m_mapChipList.Clear();
 		m_nodeData.Clear();
 		m_nodeCtrlList.Clear();
-		m_mapLayer.DestroyLayer();
+		if(m_mapLayer != null) { m_mapLayer.DestroyLayer(); }
 		m_mapAtList.Clear();
 		m_posStrDic.Clear();
 	}
