@@ -124,14 +124,14 @@ public class FmRasterMesh
 			for( int i = 0; i < maxSize; ++i )
 			{
 				int ind	=  i * ONE_GRID_VTX;
-				// Two triangles per cell share vertices 1 and 2; the winding of the two differs,
+				// Two triangles per cell share vertices 1 and 2; both use the same winding,
 				// so changing this order can make one half face away and be culled.
 				m_triBuf[tri++]	= ind;
 				m_triBuf[tri++]	= ind + 1;
 				m_triBuf[tri++]	= ind + 2;
 				
-				m_triBuf[tri++]	= ind + 1;
 				m_triBuf[tri++]	= ind + 2;
+				m_triBuf[tri++]	= ind + 1;
 				m_triBuf[tri++]	= ind + 3;
 			}
 			//---------------------------------------------------
@@ -293,16 +293,19 @@ public class FmRasterMesh
 			m_info[0].m_obj.transform.parent	= m_rootObj.transform;
 			m_info[1].m_obj.transform.parent	= m_rootObj.transform;
 		}else{
-			// Sizes that fit no grid return -1 here and are not rejected in this branch, unlike
-			// the split branches.
+			// Sizes that fit no grid return -1 here and are rejected, as in the split branches.
 			grid.x	= getGridSize(_width);
 			grid.y	= getGridSize(_height);
+			if(grid.x < 0 || grid.y < 0)
+			{	// 未確認のサイズは作らない
+				return	null;
+			}
 			// 最大4096
 			if(m_info[0] == null)
 			{
 				m_info[0]	= new MeshInfo();
-				m_info[0].Create("RasterMeshObj", _tex[0], _width, _height, grid.x, grid.y, m_mat, _mapScale);
 			}
+			m_info[0].Create("RasterMeshObj", _tex[0], _width, _height, grid.x, grid.y, m_mat, _mapScale);
 			MeshRenderer rend	= m_info[0].m_obj.GetComponent<MeshRenderer>();
 			rend.material.SetFloat("_Height", _height);
 			m_info[0].m_obj.transform.parent	= m_rootObj.transform;
