@@ -111,6 +111,7 @@ public class FriendBuffCutInController : MonoBehaviour
 
 		// The same name goes to both the main and the shadow text.
 		userText01.Setup(bgm.bChgeName, bgm.bChgeName);
+		userText02.Setup(bgm.bChgeName, bgm.bChgeName);
 		UnitMasterModel um = MasterManager.Instance.GetUnit(bgm.bChgeMid);
 		List<FriendBuffModel> buffs = MasterManager.Instance.GetFriendBuff(um.mtype);
 
