@@ -370,6 +370,7 @@ public sealed class GameAIFarToNearMove : GameAI
 			{
 				if (stMove[col, row].used) { continue; }
 				if (stMove[col, row].cost <= -1) { continue; }
+				if (stMove[col, row].targetUnit) { continue; }
 
 				if (stMove[col, row].cost < minCost)
 				{
