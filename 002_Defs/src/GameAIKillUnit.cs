@@ -74,10 +74,9 @@ public sealed class GameAIKillUnit : GameAI
                     // Each candidate square is scored on a fresh copy of the board, so one trial
                     // move never leaks into the next.
                     int count = Search(copy);
-                    // A square with no kill ends this seed's row loop and the rest of the column
-                    // too is not tried from this row on; later columns still are.
+                    // A square with no kill is skipped; the remaining squares are still tried.
                     if (count < 1)
-                        break;
+                        continue;
                     // Equal counts fall to the else branch and are appended, so ties are kept
                     // together in one array.
                     if (resultContainer.IsEmpty || count > resultContainer.count)
@@ -85,7 +84,7 @@ public sealed class GameAIKillUnit : GameAI
                         resultContainer = new ResultContainer(count);
                         resultContainer.Attach(new GameAIResult(seed.unit, fi.col, fi.row, col, row));
                     }
-                    else
+                    else if (count == resultContainer.count)
                     {
                         resultContainer.Attach(new GameAIResult(seed.unit, fi.col, fi.row, col, row));
                     }
@@ -104,15 +103,15 @@ public sealed class GameAIKillUnit : GameAI
             AIUnit[,] copy = this.CopyUnits(units);
             MoveUnits(copy, seed.fromIndex.col, seed.fromIndex.row, seed.toIndex.col, seed.toIndex.row, seed.unit.Size);
             int count = Search(copy); ;
-            // Here a zero score stops the whole pass over the remaining seeds.
+            // Here a zero score skips the seed; the remaining seeds are still tried.
             if (count < 1)
-                break;
+                continue;
             if (resultContainer.IsEmpty || count > resultContainer.count)
             {
                 resultContainer = new ResultContainer(count);
                 resultContainer.Attach(seed);
             }
-            else
+            else if (count == resultContainer.count)
             {
                 resultContainer.Attach(seed);
             }
@@ -139,6 +138,7 @@ public sealed class GameAIKillUnit : GameAI
             { 0, 2 }, { 0, 1 }, { 0, 0 },
         };
         var attackerList = new Dictionary<int, long[]>(UnityUtility.IntComparer);
+        var countedPairs = new HashSet<long>();
         for (int col = 0; col < GamePlayManager.F_COL; ++col)
         {
             for (int row = 0; row < GamePlayManager.F_ROW; ++row)
@@ -157,7 +157,8 @@ public sealed class GameAIKillUnit : GameAI
                     if (unit == null || (unit.unit.Stand != this.stand) || (!unit.unit.AttackOK))
                         continue;
                     var range = unit.GetAtkRange();
-                    if (range[index[n, 0], index[n, 1]] > 0)
+                    if (range[index[n, 0], index[n, 1]] > 0
+                        && countedPairs.Add(((long)attackerUnit.Uid << 32) | (uint)unit.unit.Uid))
                     {
                         var dmg = unit.unit.GetExpectDmg(attackerUnit.Attr, attackerUnit.Sub1Attr, attackerUnit.Sub1AttrLv,
                                     attackerUnit.Sub2Attr, attackerUnit.Sub2AttrLv);
