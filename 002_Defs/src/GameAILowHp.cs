@@ -76,6 +76,11 @@ public sealed class GameAILowHp : GameAI
                             resultContainer = new ResultContainer(count, lowHp);
                             resultContainer.Attach(new GameAIResult(seed.unit, fi.col, fi.row, col, row));
                         }
+                        else if (lowHp < resultContainer.lowHp)
+                        {
+                            resultContainer = new ResultContainer(count, lowHp);
+                            resultContainer.Attach(new GameAIResult(seed.unit, fi.col, fi.row, col, row));
+                        }
                         else if(resultContainer.lowHp >= lowHp)
                         { 
                             if(resultContainer.count == count)
@@ -107,6 +112,11 @@ public sealed class GameAILowHp : GameAI
             if (0 < count)
             { 
                 if (resultContainer.IsEmpty)
+                {
+                    resultContainer = new ResultContainer(count, lowHp);
+                    resultContainer.Attach(seed);
+                }
+                else if (lowHp < resultContainer.lowHp)
                 {
                     resultContainer = new ResultContainer(count, lowHp);
                     resultContainer.Attach(seed);
