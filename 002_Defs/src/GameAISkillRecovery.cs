@@ -56,8 +56,8 @@ public class GameAISkillRecovery : GameAISkill
 					}
 
 					//スキル他
-					if( IsTarget(col, row, units, playUnit.AwakenSkill, playUnit.AWK_SKind, playUnit.AWK_SkillRange, playUnit.Stand, skillPlayer, false, skillOrder, playUnit) ||
-						IsTarget(col, row, units, playUnit.AwakenSkill2, playUnit.AWK_SKind2, playUnit.AWK_SkillRange2, playUnit.Stand, skillPlayer, true, skillOrder, playUnit) )
+					if( IsTarget(col, row, units, playUnit.AwakenSkill, playUnit.AWK_SKind, playUnit.AWK_SkillRange, playUnit.Stand, skillPlayer, false, skillOrder, isAwakenSkill, playUnit) ||
+						IsTarget(col, row, units, playUnit.AwakenSkill2, playUnit.AWK_SKind2, playUnit.AWK_SkillRange2, playUnit.Stand, skillPlayer, true, skillOrder, isAwakenSkill, playUnit) )
 					{
 						//使える
 						return true;
