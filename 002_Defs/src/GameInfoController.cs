@@ -186,8 +186,8 @@ public class GameInfoController : MonoBehaviour
 			}
 
 			animationTimer += deltaTime;
-			// If Hide starts during a show, both flags are set and the shared timer advances twice
-			// per frame.
+			// If Hide starts during a show, the show is stopped so it no longer advances the shared
+			// timer.
 			if (animationTimer < hideAnimationTime)
 			{
 				float t = Mathf.Sin(90.0f * animationTimer / hideAnimationTime * Mathf.Deg2Rad);
@@ -231,6 +231,7 @@ public class GameInfoController : MonoBehaviour
 
 			this.moveVector = endPoint - stopPoint;
 			animationTimer = 0f;
+			isShowAnimation = false;
 			isHideAnimation = true;
 		}
 	}
