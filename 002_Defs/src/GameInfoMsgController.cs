@@ -88,6 +88,7 @@ public class GameInfoMsgController : MonoBehaviour
 		{
 			this.gameObject.SetActive(true);
 			animationTimer = 0f;
+			isHideAnimation = false;
 			isShowAnimation = true;
 			isShowed = true;
 		}
