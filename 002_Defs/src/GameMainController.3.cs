@@ -939,6 +939,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 		if (GamePlayManager.Instance.IsMemberAttackDamageSet)
 		{
 			// 最終ダメージが取得済みなら続きを進める
+			MpManager.Instance.RestartTimeCounts(false);
 			actionDoMemberAttack();
 		}
 		else
