@@ -830,7 +830,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
         if (bitUnits != null)
         {
             CleanupBitUnitsForEventOperation(bitUnits);
-            if (bitUnits != null)
+            if (bitUnits.Count > 0)
             {
                 // This is set before any move starts, so a reposition that calls back at once
                 // cannot run the count below 1 early.
