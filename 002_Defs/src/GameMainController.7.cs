@@ -1002,7 +1002,10 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 
 					// ドロップアイテム処理を必ずリストの一番最後で行う
 					modQueue.Enqueue(new GameMainModule.StModule(typeof(GameMainGetDropItem), true));
+
+					RunModulesWithDeadCheck(modQueue);
 				});
+				return;
 			}
 
 			RunModulesWithDeadCheck(modQueue);
