@@ -474,6 +474,7 @@ public class GameOverlayViewController : MonoBehaviour
 	private void ShowMask(bool animated = true)
 	{
 		this.mask.SetActive(true);
+		this.isMaskHide = false;
 		if (animated)
 		{
 			this.maskSprite.color = new Color(this.defaultColor.r, this.defaultColor.g, this.defaultColor.b, 0f);
