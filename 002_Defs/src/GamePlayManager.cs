@@ -2157,6 +2157,7 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                         UnityUtility.AddValue(intDic_sd, string.Format("fieldObjectsParams3{0}{1}", UnityUtility.NumString(i), UnityUtility.NumString(j)), resumeFieldObjectParams3[i, j]);
                         UnityUtility.AddValue(intDic_sd, string.Format("fieldObjectsLavaDamageTimes{0}{1}", UnityUtility.NumString(i), UnityUtility.NumString(j)), resumeFieldObjectLavaDamageTimes[i, j]);
                         UnityUtility.AddValue(intDic_sd, string.Format("fieldObjectsLavaDamageUid{0}{1}", UnityUtility.NumString(i), UnityUtility.NumString(j)), resumeFieldObjectLavaDamageUid[i, j]);
+                        UnityUtility.AddValue(intDic_sd, "fieldObjectsAttr" + i.ToString() + j.ToString(), resumeFieldObjectAttr[i, j]);
                     }
                     for (int a = 0; a < 2; a++)
                     {
@@ -3320,6 +3321,11 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             totalPawn = new List<int>(32);
         }
         totalPawn.Clear();
+        if (totalPawnId == null)
+        {
+            totalPawnId = new List<int>(32);
+        }
+        totalPawnId.Clear();
         if (showTotalPawn == null)
         {
             showTotalPawn = new List<int>(32);
@@ -4939,7 +4945,7 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         var aw_char = new StringBuilder(2048);
 
         awakenSender[0].ToSendString(sndSkl);
-        if (awakenSender[0].ToSendString(aw_char))
+        if (awakenSender[1].ToSendString(aw_char))
         {
             sndSkl.AppendFormat(",{0}", aw_char.ToString());
         }
