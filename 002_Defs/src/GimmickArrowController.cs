@@ -258,7 +258,7 @@ public class GimmickArrowController : GimmickBehaviour
 		GimmickAreaInfo.tCell tCell = default(GimmickAreaInfo.tCell);
 		bool cell = this.pGmkAreaInfo.GetCell(this.data.col, this.data.row, ref tCell);
 		// A cell outside the area, where GetCell returns false, is never protected.
-		if (cell)
+		if (cell && null != this.pTgtUnit)
 		{
 			if (this.pTgtUnit.Stand == GameUtility.UnitStand.Player && tCell.IsFlag(GimmickAreaInfo.eFLAG.MeteoInvalid_PL))
 			{
