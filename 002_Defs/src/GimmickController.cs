@@ -415,6 +415,10 @@ public class GimmickController : MonoBehaviour
 
 			warnAreaBits = 0;// ビットリセット.
 			state = ActState.WaitingForSetArea;
+			// 発射数が0なら即終了を通知.
+			if(semapho == 0){
+				finishedAction();
+			}
 		}else if(state == ActState.SkipShoot){
 			state = ActState.WaitingForSetArea;
 			finishedAction();
