@@ -199,7 +199,7 @@ public class GimmickMeteoController : GimmickBehaviour
 		else
 		{
 			// The hit action is skipped when the cell blocks meteors for the target's side.
-			if (this.actionCallback != null && !this.IsMeteoInvalid())
+			if (this.actionCallback != null && (this.pTgtUnit == null || !this.IsMeteoInvalid()))
 			{
 				this.actionCallback(this.data);
 			}
