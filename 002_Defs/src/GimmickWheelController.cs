@@ -524,7 +524,7 @@ public class GimmickWheelController : GimmickBehaviour
 		else
 		{
 			// アクションを実行.
-			if( actionCallback != null && !IsMeteoInvalid() )
+			if( actionCallback != null && ( pTgtUnit == null || !IsMeteoInvalid() ) )
 			{
 				actionCallback(data);
 			}
