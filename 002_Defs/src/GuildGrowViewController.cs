@@ -186,13 +186,18 @@ public class GuildGrowViewController : UIViewController, IAnimationReceiver
         bool limitBreak = guild.IsLimitBreak(ntype);
 
         int crystalNum = GetCrystalCount(guildLevel,limitBreak);
-        // Only crystals up to the current count get an idle animation; the others keep their
-        // current state.
+        // Only crystals up to the current count are shown with an idle animation; the others are
+        // hidden.
         for(int i=0; i<CRYSTAL_NUM_MAX; ++i)
         {
             if(i < crystalNum)
             {
+                bringupAnimations[i].gameObject.SetActive(true);
                 bringupAnimations[i].Play(GetAnimString(i,type,guildLevel,"_idle"),null);
+            }
+            else
+            {
+                bringupAnimations[i].gameObject.SetActive(false);
             }
         }
 
@@ -225,8 +230,7 @@ public class GuildGrowViewController : UIViewController, IAnimationReceiver
     }
 
     /// <summary>
-    /// Buttons are only ever disabled here, never enabled again, so a button stays off once points
-    /// run short.
+    /// Each button is enabled first and then disabled here when points run short.
     /// </summary>
     private void UpdateButton()
     {
@@ -234,6 +238,7 @@ public class GuildGrowViewController : UIViewController, IAnimationReceiver
         foreach(GameObject button in buttonObjs)
         {
             tk2dUIButton uiButton = button.GetComponent<tk2dUIButton>();
+            uiButton.Disable = false;
             if(isNurtureMax)
             {
                 uiButton.Disable = true;
