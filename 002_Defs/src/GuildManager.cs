@@ -1759,7 +1759,8 @@ public class GuildManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMan
             });
         };
 
-        this.whenSuccess = (WWWOperation op) =>
+        System.Action<WWWOperation> onBattleSuccess = null;
+        onBattleSuccess = (WWWOperation op) =>
         {
             // The manager can report success for operations of other types. Only the battle
             // operation's reply is kept.
@@ -1767,8 +1768,11 @@ public class GuildManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMan
                 GvmGetBattleResultModel vals = op.GetVals<GvmGetBattleResultModel>();
 
                 gvmBattleResult = vals;
+            } else {
+                this.whenSuccess = onBattleSuccess;
             }
         };
+        this.whenSuccess = onBattleSuccess;
 
         this.whenFailed = (WWW_ERROR_CODE errorCode) => {
             if (_whenFailed != null) {
@@ -1982,11 +1986,15 @@ public class GuildManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMan
 
         };
 
-        this.whenSuccess = (WWWOperation op) => {
+        System.Action<WWWOperation> onLogSuccess = null;
+        onLogSuccess = (WWWOperation op) => {
             if (op.GetType() == typeof(WWWGvmGetLogOperation)) {
                 this.logModel = op.GetVals<GvmLogModel>();
+            } else {
+                this.whenSuccess = onLogSuccess;
             }
         };
+        this.whenSuccess = onLogSuccess;
 
         this.whenFailed = (WWW_ERROR_CODE errorCode) => {
             if (_whenFailed != null) {
@@ -2176,8 +2184,9 @@ public class GuildManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMan
 
     /// <summary>
     /// Runs per successful operation, before Complete. whenSuccess is cleared before it is called,
-    /// so it fires at most once per request even if more operations in the batch succeed. whenEnd
-    /// hands control back to the manager and must run whether or not a callback was set.
+    /// so it fires once per request unless it sets itself again, as the battle and log handlers do
+    /// for other operations in the batch. whenEnd hands control back to the manager and must run
+    /// whether or not a callback was set.
     /// </summary>
     public void WWWSuccess(WWWOperation op, System.Action whenEnd) {
         if (this.whenSuccess != null) {
