@@ -166,6 +166,11 @@ public class GuildNewViewController : UIViewController {
 										}
 									}, false, true);
 								}
+								else if (arg == 3)
+								{
+									// 招待リスト表示指定があれば招待リストを開く
+									CreateInvitationListView(null);
+								}
 							});
 						});
 					}
