@@ -163,6 +163,7 @@ public class GuildPlayerDetailViewController
 			ids.Add(model.sub1Mid);
 		} else {
 			this.unitProperties[1].Clear();
+			this.unitModels[1] = null;
 			this.unitObjs[1].SetActive(false);
 		}
 		
@@ -173,6 +174,7 @@ public class GuildPlayerDetailViewController
 			ids.Add(model.sub2Mid);
 		} else {
 			this.unitProperties[2].Clear();
+			this.unitModels[2] = null;
 			this.unitObjs[2].SetActive(false);
 		}
 
@@ -183,6 +185,7 @@ public class GuildPlayerDetailViewController
 			ids.Add(model.sub3Mid);
 		} else {
 			this.unitProperties[3].Clear();
+			this.unitModels[3] = null;
 			this.unitObjs[3].SetActive(false);
 		}
 
@@ -265,8 +268,8 @@ public class GuildPlayerDetailViewController
 		for (int i = 0; i < DeckModel.DECK_SLOT_NUM_MAX; ++i)
 		{
 			UnitModel unitModel = this.unitModels[i];
-			// unitModels keeps entries from an earlier Initialize when a sub slot is now 0, so a
-			// stale model can still be shown here.
+			// Initialize clears unitModels entries for sub slots that are now 0, so those slots
+			// are skipped here.
 			if (unitModel == null || this.unitAnims[i] != null) continue;
 			if (factory.CachedKey(unitModel.Id))
 			{
