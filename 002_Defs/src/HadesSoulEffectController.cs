@@ -119,6 +119,7 @@ public class HadesSoulEffectController : MonoBehaviour
     /// </summary>
     public void StartEffect(Vector2[] _points, float _posZ, float _totalAnimationTime, int _attr, float delayTime = 0f, bool _hasHitEffect = false)
     {
+        attr = _attr;
         StartCoroutine(StartEffectDelay(_points, _posZ, _totalAnimationTime, _attr, delayTime, _hasHitEffect));
     }
 
@@ -151,6 +152,7 @@ public class HadesSoulEffectController : MonoBehaviour
 
     public void StopEffect()
     {
+        StopAllCoroutines();
         Dispose();
     }
 
