@@ -104,14 +104,17 @@ public class HomingController : MonoBehaviour
                     trailRenderers[i].enabled = (i == (int)type);
                 }
 
-                if (trailRenderers[i].enabled)
+                if (trailRenderers[i] != null && trailRenderers[i].enabled)
                 {
                     trailRenderers[i].Clear();
                 }
 
                 if (assetId > 0 && addInfo != null && addInfo.IsCol013_Witch)
                 {
-                    trailRenderers[i].enabled = false;
+                    if (trailRenderers[i] != null)
+                    {
+                        trailRenderers[i].enabled = false;
+                    }
                     UnityUtility.Deactive(objHeads);
                 }
                 else if (customHead == null)
