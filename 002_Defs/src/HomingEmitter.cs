@@ -64,8 +64,8 @@ public class HomingEmitter
                     // and minDist 20, the offsets are 40, 20, 0 and -20. Integer division makes
                     // the fan lean to one side when the count is even.
                     float dist = (multipleShotNum / 2 - i) * minDist;
-                    vs[1].x = Mathf.Cos(rad * Mathf.Deg2Rad) * dist;
-                    vs[1].y = Mathf.Sin(rad * Mathf.Deg2Rad) * dist;
+                    vs[1].x = f.x + Mathf.Cos(rad * Mathf.Deg2Rad) * dist;
+                    vs[1].y = f.y + Mathf.Sin(rad * Mathf.Deg2Rad) * dist;
 
                     rad = moveRadian + 180f;
                     // Also pulls the control point back behind the shooter by minDist to maxDist,
