@@ -44,7 +44,9 @@ public class LargeSkillGravityController : SkillGravityController {
 
 	protected override void BAction(int col, int row, int option = 0) {
 		PreparePushQueue(col+2, row, 1, GameUtility.MoveDir.B, false, option, option != 0);
-		PreparePushQueue(col+2, row+1, 1, GameUtility.MoveDir.B, false, option, option != 0);
+		if (option == 0) {
+			PreparePushQueue(col+2, row+1, 1, GameUtility.MoveDir.B, false, option, option != 0);
+		}
 	}
 
 	protected override void RBAction(int col, int row, int option = 0) {
