@@ -2302,9 +2302,9 @@ public sealed class LargeUnitController : UnitController
 			// ResetMultiHpOptIndex must be called when the master data changes.
 			if (multiHpOptIndex == -1)
 			{
-				for (int i = 0; i < OptModel.oneTimes.Length; i++)
+				for (int i = 0; OptModel.oneTimes != null && i < OptModel.oneTimes.Length; i++)
 				{
-					if((int)OptModel.oneTimes[i].flg == (int)SkillOneTimeKind.MultiHp)
+					if(OptModel.oneTimes[i] != null && (int)OptModel.oneTimes[i].flg == (int)SkillOneTimeKind.MultiHp)
 					{
 						multiHpOptIndex = i;
 						break;
@@ -2355,7 +2355,7 @@ public sealed class LargeUnitController : UnitController
 			int i = 0;
 			for (i = 0; i < OptModel.oneTimes.Length; i++)
 			{
-				if ((int)OptModel.oneTimes[i].flg == (int)SkillOneTimeKind.MultiHpLastSkill)
+				if (OptModel.oneTimes[i] != null && (int)OptModel.oneTimes[i].flg == (int)SkillOneTimeKind.MultiHpLastSkill)
 				{
 					return true;
 				}
