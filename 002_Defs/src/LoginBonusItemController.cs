@@ -74,6 +74,7 @@ public class LoginBonusItemController : MonoBehaviour
 				{
 					var master = MasterManager.Instance.GetUnit(type);
 					this.unit.SetupMaster(master, 1);
+					this.unit.gameObject.SetActive(true);
 
 					if (this.numberObj != null)
 					{
@@ -94,6 +95,10 @@ public class LoginBonusItemController : MonoBehaviour
 		{
 			this.unit.gameObject.SetActive(false);
 		}
+		if (this.itemObj != null)
+		{
+			this.itemObj.SetActive(true);
+		}
 	}
 
 	// アイコンと数のセットアップ
@@ -102,6 +107,7 @@ public class LoginBonusItemController : MonoBehaviour
 		int count = GameUtility.GetLoginBonusCount(type, num);
 		this.number.text = UnityUtility.NumString(count);
 		this.number.Commit();
+		this.numberObj.SetActive(true);
 
 		Setup(type);
 	}
