@@ -96,6 +96,7 @@ public class MarketListItemController : MonoBehaviour
             }
             else
             {
+                this.gameObject.GetComponent<UIScrollCellController>().Disabled = false;
                 disabledObj.SetActive(false);
             }
 
