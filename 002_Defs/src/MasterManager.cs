@@ -3159,7 +3159,7 @@ public class MasterManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 			}
 			if(unit.IsAwakenDash) {
 				var unitData = Instance.GetAwakenUnit(unit.id);
-				if(unitData.HasAbility(abilityId)) {
+				if(null != unitData && unitData.HasAbility(abilityId)) {
 					return true;
 				}
 			}
