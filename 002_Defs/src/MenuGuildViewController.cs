@@ -43,7 +43,12 @@ public class MenuGuildViewController : UIViewController
                         FinishShowAnimation();
                         return;
                     }
-                    GuildNewViewController ctl = (GuildNewViewController)navigation.PeekViewController();
+                    GuildNewViewController ctl = navigation.PeekViewController() as GuildNewViewController;
+                    if (ctl == null)
+                    {
+                        FinishShowAnimation();
+                        return;
+                    }
                     ctl.CreateInvitationListView(()=>{
                         FinishShowAnimation();
                     });
