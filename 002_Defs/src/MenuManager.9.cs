@@ -334,22 +334,22 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 		{
 			probAll += gachaProb.units[i].prob;
 		}
-		// Random.Range(int, int) excludes its upper bound, so value falls in 0..probAll-2. Because
-		// the loop below picks the first unit whose running subtraction reaches zero or below, a
-		// value of 0 always picks units[0]. Example: probs {50, 50} give value 0..98; values 0..50
-		// pick the first unit and 51..98 pick the second.
-		int value = UnityEngine.Random.Range(0, probAll - 1);
+		// Random.Range(int, int) excludes its upper bound, so value falls in 0..probAll-1. The
+		// loop below picks the first unit whose running subtraction falls below zero.
+		// Example: probs {50, 50} give value 0..99; values 0..49
+		// pick the first unit and 50..99 pick the second.
+		int value = UnityEngine.Random.Range(0, probAll);
 		TutorialGachaProbUnitModel currentUnit = null;
 		for (int i = 0; i < gachaProb.units.Length; ++i)
 		{
 			value -= gachaProb.units[i].prob;
-			if (value <= 0)
+			if (value < 0)
 			{
 				currentUnit = gachaProb.units[i];
 				break;
 			}
 		}
-		// If no unit's running subtraction reaches zero or below, for example when units is empty,
+		// If no unit's running subtraction falls below zero, for example when units is empty,
 		// currentUnit stays null and this dereference throws.
 		int mid = currentUnit.mid;
 		int unitUid = TutorialUnitUid;
