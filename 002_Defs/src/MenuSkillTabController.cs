@@ -151,6 +151,8 @@ public class MenuSkillTabController : MonoBehaviour
 
         // Any positive awaken skill id selects three tabs, even when isAwaken is false.
         is3Tab = 0 < _awakenSkill ;
+        if (!is3Tab && activeTab > 1)
+            activeTab = 1;
 
         if(null != tab3Root)
             tab3Root.SetActive(is3Tab);
