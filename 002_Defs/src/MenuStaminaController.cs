@@ -61,9 +61,8 @@ public class MenuStaminaController : MonoBehaviour {
 		int maxVal = UserManager.Instance.GetStaminaMax();
 		int nowVal = UserManager.Instance.GetStamina();
 				
-		// Skips work when nothing changed, so the decreasing animation only steps on frames where
-		// the values also changed.
-		if(nowVal == old_nowStamina && maxVal == old_maxStamina)
+		// Skips work when nothing changed and the gauge has already reached the real value.
+		if(nowVal == old_nowStamina && maxVal == old_maxStamina && staminaInView == nowVal)
 			return;
 		
 		// Rises jump at once; drops slide down at 10 per second but never below the real value.
