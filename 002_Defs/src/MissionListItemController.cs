@@ -183,10 +183,12 @@ public class MissionListItemController : MonoBehaviour
 			if (this.dungeonIconAnim == null) {
 				this.dungeonIconAnim = this.dungeonIconObj.GetComponent<tk2dSpriteAnimator>();
 			}
-			// GetDungeon result is used without a null check here; UpdateDungeonLimitText, by
-			// contrast, treats null as expired.
-			CommonFactory.Instance.SetStageIconAnimation(this.dungeonIconAnim, mmm.stageIconId, mmm.IconName);
-			this.dungeonIconAnim.Play();
+			// A dungeon missing from master data gets no icon here; UpdateDungeonLimitText treats
+			// it as expired.
+			if (mmm != null) {
+				CommonFactory.Instance.SetStageIconAnimation(this.dungeonIconAnim, mmm.stageIconId, mmm.IconName);
+				this.dungeonIconAnim.Play();
+			}
 
 			this.rewardTitle.transform.SetLocalPositionX(this.defaultRewardTitlePosX + 3f);
 			this.rewardTitle.Text = MenuUtility.GetDungeonName(stageId, StringUtility.Menu.DefaultDungeonName);
