@@ -976,6 +976,7 @@ public class MpBattlerController : MonoBehaviour
 				float endPos = stopPos - 80;
 				SetRootPos(new Vector3(endPos, basePos.y, basePos.z));
 				DestroyMovingAttackEffect();
+				animPhase = 2;
 				
 				ActionUtility.SafeInvoke<int, bool>(whenEnd, lineIndex, false);
 			}
