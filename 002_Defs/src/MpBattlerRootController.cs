@@ -782,8 +782,10 @@ public class MpBattlerRootController : MonoBehaviour
 						}
 					}
 					// Only reached when no clear was played this frame, so leftover non-area
-					// tickers for this slot are discarded.
-					list.Clear();
+					// tickers for this slot are discarded, except those that decide the exit.
+					list.RemoveAll(t => t.type != UITickerController.eType.BTL_MEMBER_GIVEUP &&
+						t.type != UITickerController.eType.BTL_MEMBER_GAME_OVER &&
+						t.type != UITickerController.eType.BTL_MEMBER_DUNGEON_CLEAR);
 				}
 			}
 
