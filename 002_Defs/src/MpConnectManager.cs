@@ -61,21 +61,17 @@ public class MpConnectManager : SingletonMonoBehaviour, WWWOperationDelegate, WW
 		} else {
 			// On failure whenFailed is always invoked first, and on Cancel too, but whenFinalize
 			// only runs when the result is not Cancel.
-			if( whenFailed != null ) {
-				System.Action<WWW_ERROR_CODE> tmp = whenFailed;
-				tmp(errorCode);
+			System.Action<WWW_ERROR_CODE> tmpFailed = whenFailed;
+			System.Action tmpFinalize = whenFinalize;
+			this.ClearCallback();
+			if( tmpFailed != null ) {
+				tmpFailed(errorCode);
 			}
 
 			if(rCode != WWW_RESULT.Cancel) {
-				if(whenFinalize != null) {
-					System.Action tmp = whenFinalize;
-					this.ClearCallback();
-					tmp();
-				} else {
-					this.ClearCallback();
+				if(tmpFinalize != null) {
+					tmpFinalize();
 				}
-			} else {
-				this.ClearCallback();
 			}
 		}
 	}
