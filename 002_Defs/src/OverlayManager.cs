@@ -225,7 +225,12 @@ public class OverlayManager : SingletonMonoBehaviour {
 					}
 					// The view is pushed and the fade out starts only when start calls back; if
 					// start is null, the overlay stays covered by the mask.
-					this.PushView(obj, whenEnd);
+					if (obj != null) {
+						this.PushView(obj, whenEnd);
+					} else {
+						isIn = false;
+						hideCallback = whenEnd;
+					}
 					FadeOut();
 				});
 			}
