@@ -500,6 +500,7 @@ public class ResultPawnController : MonoBehaviour
 		// „Éê„ÉÉ„Ç∏Ê±∫ÂÆöÊôÇ
 		// „Ç≥„Ç¢Êõ∏„ÅçÊèõ„Åà
 		BadgeUtility.SetAssetBundleSprite(soulSprite, badgeModel.GetSoulSpriteName());
+		UnityUtility.Active(soulObj);
 		UnityUtility.Active(soulSprite.gameObject);
 
 		// „Ç™„Éº„É©Ë®≠ÂÆö
