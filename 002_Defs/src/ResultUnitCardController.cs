@@ -169,7 +169,7 @@ public class ResultUnitCardController : MonoBehaviour {
                         UnityUtility.Active(detailBadges[i]);
                         BadgeModel spriteName = badges[i];
                         BadgeUtility.SetAssetBundleSprite(datailBadgeSprites[i], spriteName.GetSmallIconSpriteName());
-                        datailBadgeSprites[i].color = Color.white;
+                        datailBadgeSprites[i].color = new Color(1.0f, 1.0f, 1.0f, frameSprite.color.a);
                     } else {
                         UnityUtility.Deactive(detailBadges[i]);
                     }
