@@ -40,6 +40,8 @@ public class RewardItemController : MonoBehaviour
 		if( !nonScale ) item.scale = new Vector3(1,1,1);
 		// The unit card starts hidden and only the default branch turns it back on.
 		if ( null != unit ) unit.gameObject.SetActive(false);
+		itemObj.SetActive(true);
+		if(numberObj != null) numberObj.SetActive(true);
 		switch(type){
 		case 3:
 			item.spriteId = item.GetSpriteIdByName("mbh_ico18");
@@ -136,6 +138,8 @@ public class RewardItemController : MonoBehaviour
 		// Same reset as the integer path, so reused cells never keep the stone or drink scale.
 		if (!nonScale) item.scale = new Vector3(1,1,1);
 		if (this.unit != null) this.unit.gameObject.SetActive(false);
+		if (null != itemObj) itemObj.SetActive(true);
+		if (null != numberObj) numberObj.SetActive(true);
 		if (type == GameUtility.RewardType.Monster)
 		{
 			SetUnit(addUnitModel);
