@@ -47,6 +47,12 @@ public class RouletteInnerPartsController : MonoBehaviour {
                 parts[i] = null;
             }
         }
+        if (edgePatcher != null) {
+            for (int i = 0; i < edgePatcher.Length; i++) {
+                DestroyImmediate(edgePatcher[i]);
+                edgePatcher[i] = null;
+            }
+        }
         if (effStoneObj != null) {
             DestroyImmediate(effStoneObj);
             effStoneObj = null;
