@@ -14,13 +14,13 @@ public class RouletteLightController : MonoBehaviour {
   /// </summary>
   private int chainSpeed = 2;
   private Color[] bgcol = new Color[] {
-      new Color(253, 255, 184)/ 255,
-      new Color(251, 255, 112) / 255,
-      new Color(246, 254, 1 ) / 255,
-      new Color(255, 126, 0) / 255,
-      new Color(255, 198, 0) / 255,
-      new Color(255, 168, 0) / 255,
-      new Color(255, 120, 0) / 255,
+      new Color(253, 255, 184, 255)/ 255,
+      new Color(251, 255, 112, 255) / 255,
+      new Color(246, 254, 1 , 255) / 255,
+      new Color(255, 126, 0, 255) / 255,
+      new Color(255, 198, 0, 255) / 255,
+      new Color(255, 168, 0, 255) / 255,
+      new Color(255, 120, 0, 255) / 255,
     };
 
   private Color[] flashcol = new Color[] {
