@@ -114,6 +114,11 @@ public class RouletteResultDialogController : UIDialogViewController, IAnimation
       yield break;
     }
 
+    for (int i = 0; i < nextCount && i < nextItemsObj.Length; ++i) {
+      AlphaAnimationController alpha = nextItemsObj[i].GetComponent<AlphaAnimationController>();
+      alpha.StartAppear(0.25f, null);
+    }
+
     button.Disable = false;
 
     yield break;
