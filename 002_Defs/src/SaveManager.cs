@@ -237,7 +237,16 @@ public class SaveManager : SingletonMonoBehaviour
 		}
 		catch (Exception ex)
 		{
-			Instance.SaveErrorLog(TAG, $"ExistsError Path:{path}\nStackTrace: {ex.StackTrace}", WWW_ERROR_CODE.ExistsException);
+			if (!path.StartsWith(CreateUniqueFilePath(ErrorLogFilePath), StringComparison.Ordinal))
+			{
+				try
+				{
+					Instance.SaveErrorLog(TAG, $"ExistsError Path:{path}\nStackTrace: {ex.StackTrace}", WWW_ERROR_CODE.ExistsException);
+				}
+				catch (Exception)
+				{
+				}
+			}
 			return false;
 		}
 	}
