@@ -254,6 +254,8 @@ public class SceneManager : SingletonMonoBehaviour {
 
 			if (nextScene == null) {
 				callback (activeScene);
+			} else if (activeScene == null) {
+				callback (nextScene);
 			} else {
 				// The outgoing scene's contents are destroyed before the next scene sets up its
 				// asset list, so both never hold contents at once.
@@ -284,6 +286,9 @@ public class SceneManager : SingletonMonoBehaviour {
 				if (nextScene == null) {
 					CreateScene ();
 				} 
+				else if (activeScene == null) {
+					DidDestroyScene ();
+				}
 				else {
 					// Background goes first, then the scene; DidDestroyScene swaps in nextScene
 					// only after both are gone.
