@@ -101,8 +101,8 @@ public class SkillArrowEmitter : MonoBehaviour
 			// Hitting arrows are spread in proportion across the release. For example, with 4
 			// targets at progress 0.5, 60 arrows have gone and 2 of them hit.
 			int num9 = Mathf.FloorToInt((float)this.hitUnitIndices.Count * num7);
-			// CreateArrow always increments arrowCount, even on failure paths that do not return
-			// early, so this loop ends.
+			// CreateArrow always increments arrowCount, even when it makes no arrow, so this loop
+			// ends.
 			while (this.arrowCount < num8)
 			{
 				if (this.hitIndex < num9)
@@ -123,6 +123,7 @@ public class SkillArrowEmitter : MonoBehaviour
 		GameObject gameObject = GameFactory.Instance.CreateSpriteEffect(SpriteEffectType.Co013SkillArrow);
 		if (gameObject == null)
 		{
+			this.arrowCount++;
 			return;
 		}
 		Action destroyAction = delegate()
