@@ -96,7 +96,7 @@ public class SkillBindArrowController : SkillController
 	{
 		get
 		{
-			return handler == null ? 0 : handler.Sub1AttrLv;
+			return handler == null ? 0 : handler.Sub2AttrLv;
 		}
 	}
 
