@@ -99,7 +99,7 @@ public class SkillBuffController : SkillController
 	{
 		get
 		{
-			return handler == null ? 0 : handler.Sub1AttrLv;
+			return handler == null ? 0 : handler.Sub2AttrLv;
 		}
 	}
 
