@@ -1988,9 +1988,9 @@ public abstract class SkillController : MonoBehaviour
     /// <returns>計算結果</returns>
     protected Dmg GetDerivationRateDamage(long v)
     {
-        // The percent is cut to a whole multiple by the long cast before scaling attack. Example:
-        // v = 150 gives 1 times AtkWithLSkill, not 1.5.
-        return (long)( v / 100.0 ) * this.handler.AtkWithLSkill;
+        // The percent scales attack directly. Example:
+        // v = 150 gives 1.5 times AtkWithLSkill.
+        return ( v / 100.0 ) * this.handler.AtkWithLSkill;
     }
     protected bool HasDerivation
 	{
