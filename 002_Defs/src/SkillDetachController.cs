@@ -95,7 +95,7 @@ public class SkillDetachController : SkillController
 	{
 		get
 		{
-			return handler == null ? 0 : handler.Sub1AttrLv;
+			return handler == null ? 0 : handler.Sub2AttrLv;
 		}
 	}
 
