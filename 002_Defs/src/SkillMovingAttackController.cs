@@ -533,11 +533,15 @@ public class SkillMovingAttackController : SkillController
     }
     private void DoUnitAction()
     {
-        // Counts the dashes still running. With none, the skill finishes after 1 s.
+        // Counts the dashes still running. With none, the skill finishes after 1 s, Co015n at once.
         this.countingSemaphore = this.actionQueue.Count;
         if (this.countingSemaphore == 0)
         {
             StartCoroutine(this.FinishAttackAction(1f));
+            if (this.isCo015n)
+            {
+                this.Finish(true);
+            }
         }
         else
         {
@@ -718,7 +722,7 @@ public class SkillMovingAttackController : SkillController
     {
         yield return new WaitForSeconds(delayTime);
 
-        if (!HasSkillAttribute(this.model))
+        if (defData.trapModel == null && !HasSkillAttribute(this.model))
         {
             attr = defData.attacker.Attr;
         }
