@@ -393,6 +393,10 @@ public class SkillPillarFieldItemController : AwakenFieldItemController
 	/// </summary>
 	private void SetColorExec(GameUtility.Attr attr)
 	{
+		if (this.animationType == AnimationType.Destroy)
+		{
+			return;
+		}
 		this.animationType = AnimationType.Act;
 		this.animationTimer = 0f;
 
