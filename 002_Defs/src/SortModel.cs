@@ -384,6 +384,7 @@ public class SortModel
 			// The legacy value is zeroed and saved so the migration runs at most once per stored
 			// filter.
 			this.abilityFilter = 0;
+			SaveManager.Instance.SaveNewFormatFilter(SortUtility.FilterType.Ability, this.NewAbilityFilter, this.place);
 			SaveManager.Instance.SaveFilter(SortUtility.FilterType.Ability, this.AbilityFilter, this.place);
 		}
 		this.rarityFilter = SaveManager.Instance.LoadFilter(SortUtility.FilterType.Rarity, this.place);
