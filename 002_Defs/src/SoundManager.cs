@@ -674,6 +674,7 @@ public class SoundManager : SingletonMonoBehaviour, WWWOperationDelegate
             GetComponent<AudioSource>().Stop();
         }
 
+        fadeout = Fadeout.none;
         GetComponent<AudioSource>().clip = clip;
         // Starting a track resets the volume to defaultVolume, dropping any scale set by
         // SetMusicVolume.
