@@ -255,7 +255,7 @@ public static partial class StringUtility
 		"^02※スロットが空いています※\n\n" +
 		"^15このまま続けますか?";
     public static readonly string DIALOG_YES_EMPTY_SLOT = "育成する";
-    public static readonly string DIALOG_NO_EMPTY_SLOT = "育成する";
+    public static readonly string DIALOG_NO_EMPTY_SLOT = "キャンセル";
 
     public static readonly string ABILITY = "能力";
     public static readonly string ATTRIBUTE = "属性";
