@@ -151,16 +151,15 @@ public static partial class StringUtility
 			public static readonly string LackOfScoinTitle = SCOIN_NAME + "不足";
 			public static readonly string LackOfScoinBody = SCOIN_NAME + "が足りません";
 			/// <summary>
-			/// Argument {0} is the currency name and {1} is used twice, as both the count and the
-			/// gacha name. Any caller must pass values for which this reuse reads correctly. The
-			/// ^NN sequences are inline markup read by the text renderer, not literal characters.
+			/// Argument {0} is the currency name, {1} is the count and {2} is the gacha name. The ^NN
+			/// sequences are inline markup read by the text renderer, not literal characters.
 			/// </summary>
-			public static readonly string RunConfirmBody = "{0}を^02{1}個^15消費して{1}を回しますか?";
+			public static readonly string RunConfirmBody = "{0}を^02{1}個^15消費して{2}を回しますか?";
 			/// <summary>
-			/// Only {1} is referenced, so callers can pass the same argument list as
+			/// Only {2} is referenced, so callers can pass the same argument list as
 			/// RunConfirmBody.
 			/// </summary>
-			public static readonly string RunConfirmBodyFree = "無料で{1}を回しますか?";
+			public static readonly string RunConfirmBodyFree = "無料で{2}を回しますか?";
 
 			public static readonly string ExtraPlayCount = "回";
 			public static readonly string ExtraPayNone = "無料";
