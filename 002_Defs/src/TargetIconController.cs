@@ -362,6 +362,7 @@ public class TargetIconController : MonoBehaviour {
             }
             hideAnimationTimer = 0.0f;
             isHideAnimation = false;
+            isAnimScale = false;
         }
     }
 
