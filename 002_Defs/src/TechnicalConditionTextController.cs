@@ -50,10 +50,10 @@ public class TechnicalConditionTextController : MonoBehaviour
     public void Setup(DungeonMasterModel dungeonMasterModel, FloorMasterModel floorMasterModel)
     {
         var cnt = SetIcon(floorMasterModel.techType, floorMasterModel.techPrm1, floorMasterModel.techPrm2, floorMasterModel.techPrm3, floorMasterModel.techPrm4, floorMasterModel.techPrm5);
-        // Icons beyond the count used are hidden. Used icons are not re-activated here.
-        for (int i = cnt; i < icons.Length; ++i)
+        // Icons beyond the count used are hidden. Used icons are activated here.
+        for (int i = 0; i < icons.Length; ++i)
         {
-            iconObjs[i].SetActive(false);
+            iconObjs[i].SetActive(i < cnt);
         }
 
         // The label moves right 32 units per icon shown. For example, 3 icons shift it 96 units
