@@ -116,17 +116,17 @@ public class TutorialGachaProbModel
         {
             return null;
         }
-        // The integer Range excludes its upper bound, so the roll lies in 0 to total minus 2.
-        int num2 = UnityEngine.Random.Range(0, num - 1);
+        // The integer Range excludes its upper bound, so the roll lies in 0 to total minus 1.
+        int num2 = UnityEngine.Random.Range(0, num);
         for (int j = 0; j < this.badgesOfMonster.Length; j++)
         {
             BadgesOfMonsterModel badgesOfMonsterModel2 = this.badgesOfMonster[j];
             if (badgesOfMonsterModel2.targetMid == unitId)
             {
                 // Subtracting each weight in turn returns the first entry whose running weight
-                // reaches the roll.
+                // exceeds the roll.
                 num2 -= badgesOfMonsterModel2.prob;
-                if (num2 <= 0)
+                if (num2 < 0)
                 {
                     return badgesOfMonsterModel2;
                 }
@@ -155,13 +155,13 @@ public class TutorialGachaProbModel
         {
             return null;
         }
-        // The roll lies in 0 to total minus 2, because the integer Range excludes its upper bound.
-        int num2 = UnityEngine.Random.Range(0, num - 1);
+        // The roll lies in 0 to total minus 1, because the integer Range excludes its upper bound.
+        int num2 = UnityEngine.Random.Range(0, num);
         for (int j = 0; j < this.badgesOfGacha.Length; j++)
         {
             BadgesOfGachaModel badgesOfGachaModel2 = this.badgesOfGacha[j];
             num2 -= badgesOfGachaModel2.prob;
-            if (num2 <= 0)
+            if (num2 < 0)
             {
                 return badgesOfGachaModel2;
             }
@@ -175,7 +175,7 @@ public class TutorialGachaProbUnitModel
 {
     /// <summary>
     /// A fixed level is returned when both bounds match. Otherwise the integer Range gives minLv up
-    /// to maxLv minus 2.
+    /// to maxLv inclusive.
     /// </summary>
     public int LotteryLv()
     {
@@ -183,7 +183,7 @@ public class TutorialGachaProbUnitModel
         {
             return this.minLv;
         }
-        return UnityEngine.Random.Range(this.minLv, this.maxLv - 1);
+        return UnityEngine.Random.Range(this.minLv, this.maxLv + 1);
     }
 
     public int LotterySLv()
@@ -192,7 +192,7 @@ public class TutorialGachaProbUnitModel
         {
             return this.minSLv;
         }
-        return UnityEngine.Random.Range(this.minSLv, this.maxSLv - 1);
+        return UnityEngine.Random.Range(this.minSLv, this.maxSLv + 1);
     }
 
     public int mid;
@@ -217,7 +217,7 @@ public class BadgesOfGachaModel
         {
             return this.minLv;
         }
-        return UnityEngine.Random.Range(this.minLv, this.maxLv - 1);
+        return UnityEngine.Random.Range(this.minLv, this.maxLv + 1);
     }
 
     public int badgeId;
