@@ -49,6 +49,8 @@ public class UIAspectFitController : MonoBehaviour
 	float prevLen = 0.0f;
 	float prevRightBackButtonLen = 0.0f;
 	float prevLeftBackButtonLen = 0.0f;
+	float prevWidthScale = 1.0f;
+	float prevHalfDX = 0.0f;
 	bool resumeFromDisable = false;
 
 
@@ -62,6 +64,8 @@ public class UIAspectFitController : MonoBehaviour
 		prevLen = 0.0f;
 		prevRightBackButtonLen = 0.0f;
 		prevLeftBackButtonLen = 0.0f;
+		prevWidthScale = 1.0f;
+		prevHalfDX = 0.0f;
 		SetFit();
 	}
 
@@ -320,6 +324,8 @@ public class UIAspectFitController : MonoBehaviour
 		var pixel = GameManager.Instance.GetScreenPixels();
 		// basewidthとの差分（＝余白）
 		var halfDX = (pixel.x - GameManager.DefaultScreenX) / 2;
+		float widthScale = (float)pixel.x / GameManager.DefaultScreenX;
+		float moveDX = halfDX - prevHalfDX;
 
 		// Spriteの幅をスケール調整し、アンカー次第でpositionを調整
 		foreach (var _s in widthFitSlicedSprites)
@@ -330,9 +336,9 @@ public class UIAspectFitController : MonoBehaviour
 			}
 			var sprite = _s.GetComponent<tk2dSlicedSprite>();
 			var dimensions = sprite.dimensions;
-			// Width grows by pixel.x / DefaultScreenX; each call multiplies the current width, it
-			// is not delta-based.
-			var newdimensions = (dimensions.x*pixel.x)/GameManager.DefaultScreenX;
+			// Width grows by pixel.x / DefaultScreenX; only the change from the previous run's
+			// scale is applied.
+			var newdimensions = (dimensions.x*widthScale)/prevWidthScale;
 			sprite.dimensions = new Vector2(newdimensions, dimensions.y);
 
 			if (sprite.anchor == tk2dBaseSprite.Anchor.UpperLeft
@@ -343,7 +349,7 @@ public class UIAspectFitController : MonoBehaviour
 				// scale.x / |scale.x| is +1 or -1, so a mirrored sprite is shifted in the opposite
 				// direction; left anchors move out left by half the extra width, right anchors out
 				// right.
-				localPosition.x -= (halfDX*sprite.scale.x)/Mathf.Abs(sprite.scale.x);
+				localPosition.x -= (moveDX*sprite.scale.x)/Mathf.Abs(sprite.scale.x);
 				sprite.transform.localPosition = localPosition;
 			}
 			else if (sprite.anchor == tk2dBaseSprite.Anchor.UpperRight
@@ -351,10 +357,12 @@ public class UIAspectFitController : MonoBehaviour
 			    || sprite.anchor == tk2dBaseSprite.Anchor.LowerRight)
 			{
 				var localPosition = sprite.transform.localPosition;
-				localPosition.x += (halfDX*sprite.scale.x)/Mathf.Abs(sprite.scale.x);
+				localPosition.x += (moveDX*sprite.scale.x)/Mathf.Abs(sprite.scale.x);
 				sprite.transform.localPosition = localPosition;
 			}
 		}
+		prevWidthScale = widthScale;
+		prevHalfDX = halfDX;
 	}
 	
 }
