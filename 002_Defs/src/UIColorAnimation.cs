@@ -139,7 +139,7 @@ public class UIColorAnimation : MonoBehaviour, UIAnimation
 				tk2dBaseSprite s = sprites[i];
 
 				// Skips sprites destroyed after the save.
-				if (s != null)
+				if (s != null && !(s is tk2dCustomSprite))
 					s.color = spritesOriginal[i] * col;
 			}
 		}
