@@ -226,9 +226,11 @@ public class UIDragViewController : UITouchController, System.IDisposable
 
 		// カメラ位置の補正
 		SetListCameraRect();
-		// The movement rect is reset to empty, so the camera is pinned to its origin until
-		// SetZoomInternal rebuilds it with a new ratio.
+		// The movement rect is reset and then rebuilt at the ratio in use for the new resolution.
 		this.listCameraRect = new Rect();
+		var ratio = this.currentZoomRatio;
+		this.currentZoomRatio = 0;
+		this.SetZoomInternal(ratio);
 	}
 
 	/// <summary>コンテンツ設定</summary>
@@ -238,6 +240,7 @@ public class UIDragViewController : UITouchController, System.IDisposable
 		contentObj.transform.parent = this.contensRoot.transform;
 		contentObj.transform.SetLocalPosition(Vector3.zero);
 		GameUtility.ChangeLayersRecursively(contentObj, this.contensRoot.layer);		// レイヤー変更
+		this.currentZoomRatio = 0;
 		SetZoom(zoomRatio);
 	}
 
