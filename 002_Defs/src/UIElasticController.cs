@@ -138,7 +138,8 @@ public class UIElasticController : MonoBehaviour
             slicedSpriteOriginals = new float[slicedSpriteObjs.Length];
             for(int i = 0, max = slicedSpriteOriginals.Length; i < max; ++i)
             {
-                // A null entry here throws, although AddY and SetOffsetY skip null entries.
+                // Null entries are skipped here, as in AddY and SetOffsetY.
+                if(slicedSpriteObjs[i] == null) continue;
                 tk2dSlicedSprite slicedSprite = slicedSpriteObjs[i].GetComponent<tk2dSlicedSprite>();
                 if(slicedSprite != null)
                 {
