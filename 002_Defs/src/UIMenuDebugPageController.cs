@@ -52,6 +52,10 @@ public abstract class UIMenuDebugPageController : MonoBehaviour  {
      public  virtual void Open (System.Action _close, System.Action _next = null, System.Action _back = null){
         UnityUtility.Active(gameObject);
 
+        // 派生クラスが独自の Start を持つ場合にも上部を調整する
+        topRoot.GetComponent<RectTransform>().localPosition
+            =new Vector3(0f,-UIDeviceStatusBarHelper.Offset,0f);
+
          close = _close;
          next = _next;
          back = _back;
