@@ -156,7 +156,7 @@ public class GuildSearchMemberResultListViewController : UIViewController, ICont
 				FinishShowAnimation();
 
 	            // ʤʤΤ Ϸ˰ŹԤ 2️
-	            navigation.PopViewController(true,3);
+	            navigation.PopViewController(true,2);
 			});
 		}
 		else
@@ -330,7 +330,7 @@ public class GuildSearchMemberResultListViewController : UIViewController, ICont
 					mScrollController.OffLock();
 
                     // ʤ 2️
-                    navigation.PopViewController(true, 3);
+                    navigation.PopViewController(true, 2);
 				});
 			}
 			else

@@ -223,9 +223,9 @@ public class UINavigationController : MonoBehaviour
 
         hidingViewController = viewStack.Pop();
         poping = true;
-        // The first view is popped here, so the extra count is one less, capped to keep at least
-        // one view. Example: popCount_ 3 with 5 views gives min(2, 3) = 2.
-        popCount = Mathf.Min(popCount_ - 1, viewStack.Count - 1);
+        // The first view is popped here and AfterPopView subtracts one for it; the cap keeps at
+        // least one view. Example: popCount_ 3 with 5 views gives min(3, 4) = 3.
+        popCount = Mathf.Min(popCount_, viewStack.Count);
         onHidden = onHidden_;
 
         // Completion continues in AfterPopView, which destroys the view and shows the new top.
