@@ -418,7 +418,7 @@ public class UIScrollViewController : UITouchController {
 			if (mask != null) {
 				UnityUtility.Deactive (mask);
 				if (scrollBar != null) {
-					scrollBar.Disable = true;
+					scrollBar.Disable = false;
 				}
 			}
 		}
