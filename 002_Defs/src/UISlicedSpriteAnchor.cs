@@ -31,6 +31,21 @@ public class UISlicedSpriteAnchor : MonoBehaviour
     
     private Vector2 prevSize = Vector2.zero;
     
+    // Completes the running animation at once when it cannot go on
+    private Action finishChange;
+    
+    void OnDisable()
+    {
+        if(!changing || finishChange == null)
+        {
+            return;
+        }
+        StopAllCoroutines();
+        var finish = finishChange;
+        finishChange = null;
+        finish();
+    }
+    
     void Awake()
     {
         anchoredSlicedSprites = new tk2dSlicedSprite[anchoredSlicedSpriteObjs.Length];
@@ -132,6 +147,14 @@ public class UISlicedSpriteAnchor : MonoBehaviour
     private IEnumerator StretchProduction(float productionTime, Vector2 extendSize, Action whenEnd)
     {
         var orisinalSize = slicedSprite.dimensions;
+        finishChange = () =>
+        {
+            slicedSprite.dimensions = orisinalSize + extendSize;
+            if(whenEnd != null)
+            {
+                whenEnd();
+            }
+        };
 
         for(float time = 0f; time < productionTime; time += Time.deltaTime)
         {
@@ -142,6 +165,7 @@ public class UISlicedSpriteAnchor : MonoBehaviour
             slicedSprite.dimensions = orisinalSize + addSize;
             yield return null;
         }
+        finishChange = null;
         slicedSprite.dimensions = orisinalSize + extendSize;
         
         if(whenEnd != null)
