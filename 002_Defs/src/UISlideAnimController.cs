@@ -82,12 +82,9 @@ public class UISlideAnimController : MonoBehaviour
 		{
 			box.Update(deltaTime);
 		}
-		else
+		foreach(var v in animationQue)
 		{
-			foreach(var v in animationQue)
-			{
-				v.Update(deltaTime);
-			}
+			v.Update(deltaTime);
 		}
 	}
 
