@@ -222,7 +222,7 @@ public class UITabController : MonoBehaviour {
 		button.On();
 
 		// Opens without animation so the first screen is in place at once.
-		tab.view.On(index, false, null);
+		tab.view.On(0, false, null);
 
 		selectedIndex = index;
 
@@ -538,7 +538,10 @@ public class UITabController : MonoBehaviour {
 		lockTabs[tabIndex] = locked;
 
 		UITabButtonController tabButton = isLeftHand ? tabArray[tabIndex].lButton : tabArray[tabIndex].rButton;
-		tabButton.Disable(locked);
+		if (tabButton != null)
+		{
+			tabButton.Disable(locked);
+		}
 	}
 
 #region internal
