@@ -64,11 +64,12 @@ public class UITabViewController : MonoBehaviour {
 	{
 		//すでに閉じていたらなにもしない
 		if(!enable) return;
-		// With no contents view, Hide is never called, so enable stays true and the object stays
-		// active.
+		// With no contents view, Hide is never called, so the view is closed directly.
 		offFinish = m;
 		if( contentsViewController != null){
 			contentsViewController.Hide(animated,offCallBack);
+		}else{
+			offCallBack();
 		}
 	}
 
