@@ -331,6 +331,7 @@ public class UnitAbilityController:MonoBehaviour
 				
 				if ( pInfo != null )
 				{
+					restoreEm( pInfo );
 					pInfo.SetFlag( cAddInfo.eFLAG.EmScale, false );
 				}
 				
@@ -371,7 +372,41 @@ public class UnitAbilityController:MonoBehaviour
 		
 		if ( pInfo != null )
 		{
+			restoreEm( pInfo );
 			pInfo.Reset();
+		}
+	}
+	
+	private void restoreEm( cAddInfo pInfo )
+	{
+		if ( pInfo.IsFlag( cAddInfo.eFLAG.EmScale ) != true )
+		{
+			return;
+		}
+		
+		tk2dSprite icon = UnityUtility.GetValue<int,tk2dSprite>( icons, pInfo.abid, null );
+		
+		if ( icon != null )
+		{
+			Vector3 v = icon.transform.localPosition;
+			
+			icon.transform.localPosition = new Vector3( v.x, v.y, 0f );
+		}
+		
+		if ( pInfo.flash == true )
+		{
+			tk2dSprite iconMask = UnityUtility.GetValue<int,tk2dSprite>( iconsMask, pInfo.abid, null );
+			
+			if ( iconMask != null )
+			{
+				iconMask.transform.localScale = Vector3.one;
+				
+				Vector3 v = iconMask.transform.localPosition;
+				
+				iconMask.transform.localPosition = new Vector3( v.x, v.y, 0f );
+				
+				UnityUtility.Deactive( iconMask.gameObject );
+			}
 		}
 	}
 	
@@ -396,7 +431,9 @@ public class UnitAbilityController:MonoBehaviour
 				{
 					// Restarts the blink phase timer while keeping any enlarge already in
 					// progress.
-					pInfo.Set( abid, pTmp.color, strCol, endCol, pInfo.flag | (uint)cAddInfo.eFLAG.Blink, blinkRate );
+					float emTimer = pInfo.emAnimTimer;
+					pInfo.Set( abid, pTmp.color, strCol, endCol, pInfo.flag | (uint)cAddInfo.eFLAG.Blink, blinkRate, pInfo.emAddScale, pInfo.flash );
+					pInfo.emAnimTimer = emTimer;
 				}
 				else
 				{
@@ -416,7 +453,9 @@ public class UnitAbilityController:MonoBehaviour
 				
 				if ( pInfo != null )
 				{
-					pInfo.Set( abid, pTmp.color, strCol, endCol, pInfo.flag | (uint)cAddInfo.eFLAG.Blink, blinkRate );
+					float emTimer = pInfo.emAnimTimer;
+					pInfo.Set( abid, pTmp.color, strCol, endCol, pInfo.flag | (uint)cAddInfo.eFLAG.Blink, blinkRate, pInfo.emAddScale, pInfo.flash );
+					pInfo.emAnimTimer = emTimer;
 				}
 				else
 				{
