@@ -211,6 +211,7 @@ public class UnitBadgeCellController : MonoBehaviour
 			gameObject.transform.localPosition = Vector3.zero;
 			gameObject.transform.localScale = Vector3.one;
 			GameUtility.ChangeLayersRecursively(gameObject, base.gameObject.layer);
+			this.badge = gameObject.GetComponent<UnitBadgeItemController>();
 		}
 	}
 
