@@ -16,6 +16,7 @@ public class UnitBadgeSlotController : UnitBadgeCellController {
     tk2dSprite decoImage;
 
     GameObject badgeOpenBgEff;
+    float openingOffsetZ;
 
     bool enable;
     int index = -1;
@@ -133,8 +134,10 @@ public class UnitBadgeSlotController : UnitBadgeCellController {
                 // The Opening slot is moved by the deco image's z minus 0.5, so the open effect
                 // sits in front of the other sprites.
                 var pos = gameObject.transform.localPosition;
+                var offsetZ = decoImageObj.transform.localPosition.z-0.5f;
                 gameObject.transform.localPosition = new Vector3(
-                    pos.x, pos.y, pos.z + decoImageObj.transform.localPosition.z-0.5f);
+                    pos.x, pos.y, pos.z - openingOffsetZ + offsetZ);
+                openingOffsetZ = offsetZ;
             }
         }
         else if (type == Defs.Badge.BadgeSlotType.Close)
