@@ -158,9 +158,9 @@ public class UnitBoxListViewController : UIViewController
             }
         }
 
-        // Empty cells fill the rest up to the box capacity after filtering, for example capacity
-        // 100 with 30 shown gives 70 empty cells; when the count is negative, no cells are added.
-        for (int j = 0, count2 = UserManager.Instance.GetMonMax() - unitCount; j < count2; ++j)
+        // Empty cells show the free box capacity, for example capacity 100 with 90 owned gives
+        // 10 empty cells whatever the filter; when the count is negative, no cells are added.
+        for (int j = 0, count2 = UserManager.Instance.GetMonMax() - count; j < count2; ++j)
         {
             UnitEmptyCellModel isEmpty = CreateEmpty();
             commonListViewDelegate.AddList(isEmpty);
