@@ -237,7 +237,7 @@ public class UnitCellController : MonoBehaviour
 		if(_unitModel != null){
 			UnitModel model = UserManager.Instance.User.GetUnit(_unitModel.Uid);
 			if(model != null){
-				Setup(model, false);
+				Setup(model, isDetailBadge);
 			}
 		}
 	}
