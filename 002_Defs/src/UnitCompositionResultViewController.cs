@@ -927,6 +927,9 @@ public class UnitCompositionResultViewController : MonoBehaviour , IOverlayView 
 	{
 		// Returns null, not an empty list, when no badge was lost.
 		List<BadgeModel> removed = null;
+
+		if (result.badges == null)
+			return removed;
 		
 		for (int i = 0; i < prevUnitModel.Badges.Count; ++i)
 		{
