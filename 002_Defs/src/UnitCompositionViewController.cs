@@ -473,11 +473,10 @@ public class UnitCompositionViewController : UnitDoCompositionViewController {
 		previewUnitModel.AddExp(expDiff);
 
 		if (baseUnitModel.IsMaxLv) {
-			return;
 		}
 		// A preview above the base level fills the gauge and puts the "^02" prefix in front of the
 		// level text.
-		if (baseUnitModel.Lv < previewUnitModel.Lv) {
+		else if (baseUnitModel.Lv < previewUnitModel.Lv) {
 			previewExpGauge.SetValue(1.0f);
 			previewExpGauge.color = new Color32(253, 45, 11, 255);
 			levelLabel.Text = string.Format("^02{0}", previewUnitModel.GetLevelString());
