@@ -873,10 +873,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         }
         if (HasBuff(BuffType.DamageSkillCounter))
         {
-            Dictionary<int, SkillCounterData>.Enumerator enumerator = SkillCounterDic.GetEnumerator();
+            List<int>.Enumerator enumerator = new List<int>(SkillCounterDic.Keys).GetEnumerator();
             while (enumerator.MoveNext())
             {
-                int num = enumerator.Current.Key;
+                int num = enumerator.Current;
                 int value = buffHelper.GetValue<int>(BuffType.DamageSkillCounter);
                 // Each reflected damage is the total damage stored for that attacker, scaled by
                 // the reflect percentage taken from the buff value.
@@ -888,8 +888,8 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                     SkillCounterData skillCounterData = SkillCounterDic[num];
                     unitController.ReceiveSkillDamageCounter(dmg, skillCounterData.attr, unitController, loc, skillCounterData.effectLv, true, skillCounterData.isAwakenReflect, GameUtility.Attr.Fire, 0, GameUtility.Attr.Fire, 0);
                     // A target killed by the reflect is removed from every unit's SkillCounterDic.
-                    // The loop may also remove it from this dictionary while it is still being
-                    // enumerated.
+                    // The loop may also remove it from this dictionary, so the keys are
+                    // enumerated from a copy.
                     if (unitController.Dead || unitController.Grave)
                     {
                         List<UnitController> skillDmgCounterList = UnitRoot.SkillDmgCounterList;
