@@ -661,7 +661,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
 	public void AddStunWithEffect(int val, int index, bool withStunCheck = false, bool forceStun = false, bool byStunBomb = false, GameUtility.Attr attr = GameUtility.Attr.None, bool isSkill = false)
 	{
-		AddStun(val, withStunCheck, forceStun, byStunBomb, attr);
+		AddStun(val, withStunCheck, forceStun, byStunBomb, attr, isSkill);
 		PlayEffect(GameFactory.Instance.CreateEffect(GameEffect.StunDmgSkill), Vector2.zero, index, layer1);
 	}
 
