@@ -513,7 +513,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			// Cos goes from 1 to 0, so this eases from endMovePos toward moveReturnPos, starting
 			// slowly and ending fast.
 			float angle = Mathf.Cos( 90 * moveReturnAnimationTimer / moveReturnAnimationTime * Mathf.Deg2Rad );
-			Vector3 pos = Vector3.Lerp( endMovePos, moveReturnPos, angle );
+			Vector3 pos = Vector3.Lerp( endMovePos, moveReturnPos, 1f - angle );
 			DefaultPosition = pos;
 
 
