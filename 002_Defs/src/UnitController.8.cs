@@ -183,8 +183,8 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	}
 
 	/// <summary>
-	/// Reuses the shared onAttackDatas list, so a previously queued single-target attack still
-	/// references this same list. The list is cleared and refilled on every call.
+	/// Fills the shared onAttackDatas list and queues a copy of it, so each queued single-target
+	/// attack keeps its own targets. The list is cleared and refilled on every call.
 	/// </summary>
 	public void OnAttack(List<StDefender> targets, GameUtility.MoveDir mDir, GameUtility.AttackType type, UnitHandler m, ushort hKey)
 	{
@@ -193,7 +193,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		item.dir = mDir;
 		onAttackDatas.Clear();
 		onAttackDatas.Add(item);
-		OnAttack(onAttackDatas, type, m, hKey);
+		OnAttack(new List<StAttackData>(onAttackDatas), type, m, hKey);
 	}
 
 	/// <summary>
