@@ -426,7 +426,7 @@ public class UnitEvolutionViewController : UIViewController {
 
 		// Units that are not unlocked keep the unknown placeholder, and their animation asset is
 		// not loaded.
-		evolutionUnitUnlocked = UserManager.Instance.User.IsUnitUnlocked(resultUnitModel.Id);
+		evolutionUnitUnlocked = resultUnitModel != null && UserManager.Instance.User.IsUnitUnlocked(resultUnitModel.Id);
 
 
 		if (resultUnitModel != null) {
