@@ -115,7 +115,7 @@ public class UnitExploreDialogController : UIDialogViewController , IAnimationRe
 				var index = i;
 
 				this.loginStarObjs[i].SetActive(true);
-				UnityUtility.Deactive(itemObjs[i]);
+				this.itemObjs[i].SetActive(true);
 				AnimationController anim = loginStarObjs[i].GetComponent<AnimationController>();
 				anim.AttachReceiver(this);
 				AnimationEventHandler hnd = loginStarObjs[i].GetComponent<AnimationEventHandler>();
