@@ -92,10 +92,13 @@ public class UnitGraveController : MonoBehaviour
 	/// </param>
 	public void Hide( bool soon )
 	{
-		// Hiding immediately does not stop a show animation that is already running, so that
-		// animation can bring the alpha back up.
+		// Hiding immediately also stops any running animation, so the alpha stays at zero.
 		if(soon)
+		{
+			this.isShowAnimation = false;
+			this.isHideAnimation = false;
 			this.graveSprite.color = new Color( 1.0f, 1.0f, 1.0f, 0.0f );
+		}
 		else
 		{
 			this.isShowAnimation = false;
