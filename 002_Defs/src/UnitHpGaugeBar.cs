@@ -165,6 +165,7 @@ public class UnitHpGaugeBar : MonoBehaviour {
 				// Fill width is the value minus this segment's start, clamped to 0..oneBarWidth.
 				// With offset 100 and width 100, a value of 150 fills 50 and a value of 250 fills
 				// 100.
+				currentValue = value;
 				int w = (int)(value - oneBarDimx);
                 if (w > oneBarWidth) {
                     w = (int)oneBarWidth;
@@ -185,6 +186,7 @@ public class UnitHpGaugeBar : MonoBehaviour {
 		set{
 			
 			if(effBar != null){
+				effValue = value;
 				int w = (int)( value - oneBarDimx);
                 if (w > oneBarWidth) {
                     w = (int)oneBarWidth;
