@@ -436,7 +436,7 @@ public class UnitHpGaugeController : MonoBehaviour
                 tcs = SubAttrIconObj2.GetComponent<tk2dCustomSprite>();
             }
 
-            if (sprites != null)
+            if (sprites != null && tcs != null)
             {
                 // スプライトの名称から目的のスプライトIDを取得
                 tcs.spriteId = tcs.GetSpriteIdByName(string.Format("gauge_subizo{0:D2}", (int)subAttrs[i] + 1));
@@ -1008,7 +1008,7 @@ public class UnitHpGaugeController : MonoBehaviour
             SetAllEffBarColor(new Color(0f, 1, 0.65882355f, 1)); // 0 255 168 => 00ffa8
             startDimX = hpdim.x;
             endDimX = effdim.x;
-            animTime = ((startDimX - endDimX) / allBarDim.x) * AnimationTime(UnitModel.Size);
+            animTime = ((endDimX - startDimX) / allBarDim.x) * AnimationTime(UnitModel.Size);
             animationDelayTimer = AnimationDelayTime;
             animationTimer = 0;
             isRecoveryAnimation = true;
