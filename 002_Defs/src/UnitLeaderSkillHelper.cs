@@ -35,7 +35,7 @@ public class UnitLeaderSkillHelper
 		// The previous status is taken from the model's current status as soon as the model is
 		// set, so the first comparison between before and now shows no change.
 		helper.StatusBefore.CopyFrom (helper.Status);
-		helper.FriendStatusBefore = helper.FriendStatusBefore;
+		helper.FriendStatusBefore = helper.FriendStatus;
 		helper.fieldRoot = _fieldRoot;
 
 		return helper;
