@@ -55,7 +55,7 @@ public static class BadgeUtility
             Defs.Badge.BadgeSlotType type = (i < slotNum) ? Defs.Badge.BadgeSlotType.Normal : (i < slotNum+extSlotNum) ? Defs.Badge.BadgeSlotType.Expansion : Defs.Badge.BadgeSlotType.Open;
             slot.Build(true, isFrame, i == 0, type, false);
 
-            if (badges != null && i < badges.Count)
+            if (badges != null && i < badges.Count && badges[i] != null)
             {
                 BadgeModel bm = badges[i];
                 slot.SetBadge(bm.id, bm.lv, jointVisible);

@@ -4801,6 +4801,7 @@ public sealed partial class GameUnitModel : CoreUnitModel
 			for (int i = 0; i < model.EquipBadgeModels.Length; i++)
 			{
 				BadgeModel bm = model.EquipBadgeModels[i];
+				if (bm == null) continue;
 				badges.Add(bm.Copy());
 			}
 		}
@@ -4849,6 +4850,7 @@ public sealed partial class GameUnitModel : CoreUnitModel
 		{
 			foreach (BadgeModel bm in model.EquipBadgeModels)
 			{
+				if (bm == null) continue;
 				soulHp += UnitSoulHelper.GetValueById(bm.id, bm.lv, UnitSoulHelper.SoulType.HpUp);
 			}
 		}
@@ -4930,6 +4932,7 @@ public sealed partial class GameUnitModel : CoreUnitModel
 			int soulAtk = 0;
 			foreach (BadgeModel bm in model.EquipBadgeModels)
 			{
+				if (bm == null) continue;
 				soulAtk += UnitSoulHelper.GetValueById(bm.id, bm.lv, UnitSoulHelper.SoulType.AttackUp);
 			}
 			this.atk += soulAtk;

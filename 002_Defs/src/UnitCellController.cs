@@ -301,7 +301,7 @@ public class UnitCellController : MonoBehaviour
 				for(int i = 0 ; i < detailBadges.Length ; ++i){
 					// Extra slots beyond the equipped badge count are hidden, e.g. 3 badges in 4
 					// slots hides slot 3.
-					if(i < badges.Length){
+					if(i < badges.Length && badges[i] != null){
 						UnityUtility.Active(detailBadges[i]);
 						BadgeModel badge = badges[i];
 						BadgeUtility.SetAssetBundleSprite(datailBadgeSprites[i], badge.GetSmallIconSpriteName());

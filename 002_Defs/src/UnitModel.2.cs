@@ -90,6 +90,7 @@ public sealed class UnitModel : CoreUnitModel
                 this.badges.Add(item.Copy());
             }
         }
+        this.extSlot = extSlot;
         if (isEquipAllBadges)
         {
             EquipAllBadges();
@@ -98,7 +99,6 @@ public sealed class UnitModel : CoreUnitModel
         {
             this.EquipBadges = _equipBadges;
         }
-        this.extSlot = extSlot;
         try
         {
             // Range setup failures are swallowed, leaving mvRge and atkRange null for that unit.
@@ -515,7 +515,7 @@ public sealed class UnitModel : CoreUnitModel
 				var badges = Badges;
 
 				// Built lazily and cached; an equipped id with no matching owned badge leaves a
-				// null entry, which BadgeHp and BadgeAtk would then dereference.
+				// null entry, which BadgeHp and BadgeAtk skip.
 				this.equipBadgeModels = new BadgeModel[this.EquipBadgeCount];
 				for (int i = 0; i < this.equipBadgeModels.Length; i++)
 				{
@@ -690,6 +690,7 @@ public sealed class UnitModel : CoreUnitModel
             var result = 0;
             for (int i = 0; i < equips.Length; i++)
             {
+                if (equips[i] == null) continue;
                 result += UnitSoulHelper.GetValueById(equips[i].id, equips[i].lv, UnitSoulHelper.SoulType.HpUp);
             }
             return result;
@@ -714,6 +715,7 @@ public sealed class UnitModel : CoreUnitModel
             var result = 0;
             for (int i = 0; i < equips.Length; i++)
             {
+                if (equips[i] == null) continue;
                 result += UnitSoulHelper.GetValueById(equips[i].id, equips[i].lv, UnitSoulHelper.SoulType.AttackUp);
             }
             return result;
