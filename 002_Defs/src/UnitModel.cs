@@ -205,9 +205,8 @@ public sealed class AddUnitModel
 		uu.sub2Attr = st.sub2Attr;
 		uu.extSlot = st.extSlot;
 		uu.IsNew = st.isNew > 0;
-		// Equipped badges load only when slot 0 is non-zero, so a save with slot 0 empty loses
-		// later slots.
-		if (0 < st.equipBadge0)
+		// Equipped badges load when any stored slot is non-zero.
+		if (0 < st.equipBadge0 || 0 < st.equipBadge1 || 0 < st.equipBadge2 || 0 < st.equipBadge3 || 0 < st.equipBadge4)
 		{
 			if (uu.equipBadges == null) uu.equipBadges = new int[Defs.Badge.MAX_SOUL_SLOT];
 			if (uu.equipBadges != null)
