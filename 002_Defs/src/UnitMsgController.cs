@@ -211,8 +211,9 @@ public class UnitMsgController : MonoBehaviour {
 
 		if (whenHided != null)
 		{
-			whenHided();
+			System.Action callback = whenHided;
 			whenHided = null;
+			callback();
 		}
 	}
 
