@@ -78,6 +78,7 @@ public class UnitSkillCounterView : MonoBehaviour
 			{
 				this.skillCounter.text = string.Empty;
 				this.skillCounter.Commit();
+				this.last_set_count = -255;
 				return true;
 			}
 
