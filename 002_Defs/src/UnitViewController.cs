@@ -466,7 +466,7 @@ public class UnitViewController : UITouchController, IGameGuiShowAnimation {
 		} else if (!useOnHpGaugeParts && IsTouchOK () && !isLock) {
 			// When this test passes, the rest of the frame is skipped, including every animation
 			// step below.
-			if ((gameObject.layer & viewCamera.cullingMask) > 0) {
+			if (((1 << gameObject.layer) & viewCamera.cullingMask) == 0) {
 				return;
 			}
 			if (TouchUtility.HasTouchStarted () && boxCollider != null && !buttonDown) {
