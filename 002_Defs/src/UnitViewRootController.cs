@@ -528,8 +528,7 @@ public class UnitViewRootController : GameMainSubController
 
 	private void OpenSkillDialog(UnitViewController unitView)
 	{
-		// The checks come before any side effects, so a refused tap leaves the other panels
-		// running.
+		// A refused tap leaves the other panels running.
 		if(this.isUntouchGmcWithLocked){
 			return;
 		}
@@ -552,6 +551,11 @@ public class UnitViewRootController : GameMainSubController
 		byte type						= 0;
 		UnitController unit				= gameMain.UnitRoot.GetUnitController (unitView.Uid);
 		if (unit == null) {
+			foreach (UnitViewController unt in this.unitViews) {
+				if(unitView.Uid != unt.Uid) {
+					unt.StopToPlay();
+				}
+			}
 			return;
 		}
 		// type is 1 only when the readied skill is the awaken one; otherwise it is 0.
@@ -587,6 +591,11 @@ public class UnitViewRootController : GameMainSubController
 		}
 		else
 		{
+			foreach (UnitViewController unt in this.unitViews) {
+				if(unitView.Uid != unt.Uid) {
+					unt.StopToPlay();
+				}
+			}
 		}
 	}
 
@@ -611,8 +620,10 @@ public class UnitViewRootController : GameMainSubController
 		
 		gameMain.DoAwaken(selectedUnitView.Uid, () => {
 			gameMain.ResumeSave(true);
-			// input is used without a null check inside this callback.
-			input.OffLock(0.2f);
+			// input may be null when no input controller was found among the parents.
+			if (input != null) {
+				input.OffLock(0.2f);
+			}
 		});
 		gameMain.HideTargetSkillRange (this.selectedUnitView.Uid);
 		this.StartSkillDialogViewHide (false);
