@@ -221,8 +221,8 @@ public class UserInfoPanelController : MonoBehaviour
 	/// </summary>
 	private UserInfoModel model;
 	/// <summary>
-	/// Set only by Setup(BattleUserModel) and never cleared, so a reused panel keeps battle
-	/// captions and per-frame point updates.
+	/// Set when the panel is set up from a BattleUserModel and cleared by the other setups;
+	/// it switches on battle captions and per-frame point updates.
 	/// </summary>
 	private bool battleUser = false;
 
@@ -427,6 +427,7 @@ public class UserInfoPanelController : MonoBehaviour
 	/// </summary>
 	protected void Setup(int _id, GameUtility.Attr _attr, string _name, int _rank, int[] cogs, int[] embs, int _totalBp, int _todayBp, string _lastLogin, bool master, bool _long, bool onBp = false, bool onLogin = false, int laps = 0)
 	{
+		battleUser = BattleModel != null;
 		if (unitCell != null)
 		{
 			unitCell.SetupMaster(_id);
@@ -548,6 +549,7 @@ public class UserInfoPanelController : MonoBehaviour
 	public void SetupCoopRoom(MpRoomMembersInfo _model, int laps, int memberCount, DateTime timeLimit_)
 	{
 		model = _model;
+		battleUser = false;
 		timeLimit	= timeLimit_;
 		SetupCommon(_model.lMid, _model.attr, _model.name, _model.lv, false);
 
