@@ -163,7 +163,7 @@ public class UserMissionModel
 	/// </summary>
 	private void UpdateReceived()
 	{
-		if (receivedDic.Count == 0 && received != null)
+		if (receivedDic.Count == 0 && dailyReceived.Count == 0 && received != null)
 		{
 			for (int i = 0, max = received.Length; i < max; ++i)
 			{
