@@ -189,7 +189,7 @@ public class UserNameDialogController : UIDialogViewController
     public override void ReceivedMessage(int index)
     {
         // YESならダイアログ開いてる途中で処理する
-        if (index == 1)
+        if (index == 0)
         {
             // ダイアログが完全に閉じた時に呼ばれる
             this.HidEvent += source =>
