@@ -66,12 +66,13 @@ public class BadgeMasterModel : MasterModel, ICacheModel
 	int  ComputeEffectValue(int effMin, int effMax, int lv, int lvMax)
 	{
 		// effMin + (effMax - effMin) * (lv - 1) / (lvMax - 1)
+		if (lvMax == 1) return effMin;
 		return (int)((float)((effMax - effMin) * (lv - 1)) / (float)(lvMax - 1) + effMin);
 	}
 	/// <summary>
 	/// Linear interpolation from minEff at level 1 to maxEff at maxLv. Example: min 10, max 50,
 	/// maxLv 5, lv 3 gives 40*2/4+10 = 30. The float result is truncated toward zero. When maxLv is
-	/// 1 the divisor is zero.
+	/// 1 the result is minEff.
 	/// </summary>
 	public int  GetEffectValue1(int lv)
 	{
