@@ -36,7 +36,7 @@ public class WWWCacheRecord
 
 public class WWWCacheHolder<T>
 {
-    Dictionary<T, WWWCacheRecord<T>> dict = new Dictionary<T, WWWCacheRecord<T> >();
+    Dictionary<T, WWWCacheRecord> dict = new Dictionary<T, WWWCacheRecord >();
 
     public WWWCacheHolder()
     {
@@ -50,7 +50,7 @@ public class WWWCacheHolder<T>
     public bool CacheValid(T param)
     {
         if (!dict.ContainsKey(param)) { return false; }
-        if (dict[param].IsExpired) { return false; }
+        if (!dict[param].IsValid) { return false; }
         return true;
     }
 
@@ -62,8 +62,8 @@ public class WWWCacheHolder<T>
 
     public void SetCache(T param, object cache, DateTime expireAt)
     {
-        WWWCacheRecord<T> record = new WWWCacheRecord<T>();
-        record.Set(param, cache, expireAt);
+        WWWCacheRecord record = new WWWCacheRecord();
+        record.Set(cache, expireAt);
         if (dict.ContainsKey(param))
         {
             dict[param] = record;
