@@ -47,9 +47,9 @@ public class GvmLogModel
         if(page < sPage) {
             return false;
         }
-        // On the last page by total/per, the page needs more than one entry past its start.
+        // On the last page by total/per, the page needs at least one entry at its start.
         if(page == sPage + total / per) {
-            return ((page - sPage) * per < logs.Length - 1);
+            return ((page - sPage) * per < logs.Length);
         }
         return ((page - sPage) * per) < logs.Length;
     }
@@ -61,14 +61,14 @@ public class GvmLogModel
     }
 
     /// <summary>
-    /// True only when every entry in total is already loaded.
+    /// True while entries after the loaded pages remain.
     /// </summary>
     public bool HasNextPage {
         get {
             if(logs == null) {
                 return false;
             }
-            return logs.Length == total;
+            return (sPage - 1) * per + logs.Length < total;
         }
     }
 
