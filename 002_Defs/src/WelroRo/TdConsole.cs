@@ -541,6 +541,11 @@ namespace WelroRo
 			string savepath = "";
 			long stamp = (long)(DateTime.UtcNow - EpochZero).TotalMilliseconds;
             savepath = string.Format("{0}/ralnebex{1:X}.txt", Application.temporaryCachePath, stamp);
+			while(System.IO.File.Exists(savepath))
+			{
+				stamp++;
+				savepath = string.Format("{0}/ralnebex{1:X}.txt", Application.temporaryCachePath, stamp);
+			}
 			Debug.LogFormat("save retry file {0} path[{1}]", savepath, path);
 			FileStream s = new FileStream(savepath, FileMode.Create);
 			s.Write(System.Text.Encoding.UTF8.GetBytes(path.ToCharArray()), 0, path.Length);
