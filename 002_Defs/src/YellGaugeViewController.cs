@@ -411,7 +411,7 @@ public class YellGaugeViewController : UITouchController, IGameGuiShowAnimation
 		// ゲージ空きのスプライト
 		for (int i = 0; i < m_gaugeObj.Length; i++) 
 		{
-			m_gaugeSpr[i] = m_gaugeObj[i].GetComponent<tk2dSlicedSprite>();
+			m_gaugeSpr[i] = m_gaugeObj[i] != null ? m_gaugeObj[i].GetComponent<tk2dSlicedSprite>() : null;
 		}
 		// ゲージを一旦全て非表示
 		gaugeObjAllShow( false );
