@@ -407,7 +407,7 @@ public class EfcThunder : MonoBehaviour
             GameObject obj = new GameObject("Thunder" + i);
             var meshRenderer = obj.AddComponent<MeshRenderer>();
             meshRenderer.material = m_mat;
-            meshRenderer.material.color = Color.white;
+            meshRenderer.material.color = m_thunCol;
             meshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
             meshRenderer.receiveShadows = false;
             meshRenderer.useLightProbes = false;
