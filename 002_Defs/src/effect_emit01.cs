@@ -70,7 +70,8 @@ public class effect_emit01 : MonoBehaviour {
 		{
 			// bs shows drtime minus the current time and is drawn in the third label.
 			bs = drtime - Time.time;
-			paramGUI.GetComponent<GUIText>().text = string.Empty + bs;
+			if (paramGUI != null)
+				paramGUI.GetComponent<GUIText>().text = string.Empty + bs;
 		}
 		
 	}
