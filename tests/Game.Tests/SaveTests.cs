@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -88,5 +89,44 @@ public class SaveTests : IDisposable
 		Assert.Equal(7, SaveManager.Instance.GetCacheVersion(MasterCache.Type.Skill));
 		SaveManager.Instance.DeleteCache(MasterCache.Type.Unit);
 		Assert.Equal(0, SaveManager.Instance.GetCacheVersion(MasterCache.Type.Unit));
+	}
+
+	/// <summary>
+	/// The dungeon masters cached on the device come back after a restart, with each floor's enemies
+	/// and its reward unit's badges, also where the first enemy slot or badge slot is empty.
+	/// </summary>
+	[Fact]
+	public void CachedDungeonMastersComeBackWithTheirFloorsEnemiesAndRewards()
+	{
+		var unit = new AddUnitModel
+		{
+			mid = 3000001,
+			monLv = 1,
+			monSlv = 1,
+			badges = new List<BadgeModel> { new BadgeModel { id = 1001, lv = 2 } },
+			equipBadges = new[] { 0, 1001 },
+		};
+		var floor = new FloorMasterModel
+		{
+			id = 2000001,
+			monsters = new[] { 0, 3000005 },
+			rewards = new[] { new RewardModel { type = GameUtility.RewardType.Monster, cnt = 1, unit = unit } },
+		};
+		SaveManager.Instance.OpenDungWriter();
+		SaveManager.Instance.SaveDungMaster(new DungeonMasterModel { id = 1000001, floors = new[] { floor } });
+		SaveManager.Instance.FlushDungMaster(GameUtility.DungeonType.Normal);
+		SaveManager.Instance.CloseDungWriter();
+
+		Restart();
+
+		bool error = false;
+		DungeonMasterModel[] cached = SaveManager.Instance.LoadDungMasterModel(GameUtility.DungeonType.Normal, ref error);
+		Assert.False(error);
+		Assert.Equal(1000001, cached[0].id);
+		Assert.Equal(1, cached[0].floors[0].MonsterCount);
+		Assert.Contains(3000005, cached[0].floors[0].monsters);
+		AddUnitModel loaded = cached[0].floors[0].rewards[0].unit;
+		Assert.Equal(1001, loaded.badges[0].id);
+		Assert.Equal(new[] { 0, 1001, 0, 0, 0 }, loaded.equipBadges);
 	}
 }
