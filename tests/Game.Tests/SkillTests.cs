@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -171,6 +172,44 @@ public class SkillTests : ServerTestBase
 		Assert.Equal(new[] { 5, 6, 10, 11, 15, 16 }, Marked(area, skill, 1 << 14));
 		Assert.Equal(new[] { 8, 9, 13, 14, 18, 19 }, Marked(area, skill, 1 << 15));
 		Assert.Equal(new[] { 7, 11, 13, 17 }, Marked(area, skill, (1 << 2) | (1 << 4) | (1 << 5) | (1 << 7) | 1));
+	}
+
+	/// <summary>
+	/// A derivation skill's percent scales its user's attack as it stands: 150 gives 1.5 times
+	/// the attack, and 50 (the high part of prm1) half of it.
+	/// </summary>
+	[Fact]
+	public void ADerivationSkillsPercentScalesTheAttackByItsFraction()
+	{
+		var skill = new GameObject("Skill").AddComponent<SkillBuffController>();
+		typeof(SkillController).GetField("model", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(skill, new SkillMasterModel { prm1 = 50 * SkillController.DerivationRate + 150, prm2 = 2 });
+		typeof(SkillController).GetField("handler", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(skill, AttackOf(1000));
+		MethodInfo derive = typeof(SkillController).GetMethod("GetDamageDerivation", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		Assert.Equal(1500L, (long)((Dmg)derive.Invoke(skill, new object[] { false, 2 })).Val);
+		Assert.Equal(500L, (long)((Dmg)derive.Invoke(skill, new object[] { true, 2 })).Val);
+	}
+
+	/// <summary>A skill's user that answers only its attack (with the leader skill).</summary>
+	private static ISkillHandler AttackOf(long atk)
+	{
+		ISkillHandler handler = DispatchProxy.Create<ISkillHandler, AttackOnly>();
+		((AttackOnly)(object)handler).Atk = atk;
+		return handler;
+	}
+
+	public class AttackOnly : DispatchProxy
+	{
+		public long Atk;
+
+		protected override object Invoke(MethodInfo method, object[] args)
+		{
+			if (method.Name == "get_AtkWithLSkill")
+			{
+				return new Dmg(Atk);
+			}
+			return method.ReturnType.IsValueType ? Activator.CreateInstance(method.ReturnType) : null;
+		}
 	}
 
 	private static int[] Marked(SkillAreaController area, SkillMasterModel skill, int range)
