@@ -208,6 +208,19 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
+	public void Job17_AnAbilityFilterOfTheOldFormatIsKeptAfterItMovesToTheNewOne()
+	{
+		SaveManager.Instance.SaveFilter(SortUtility.FilterType.Ability, 1 << 3, SortUtility.SortPlace.Default);
+
+		for (int i = 0; i < 2; i++)
+		{
+			var sort = new SortModel(SortUtility.SortPlace.Default);
+			sort.LoadSortType();
+			Assert.True(sort.NewAbilityFilter.IsEnable(3));
+		}
+	}
+
+	[Fact]
 	public void Job18_DeckAndFormationEditsAreKeptOnTheDevice()
 	{
 		Login();
