@@ -554,6 +554,36 @@ public class TitleShopTests : ServerTestBase
 		Assert.Equal(WWW_ERROR_CODE.AddedUserData, Send<WWWSetUserInfoOperation>(caller, op => op.Build(GameUtility.Attr.Fire)));
 	}
 
+	/// <summary>The naming step's dialog, which shows only its yes button, hands the entered name on when yes is pressed.</summary>
+	[Fact]
+	public void Job6_TheNamingDialogHandsTheNameOnWithItsYesButton()
+	{
+		DialogManager dialogs = Dialogs();
+		var shelf = new GameObject("NamePrefabs");
+		shelf.SetActive(false);
+		GameObject prefab = Child(shelf, "UserNameDialog", typeof(UserNameDialogController));
+		var dialog = prefab.GetComponent<UserNameDialogController>();
+		dialog.titleLabelObj = Child(prefab, "Title", typeof(UIShadowTextController));
+		dialog.explainLabelObj = Child(prefab, "Explain", typeof(tk2dTextMesh));
+		dialog.explainLabel2Obj = Child(prefab, "Explain2", typeof(tk2dTextMesh));
+		dialog.yesButtonObj = Child(prefab, "Yes", typeof(tk2dUIButton));
+		dialog.yesLabelObj = Child(dialog.yesButtonObj, "Label", typeof(tk2dTextMesh));
+		dialog.noButtonObj = Child(prefab, "No");
+		dialog.noLabelObj = Child(dialog.noButtonObj, "Label", typeof(tk2dTextMesh));
+		dialog.inputLabelObj = Child(prefab, "Input", typeof(UITextLabel));
+		UiTests.SetCachedPrefab(dialogs, "UserName", prefab);
+		EngineLoop.Step();
+
+		string named = null;
+		dialogs.ShowRegistUserNameDialog(name => named = name);
+		EngineLoop.Run(10);
+		UserNameDialogController shown = dialogs.Anchor.GetComponentInChildren<UserNameDialogController>();
+		typeof(UserNameDialogController).GetMethod("OnSubmit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(shown, new object[] { "Ayame" });
+		shown.ReceivedMessage(0);
+		EngineLoop.Run(10);
+		Assert.Equal("Ayame", named);
+	}
+
 	[Fact]
 	public void OldTutorialStatesAreMovedToTheNewStepsAndASkipOnlyEndsInFinish()
 	{
