@@ -341,6 +341,20 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
+	public void Job23_AUnitWithAnEmptyBadgeSlotCountsItsBadgesHp()
+	{
+		Login();
+		// Two slots, the badge in the first: the second slot's 0 matches no badge the unit holds.
+		Player.User["units"][0]["badges"] = Newtonsoft.Json.Linq.JArray.Parse("[{\"id\":1001,\"lv\":3}]");
+		Player.User["units"][0]["equipBadges"] = Newtonsoft.Json.Linq.JArray.Parse("[1001,0]");
+		ReloadUser();
+
+		UnitModel unit = User.GetUnit(1);
+		// The Power Soul at level 3 of 5: 1 + (5 - 1) * (3 - 1) / (5 - 1) = 3 HP.
+		Assert.Equal(unit.Hp + 3, unit.HpTotal);
+	}
+
+	[Fact]
 	public void Job24_SubAttributesAreChanged()
 	{
 		Login();
