@@ -355,6 +355,21 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
+	public void Job23_ABadgeOfOneLevelGivesItsEffect()
+	{
+		var badge = (Newtonsoft.Json.Linq.JObject)server.State.Master["badges"][0];
+		badge["maxLv"] = 1;
+		badge["minEff"] = 4;
+		badge["maxEff"] = 4;
+		badge["com"] = "HP +{0}";
+		Login();
+		Player.User["units"][0]["badges"] = Newtonsoft.Json.Linq.JArray.Parse("[{\"id\":1001,\"lv\":1}]");
+		ReloadUser();
+
+		Assert.Equal("HP +4", User.GetUnit(1).Badges[0].Explain);
+	}
+
+	[Fact]
 	public void Job24_SubAttributesAreChanged()
 	{
 		Login();
