@@ -208,6 +208,19 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
+	public void Job17_AnAbilityFilterOfTheOldFormatIsKeptAfterItMovesToTheNewOne()
+	{
+		SaveManager.Instance.SaveFilter(SortUtility.FilterType.Ability, 1 << 3, SortUtility.SortPlace.Default);
+
+		for (int i = 0; i < 2; i++)
+		{
+			var sort = new SortModel(SortUtility.SortPlace.Default);
+			sort.LoadSortType();
+			Assert.True(sort.NewAbilityFilter.IsEnable(3));
+		}
+	}
+
+	[Fact]
 	public void Job18_DeckAndFormationEditsAreKeptOnTheDevice()
 	{
 		Login();
@@ -325,6 +338,35 @@ public class MenuTests : ServerTestBase
 		// A badge the unit does not hold: the server refuses and the unit keeps its badges.
 		Assert.NotEqual(WWW_ERROR_CODE.Normal, Await((ok, ng) => MenuManager.Instance.RequestChangeEquipBadges(1, new[] { 99, 0 }, ok, ng, false)));
 		Assert.Equal(new[] { 1001, 0 }, User.GetUnit(1).EquipBadges);
+	}
+
+	[Fact]
+	public void Job23_AUnitWithAnEmptyBadgeSlotCountsItsBadgesHp()
+	{
+		Login();
+		// Two slots, the badge in the first: the second slot's 0 matches no badge the unit holds.
+		Player.User["units"][0]["badges"] = Newtonsoft.Json.Linq.JArray.Parse("[{\"id\":1001,\"lv\":3}]");
+		Player.User["units"][0]["equipBadges"] = Newtonsoft.Json.Linq.JArray.Parse("[1001,0]");
+		ReloadUser();
+
+		UnitModel unit = User.GetUnit(1);
+		// The Power Soul at level 3 of 5: 1 + (5 - 1) * (3 - 1) / (5 - 1) = 3 HP.
+		Assert.Equal(unit.Hp + 3, unit.HpTotal);
+	}
+
+	[Fact]
+	public void Job23_ABadgeOfOneLevelGivesItsEffect()
+	{
+		var badge = (Newtonsoft.Json.Linq.JObject)server.State.Master["badges"][0];
+		badge["maxLv"] = 1;
+		badge["minEff"] = 4;
+		badge["maxEff"] = 4;
+		badge["com"] = "HP +{0}";
+		Login();
+		Player.User["units"][0]["badges"] = Newtonsoft.Json.Linq.JArray.Parse("[{\"id\":1001,\"lv\":1}]");
+		ReloadUser();
+
+		Assert.Equal("HP +4", User.GetUnit(1).Badges[0].Explain);
 	}
 
 	[Fact]
