@@ -277,21 +277,17 @@ public class AwakenItemGenerate : AwakenBase
         {
             return false;
         }
-        for (int stand = 0; stand < UnitController.STAND_NUM; ++stand)
+        foreach (FieldItemController[,] items in st_awakenFieldItems)
         {
-            FieldItemController[,] items = st_awakenFieldItems[stand];
             if (items == null)
             {
                 continue;
             }
-            for (int i = 0; i < items.GetLength(0); ++i)
+            foreach (FieldItemController placed in items)
             {
-                for (int j = 0; j < items.GetLength(1); ++j)
+                if (placed == item)
                 {
-                    if (items[i, j] == item)
-                    {
-                        return true;
-                    }
+                    return true;
                 }
             }
         }
