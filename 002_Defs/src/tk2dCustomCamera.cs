@@ -271,7 +271,7 @@ public class tk2dCustomCamera : MonoBehaviour
 				}
 
 				nativeResolutionWidth = (int)w;
-				nativeResolutionHeight = (int)w;
+				nativeResolutionHeight = (int)(w * (forceResolution.y / forceResolution.x));
 			}
 			if (autoScale == tk2dCameraResolutionOverride.AutoScaleMode.FitVisible) {
 				float w, h;
@@ -481,7 +481,7 @@ public class tk2dCustomCamera : MonoBehaviour
         float c = -2.0f / (far - near);
         float tx = -(contentR + contentL + nativeFix) / (contentR - contentL);
         float ty = -(contentH + contentB - nativeFix) / (contentH - contentB);
-        float tz = -(2.0f * far * near) / (far - near);
+        float tz = -(far + near) / (far - near);
 
         m[0, 0] = a; m[0, 1] = 0.0f; m[0, 2] = 0.0f; m[0, 3] = tx;
         m[1, 0] = 0.0f; m[1, 1] = b; m[1, 2] = 0.0f; m[1, 3] = ty;
