@@ -361,7 +361,7 @@ public class tk2dUIButton : UITouchController
                     // one long hold cannot retrigger.
                     if (gameObject.activeSelf)
                         yield return StartCoroutine(LocalWaitForSeconds(pressedWaitTime));
-                    while (TouchUtility.IsTouching()) {
+                    while (TouchUtility.IsTouching() && gameObject.activeSelf) {
                         if (gameObject.activeSelf)
                             yield return StartCoroutine(LocalWaitForSeconds(0.1f));
                     }
@@ -394,7 +394,7 @@ public class tk2dUIButton : UITouchController
                         if (gameObject.activeSelf)
                             yield return StartCoroutine(LocalWaitForSeconds(pressedWaitTime));
                     }
-                    while (TouchUtility.IsTouching()) { 
+                    while (TouchUtility.IsTouching() && gameObject.activeSelf) { 
                         touchEndPoint = this.MousePoint;
                         if (gameObject.activeSelf)
                             yield return StartCoroutine(LocalWaitForSeconds(0.1f));
@@ -445,7 +445,7 @@ public class tk2dUIButton : UITouchController
 
                     if (gameObject.activeSelf)
                         yield return StartCoroutine(LocalWaitForSeconds(pressedWaitTime));
-                    while (TouchUtility.IsTouching()) {
+                    while (TouchUtility.IsTouching() && gameObject.activeSelf) {
                         if (gameObject.activeSelf)
                             yield return StartCoroutine(LocalWaitForSeconds(0.1f));
                     }
@@ -481,7 +481,7 @@ public class tk2dUIButton : UITouchController
                         if (gameObject.activeSelf)
                             yield return StartCoroutine(LocalWaitForSeconds(pressedWaitTime));
                     }
-                    while (TouchUtility.IsTouching()) { 
+                    while (TouchUtility.IsTouching() && gameObject.activeSelf) { 
                         touchEndPoint = this.MousePoint;
                         if (gameObject.activeSelf)
                             yield return StartCoroutine(LocalWaitForSeconds(0.1f));
@@ -539,7 +539,7 @@ public class tk2dUIButton : UITouchController
 			// Wait for button up
 			if (gameObject.activeSelf)
 				yield return StartCoroutine(LocalWaitForSeconds(pressedWaitTime));
-            while (TouchUtility.IsTouching()) {
+            while (TouchUtility.IsTouching() && gameObject.activeSelf) {
 				if (gameObject.activeSelf)
 					yield return StartCoroutine(LocalWaitForSeconds(0.1f));
 			}
