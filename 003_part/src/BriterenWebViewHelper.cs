@@ -36,7 +36,7 @@ public static class BriterenWebViewHelper {
         jvalue[] jargs = new jvalue[2];
         jargs[0].l = AndroidJNI.NewStringUTF(pkgName);   
         jargs[1].l = AndroidJNI.NewStringUTF(scheme);   
-        IntPtr ret_str = AndroidJNI.CallObjectMethod(unityPlayer , methodId , jargs);
+        AndroidJNI.CallVoidMethod(unityPlayer , methodId , jargs);
         return ;
     }
 }

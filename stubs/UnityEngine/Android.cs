@@ -88,6 +88,5 @@ namespace UnityEngine
         public static IntPtr NewGlobalRef(IntPtr obj) { return IntPtr.Zero; }
         public static IntPtr NewStringUTF(string bytes) { return IntPtr.Zero; }
         public static void CallVoidMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { }
-        public static IntPtr CallObjectMethod(IntPtr obj, IntPtr methodID, jvalue[] args) { return IntPtr.Zero; }
     }
 }
