@@ -362,8 +362,7 @@ public class tk2dUIButton : UITouchController
                     if (gameObject.activeSelf)
                         yield return StartCoroutine(LocalWaitForSeconds(pressedWaitTime));
                     while (TouchUtility.IsTouching() && gameObject.activeSelf) {
-                        if (gameObject.activeSelf)
-                            yield return StartCoroutine(LocalWaitForSeconds(0.1f));
+                        yield return StartCoroutine(LocalWaitForSeconds(0.1f));
                     }
                 }
                 // A press-only button that is already Pressed sends pressedMessage and stays
@@ -396,8 +395,7 @@ public class tk2dUIButton : UITouchController
                     }
                     while (TouchUtility.IsTouching() && gameObject.activeSelf) { 
                         touchEndPoint = this.MousePoint;
-                        if (gameObject.activeSelf)
-                            yield return StartCoroutine(LocalWaitForSeconds(0.1f));
+                        yield return StartCoroutine(LocalWaitForSeconds(0.1f));
                     }
                     if (upSelect == true && IsTouchOK()) {
                         // A 0.2 s touch that moves 40 units fails the range test and sends
@@ -446,8 +444,7 @@ public class tk2dUIButton : UITouchController
                     if (gameObject.activeSelf)
                         yield return StartCoroutine(LocalWaitForSeconds(pressedWaitTime));
                     while (TouchUtility.IsTouching() && gameObject.activeSelf) {
-                        if (gameObject.activeSelf)
-                            yield return StartCoroutine(LocalWaitForSeconds(0.1f));
+                        yield return StartCoroutine(LocalWaitForSeconds(0.1f));
                     }
                 }
                 // The first press of a press-only button sends onMessage and sets Pressed; later
@@ -483,8 +480,7 @@ public class tk2dUIButton : UITouchController
                     }
                     while (TouchUtility.IsTouching() && gameObject.activeSelf) { 
                         touchEndPoint = this.MousePoint;
-                        if (gameObject.activeSelf)
-                            yield return StartCoroutine(LocalWaitForSeconds(0.1f));
+                        yield return StartCoroutine(LocalWaitForSeconds(0.1f));
                     }
                     if (upSelect == true && IsTouchOK()) {
                         if (Time.time - touchTime < touchLimiTime) {
@@ -540,8 +536,7 @@ public class tk2dUIButton : UITouchController
 			if (gameObject.activeSelf)
 				yield return StartCoroutine(LocalWaitForSeconds(pressedWaitTime));
             while (TouchUtility.IsTouching() && gameObject.activeSelf) {
-				if (gameObject.activeSelf)
-					yield return StartCoroutine(LocalWaitForSeconds(0.1f));
+				yield return StartCoroutine(LocalWaitForSeconds(0.1f));
 			}
 
 			// Reset sprite
