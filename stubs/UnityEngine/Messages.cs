@@ -88,10 +88,10 @@ namespace UnityEngine
             s_All.Add(new Entry { Owner = owner, Name = name, Due = Time.time + time });
         }
 
-        internal static void Cancel(MonoBehaviour owner, string name)
+        internal static void Cancel(MonoBehaviour owner)
         {
             foreach (Entry e in s_All)
-                if (e.Owner == (object)owner && (name == null || e.Name == name)) e.Done = true;
+                if (e.Owner == (object)owner) e.Done = true;
             s_All.RemoveAll(e => e.Done);
         }
 

@@ -155,10 +155,10 @@ namespace UnityEngine
             }
         }
 
-        internal static void SendToAll(string method, params object[] args)
+        internal static void SendToAll(string method)
         {
             foreach (MonoBehaviour b in Behaviours())
-                if (!b.m_Destroyed && b.m_Awoken) Messages.Call(b, method, args);
+                if (!b.m_Destroyed && b.m_Awoken) Messages.Call(b, method);
         }
 
         // ---- destruction ----
@@ -224,7 +224,7 @@ namespace UnityEngine
         private static void Teardown(MonoBehaviour b)
         {
             b.StopAllCoroutines();
-            Invokes.Cancel(b, null);
+            Invokes.Cancel(b);
             if (b.m_Awoken) Messages.Call(b, "OnDestroy");
             s_Behaviours.Remove(b);
         }
