@@ -57,10 +57,10 @@ namespace GameServer
 			user["staRecTime"] = State.Date(c.State.Now.AddMinutes(missing * (int)c.State.Master["recover_min"]));
 		}
 
-		/// <summary>Takes the stamina a battle costs, or fails with the code when there is not enough.</summary>
-		public static void TakeStamina(Call c, int cost, int code)
+		/// <summary>Takes the stamina a battle of the dungeon costs (Cost), or fails with the code when there is not enough.</summary>
+		public static void TakeStamina(Call c, int dungeonId, int sta, int code)
 		{
-			int sta = Stamina(c) - cost;
+			sta = Stamina(c) - Cost(c, dungeonId, sta);
 			if (sta < 0)
 			{
 				throw new Fail(code);
@@ -72,7 +72,7 @@ namespace GameServer
 		/// A floor's stamina as the client shows it (MenuUtility.GetStaminaCost): a stamina bonus of the dungeon open now
 		/// takes its arg percent, then a player past the tutorial up to rank 30 (NOVICE_BOOST_LV) pays half; each at least 1.
 		/// </summary>
-		public static int Cost(Call c, int dungeonId, int sta)
+		private static int Cost(Call c, int dungeonId, int sta)
 		{
 			JToken bonus = c.State.Master["bonuses"].FirstOrDefault(b => (int)b["dungId"] == dungeonId && (int)b["type"] == Code.BonusStamina && c.State.Open(b));
 			if (sta > 0 && bonus != null)
@@ -117,7 +117,7 @@ namespace GameServer
 			c.Str("time");
 			c.Ints("deck");
 			c.Ints("pos");
-			TakeStamina(c, Cost(c, c.Int("dung"), (int)floor["sta"]), Code.FailedDecStamina);
+			TakeStamina(c, c.Int("dung"), (int)floor["sta"], Code.FailedDecStamina);
 			JObject user = c.Player.User;
 			string hash = c.State.NewToken();
 			user["dHash"] = hash;

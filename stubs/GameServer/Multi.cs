@@ -294,7 +294,7 @@ namespace GameServer
 			{
 				throw c.Missing();
 			}
-			Dungeons.TakeStamina(c, Dungeons.Cost(c, (int)dungeon["id"], (int)floor["sta"]), Code.MpUserInsufficientStamina);
+			Dungeons.TakeStamina(c, (int)dungeon["id"], (int)floor["sta"], Code.MpUserInsufficientStamina);
 			string hash = c.State.NewToken();
 			c.Player.User["mpDHash"] = hash;
 			c.Player.User["mpEventId"] = c.Int("event_id");
@@ -403,7 +403,7 @@ namespace GameServer
 			{
 				throw new Fail(Code.MpFortressMonstersCompleted);
 			}
-			Dungeons.TakeStamina(c, Dungeons.Cost(c, (int)fortress["dungeon"], (int)fortress["sta"]), Code.MpUserInsufficientStamina);
+			Dungeons.TakeStamina(c, (int)fortress["dungeon"], (int)fortress["sta"], Code.MpUserInsufficientStamina);
 			string hash = c.State.NewToken();
 			c.Player.User["mpFHash"] = hash;
 			return Stage(c, c.State.Dungeon((int)fortress["dungeon"]), hash, boss);
