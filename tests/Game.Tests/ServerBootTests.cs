@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -69,11 +68,11 @@ public class ServerBootTests : ServerTestBase
 		dialogs.pool = UiTests.Child(managers, "Pool");
 		GameObject shelf = Inactive("Prefabs");
 		GameObject loading = UiTests.Child(shelf, "LoadingDialog");
-		loading.AddComponent<LoadingController>().MessageDetail = Text(loading, "Message");
+		loading.AddComponent<LoadingController>().MessageDetail = UiTests.Child(loading, "Message", typeof(tk2dTextMesh));
 		dialogs.LoadingDialogPrefab = loading;
 		GameObject download = UiTests.Child(shelf, "AssetDownloadDialog");
 		AssetDownloadDialogController downloadDialog = download.AddComponent<AssetDownloadDialogController>();
-		downloadDialog.DownloadNum = Text(download, "Num");
+		downloadDialog.DownloadNum = UiTests.Child(download, "Num", typeof(tk2dTextMesh));
 		downloadDialog.ProgressBarObj = UiTests.Child(download, "ProgressBar");
 		downloadDialog.ProgressBarObj.AddComponent<tk2dSlicedSprite>();
 		managers.AddComponent<AudioSource>();
@@ -84,7 +83,7 @@ public class ServerBootTests : ServerTestBase
 
 		GameObject root = Inactive("TitleContents");
 		TitleController title = root.AddComponent<TitleController>();
-		title.BundleVersion = Text(root, "BundleVersion");
+		title.BundleVersion = UiTests.Child(root, "BundleVersion", typeof(tk2dTextMesh));
 		title.startBtnObj = UiTests.Child(root, "StartButton");
 		title.startBtnObj.AddComponent<TitleStartBtnController>();
 		title.GoogleSignIn = UiTests.Child(root, "GoogleSignIn");
@@ -108,13 +107,6 @@ public class ServerBootTests : ServerTestBase
 	{
 		var o = new GameObject(name);
 		o.SetActive(false);
-		return o;
-	}
-
-	private static GameObject Text(GameObject parent, string name)
-	{
-		GameObject o = UiTests.Child(parent, name);
-		o.AddComponent<tk2dTextMesh>();
 		return o;
 	}
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -42,10 +41,7 @@ public class SkillTests : ServerTestBase
 		}
 		// The floor is broken and the game scene downloads it, as SceneManager.GoToGame starts it: the party is built.
 		Assert.True(GamePlayManager.Instance.BreakDungeon(1000001, 2000001, false));
-		var scene = new GameObject("Game").AddComponent<GameSceneController>();
-		scene.Initialize();
-		scene.DownLoadData(null, false);
-		EngineLoop.Run(5);
+		SocialTests.DownloadGame();
 		return GamePlayManager.Instance.Player;
 	}
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -84,7 +83,7 @@ public class SocialTests : ServerTestBase
 	}
 
 	/// <summary>The game scene's download step, as SceneManager.GoToGame starts it.</summary>
-	private static void DownloadGame()
+	internal static void DownloadGame()
 	{
 		var scene = new GameObject("Game").AddComponent<GameSceneController>();
 		scene.Initialize();

@@ -143,13 +143,13 @@ public class TitleShopTests : ServerTestBase
 		DialogManager dialogs = UiTests.AddDialogManager(GameObject.Find("/ManagerCollection"));
 		var shelf = new GameObject("Prefabs");
 		shelf.SetActive(false);
-		GameObject common = Child(shelf, "CommonDialog", typeof(CommonDialogController));
-		GameObject explain = Child(Child(common, "Base"), "Explain", typeof(tk2dTextMesh));
-		Child(Child(explain.transform.parent.gameObject, "Title"), "Text", typeof(tk2dTextMesh));
+		GameObject common = UiTests.Child(shelf, "CommonDialog", typeof(CommonDialogController));
+		GameObject explain = UiTests.Child(UiTests.Child(common, "Base"), "Explain", typeof(tk2dTextMesh));
+		UiTests.Child(UiTests.Child(explain.transform.parent.gameObject, "Title"), "Text", typeof(tk2dTextMesh));
 		// The two-button row; its No and Yes share one button here.
-		GameObject row = Child(common, "TwoButtons", typeof(DialogButtonController));
-		GameObject button = Child(row, "Button", typeof(CommonDialogButtonController), typeof(tk2dUIButton));
-		UiTests.SetSerialized(button.GetComponent<CommonDialogButtonController>(), "buttonLabelObj", Child(button, "Label", typeof(tk2dTextMesh)));
+		GameObject row = UiTests.Child(common, "TwoButtons", typeof(DialogButtonController));
+		GameObject button = UiTests.Child(row, "Button", typeof(CommonDialogButtonController), typeof(tk2dUIButton));
+		UiTests.SetSerialized(button.GetComponent<CommonDialogButtonController>(), "buttonLabelObj", UiTests.Child(button, "Label", typeof(tk2dTextMesh)));
 		row.GetComponent<DialogButtonController>().Buttons = new[] { button, button };
 		UiTests.SetSerialized(common.GetComponent<CommonDialogController>(), "explainLabelObj", explain);
 		UiTests.SetSerialized(common.GetComponent<CommonDialogController>(), "ButtonObjects", new GameObject[] { null, row, null });
@@ -179,36 +179,24 @@ public class TitleShopTests : ServerTestBase
 
 	#region 1. Boot, terms and agreement
 
-	/// <summary>A child object; its components wake when the (inactive) root is activated, as a prefab's do.</summary>
-	private static GameObject Child(GameObject parent, string name, params Type[] components)
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		foreach (Type type in components)
-		{
-			go.AddComponent(type);
-		}
-		return go;
-	}
-
 	/// <summary>What the title's contents hold: the controller and the objects its fields name.</summary>
 	private static TitleController Title()
 	{
 		var root = new GameObject("TitleContents");
 		root.SetActive(false);
 		TitleController title = root.AddComponent<TitleController>();
-		title.BundleVersion = Child(root, "BundleVersion", typeof(tk2dTextMesh));
-		title.startBtnObj = Child(root, "StartButton", typeof(tk2dSprite), typeof(TitleStartBtnController));
-		title.GoogleSignIn = Child(root, "GoogleSignIn");
-		title.GoogleSignOut = Child(root, "GoogleSignOut");
-		title.transferBtnObj = Child(root, "TransferButton", typeof(tk2dSprite));
-		title.bannerRoot = Child(root, "BannerRoot");
-		title.bannerObj = Child(title.bannerRoot, "Banner", typeof(MeshRenderer));
+		title.BundleVersion = UiTests.Child(root, "BundleVersion", typeof(tk2dTextMesh));
+		title.startBtnObj = UiTests.Child(root, "StartButton", typeof(tk2dSprite), typeof(TitleStartBtnController));
+		title.GoogleSignIn = UiTests.Child(root, "GoogleSignIn");
+		title.GoogleSignOut = UiTests.Child(root, "GoogleSignOut");
+		title.transferBtnObj = UiTests.Child(root, "TransferButton", typeof(tk2dSprite));
+		title.bannerRoot = UiTests.Child(root, "BannerRoot");
+		title.bannerObj = UiTests.Child(title.bannerRoot, "Banner", typeof(MeshRenderer));
 		title.bannerObj.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-		title.InstructionView = Child(root, "Instruction", typeof(InstructionViewController));
+		title.InstructionView = UiTests.Child(root, "Instruction", typeof(InstructionViewController));
 		var instruction = title.InstructionView.GetComponent<InstructionViewController>();
-		instruction.backgroundObj = Child(title.InstructionView, "Background", typeof(tk2dSlicedSprite));
-		instruction.textObj = Child(title.InstructionView, "Text", typeof(tk2dTextMesh));
+		instruction.backgroundObj = UiTests.Child(title.InstructionView, "Background", typeof(tk2dSlicedSprite));
+		instruction.textObj = UiTests.Child(title.InstructionView, "Text", typeof(tk2dTextMesh));
 		root.SetActive(true);
 		return title;
 	}
@@ -561,16 +549,16 @@ public class TitleShopTests : ServerTestBase
 		DialogManager dialogs = Dialogs();
 		var shelf = new GameObject("NamePrefabs");
 		shelf.SetActive(false);
-		GameObject prefab = Child(shelf, "UserNameDialog", typeof(UserNameDialogController));
+		GameObject prefab = UiTests.Child(shelf, "UserNameDialog", typeof(UserNameDialogController));
 		var dialog = prefab.GetComponent<UserNameDialogController>();
-		dialog.titleLabelObj = Child(prefab, "Title", typeof(UIShadowTextController));
-		dialog.explainLabelObj = Child(prefab, "Explain", typeof(tk2dTextMesh));
-		dialog.explainLabel2Obj = Child(prefab, "Explain2", typeof(tk2dTextMesh));
-		dialog.yesButtonObj = Child(prefab, "Yes", typeof(tk2dUIButton));
-		dialog.yesLabelObj = Child(dialog.yesButtonObj, "Label", typeof(tk2dTextMesh));
-		dialog.noButtonObj = Child(prefab, "No");
-		dialog.noLabelObj = Child(dialog.noButtonObj, "Label", typeof(tk2dTextMesh));
-		dialog.inputLabelObj = Child(prefab, "Input", typeof(UITextLabel));
+		dialog.titleLabelObj = UiTests.Child(prefab, "Title", typeof(UIShadowTextController));
+		dialog.explainLabelObj = UiTests.Child(prefab, "Explain", typeof(tk2dTextMesh));
+		dialog.explainLabel2Obj = UiTests.Child(prefab, "Explain2", typeof(tk2dTextMesh));
+		dialog.yesButtonObj = UiTests.Child(prefab, "Yes", typeof(tk2dUIButton));
+		dialog.yesLabelObj = UiTests.Child(dialog.yesButtonObj, "Label", typeof(tk2dTextMesh));
+		dialog.noButtonObj = UiTests.Child(prefab, "No");
+		dialog.noLabelObj = UiTests.Child(dialog.noButtonObj, "Label", typeof(tk2dTextMesh));
+		dialog.inputLabelObj = UiTests.Child(prefab, "Input", typeof(UITextLabel));
 		UiTests.SetCachedPrefab(dialogs, "UserName", prefab);
 		EngineLoop.Step();
 

@@ -339,10 +339,15 @@ public class UiTests : IDisposable
 		return shown.ToArray();
 	}
 
-	internal static GameObject Child(GameObject parent, string name)
+	/// <summary>A child object; its components wake when the (inactive) root is activated, as a prefab's do.</summary>
+	internal static GameObject Child(GameObject parent, string name, params Type[] components)
 	{
 		var child = new GameObject(name);
 		child.transform.parent = parent.transform;
+		foreach (Type type in components)
+		{
+			child.AddComponent(type);
+		}
 		return child;
 	}
 
