@@ -71,12 +71,7 @@ public sealed class GameAILowHp : GameAI
                     int count = Search(copy, ref lowHp);
                     if (0 < count)
                     {
-                        if (resultContainer.IsEmpty)
-                        {
-                            resultContainer = new ResultContainer(count, lowHp);
-                            resultContainer.Attach(new GameAIResult(seed.unit, fi.col, fi.row, col, row));
-                        }
-                        else if (lowHp < resultContainer.lowHp)
+                        if (resultContainer.IsEmpty || lowHp < resultContainer.lowHp)
                         {
                             resultContainer = new ResultContainer(count, lowHp);
                             resultContainer.Attach(new GameAIResult(seed.unit, fi.col, fi.row, col, row));
@@ -111,12 +106,7 @@ public sealed class GameAILowHp : GameAI
             int count = Search(copy, ref lowHp);
             if (0 < count)
             { 
-                if (resultContainer.IsEmpty)
-                {
-                    resultContainer = new ResultContainer(count, lowHp);
-                    resultContainer.Attach(seed);
-                }
-                else if (lowHp < resultContainer.lowHp)
+                if (resultContainer.IsEmpty || lowHp < resultContainer.lowHp)
                 {
                     resultContainer = new ResultContainer(count, lowHp);
                     resultContainer.Attach(seed);

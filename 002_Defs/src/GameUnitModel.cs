@@ -3872,7 +3872,6 @@ public sealed partial class GameUnitModel : CoreUnitModel
 	{
 		get
 		{
-			int point = canTransAwakenPremise ? GamePlayManager.Instance.AwkPoint[(int)Stand] : 0;
 			return (canTransAwakenPremise && !IsStun && !SkillCharging && !HasBuff(BuffType.Sleep));
 		}
 	}
