@@ -199,7 +199,7 @@ public class GimmickMeteoController : GimmickBehaviour
 		else
 		{
 			// The hit action is skipped when the cell blocks meteors for the target's side.
-			if (this.actionCallback != null && (this.pTgtUnit == null || !this.IsMeteoInvalid()))
+			if (this.actionCallback != null && !this.IsMeteoInvalid())
 			{
 				this.actionCallback(this.data);
 			}
@@ -324,15 +324,14 @@ public class GimmickMeteoController : GimmickBehaviour
 	}
 
 	/// <summary>
-	/// This returns false when the cell is not found. It reads pTgtUnit without a null check, so
-	/// callers must have a target unit.
+	/// This returns false when the cell is not found or there is no target unit.
 	/// </summary>
 	private bool IsMeteoInvalid()
 	{
 		GimmickAreaInfo.tCell tCell = new GimmickAreaInfo.tCell();
 		bool cell = false;
 		cell = this.pGmkAreaInfo.GetCell(this.data.col, this.data.row, ref tCell);
-		if (cell)
+		if (cell && this.pTgtUnit != null)
 		{
 			if (this.pTgtUnit.Stand == GameUtility.UnitStand.Player && tCell.IsFlag(GimmickAreaInfo.eFLAG.MeteoInvalid_PL))
 			{

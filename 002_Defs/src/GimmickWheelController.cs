@@ -524,7 +524,7 @@ public class GimmickWheelController : GimmickBehaviour
 		else
 		{
 			// アクションを実行.
-			if( actionCallback != null && ( pTgtUnit == null || !IsMeteoInvalid() ) )
+			if( actionCallback != null && !IsMeteoInvalid() )
 			{
 				actionCallback(data);
 			}
@@ -742,7 +742,7 @@ public class GimmickWheelController : GimmickBehaviour
 		cell = new GimmickAreaInfo.tCell();
 		bool	t_checkFlag = false;
 		t_checkFlag = pGmkAreaInfo.GetCell( data.col , data.row , ref cell );
-		if( t_checkFlag )
+		if( t_checkFlag && pTgtUnit != null )
 		{
 			// Protection is per side: the cell must carry the flag that matches the target unit's
 			// stand.
