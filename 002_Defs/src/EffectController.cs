@@ -28,11 +28,7 @@ public class EffectController : MonoBehaviour
   {
     particles = GetComponentsInChildren<ParticleSystem>();
     animControllers = GetComponentsInChildren<AnimationController>();
-    // Collect the sprite animators in the children once.
-    if(animSprites == null)
-    {
-      animSprites = GetComponentsInChildren<tk2dSpriteAnimator>();
-    }
+    animSprites = GetComponentsInChildren<tk2dSpriteAnimator>();
   }
   
   /// <summary>

@@ -175,14 +175,13 @@ public class FlagController : MonoBehaviour
 			return;
 		}
 
+		isShowAnimation = false;
 		if (animated) {
 			whenEnd = _whenEnd;
-			isShowAnimation = false;
 			state = 0;
 			animationTimer = 0.0f;
 			isHideAnimation = true;
 		} else {
-			isShowAnimation = false;
 			gameObject.SetActive(false);
 		}
 	}
