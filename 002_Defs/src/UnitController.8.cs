@@ -183,17 +183,14 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	}
 
 	/// <summary>
-	/// Fills the shared onAttackDatas list and queues a copy of it, so each queued single-target
-	/// attack keeps its own targets. The list is cleared and refilled on every call.
+	/// Queues a new one-item list, so each queued single-target attack keeps its own targets.
 	/// </summary>
 	public void OnAttack(List<StDefender> targets, GameUtility.MoveDir mDir, GameUtility.AttackType type, UnitHandler m, ushort hKey)
 	{
 		StAttackData item = default(StAttackData);
 		item.targets = targets;
 		item.dir = mDir;
-		onAttackDatas.Clear();
-		onAttackDatas.Add(item);
-		OnAttack(new List<StAttackData>(onAttackDatas), type, m, hKey);
+		OnAttack(new List<StAttackData> { item }, type, m, hKey);
 	}
 
 	/// <summary>

@@ -460,7 +460,6 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     private readonly float _atkDelayTime = 0.13f;
     private AttackAnimationState attackAnimationState = AttackAnimationState.None;
     private WaitForSeconds waitFinishAttack = new WaitForSeconds(0.1f);
-    private List<StAttackData> onAttackDatas = new List<StAttackData>(64);
     private Vector3[] vec_GetAttackVector = new Vector3[8];
     #endregion
 

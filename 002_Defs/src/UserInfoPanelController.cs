@@ -221,10 +221,13 @@ public class UserInfoPanelController : MonoBehaviour
 	/// </summary>
 	private UserInfoModel model;
 	/// <summary>
-	/// Set when the panel is set up from a BattleUserModel and cleared by the other setups;
-	/// it switches on battle captions and per-frame point updates.
+	/// True while the panel is set up from a BattleUserModel; it switches on battle captions and
+	/// per-frame point updates.
 	/// </summary>
-	private bool battleUser = false;
+	private bool battleUser
+	{
+		get { return BattleModel != null; }
+	}
 
 	private bool MasterMark
 	{
@@ -427,7 +430,6 @@ public class UserInfoPanelController : MonoBehaviour
 	/// </summary>
 	protected void Setup(int _id, GameUtility.Attr _attr, string _name, int _rank, int[] cogs, int[] embs, int _totalBp, int _todayBp, string _lastLogin, bool master, bool _long, bool onBp = false, bool onLogin = false, int laps = 0)
 	{
-		battleUser = BattleModel != null;
 		if (unitCell != null)
 		{
 			unitCell.SetupMaster(_id);
@@ -539,7 +541,6 @@ public class UserInfoPanelController : MonoBehaviour
 	public void Setup(BattleUserModel _model)
 	{
 		model = _model;
-		battleUser = true;
 		// Points are passed as 0 and then written right after by UpdateBpAndGp, which uses the
 		// fever multiplier.
 		Setup(_model.lMid, _model.attr, _model.name, _model.lv, _model.vCogs, _model.vEmbs, 0, 0, 0, false, false, true);
@@ -549,7 +550,6 @@ public class UserInfoPanelController : MonoBehaviour
 	public void SetupCoopRoom(MpRoomMembersInfo _model, int laps, int memberCount, DateTime timeLimit_)
 	{
 		model = _model;
-		battleUser = false;
 		timeLimit	= timeLimit_;
 		SetupCommon(_model.lMid, _model.attr, _model.name, _model.lv, false);
 
