@@ -220,12 +220,10 @@ public class OverlayManager : SingletonMonoBehaviour {
 		whenStart = delegate() {
 			if (start != null) {
 				start(delegate(GameObject obj) {
-					if (obj != null) {
-						obj.transform.parent = this.Anchor.transform;
-					}
 					// The view is pushed and the fade out starts only when start calls back; if
 					// start is null, the overlay stays covered by the mask.
 					if (obj != null) {
+						obj.transform.parent = this.Anchor.transform;
 						this.PushView(obj, whenEnd);
 					} else {
 						isIn = false;

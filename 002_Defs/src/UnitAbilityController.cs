@@ -424,6 +424,7 @@ public class UnitAbilityController:MonoBehaviour
 		{
 			case 23:
 			case 24:
+			case 61:
 			{
 				cAddInfo pInfo = getAddInfo( abid );
 				
@@ -431,28 +432,6 @@ public class UnitAbilityController:MonoBehaviour
 				{
 					// Restarts the blink phase timer while keeping any enlarge already in
 					// progress.
-					float emTimer = pInfo.emAnimTimer;
-					pInfo.Set( abid, pTmp.color, strCol, endCol, pInfo.flag | (uint)cAddInfo.eFLAG.Blink, blinkRate, pInfo.emAddScale, pInfo.flash );
-					pInfo.emAnimTimer = emTimer;
-				}
-				else
-				{
-					pInfo = new cAddInfo();
-					
-					pInfo.Set( abid, pTmp.color, strCol, endCol, (uint)cAddInfo.eFLAG.Blink, blinkRate );
-					
-					pAddInfoList.Add( pInfo );
-				}
-			}
-			break;
-			
-			
-			case 61:
-			{
-				cAddInfo pInfo = getAddInfo( abid );
-				
-				if ( pInfo != null )
-				{
 					float emTimer = pInfo.emAnimTimer;
 					pInfo.Set( abid, pTmp.color, strCol, endCol, pInfo.flag | (uint)cAddInfo.eFLAG.Blink, blinkRate, pInfo.emAddScale, pInfo.flash );
 					pInfo.emAnimTimer = emTimer;

@@ -551,11 +551,7 @@ public class UnitViewRootController : GameMainSubController
 		byte type						= 0;
 		UnitController unit				= gameMain.UnitRoot.GetUnitController (unitView.Uid);
 		if (unit == null) {
-			foreach (UnitViewController unt in this.unitViews) {
-				if(unitView.Uid != unt.Uid) {
-					unt.StopToPlay();
-				}
-			}
+			this.StopToPlayOthers(unitView);
 			return;
 		}
 		// type is 1 only when the readied skill is the awaken one; otherwise it is 0.
@@ -591,10 +587,16 @@ public class UnitViewRootController : GameMainSubController
 		}
 		else
 		{
-			foreach (UnitViewController unt in this.unitViews) {
-				if(unitView.Uid != unt.Uid) {
-					unt.StopToPlay();
-				}
+			this.StopToPlayOthers(unitView);
+		}
+	}
+
+	/// <summary>Restarts the panels that OpenSkillDialog stopped, when the dialog does not open.</summary>
+	private void StopToPlayOthers(UnitViewController unitView)
+	{
+		foreach (UnitViewController unt in this.unitViews) {
+			if(unitView.Uid != unt.Uid) {
+				unt.StopToPlay();
 			}
 		}
 	}
