@@ -1,6 +1,5 @@
 /// <summary>
 /// Unity 周りの共通処理: ゲームのクラスを受け取るもの
-/// Kept apart so that the rest of UnityUtility builds without these classes.
 /// </summary>
 public static partial class UnityUtility
 {

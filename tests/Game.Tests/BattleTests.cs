@@ -65,7 +65,7 @@ public class BattleTests : IDisposable
 		EngineLoop.DataPath = dataPath;
 	}
 
-	// ---------------------------------------------------------------- job 12: the board
+	// ---------------------------------------------------------------- the board
 
 	[Fact]
 	public void DamageStopsAtTheCountStopValueInsteadOfRunningOver()
@@ -104,7 +104,7 @@ public class BattleTests : IDisposable
 		Assert.Equal(new int[,] { { 0, 0, 2 }, { 0, 0, 0 }, { 0, 0, 0 } }, Copy(enemy.BindRge));
 	}
 
-	// ---------------------------------------------------------------- job 13: the turn pipeline
+	// ---------------------------------------------------------------- the turn pipeline
 
 	/// <summary>
 	/// The game main as the modules see it: a real unit root and drop item root on one object, the
@@ -246,7 +246,7 @@ public class BattleTests : IDisposable
 		Assert.Equal(2, ended);
 	}
 
-	// ---------------------------------------------------------------- job 15: the AI
+	// ---------------------------------------------------------------- the AI
 
 	[Fact]
 	public void TheAIsTrialMoveOfALargeUnitKeepsAllFourPartsWhenTheFootprintsOverlap()
@@ -274,7 +274,7 @@ public class BattleTests : IDisposable
 		Assert.Same(small, board[0, 3]);
 	}
 
-	// ---------------------------------------------------------------- job 16: the resume file
+	// ---------------------------------------------------------------- the resume file
 
 	[Fact]
 	public void StatusBitsWrittenToTheResumeFileComeBackAfterARestart()

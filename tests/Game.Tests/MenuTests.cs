@@ -108,7 +108,7 @@ public class MenuTests : ServerTestBase
 	// ---- the jobs ----
 
 	[Fact]
-	public void Job08_HomeUpdateCheckBringsTheMailsTitlesAndTheCoopMap()
+	public void HomeUpdateCheckBringsTheMailsTitlesAndTheCoopMap()
 	{
 		Login();
 		bool done = false;
@@ -127,7 +127,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job09_LoginBonusAndTheLoginStaminaRefillAreReceivedOnce()
+	public void LoginBonusAndTheLoginStaminaRefillAreReceivedOnce()
 	{
 		Login();
 		Assert.True(UserManager.Instance.IsLoginBonusReceivable(LoginBonusType.Normal));
@@ -159,7 +159,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job10_QuestSelectListsTheOpenDungeonAndItsFirstFloor()
+	public void QuestSelectListsTheOpenDungeonAndItsFirstFloor()
 	{
 		Login();
 		var dungeons = new List<int>();
@@ -177,7 +177,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job11_BreakingAFloorSpendsItsStamina()
+	public void BreakingAFloorSpendsItsStamina()
 	{
 		Login();
 		int sta = (int)Player.User["sta"];
@@ -191,7 +191,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job17_UnitBoxFiltersByAttributeAndKeepsFavourites()
+	public void UnitBoxFiltersByAttributeAndKeepsFavourites()
 	{
 		Login();
 		SortModel sort = MenuManager.Instance.GetSort(SortUtility.SortPlace.Default);
@@ -207,7 +207,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job17_AnAbilityFilterOfTheOldFormatIsKeptAfterItMovesToTheNewOne()
+	public void AnAbilityFilterOfTheOldFormatIsKeptAfterItMovesToTheNewOne()
 	{
 		SaveManager.Instance.SaveFilter(SortUtility.FilterType.Ability, 1 << 3, SortUtility.SortPlace.Default);
 
@@ -220,7 +220,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job18_DeckAndFormationEditsAreKeptOnTheDevice()
+	public void DeckAndFormationEditsAreKeptOnTheDevice()
 	{
 		Login();
 		DeckModel deck = User.Deck;
@@ -240,7 +240,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job19_CompositionFeedsAMaterialToTheBaseUnit()
+	public void CompositionFeedsAMaterialToTheBaseUnit()
 	{
 		Login();
 		long coin = User.Coin;
@@ -258,7 +258,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job20_EvolutionReplacesTheBaseUnitInTheDecks()
+	public void EvolutionReplacesTheBaseUnitInTheDecks()
 	{
 		Login();
 		User.Deck.SetDeck(0, 0, 1);
@@ -276,7 +276,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job21_SellingAUnitPaysAndRemovesIt()
+	public void SellingAUnitPaysAndRemovesIt()
 	{
 		Login();
 		long coin = User.Coin;
@@ -290,7 +290,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job22_JewelizingTurnsUnitsIntoTheJewelsTheClientForetells()
+	public void JewelizingTurnsUnitsIntoTheJewelsTheClientForetells()
 	{
 		Login();
 		// A unit with a badge: the badge is foretold as a jewel of its id, as many as its level.
@@ -316,7 +316,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job23_ABadgeJewelComposedIsHeldAndEquippedAndOthersRefused()
+	public void ABadgeJewelComposedIsHeldAndEquippedAndOthersRefused()
 	{
 		Login();
 		((Newtonsoft.Json.Linq.JArray)Player.User["jewels"]).Add(Newtonsoft.Json.Linq.JObject.Parse("{\"id\":1001,\"cnt\":3}"));
@@ -340,7 +340,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job23_AUnitWithAnEmptyBadgeSlotCountsItsBadgesHp()
+	public void AUnitWithAnEmptyBadgeSlotCountsItsBadgesHp()
 	{
 		Login();
 		// Two slots, the badge in the first: the second slot's 0 matches no badge the unit holds.
@@ -354,7 +354,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job23_ABadgeOfOneLevelGivesItsEffect()
+	public void ABadgeOfOneLevelGivesItsEffect()
 	{
 		var badge = (Newtonsoft.Json.Linq.JObject)server.State.Master["badges"][0];
 		badge["maxLv"] = 1;
@@ -369,7 +369,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job24_SubAttributesAreChanged()
+	public void SubAttributesAreChanged()
 	{
 		Login();
 		var param = new SubAttrSettingRequestParams { muid = 1, sub1AttrValue = 3, sub2AttrValue = 0 };
@@ -380,7 +380,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job29_ShopRefillsStaminaWithADrugAndWidensTheBox()
+	public void ShopRefillsStaminaWithADrugAndWidensTheBox()
 	{
 		Login();
 		Player.User["sta"] = 0;
@@ -400,7 +400,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job31_AMailBonusIsReceivedAndMarkedOnTheDevice()
+	public void AMailBonusIsReceivedAndMarkedOnTheDevice()
 	{
 		Login();
 		bool done = false;
@@ -418,7 +418,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job32_AnAchievedMissionsRewardIsReceivedAndOneTakenElsewhereIsMarked()
+	public void AnAchievedMissionsRewardIsReceivedAndOneTakenElsewhereIsMarked()
 	{
 		Login();
 		var res = Await<MissionUserResultModel>((ok, ng) => MenuManager.Instance.RequestMissionUser(MissionListType.All, ok, ng, false));
@@ -443,7 +443,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job33_ASlateRewardIsReceivedOnce()
+	public void ASlateRewardIsReceivedOnce()
 	{
 		Login();
 		Player.User["slate"] = 3;
@@ -459,7 +459,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job34_TheNameAndTheEmblemsAreChanged()
+	public void TheNameAndTheEmblemsAreChanged()
 	{
 		Login();
 		Assert.Equal(WWW_ERROR_CODE.Normal, Await((ok, ng) => MenuManager.Instance.RequestChangeName("Ayame", ok, ng, false)));
@@ -479,7 +479,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job35_SupportGetsAnInquiryCode()
+	public void SupportGetsAnInquiryCode()
 	{
 		Login();
 		var res = Await<SecretCodeResultModel>((ok, ng) => MenuManager.Instance.RequestGetSecretCode(ok, ng, false));
@@ -487,7 +487,7 @@ public class MenuTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job36_OptionsAreKeptInTheSaveFile()
+	public void OptionsAreKeptInTheSaveFile()
 	{
 		var item = new GameObject("ArrowAlpha").AddComponent<OptionArrowAlphaController>();
 		EngineLoop.Step();

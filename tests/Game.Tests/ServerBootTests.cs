@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 1 and 2 (boot, register and login): the title's own login chain against the game server stand-in, on a
+/// Boot, register and login: the title's own login chain against the game server stand-in, on a
 /// device that played before, up to the point where the game goes to the menu.
 /// </summary>
 public class ServerBootTests : ServerTestBase

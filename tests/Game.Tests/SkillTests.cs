@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Skills, leader skills and awakening in battle (job 14): a leader skill put on the party by
+/// Skills, leader skills and awakening in battle: a leader skill put on the party by
 /// LeaderSkillHelper, then the rules under it: the target of a leader skill, the counter and
 /// reflect values packed into a buff, buff turns, ability areas and the HP rules of skills.
 /// </summary>

@@ -50,7 +50,7 @@ public class SocialTests : ServerTestBase
 		UserManager.Instance.SetUpUserModel();
 	}
 
-	// Job 38: a guild is created, and the guild model filled from the server's answer makes the player its master.
+	// A guild is created, and the guild model filled from the server's answer makes the player its master.
 	[Fact]
 	public void GuildCreatedThroughGuildManagerMakesThePlayerItsMaster()
 	{
@@ -91,7 +91,7 @@ public class SocialTests : ServerTestBase
 		EngineLoop.Run(5);
 	}
 
-	// Job 39: the guild battle is read with its boss, whose unit data is fetched; starting it spends the AP the server counts.
+	// The guild battle is read with its boss, whose unit data is fetched; starting it spends the AP the server counts.
 	[Fact]
 	public void GuildBattleIsReadAndStartingItSpendsAp()
 	{
@@ -112,7 +112,7 @@ public class SocialTests : ServerTestBase
 		Assert.False(guilds.IsApConsumable(2));
 	}
 
-	// Job 40: an opponent from the matching list is fought with the bet the menu keeps; the tickets go on the win.
+	// An opponent from the matching list is fought with the bet the menu keeps; the tickets go on the win.
 	[Fact]
 	public void RankingBattleStartsWithTheChosenBet()
 	{
@@ -145,7 +145,7 @@ public class SocialTests : ServerTestBase
 		return slot;
 	}
 
-	// Job 25: a unit is sent on a one-hour expedition; the slot is restored from the server into the save; once ended, it is acquired.
+	// A unit is sent on a one-hour expedition; the slot is restored from the server into the save; once ended, it is acquired.
 	[Fact]
 	public void ExpeditionGoesIsRestoredAndIsAcquired()
 	{
@@ -177,7 +177,7 @@ public class SocialTests : ServerTestBase
 		Assert.Equal(2, UserManager.Instance.User.GetUnit(5).Lv);
 	}
 
-	// Job 30: the trade list in its period is read, a unit is exchanged, and the exchange makes the list be read again.
+	// The trade list in its period is read, a unit is exchanged, and the exchange makes the list be read again.
 	[Fact]
 	public void TradeExchangesAUnitAndRereadsTheList()
 	{
@@ -198,7 +198,7 @@ public class SocialTests : ServerTestBase
 		Assert.Equal(1, trade.GetCurrentListItems(false, TradeManager.TradeListType.All, WWWManager.Instance.Now).items[1].exchanged);
 	}
 
-	// Job 41: a co-op room is created with the three calls MenuManager.RequestMpRoomCreate sends, each answer going to
+	// A co-op room is created with the three calls MenuManager.RequestMpRoomCreate sends, each answer going to
 	// MenuManager's own handler (the request itself first shows a loading dialog, whose prefab the engine stand-in lacks);
 	// MpManager enters the room, and the player is its master. In the menu, MpManager's poll tells it of a player who joins
 	// (whose details it then fetches) and of one sent out, and the request queue goes on.
@@ -246,7 +246,7 @@ public class SocialTests : ServerTestBase
 		Assert.False(WWWManager.Instance.IsLoading);
 	}
 
-	// Job 42: a collaboration period from the masters is held for today when the menu initializes, and marks its own type only.
+	// A collaboration period from the masters is held for today when the menu initializes, and marks its own type only.
 	[Fact]
 	public void CollaborationPeriodFromTheMastersMarksItsType()
 	{

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The start (job 1, boot): the scene made as the engine would, then the game's own Initializer and SceneManager at work.
+/// The start (the boot): the scene made as the engine would, then the game's own Initializer and SceneManager at work.
 /// </summary>
 public class StartTests : IDisposable
 {

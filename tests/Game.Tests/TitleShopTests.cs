@@ -218,7 +218,7 @@ public class TitleShopTests : ServerTestBase
 	}
 
 	[Fact]
-	public void Job1_ABootAfterTheTermsWereAgreedShowsTheTitleWithTheServersBannerAndSendFlag()
+	public void ABootAfterTheTermsWereAgreedShowsTheTitleWithTheServersBannerAndSendFlag()
 	{
 		Agreed();
 		server.State.World["ralnebex"] = 1;
@@ -286,7 +286,7 @@ public class TitleShopTests : ServerTestBase
 	#region 2. Register and login
 
 	[Fact]
-	public void Job2_ANewDeviceRegistersLogsInAndGetsItsUserAndTheMasters()
+	public void ANewDeviceRegistersLogsInAndGetsItsUserAndTheMasters()
 	{
 		Assert.Equal(WWW_ERROR_CODE.Normal, Login());
 
@@ -370,7 +370,7 @@ public class TitleShopTests : ServerTestBase
 	#region 3. Account transfer
 
 	[Fact]
-	public void Job3_ATransferCodeMovesTheAccountAndItsDeviceDataToANewDevice()
+	public void ATransferCodeMovesTheAccountAndItsDeviceDataToANewDevice()
 	{
 		Login();
 		int uid = WWWManager.Instance.Uid;
@@ -442,7 +442,7 @@ public class TitleShopTests : ServerTestBase
 	#region 4. Local data recovery and asset cache
 
 	[Fact]
-	public void Job4_RecoveryDropsTheLocalDataButKeepsTheAccountAndTheMastersComeBackAtLogin()
+	public void RecoveryDropsTheLocalDataButKeepsTheAccountAndTheMastersComeBackAtLogin()
 	{
 		Login();
 		int uid = WWWManager.Instance.Uid;
@@ -492,7 +492,7 @@ public class TitleShopTests : ServerTestBase
 	#region 5. Google Play Games
 
 	[Fact]
-	public void Job5_WithoutASignedInPlayGamesAccountTheTitleOffersSignIn()
+	public void WithoutASignedInPlayGamesAccountTheTitleOffersSignIn()
 	{
 		Agreed();
 
@@ -512,7 +512,7 @@ public class TitleShopTests : ServerTestBase
 	#region 6. Tutorial
 
 	[Fact]
-	public void Job6_ANewPlayerStartsTheTutorialAndItsStateOnlyMovesForward()
+	public void ANewPlayerStartsTheTutorialAndItsStateOnlyMovesForward()
 	{
 		Login();
 		GameManager game = GameManager.Instance;
@@ -544,7 +544,7 @@ public class TitleShopTests : ServerTestBase
 
 	/// <summary>The naming step's dialog, which shows only its yes button, hands the entered name on when yes is pressed.</summary>
 	[Fact]
-	public void Job6_TheNamingDialogHandsTheNameOnWithItsYesButton()
+	public void TheNamingDialogHandsTheNameOnWithItsYesButton()
 	{
 		DialogManager dialogs = Dialogs();
 		var shelf = new GameObject("NamePrefabs");
@@ -608,7 +608,7 @@ public class TitleShopTests : ServerTestBase
 	#region 7. Extended tutorials and hints
 
 	[Fact]
-	public void Job7_HintsSeenOnTheServerCountAsClearedAfterLogin()
+	public void HintsSeenOnTheServerCountAsClearedAfterLogin()
 	{
 		Login();
 		server.State.Players.Single().User["tutorials"] = new JArray(1010, 1020);
@@ -644,7 +644,7 @@ public class TitleShopTests : ServerTestBase
 	#region 26. Gacha
 
 	[Fact]
-	public void Job26_APointGachaSpendsThePointsAndPutsTheUnitInTheBox()
+	public void APointGachaSpendsThePointsAndPutsTheUnitInTheBox()
 	{
 		Login();
 		int units = UserManager.Instance.UnitCount;
@@ -680,7 +680,7 @@ public class TitleShopTests : ServerTestBase
 	#region 27. Shop: magic stones
 
 	[Fact]
-	public void Job27_BillingAnswersUnpaidSoTheStonePurchaseIsRefusedAndNothingIsCredited()
+	public void BillingAnswersUnpaidSoTheStonePurchaseIsRefusedAndNothingIsCredited()
 	{
 		Login();
 		int stones = UserManager.Instance.User.Mstone;
@@ -751,7 +751,7 @@ public class TitleShopTests : ServerTestBase
 	#region 28. Shop: packages
 
 	[Fact]
-	public void Job28_APackagePurchaseTheStoreLeavesUnpaidCreditsNothing()
+	public void APackagePurchaseTheStoreLeavesUnpaidCreditsNothing()
 	{
 		server.State.Master["purches"]["packages"] = new JArray("package.1");
 		Login();
@@ -789,7 +789,7 @@ public class TitleShopTests : ServerTestBase
 	#region 37. Push and local notifications
 
 	[Fact]
-	public void Job37_AnExploreSchedulesOneLocalNotificationForItsEnd()
+	public void AnExploreSchedulesOneLocalNotificationForItsEnd()
 	{
 		Login();
 		PushNotificationManager push = PushNotificationManager.Instance;
