@@ -452,7 +452,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		{
 			return;
 		}
-		long total = (long)model.RecoveredHp + hp;
+		long total = model.RecoveredHp + hp;
 		model.RecoveredHp = total > int.MaxValue ? int.MaxValue : (int)total;
 
 		bool ls = false;

@@ -367,7 +367,7 @@ public static partial class UnityUtility
 	/// </summary>
 	public static long CountStop(long damage)
 	{
-		long max = (long)GameUtility.CountStopDamageValue;
+		long max = GameUtility.CountStopDamageValue;
 		return Math.Max(-max, Math.Min(max, damage));
 	}
 	#endregion
