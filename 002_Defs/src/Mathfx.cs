@@ -106,8 +106,8 @@ public static class Mathfx
 	public static void LoadSd()
 	{
 		int[] rsds = SaveManager.Instance.LoadRs();
-		int num = Math.Min(rsds.Length, sd.Length);
-		for (int i = 0; i < num; i++)
+		int count = Math.Min(rsds.Length, sd.Length);
+		for (int i = 0; i < count; i++)
 		{
 			if (rsds[i] != 0)
 			{

@@ -65,14 +65,14 @@ public class PtAssistResult
 
 	private static int CountMatches(bool[] matches, int count)
 	{
-		int num = 0;
+		int matched = 0;
 		for (int i = 0; i < count; ++i)
 		{
 			if (matches[i])
 			{
-				num += 1;
+				matched += 1;
 			}
 		}
-		return num;
+		return matched;
 	}
 }

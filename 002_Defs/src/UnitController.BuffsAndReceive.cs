@@ -602,9 +602,9 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		if (skillFinish != null)
 		{
 			HideMsg();
-			Action<UnitController> tmp = skillFinish;
+			Action<UnitController> finished = skillFinish;
 			skillFinish = null;
-			tmp(this);
+			finished(this);
 		}
 	}
 

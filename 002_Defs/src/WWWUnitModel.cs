@@ -187,7 +187,7 @@ public sealed class AddUnitModel
 
 	public static AddUnitModel Load(byte[] bytes, ref int offset)
 	{
-		AddUnitModel uu = new AddUnitModel();
+		AddUnitModel model = new AddUnitModel();
 		
 		int structSize = AddUnitModel.StabSize;
 		IntPtr ptr = Marshal.AllocHGlobal(structSize);
@@ -196,42 +196,42 @@ public sealed class AddUnitModel
 		offset = offset + structSize;
 		AddUnitModel.StStab st = (AddUnitModel.StStab)Marshal.PtrToStructure(ptr, typeof(AddUnitModel.StStab));
 		
-		uu.mid = st.mid;
-		uu.muid = st.muid;
-		uu.monExp = st.monExp;
-		uu.monLv = st.monLv;
-		uu.monSlv = st.monSlv;
-		uu.sub1Attr = st.sub1Attr;
-		uu.sub2Attr = st.sub2Attr;
-		uu.extSlot = st.extSlot;
-		uu.IsNew = st.isNew > 0;
+		model.mid = st.mid;
+		model.muid = st.muid;
+		model.monExp = st.monExp;
+		model.monLv = st.monLv;
+		model.monSlv = st.monSlv;
+		model.sub1Attr = st.sub1Attr;
+		model.sub2Attr = st.sub2Attr;
+		model.extSlot = st.extSlot;
+		model.IsNew = st.isNew > 0;
 		// Equipped badges load when any stored slot is non-zero.
 		if (0 < st.equipBadge0 || 0 < st.equipBadge1 || 0 < st.equipBadge2 || 0 < st.equipBadge3 || 0 < st.equipBadge4)
 		{
-			if (uu.equipBadges == null) uu.equipBadges = new int[Defs.Badge.MAX_SOUL_SLOT];
-			if (uu.equipBadges != null)
+			if (model.equipBadges == null) model.equipBadges = new int[Defs.Badge.MAX_SOUL_SLOT];
+			if (model.equipBadges != null)
 			{
-				uu.equipBadges[0] = st.equipBadge0;
-				uu.equipBadges[1] = st.equipBadge1;
-				uu.equipBadges[2] = st.equipBadge2;
-				uu.equipBadges[3] = st.equipBadge3;
-				uu.equipBadges[4] = st.equipBadge4;
+				model.equipBadges[0] = st.equipBadge0;
+				model.equipBadges[1] = st.equipBadge1;
+				model.equipBadges[2] = st.equipBadge2;
+				model.equipBadges[3] = st.equipBadge3;
+				model.equipBadges[4] = st.equipBadge4;
 			}
 		}
 		
 		if (0 < st.badgeLen)
 		{
-			uu.badges = new List<BadgeModel>(st.badgeLen);
+			model.badges = new List<BadgeModel>(st.badgeLen);
 			// Badges must be read right after the fixed block, advancing offset in the same order
 			// Save wrote them.
 			for (int i = 0; i < st.badgeLen; ++i)
 			{
-				uu.badges.Add(BadgeModel.Load(bytes, ref offset));
+				model.badges.Add(BadgeModel.Load(bytes, ref offset));
 			}
 		}
 		Marshal.FreeHGlobal(ptr);
 		
-		return uu;
+		return model;
 	}
 
 	public static AddUnitModel GetAddUnitModel(int mid, int monLv, int monSlv, int sub1Attr, int sub2Attr, List<BadgeModel> badges, int[] equipBadges, bool isEquipAllBadges = false)
