@@ -627,8 +627,7 @@ public static partial class GameUtility
 	/// </summary>
 	public static string ToDateString(long msec)
 	{
-		DateTime date = FromUnixMilliseconds(msec);
-		return date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+		return FromUnixMilliseconds(msec).ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
 	}
 
 	/// <summary>

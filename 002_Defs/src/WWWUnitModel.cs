@@ -179,8 +179,7 @@ public sealed class AddUnitModel
 		for (int i = 0; i < badgeslen; ++i)
 		{
 			BadgeStab bs = new BadgeStab();
-			var b = badges[i];
-			b.Save(bs);
+			badges[i].Save(bs);
 			u.badges.Add(bs);
 		}
 	}
@@ -250,8 +249,7 @@ public sealed class AddUnitModel
 		{
 			if(badges != null && 0 < badges.Count)
 			{
-				int count = badges.Count;
-				u.equipBadges = new int[count];
+				u.equipBadges = new int[badges.Count];
 				for(int i=0; i<badges.Count; i++)
 				{
 					u.equipBadges[i] = badges[i].id;
