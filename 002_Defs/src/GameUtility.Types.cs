@@ -293,36 +293,36 @@ public static partial class GameUtility
 	/// <summary>アビリティ（値は Ability のコード）</summary>
 	public enum AbilityFlags
 	{
-		ABI_DAMAGE_INVALID = 61, // Ability.HyperRegist
+		ABI_DAMAGE_INVALID = Ability.HyperRegist,
 	}
 
 	public static class AbilityType
 	{
-		public const int Fly = 0; // Ability.Flying
-		public const int HyperRegistAbility = 61; // Ability.HyperRegist
+		public const int Fly = Ability.Flying;
+		public const int HyperRegistAbility = Ability.HyperRegist;
 	}
 
 	public static class UnitAbility
 	{
-		public const int Fly = 0; // Ability.Flying
+		public const int Fly = Ability.Flying;
 	}
 
 	public enum Abilitys
 	{
-		TrampleUp = 2, // Ability.Trample1
-		TrampleUp2 = 3, // Ability.Trample2
-		TrampleKillerBonus = 56, // Ability.Trample2AndGiantKiller
-		DodgeUp = 14, // Ability.DodgeUp1
-		DodgeUp2 = 15, // Ability.DodgeUp2
-		DodgeUp3 = 16, // Ability.DodgeUp3
-		DodgeUp_H = 62, // Ability.SpeedMove1
-		DodgeUp_H2 = 64, // Ability.SpeedMove2
-		DodgeUp_H3 = 65, // Ability.SpeedMove3
-		BodyDodgeUp = 51, // Ability.PursuitDodge
-		CurseUp = 17, // Ability.CurseAttack1
-		CurseHardUp = 18, // Ability.CurseAttack2
-		CurseClock = 19, // Ability.CurseAttack3
-		HpRecoveryAtkUp = 61, // Ability.HyperRegist
+		TrampleUp = Ability.Trample1,
+		TrampleUp2 = Ability.Trample2,
+		TrampleKillerBonus = Ability.Trample2AndGiantKiller,
+		DodgeUp = Ability.DodgeUp1,
+		DodgeUp2 = Ability.DodgeUp2,
+		DodgeUp3 = Ability.DodgeUp3,
+		DodgeUp_H = Ability.SpeedMove1,
+		DodgeUp_H2 = Ability.SpeedMove2,
+		DodgeUp_H3 = Ability.SpeedMove3,
+		BodyDodgeUp = Ability.PursuitDodge,
+		CurseUp = Ability.CurseAttack1,
+		CurseHardUp = Ability.CurseAttack2,
+		CurseClock = Ability.CurseAttack3,
+		HpRecoveryAtkUp = Ability.HyperRegist,
 	}
 
 	/// <summary>

@@ -26,14 +26,14 @@ public class PlayerModel
 	private Dictionary<int, GameUnitModel> deadNextUnits = new Dictionary<int, GameUnitModel>(UnityUtility.IntComparer);
 	private Dictionary<int, GameUnitModel> awakenUnits = new Dictionary<int, GameUnitModel>(UnityUtility.IntComparer);
 
-	private int[] leaderSkillIntervals = new int[3];
-	private int[] friendLeaderSkillIntervals = new int[3];
+	private int[] leaderSkillIntervals = new int[GameUtility.LeaderSkillNumMax];
+	private int[] friendLeaderSkillIntervals = new int[GameUtility.LeaderSkillNumMax];
 	private bool isStaticLeaderSkill;
 	private bool isStaticFriendLeaderSkill;
 
 	// Snapshot taken by ResumeSave and written by ResumeSaveDisk.
-	private int[] resumeLeaderSkillIntervals = new int[3];
-	private int[] resumeFriendLeaderSkillIntervals = new int[3];
+	private int[] resumeLeaderSkillIntervals = new int[GameUtility.LeaderSkillNumMax];
+	private int[] resumeFriendLeaderSkillIntervals = new int[GameUtility.LeaderSkillNumMax];
 	private bool resumeIsStaticLeaderSkill;
 	private bool resumeIsStaticFriendLeaderSkill;
 	private bool resumeShowedIntruder;
@@ -546,7 +546,7 @@ public class PlayerModel
 
 	private void SaveCounters()
 	{
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < GameUtility.LeaderSkillNumMax; i++)
 		{
 			this.resumeLeaderSkillIntervals[i] = this.leaderSkillIntervals[i];
 			this.resumeFriendLeaderSkillIntervals[i] = this.friendLeaderSkillIntervals[i];
@@ -594,7 +594,7 @@ public class PlayerModel
 			this.intruder.SaveDisk();
 		}
 		intDic["showedIntruder"] = this.resumeShowedIntruder ? 1 : 0;
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < GameUtility.LeaderSkillNumMax; i++)
 		{
 			intDic["lsIvl_" + i] = this.resumeLeaderSkillIntervals[i];
 			intDic["flsIvl_" + i] = this.resumeFriendLeaderSkillIntervals[i];
@@ -637,7 +637,7 @@ public class PlayerModel
 			model.intruder = GameUnitModel.LoadDisk(intruderUid);
 		}
 		model.showedIntruder = UnityUtility.GetValue(intDic, "showedIntruder") > 0;
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < GameUtility.LeaderSkillNumMax; i++)
 		{
 			model.leaderSkillIntervals[i] = UnityUtility.GetValue(intDic, "lsIvl_" + i);
 			model.friendLeaderSkillIntervals[i] = UnityUtility.GetValue(intDic, "flsIvl_" + i);
