@@ -240,8 +240,7 @@ namespace GameServer
 		/// <summary>The response checksum, computed as WWWOperation.ValidCsum checks it.</summary>
 		public static string Checksum(string span)
 		{
-			byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(span));
-			return Convert.ToHexStringLower(hash);
+			return Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(span)));
 		}
 
 		private static Dictionary<string, string> ParseForm(string body)
