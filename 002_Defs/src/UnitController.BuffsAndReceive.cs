@@ -181,7 +181,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	/// <summary>
 	/// Takes buffs off as a detach skill asks. flags holds one bit per BuffType 0 to 31 (bit n is
 	/// BuffType n), flags2 the types 32 to 63 (bit n is 32 + n). optFlags: bit 1 the sp-gauge
-	/// keep, bit 2 the turn-start no-count (neither has state of its own in this build, so they
+	/// keep, bit 2 the turn-start no-count (neither has state of its own in the unit, so they
 	/// clear nothing), bit 4 (Constants.Skill.Cid6Prm4.NoneBind) every bind on the arrows, bit 8
 	/// (NoneCharge) a charging skill. Only buffs really on are taken off; seals stay. When
 	/// something was taken off and onEffect is set, the clear effect plays: the debuff-clear one
