@@ -759,12 +759,12 @@ public static partial class GameUtility
 
 	public static int[] FormationToArray(int formation)
 	{
-		int[] array = new int[FORMATION_SLOT_NUM];
-		for (int i = 0; i < array.Length; i++)
+		int[] positions = new int[FORMATION_SLOT_NUM];
+		for (int i = 0; i < positions.Length; i++)
 		{
-			array[i] = GetUnitPosition(i, formation);
+			positions[i] = GetUnitPosition(i, formation);
 		}
-		return array;
+		return positions;
 	}
 
 	/// <summary>
