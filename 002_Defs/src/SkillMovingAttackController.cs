@@ -825,28 +825,28 @@ public class SkillMovingAttackController : SkillController
     /// </summary>
     protected override void VAction(int col, int row, int option = 0)
     {
-        bool flg = false;
-        bool flg2 = false;
+        bool minOut = false;
+        bool maxOut = false;
         int range = 1;
-        while (!flg || !flg2)
+        while (!minOut || !maxOut)
         {
-            int num = col - range;
-            int num2 = col + range;
-            if (num < 0)
+            int minCol = col - range;
+            int maxCol = col + range;
+            if (minCol < 0)
             {
-                flg = true;
+                minOut = true;
             }
             else
             {
-                DoAction(num, row);
+                DoAction(minCol, row);
             }
-            if (num2 > GamePlayManager.F_COL - 1)
+            if (maxCol > GamePlayManager.F_COL - 1)
             {
-                flg2 = true;
+                maxOut = true;
             }
             else
             {
-                DoAction(num2, row);
+                DoAction(maxCol, row);
             }
             range++;
         }
@@ -854,28 +854,28 @@ public class SkillMovingAttackController : SkillController
 
     protected override void HAction(int col, int row, int option = 0)
     {
-        bool flg = false;
-        bool flg2 = false;
+        bool minOut = false;
+        bool maxOut = false;
         int range = 1;
-        while (!flg || !flg2)
+        while (!minOut || !maxOut)
         {
-            int num = row - range;
-            int num2 = row + range;
-            if (num < 0)
+            int minRow = row - range;
+            int maxRow = row + range;
+            if (minRow < 0)
             {
-                flg = true;
+                minOut = true;
             }
             else
             {
-                DoAction(col, num);
+                DoAction(col, minRow);
             }
-            if (num2 > GamePlayManager.F_ROW - 1)
+            if (maxRow > GamePlayManager.F_ROW - 1)
             {
-                flg2 = true;
+                maxOut = true;
             }
             else
             {
-                DoAction(col, num2);
+                DoAction(col, maxRow);
             }
             range++;
         }
@@ -883,18 +883,18 @@ public class SkillMovingAttackController : SkillController
 
     protected override void HActionL1(int col, int row, int option = 0)
     {
-        bool flg = false;
+        bool minOut = false;
         int range = 1;
-        while (!flg)
+        while (!minOut)
         {
-            int num = row - range;
-            if (num < 0)
+            int minRow = row - range;
+            if (minRow < 0)
             {
-                flg = true;
+                minOut = true;
             }
             else
             {
-                DoAction(col, num);
+                DoAction(col, minRow);
             }
             range++;
         }
@@ -902,18 +902,18 @@ public class SkillMovingAttackController : SkillController
 
     protected override void HActionR1(int col, int row, int option = 0)
     {
-        bool flg = false;
+        bool maxOut = false;
         int range = 1;
-        while (!flg)
+        while (!maxOut)
         {
-            int num2 = row + range;
-            if (num2 > GamePlayManager.F_ROW - 1)
+            int maxRow = row + range;
+            if (maxRow > GamePlayManager.F_ROW - 1)
             {
-                flg = true;
+                maxOut = true;
             }
             else
             {
-                DoAction(col, num2);
+                DoAction(col, maxRow);
             }
             range++;
         }
@@ -928,26 +928,26 @@ public class SkillMovingAttackController : SkillController
         int range = 1;
         while (true)
         {
-            int num = col - range;
-            int num2 = row - range;
-            if (num < 0 || num2 < 0)
+            int checkCol = col - range;
+            int checkRow = row - range;
+            if (checkCol < 0 || checkRow < 0)
             {
                 break;
             }
-            DoAction(num, num2);
+            DoAction(checkCol, checkRow);
             range++;
         }
-        int num3 = 1;
+        int forwardRange = 1;
         while (true)
         {
-            int num4 = col + num3;
-            int num5 = row + num3;
-            if (num4 >= GamePlayManager.F_COL || num5 >= GamePlayManager.F_ROW)
+            int checkCol = col + forwardRange;
+            int checkRow = row + forwardRange;
+            if (checkCol >= GamePlayManager.F_COL || checkRow >= GamePlayManager.F_ROW)
             {
                 break;
             }
-            DoAction(num4, num5);
-            num3++;
+            DoAction(checkCol, checkRow);
+            forwardRange++;
         }
     }
 
@@ -956,26 +956,26 @@ public class SkillMovingAttackController : SkillController
         int range = 1;
         while (true)
         {
-            int num = col - range;
-            int num2 = row + range;
-            if (num < 0 || num2 >= GamePlayManager.F_ROW)
+            int checkCol = col - range;
+            int checkRow = row + range;
+            if (checkCol < 0 || checkRow >= GamePlayManager.F_ROW)
             {
                 break;
             }
-            DoAction(num, num2);
+            DoAction(checkCol, checkRow);
             range++;
         }
-        int num3 = 1;
+        int forwardRange = 1;
         while (true)
         {
-            int num4 = col + num3;
-            int num5 = row - num3;
-            if (num4 >= GamePlayManager.F_COL || num5 < 0)
+            int checkCol = col + forwardRange;
+            int checkRow = row - forwardRange;
+            if (checkCol >= GamePlayManager.F_COL || checkRow < 0)
             {
                 break;
             }
-            DoAction(num4, num5);
-            num3++;
+            DoAction(checkCol, checkRow);
+            forwardRange++;
         }
     }
 

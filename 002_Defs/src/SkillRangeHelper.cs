@@ -185,7 +185,7 @@ public class SkillRangeHelper
 		UnitController unitController = this.unitRoot.GetUnitController(c, r);
 		// A trap is placed on a unit when the option bit is set, or when the user forces trap
 		// placement and the skill is a trap skill.
-		bool flag = ((skillMasterModel.optionbit & GameUtility.SKILL_OPTBIT_TRAP_ONUNIT) != 0 ? true : user.HasForceSetTrapLSFS && SkillController.HasTrapSkill(skillMasterModel));
+		bool isTrapOnUnit = ((skillMasterModel.optionbit & GameUtility.SKILL_OPTBIT_TRAP_ONUNIT) != 0 ? true : user.HasForceSetTrapLSFS && SkillController.HasTrapSkill(skillMasterModel));
 		if (unitController == null)
 		{
 			// cid 18 skills never highlight empty cells.
@@ -197,7 +197,7 @@ public class SkillRangeHelper
 			// can be targeted.
 			if (AwakenItemGenerate.GetAwakenFieldItem(c, r, (int)stand, FieldItemAim.AwkSkillPillar) != null && AwakenSkillPillar.IsTargetSkill(skillMasterModel))
 			{
-				Action action = () => this.fieldRoot.ShowSkillRange(c, r, false, this.HasTrap(skillMasterModel), flag, this.HasFieldObj(skillMasterModel), false, sKind, true);
+				Action action = () => this.fieldRoot.ShowSkillRange(c, r, false, this.HasTrap(skillMasterModel), isTrapOnUnit, this.HasFieldObj(skillMasterModel), false, sKind, true);
 				this.CheckRangeMask(user, skillMasterModel, c, r, action);
 				return;
 			}
@@ -205,21 +205,21 @@ public class SkillRangeHelper
 			// This large-user branch draws the same thing as the normal branch below it.
 			if (UnityUtility.isLarge(user.Size) && skillMasterModel != null && absoRge > 0)
 			{
-				Action action1 = () => this.fieldRoot.ShowSkillRange(c, r, false, this.HasTrap(skillMasterModel), flag, this.HasFieldObj(skillMasterModel), false, sKind, false);
+				Action action1 = () => this.fieldRoot.ShowSkillRange(c, r, false, this.HasTrap(skillMasterModel), isTrapOnUnit, this.HasFieldObj(skillMasterModel), false, sKind, false);
 				this.CheckRangeMask(user, skillMasterModel, c, r, action1);
 				return;
 			}
 			if (skillMasterModel != null && absoRge > 0)
 			{
-				Action action2 = () => this.fieldRoot.ShowSkillRange(c, r, false, this.HasTrap(skillMasterModel), flag, this.HasFieldObj(skillMasterModel), false, sKind, false);
+				Action action2 = () => this.fieldRoot.ShowSkillRange(c, r, false, this.HasTrap(skillMasterModel), isTrapOnUnit, this.HasFieldObj(skillMasterModel), false, sKind, false);
 				this.CheckRangeMask(user, skillMasterModel, c, r, action2);
 				return;
 			}
 			// With no range mask, an empty cell is always drawn as not valid.
-			this.fieldRoot.ShowSkillRange(c, r, false, this.HasTrap(skillMasterModel), flag, this.HasFieldObj(skillMasterModel), false, sKind, false);
+			this.fieldRoot.ShowSkillRange(c, r, false, this.HasTrap(skillMasterModel), isTrapOnUnit, this.HasFieldObj(skillMasterModel), false, sKind, false);
 			return;
 		}
-		bool flag1 = SkillRangeHelper.hitCheckByKinds[(int)sKind];
+		bool isHitTarget = SkillRangeHelper.hitCheckByKinds[(int)sKind];
 		// When bit 30 of rge is set, the user's own cell is skipped.
 		if ((skillMasterModel.rge & 1073741824) > 0 && user == unitController)
 		{
@@ -229,34 +229,34 @@ public class SkillRangeHelper
 		// and reverse-target inverts it again, so both together cancel out.
 		if (unitController.Stand != stand)
 		{
-			flag1 = (flag1 ? false : true);
+			isHitTarget = (isHitTarget ? false : true);
 		}
 		if (this.IsActiveOptBit(skillMasterModel, GameUtility.SKILL_OPTBIT_REVERSE_TARGET))
 		{
-			flag1 = (flag1 ? false : true);
+			isHitTarget = (isHitTarget ? false : true);
 		}
-		bool flag2 = this.HasTrap(skillMasterModel);
-		bool flag3 = this.HasFieldObj(skillMasterModel);
+		bool hasTrap = this.HasTrap(skillMasterModel);
+		bool hasFieldObj = this.HasFieldObj(skillMasterModel);
 		// In the whole-board pattern, units that are not hit are drawn only when a trap or field
 		// object applies. All other occupied cells stay blank.
 		if (isAllRange)
 		{
-			if (flag1)
+			if (isHitTarget)
 			{
 				Action action3 = () => {
 					bool isValid = SkillRangeHelper.ValidateTargetKindsAndTypes(user, unitController, isAwakenSkill, isSecondary);
-					if (flag2 && this.IsSetTrapWithoutDmg(skillMasterModel))
+					if (hasTrap && this.IsSetTrapWithoutDmg(skillMasterModel))
 					{
 						isValid = false;
 					}
-					this.fieldRoot.ShowSkillRange(c, r, isValid, flag2, flag, flag3, true, sKind, false);
+					this.fieldRoot.ShowSkillRange(c, r, isValid, hasTrap, isTrapOnUnit, hasFieldObj, true, sKind, false);
 				};
 				this.CheckRangeMask(user, skillMasterModel, c, r, action3);
 				return;
 			}
-			if (flag2 || flag3)
+			if (hasTrap || hasFieldObj)
 			{
-				Action action4 = () => this.fieldRoot.ShowSkillRange(c, r, false, flag2, flag, flag3, true, sKind, false);
+				Action action4 = () => this.fieldRoot.ShowSkillRange(c, r, false, hasTrap, isTrapOnUnit, hasFieldObj, true, sKind, false);
 				this.CheckRangeMask(user, skillMasterModel, c, r, action4);
 				return;
 			}
@@ -264,12 +264,12 @@ public class SkillRangeHelper
 		else
 		{
 			// ValidateTargetKindsAndTypes runs only for cells whose side check passed.
-			bool flag4 = (!flag1 ? false : SkillRangeHelper.ValidateTargetKindsAndTypes(user, unitController, isAwakenSkill, isSecondary));
-			if (flag2 && this.IsSetTrapWithoutDmg(skillMasterModel))
+			bool isHit = (!isHitTarget ? false : SkillRangeHelper.ValidateTargetKindsAndTypes(user, unitController, isAwakenSkill, isSecondary));
+			if (hasTrap && this.IsSetTrapWithoutDmg(skillMasterModel))
 			{
-				flag4 = false;
+				isHit = false;
 			}
-			this.fieldRoot.ShowSkillRange(c, r, flag4, flag2, flag, this.HasFieldObj(skillMasterModel), true, sKind, false);
+			this.fieldRoot.ShowSkillRange(c, r, isHit, hasTrap, isTrapOnUnit, this.HasFieldObj(skillMasterModel), true, sKind, false);
 		}
 	}
 
@@ -310,42 +310,42 @@ public class SkillRangeHelper
 	/// </summary>
 	private void ShowSkillRange4CL(UnitController user, int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size, bool isSecondary, bool isAwakenSkill)
 	{
-		int num = 0;
+		int stepBack = 0;
 		while (true)
 		{
-			int num1 = col - (num + 1);
-			int num2 = row - (num + 1);
-			if (num1 < 0 || num2 < 0)
+			int checkCol = col - (stepBack + 1);
+			int checkRow = row - (stepBack + 1);
+			if (checkCol < 0 || checkRow < 0)
 			{
 				break;
 			}
-			if (UnityUtility.isLarge(size) && (num1 == col && num2 == row + 1 || num1 == col + 1 && num2 == row + 1))
+			if (UnityUtility.isLarge(size) && (checkCol == col && checkRow == row + 1 || checkCol == col + 1 && checkRow == row + 1))
 			{
-				num++;
+				stepBack++;
 			}
 			else
 			{
-				this.ShowRange(user, num1, num2, sKind, stand, isSecondary, isAwakenSkill, false);
-				num++;
+				this.ShowRange(user, checkCol, checkRow, sKind, stand, isSecondary, isAwakenSkill, false);
+				stepBack++;
 			}
 		}
-		int num3 = 0;
+		int stepForward = 0;
 		while (true)
 		{
-			int num4 = col + (num3 + 1);
-			int num5 = row + (num3 + 1);
-			if (num4 >= (int)GamePlayManager.F_COL || num5 >= (int)GamePlayManager.F_ROW)
+			int checkCol = col + (stepForward + 1);
+			int checkRow = row + (stepForward + 1);
+			if (checkCol >= (int)GamePlayManager.F_COL || checkRow >= (int)GamePlayManager.F_ROW)
 			{
 				break;
 			}
-			if (UnityUtility.isLarge(size) && (num4 == col && num5 == row + 1 || num4 == col + 1 && num5 == row + 1))
+			if (UnityUtility.isLarge(size) && (checkCol == col && checkRow == row + 1 || checkCol == col + 1 && checkRow == row + 1))
 			{
-				num3++;
+				stepForward++;
 			}
 			else
 			{
-				this.ShowRange(user, num4, num5, sKind, stand, isSecondary, isAwakenSkill, false);
-				num3++;
+				this.ShowRange(user, checkCol, checkRow, sKind, stand, isSecondary, isAwakenSkill, false);
+				stepForward++;
 			}
 		}
 	}
@@ -358,56 +358,56 @@ public class SkillRangeHelper
 	{
 		if (UnityUtility.isNormal(size))
 		{
-			int num = 0;
+			int stepBack = 0;
 			while (true)
 			{
-				int num1 = col - (num + 1);
-				int num2 = row + (num + 1);
-				if (num1 < 0 || num2 >= (int)GamePlayManager.F_ROW)
+				int checkCol = col - (stepBack + 1);
+				int checkRow = row + (stepBack + 1);
+				if (checkCol < 0 || checkRow >= (int)GamePlayManager.F_ROW)
 				{
 					break;
 				}
-				this.ShowRange(user, num1, num2, sKind, stand, isSecondary, isAwakenSkill, false);
-				num++;
+				this.ShowRange(user, checkCol, checkRow, sKind, stand, isSecondary, isAwakenSkill, false);
+				stepBack++;
 			}
-			int num3 = 0;
+			int stepForward = 0;
 			while (true)
 			{
-				int num4 = col + (num3 + 1);
-				int num5 = row - (num3 + 1);
-				if (num4 >= (int)GamePlayManager.F_COL || num5 < 0)
+				int checkCol = col + (stepForward + 1);
+				int checkRow = row - (stepForward + 1);
+				if (checkCol >= (int)GamePlayManager.F_COL || checkRow < 0)
 				{
 					break;
 				}
-				this.ShowRange(user, num4, num5, sKind, stand, isSecondary, isAwakenSkill, false);
-				num3++;
+				this.ShowRange(user, checkCol, checkRow, sKind, stand, isSecondary, isAwakenSkill, false);
+				stepForward++;
 			}
 		}
 		else
 		{
-			int num6 = 0;
+			int stepBack = 0;
 			while (true)
 			{
-				int num7 = col - (num6 + 1);
-				int num8 = row + 1 + (num6 + 1);
-				if (num7 < 0 || num8 >= (int)GamePlayManager.F_ROW)
+				int checkCol = col - (stepBack + 1);
+				int checkRow = row + 1 + (stepBack + 1);
+				if (checkCol < 0 || checkRow >= (int)GamePlayManager.F_ROW)
 				{
 					break;
 				}
-				this.ShowRange(user, num7, num8, sKind, stand, isSecondary, isAwakenSkill, false);
-				num6++;
+				this.ShowRange(user, checkCol, checkRow, sKind, stand, isSecondary, isAwakenSkill, false);
+				stepBack++;
 			}
-			int num9 = 0;
+			int stepForward = 0;
 			while (true)
 			{
-				int num10 = col + 1 + (num9 + 1);
-				int num11 = row - (num9 + 1);
-				if (num10 >= (int)GamePlayManager.F_COL || num11 < 0)
+				int checkCol = col + 1 + (stepForward + 1);
+				int checkRow = row - (stepForward + 1);
+				if (checkCol >= (int)GamePlayManager.F_COL || checkRow < 0)
 				{
 					break;
 				}
-				this.ShowRange(user, num10, num11, sKind, stand, isSecondary, isAwakenSkill, false);
-				num9++;
+				this.ShowRange(user, checkCol, checkRow, sKind, stand, isSecondary, isAwakenSkill, false);
+				stepForward++;
 			}
 		}
 	}
@@ -573,23 +573,23 @@ public class SkillRangeHelper
 	/// </summary>
 	private void ShowSkillRangeL1(UnitController user, int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size, bool isSecondary, bool isAwakenSkill)
 	{
-		int num = 0;
-		while (num < (int)GamePlayManager.F_ROW)
+		int checkRow = 0;
+		while (checkRow < (int)GamePlayManager.F_ROW)
 		{
 			if (!UnityUtility.isNormal(size))
 			{
-				if (num >= row)
+				if (checkRow >= row)
 				{
 					break;
 				}
-				this.ShowRange(user, col, num, sKind, stand, isSecondary, isAwakenSkill, false);
-				this.ShowRange(user, col + 1, num, sKind, stand, isSecondary, isAwakenSkill, false);
+				this.ShowRange(user, col, checkRow, sKind, stand, isSecondary, isAwakenSkill, false);
+				this.ShowRange(user, col + 1, checkRow, sKind, stand, isSecondary, isAwakenSkill, false);
 			}
-			else if (num < row)
+			else if (checkRow < row)
 			{
-				this.ShowRange(user, col, num, sKind, stand, isSecondary, isAwakenSkill, false);
+				this.ShowRange(user, col, checkRow, sKind, stand, isSecondary, isAwakenSkill, false);
 			}
-			num++;
+			checkRow++;
 		}
 	}
 

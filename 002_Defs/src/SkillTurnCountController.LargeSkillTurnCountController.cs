@@ -65,34 +65,34 @@ public class LargeSkillTurnCountController : SkillTurnCountController
 	/// </summary>
 	protected override void VAction(int col, int row, int option = 0)
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool minOut = false;
+		bool maxOut = false;
 		for (int i = 1; ; i++)
 		{
-			int num = col - i;
+			int minCol = col - i;
 			// The lower side starts at col+2 so the unit's own second column is skipped.
-			int num2 = col + 1 + i;
-			if (num < 0)
+			int maxCol = col + 1 + i;
+			if (minCol < 0)
 			{
-				flag = true;
+				minOut = true;
 			}
 			else
 			{
-				this.DoAction(num, row, col, row);
-				this.DoAction(num, row + 1, col, row);
+				this.DoAction(minCol, row, col, row);
+				this.DoAction(minCol, row + 1, col, row);
 			}
-			if (num2 > GamePlayManager.F_COL - 1)
+			if (maxCol > GamePlayManager.F_COL - 1)
 			{
-				flag2 = true;
+				maxOut = true;
 			}
 			else
 			{
-				this.DoAction(num2, row, col, row);
-				this.DoAction(num2, row + 1, col, row);
+				this.DoAction(maxCol, row, col, row);
+				this.DoAction(maxCol, row + 1, col, row);
 			}
-			// Both flags stay true once set, because num only falls and num2 only rises, so the
+			// Both flags stay true once set, because minCol only falls and maxCol only rises, so the
 			// loop always ends.
-			if (flag && flag2)
+			if (minOut && maxOut)
 			{
 				break;
 			}
@@ -101,32 +101,32 @@ public class LargeSkillTurnCountController : SkillTurnCountController
 
 	protected override void HAction(int col, int row, int option = 0)
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool minOut = false;
+		bool maxOut = false;
 		for (int i = 1; ; i++)
 		{
-			int num = row - i;
+			int minRow = row - i;
 			// The upper side starts at row+2 to skip the unit's own second row.
-			int num2 = row + 1 + i;
-			if (num < 0)
+			int maxRow = row + 1 + i;
+			if (minRow < 0)
 			{
-				flag = true;
+				minOut = true;
 			}
 			else
 			{
-				this.DoAction(col, num, col, row);
-				this.DoAction(col + 1, num, col, row);
+				this.DoAction(col, minRow, col, row);
+				this.DoAction(col + 1, minRow, col, row);
 			}
-			if (num2 > GamePlayManager.F_ROW - 1)
+			if (maxRow > GamePlayManager.F_ROW - 1)
 			{
-				flag2 = true;
+				maxOut = true;
 			}
 			else
 			{
-				this.DoAction(col, num2, col, row);
-				this.DoAction(col + 1, num2, col, row);
+				this.DoAction(col, maxRow, col, row);
+				this.DoAction(col + 1, maxRow, col, row);
 			}
-			if (flag && flag2)
+			if (minOut && maxOut)
 			{
 				break;
 			}
@@ -139,20 +139,20 @@ public class LargeSkillTurnCountController : SkillTurnCountController
 	/// </summary>
 	protected override void HActionL1(int col, int row, int option = 0)
 	{
-		bool flag = false;
+		bool minOut = false;
 		for (int i = 1; ; i++)
 		{
-			int num = row - i;
-			if (num < 0)
+			int minRow = row - i;
+			if (minRow < 0)
 			{
-				flag = true;
+				minOut = true;
 			}
 			else
 			{
-				this.DoAction(col, num, col, row);
-				this.DoAction(col + 1, num, col, row);
+				this.DoAction(col, minRow, col, row);
+				this.DoAction(col + 1, minRow, col, row);
 			}
-			if (flag)
+			if (minOut)
 			{
 				break;
 			}
@@ -164,20 +164,20 @@ public class LargeSkillTurnCountController : SkillTurnCountController
 	/// </summary>
 	protected override void HActionR1(int col, int row, int option = 0)
 	{
-		bool flag = false;
+		bool maxOut = false;
 		for (int i = 1; ; i++)
 		{
-			int num = row + 1 + i;
-			if (num > GamePlayManager.F_ROW - 1)
+			int maxRow = row + 1 + i;
+			if (maxRow > GamePlayManager.F_ROW - 1)
 			{
-				flag = true;
+				maxOut = true;
 			}
 			else
 			{
-				this.DoAction(col, num, col, row);
-				this.DoAction(col + 1, num, col, row);
+				this.DoAction(col, maxRow, col, row);
+				this.DoAction(col + 1, maxRow, col, row);
 			}
-			if (flag)
+			if (maxOut)
 			{
 				break;
 			}
@@ -192,23 +192,23 @@ public class LargeSkillTurnCountController : SkillTurnCountController
 	{
 		for (int i = 1; ; i++)
 		{
-			int num = col - i;
-			int num2 = row - i;
-			if (num < 0 || num2 < 0)
+			int checkCol = col - i;
+			int checkRow = row - i;
+			if (checkCol < 0 || checkRow < 0)
 			{
 				break;
 			}
-			this.DoAction(num, num2, col, row);
+			this.DoAction(checkCol, checkRow, col, row);
 		}
 		for (int j = 1; ; j++)
 		{
-			int num3 = col + 1 + j;
-			int num4 = row + 1 + j;
-			if (num3 >= GamePlayManager.F_COL || num4 >= GamePlayManager.F_ROW)
+			int checkCol = col + 1 + j;
+			int checkRow = row + 1 + j;
+			if (checkCol >= GamePlayManager.F_COL || checkRow >= GamePlayManager.F_ROW)
 			{
 				break;
 			}
-			this.DoAction(num3, num4, col, row);
+			this.DoAction(checkCol, checkRow, col, row);
 		}
 	}
 
@@ -220,23 +220,23 @@ public class LargeSkillTurnCountController : SkillTurnCountController
 	{
 		for (int i = 1; ; i++)
 		{
-			int num = col - i;
-			int num2 = row + 1 + i;
-			if (num < 0 || num2 >= GamePlayManager.F_ROW)
+			int checkCol = col - i;
+			int checkRow = row + 1 + i;
+			if (checkCol < 0 || checkRow >= GamePlayManager.F_ROW)
 			{
 				break;
 			}
-			this.DoAction(num, num2, col, row);
+			this.DoAction(checkCol, checkRow, col, row);
 		}
 		for (int j = 1; ; j++)
 		{
-			int num3 = col + 1 + j;
-			int num4 = row - j;
-			if (num3 >= GamePlayManager.F_COL || num4 < 0)
+			int checkCol = col + 1 + j;
+			int checkRow = row - j;
+			if (checkCol >= GamePlayManager.F_COL || checkRow < 0)
 			{
 				break;
 			}
-			this.DoAction(num3, num4, col, row);
+			this.DoAction(checkCol, checkRow, col, row);
 		}
 	}
 
