@@ -43,47 +43,47 @@ public class SkillArrowEmitter : MonoBehaviour
 		if (this.effectTime < 0.33333334f)
 		{
 			this.magicCircleCtrl.SetAlpha(1f * this.effectTime / 0.33333334f);
-			float num = this.effectTime / 0.33333334f;
-			float num2 = Mathf.Lerp(1.23f, 1.3f, num);
-			this.magicCircleObj.transform.localScale = new Vector3(num2, num2, 1f);
+			float rate = this.effectTime / 0.33333334f;
+			float scale = Mathf.Lerp(1.23f, 1.3f, rate);
+			this.magicCircleObj.transform.localScale = new Vector3(scale, scale, 1f);
 		}
 		else if (this.effectTime >= 0.33333334f && this.effectTime < 0.76666665f)
 		{
 			this.magicCircleObj.transform.localScale = new Vector3(1.3f, 1.3f, 1f);
 			this.magicCircleCtrl.SetAlpha(1f);
-			// 0.4333333 is the span 0.76666665 - 0.33333334, so num3 runs from 0 to 1 across this
+			// 0.4333333 is the span 0.76666665 - 0.33333334, so rate runs from 0 to 1 across this
 			// phase.
-			float num3 = (this.effectTime - 0.33333334f) / 0.4333333f;
+			float rate = (this.effectTime - 0.33333334f) / 0.4333333f;
 			this.additiveMagicCircleObj.SetActive(true);
-			// A cubic ease keeps the overlay bright early, then it drops fast. At num3 = 0.5,
+			// A cubic ease keeps the overlay bright early, then it drops fast. At rate = 0.5,
 			// alpha is 0.875.
-			float a = 1f - Mathf.Pow(num3, 3f);
-			this.additiveMagicCircleSprite.color = new Color(1f, 1f, 1f, a);
+			float alpha = 1f - Mathf.Pow(rate, 3f);
+			this.additiveMagicCircleSprite.color = new Color(1f, 1f, 1f, alpha);
 		}
 		else if (this.effectTime >= 0.76666665f && this.effectTime < 1.1f)
 		{
 			// Called every frame in this phase; it is harmless after the first call because the
 			// field is nulled.
 			this.DestroyAdditiveMagicCircle();
-			float num4 = (this.effectTime - 0.76666665f) / 0.33333337f;
-			float a2 = 1f - num4;
-			this.magicCircleCtrl.SetAlpha(a2);
-			float num5 = Mathf.Lerp(1.3f, 5f, num4);
-			this.magicCircleObj.transform.localScale = new Vector3(num5, num5, 1f);
+			float rate = (this.effectTime - 0.76666665f) / 0.33333337f;
+			float alpha = 1f - rate;
+			this.magicCircleCtrl.SetAlpha(alpha);
+			float scale = Mathf.Lerp(1.3f, 5f, rate);
+			this.magicCircleObj.transform.localScale = new Vector3(scale, scale, 1f);
 			// The circle drifts to (100, 800) as it fades out.
-			this.magicCircleObj.transform.localPosition = new Vector3(100f * num4, 800f * num4, -62f);
+			this.magicCircleObj.transform.localPosition = new Vector3(100f * rate, 800f * rate, -62f);
 		}
 		else if (this.effectTime >= 1.1f && !this.isLightEffectCreated)
 		{
 			this.DestroyMagicCircle();
 			this.DestroyAdditiveMagicCircle();
-			GameObject gameObject = GameFactory.Instance.CreateEffect(GameEffect.Co013Light);
-			float num6 = this.screenTopY - 50f;
-			gameObject.transform.position = base.gameObject.transform.position + new Vector3(0f, num6, -62f);
-			EffectController component = gameObject.GetComponent<EffectController>();
-			if (component != null)
+			GameObject lightObj = GameFactory.Instance.CreateEffect(GameEffect.Co013Light);
+			float offsetY = this.screenTopY - 50f;
+			lightObj.transform.position = base.gameObject.transform.position + new Vector3(0f, offsetY, -62f);
+			EffectController effectCtrl = lightObj.GetComponent<EffectController>();
+			if (effectCtrl != null)
 			{
-				component.Play();
+				effectCtrl.Play();
 			}
 			this.isLightEffectCreated = true;
 			if (this.arrowStartSe != null)
@@ -96,16 +96,16 @@ public class SkillArrowEmitter : MonoBehaviour
 		{
 			// Progress from 0 to 1 over 1.1s to 2.1s, and clamped to 1 afterwards so the last
 			// frame catches up.
-			float num7 = (this.effectTime >= 2.1f) ? 1f : ((this.effectTime - 1.1f) / 0.9999999f);
-			int num8 = Mathf.FloorToInt(120f * num7);
+			float progress = (this.effectTime >= 2.1f) ? 1f : ((this.effectTime - 1.1f) / 0.9999999f);
+			int arrowsDue = Mathf.FloorToInt(120f * progress);
 			// Hitting arrows are spread in proportion across the release. For example, with 4
 			// targets at progress 0.5, 60 arrows have gone and 2 of them hit.
-			int num9 = Mathf.FloorToInt((float)this.hitUnitIndices.Count * num7);
+			int hitsDue = Mathf.FloorToInt((float)this.hitUnitIndices.Count * progress);
 			// CreateArrow always increments arrowCount, even when it makes no arrow, so this loop
 			// ends.
-			while (this.arrowCount < num8)
+			while (this.arrowCount < arrowsDue)
 			{
-				if (this.hitIndex < num9)
+				if (this.hitIndex < hitsDue)
 				{
 					this.CreateArrow(true);
 					this.hitIndex++;
@@ -120,24 +120,24 @@ public class SkillArrowEmitter : MonoBehaviour
 
 	private void CreateArrow(bool hitUnit)
 	{
-		GameObject gameObject = GameFactory.Instance.CreateSpriteEffect(SpriteEffectType.Co013SkillArrow);
-		if (gameObject == null)
+		GameObject arrowObj = GameFactory.Instance.CreateSpriteEffect(SpriteEffectType.Co013SkillArrow);
+		if (arrowObj == null)
 		{
 			this.arrowCount++;
 			return;
 		}
 		Action destroyAction = delegate()
 		{
-			GameFactory.Instance.DestroySpriteEffect(gameObject, SpriteEffectType.Co013SkillArrow);
+			GameFactory.Instance.DestroySpriteEffect(arrowObj, SpriteEffectType.Co013SkillArrow);
 		};
-		ArrowController component = gameObject.GetComponent<ArrowController>();
-		if (component != null)
+		ArrowController arrowCtrl = arrowObj.GetComponent<ArrowController>();
+		if (arrowCtrl != null)
 		{
-			Transform transform = gameObject.transform;
+			Transform transform = arrowObj.transform;
 			transform.SetParent(base.gameObject.transform);
 			transform.localPosition = this.arrowStartPos;
 			Vector3 localPosition = transform.localPosition;
-			float num = 0f;
+			float angle = 0f;
 			float distTimeScale = 1f;
 			float hitTime = 0.2f;
 			Vector3 endPos = Vector3.zero;
@@ -146,32 +146,32 @@ public class SkillArrowEmitter : MonoBehaviour
 				// hitIndex is read before the caller increments it, so each shuffled target is hit
 				// once.
 				UnitController unitController = this.targetUnits[this.hitUnitIndices[this.hitIndex]];
-				Vector3 localPosition2 = unitController.GetLocalPosition(0);
-				endPos = new Vector3(localPosition2.x, localPosition2.y, localPosition.z);
-				float num2 = endPos.x - localPosition.x;
-				float num3 = localPosition.y - endPos.y;
+				Vector3 unitPos = unitController.GetLocalPosition(0);
+				endPos = new Vector3(unitPos.x, unitPos.y, localPosition.z);
+				float dx = endPos.x - localPosition.x;
+				float dy = localPosition.y - endPos.y;
 				// Atan2(dx, dy) gives the angle from straight down, the same convention the miss
 				// arrows use with sin/cos.
-				float f = Mathf.Atan2(num2, num3);
-				num = f * 57.29578f;
+				float angleRad = Mathf.Atan2(dx, dy);
+				angle = angleRad * 57.29578f;
 			}
 			else
 			{
 				// Missed arrows fly a random 1600 to 2400 units within ±45 degrees of straight
 				// down.
-				num = UnityEngine.Random.Range(-45f, 45f);
+				angle = UnityEngine.Random.Range(-45f, 45f);
 				distTimeScale = UnityEngine.Random.Range(0.5f, 3f);
 				hitTime = UnityEngine.Random.Range(0.2f, 0.4f);
-				float f2 = num * 0.017453292f;
-				float num4 = UnityEngine.Random.Range(1600f, 2400f);
-				float x = localPosition.x + Mathf.Sin(f2) * num4;
-				float y = localPosition.y - Mathf.Cos(f2) * num4;
+				float angleRad = angle * 0.017453292f;
+				float distance = UnityEngine.Random.Range(1600f, 2400f);
+				float x = localPosition.x + Mathf.Sin(angleRad) * distance;
+				float y = localPosition.y - Mathf.Cos(angleRad) * distance;
 				endPos = new Vector3(x, y, localPosition.z);
 			}
 			// The 270-degree base turns the sprite's default facing to point downward.
-			Quaternion endRot = Quaternion.Euler(0f, 0f, 270f + num);
-			component.StartAnimation(localPosition, endPos, endRot, hitTime, distTimeScale, hitUnit, 0.1f, 0.2f, 0.3f, destroyAction);
-			this.SetupSprite(gameObject, SkillArrowEmitter.ObjType.Arrow, Color.white);
+			Quaternion endRot = Quaternion.Euler(0f, 0f, 270f + angle);
+			arrowCtrl.StartAnimation(localPosition, endPos, endRot, hitTime, distTimeScale, hitUnit, 0.1f, 0.2f, 0.3f, destroyAction);
+			this.SetupSprite(arrowObj, SkillArrowEmitter.ObjType.Arrow, Color.white);
 		}
 		else
 		{
@@ -183,23 +183,23 @@ public class SkillArrowEmitter : MonoBehaviour
 	private GameObject CreateMagicCircle()
 	{
 		// The circle reuses the arrow sprite-effect pool, so its arrow animation is stopped first.
-		GameObject gameObject = GameFactory.Instance.CreateSpriteEffect(SpriteEffectType.Co013SkillArrow);
-		if (gameObject != null)
+		GameObject circleObj = GameFactory.Instance.CreateSpriteEffect(SpriteEffectType.Co013SkillArrow);
+		if (circleObj != null)
 		{
-			ArrowController component = gameObject.GetComponent<ArrowController>();
-			if (component != null)
+			ArrowController arrowCtrl = circleObj.GetComponent<ArrowController>();
+			if (arrowCtrl != null)
 			{
-				component.StopAnimation();
+				arrowCtrl.StopAnimation();
 			}
-			Transform transform = gameObject.transform;
+			Transform transform = circleObj.transform;
 			transform.SetParent(base.gameObject.transform);
 			transform.localPosition = new Vector3(0f, 0f, -62f);
 			transform.localRotation = Quaternion.identity;
 			transform.localScale = new Vector3(1.23f, 1.23f, 1f);
-			AdditiveController additiveController = this.SetupSprite(gameObject, SkillArrowEmitter.ObjType.MagicCircle, this.magicCircleColor);
+			AdditiveController additiveController = this.SetupSprite(circleObj, SkillArrowEmitter.ObjType.MagicCircle, this.magicCircleColor);
 			additiveController.SetAlpha(1f);
 		}
-		return gameObject;
+		return circleObj;
 	}
 
 	public void CreateObjects()

@@ -46,35 +46,35 @@ public class SkillChainPlusEffectController : MonoBehaviour
 		this.effectTime += Time.deltaTime;
 		if (this.effectTime < this.effectPhase1Time)
 		{
-			float num = this.effectTime / this.effectPhase1Time;
-			float a = num;
+			float rate = this.effectTime / this.effectPhase1Time;
+			float a = rate;
 			this.SetAlpha(a);
 			// Ease-out cubic: 1 - |(t - 1)^3|. At t = 0.5 the piece is 87.5% of the way in.
-			float num2 = 1f - Mathf.Abs(Mathf.Pow(num - 1f, this.posPower));
-			Vector3 localPosition = new Vector3(-this.moveSizeX * (1f - num2), this.moveSizeY, this.basePosZ);
-			Vector3 localPosition2 = new Vector3(this.moveSizeX * (1f - num2), -this.moveSizeY, this.basePosZ);
-			this.objChain.transform.localPosition = localPosition;
-			this.objPlus.transform.localPosition = localPosition2;
+			float ease = 1f - Mathf.Abs(Mathf.Pow(rate - 1f, this.posPower));
+			Vector3 chainPos = new Vector3(-this.moveSizeX * (1f - ease), this.moveSizeY, this.basePosZ);
+			Vector3 plusPos = new Vector3(this.moveSizeX * (1f - ease), -this.moveSizeY, this.basePosZ);
+			this.objChain.transform.localPosition = chainPos;
+			this.objPlus.transform.localPosition = plusPos;
 		}
 		else if (this.effectTime < this.effectPhase2Time)
 		{
 			this.SetAlpha(1f);
-			Vector3 localPosition3 = new Vector3(0f, this.moveSizeY, this.basePosZ);
-			Vector3 localPosition4 = new Vector3(0f, -this.moveSizeY, this.basePosZ);
-			this.objChain.transform.localPosition = localPosition3;
-			this.objPlus.transform.localPosition = localPosition4;
+			Vector3 chainPos = new Vector3(0f, this.moveSizeY, this.basePosZ);
+			Vector3 plusPos = new Vector3(0f, -this.moveSizeY, this.basePosZ);
+			this.objChain.transform.localPosition = chainPos;
+			this.objPlus.transform.localPosition = plusPos;
 		}
 		else if (this.effectTime < this.effectEndTime)
 		{
-			float num3 = (this.effectTime - this.effectPhase2Time) / (this.effectEndTime - this.effectPhase2Time);
-			float a2 = 1f - num3;
-			this.SetAlpha(a2);
+			float rate = (this.effectTime - this.effectPhase2Time) / (this.effectEndTime - this.effectPhase2Time);
+			float alpha = 1f - rate;
+			this.SetAlpha(alpha);
 			// Ease-in cubic on the way out, mirroring the entry.
-			float num4 = Mathf.Pow(num3, this.posPower);
-			Vector3 localPosition5 = new Vector3(this.moveSizeX * num4, this.moveSizeY, this.basePosZ);
-			Vector3 localPosition6 = new Vector3(-this.moveSizeX * num4, -this.moveSizeY, this.basePosZ);
-			this.objChain.transform.localPosition = localPosition5;
-			this.objPlus.transform.localPosition = localPosition6;
+			float ease = Mathf.Pow(rate, this.posPower);
+			Vector3 chainPos = new Vector3(this.moveSizeX * ease, this.moveSizeY, this.basePosZ);
+			Vector3 plusPos = new Vector3(-this.moveSizeX * ease, -this.moveSizeY, this.basePosZ);
+			this.objChain.transform.localPosition = chainPos;
+			this.objPlus.transform.localPosition = plusPos;
 		}
 		else
 		{

@@ -77,21 +77,21 @@ public class SkillNoHitMarkController : MonoBehaviour
 	private void ACT_InCircleScale(float deltaTime)
 	{
 		this.timer += deltaTime;
-		float num = this.timer / SkillNoHitMarkController.AnimTime_InCircleScale;
-		if (num >= 1f)
+		float rate = this.timer / SkillNoHitMarkController.AnimTime_InCircleScale;
+		if (rate >= 1f)
 		{
-			num = 1f;
+			rate = 1f;
 			this.SetAction(new Action<float>(this.ACT_ScaleFinished));
 		}
 		// Example: 0.175 s in, the ratio is 0.5, so alpha is 0.275 and scale is 0.5.
-		float num2 = Mathf.Lerp(0f, 0.55f, num);
-		float num3 = Mathf.Lerp(0f, 1f, num);
-		this.spInCircle.color = new Color(1f, 1f, 1f, num2);
+		float alpha = Mathf.Lerp(0f, 0.55f, rate);
+		float scale = Mathf.Lerp(0f, 1f, rate);
+		this.spInCircle.color = new Color(1f, 1f, 1f, alpha);
 		this.spInCircle.gameObject.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, -Time.time * 32f));
-		this.spInCircle.gameObject.transform.localScale = new Vector3(num3, num3, num3);
-		this.spOutCircle.color = new Color(1f, 1f, 1f, num2);
+		this.spInCircle.gameObject.transform.localScale = new Vector3(scale, scale, scale);
+		this.spOutCircle.color = new Color(1f, 1f, 1f, alpha);
 		this.spOutCircle.gameObject.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, Time.time * 32f));
-		this.spOutCircle.gameObject.transform.localScale = new Vector3(num3, num3, num3);
+		this.spOutCircle.gameObject.transform.localScale = new Vector3(scale, scale, scale);
 	}
 
 	private void ACT_ScaleFinished(float deltaTime)
@@ -139,8 +139,8 @@ public class SkillNoHitMarkController : MonoBehaviour
 		get
 		{
 			// The period is 2 / 1.65, about 1.21 s. The negative half is clamped to 0.
-			float num = Mathf.Cos(Time.time * 3.14159274f * 1.65f);
-			return (num >= 0f) ? num : 0f;
+			float cos = Mathf.Cos(Time.time * 3.14159274f * 1.65f);
+			return (cos >= 0f) ? cos : 0f;
 		}
 	}
 }

@@ -93,39 +93,39 @@ public class SkillRangeController : MonoBehaviour
 	private void RoleAnimation()
 	{
 		float time = Time.time;
-		float num = 20f;
-		this.OutMarkObj.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, -time * num));
-		this.InMarkObj.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, time * num));
+		float rotSpeed = 20f;
+		this.OutMarkObj.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, -time * rotSpeed));
+		this.InMarkObj.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, time * rotSpeed));
 		this.SetAlpha();
 	}
 
 	private void TargetAnimation()
 	{
-		float num = 0.3f;
+		float introTime = 0.3f;
 		float time = Time.time;
-		float num2 = 32f;
-		float d = 0f;
-		float z = 0f;
-		float z2 = 0f;
+		float rotSpeed = 32f;
+		float rate = 0f;
+		float scale = 0f;
+		float angle = 0f;
 		this.animTimer += Time.deltaTime;
 		// State 0 is the intro, which lasts 0.3 s. Once state becomes 1 it stays there until
 		// InitTargetAnimation runs again.
-		if (this.state == 0 && this.animTimer < num)
+		if (this.state == 0 && this.animTimer < introTime)
 		{
-			d = this.animTimer / num;
+			rate = this.animTimer / introTime;
 			// Example: 0.15 s in, the scale is 1.625 and the rotation is 242.5 degrees.
-			z = Mathf.Lerp(2.25f, 1f, d);
-			z2 = Mathf.Lerp(125f, 360f, d);
+			scale = Mathf.Lerp(2.25f, 1f, rate);
+			angle = Mathf.Lerp(125f, 360f, rate);
 		}
 		else
 		{
 			this.state = 1;
-			z = 1f;
-			z2 = 360f;
+			scale = 1f;
+			angle = 360f;
 		}
-		this.InMarkObj.transform.localScale = new Vector3(z, z, z);
-		this.InMarkObj.transform.localRotation = Quaternion.Euler(0f, 0f, z2);
-		this.OutMarkObj.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, -time * num2));
+		this.InMarkObj.transform.localScale = new Vector3(scale, scale, scale);
+		this.InMarkObj.transform.localRotation = Quaternion.Euler(0f, 0f, angle);
+		this.OutMarkObj.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, -time * rotSpeed));
 		// Called every frame, so the kind colour keeps being reapplied to the mask sprites. This
 		// overrides the faint 0.15 alpha set in InitTargetAnimation.
 		this.SetAttrAlpha(1f, this.skillKind);
@@ -133,13 +133,13 @@ public class SkillRangeController : MonoBehaviour
 
 	public void InitTargetAnimation(GameUtility.Attr attr, SkillKind sKind)
 	{
-		float num = 2.25f;
+		float startScale = 2.25f;
 		this.animTimer = 0f;
 		this.state = 0;
 		this.attribute = attr;
 		this.skillKind = sKind;
 		this.SetAttrAlpha(0.15f, sKind);
-		this.InMarkObj.transform.localScale = new Vector3(num, num, num);
+		this.InMarkObj.transform.localScale = new Vector3(startScale, startScale, startScale);
 		this.InMarkObj.transform.localRotation = Quaternion.Euler(0f, 0f, 45f);
 	}
 
@@ -170,49 +170,49 @@ public class SkillRangeController : MonoBehaviour
 	private void SetAlpha()
 	{
 		float time = Time.time;
-		float num = 1f;
+		float frequency = 1f;
 		// Alpha oscillates about once per second: from 0 to 0.4 for role markers, and from 0.3 to
 		// 0.7 for target markers.
-		float a = Mathf.Cos(time * 3.14159274f * 2f * num) * 0.2f + ((!this.isTargetObject) ? 0.2f : 0.5f);
-		this.SetAlpha(a);
+		float alpha = Mathf.Cos(time * 3.14159274f * 2f * frequency) * 0.2f + ((!this.isTargetObject) ? 0.2f : 0.5f);
+		this.SetAlpha(alpha);
 	}
 
-	private void SetAlpha(float a)
+	private void SetAlpha(float alpha)
 	{
-		tk2dCustomSprite[] array = this.sprites;
-		for (int i = 0; i < array.Length; i++)
+		tk2dCustomSprite[] spriteArray = this.sprites;
+		for (int i = 0; i < spriteArray.Length; i++)
 		{
-			tk2dCustomSprite tk2dCustomSprite = array[i];
+			tk2dCustomSprite sprite = spriteArray[i];
 			// Mask sprites are matched by object name. Renaming "InMask" or "OutMask" in the
 			// prefab would drop them into the plain white branch.
-			if (this.isTargetObject && tk2dCustomSprite.name == "InMask")
+			if (this.isTargetObject && sprite.name == "InMask")
 			{
-				tk2dCustomSprite.color = new Color(this.target_colorR, this.target_colorG, this.target_colorB, 1f);
+				sprite.color = new Color(this.target_colorR, this.target_colorG, this.target_colorB, 1f);
 			}
-			else if (this.isTargetObject && tk2dCustomSprite.name == "OutMask")
+			else if (this.isTargetObject && sprite.name == "OutMask")
 			{
-				tk2dCustomSprite.color = new Color(this.target_outcolorR, this.target_outcolorG, this.target_outcolorB, 1f);
+				sprite.color = new Color(this.target_outcolorR, this.target_outcolorG, this.target_outcolorB, 1f);
 			}
 			else
 			{
-				tk2dCustomSprite.color = new Color(1f, 1f, 1f, a);
+				sprite.color = new Color(1f, 1f, 1f, alpha);
 			}
 		}
 	}
 
-	private void SetAttrAlpha(float a, SkillKind sKind)
+	private void SetAttrAlpha(float alpha, SkillKind sKind)
 	{
-		tk2dCustomSprite[] array = this.sprites;
-		for (int i = 0; i < array.Length; i++)
+		tk2dCustomSprite[] spriteArray = this.sprites;
+		for (int i = 0; i < spriteArray.Length; i++)
 		{
-			tk2dCustomSprite tk2dCustomSprite = array[i];
-			if (this.isTargetObject && (tk2dCustomSprite.name == "InMask" || tk2dCustomSprite.name == "OutMask"))
+			tk2dCustomSprite sprite = spriteArray[i];
+			if (this.isTargetObject && (sprite.name == "InMask" || sprite.name == "OutMask"))
 			{
-				tk2dCustomSprite.color = SkillRangeController.SkillTargetColorTableByCategory[(int)sKind];
+				sprite.color = SkillRangeController.SkillTargetColorTableByCategory[(int)sKind];
 			}
 			else
 			{
-				tk2dCustomSprite.color = new Color(1f, 1f, 1f, a);
+				sprite.color = new Color(1f, 1f, 1f, alpha);
 			}
 		}
 	}

@@ -97,12 +97,12 @@ public class SkillTargetMarkController : MonoBehaviour
 		{
 			// States 1 to 3 run in order. Each ACT method advances to the next state once its
 			// ratio reaches 1.
-			int num = this.action_state;
-			if (num != 1)
+			int state = this.action_state;
+			if (state != 1)
 			{
-				if (num != 2)
+				if (state != 2)
 				{
-					if (num == 3)
+					if (state == 3)
 					{
 						this.ACT_StayFinished(Time.deltaTime);
 					}
@@ -146,37 +146,37 @@ public class SkillTargetMarkController : MonoBehaviour
 	private void ACT_OutCircleScale(float deltaTime)
 	{
 		this.timer += deltaTime;
-		float num = this.timer / SkillTargetMarkController.Config.Time.OutCircleScale;
-		if (num >= 1f)
+		float rate = this.timer / SkillTargetMarkController.Config.Time.OutCircleScale;
+		if (rate >= 1f)
 		{
-			num = 1f;
+			rate = 1f;
 			this.SetAction(2);
 		}
-		float num2 = Mathf.Lerp(0.75f, 0.95f, num);
+		float alpha = Mathf.Lerp(0.75f, 0.95f, rate);
 		// Example: halfway through, the outer ring is at scale 1.7375 with alpha 0.85.
-		float num3 = Mathf.Lerp(2.5f, 0.975f, num);
-		this.spOutCircle.color = this.GetColor32(this.spOutCircle.color.r * 255f, this.spOutCircle.color.g * 255f, this.spOutCircle.color.b * 255f, num2 * 255f);
+		float scale = Mathf.Lerp(2.5f, 0.975f, rate);
+		this.spOutCircle.color = this.GetColor32(this.spOutCircle.color.r * 255f, this.spOutCircle.color.g * 255f, this.spOutCircle.color.b * 255f, alpha * 255f);
 		this.spOutCircle.gameObject.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, -Time.time * 32f));
-		this.spOutCircle.gameObject.transform.localScale = new Vector3(num3, num3, num3);
+		this.spOutCircle.gameObject.transform.localScale = new Vector3(scale, scale, scale);
 	}
 
 	private void ACT_InCircleScale(float deltaTime)
 	{
 		this.timer += deltaTime;
-		float num = this.timer / SkillTargetMarkController.Config.Time.InCircleScale;
-		if (num >= 1f)
+		float rate = this.timer / SkillTargetMarkController.Config.Time.InCircleScale;
+		if (rate >= 1f)
 		{
-			num = 1f;
+			rate = 1f;
 			this.SetAction(3);
 		}
-		float num2 = Mathf.Lerp(0.5f, 0.95f, num);
+		float alpha = Mathf.Lerp(0.5f, 0.95f, rate);
 		// LerpAngle takes the shortest way, so the inner ring turns back 90 degrees (from 270 to
 		// 360 equivalent) rather than 270.
-		float z = Mathf.LerpAngle(270f, 0f, num);
-		float num3 = Mathf.Lerp(0f, 1.05f, num);
-		this.spInCircle.color = this.GetColor32(this.spInCircle.color.r * 255f, this.spInCircle.color.g * 255f, this.spInCircle.color.b * 255f, num2 * 255f);
+		float z = Mathf.LerpAngle(270f, 0f, rate);
+		float scale = Mathf.Lerp(0f, 1.05f, rate);
+		this.spInCircle.color = this.GetColor32(this.spInCircle.color.r * 255f, this.spInCircle.color.g * 255f, this.spInCircle.color.b * 255f, alpha * 255f);
 		this.spInCircle.gameObject.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, z));
-		this.spInCircle.gameObject.transform.localScale = new Vector3(num3, num3, num3);
+		this.spInCircle.gameObject.transform.localScale = new Vector3(scale, scale, scale);
 		this.spOutCircle.color = this.GetColor32(this.spOutCircle.color.r * 255f, this.spOutCircle.color.g * 255f, this.spOutCircle.color.b * 255f, 255f);
 		this.spOutCircle.gameObject.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, -Time.time * 32f));
 		this.spOutCircle.gameObject.transform.localScale = Vector3.one;
