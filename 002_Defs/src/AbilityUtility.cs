@@ -88,10 +88,10 @@ public class BuffBitFlagHelper : BitFlagHelper
             // Built lazily once, holding every BuffType index from 0 up to End minus one.
             if (allBitsArray == null || allBitsArray.Length == 0)
             {
-                int num = (int)BuffType.End;
-                allBitsArray = new int[num];
+                int buffTypeCount = (int)BuffType.End;
+                allBitsArray = new int[buffTypeCount];
 
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < buffTypeCount; i++)
                 {
                     allBitsArray[i] = i;
                 }

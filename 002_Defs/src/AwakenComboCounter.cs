@@ -254,9 +254,9 @@ public class AwakenComboCounter : AwakenBase
 			return 0.0f;
 		}
 
-		GameObject obj = GameFactory.Instance.CreateGameText(GameText.ComboCounter);
-		m_cmnInfo.unit.SetText(obj, Vector2.zero, 0, UnitController.layer3);
-		ComboCounterTextController ctrl = obj.GetComponent<ComboCounterTextController>();
+		GameObject textObj = GameFactory.Instance.CreateGameText(GameText.ComboCounter);
+		m_cmnInfo.unit.SetText(textObj, Vector2.zero, 0, UnitController.layer3);
+		ComboCounterTextController ctrl = textObj.GetComponent<ComboCounterTextController>();
 		ctrl.Show();
 		m_cmnInfo.unit.ComboCounterTextStack.Push(ctrl);
 
@@ -278,7 +278,7 @@ public class AwakenComboCounter : AwakenBase
 
 		if(m_cmnInfo.unit.CrossCounterOK)
 		{
-			GameObject obj = GameFactory.Instance.CreateGameText(GameText.AntiCross);
+			GameObject textObj = GameFactory.Instance.CreateGameText(GameText.AntiCross);
 
 			float y = 0.0f;
 			if(_isCombo)
@@ -287,8 +287,8 @@ public class AwakenComboCounter : AwakenBase
 				y = 62.0f;
 			}
 
-			m_cmnInfo.unit.SetText(obj, new Vector2(0.0f, y), 0, UnitController.layer3);
-			AntiCrossTextController ctrl = obj.GetComponent<AntiCrossTextController>();
+			m_cmnInfo.unit.SetText(textObj, new Vector2(0.0f, y), 0, UnitController.layer3);
+			AntiCrossTextController ctrl = textObj.GetComponent<AntiCrossTextController>();
 			ctrl.Show();
 		}
 	}
@@ -324,7 +324,7 @@ public class AwakenComboCounter : AwakenBase
 	/// </summary>
 	public static void GetComboCounterJudgeInfoList(UnitRootController _unitRoot, UnitController _atkUnit, UnitController _defUnit, List<JudgeInfo> _judgeInfoList, List<JudgeInfo> _delInfoList)
 	{
-		GameUtility.Number2 num = _unitRoot.GetIndexFromUid(_defUnit.Uid);		
+		GameUtility.Number2 defIndex = _unitRoot.GetIndexFromUid(_defUnit.Uid);		
 		GameUtility.Number2[] defCells = null;
 
 		//通常サイズ
@@ -332,7 +332,7 @@ public class AwakenComboCounter : AwakenBase
 		{
 			defCells = new GameUtility.Number2[]
 			{
-				new GameUtility.Number2(num.col, num.row)
+				new GameUtility.Number2(defIndex.col, defIndex.row)
 			};
 		}
 		//大サイズ
@@ -341,10 +341,10 @@ public class AwakenComboCounter : AwakenBase
 			// A large unit takes up 2x2 cells, anchored at the index given for its Uid.
 			defCells = new GameUtility.Number2[]
 			{
-				new GameUtility.Number2(num.col, num.row),
-				new GameUtility.Number2(num.col, num.row + 1),
-				new GameUtility.Number2(num.col + 1, num.row),
-				new GameUtility.Number2(num.col + 1, num.row + 1)
+				new GameUtility.Number2(defIndex.col, defIndex.row),
+				new GameUtility.Number2(defIndex.col, defIndex.row + 1),
+				new GameUtility.Number2(defIndex.col + 1, defIndex.row),
+				new GameUtility.Number2(defIndex.col + 1, defIndex.row + 1)
 			};
 		}
 		
@@ -427,13 +427,13 @@ public class AwakenComboCounter : AwakenBase
 	{
 		List<int> normalList = new List<int>();
 		
-		int num = 0;
+		int holderCount = 0;
 
 		for(int i = 0; i < _judgeList.Count; i++)
 		{		
 			if(_judgeList[i].attackers[0].attacker.IsAwakenType(AwakenPowerType.ComboCounter))
 			{
-				num++;
+				holderCount++;
 			}
 			else
 			{
@@ -444,7 +444,7 @@ public class AwakenComboCounter : AwakenBase
 			}
 		}
 		
-		return num + normalList.Count;
+		return holderCount + normalList.Count;
 	}
 
 
@@ -731,18 +731,18 @@ public class AwakenComboCounter : AwakenBase
 	//指定陣営上のコンボカウンター持ち
 	public int GetComboCounterAwakenUnitNum(GameUtility.UnitStand _stand)
 	{
-		int num = 0;
+		int holderCount = 0;
 
 		List<UnitController> units = m_cmnInfo.unitRoot.GetUnits(_stand, false, false);
 		for(int i = 0; i < units.Count; i++)
 		{
 			if(units[i].AwkCtrl.IsAwakenType(AwakenPowerType.ComboCounter))
 			{
-				num++;
+				holderCount++;
 			}
 		}
 
-		return num;
+		return holderCount;
 	}
 
 }

@@ -114,7 +114,7 @@ public class AwakenItemEffectUp : AwakenBase
 	{
 		// Linear in the number of holders on the side: 0 holders give 0.0, 3 holders give 1.5.
 		// Nothing here caps the value.
-		int num = unitRoot.AwakenUnitCount((int)stand, AwakenPowerType.ItemEffectUp);
-		return num * EFFECT_UP_RATE;
+		int holderCount = unitRoot.AwakenUnitCount((int)stand, AwakenPowerType.ItemEffectUp);
+		return holderCount * EFFECT_UP_RATE;
 	}
 }

@@ -548,10 +548,10 @@ public class AwakenItemGenerate : AwakenBase
         {
             // The last argument is 0 for stun and 1 otherwise, so a stun item on a unit is created
             // differently from the buff items.
-            GameObject obj = GameFactory.Instance.CreateFieldItem4Unit(id, false, (aim == FieldItemAim.AwkStun) ? 0 : 1);
-            obj.transform.parent = m_cmnInfo.unit.fieldItemRoot.transform;
-            obj.transform.localPosition = Vector3.zero;
-            item = obj.GetComponent<FieldItemUnitController>();
+            GameObject itemObj = GameFactory.Instance.CreateFieldItem4Unit(id, false, (aim == FieldItemAim.AwkStun) ? 0 : 1);
+            itemObj.transform.parent = m_cmnInfo.unit.fieldItemRoot.transform;
+            itemObj.transform.localPosition = Vector3.zero;
+            item = itemObj.GetComponent<FieldItemUnitController>();
             // The finish callback removes the item from this unit's list, so expiry through
             // DecTerm can shrink the list while it is being walked.
             item.AttachReceiver(AwakenFieldItemUnitFinish);
@@ -845,10 +845,10 @@ public class AwakenItemGenerate : AwakenBase
 
     private static float AwakenStunAction(UnitRootController unitRoot, bool removeOnly)
     {
-        float a = AwakenStunActionExec(unitRoot.GetPlayerUnits(), removeOnly);
-        float b = AwakenStunActionExec(unitRoot.GetEnemyUnits(), removeOnly);
+        float playerRate = AwakenStunActionExec(unitRoot.GetPlayerUnits(), removeOnly);
+        float enemyRate = AwakenStunActionExec(unitRoot.GetEnemyUnits(), removeOnly);
         // Returns the longer rate of both sides so the caller can wait for every stun effect.
-        return Mathf.Max(a, b);
+        return Mathf.Max(playerRate, enemyRate);
     }
 
     private static float AwakenStunActionExec(List<UnitController> units, bool removeOnly)

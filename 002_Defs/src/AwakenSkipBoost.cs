@@ -73,8 +73,8 @@ public class AwakenSkipBoost : AwakenBase
 	/// <param name="stand">Stand.</param>
 	static bool SkipBoostByStand( SkipType type, UnitRootController unitRoot, GameUtility.UnitStand stand )
 	{
-		int num = unitRoot.AwakenUnitCount( (int)stand, AwakenPowerType.SkipBoost );
-		if( num <= 0 ){
+		int holderCount = unitRoot.AwakenUnitCount( (int)stand, AwakenPowerType.SkipBoost );
+		if( holderCount <= 0 ){
 			return false;
 		}
 		int boost = 0;
@@ -102,7 +102,7 @@ public class AwakenSkipBoost : AwakenBase
 
 		// Negative so the skill turn comes sooner; two awaken units with boost 3 give -6 to each
 		// target unit.
-		int addTurn = -(num * boost);
+		int addTurn = -(holderCount * boost);
 		bool ret = false;
 		var units = ( stand == GameUtility.UnitStand.Player ) ? unitRoot.GetPlayerUnits() : unitRoot.GetEnemyUnits();
 

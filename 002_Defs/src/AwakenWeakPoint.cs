@@ -342,16 +342,16 @@ public class AwakenWeakPoint : AwakenBase
     }
 
     public int GetLotteryNum(GameUtility.UnitStand _stand) {
-        int num = 0;
+        int count = 0;
 
         List<UnitController> units = m_cmnInfo.unitRoot.GetUnits(_stand, false);
         for (int i = 0; i < units.Count; i++) {
             if (units[i].AwkCtrl.WeakPoint.IsLottery) {
-                num++;
+                count++;
             }
         }
 
-        return num;
+        return count;
     }
 
     public int[] GetWeaknessDir() {
@@ -359,15 +359,15 @@ public class AwakenWeakPoint : AwakenBase
     }
 
     public int GetWeaknessNum() {
-        int num = 0;
+        int count = 0;
 
         for (int i = 0; i < m_wknMax; i++) {
             if (m_wknDir[i] != -1) {
-                num++;
+                count++;
             }
         }
 
-        return num;
+        return count;
     }
 
     public int GetWeaknessMax() {
@@ -674,60 +674,60 @@ public class AwakenWeakPoint : AwakenBase
     }
 
     int getWeaknessAwakenUnitNum(GameUtility.UnitStand _stand) {
-        int num = 0;
+        int count = 0;
 
         List<UnitController> units = m_cmnInfo.unitRoot.GetUnits(_stand, false);
         for (int i = 0; i < units.Count; i++) {
             var awk = units[i].AwkCtrl;
 
             if (awk.IsAwakenType(AwakenPowerType.WeakPoint)) {
-                num += ONE_UNIT_GRANT_MAX;
+                count += ONE_UNIT_GRANT_MAX;
             }
             else if (awk.IsAwakenType(AwakenPowerType.SkipBoost)) {
-                num += AwakenSkipBoost.ONE_UNIT_GRANT_MAX;
+                count += AwakenSkipBoost.ONE_UNIT_GRANT_MAX;
             }
         }
 
-        return num;
+        return count;
     }
 
     int getWeaknessGrantTotalNum(GameUtility.UnitStand _stand) {
-        int num = 0;
+        int count = 0;
 
         List<UnitController> units = m_cmnInfo.unitRoot.GetUnits(_stand, true);
         for (int i = 0; i < units.Count; i++) {
             if (units[i].AwkCtrl.WeakPoint.IsWeakness()) {
-                num += units[i].AwkCtrl.WeakPoint.GetWeaknessNum();
+                count += units[i].AwkCtrl.WeakPoint.GetWeaknessNum();
             }
         }
 
-        return num;
+        return count;
     }
 
     int getWeaknessGrantUnitNum(GameUtility.UnitStand _stand) {
-        int num = 0;
+        int count = 0;
 
         List<UnitController> units = m_cmnInfo.unitRoot.GetUnits(_stand, false);
         for (int i = 0; i < units.Count; i++) {
             if (units[i].AwkCtrl.WeakPoint.IsWeakness()) {
-                num++;
+                count++;
             }
         }
 
-        return num;
+        return count;
     }
 
     int getWeaknessEmptyUnitNum(GameUtility.UnitStand _stand) {
-        int num = 0;
+        int count = 0;
 
         List<UnitController> units = m_cmnInfo.unitRoot.GetUnits(_stand, false);
         for (int i = 0; i < units.Count; i++) {
             if (units[i].AwkCtrl.WeakPoint.GetWeaknessNum() < units[i].AwkCtrl.WeakPoint.GetWeaknessMax()) {
-                num++;
+                count++;
             }
         }
 
-        return num;
+        return count;
     }
 
     /// <summary>

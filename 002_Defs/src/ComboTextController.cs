@@ -223,13 +223,13 @@ public class ComboTextController : GameTextController
             int mod = combo % 4;
             if (count > 0 && mod == 0)
             {
-                GameObject obj = GameFactory.Instance.CreateComboEffect(count - 1);
-                if (obj != null)
+                GameObject effectObj = GameFactory.Instance.CreateComboEffect(count - 1);
+                if (effectObj != null)
                 {
-                    UnityUtility.Active(obj);
-                    obj.transform.parent = effectRoot.transform;
-                    obj.transform.localPosition = Vector3.zero;
-                    EffectController effect = obj.GetComponent<EffectController>();
+                    UnityUtility.Active(effectObj);
+                    effectObj.transform.parent = effectRoot.transform;
+                    effectObj.transform.localPosition = Vector3.zero;
+                    EffectController effect = effectObj.GetComponent<EffectController>();
                     effect.Play();
                 }
             }

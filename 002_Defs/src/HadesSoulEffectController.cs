@@ -90,10 +90,10 @@ public class HadesSoulEffectController : MonoBehaviour
                     // Cleared at once so the arrival effect is spawned once, not on every frame of
                     // the trail fade.
                     isSoulIn = false;
-                    GameObject obj = GameFactory.Instance.CreateEffect(GameEffect.HadesSoulIn);
-                    obj.transform.parent = gameObject.transform.parent;
-                    obj.transform.localPosition = new Vector3(v.x, v.y, posZ - 1f);
-                    EffectController ec = obj.GetComponent<EffectController>();
+                    GameObject effectObj = GameFactory.Instance.CreateEffect(GameEffect.HadesSoulIn);
+                    effectObj.transform.parent = gameObject.transform.parent;
+                    effectObj.transform.localPosition = new Vector3(v.x, v.y, posZ - 1f);
+                    EffectController ec = effectObj.GetComponent<EffectController>();
                     ec.Play();
                 }
             }

@@ -19,12 +19,12 @@ public class IronWallController : MonoBehaviour
             UnityUtility.Deactive(objWall);
         }
 
-        GameObject obj = GameFactory.Instance.CreateEffect(GameEffect.IronWall);
-        if (obj != null)
+        GameObject effectObj = GameFactory.Instance.CreateEffect(GameEffect.IronWall);
+        if (effectObj != null)
         {
-            obj.transform.parent = gameObject.transform;
-            obj.transform.localPosition = new Vector3(0f, 0f, -1f);
-            ac = obj.GetComponent<AnimationController>();
+            effectObj.transform.parent = gameObject.transform;
+            effectObj.transform.localPosition = new Vector3(0f, 0f, -1f);
+            ac = effectObj.GetComponent<AnimationController>();
             ac.Stop();
             UnityUtility.Deactive(ac.gameObject);
         }

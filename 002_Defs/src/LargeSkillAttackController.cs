@@ -753,11 +753,11 @@ public class LargeSkillAttackController : SkillController
 			}
 			else
 			{
-				GameObject	obj = GameFactory.Instance.CreateEffect( GameEffect.StunDmgSkill );
+				GameObject	effectObj = GameFactory.Instance.CreateEffect( GameEffect.StunDmgSkill );
 				Vector2 targetPosition = unitRoot.FiledDefaultPos[ col, row ];
-				obj.transform.localPosition = new Vector3( targetPosition.x, targetPosition.y, UnitController.layer1 );
+				effectObj.transform.localPosition = new Vector3( targetPosition.x, targetPosition.y, UnitController.layer1 );
 
-				EffectController	ec = obj.GetComponent< EffectController >();
+				EffectController	ec = effectObj.GetComponent< EffectController >();
 				ec.Play();
 			}
 		}
@@ -768,11 +768,11 @@ public class LargeSkillAttackController : SkillController
 			//---------------------------------------------------------------
 			if( !isCo011 )
 			{
-				GameObject	obj = GameFactory.Instance.CreateSkillAtkEffect( (GameUtility.Attr)attr, GetEffectLv( model, GameUtility.Size.Large, defData.isDerivation ) );
+				GameObject	effectObj = GameFactory.Instance.CreateSkillAtkEffect( (GameUtility.Attr)attr, GetEffectLv( model, GameUtility.Size.Large, defData.isDerivation ) );
 				Vector2 targetPosition = unitRoot.FiledDefaultPos[ col, row ];
-				obj.transform.localPosition = new Vector3( targetPosition.x, targetPosition.y, UnitController.layer1 );
+				effectObj.transform.localPosition = new Vector3( targetPosition.x, targetPosition.y, UnitController.layer1 );
 
-				EffectController	ec = obj.GetComponent< EffectController >();
+				EffectController	ec = effectObj.GetComponent< EffectController >();
 				ec.Play();
             }
         }

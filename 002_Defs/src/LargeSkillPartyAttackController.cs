@@ -154,10 +154,10 @@ public class LargeSkillPartyAttackController : SkillController
 
 	private IEnumerator PlayEffectAfterDelay(int col, int row, GameUtility.Attr attr, bool isDerivation, float delayTime) {
 		yield return new WaitForSeconds(delayTime);
-		var obj = GameFactory.Instance.CreateSkillAtkEffect(attr, SkillController.GetEffectLv(model, GameUtility.Size.Large, isDerivation));
+		var effectObj = GameFactory.Instance.CreateSkillAtkEffect(attr, SkillController.GetEffectLv(model, GameUtility.Size.Large, isDerivation));
 		var pos = unitRoot.FiledDefaultPos[col, row];
-		obj.transform.localPosition = new Vector3(pos.x, pos.y, UnitController.layer1);
-		var effect = obj.GetComponent<EffectController>();
+		effectObj.transform.localPosition = new Vector3(pos.x, pos.y, UnitController.layer1);
+		var effect = effectObj.GetComponent<EffectController>();
 		effect.Play();
 	}
 	

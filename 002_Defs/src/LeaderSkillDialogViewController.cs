@@ -87,52 +87,52 @@ public class LeaderSkillDialogViewController : MonoBehaviour
 			{
 				UnityUtility.Deactive(this.reviveObject);
 			}
-			int num = 0;
-			int num2 = 0;
+			int intervalSlot = 0;
+			int remainTurn = 0;
 			PlayerModel playerModel = (!UnityUtility.isPlayer(this.stand)) ? GamePlayManager.Instance.Enemy : GamePlayManager.Instance.Player;
 			// Checked from slot 3 down to slot 1, so the lowest-numbered slot with an interval
 			// wins.
 			if (leaderSkillMasterModel.ivl3 > 0)
 			{
-				num = 3;
-				num2 = ((!isFriend) ? playerModel.LeaderSkillInterval3 : playerModel.FriendLeaderSkillInterval3);
+				intervalSlot = 3;
+				remainTurn = ((!isFriend) ? playerModel.LeaderSkillInterval3 : playerModel.FriendLeaderSkillInterval3);
 			}
 			if (leaderSkillMasterModel.ivl2 > 0)
 			{
-				num = 2;
-				num2 = ((!isFriend) ? playerModel.LeaderSkillInterval2 : playerModel.FriendLeaderSkillInterval2);
+				intervalSlot = 2;
+				remainTurn = ((!isFriend) ? playerModel.LeaderSkillInterval2 : playerModel.FriendLeaderSkillInterval2);
 			}
 			if (leaderSkillMasterModel.ivl1 > 0)
 			{
-				num = 1;
-				num2 = ((!isFriend) ? playerModel.LeaderSkillInterval : playerModel.FriendLeaderSkillInterval);
+				intervalSlot = 1;
+				remainTurn = ((!isFriend) ? playerModel.LeaderSkillInterval : playerModel.FriendLeaderSkillInterval);
 			}
 			this.turnObject.SetActive(true);
 			// A stored remaining count of 0 falls back to the master interval plus one. For
 			// example, ivl1 = 3 shows 4.
-			if (num2 == 0)
+			if (remainTurn == 0)
 			{
-				switch (num)
+				switch (intervalSlot)
 				{
 				case 2:
-					num2 = leaderSkillMasterModel.ivl2 + 1;
+					remainTurn = leaderSkillMasterModel.ivl2 + 1;
 					break;
 				case 3:
-					num2 = leaderSkillMasterModel.ivl3 + 1;
+					remainTurn = leaderSkillMasterModel.ivl3 + 1;
 					break;
 				default:
-					num2 = leaderSkillMasterModel.ivl1 + 1;
+					remainTurn = leaderSkillMasterModel.ivl1 + 1;
 					break;
 				}
 			}
 			// The enemy's counter is shown one higher while it is the enemy's first turn.
 			if (UnityUtility.isEnemy(this.stand) && GamePlayManager.Instance.IsEnemyFirstTurn)
 			{
-				num2++;
+				remainTurn++;
 			}
 			if (this.turnText != null)
 			{
-				this.turnText.text = UnityUtility.NumString(num2);
+				this.turnText.text = UnityUtility.NumString(remainTurn);
 				this.turnText.Commit();
 			}
 		}

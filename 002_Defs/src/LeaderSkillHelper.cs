@@ -465,19 +465,19 @@ public class LeaderSkillHelper
 		return isActivated;
 	}
 	
-	private void AddBonusUpLeaderSkill(int val1, int val2)
+	private void AddBonusUpLeaderSkill(int amount, int rewardKind)
 	{
-		// val2 selects the reward kind: 1 coins, 2 tickets, 3 experience; any other value adds
+		// rewardKind selects the reward kind: 1 coins, 2 tickets, 3 experience; any other value adds
 		// nothing.
-		switch(val2) {
+		switch(rewardKind) {
 		case 1:
-			GamePlayManager.Instance.AddLeaderSkillCoinBonus(val1);
+			GamePlayManager.Instance.AddLeaderSkillCoinBonus(amount);
 			break;
 		case 2:
-			GamePlayManager.Instance.AddLeaderSkillTicketBonus(val1);
+			GamePlayManager.Instance.AddLeaderSkillTicketBonus(amount);
 			break;
 		case 3:
-			GamePlayManager.Instance.AddLeaderSkillExpBonus(val1);
+			GamePlayManager.Instance.AddLeaderSkillExpBonus(amount);
 			break;
 		}
 	}

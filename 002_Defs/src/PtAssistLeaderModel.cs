@@ -383,22 +383,22 @@ public class PtAssistLeaderModel
 			return 0;
 		}
 
-		int num = 0;
+		int count = 0;
 
 		if (ls.type1 == BuffType.BonusUp)
 		{
-			num += 1;
+			count += 1;
 		}
 		if (ls.type2 == BuffType.BonusUp)
 		{
-			num += 1;
+			count += 1;
 		}
 		if (ls.type3 == BuffType.BonusUp)
 		{
-			num += 1;
+			count += 1;
 		}
 
-		return num;
+		return count;
 	}
 
 	/// <summary>

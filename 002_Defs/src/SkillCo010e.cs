@@ -595,19 +595,19 @@ public class SkillCo010e : MonoBehaviour {
 	//================
 	public static GameObject createSprite( string sprName, GameObject _spritePfb ) {
 		tk2dSprite sprite = null;
-		GameObject obj = null;
+		GameObject spriteObj = null;
 
-		obj = GameObject.Instantiate( _spritePfb );
-		if (obj != null) {
-			sprite = obj.GetComponent<tk2dSprite>();
-			obj.name = sprName;
+		spriteObj = GameObject.Instantiate( _spritePfb );
+		if (spriteObj != null) {
+			sprite = spriteObj.GetComponent<tk2dSprite>();
+			spriteObj.name = sprName;
 
-			obj.SetActive(false);
+			spriteObj.SetActive(false);
 		}
 
 		// Runs even when Instantiate returns null.
-		GameUtility.ChangeLayersRecursively(obj, "Game");
-		return obj;
+		GameUtility.ChangeLayersRecursively(spriteObj, "Game");
+		return spriteObj;
 	}
 
 	//================

@@ -301,10 +301,10 @@ public class SkillCo018r : MonoBehaviour {
                 // hits in quick succession overlap instead of restarting a single instance.
                 // maxAttackNum must be set before this call.
                 for (int i = 0; i < maxAttackNum; ++i) {
-                    GameObject obj = GameObject.Instantiate(effectFlash.gameObject);
-                    obj.transform.parent = this.gameObject.transform;
-                    obj.transform.localPosition = Vector3.zero;
-                    effectFlashs.Add(GetEffectController(obj));
+                    GameObject flashObj = GameObject.Instantiate(effectFlash.gameObject);
+                    flashObj.transform.parent = this.gameObject.transform;
+                    flashObj.transform.localPosition = Vector3.zero;
+                    effectFlashs.Add(GetEffectController(flashObj));
                 }
             }
 
@@ -456,8 +456,8 @@ public class SkillCo018r : MonoBehaviour {
     /// positions onto the last entry.
     /// </summary>
     public float AddTarget(SkillController.StDefData defData, int attackNum, float baseDelayTime) {
-        int num = effectInfos.Count;
-        int last = num - 1;
+        int infoCount = effectInfos.Count;
+        int last = infoCount - 1;
 
         Vector3 targetPos = defData.defender.GetLocalPosition(0);
         // Large defenders double the standoff radius so the unit circles outside their bigger
@@ -466,7 +466,7 @@ public class SkillCo018r : MonoBehaviour {
 
         // Consecutive hits on the same defender extend the last entry instead of adding a new wire
         // shot. The returned time is the old end time, when the added attacks begin.
-        if (num > 0 && effectInfos[last].defenderUid == defData.defender.Uid) {
+        if (infoCount > 0 && effectInfos[last].defenderUid == defData.defender.Uid) {
             //同じ相手なら一連につながるアニメーション
             float oldTime = effectInfos[last].timeEnd;
             effectInfos[last].timeEnd = oldTime + attackPeriod * attackNum;
@@ -478,7 +478,7 @@ public class SkillCo018r : MonoBehaviour {
             return oldTime;
         } else {
             EffectInfo effectInfo = new EffectInfo();
-            if (num == 0) {
+            if (infoCount == 0) {
                 effectInfo.timeStart = baseDelayTime;
                 effectInfo.posStart = unit.GetLocalPosition(0);
                 effectInfo.posStart = new Vector3(effectInfo.posStart.x, effectInfo.posStart.y, basePosZ);

@@ -672,21 +672,21 @@ public class SkillCo021k : MonoBehaviour {
 	tk2dSprite CreateSprite(string spriteName) {
 		tk2dSprite ret = null;
 		if(spritePfb != null) {
-			GameObject obj = GameObject.Instantiate(spritePfb) as GameObject;
-			if(obj != null) {
-				ret = obj.GetComponent<tk2dSprite>();
+			GameObject spriteObj = GameObject.Instantiate(spritePfb) as GameObject;
+			if(spriteObj != null) {
+				ret = spriteObj.GetComponent<tk2dSprite>();
 				if(ret != null) {
-					obj.name = spriteName;
-					GameUtility.ChangeLayersRecursively(obj, "Game");
+					spriteObj.name = spriteName;
+					GameUtility.ChangeLayersRecursively(spriteObj, "Game");
 					
 					ret.SetSprite(spriteCollectionData, spriteName);
 					
-       			 	obj.SetActive(true);
+       			 	spriteObj.SetActive(true);
 				} else {
 					// The instance has no tk2dSprite, so it is discarded and no sprite is
 					// returned.
-					GameObject.DestroyObject(obj);
-					obj = null;
+					GameObject.DestroyObject(spriteObj);
+					spriteObj = null;
 				}
 			}
 		}

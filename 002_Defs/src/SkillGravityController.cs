@@ -142,10 +142,10 @@ public class SkillGravityController : SkillController
 		// This waits delayTime a second time on top of AttackExec's wait, so a unit caster's hit
 		// lands 0.3 + 0.3 + addDelay + 1.25 s after start.
 		yield return new WaitForSeconds(delayTime);
-		GameObject obj = GameFactory.Instance.CreateEffect(GameEffect.Gravity);
+		GameObject effectObj = GameFactory.Instance.CreateEffect(GameEffect.Gravity);
 		Vector3 pos = defData.defender.GetLocalPosition();
-		obj.transform.localPosition = new Vector3(pos.x, pos.y, UnitController.layer1);
-		EffectController effect = obj.GetComponent<EffectController>();
+		effectObj.transform.localPosition = new Vector3(pos.x, pos.y, UnitController.layer1);
+		EffectController effect = effectObj.GetComponent<EffectController>();
 		effect.Play();
 		// Damage is applied 1.25 s after the effect starts. This matches the 1.25 s in the finish
 		// delay.

@@ -206,11 +206,11 @@ public class SkillPartyAttackController : SkillController
     {
         yield return new WaitForSeconds(delayTime);
 
-        GameObject obj = GameFactory.Instance.CreateSkillAtkEffect(attr, SkillController.GetEffectLv(model, GameUtility.Size.Normal, isDerivation));
+        GameObject effectObj = GameFactory.Instance.CreateSkillAtkEffect(attr, SkillController.GetEffectLv(model, GameUtility.Size.Normal, isDerivation));
         Vector2 pos = unitRoot.FiledDefaultPos[col, row];
-        obj.transform.localPosition = new Vector3(pos.x, pos.y, UnitController.layer1);
+        effectObj.transform.localPosition = new Vector3(pos.x, pos.y, UnitController.layer1);
 
-        EffectController effect = obj.GetComponent<EffectController>();
+        EffectController effect = effectObj.GetComponent<EffectController>();
         effect.Play();
     }
 
