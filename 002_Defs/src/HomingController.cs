@@ -15,11 +15,11 @@ public class HomingController : MonoBehaviour
     private float destroyWaitTime = 0.8f;
 
     private HomingType type;
-    private Vector2[] v;
+    private Vector2[] pathPoints;
     private float z;
     private float timer;
 
-    private Action a;
+    private Action updateAction;
     private UnitController targetUnit;
     private Action<UnitController, GameObject, bool, AddInfo> cbHit;
     private Action<GameObject> cbFinish;
@@ -45,7 +45,7 @@ public class HomingController : MonoBehaviour
         this.type = type;
         // Copies the path because the emitter reuses and changes the same vecs array for every
         // shot.
-        v = new Vector2[vecs.Length];
+        pathPoints = new Vector2[vecs.Length];
         this.z = z;
         this.homingTime = homingTime;
         this.targetUnit = targetUnit;
@@ -140,10 +140,10 @@ public class HomingController : MonoBehaviour
             }
         }
 
-        for (int i = 0; i < v.Length; i++)
+        for (int i = 0; i < pathPoints.Length; i++)
         {
-            v[i].x = vecs[i].x;
-            v[i].y = vecs[i].y;
+            pathPoints[i].x = vecs[i].x;
+            pathPoints[i].y = vecs[i].y;
         }
         timer = 0f;
 
@@ -155,7 +155,7 @@ public class HomingController : MonoBehaviour
         }
         else
         {
-            a = Update_Anim;
+            updateAction = Update_Anim;
         }
 
         cbHit = whenHit;
@@ -168,9 +168,9 @@ public class HomingController : MonoBehaviour
 
     void Update()
     {
-        if (a != null)
+        if (updateAction != null)
         {
-            a();
+            updateAction();
         }
     }
 
@@ -200,13 +200,13 @@ public class HomingController : MonoBehaviour
             imgRate = 1f;
             // After the hit the bullet stays alive for destroyWaitTime, so the trail can fade
             // before cbFinish returns it to the pool.
-            a = Update_WaitDestroy;
+            updateAction = Update_WaitDestroy;
 
             timer = 0f;
         }
 
-        Vector3 posOrigin = BezierUtil.GetVec2(v, rate);
-        Vector3 posNext = BezierUtil.GetVec2(v, imgRate);
+        Vector3 posOrigin = BezierUtil.GetVec2(pathPoints, rate);
+        Vector3 posNext = BezierUtil.GetVec2(pathPoints, imgRate);
         if (m_addInfo == null)
         {
             float moveRadian = Mathf.Atan2(posNext.y - posOrigin.y, posNext.x - posOrigin.x) * Mathf.Rad2Deg;
@@ -225,9 +225,9 @@ public class HomingController : MonoBehaviour
         {
             if (m_addInfo.IsCol013_Witch && customHead != null)
             {
-                // Wheel shots move in a straight line from v[0] to v[1] with no rotation. They
+                // Wheel shots move in a straight line from pathPoints[0] to pathPoints[1] with no rotation. They
                 // ignore the Bézier path.
-                posNext = Vector3.Lerp(v[0], v[1], imgRate);
+                posNext = Vector3.Lerp(pathPoints[0], pathPoints[1], imgRate);
                 customHead.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, 0f));
                 transform.localPosition = posNext;
             }
@@ -241,7 +241,7 @@ public class HomingController : MonoBehaviour
 
         if (imgRate >= 1f)
         {
-            a = null;
+            updateAction = null;
 
             if (cbFinish != null)
             {
@@ -279,12 +279,12 @@ public class HomingController : MonoBehaviour
             customBoot = null;
         }
 
-        a = null;
+        updateAction = null;
     }
 
     void delayWait()
     {
-        a = Update_Anim;
+        updateAction = Update_Anim;
     }
 
     /// <summary>
