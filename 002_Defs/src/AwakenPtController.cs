@@ -202,23 +202,23 @@ public class AwakenPtController : MonoBehaviour
     /// <param name="deltaTime"></param>
     private void UpdateAlphaForAwakenSkillReady(float deltaTime)
     {
-        float a = 0f;
+        float alpha = 0f;
         if (m_hasAwakenReady)
         {
             m_alpha_time += deltaTime;
             // This works out to |cos(π·t)|, which goes from 1 to 0 and back to 1 once per second.
-            a = Mathf.Abs(Mathf.Cos(m_alpha_time * 360 * Mathf.Deg2Rad / 2));
+            alpha = Mathf.Abs(Mathf.Cos(m_alpha_time * 360 * Mathf.Deg2Rad / 2));
             
         }
         else
         {
-            a = 1f;
+            alpha = 1f;
         }
 
         if (m_numberLabel != null)
         {
             // Outside the ready state alpha is forced to 1, so the label never stays half-faded.
-            m_numberLabel.color = new Color(m_numberLabel.color.r, m_numberLabel.color.g, m_numberLabel.color.b, a);
+            m_numberLabel.color = new Color(m_numberLabel.color.r, m_numberLabel.color.g, m_numberLabel.color.b, alpha);
         }
 
     }

@@ -133,7 +133,7 @@ public class FriendBuffCutInController : MonoBehaviour
 
 		// バフの数に合わせて調整する
 
-		int v = 1;
+		int slot = 1;
 
 		if (buffs != null)
 		{
@@ -141,13 +141,13 @@ public class FriendBuffCutInController : MonoBehaviour
 			{
 				// The buffs are shown one after another in slots of 1.4s. Buff i starts at
 				// 1.4*(i+1) + 0.25s, so the first starts at 1.65s, after the name text.
-				StartCoroutine(StartBuffTextAnim(buffs[i], animTime * v + (maskAnimTime + 0.05f)));
-				v++;
+				StartCoroutine(StartBuffTextAnim(buffs[i], animTime * slot + (maskAnimTime + 0.05f)));
+				slot++;
 			}
 		}
 
 		// マスクのアニメーションを開始する
-		Invoke("HideMaskAnim", animTime * v + (maskAnimTime + 0.05f));
+		Invoke("HideMaskAnim", animTime * slot + (maskAnimTime + 0.05f));
 	}
 
 

@@ -18,9 +18,9 @@ public class HomingEmitter
 
     public GameObject SetupAndGo(UnitRootController unitRoot, float minDist, float maxDist, int shotNum, HomingType type, int assetId, UnitController userUnit, UnitController targetUnit, float z, bool isMeleeSkill, HomingController.AddInfo addInfo = null)
     {
-        Vector2 f = userUnit.GetLocalPosition();
-        Vector2 t = targetUnit.GetLocalPosition();
-        float moveRadian = UnityEngine.Mathf.Atan2(t.y - f.y, t.x - f.x) * Mathf.Rad2Deg;
+        Vector2 fromPos = userUnit.GetLocalPosition();
+        Vector2 toPos = targetUnit.GetLocalPosition();
+        float moveRadian = UnityEngine.Mathf.Atan2(toPos.y - fromPos.y, toPos.x - fromPos.x) * Mathf.Rad2Deg;
 
         int posNum = 3;
         float homingTime = HOMING_TIME;
@@ -29,13 +29,13 @@ public class HomingEmitter
         {
             // Wheel shots use two points, a start and a target, and the start is recomputed for
             // each shot further down.
-            f.y = 1250f;
+            fromPos.y = 1250f;
             posNum = 2;
         }
 
         Vector2[] vs = new Vector2[posNum];
-        vs[0] = f;
-        vs[vs.Length - 1] = t;
+        vs[0] = fromPos;
+        vs[vs.Length - 1] = toPos;
 
         this.type = type;
         assetID = assetId;
@@ -52,7 +52,7 @@ public class HomingEmitter
             GameObject go = GameFactory.Instance.CreateSkillEmitter(GameFactory.SkillEmitterType.HomingObj);
             go.SetActive(true);
             go.transform.parent = unitRoot.transform;
-            go.transform.localPosition = new Vector3(f.x, f.y, z);
+            go.transform.localPosition = new Vector3(fromPos.x, fromPos.y, z);
 
             HomingController hc = go.GetComponent<HomingController>();
             if (hc != null)
@@ -64,8 +64,8 @@ public class HomingEmitter
                     // and minDist 20, the offsets are 40, 20, 0 and -20. Integer division makes
                     // the fan lean to one side when the count is even.
                     float dist = (multipleShotNum / 2 - i) * minDist;
-                    vs[1].x = f.x + Mathf.Cos(rad * Mathf.Deg2Rad) * dist;
-                    vs[1].y = f.y + Mathf.Sin(rad * Mathf.Deg2Rad) * dist;
+                    vs[1].x = fromPos.x + Mathf.Cos(rad * Mathf.Deg2Rad) * dist;
+                    vs[1].y = fromPos.y + Mathf.Sin(rad * Mathf.Deg2Rad) * dist;
 
                     rad = moveRadian + 180f;
                     // Also pulls the control point back behind the shooter by minDist to maxDist,
@@ -130,8 +130,8 @@ public class HomingEmitter
 
                         // The integer Range excludes its maximum, so this adds 0 to 29 degrees.
                         degree += UnityEngine.Random.Range(0, 30);
-                        vs[1].x = t.x + UnityEngine.Random.Range(-40f, 40f);
-                        vs[1].y = t.y + UnityEngine.Random.Range(-30f, 40f);
+                        vs[1].x = toPos.x + UnityEngine.Random.Range(-40f, 40f);
+                        vs[1].y = toPos.y + UnityEngine.Random.Range(-30f, 40f);
                         vs[0].x = vs[1].x + Mathf.Cos(Mathf.Deg2Rad * degree) * r;
                         vs[0].y = vs[1].y + Mathf.Sin(Mathf.Deg2Rad * degree) * r;
                     }

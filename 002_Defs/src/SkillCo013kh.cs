@@ -720,13 +720,13 @@ public partial class SkillCo013kh : MonoBehaviour
 		//// 引数のコルとナンバーが同じ場合は生成しない
 		var colRow = new Vector2(_col, _row);
 		// 1フィールド横端から横端までの距離
-		var f = Mathf.Abs(Vector3.Distance(m_fieldRoot.FiledDefaultPos[0, 0],
+		var stepDist = Mathf.Abs(Vector3.Distance(m_fieldRoot.FiledDefaultPos[0, 0],
 		                                    m_fieldRoot.FiledDefaultPos[1, 0]));
 		// 1フィールド縦端から縦端までの距離
-		var f1 = Mathf.Abs(Vector3.Distance(m_fieldRoot.FiledDefaultPos[0, 0],
+		var diagStepDist = Mathf.Abs(Vector3.Distance(m_fieldRoot.FiledDefaultPos[0, 0],
 		                                    m_fieldRoot.FiledDefaultPos[1, 1]));
 		// 最奥から最手前までの距離
-		var b1 = Mathf.Abs(Vector3.Distance(m_fieldRoot.FiledDefaultPos[0, 0],
+		var farDist = Mathf.Abs(Vector3.Distance(m_fieldRoot.FiledDefaultPos[0, 0],
 		                                    m_fieldRoot.FiledDefaultPos[GamePlayManager.F_COL-1,
 		                                                                GamePlayManager.F_ROW-1]));
 		// 攻撃の方向
@@ -741,51 +741,51 @@ public partial class SkillCo013kh : MonoBehaviour
             case GameUtility.MoveDir.TL:
                 dirRot = 270.0f;
                 m_stainTypeIdx = _layer - 1 + 4;
-                fieldPram = f1;
+                fieldPram = diagStepDist;
                 break;
             case GameUtility.MoveDir.T:
                 dirRot = 180.0f;
                 m_stainTypeIdx = _layer - 1;
-                fieldPram = f;
+                fieldPram = stepDist;
                 break;
             case GameUtility.MoveDir.TR:
                 dirRot = 180.0f;
                 m_stainTypeIdx = _layer - 1 + 4;
-                fieldPram = f1;
+                fieldPram = diagStepDist;
                 break;
             case GameUtility.MoveDir.L:
                 dirRot = 270.0f;
                 m_stainTypeIdx = _layer - 1;
-                fieldPram = f;
+                fieldPram = stepDist;
                 break;
             case GameUtility.MoveDir.R:
                 dirRot = 90.0f;
                 m_stainTypeIdx = _layer - 1;
-                fieldPram = f;
+                fieldPram = stepDist;
                 break;
             case GameUtility.MoveDir.BL:
                 dirRot = 0.0f;
                 m_stainTypeIdx = _layer - 1 + 4;
-                fieldPram = f1;
+                fieldPram = diagStepDist;
                 break;
             case GameUtility.MoveDir.B:
                 dirRot = 0.0f;
                 m_stainTypeIdx = _layer - 1;
-                fieldPram = f;
+                fieldPram = stepDist;
                 break;
             case GameUtility.MoveDir.BR:
                 dirRot = 90.0f;
                 m_stainTypeIdx = _layer - 1 + 4;
-                fieldPram = f1;
+                fieldPram = diagStepDist;
                 break;
         }
 
         // 遅延生成用
         var delayTime = 0.0f;
 		// The delay grows with the layer and with the step distance over the full field diagonal.
-		// With f of 1, layer 2, b1 of 10, a rate of 1 and a scale of 0.5, it is 2 / 10 × 0.5 = 0.1
+		// With stepDist of 1, layer 2, farDist of 10, a rate of 1 and a scale of 0.5, it is 2 / 10 × 0.5 = 0.1
 		// seconds.
-		var hitRate = (fieldPram * _layer) / b1;
+		var hitRate = (fieldPram * _layer) / farDist;
         delayTime = hitRate * m_hitDelayRate * m_scale.x;
 		if (_isDervation)
 		{
