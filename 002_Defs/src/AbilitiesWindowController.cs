@@ -59,7 +59,7 @@ public class AbilitiesWindowController : MonoBehaviour {
 			iconObj.GetComponent<tk2dBaseSprite>().SetSprite(SpriteNameHelper.GetAbilityById(abilitylist[0]));
 
 			for (int i = 1; i < iconNum; ++i) {
-				GameObject alternative = UnityEngine.Object.Instantiate(iconObj) as GameObject;
+				GameObject alternative = UnityEngine.Object.Instantiate(iconObj);
 				iconObjs[i] = alternative;
 			}
 			for (int i = 0, n = abilitylist.Count; i < n; ++i) {

@@ -244,11 +244,11 @@ public class UnitBuffHelper
     {
         this.Status.On(buff);
 
-        int index = (int)GameUtility.GetBuffTypeIndex(buff);
+        int index = GameUtility.GetBuffTypeIndex(buff);
 
         // Counts are kept in half-turns, two per turn, so a 3-turn buff with offset 0 stores 6;
         // addTurnOffset adjusts by one half-turn.
-        this.StatusCnt[index] = (int)(turn * 2) + addTurnOffset;
+        this.StatusCnt[index] = (turn * 2) + addTurnOffset;
         this.StatusVal[index] = val;
         this.StatusOpt[index] = opt;
         this.StatusOpt2[index] = opt2;
@@ -262,7 +262,7 @@ public class UnitBuffHelper
     {
         if (!this.Status.IsEnable(buff)) return;
 
-        int index = (int)GameUtility.GetBuffTypeIndex(buff);
+        int index = GameUtility.GetBuffTypeIndex(buff);
         this.Status.Off(buff);
         this.StatusCnt[index] = 0;
         this.StatusVal[index] = 0;
@@ -312,7 +312,7 @@ public class UnitBuffHelper
         if (this.StatusCnt[i] < 1)return;
 
         // ターン数の経過.
-        this.StatusCnt[i] -= (int)(turn * 2);
+        this.StatusCnt[i] -= (turn * 2);
         if (this.StatusCnt[i] < 1)
         {
             this.StatusCnt[i] = 0;
@@ -340,7 +340,7 @@ public class UnitBuffHelper
         if (index >= (int)BuffType.End) return 0;
 
         // Converts half-turns back to turns rounding up: 5 half-turns show as 3 turns.
-        int n = (int)StatusCnt[index] / 2;
+        int n = StatusCnt[index] / 2;
         if (StatusCnt[index] % 2 > 0) n = n + 1;
         return n;
     }
@@ -373,7 +373,7 @@ public class UnitBuffHelper
             bool isOdd = ((StatusCnt[index] % 2) != 0);
             // Turns are added as half-turns but capped at 1998, keeping odd or even parity so the
             // half-turn phase is unchanged.
-            StatusCnt[index] += (int)(turn * 2);
+            StatusCnt[index] += (turn * 2);
 
             if (StatusCnt[index] > 1998)
             {
@@ -393,7 +393,7 @@ public class UnitBuffHelper
     {
         int index = GameUtility.GetBuffTypeIndex(BuffType.Counter);
         // No cap or enabled check here, unlike the curse extension.
-        StatusCnt[index] += (int)(turn * 2);
+        StatusCnt[index] += (turn * 2);
     }
 
     public T GetOpt<T>(BuffType buffType)

@@ -812,7 +812,7 @@ public class AwakenItemGenerate : AwakenBase
             if (go != null)
             {
                 Vector3 localPos = stunUnits[i].GetLocalPosition();
-                go.transform.localPosition = new Vector3(localPos.x, localPos.y, (float)UnitController.layer1);
+                go.transform.localPosition = new Vector3(localPos.x, localPos.y, UnitController.layer1);
                 EffectController ec = go.GetComponent<EffectController>();
                 if (ec != null)
                 {

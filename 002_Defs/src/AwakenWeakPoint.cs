@@ -184,7 +184,7 @@ public class AwakenWeakPoint : AwakenBase
 
     public override void Load() {
         for (int i = 0; i < m_wknMax; i++) {
-            m_wknDir[i] = (int)m_cmnInfo.unit.Model.AwkWknDir[i];
+            m_wknDir[i] = m_cmnInfo.unit.Model.AwkWknDir[i];
         }
     }
 

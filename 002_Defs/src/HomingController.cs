@@ -87,9 +87,9 @@ public class HomingController : MonoBehaviour
                 {
                     // Frame counts are turned into seconds at 60 fps. The first shot sound plays
                     // at frame 6, which is 0.1 seconds.
-                    Invoke("playShotWheelSE", shotFirstTime * (float)totalFrame + shotInterval);
+                    Invoke("playShotWheelSE", shotFirstTime * totalFrame + shotInterval);
                     totalFrame += flush[i];
-                    Invoke("playHitWheelSE", shotFirstTime * (float)totalFrame + shotInterval);
+                    Invoke("playHitWheelSE", shotFirstTime * totalFrame + shotInterval);
                     totalFrame += 2; // ヒット2フレーム
                 }
             }

@@ -196,7 +196,7 @@ public class LargeSkillAttackController : SkillController
                 while(queLayer[i].Count > 0)
                 {
                     
-                    StDefData work = (StDefData)queLayer[i].Dequeue();
+                    StDefData work = queLayer[i].Dequeue();
 
 				    // A forced shot count of zero or less still plays one effect.
 				    int forceRapid = work.nForceRapid;
@@ -317,7 +317,7 @@ public class LargeSkillAttackController : SkillController
 
 			while( queLayer[ i ].Count > 0 )
 			{
-				StDefData work = (StDefData) queLayer[ i ].Dequeue();
+				StDefData work = queLayer[ i ].Dequeue();
 
 				// The whole layer index i is passed as the layer argument. AttackExec combines it
 				// with the shot index as layer*10 + shot.

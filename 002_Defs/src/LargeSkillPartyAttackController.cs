@@ -68,7 +68,7 @@ public class LargeSkillPartyAttackController : SkillController
 			
 			while(queLayer[i].Count > 0){
 				
-				StDefData d =  (StDefData)queLayer[i].Dequeue();
+				StDefData d =  queLayer[i].Dequeue();
                 // Each nonempty layer starts 0.2s after the previous one; e.g. the third such
                 // layer waits addDelay + 0.3 + 0.4.
                 StartCoroutine(AttackExec(d, d.defender, d.dir, d.col, d.row, d.index, addDelay + delayTime + (layerCnt * 0.2f)));

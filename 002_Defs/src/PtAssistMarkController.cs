@@ -88,7 +88,7 @@ public class PtAssistMarkController : MonoBehaviour {
 								lp.x = assistResult.ls2Exists ? -DistanceIntervalX * 0.5f : 0.0f;
 								// Rows are centred on the anchor: with lsCount 3 and an interval
 								// of 24, y runs 24, 0, -24.
-								lp.y = ((float)(assistResult.lsCount - 1) * DistanceIntervalY * 0.5f) - (i * DistanceIntervalY);
+								lp.y = ((assistResult.lsCount - 1) * DistanceIntervalY * 0.5f) - (i * DistanceIntervalY);
 								detailObjs[i].transform.localPosition = lp;
 								ApplySpriteColor(detailSprites[i], assistResult.lsMatches[i] ? ActiveColor : DeactiveColor);
 
@@ -120,7 +120,7 @@ public class PtAssistMarkController : MonoBehaviour {
 
 								Vector3 pos = detailObjs[index].transform.localPosition;
 								pos.x = DistanceIntervalX * 0.5f;
-								pos.y = ((float)(assistResult.gvmLsCount - 1) * DistanceIntervalY * 0.5f) - (i * DistanceIntervalY);
+								pos.y = ((assistResult.gvmLsCount - 1) * DistanceIntervalY * 0.5f) - (i * DistanceIntervalY);
 								detailObjs[index].transform.localPosition = pos;
 								ApplySpriteColor(detailSprites[index], assistResult.gvmLsMatches[i] ? ActiveColor2 : DeactiveColor2);
 

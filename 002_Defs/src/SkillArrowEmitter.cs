@@ -100,7 +100,7 @@ public class SkillArrowEmitter : MonoBehaviour
 			int arrowsDue = Mathf.FloorToInt(120f * progress);
 			// Hitting arrows are spread in proportion across the release. For example, with 4
 			// targets at progress 0.5, 60 arrows have gone and 2 of them hit.
-			int hitsDue = Mathf.FloorToInt((float)this.hitUnitIndices.Count * progress);
+			int hitsDue = Mathf.FloorToInt(this.hitUnitIndices.Count * progress);
 			// CreateArrow always increments arrowCount, even when it makes no arrow, so this loop
 			// ends.
 			while (this.arrowCount < arrowsDue)

@@ -152,7 +152,7 @@ public class SkillCo011s2 : MonoBehaviour
 
 		//bg作成
 		if (bgPfb != null) {
-			bgObj = Instantiate (bgPfb) as GameObject;
+			bgObj = Instantiate (bgPfb);
 			if (bgObj != null) {
 				bgObj.name = "bg";
 				GameUtility.ChangeLayersRecursively (bgObj, "Game");

@@ -277,7 +277,7 @@ public class SkillCo012r : MonoBehaviour
 			// target counted here.
 			aimSprites = new tk2dSprite[aimNum];
 			for (int i = 0, max = aimSprites.Length; i < max; i++) {
-				GameObject spriteObj = UnityEngine.Object.Instantiate(commonPrefab) as GameObject;
+				GameObject spriteObj = UnityEngine.Object.Instantiate(commonPrefab);
 				if (spriteObj != null) {
 					tk2dSprite sprite = spriteObj.GetComponent<tk2dSprite>();
 					if (sprite != null) {
@@ -296,7 +296,7 @@ public class SkillCo012r : MonoBehaviour
 			spriteId = spriteCollectionData.GetSpriteIdByName("co012_bulletmark");
 			bulletMarkSprites = new tk2dSprite[aimMoveInfos.Count];
 			for (int i = 0, max = bulletMarkSprites.Length; i < max; i++) {
-				GameObject spriteObj = UnityEngine.Object.Instantiate(commonPrefab) as GameObject;
+				GameObject spriteObj = UnityEngine.Object.Instantiate(commonPrefab);
 				if (spriteObj != null) {
 					tk2dSprite sprite = spriteObj.GetComponent<tk2dSprite>();
 					if (sprite != null) {

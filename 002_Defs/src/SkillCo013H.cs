@@ -168,7 +168,7 @@ public class SkillCo013H : MonoBehaviour
 
 		// 背景
 		if (bgPfb != null) {
-			bgObj = GameObject.Instantiate(bgPfb) as GameObject;
+			bgObj = GameObject.Instantiate(bgPfb);
 			if (bgObj != null) {
 				bgObj.name = "bg";	// "GameObject(Clone)"を"bg(Clone)"へ変更したかっただけ
 				GameUtility.ChangeLayersRecursively(bgObj, "Game");

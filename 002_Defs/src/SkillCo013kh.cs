@@ -667,7 +667,7 @@ public partial class SkillCo013kh : MonoBehaviour
 		}
 		if (hasSpriteFlag)
 		{
-			boneObj = Instantiate(_spritePfb) as GameObject;
+			boneObj = Instantiate(_spritePfb);
 			if (boneObj != null)
 			{
 				spr = boneObj.GetComponent<tk2dSprite>();

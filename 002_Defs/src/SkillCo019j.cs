@@ -284,7 +284,7 @@ public class SkillCo019j : MonoBehaviour
 		// 背景生成
 		if (bgPfb != null)
 		{
-			GameObject tmpBgObj = GameObject.Instantiate(bgPfb) as GameObject;
+			GameObject tmpBgObj = GameObject.Instantiate(bgPfb);
 			if (tmpBgObj != null)
 			{
 				tmpBgObj.name = "bg";

@@ -921,7 +921,7 @@ public class SkillCo020r : MonoBehaviour {
 		// then the base delay. Example: the third target gives 0.68 * (3 - 1 + 0.65) = 1.802
 		// seconds plus the delay. The list count must still match the swing order that
 		// UpdateSprines follows.
-		return swingTime * ((float)targetInfos.Count - 1f + damageTimeRatio) + baseDelayTime;
+		return swingTime * (targetInfos.Count - 1f + damageTimeRatio) + baseDelayTime;
 	}
 
 	//NOTE: AddTargetから1フレーム開けて呼んだ場合、1フレーム後にエフェクトが表示される

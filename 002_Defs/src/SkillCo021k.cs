@@ -655,7 +655,7 @@ public class SkillCo021k : MonoBehaviour {
 		if(_unit != null) {
 			// Scales the effects by board width. Worked example: F_COL 8 gives 0.5; AddTarget
 			// halves that again to 0.25 for a normal-size target.
-			globalScale = 4f / (float)GamePlayManager.F_COL;
+			globalScale = 4f / GamePlayManager.F_COL;
 			
         	// The distance between two neighbouring cells. It is the unit used for every
         	// bottom-edge offset.
@@ -672,7 +672,7 @@ public class SkillCo021k : MonoBehaviour {
 	tk2dSprite CreateSprite(string spriteName) {
 		tk2dSprite ret = null;
 		if(spritePfb != null) {
-			GameObject spriteObj = GameObject.Instantiate(spritePfb) as GameObject;
+			GameObject spriteObj = GameObject.Instantiate(spritePfb);
 			if(spriteObj != null) {
 				ret = spriteObj.GetComponent<tk2dSprite>();
 				if(ret != null) {

@@ -3221,7 +3221,7 @@ public abstract class SkillController : MonoBehaviour
         // is 4.
         int id = 1 << ((int)fieldObj.Id - 1);
 
-        if ((model != null) && (model.prm5 == 4) && (((int)model.prm6 & id) > 0))
+        if ((model != null) && (model.prm5 == 4) && ((model.prm6 & id) > 0))
         {
             return true;
         }

@@ -102,7 +102,7 @@ public class SkillCustmHomingController : MonoBehaviour
             // so parts02.
             spMotif.SetSprite(
             collectData,
-            collectData.GetSpriteIdByName(string.Format("co007_het_parts0{0}", ((((int)id) % 3) + 1)))
+            collectData.GetSpriteIdByName(string.Format("co007_het_parts0{0}", ((id % 3) + 1)))
             );
 
             spAura.SetSprite(

@@ -60,7 +60,7 @@ public class SkillGravityController : SkillController
 			}
 			while (queLayer[i].Count > 0)
 			{
-				var stData = (StDefData)queLayer[i].Dequeue();
+				var stData = queLayer[i].Dequeue();
 				// A hit and its trap share the same start time. The trap is only offset further by
 				// its layer and delayIndex.
 				StartCoroutine(AttackExec(stData, (handler.IsUnit ? delayTime : 0.0f) + addDelay));

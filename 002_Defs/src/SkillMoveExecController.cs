@@ -872,7 +872,7 @@ public class SkillMoveExecController : MonoBehaviour
 		}
 		if(zanMoveTextMesh == null)
 		{
-			GameObject zanMoveObj = GameObject.Instantiate(zanMovePfb) as GameObject;
+			GameObject zanMoveObj = GameObject.Instantiate(zanMovePfb);
 			if(zanMoveObj != null)
 			{
 				zanMoveTextMesh = zanMoveObj.GetComponentInChildren<tk2dTextMesh>();
@@ -896,7 +896,7 @@ public class SkillMoveExecController : MonoBehaviour
 
 		if(GamePlayManager.IsBattle && zanMoveTextMesh != null) {
 			if(zanMoveMask == null) {
-				GameObject zanMoveMaskObj = GameObject.Instantiate(zanMoveMaskPfb) as GameObject;
+				GameObject zanMoveMaskObj = GameObject.Instantiate(zanMoveMaskPfb);
 				if(zanMoveMaskObj != null) {
 					zanMoveMask = zanMoveMaskObj.GetComponentInChildren<tk2dSlicedSprite>();
 					if(zanMoveMask != null) {

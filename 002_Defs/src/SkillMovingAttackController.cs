@@ -475,7 +475,7 @@ public class SkillMovingAttackController : SkillController
 
             while (queLayer[i].Count > 0)
             {
-                var ddata = (StDefData)queLayer[i].Dequeue();
+                var ddata = queLayer[i].Dequeue();
                 // Example: layer 1 (atkCnt 1) at delay index 3 with addDelay 0.475 and delayTime
                 // 0.3 fires at 0.775 + 4 * 0.2 = 1.575 s.
                 StartCoroutine(AttackExec(ddata, delayTime + addDelay + (atkCnt + ddata.delayIndex) * 0.2f));

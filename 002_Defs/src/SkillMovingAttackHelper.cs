@@ -60,8 +60,8 @@ public struct MovingAtkInfo
     /// Tells whether the direction has a left part. Screen mirroring for the enemy side is applied
     /// elsewhere, in GetMoveDirX.
     /// </summary>
-    public bool IsMoveL { get { switch (this.move_dir) { case (int)SkillMovingAttackHelper.L: case (int)SkillMovingAttackHelper.TL: case (int)SkillMovingAttackHelper.BL: return true; default: return false; } } }
-    public bool IsMoveR { get { switch (this.move_dir) { case (int)SkillMovingAttackHelper.R: case (int)SkillMovingAttackHelper.TR: case (int)SkillMovingAttackHelper.BR: return true; default: return false; } } }
+    public bool IsMoveL { get { switch (this.move_dir) { case SkillMovingAttackHelper.L: case SkillMovingAttackHelper.TL: case SkillMovingAttackHelper.BL: return true; default: return false; } } }
+    public bool IsMoveR { get { switch (this.move_dir) { case SkillMovingAttackHelper.R: case SkillMovingAttackHelper.TR: case SkillMovingAttackHelper.BR: return true; default: return false; } } }
 
     [System.Diagnostics.Conditional("DEBUG")]
     public void DBG_Out()
@@ -230,25 +230,25 @@ public class SkillMovingAttackHelper
         int rot = UnityUtility.isEnemy(move_stand) ? 180 : 0;
         switch (move_dir)
         {
-            case (int)SkillMovingAttackHelper.TL:
+            case SkillMovingAttackHelper.TL:
                 rot = (UnityUtility.isEnemy(move_stand) ? 225 : 315);
                 break;
-            case (int)SkillMovingAttackHelper.T:
+            case SkillMovingAttackHelper.T:
                 rot = 270;
                 break;
-            case (int)SkillMovingAttackHelper.TR:
+            case SkillMovingAttackHelper.TR:
                 rot = (UnityUtility.isEnemy(move_stand) ? 315 : 225);
                 break;
-            case (int)SkillMovingAttackHelper.R:
+            case SkillMovingAttackHelper.R:
                 rot = UnityUtility.isEnemy(move_stand) ? 0 : 180;
                 break;
-            case (int)SkillMovingAttackHelper.BR:
+            case SkillMovingAttackHelper.BR:
                 rot = (UnityUtility.isEnemy(move_stand) ? 45 : 135);
                 break;
-            case (int)SkillMovingAttackHelper.B:
+            case SkillMovingAttackHelper.B:
                 rot = 90;
                 break;
-            case (int)SkillMovingAttackHelper.BL:
+            case SkillMovingAttackHelper.BL:
                 rot = (UnityUtility.isEnemy(move_stand) ? 135 : 45);
                 break;
         }

@@ -68,7 +68,7 @@ public class SkillPartyAttackController : SkillController
 
             while (queLayer[ii].Count > 0)
             {
-                StDefData data = (StDefData)queLayer[ii].Dequeue();
+                StDefData data = queLayer[ii].Dequeue();
                 StartCoroutine(AttackExec(data, this.delayTime + addDelay + delayCount * 0.2f));
             }
             ++delayCount;

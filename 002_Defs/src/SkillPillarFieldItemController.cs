@@ -306,7 +306,7 @@ public class SkillPillarFieldItemController : AwakenFieldItemController
 		base.Show(false);
 
 		// Scales by column count so four columns give scale 1; more columns shrink the crystal.
-		this.overallScale = 4f / (float)GamePlayManager.F_COL;
+		this.overallScale = 4f / GamePlayManager.F_COL;
 		this.gameObject.transform.localScale = new Vector3(this.overallScale, this.overallScale, this.overallScale);
 		this.overallAlpha = 1f;
 

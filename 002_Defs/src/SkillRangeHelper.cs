@@ -105,9 +105,9 @@ public class SkillRangeHelper
 	/// </summary>
 	public void HideSkillRange()
 	{
-		for (int i = 0; i < (int)GamePlayManager.F_COL; i++)
+		for (int i = 0; i < GamePlayManager.F_COL; i++)
 		{
-			for (int j = 0; j < (int)GamePlayManager.F_ROW; j++)
+			for (int j = 0; j < GamePlayManager.F_ROW; j++)
 			{
 				this.fieldRoot.HideSkillRange(i, j, true);
 				this.fieldRoot.HideSkillRange(i, j, false);
@@ -278,9 +278,9 @@ public class SkillRangeHelper
 	/// </summary>
 	private void ShowSkillRange4ALL(UnitController user, int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size, bool isSecondary, bool isAwakenSkill)
 	{
-		for (int i = 0; i < (int)GamePlayManager.F_COL; i++)
+		for (int i = 0; i < GamePlayManager.F_COL; i++)
 		{
-			for (int j = 0; j < (int)GamePlayManager.F_ROW; j++)
+			for (int j = 0; j < GamePlayManager.F_ROW; j++)
 			{
 				this.ShowRange(user, i, j, sKind, stand, isSecondary, isAwakenSkill, true);
 			}
@@ -334,7 +334,7 @@ public class SkillRangeHelper
 		{
 			int checkCol = col + (stepForward + 1);
 			int checkRow = row + (stepForward + 1);
-			if (checkCol >= (int)GamePlayManager.F_COL || checkRow >= (int)GamePlayManager.F_ROW)
+			if (checkCol >= GamePlayManager.F_COL || checkRow >= GamePlayManager.F_ROW)
 			{
 				break;
 			}
@@ -363,7 +363,7 @@ public class SkillRangeHelper
 			{
 				int checkCol = col - (stepBack + 1);
 				int checkRow = row + (stepBack + 1);
-				if (checkCol < 0 || checkRow >= (int)GamePlayManager.F_ROW)
+				if (checkCol < 0 || checkRow >= GamePlayManager.F_ROW)
 				{
 					break;
 				}
@@ -375,7 +375,7 @@ public class SkillRangeHelper
 			{
 				int checkCol = col + (stepForward + 1);
 				int checkRow = row - (stepForward + 1);
-				if (checkCol >= (int)GamePlayManager.F_COL || checkRow < 0)
+				if (checkCol >= GamePlayManager.F_COL || checkRow < 0)
 				{
 					break;
 				}
@@ -390,7 +390,7 @@ public class SkillRangeHelper
 			{
 				int checkCol = col - (stepBack + 1);
 				int checkRow = row + 1 + (stepBack + 1);
-				if (checkCol < 0 || checkRow >= (int)GamePlayManager.F_ROW)
+				if (checkCol < 0 || checkRow >= GamePlayManager.F_ROW)
 				{
 					break;
 				}
@@ -402,7 +402,7 @@ public class SkillRangeHelper
 			{
 				int checkCol = col + 1 + (stepForward + 1);
 				int checkRow = row - (stepForward + 1);
-				if (checkCol >= (int)GamePlayManager.F_COL || checkRow < 0)
+				if (checkCol >= GamePlayManager.F_COL || checkRow < 0)
 				{
 					break;
 				}
@@ -418,7 +418,7 @@ public class SkillRangeHelper
 	/// </summary>
 	private void ShowSkillRange4H(UnitController user, int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size, bool isSecondary, bool isAwakenSkill)
 	{
-		for (int i = 0; i < (int)GamePlayManager.F_ROW; i++)
+		for (int i = 0; i < GamePlayManager.F_ROW; i++)
 		{
 			if (!UnityUtility.isNormal(size))
 			{
@@ -546,7 +546,7 @@ public class SkillRangeHelper
 
 	private void ShowSkillRange4V(UnitController user, int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size, bool isSecondary, bool isAwakenSkill)
 	{
-		for (int i = 0; i < (int)GamePlayManager.F_COL; i++)
+		for (int i = 0; i < GamePlayManager.F_COL; i++)
 		{
 			if (!UnityUtility.isNormal(size))
 			{
@@ -574,7 +574,7 @@ public class SkillRangeHelper
 	private void ShowSkillRangeL1(UnitController user, int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size, bool isSecondary, bool isAwakenSkill)
 	{
 		int checkRow = 0;
-		while (checkRow < (int)GamePlayManager.F_ROW)
+		while (checkRow < GamePlayManager.F_ROW)
 		{
 			if (!UnityUtility.isNormal(size))
 			{
@@ -613,7 +613,7 @@ public class SkillRangeHelper
 					{
 						this.ShowRange(user, col, i, sKind, stand, isSecondary, isAwakenSkill, false);
 					}
-					if (col + 1 >= (int)GamePlayManager.F_COL)
+					if (col + 1 >= GamePlayManager.F_COL)
 					{
 						continue;
 					}
@@ -629,7 +629,7 @@ public class SkillRangeHelper
 	/// </summary>
 	private void ShowSkillRangeR1(UnitController user, int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size, bool isSecondary, bool isAwakenSkill)
 	{
-		for (int i = 0; i < (int)GamePlayManager.F_ROW; i++)
+		for (int i = 0; i < GamePlayManager.F_ROW; i++)
 		{
 			if (!UnityUtility.isNormal(size))
 			{
@@ -656,7 +656,7 @@ public class SkillRangeHelper
 	/// </summary>
 	private void ShowSkillRangeR3(UnitController user, int col, int row, GameUtility.UnitStand stand, SkillKind sKind, GameUtility.Size size, bool isSecondary, bool isAwakenSkill)
 	{
-		for (int i = row + 1; i < (int)GamePlayManager.F_COL; i++)
+		for (int i = row + 1; i < GamePlayManager.F_COL; i++)
 		{
 			if (UnityUtility.isNormal(size))
 			{
@@ -670,7 +670,7 @@ public class SkillRangeHelper
 					{
 						this.ShowRange(user, col, i, sKind, stand, isSecondary, isAwakenSkill, false);
 					}
-					if (col + 1 >= (int)GamePlayManager.F_COL)
+					if (col + 1 >= GamePlayManager.F_COL)
 					{
 						continue;
 					}
@@ -687,9 +687,9 @@ public class SkillRangeHelper
 	public void ShowSkillRange(bool isForce = false, int forceCol = 0, int forceRow = 0, bool enemyOnly = false)
 	{
 		this.HideSkillRange();
-		for (int i = 0; i < (int)GamePlayManager.F_COL; i++)
+		for (int i = 0; i < GamePlayManager.F_COL; i++)
 		{
-			for (int j = 0; j < (int)GamePlayManager.F_ROW; j++)
+			for (int j = 0; j < GamePlayManager.F_ROW; j++)
 			{
 				UnitController unitController = this.unitRoot.GetUnitController(i, j);
 				if (unitController == null)
