@@ -31,8 +31,7 @@ public class AbilityRangeHelper
 
 	public static AbilityRangeHelper Build( UnitRootController _unitRoot, FieldRootController _fieldRoot )
 	{
-		AbilityRangeHelper instance = new AbilityRangeHelper( _unitRoot, _fieldRoot );
-		return instance;
+		return new AbilityRangeHelper( _unitRoot, _fieldRoot );
 	}
 
 	/// <summary>

@@ -297,8 +297,7 @@ public class AwakenSkillPillar : AwakenBase
 	/// <param name="stand">Stand.</param>
 	public static int GetOffsetLv( UnitRootController unitRoot, int stand )
 	{
-		int count = unitRoot.AwakenUnitCount( stand, AwakenPowerType.RangedSkillPillar );
-		return (count);
+		return unitRoot.AwakenUnitCount( stand, AwakenPowerType.RangedSkillPillar );
 	}
 
 	/// <summary>

@@ -15,8 +15,7 @@ public class LeaderSkillHelper
 	
 	public static LeaderSkillHelper Build()
 	{
-		var lsfsHelper = new LeaderSkillHelper();
-		return lsfsHelper;
+		return new LeaderSkillHelper();
 	}
 
 	/// <summary>
@@ -270,8 +269,7 @@ public class LeaderSkillHelper
 		if(gameUnit == null || !gameUnit.HasLSkill())
 			return null;
 		
-		LeaderSkillMasterModel lsModel = MasterManager.Instance.GetLeaderSkill(gameUnit.LSkill);
-		return lsModel;
+		return MasterManager.Instance.GetLeaderSkill(gameUnit.LSkill);
 	}
 	
 	private static LeaderSkillMasterModel GetFriendLeaderSkill(List<GameUnitModel> units)
@@ -287,8 +285,7 @@ public class LeaderSkillHelper
 		if(gameUnit == null || !gameUnit.HasLSkill())
 			return null;
 		
-		LeaderSkillMasterModel lsModel = MasterManager.Instance.GetLeaderSkill(gameUnit.LSkill);
-		return lsModel;
+		return MasterManager.Instance.GetLeaderSkill(gameUnit.LSkill);
 	}
 
 	private static bool IsTypeActive(int typebits, GameUnitModel unit, GameUtility.UnitType unitType)

@@ -47,8 +47,7 @@ public class SkillChainPlusEffectController : MonoBehaviour
 		if (this.effectTime < this.effectPhase1Time)
 		{
 			float rate = this.effectTime / this.effectPhase1Time;
-			float a = rate;
-			this.SetAlpha(a);
+			this.SetAlpha(rate);
 			// Ease-out cubic: 1 - |(t - 1)^3|. At t = 0.5 the piece is 87.5% of the way in.
 			float ease = 1f - Mathf.Abs(Mathf.Pow(rate - 1f, this.posPower));
 			Vector3 chainPos = new Vector3(-this.moveSizeX * (1f - ease), this.moveSizeY, this.basePosZ);

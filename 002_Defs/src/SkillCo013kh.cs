@@ -682,8 +682,7 @@ public partial class SkillCo013kh : MonoBehaviour
 		}
 		//// Layer変更
 		GameUtility.ChangeLayersRecursively(boneObj, "Game");
-		Bone bone = new Bone(boneObj, _key, spr);
-		return bone;
+		return new Bone(boneObj, _key, spr);
 	}
 
 	private EffectController GetEffectCtrl(GameObject obj, string name, bool autoRemove)
