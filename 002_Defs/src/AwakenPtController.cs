@@ -244,7 +244,7 @@ public class AwakenPtController : MonoBehaviour
         {
             // The orb grows linearly from 1 to 1.3 over 0.15 s, then snaps back. For example, in
             // MP mode the peak is 1.3 × 0.8 = 1.04.
-            float scale = 1.0f + (POP_SCALE_MAX - 1.0f) * t;
+            float scale = POP_SCALE_MIN + (POP_SCALE_MAX - POP_SCALE_MIN) * t;
             m_obj_orb.transform.localScale = new Vector3(scale, scale, 1.0f) * m_orbScale;
         }
     }

@@ -34,44 +34,44 @@ public class SkillArrowEmitter : MonoBehaviour
 		this.effectTime += Time.deltaTime;
 		// The end check comes first, so objects are destroyed exactly once and later phases never
 		// touch them.
-		if (this.effectTime >= 2.5f)
+		if (this.effectTime >= effectEndTime)
 		{
 			this.isEnd = true;
 			this.DestroyObjects();
 			return;
 		}
-		if (this.effectTime < 0.33333334f)
+		if (this.effectTime < magicCircleFadeinEndTime)
 		{
-			this.magicCircleCtrl.SetAlpha(1f * this.effectTime / 0.33333334f);
-			float rate = this.effectTime / 0.33333334f;
-			float scale = Mathf.Lerp(1.23f, 1.3f, rate);
+			this.magicCircleCtrl.SetAlpha(magicCircleFadeinAlpha * this.effectTime / magicCircleFadeinEndTime);
+			float rate = this.effectTime / magicCircleFadeinEndTime;
+			float scale = Mathf.Lerp(magicCircleScaleStart, magicCircleScaleFadein, rate);
 			this.magicCircleObj.transform.localScale = new Vector3(scale, scale, 1f);
 		}
-		else if (this.effectTime >= 0.33333334f && this.effectTime < 0.76666665f)
+		else if (this.effectTime >= magicCircleFadeinEndTime && this.effectTime < magicCircleAdditiveEndTime)
 		{
-			this.magicCircleObj.transform.localScale = new Vector3(1.3f, 1.3f, 1f);
+			this.magicCircleObj.transform.localScale = new Vector3(magicCircleScaleFadein, magicCircleScaleFadein, 1f);
 			this.magicCircleCtrl.SetAlpha(1f);
 			// 0.4333333 is the span 0.76666665 - 0.33333334, so rate runs from 0 to 1 across this
 			// phase.
-			float rate = (this.effectTime - 0.33333334f) / 0.4333333f;
+			float rate = (this.effectTime - magicCircleFadeinEndTime) / 0.4333333f;
 			this.additiveMagicCircleObj.SetActive(true);
 			// A cubic ease keeps the overlay bright early, then it drops fast. At rate = 0.5,
 			// alpha is 0.875.
 			float alpha = 1f - Mathf.Pow(rate, 3f);
 			this.additiveMagicCircleSprite.color = new Color(1f, 1f, 1f, alpha);
 		}
-		else if (this.effectTime >= 0.76666665f && this.effectTime < 1.1f)
+		else if (this.effectTime >= magicCircleAdditiveEndTime && this.effectTime < magicCircleRiseEndTime)
 		{
 			// Called every frame in this phase; it is harmless after the first call because the
 			// field is nulled.
 			this.DestroyAdditiveMagicCircle();
-			float rate = (this.effectTime - 0.76666665f) / 0.33333337f;
+			float rate = (this.effectTime - magicCircleAdditiveEndTime) / 0.33333337f;
 			float alpha = 1f - rate;
 			this.magicCircleCtrl.SetAlpha(alpha);
-			float scale = Mathf.Lerp(1.3f, 5f, rate);
+			float scale = Mathf.Lerp(magicCircleScaleFadein, magicCircleScaleFadeout, rate);
 			this.magicCircleObj.transform.localScale = new Vector3(scale, scale, 1f);
 			// The circle drifts to (100, 800) as it fades out.
-			this.magicCircleObj.transform.localPosition = new Vector3(100f * rate, 800f * rate, -62f);
+			this.magicCircleObj.transform.localPosition = new Vector3(magicCircleRisePosX * rate, magicCircleRisePosY * rate, basePosZ);
 		}
 		else if (this.effectTime >= 1.1f && !this.isLightEffectCreated)
 		{
@@ -79,7 +79,7 @@ public class SkillArrowEmitter : MonoBehaviour
 			this.DestroyAdditiveMagicCircle();
 			GameObject lightObj = GameFactory.Instance.CreateEffect(GameEffect.Co013Light);
 			float offsetY = this.screenTopY - 50f;
-			lightObj.transform.position = base.gameObject.transform.position + new Vector3(0f, offsetY, -62f);
+			lightObj.transform.position = base.gameObject.transform.position + new Vector3(0f, offsetY, basePosZ);
 			EffectController effectCtrl = lightObj.GetComponent<EffectController>();
 			if (effectCtrl != null)
 			{
@@ -92,12 +92,12 @@ public class SkillArrowEmitter : MonoBehaviour
 			}
 			this.PlayArrowMoveSe();
 		}
-		if (this.effectTime >= 1.1f)
+		if (this.effectTime >= arrowStartTime)
 		{
 			// Progress from 0 to 1 over 1.1s to 2.1s, and clamped to 1 afterwards so the last
 			// frame catches up.
-			float progress = (this.effectTime >= 2.1f) ? 1f : ((this.effectTime - 1.1f) / 0.9999999f);
-			int arrowsDue = Mathf.FloorToInt(120f * progress);
+			float progress = (this.effectTime >= arrowEndTime) ? 1f : ((this.effectTime - arrowStartTime) / 0.9999999f);
+			int arrowsDue = Mathf.FloorToInt(arrowNumMax * progress);
 			// Hitting arrows are spread in proportion across the release. For example, with 4
 			// targets at progress 0.5, 60 arrows have gone and 2 of them hit.
 			int hitsDue = Mathf.FloorToInt(this.hitUnitIndices.Count * progress);
@@ -159,18 +159,18 @@ public class SkillArrowEmitter : MonoBehaviour
 			{
 				// Missed arrows fly a random 1600 to 2400 units within ±45 degrees of straight
 				// down.
-				angle = UnityEngine.Random.Range(-45f, 45f);
+				angle = UnityEngine.Random.Range(-arrowDegreeRange, arrowDegreeRange);
 				distTimeScale = UnityEngine.Random.Range(0.5f, 3f);
-				hitTime = UnityEngine.Random.Range(0.2f, 0.4f);
+				hitTime = UnityEngine.Random.Range(arrowHitTimeMin, arrowHitTimeMax);
 				float angleRad = angle * 0.017453292f;
-				float distance = UnityEngine.Random.Range(1600f, 2400f);
+				float distance = UnityEngine.Random.Range(arrowDistMin, arrowDistMax);
 				float x = localPosition.x + Mathf.Sin(angleRad) * distance;
 				float y = localPosition.y - Mathf.Cos(angleRad) * distance;
 				endPos = new Vector3(x, y, localPosition.z);
 			}
 			// The 270-degree base turns the sprite's default facing to point downward.
 			Quaternion endRot = Quaternion.Euler(0f, 0f, 270f + angle);
-			arrowCtrl.StartAnimation(localPosition, endPos, endRot, hitTime, distTimeScale, hitUnit, 0.1f, 0.2f, 0.3f, destroyAction);
+			arrowCtrl.StartAnimation(localPosition, endPos, endRot, hitTime, distTimeScale, hitUnit, 0.1f, 0.2f, arrowFadeoutTime, destroyAction);
 			this.SetupSprite(arrowObj, SkillArrowEmitter.ObjType.Arrow, Color.white);
 		}
 		else
@@ -193,9 +193,9 @@ public class SkillArrowEmitter : MonoBehaviour
 			}
 			Transform transform = circleObj.transform;
 			transform.SetParent(base.gameObject.transform);
-			transform.localPosition = new Vector3(0f, 0f, -62f);
+			transform.localPosition = new Vector3(0f, 0f, basePosZ);
 			transform.localRotation = Quaternion.identity;
-			transform.localScale = new Vector3(1.23f, 1.23f, 1f);
+			transform.localScale = new Vector3(magicCircleScaleStart, magicCircleScaleStart, 1f);
 			AdditiveController additiveController = this.SetupSprite(circleObj, SkillArrowEmitter.ObjType.MagicCircle, this.magicCircleColor);
 			additiveController.SetAlpha(1f);
 		}
@@ -258,9 +258,9 @@ public class SkillArrowEmitter : MonoBehaviour
 				GameUtility.ChangeLayersRecursively(this.additiveMagicCircleObj, "Game");
 				Transform transform = this.additiveMagicCircleObj.transform;
 				transform.SetParent(base.gameObject.transform);
-				transform.localPosition = new Vector3(0f, 0f, -62f);
+				transform.localPosition = new Vector3(0f, 0f, basePosZ);
 				transform.localRotation = Quaternion.identity;
-				transform.localScale = new Vector3(1.3f, 1.3f, 1f);
+				transform.localScale = new Vector3(magicCircleScaleFadein, magicCircleScaleFadein, 1f);
 				this.additiveMagicCircleSprite = this.additiveMagicCircleObj.GetComponent<tk2dSprite>();
 				if (this.additiveMagicCircleSprite != null)
 				{
@@ -341,11 +341,11 @@ public class SkillArrowEmitter : MonoBehaviour
 		else
 		{
 			// Without a camera, the top edge falls back to 750.
-			this.screenTopY = 750f;
+			this.screenTopY = MAX_SCREEN_TOP_Y;
 		}
 		this.arrowCount = 0;
 		// Arrows spawn 200 units above the visible top.
-		this.arrowStartPos = new Vector3(0f, this.screenTopY + 200f, -62f);
+		this.arrowStartPos = new Vector3(0f, this.screenTopY + 200f, basePosZ);
 		this.assetId = _assetId;
 		this.CreateObjects();
 		this.effectTime = 0f;
@@ -371,7 +371,7 @@ public class SkillArrowEmitter : MonoBehaviour
 
 	private void ReservePlayArrowMoveSe()
 	{
-		base.Invoke("PlayArrowMoveSe", UnityEngine.Random.Range(0.05f, 0.1f));
+		base.Invoke("PlayArrowMoveSe", UnityEngine.Random.Range(arrowMoveSeIntervalMin, arrowMoveSeIntervalMax));
 	}
 
 	/// <summary>
@@ -383,7 +383,7 @@ public class SkillArrowEmitter : MonoBehaviour
 		{
 			SoundManager.Instance.PlayOneShot(this.arrowMoveSe, 1f);
 		}
-		if (this.arrowCount < 120 && !this.isEnd)
+		if (this.arrowCount < arrowNumMax && !this.isEnd)
 		{
 			this.ReservePlayArrowMoveSe();
 		}

@@ -93,16 +93,16 @@ public class SkillTargetMarkController : MonoBehaviour
 
 	private void Update()
 	{
-		if (this.spInCircle != null && this.spOutCircle != null && this.action_state != 0)
+		if (this.spInCircle != null && this.spOutCircle != null && this.action_state != None)
 		{
 			// States 1 to 3 run in order. Each ACT method advances to the next state once its
 			// ratio reaches 1.
 			int state = this.action_state;
-			if (state != 1)
+			if (state != OutCircleScale)
 			{
-				if (state != 2)
+				if (state != InCircleScale)
 				{
-					if (state == 3)
+					if (state == StayFinished)
 					{
 						this.ACT_StayFinished(Time.deltaTime);
 					}
@@ -130,12 +130,12 @@ public class SkillTargetMarkController : MonoBehaviour
 			this.spOutCircle.color = SkillTargetMarkController.Config.VertexColor.FromSkind[(int)sKind];
 		}
 		this.Reset();
-		this.SetAction(1);
+		this.SetAction(OutCircleScale);
 	}
 
 	public void Hide()
 	{
-		this.SetAction(0);
+		this.SetAction(None);
 		UnityUtility.Deactive(base.gameObject);
 	}
 
@@ -150,7 +150,7 @@ public class SkillTargetMarkController : MonoBehaviour
 		if (rate >= 1f)
 		{
 			rate = 1f;
-			this.SetAction(2);
+			this.SetAction(InCircleScale);
 		}
 		float alpha = Mathf.Lerp(0.75f, 0.95f, rate);
 		// Example: halfway through, the outer ring is at scale 1.7375 with alpha 0.85.
@@ -167,7 +167,7 @@ public class SkillTargetMarkController : MonoBehaviour
 		if (rate >= 1f)
 		{
 			rate = 1f;
-			this.SetAction(3);
+			this.SetAction(StayFinished);
 		}
 		float alpha = Mathf.Lerp(0.5f, 0.95f, rate);
 		// LerpAngle takes the shortest way, so the inner ring turns back 90 degrees (from 270 to
