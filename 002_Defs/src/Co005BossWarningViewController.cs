@@ -52,7 +52,7 @@ public class Co005BossWarningViewController : MonoBehaviour, IBossWarning{
 	void Awake () {
 	    Vector3 pos = Vector3.zero;
 
-		long x = 100L;
+		long randState = 100L;
 		UnityUtility.Active(baseEmergencySprite.gameObject);
 
         // Centres the grid on the root: the first column is at -3 pitches for 7 columns.
@@ -73,11 +73,11 @@ public class Co005BossWarningViewController : MonoBehaviour, IBossWarning{
 
 				// A fixed linear congruential step with a fixed seed, so the random part of every
 				// delay is the same each run.
-				x = 6726279311198226789L * x + 2531011L;
+				randState = 6726279311198226789L * randState + 2531011L;
                 // The delay grows by 0.05 s per column step of two and per row, plus up to 0.25 s
                 // taken from the high bits. For example, column 1 row 2 has a base delay of 0.2 s
                 // plus the random part.
-                sprite.baseDelay        = (x_cntr * 2 + y_cntr) * 0.05f + ((x >> 32) * 1000L >> 32) * 0.25f * 0.001f;
+                sprite.baseDelay        = (x_cntr * 2 + y_cntr) * 0.05f + ((randState >> 32) * 1000L >> 32) * 0.25f * 0.001f;
                 // The largest base delay is kept so hiding can run the reveal order in reverse.
                 if (maxDelayTime < sprite.baseDelay) {
                     maxDelayTime = sprite.baseDelay;

@@ -62,7 +62,7 @@ public class Co005TurnWarningController : TurnWarningBaseController {
 	void Awake () {
 	    Vector3 pos = new Vector3(0.0f, 0.0f, 0.0f);
 		
-		long x = 1000L;
+		long randState = 1000L;
 		UnityUtility.Active(baseEmergencySprite.gameObject);
 
 	    for (int b_cntr = 0; b_cntr < 2; b_cntr++) {
@@ -81,10 +81,10 @@ public class Co005TurnWarningController : TurnWarningBaseController {
                     sprite.sprite.transform.localScale = Vector3.one;
                     sprite.sprite.transform.localPosition = pos;
 
-					x = 6726279311198226789L * x + 2531011L;
+					randState = 6726279311198226789L * randState + 2531011L;
                     // Sprites appear column by column, 0.1 s apart, plus up to 0.25 s from the
                     // seeded generator.
-                    sprite.delay            = x_cntr * 0.1f + ((x >> 32) * 1000L >> 32) * 0.25f * 0.001f;
+                    sprite.delay            = x_cntr * 0.1f + ((randState >> 32) * 1000L >> 32) * 0.25f * 0.001f;
                     if (maxDelayTime < sprite.delay) {
                         maxDelayTime = sprite.delay;
                     }
