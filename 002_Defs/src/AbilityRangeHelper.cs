@@ -261,24 +261,24 @@ public class AbilityRangeHelper
 							{
 								// Offsets are added to the unit's own cell, so the result can fall
 								// off the field; bounds are left to the delegate.
-								Number2 index2 = unitRoot.GetIndexFromUid( unit.Uid );
+								Number2 unitCell = unitRoot.GetIndexFromUid( unit.Uid );
 								if ( ignoreEmptyGrids )
 								{	//  空きマス込みで判定
 									if ( actions.ContainsKey( id ) )
 									{
 										// Empty-cell mode passes null for both units; the defence
 										// guide treats both-null as show.
-										actions[ id ]( index2.col + areaOffset.col, index2.row + areaOffset.row, null, null, id );
+										actions[ id ]( unitCell.col + areaOffset.col, unitCell.row + areaOffset.row, null, null, id );
 									}
 								}
 								else
 								{	//  空きマスには何もしない
-									UnitController targetUnit = unitRoot.GetUnitController( index2.col + areaOffset.col, index2.row + areaOffset.row );
+									UnitController targetUnit = unitRoot.GetUnitController( unitCell.col + areaOffset.col, unitCell.row + areaOffset.row );
 									if ( targetUnit != null )
 									{
 										if ( actions.ContainsKey( id ) )
 										{
-											actions[ id ]( index2.col + areaOffset.col, index2.row + areaOffset.row, unit, targetUnit, id );
+											actions[ id ]( unitCell.col + areaOffset.col, unitCell.row + areaOffset.row, unit, targetUnit, id );
 										}
 									}
 								}
@@ -319,22 +319,22 @@ public class AbilityRangeHelper
 							Number2[] areaOffsets = offsets[id];
 							foreach ( Number2 areaOffset in areaOffsets )
 							{
-								Number2 index2 = unitRoot.GetIndexFromUid( unit.Uid );
+								Number2 unitCell = unitRoot.GetIndexFromUid( unit.Uid );
 								if ( ignoreEmptyGrids )
 								{	//  空きマス込みで判定
 									if ( actions.ContainsKey( id ) )
 									{
-										actions[id]( index2.col + areaOffset.col, index2.row + areaOffset.row, null, null, id );
+										actions[id]( unitCell.col + areaOffset.col, unitCell.row + areaOffset.row, null, null, id );
 									}
 								}
 								else
 								{	//  空きマスには何もしない
-									UnitController targetUnit = unitRoot.GetUnitController( index2.col + areaOffset.col, index2.row + areaOffset.row );
+									UnitController targetUnit = unitRoot.GetUnitController( unitCell.col + areaOffset.col, unitCell.row + areaOffset.row );
 									if ( targetUnit != null )
 									{
 										if ( actions.ContainsKey( id ) )
 										{
-											actions[id]( index2.col + areaOffset.col, index2.row + areaOffset.row, unit, targetUnit, id );
+											actions[id]( unitCell.col + areaOffset.col, unitCell.row + areaOffset.row, unit, targetUnit, id );
 										}
 									}
 								}
@@ -368,18 +368,18 @@ public class AbilityRangeHelper
 							Number2[] areaOffsets = offsets[ id ];
 							foreach ( Number2 areaOffset in areaOffsets )
 							{
-								Number2 index2 = unitRoot.GetIndexFromUid(unit.Uid);
+								Number2 unitCell = unitRoot.GetIndexFromUid(unit.Uid);
 								if ( ignoreEmptyGrids ) {	//  空きマス込みで判定
 									if ( actions.ContainsKey( id ) ) {
 										// The user is passed but the target stays null, as the
 										// trap guide handler reads neither.
-										actions[ id ]( index2.col + areaOffset.col, index2.row + areaOffset.row , unit, null, id );
+										actions[ id ]( unitCell.col + areaOffset.col, unitCell.row + areaOffset.row , unit, null, id );
 									}
 								} else {	//  空きマスには何もしない
-									UnitController targetUnit = unitRoot.GetUnitController( index2.col + areaOffset.col, index2.row + areaOffset.row );
+									UnitController targetUnit = unitRoot.GetUnitController( unitCell.col + areaOffset.col, unitCell.row + areaOffset.row );
 									if ( targetUnit != null ) {
 										if ( actions.ContainsKey( id ) ) {
-											actions[ id ]( index2.col + areaOffset.col, index2.row + areaOffset.row, unit, targetUnit, id );
+											actions[ id ]( unitCell.col + areaOffset.col, unitCell.row + areaOffset.row, unit, targetUnit, id );
 										}
 									}
 								}
@@ -416,22 +416,22 @@ public class AbilityRangeHelper
 							Number2[] areaOffsets = offsets[id];
 							foreach ( Number2 areaOffset in areaOffsets )
 							{
-								Number2 index2 = unitRoot.GetIndexFromUid( unit.Uid );
+								Number2 unitCell = unitRoot.GetIndexFromUid( unit.Uid );
 								if ( ignoreEmptyGrids )
 								{	//  空きマス込みで判定
 									if ( actions.ContainsKey( id ) )
 									{
-										actions[id]( index2.col + areaOffset.col, index2.row + areaOffset.row, unit, null, id );
+										actions[id]( unitCell.col + areaOffset.col, unitCell.row + areaOffset.row, unit, null, id );
 									}
 								}
 								else
 								{	//  空きマスには何もしない
-									UnitController targetUnit = unitRoot.GetUnitController( index2.col + areaOffset.col, index2.row + areaOffset.row );
+									UnitController targetUnit = unitRoot.GetUnitController( unitCell.col + areaOffset.col, unitCell.row + areaOffset.row );
 									if ( targetUnit != null )
 									{
 										if ( actions.ContainsKey( id ) )
 										{
-											actions[id]( index2.col + areaOffset.col, index2.row + areaOffset.row, unit, targetUnit, id );
+											actions[id]( unitCell.col + areaOffset.col, unitCell.row + areaOffset.row, unit, targetUnit, id );
 										}
 									}
 								}

@@ -991,21 +991,21 @@ public class AwakenWeakPoint : AwakenBase
             }
         }
 
-        DmgUnit[] dmgList2 = new DmgUnit[dmgList.Values.Count];
-        dmgList.Values.CopyTo(dmgList2, 0);
+        DmgUnit[] dmgUnits = new DmgUnit[dmgList.Values.Count];
+        dmgList.Values.CopyTo(dmgUnits, 0);
 
         //後付け処理 v1.6 2017/10/16
         //(これでもある程度は均等にならない(レンジマイナスってるユニットは攻撃されにくくなるので))
         List<LotteryUnit> tgtList = new List<LotteryUnit>();
         // Units that still have sides no attacker can reach are preferred, and all of them are
         // returned.
-        for (int i = 0; i < dmgList2.Length; i++) {
-            if (dmgList2[i].m_wknDirList.Count != 0) {
+        for (int i = 0; i < dmgUnits.Length; i++) {
+            if (dmgUnits[i].m_wknDirList.Count != 0) {
 
                 var indluck = new LotteryUnit();
-                indluck.m_unit = dmgList2[i].m_unit;
-                for (int j = 0; j < dmgList2[i].m_wknDirList.Count; j++) {
-                    indluck.m_wknDirList.Add(dmgList2[i].m_wknDirList[j].dir);
+                indluck.m_unit = dmgUnits[i].m_unit;
+                for (int j = 0; j < dmgUnits[i].m_wknDirList.Count; j++) {
+                    indluck.m_wknDirList.Add(dmgUnits[i].m_wknDirList[j].dir);
                 }
 
                 tgtList.Add(indluck);
@@ -1019,11 +1019,11 @@ public class AwakenWeakPoint : AwakenBase
         //全員攻めれるなら一番遠いところから守る
         float longestLen = 0f;
         DmgUnit longest = null;
-        for (int i = 0; i < dmgList2.Length; i++) {
-            for (int j = 0; j < dmgList2[i].m_dmgDirList.Count; j++) {
-                if (longestLen < dmgList2[i].m_dmgDirList[j].len) {
-                    longestLen = dmgList2[i].m_dmgDirList[j].len;
-                    longest = dmgList2[i];
+        for (int i = 0; i < dmgUnits.Length; i++) {
+            for (int j = 0; j < dmgUnits[i].m_dmgDirList.Count; j++) {
+                if (longestLen < dmgUnits[i].m_dmgDirList[j].len) {
+                    longestLen = dmgUnits[i].m_dmgDirList[j].len;
+                    longest = dmgUnits[i];
                 }
             }
         }
