@@ -75,9 +75,9 @@ public class AwakenRangedSkillPillar : AwakenBase
 		// acts as a bit set; two units with 1 and 2 give 3, two with 2 and 2 give 2.
 		int range = 0;
 		// Any stand other than Player reads the enemy list.
-		var list = ( stand == GameUtility.UnitStand.Player ) ? unitRoot.GetPlayerUnits() : unitRoot.GetEnemyUnits();
-		for( int i=0; i<list.Count; i++ ){
-			var unit = list[i];
+		var units = ( stand == GameUtility.UnitStand.Player ) ? unitRoot.GetPlayerUnits() : unitRoot.GetEnemyUnits();
+		for( int i=0; i<units.Count; i++ ){
+			var unit = units[i];
 			if( unit.IsAwakenType(AwakenPowerType.RangedSkillPillar) ){
 				var mst = MasterManager.Instance.GetAwakenPowerModel( unit.AwakenId );
 				range |= mst.prm2;

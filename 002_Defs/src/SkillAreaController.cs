@@ -220,16 +220,16 @@ public class SkillAreaController : MonoBehaviour {
 	}
 
 	public void Setup( SkillMasterModel model, int _skillRange, int _bitoption, bool isAttackSkill, bool isRight ) {
-		string str = GetCaption(model);
+		string caption = GetCaption(model);
 		skillRange = _skillRange;
 		bitOption = _bitoption;
 
-		title.text = str;
+		title.text = caption;
 
 		// Scale is first reset to uniform using z, so shrinking from an earlier call does not
 		// build up.
 		title.scale = new Vector3(title.scale.z, title.scale.z, title.scale.z);
-		Vector2 size = title.GetCustomMeshDimensionsForString(str);
+		Vector2 size = title.GetCustomMeshDimensionsForString(caption);
 		// Captions wider than 200 units are scaled down proportionally: a width of 250 gives a
 		// ratio of 0.8.
 		if( size.x > 200.0f ) {

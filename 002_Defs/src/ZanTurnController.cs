@@ -156,9 +156,9 @@ public class ZanTurnController : MonoBehaviour, IZanTurn
 			
 			// Half a sine wave over animationTime: 0 at the start, 1 at the midpoint, back to 0 at
 			// the end, so the number swells to 1.3x and returns.
-			float tmp	= Mathf.Sin( 180.0f * animationTimer / animationTime * Mathf.Deg2Rad );
+			float rate	= Mathf.Sin( 180.0f * animationTimer / animationTime * Mathf.Deg2Rad );
 			// 拡大
-			float scaleRate = Mathf.Lerp( 1.0f, 1.3f, tmp );
+			float scaleRate = Mathf.Lerp( 1.0f, 1.3f, rate );
 			numText.scale = defScale * scaleRate;
 			numText.Commit();
 
@@ -195,8 +195,8 @@ public class ZanTurnController : MonoBehaviour, IZanTurn
 		// With a speed of 2 this is two full cycles per second. Negative sine values fall outside
 		// Color.Lerp's 0 to 1 range and are clamped, so the colour stays at the normal end for
 		// half of each cycle.
-		float tmp = Mathf.Sin( 2.0f * Mathf.PI * kWarningBlinkingSpeed * Time.time );
-		Color color = Color.Lerp( new Color( 1.0f, 0.9411765f, 0.019607844f, 1.0f ), new Color( 0.9647059f, 0.043137256f, 0.043137256f, 1.0f ), tmp );
+		float rate = Mathf.Sin( 2.0f * Mathf.PI * kWarningBlinkingSpeed * Time.time );
+		Color color = Color.Lerp( new Color( 1.0f, 0.9411765f, 0.019607844f, 1.0f ), new Color( 0.9647059f, 0.043137256f, 0.043137256f, 1.0f ), rate );
 		numText.color = color;
 		numText.Commit();
 		
@@ -215,15 +215,15 @@ public class ZanTurnController : MonoBehaviour, IZanTurn
 		
 		// The text comes from the zanTurn field and not from num, so callers must assign zanTurn
 		// before calling.
-		string str = UnityUtility.NumString (zanTurn);
-		numText.text = str;
+		string turnText = UnityUtility.NumString (zanTurn);
+		numText.text = turnText;
 		numText.Commit();
 		
 		// A number with four or more digits goes past the end of the three-entry offsets array.
-		float posX	= offsets[ str.Length - 1 ];
+		float posX	= offsets[ turnText.Length - 1 ];
 		
-		Vector3 tmp = leftBase.transform.localPosition;
-		leftBase.transform.localPosition = new Vector3( posX, tmp.y, tmp.z );
+		Vector3 basePos = leftBase.transform.localPosition;
+		leftBase.transform.localPosition = new Vector3( posX, basePos.y, basePos.z );
 	}
 }
 #endregion
