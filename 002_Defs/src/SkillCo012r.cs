@@ -118,14 +118,14 @@ public class SkillCo012r : MonoBehaviour
 						}
 						// First 0.1 seconds after impact the mark shrinks from scale 2 to 0.95
 						// along a sine ease and fades in; the next 0.05 seconds grow it back to 1.
-						if (effectTime < info.moveTimeEnd + 0.1f) {
-							float ratio = Mathf.Sin((effectTime - info.moveTimeEnd) / 0.1f * Mathf.PI * 0.5f);
+						if (effectTime < info.moveTimeEnd + bulletMarkScaleDownTime) {
+							float ratio = Mathf.Sin((effectTime - info.moveTimeEnd) / bulletMarkScaleDownTime * Mathf.PI * 0.5f);
 							float sprScale = Mathf.Lerp(bulletMarkInitScale, bulletMarkSmallScale, ratio);
 							sprite.gameObject.transform.localScale = new Vector3(sprScale, sprScale, 1f);
 							sprite.color = new Color(1f, 1f, 1f, ratio);
 						} else if (effectTime < info.moveTimeEnd + bulletMarkScaleUpTime) {
 							// サイズアップ.
-							float ratio = Mathf.Sin((effectTime - info.moveTimeEnd - 0.1f) / (bulletMarkScaleUpTime - 0.1f) * Mathf.PI * 0.5f);
+							float ratio = Mathf.Sin((effectTime - info.moveTimeEnd - bulletMarkScaleDownTime) / (bulletMarkScaleUpTime - bulletMarkScaleDownTime) * Mathf.PI * 0.5f);
 							float sprScale = Mathf.Lerp(bulletMarkSmallScale, 1.0f, ratio);
 							sprite.gameObject.transform.localScale = new Vector3(sprScale, sprScale, 1f);
 							sprite.color = Color.white;
