@@ -72,7 +72,7 @@ public class AbilitiesWindowController : MonoBehaviour {
 				int iconNumInLine = line < lineCount - 1 ? IconNumMaxPerLine : iconNum - (IconNumMaxPerLine * (lineCount - 1));
 				float lineWidth = (iconNumInLine - 1) * IconSize;
 				float x = (-lineWidth / 2f) + (i % IconNumMaxPerLine * IconSize);
-				float lineHeight = (lineCount - 1) * 34f;
+				float lineHeight = (lineCount - 1) * IconSize;
 				float y = (-windowHeight / 2f) + (lineHeight / 2f) - (line * IconSize);
 				icon.transform.localPosition = new Vector3(x, y, -0.1f);
 				icon.transform.localScale = UnityEngine.Vector3.one;

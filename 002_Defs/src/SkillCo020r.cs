@@ -30,12 +30,12 @@ public class SkillCo020r : MonoBehaviour {
 	const float ballPosZ = -63f;		// スプライト位置(Z)
 	const float crack01PosZ = -65f;			// スプライト位置(Z)
 	const float crack02PosZ = -64f;		// スプライト位置(Z)
-	float ballPos1X = 133f;		// スプライト位置(X)
-	float ballPos2X = 328f;		// スプライト位置(X)
-	float crack02_1PosX = -111f;	// スプライト位置(X)
-	float crack03_1PosX = -146f;		// スプライト位置(X)
-	float crack02_2PosX = 26f;	// スプライト位置(X)
-	float crack03_2PosX = 190f;		// スプライト位置(X)
+	float ballPos1X = DEF_BALL_POS1_X;		// スプライト位置(X)
+	float ballPos2X = DEF_BALL_POS2_X;		// スプライト位置(X)
+	float crack02_1PosX = DEF_CRACK02_1_POS_X;	// スプライト位置(X)
+	float crack03_1PosX = DEF_CRACK03_1_POS_X;		// スプライト位置(X)
+	float crack02_2PosX = DEF_CRACK02_2_POS_X;	// スプライト位置(X)
+	float crack03_2PosX = DEF_CRACK03_2_POS_X;		// スプライト位置(X)
 	float degreeY = 0f;
 	float ballPos3X = 0f;
 

@@ -9,7 +9,7 @@ public class SkillMoveController : SkillController
 
 	#region public functions
 
-	protected float delayTime = 0.3f;
+	protected float delayTime = DEFAULT_DELAY_TIME;
 
 	public override void Play(System.Action<int[]> m, int[] param = null)
 	{
