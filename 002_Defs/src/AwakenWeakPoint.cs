@@ -184,7 +184,7 @@ public class AwakenWeakPoint : AwakenBase
 
     public override void Load() {
         for (int i = 0; i < m_wknMax; i++) {
-            m_wknDir[i] = (int)m_cmnInfo.unit.Model.AwkWknDir[i];
+            m_wknDir[i] = m_cmnInfo.unit.Model.AwkWknDir[i];
         }
     }
 
@@ -342,16 +342,16 @@ public class AwakenWeakPoint : AwakenBase
     }
 
     public int GetLotteryNum(GameUtility.UnitStand _stand) {
-        int num = 0;
+        int count = 0;
 
         List<UnitController> units = m_cmnInfo.unitRoot.GetUnits(_stand, false);
         for (int i = 0; i < units.Count; i++) {
             if (units[i].AwkCtrl.WeakPoint.IsLottery) {
-                num++;
+                count++;
             }
         }
 
-        return num;
+        return count;
     }
 
     public int[] GetWeaknessDir() {
@@ -359,15 +359,15 @@ public class AwakenWeakPoint : AwakenBase
     }
 
     public int GetWeaknessNum() {
-        int num = 0;
+        int count = 0;
 
         for (int i = 0; i < m_wknMax; i++) {
             if (m_wknDir[i] != -1) {
-                num++;
+                count++;
             }
         }
 
-        return num;
+        return count;
     }
 
     public int GetWeaknessMax() {
@@ -674,60 +674,60 @@ public class AwakenWeakPoint : AwakenBase
     }
 
     int getWeaknessAwakenUnitNum(GameUtility.UnitStand _stand) {
-        int num = 0;
+        int count = 0;
 
         List<UnitController> units = m_cmnInfo.unitRoot.GetUnits(_stand, false);
         for (int i = 0; i < units.Count; i++) {
             var awk = units[i].AwkCtrl;
 
             if (awk.IsAwakenType(AwakenPowerType.WeakPoint)) {
-                num += ONE_UNIT_GRANT_MAX;
+                count += ONE_UNIT_GRANT_MAX;
             }
             else if (awk.IsAwakenType(AwakenPowerType.SkipBoost)) {
-                num += AwakenSkipBoost.ONE_UNIT_GRANT_MAX;
+                count += AwakenSkipBoost.ONE_UNIT_GRANT_MAX;
             }
         }
 
-        return num;
+        return count;
     }
 
     int getWeaknessGrantTotalNum(GameUtility.UnitStand _stand) {
-        int num = 0;
+        int count = 0;
 
         List<UnitController> units = m_cmnInfo.unitRoot.GetUnits(_stand, true);
         for (int i = 0; i < units.Count; i++) {
             if (units[i].AwkCtrl.WeakPoint.IsWeakness()) {
-                num += units[i].AwkCtrl.WeakPoint.GetWeaknessNum();
+                count += units[i].AwkCtrl.WeakPoint.GetWeaknessNum();
             }
         }
 
-        return num;
+        return count;
     }
 
     int getWeaknessGrantUnitNum(GameUtility.UnitStand _stand) {
-        int num = 0;
+        int count = 0;
 
         List<UnitController> units = m_cmnInfo.unitRoot.GetUnits(_stand, false);
         for (int i = 0; i < units.Count; i++) {
             if (units[i].AwkCtrl.WeakPoint.IsWeakness()) {
-                num++;
+                count++;
             }
         }
 
-        return num;
+        return count;
     }
 
     int getWeaknessEmptyUnitNum(GameUtility.UnitStand _stand) {
-        int num = 0;
+        int count = 0;
 
         List<UnitController> units = m_cmnInfo.unitRoot.GetUnits(_stand, false);
         for (int i = 0; i < units.Count; i++) {
             if (units[i].AwkCtrl.WeakPoint.GetWeaknessNum() < units[i].AwkCtrl.WeakPoint.GetWeaknessMax()) {
-                num++;
+                count++;
             }
         }
 
-        return num;
+        return count;
     }
 
     /// <summary>
@@ -991,21 +991,21 @@ public class AwakenWeakPoint : AwakenBase
             }
         }
 
-        DmgUnit[] dmgList2 = new DmgUnit[dmgList.Values.Count];
-        dmgList.Values.CopyTo(dmgList2, 0);
+        DmgUnit[] dmgUnits = new DmgUnit[dmgList.Values.Count];
+        dmgList.Values.CopyTo(dmgUnits, 0);
 
         //後付け処理 v1.6 2017/10/16
         //(これでもある程度は均等にならない(レンジマイナスってるユニットは攻撃されにくくなるので))
         List<LotteryUnit> tgtList = new List<LotteryUnit>();
         // Units that still have sides no attacker can reach are preferred, and all of them are
         // returned.
-        for (int i = 0; i < dmgList2.Length; i++) {
-            if (dmgList2[i].m_wknDirList.Count != 0) {
+        for (int i = 0; i < dmgUnits.Length; i++) {
+            if (dmgUnits[i].m_wknDirList.Count != 0) {
 
                 var indluck = new LotteryUnit();
-                indluck.m_unit = dmgList2[i].m_unit;
-                for (int j = 0; j < dmgList2[i].m_wknDirList.Count; j++) {
-                    indluck.m_wknDirList.Add(dmgList2[i].m_wknDirList[j].dir);
+                indluck.m_unit = dmgUnits[i].m_unit;
+                for (int j = 0; j < dmgUnits[i].m_wknDirList.Count; j++) {
+                    indluck.m_wknDirList.Add(dmgUnits[i].m_wknDirList[j].dir);
                 }
 
                 tgtList.Add(indluck);
@@ -1019,11 +1019,11 @@ public class AwakenWeakPoint : AwakenBase
         //全員攻めれるなら一番遠いところから守る
         float longestLen = 0f;
         DmgUnit longest = null;
-        for (int i = 0; i < dmgList2.Length; i++) {
-            for (int j = 0; j < dmgList2[i].m_dmgDirList.Count; j++) {
-                if (longestLen < dmgList2[i].m_dmgDirList[j].len) {
-                    longestLen = dmgList2[i].m_dmgDirList[j].len;
-                    longest = dmgList2[i];
+        for (int i = 0; i < dmgUnits.Length; i++) {
+            for (int j = 0; j < dmgUnits[i].m_dmgDirList.Count; j++) {
+                if (longestLen < dmgUnits[i].m_dmgDirList[j].len) {
+                    longestLen = dmgUnits[i].m_dmgDirList[j].len;
+                    longest = dmgUnits[i];
                 }
             }
         }

@@ -68,7 +68,7 @@ public class LargeSkillPartyAttackController : SkillController
 			
 			while(queLayer[i].Count > 0){
 				
-				StDefData d =  (StDefData)queLayer[i].Dequeue();
+				StDefData d =  queLayer[i].Dequeue();
                 // Each nonempty layer starts 0.2s after the previous one; e.g. the third such
                 // layer waits addDelay + 0.3 + 0.4.
                 StartCoroutine(AttackExec(d, d.defender, d.dir, d.col, d.row, d.index, addDelay + delayTime + (layerCnt * 0.2f)));
@@ -154,10 +154,10 @@ public class LargeSkillPartyAttackController : SkillController
 
 	private IEnumerator PlayEffectAfterDelay(int col, int row, GameUtility.Attr attr, bool isDerivation, float delayTime) {
 		yield return new WaitForSeconds(delayTime);
-		var obj = GameFactory.Instance.CreateSkillAtkEffect(attr, SkillController.GetEffectLv(model, GameUtility.Size.Large, isDerivation));
+		var effectObj = GameFactory.Instance.CreateSkillAtkEffect(attr, SkillController.GetEffectLv(model, GameUtility.Size.Large, isDerivation));
 		var pos = unitRoot.FiledDefaultPos[col, row];
-		obj.transform.localPosition = new Vector3(pos.x, pos.y, UnitController.layer1);
-		var effect = obj.GetComponent<EffectController>();
+		effectObj.transform.localPosition = new Vector3(pos.x, pos.y, UnitController.layer1);
+		var effect = effectObj.GetComponent<EffectController>();
 		effect.Play();
 	}
 	

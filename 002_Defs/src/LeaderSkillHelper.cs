@@ -15,8 +15,7 @@ public class LeaderSkillHelper
 	
 	public static LeaderSkillHelper Build()
 	{
-		var lsfsHelper = new LeaderSkillHelper();
-		return lsfsHelper;
+		return new LeaderSkillHelper();
 	}
 
 	/// <summary>
@@ -270,8 +269,7 @@ public class LeaderSkillHelper
 		if(gameUnit == null || !gameUnit.HasLSkill())
 			return null;
 		
-		LeaderSkillMasterModel lsModel = MasterManager.Instance.GetLeaderSkill(gameUnit.LSkill);
-		return lsModel;
+		return MasterManager.Instance.GetLeaderSkill(gameUnit.LSkill);
 	}
 	
 	private static LeaderSkillMasterModel GetFriendLeaderSkill(List<GameUnitModel> units)
@@ -287,8 +285,7 @@ public class LeaderSkillHelper
 		if(gameUnit == null || !gameUnit.HasLSkill())
 			return null;
 		
-		LeaderSkillMasterModel lsModel = MasterManager.Instance.GetLeaderSkill(gameUnit.LSkill);
-		return lsModel;
+		return MasterManager.Instance.GetLeaderSkill(gameUnit.LSkill);
 	}
 
 	private static bool IsTypeActive(int typebits, GameUnitModel unit, GameUtility.UnitType unitType)
@@ -465,19 +462,19 @@ public class LeaderSkillHelper
 		return isActivated;
 	}
 	
-	private void AddBonusUpLeaderSkill(int val1, int val2)
+	private void AddBonusUpLeaderSkill(int amount, int rewardKind)
 	{
-		// val2 selects the reward kind: 1 coins, 2 tickets, 3 experience; any other value adds
+		// rewardKind selects the reward kind: 1 coins, 2 tickets, 3 experience; any other value adds
 		// nothing.
-		switch(val2) {
+		switch(rewardKind) {
 		case 1:
-			GamePlayManager.Instance.AddLeaderSkillCoinBonus(val1);
+			GamePlayManager.Instance.AddLeaderSkillCoinBonus(amount);
 			break;
 		case 2:
-			GamePlayManager.Instance.AddLeaderSkillTicketBonus(val1);
+			GamePlayManager.Instance.AddLeaderSkillTicketBonus(amount);
 			break;
 		case 3:
-			GamePlayManager.Instance.AddLeaderSkillExpBonus(val1);
+			GamePlayManager.Instance.AddLeaderSkillExpBonus(amount);
 			break;
 		}
 	}

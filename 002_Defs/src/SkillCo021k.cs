@@ -655,7 +655,7 @@ public class SkillCo021k : MonoBehaviour {
 		if(_unit != null) {
 			// Scales the effects by board width. Worked example: F_COL 8 gives 0.5; AddTarget
 			// halves that again to 0.25 for a normal-size target.
-			globalScale = 4f / (float)GamePlayManager.F_COL;
+			globalScale = 4f / GamePlayManager.F_COL;
 			
         	// The distance between two neighbouring cells. It is the unit used for every
         	// bottom-edge offset.
@@ -672,21 +672,21 @@ public class SkillCo021k : MonoBehaviour {
 	tk2dSprite CreateSprite(string spriteName) {
 		tk2dSprite ret = null;
 		if(spritePfb != null) {
-			GameObject obj = GameObject.Instantiate(spritePfb) as GameObject;
-			if(obj != null) {
-				ret = obj.GetComponent<tk2dSprite>();
+			GameObject spriteObj = GameObject.Instantiate(spritePfb);
+			if(spriteObj != null) {
+				ret = spriteObj.GetComponent<tk2dSprite>();
 				if(ret != null) {
-					obj.name = spriteName;
-					GameUtility.ChangeLayersRecursively(obj, "Game");
+					spriteObj.name = spriteName;
+					GameUtility.ChangeLayersRecursively(spriteObj, "Game");
 					
 					ret.SetSprite(spriteCollectionData, spriteName);
 					
-       			 	obj.SetActive(true);
+       			 	spriteObj.SetActive(true);
 				} else {
 					// The instance has no tk2dSprite, so it is discarded and no sprite is
 					// returned.
-					GameObject.DestroyObject(obj);
-					obj = null;
+					GameObject.DestroyObject(spriteObj);
+					spriteObj = null;
 				}
 			}
 		}

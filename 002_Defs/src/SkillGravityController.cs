@@ -60,7 +60,7 @@ public class SkillGravityController : SkillController
 			}
 			while (queLayer[i].Count > 0)
 			{
-				var stData = (StDefData)queLayer[i].Dequeue();
+				var stData = queLayer[i].Dequeue();
 				// A hit and its trap share the same start time. The trap is only offset further by
 				// its layer and delayIndex.
 				StartCoroutine(AttackExec(stData, (handler.IsUnit ? delayTime : 0.0f) + addDelay));
@@ -142,10 +142,10 @@ public class SkillGravityController : SkillController
 		// This waits delayTime a second time on top of AttackExec's wait, so a unit caster's hit
 		// lands 0.3 + 0.3 + addDelay + 1.25 s after start.
 		yield return new WaitForSeconds(delayTime);
-		GameObject obj = GameFactory.Instance.CreateEffect(GameEffect.Gravity);
+		GameObject effectObj = GameFactory.Instance.CreateEffect(GameEffect.Gravity);
 		Vector3 pos = defData.defender.GetLocalPosition();
-		obj.transform.localPosition = new Vector3(pos.x, pos.y, UnitController.layer1);
-		EffectController effect = obj.GetComponent<EffectController>();
+		effectObj.transform.localPosition = new Vector3(pos.x, pos.y, UnitController.layer1);
+		EffectController effect = effectObj.GetComponent<EffectController>();
 		effect.Play();
 		// Damage is applied 1.25 s after the effect starts. This matches the 1.25 s in the finish
 		// delay.

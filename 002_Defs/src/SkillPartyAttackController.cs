@@ -68,7 +68,7 @@ public class SkillPartyAttackController : SkillController
 
             while (queLayer[ii].Count > 0)
             {
-                StDefData data = (StDefData)queLayer[ii].Dequeue();
+                StDefData data = queLayer[ii].Dequeue();
                 StartCoroutine(AttackExec(data, this.delayTime + addDelay + delayCount * 0.2f));
             }
             ++delayCount;
@@ -206,11 +206,11 @@ public class SkillPartyAttackController : SkillController
     {
         yield return new WaitForSeconds(delayTime);
 
-        GameObject obj = GameFactory.Instance.CreateSkillAtkEffect(attr, SkillController.GetEffectLv(model, GameUtility.Size.Normal, isDerivation));
+        GameObject effectObj = GameFactory.Instance.CreateSkillAtkEffect(attr, SkillController.GetEffectLv(model, GameUtility.Size.Normal, isDerivation));
         Vector2 pos = unitRoot.FiledDefaultPos[col, row];
-        obj.transform.localPosition = new Vector3(pos.x, pos.y, UnitController.layer1);
+        effectObj.transform.localPosition = new Vector3(pos.x, pos.y, UnitController.layer1);
 
-        EffectController effect = obj.GetComponent<EffectController>();
+        EffectController effect = effectObj.GetComponent<EffectController>();
         effect.Play();
     }
 
