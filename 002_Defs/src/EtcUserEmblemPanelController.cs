@@ -93,7 +93,7 @@ public class EtcUserEmblemPanelController : MonoBehaviour
       UnityUtility.Deactive(this.selectIcon);
     // The default collection is captured before any Setup call so the Clear and Unacquired frames
     // can be drawn after an emblem collection has replaced it.
-    this.iconDefSpriteData = ((tk2dBaseSprite) this.iconSprite).Collection;
+    this.iconDefSpriteData = this.iconSprite.Collection;
     // IsNew may already have been set before Awake runs; only hide the marker when it is still
     // false.
     if (this.isNew)
@@ -114,7 +114,7 @@ public class EtcUserEmblemPanelController : MonoBehaviour
   /// </summary>
   public void Dispose()
   {
-    this.model = (UserEmblemMasterModel) null;
+    this.model = null;
     this.Selected = false;
   }
 
@@ -130,21 +130,21 @@ public class EtcUserEmblemPanelController : MonoBehaviour
     else
       this.kind = !acquired ? EtcUserEmblemPanelController.Kind.Unacquired : EtcUserEmblemPanelController.Kind.Acquired;
     // The icon object is reactivated because it may have been hidden on an earlier use.
-    UnityUtility.Active(((Component) this.iconSprite).gameObject);
+    UnityUtility.Active(this.iconSprite.gameObject);
     switch (this.kind)
     {
       case EtcUserEmblemPanelController.Kind.Clear:
-        ((tk2dBaseSprite) this.iconSprite).SetSprite(this.iconDefSpriteData, "meu_frame04");
+        this.iconSprite.SetSprite(this.iconDefSpriteData, "meu_frame04");
         break;
       case EtcUserEmblemPanelController.Kind.Unacquired:
-        ((tk2dBaseSprite) this.iconSprite).SetSprite(this.iconDefSpriteData, "meu_frame02");
+        this.iconSprite.SetSprite(this.iconDefSpriteData, "meu_frame02");
         break;
       case EtcUserEmblemPanelController.Kind.Acquired:
         tk2dSpriteCollectionData collectionData = CommonFactory.Instance.GetEmblemIcon(1);
-        ((tk2dBaseSprite) this.iconSprite).SetSprite(collectionData, this.model.SpriteName);
+        this.iconSprite.SetSprite(collectionData, this.model.SpriteName);
         break;
     }
-    ((tk2dBaseSprite) this.iconSprite).color = Color.white;
+    this.iconSprite.color = Color.white;
   }
 
   public enum Kind

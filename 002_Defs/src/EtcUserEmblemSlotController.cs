@@ -49,17 +49,17 @@ public class EtcUserEmblemSlotController : MonoBehaviour
     {
       if (this.selectSprite == null)
         return false;
-      return ((Component) this.selectSprite).gameObject.activeSelf;
+      return this.selectSprite.gameObject.activeSelf;
     }
     set
     {
       // Only a real change of state runs, so the pulse phase is not reset by repeated sets to
       // true.
-      if (this.selectSprite == null || ((Component) this.selectSprite).gameObject.activeSelf == value)
+      if (this.selectSprite == null || this.selectSprite.gameObject.activeSelf == value)
         return;
-      UnityUtility.Active(((Component) this.selectSprite).gameObject, value);
+      UnityUtility.Active(this.selectSprite.gameObject, value);
       // The pulse restarts from phase zero each time the slot becomes selected.
-      if (!((Component) this.selectSprite).gameObject.activeSelf)
+      if (!this.selectSprite.gameObject.activeSelf)
         return;
       this.selectRad = 0.0f;
     }
@@ -68,7 +68,7 @@ public class EtcUserEmblemSlotController : MonoBehaviour
   private void Awake()
   {
     // Slots start hidden until SetIcon finds a model for them.
-    UnityUtility.Deactive(((Component) this.iconSprite).gameObject);
+    UnityUtility.Deactive(this.iconSprite.gameObject);
   }
 
   private void Start()
@@ -81,33 +81,33 @@ public class EtcUserEmblemSlotController : MonoBehaviour
   /// </summary>
   private void Update()
   {
-    if (this.selectSprite == null || !((Component) this.selectSprite).gameObject.activeSelf)
+    if (this.selectSprite == null || !this.selectSprite.gameObject.activeSelf)
       return;
-    Color color = ((tk2dBaseSprite) this.selectSprite).color;
+    Color color = this.selectSprite.color;
     color.a = MenuUtility.SelectItemAlphaUpdater(ref this.selectRad);
-    ((tk2dBaseSprite) this.selectSprite).color = color;
+    this.selectSprite.color = color;
   }
 
   public void SetIcon(int _id)
   {
     // An id not found in the master dictionary, including 0, gives a null model and leaves the
     // slot empty.
-    this.model = UnityUtility.GetValue<int, UserEmblemMasterModel>(MasterManager.Instance.UserEmblemDictionary, _id, (UserEmblemMasterModel) null);
+    this.model = UnityUtility.GetValue<int, UserEmblemMasterModel>(MasterManager.Instance.UserEmblemDictionary, _id, null);
     if (this.model == null)
     {
-      UnityUtility.Deactive(((Component) this.iconSprite).gameObject);
+      UnityUtility.Deactive(this.iconSprite.gameObject);
     }
     else
     {
-      UnityUtility.Active(((Component) this.iconSprite).gameObject);
+      UnityUtility.Active(this.iconSprite.gameObject);
       tk2dSpriteCollectionData collectionData = CommonFactory.Instance.GetEmblemIcon(1);
-      ((tk2dBaseSprite) this.iconSprite).SetSprite(collectionData, this.model.SpriteName);
+      this.iconSprite.SetSprite(collectionData, this.model.SpriteName);
     }
   }
 
   public void Clear()
   {
-    this.model = (UserEmblemMasterModel) null;
-    UnityUtility.Deactive(((Component) this.iconSprite).gameObject);
+    this.model = null;
+    UnityUtility.Deactive(this.iconSprite.gameObject);
   }
 }

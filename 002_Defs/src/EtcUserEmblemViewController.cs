@@ -97,7 +97,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
     this.mScrollController.OnLock();
     if (!resetSelectPanel)
       return;
-    this.SelectedPanel = (EtcUserEmblemPanelController) null;
+    this.SelectedPanel = null;
     this.ClearExplain();
   }
 
@@ -111,12 +111,12 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
     if (this.headerView != null)
       return;
     GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.headerPrefab);
-    gameObject.transform.parent = ((Component) this).gameObject.transform;
+    gameObject.transform.parent = this.gameObject.transform;
     gameObject.transform.localPosition = Vector3.zero;
     this.headerView = gameObject.GetComponent<ContentsHeaderViewController>();
-    this.headerView.Build((IContentsHeaderView) null, ContentsHeaderViewController.ChangeType.None, ContentsHeaderViewController.ChangeType.None);
+    this.headerView.Build(null, ContentsHeaderViewController.ChangeType.None, ContentsHeaderViewController.ChangeType.None);
     this.headerView.SetTilte("meu_f_kss", false, null, null, null);
-    this.headerView.SetOffset((float) Defs.Menu.ContentsHeaderCameraOffsetX, (float) Defs.Menu.ContentsHeaderCameraOffsetY);
+    this.headerView.SetOffset(Defs.Menu.ContentsHeaderCameraOffsetX, Defs.Menu.ContentsHeaderCameraOffsetY);
   }
 
   protected override void Start()
@@ -129,11 +129,11 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
   private void AddList(UserEmblemMasterModel _model, bool acquired, bool isNew, bool isDecked)
   {
     GameObject gameObject = MenuFactory.Instance.CreateUserEmblemPanel();
-    EtcUserEmblemPanelController component = (EtcUserEmblemPanelController) gameObject.GetComponent<EtcUserEmblemPanelController>();
+    EtcUserEmblemPanelController component = gameObject.GetComponent<EtcUserEmblemPanelController>();
     component.Setup(_model, acquired);
     component.IsNew = isNew;
     component.Decked = isDecked;
-    this.mScrollController.AddCell(gameObject, ((Component) this).gameObject);
+    this.mScrollController.AddCell(gameObject, this.gameObject);
   }
 
   protected override void Initialize(int arg, bool animated)
@@ -143,17 +143,17 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
     this.OnLock(true);
     GameManager.Instance.SetBackType(GameManager.BackType.Decision);
     this.CreateHeader();
-    ((ContentsHeaderViewController) this.headerView).Show(true, null);
+    this.headerView.Show(true, null);
     this.InitSlots();
     this.CreatePanels(true);
-    this.alphaAnimation.StartAppear((System.Action) null);
+    this.alphaAnimation.StartAppear(null);
     // Input handlers check isShowed, so taps are ignored until the slide-in animation finishes.
-    this.mSlideAnimController.Show(animated, (System.Action) (() =>
+    this.mSlideAnimController.Show(animated, () =>
     {
       this.mScrollController.OffLock();
       this.isShowed = true;
       this.FinishShowAnimation();
-    }));
+    });
   }
 
   private void InitSlots()
@@ -176,7 +176,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
         if (this.selectedPanel == null)
           return;
         this.selectedPanel.Selected = false;
-        this.selectedPanel = (EtcUserEmblemPanelController) null;
+        this.selectedPanel = null;
       }
       else
       {
@@ -190,7 +190,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
   {
     this.mScrollController.Initialize(goToTop);
     // The first cell is always the Clear entry, with a null model and id 0.
-    this.AddList((UserEmblemMasterModel) null, false, false, false);
+    this.AddList(null, false, false, false);
     foreach (UserEmblemMasterModel emblemMasterModel in (IEnumerable<UserEmblemMasterModel>) MasterManager.Instance.UserEmblemDictionary.Values)
     {
       if (MenuUtility.IsEmblemEditable(emblemMasterModel))
@@ -231,26 +231,26 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
     GameManager.Instance.SetBackType(GameManager.BackType.Return);
     if (this.headerView != null)
       this.headerView.Hide(animated, null);
-    this.alphaAnimation.StartDisappear((System.Action) null);
-    this.mSlideAnimController.Hide(animated, (System.Action) (() =>
+    this.alphaAnimation.StartDisappear(null);
+    this.mSlideAnimController.Hide(animated, () =>
     {
       this.mScrollController.Dispose();
       this.mScrollController.OffLock();
       this.FinishHideAnimation();
-    }));
+    });
   }
 
   private void SetExplain(UserEmblemMasterModel _model, bool unacquired = false)
   {
     if (_model == null)
     {
-      UnityUtility.Deactive(((Component) this.expIcon).gameObject);
+      UnityUtility.Deactive(this.expIcon.gameObject);
       this.expName.Text = string.Empty;
       this.expCom.Text = string.Empty;
     }
     else
     {
-      UnityUtility.Active(((Component) this.expIcon).gameObject);
+      UnityUtility.Active(this.expIcon.gameObject);
       this.expIcon.Setup(_model, !unacquired);
       this.expName.Text = _model.name;
       this.expCom.Text = _model.com;
@@ -259,7 +259,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
 
   private void ClearExplain()
   {
-    UserEmblemMasterModel _model = (UserEmblemMasterModel) null;
+    UserEmblemMasterModel _model = null;
     // With a slot selected, the description shows that slot's emblem; otherwise it is cleared.
     if (this.SelectSlotIndex > -1)
       _model = this.slots[this.SelectSlotIndex].Model;
@@ -298,18 +298,18 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
   {
     foreach (GameObject cell in this.mScrollController.CellList)
     {
-      EtcUserEmblemPanelController component = (EtcUserEmblemPanelController) cell.GetComponent<EtcUserEmblemPanelController>();
+      EtcUserEmblemPanelController component = cell.GetComponent<EtcUserEmblemPanelController>();
       if (component.Id == _id)
         return component;
     }
-    return (EtcUserEmblemPanelController) null;
+    return null;
   }
 
   public void SlotMessage(GameObject slotObj)
   {
     if (!this.isShowed)
       return;
-    EtcUserEmblemSlotController component = (EtcUserEmblemSlotController) slotObj.GetComponent<EtcUserEmblemSlotController>();
+    EtcUserEmblemSlotController component = slotObj.GetComponent<EtcUserEmblemSlotController>();
     int selectSlotIndex = this.SelectSlotIndex;
     if (selectSlotIndex > -1)
     {
@@ -361,7 +361,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
       SoundManager.Instance.PlayOK();
     }
     // Any slot tap ends the pending list selection.
-    this.SelectedPanel = (EtcUserEmblemPanelController) null;
+    this.SelectedPanel = null;
   }
 
   private void ClearPanelFromSlotIndex(int index)
@@ -380,7 +380,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
     if (!this.isShowed)
       return;
     int selectSlotIndex = this.SelectSlotIndex;
-    EtcUserEmblemPanelController component = (EtcUserEmblemPanelController) panelObj.GetComponent<EtcUserEmblemPanelController>();
+    EtcUserEmblemPanelController component = panelObj.GetComponent<EtcUserEmblemPanelController>();
     // Opening a new emblem clears its marker and marks the new state to be saved on Finish.
     if (component.IsNew)
     {
@@ -423,19 +423,19 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
       }
       SoundManager.Instance.PlayCancel();
       this.ClearExplain();
-      this.SelectedPanel = (EtcUserEmblemPanelController) null;
+      this.SelectedPanel = null;
     }
     else
     {
       // Tapping the already picked cell again cancels the pick.
       if (this.SelectedPanel != null && this.SelectedPanel.Id == component.Id)
       {
-        this.SelectedPanel = (EtcUserEmblemPanelController) null;
+        this.SelectedPanel = null;
         this.ClearExplain();
         SoundManager.Instance.PlayCancel();
         return;
       }
-      this.SelectedPanel = (EtcUserEmblemPanelController) null;
+      this.SelectedPanel = null;
       UserEmblemMasterModel model = component.Model;
       this.SetExplain(model, component.GetKind() == EtcUserEmblemPanelController.Kind.Unacquired);
       // An acquired emblem that is not yet placed goes straight into the selected slot, or else
@@ -487,19 +487,19 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
     {
       DialogManager.Instance.ShowLoadingDialog(StringUtility.SAVE, false, false, false);
       WWWManager instance = WWWManager.Instance;
-      WWWChangeEmblemOperation object1 = WWWManager.GetOperation<WWWChangeEmblemOperation>((WWWOperationDelegate) null, (WWWManagerDelegate) this);
+      WWWChangeEmblemOperation object1 = WWWManager.GetOperation<WWWChangeEmblemOperation>(null, this);
       // The request always carries exactly six ids, so slots must hold at least six entries.
       object1.Setup(this.slots[0].Id, this.slots[1].Id, this.slots[2].Id, this.slots[3].Id, this.slots[4].Id, this.slots[5].Id);
-      instance.SetOperation((WWWOperation) object1);
-      instance.StartOperations((WWWManagerDelegate) this);
+      instance.SetOperation(object1);
+      instance.StartOperations(this);
     }
     // Only cells that have been shown on screen lose their new marker on leaving.
     foreach (GameObject cell in this.mScrollController.CellList)
     {
-      UIScrollCellController component1 = (UIScrollCellController) cell.GetComponent<UIScrollCellController>();
+      UIScrollCellController component1 = cell.GetComponent<UIScrollCellController>();
       if (component1 != null && component1.Showed)
       {
-        EtcUserEmblemPanelController component2 = (EtcUserEmblemPanelController) cell.GetComponent<EtcUserEmblemPanelController>();
+        EtcUserEmblemPanelController component2 = cell.GetComponent<EtcUserEmblemPanelController>();
         if (component2.IsNew)
         {
           MenuManager.Instance.NotNewEmblem(component2.Id);
@@ -513,7 +513,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
 
   public void Complete(WWW_RESULT rCode, WWW_ERROR_CODE errorCode)
   {
-    DialogManager.Instance.Hide((System.Action) (() =>
+    DialogManager.Instance.Hide(() =>
     {
       if (rCode == WWW_RESULT.SUCCESS)
       {
@@ -526,9 +526,9 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
         string userEmblemSaveError = StringUtility.UserInfo.Emblem.SAVE_ERROR_TITLE;
         string userEmblemSaveError1 = StringUtility.UserInfo.Emblem.SAVE_ERROR_MESSAGE;
         string ok = StringUtility.OK;
-        DialogManager.Instance.ShowWWWDialog(userEmblemSaveError, userEmblemSaveError1, ok, (System.Action) (() => DialogManager.Instance.Hide(null)), false, errorCode);
+        DialogManager.Instance.ShowWWWDialog(userEmblemSaveError, userEmblemSaveError1, ok, () => DialogManager.Instance.Hide(null), false, errorCode);
       }
-    }));
+    });
   }
 
   [Serializable]

@@ -548,7 +548,7 @@ public class FilterDialogController : UIDialogViewController
             UnityUtility.Deactive(abilityObjs[i]);
         }
 
-        ((UIShadowTextController)textLabel.abilityNoList).gameObject.SetActive(0 == validIndex);
+        textLabel.abilityNoList.gameObject.SetActive(0 == validIndex);
         SetAbilityConditonButton(sort.IsAbilityFilterAnd);
     }
 
@@ -619,7 +619,7 @@ public class FilterDialogController : UIDialogViewController
             badgeButtonObj.SetActive(false);
         }
 
-        ((UIShadowTextController)(textLabel.badgeNoList)).gameObject.SetActive(0 == usableIndex);
+        textLabel.badgeNoList.gameObject.SetActive(0 == usableIndex);
         SetBadgeConditonButton(sort.IsBadgeFilterAnd);
     }
 

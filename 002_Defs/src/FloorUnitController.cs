@@ -63,7 +63,7 @@ public class FloorUnitController : MonoBehaviour
 		Vector3 localPosition = unitRoot.transform.localPosition;
 		// Shifts the row right by 55 for each missing unit, e.g. 3 units give +110. The shift adds
 		// to the current position, so calling Setup twice shifts the row twice.
-		localPosition.x += 55f * (float)(5 - num);
+		localPosition.x += 55f * (5 - num);
 		unitRoot.transform.localPosition = localPosition;
 		if (unitRoot2 != null)
 		{
@@ -111,7 +111,7 @@ public class FloorUnitController : MonoBehaviour
 		Vector3 localPosition = unitRoot.transform.localPosition;
 		// The first row holds at most five. The second row is shifted by 55 for each slot missing
 		// out of ten, e.g. 7 ids give +165.
-		localPosition.x += 55f * (float)(5 - Math.Min(count, 5));
+		localPosition.x += 55f * (5 - Math.Min(count, 5));
 		unitRoot.transform.localPosition = localPosition;
 		if (count <= 5)
 		{
@@ -127,7 +127,7 @@ public class FloorUnitController : MonoBehaviour
 		else if (unitRoot2 != null)
 		{
 			localPosition = unitRoot2.transform.localPosition;
-			localPosition.x += 55f * (float)(10 - count);
+			localPosition.x += 55f * (10 - count);
 			unitRoot2.transform.localPosition = localPosition;
 		}
 	}
@@ -162,7 +162,7 @@ public class FloorUnitController : MonoBehaviour
 			}
 		}
 		Vector3 localPosition = unitRoot.transform.localPosition;
-		localPosition.x += 55f * (float)(5 - Math.Min(count, 5));
+		localPosition.x += 55f * (5 - Math.Min(count, 5));
 		unitRoot.transform.localPosition = localPosition;
 		if (bgSprite != null)
 		{

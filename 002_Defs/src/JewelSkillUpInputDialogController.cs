@@ -102,10 +102,10 @@ public class JewelSkillUpInputDialogController : UIDialogViewController
 		float countPosX = this.countUnit.GetCustomMeshDimensionsForString(this.countUnit.text).x;
 		float maxUnitPosX = Mathf.Max(unitPosX, countPosX);
 
-		((Component)this.ownedBody).transform.AddLocalPositionX(-maxUnitPosX);
-		((Component)this.ownedUnit).transform.AddLocalPositionX(-maxUnitPosX);
-		((Component)this.countBody).transform.AddLocalPositionX(-maxUnitPosX);
-		((Component)this.countUnit).transform.AddLocalPositionX(-maxUnitPosX);
+		this.ownedBody.transform.AddLocalPositionX(-maxUnitPosX);
+		this.ownedUnit.transform.AddLocalPositionX(-maxUnitPosX);
+		this.countBody.transform.AddLocalPositionX(-maxUnitPosX);
+		this.countUnit.transform.AddLocalPositionX(-maxUnitPosX);
 
 		if (!string.IsNullOrEmpty(this.bodyText))
 		{

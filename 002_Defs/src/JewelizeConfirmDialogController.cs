@@ -108,7 +108,7 @@ public class JewelizeConfirmDialogController : UIDialogViewController
 
 		// 宝石化する素材の背景画像の設定
 		{
-			((Component)this.unitBg).transform.AddLocalPositionY(-this.offsetY);
+			this.unitBg.transform.AddLocalPositionY(-this.offsetY);
 
 			// Ceiling division. For example, 6 units at 5 per line gives (6+4)/5 = 2 lines.
 			int lineNum = (units.Count + JewelizeConfirmDialogController.UnitMaxNumInLine - 1) / JewelizeConfirmDialogController.UnitMaxNumInLine;
@@ -180,11 +180,11 @@ public class JewelizeConfirmDialogController : UIDialogViewController
 
 		this.prevCenterY = this.anchor.transform.localPosition.y;
 
-		((Component)this.scrollBg).transform.AddLocalPositionY(-this.offsetY);
+		this.scrollBg.transform.AddLocalPositionY(-this.offsetY);
 
 		// individual = falseでスプライトは共通なのでまとめて行う
 		this.scrollBg.dimensions = new Vector2(this.scrollBg.dimensions.x, Mathf.Ceil(scrollViewHeight));
-		((Component)this.mScrollController).transform.AddLocalPositionY(-scrollViewHeight / 2);
+		this.mScrollController.transform.AddLocalPositionY(-scrollViewHeight / 2);
 		var tk2dListCamera = this.mScrollController.Tk2dListCamera;
 		var boxCollider = this.mScrollController.SelectViewCollider;
 		var colliderSize = boxCollider.size;
@@ -347,7 +347,7 @@ public class JewelizeConfirmDialogController : UIDialogViewController
 			var colliderSize = this.mScrollController.SelectViewCollider.size;
 			colliderSize.y += deltaScrollViewHeight;
 			this.mScrollController.SelectViewCollider.size = colliderSize;
-			((Component)this.mScrollController.SelectViewCollider).transform.AddLocalPositionY(-deltaScrollViewHeight / 2);	// BoxColliderの下辺が回転軸なので中央は高さの半分
+			this.mScrollController.SelectViewCollider.transform.AddLocalPositionY(-deltaScrollViewHeight / 2);	// BoxColliderの下辺が回転軸なので中央は高さの半分
 
 			// The camera top moves by the same delta, keeping the list's upper edge in step with
 			// the background.

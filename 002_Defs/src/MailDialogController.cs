@@ -156,7 +156,7 @@ public class MailDialogController : UIDialogViewController
 			{
 				// Centres the row of slots, 40 units per missing slot out of 5. One slot shifts
 				// the row by 160.
-				this.rewardItemRoot.transform.localPosition = new Vector3(40f * (float)(5 - num), 0f, 0f);
+				this.rewardItemRoot.transform.localPosition = new Vector3(40f * (5 - num), 0f, 0f);
 			}
 			this.rewardExplainLabel = this.rewardExplainLabelObj.GetComponent<tk2dTextMesh>();
 			this.rewardExplainLabel.text = StringUtility.Mail.GetBody(this.mail.mail.type, this.mail.mail.msg);
@@ -195,7 +195,7 @@ public class MailDialogController : UIDialogViewController
 			{
 				// Same centering as the login bonus, lowered by 40. With 5 or more rewards the row
 				// keeps its prefab position.
-				this.rewardItemRoot.transform.localPosition = new Vector3(40f * (float)(5 - count), -40f, 0f);
+				this.rewardItemRoot.transform.localPosition = new Vector3(40f * (5 - count), -40f, 0f);
 			}
 			this.rewardExplainLabel = this.rewardExplainLabelObj.GetComponent<tk2dTextMesh>();
 			this.rewardExplainLabel.text = StringUtility.Mail.GetBody(this.mail.mail.type, string.Empty);
@@ -241,7 +241,7 @@ public class MailDialogController : UIDialogViewController
 			this.rewardSlots[4].Setup((GameUtility.RewardType)classReward.re5Type, classReward.re5Id, classReward.re5Cnt, classReward.re5Opt, null, 0, 0, 0);
 			// This offset is applied without the 5-slot cap, so more than 5 rewards would give a
 			// negative offset.
-			this.rewardItemRoot.transform.localPosition = new Vector3(40f * (float)(5 - count2), 0f, 0f);
+			this.rewardItemRoot.transform.localPosition = new Vector3(40f * (5 - count2), 0f, 0f);
 			this.rewardExplainLabel = this.rewardExplainLabelObj.GetComponent<tk2dTextMesh>();
 			this.rewardExplainLabel.text = StringUtility.Mail.GetBody(this.mail.mail.type, string.Empty);
 			this.rewardExplainLabel.Commit();
@@ -293,7 +293,7 @@ public class MailDialogController : UIDialogViewController
 				}
 				else if (presentCount <= 5)
 				{
-					this.rewardItemRoot.transform.localPosition = new Vector3(40f * (float)(5 - presentCount), -40f, 0f);
+					this.rewardItemRoot.transform.localPosition = new Vector3(40f * (5 - presentCount), -40f, 0f);
 				}
 				this.rewardTitleLabel = this.rewardTitleLabelObj.GetComponent<tk2dTextMesh>();
 				this.rewardTitleLabel.text = this.detailMsgData.msg;

@@ -1122,7 +1122,7 @@ public class MenuFactory : AbstractFactory
         if (stack.Count > 0)
         {
             // あれば再利用する為にポップ
-            obj = (GameObject)stack.Pop();
+            obj = stack.Pop();
         }
         else
         {
@@ -1305,7 +1305,7 @@ public class MenuFactory : AbstractFactory
 		if (stack.Count > 0)
 		{
 			// あればPopして、再利用する
-			obj = (GameObject)stack.Pop();
+			obj = stack.Pop();
 		}
 		else
 		{

@@ -36,7 +36,7 @@ public class MenuGuildViewController : UIViewController
             navigation.Initialize(animated, () => {
                 // From the counter, the invitation list opens on top of the join view, but only
                 // once the tutorial is cleared.
-                if (arg == (int)GameUtility.MenuGuideType.FROM_COUNTER)
+                if (arg == GameUtility.MenuGuideType.FROM_COUNTER)
                 {
                     if (!is_tutorial_clear)
                     {
@@ -113,7 +113,7 @@ public class MenuGuildViewController : UIViewController
         GameObject prefab = MenuFactory.Instance.CreateGuildNewView();
         GuildNewViewController ctl = prefab.GetComponent<GuildNewViewController>();
         navigation.PushViewController(ctl, arg, Vector3.zero, animated, () => {
-            if (arg == (int)GameUtility.MenuGuideType.FROM_COUNTER)
+            if (arg == GameUtility.MenuGuideType.FROM_COUNTER)
             {
                 if (isTutorialClear)
                 {

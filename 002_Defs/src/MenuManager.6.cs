@@ -676,7 +676,7 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 			// With PremiumGachaFlag equal to 1, the tutorial is marked cleared without being
 			// shown, and whenEnd runs straight away instead of after the save.
 			if(this.PremiumGachaFlag == 1) {
-				TutorialManager.Instance.SetExtTutorialClear(1210, (Action)null);
+				TutorialManager.Instance.SetExtTutorialClear(1210, null);
 			} else {
 				PremiumGachaTutorial(whenEnd);
 				return;

@@ -47,8 +47,8 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 			var unit = UserManager.Instance.User.GetUnit(muid);
 			// The ids are copied into a new array, so a caller who changes its list after the
 			// request cannot alter what the unit ends up with.
-			var array = new int[((System.Collections.Generic.ICollection<int>)equipBadgeIds).Count];
-			((System.Collections.Generic.ICollection<int>)equipBadgeIds).CopyTo(array, 0);
+			var array = new int[equipBadgeIds.Count];
+			equipBadgeIds.CopyTo(array, 0);
 			unit.EquipBadges = array;
 			
 			if(_whenSuccess != null)

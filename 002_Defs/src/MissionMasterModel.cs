@@ -169,24 +169,24 @@ public class MissionMasterModel : ICacheModel
 				switch (j)
 				{
 				case 0:
-					stab.b_id_1 = (int)badge.id;
-					stab.b_lv_1 = (int)badge.lv;
+					stab.b_id_1 = badge.id;
+					stab.b_lv_1 = badge.lv;
 					break;
 				case 1:
-					stab.b_id_2 = (int)badge.id;
-					stab.b_lv_2 = (int)badge.lv;
+					stab.b_id_2 = badge.id;
+					stab.b_lv_2 = badge.lv;
 					break;
 				case 2:
-					stab.b_id_3 = (int)badge.id;
-					stab.b_lv_3 = (int)badge.lv;
+					stab.b_id_3 = badge.id;
+					stab.b_lv_3 = badge.lv;
 					break;
 				case 3:
-					stab.b_id_4 = (int)badge.id;
-					stab.b_lv_4 = (int)badge.lv;
+					stab.b_id_4 = badge.id;
+					stab.b_lv_4 = badge.lv;
 					break;
 				case 4:
-					stab.b_id_5 = (int)badge.id;
-					stab.b_lv_5 = (int)badge.lv;
+					stab.b_id_5 = badge.id;
+					stab.b_lv_5 = badge.lv;
 					break;
 				default:
 					break;

@@ -311,7 +311,7 @@ public class SortModel
 
 	public void SavePreference()
 	{
-		SaveManager.Instance.SaveSortPreferenceFlag((int)this.PreferenceFlag, this.place);
+		SaveManager.Instance.SaveSortPreferenceFlag(this.PreferenceFlag, this.place);
 	}
 
 	//---------------------------------------------------
@@ -353,7 +353,7 @@ public class SortModel
 		SaveManager.Instance.SaveIsTypeFilterAnd(this.IsTypeFilterAnd, this.place);
 		SaveManager.Instance.SaveIsAbilityFilterAnd(this.IsAbilityFilterAnd, this.place);
 		SaveManager.Instance.SaveIsBadgeFilterAnd(this.IsBadgeFilterAnd, this.place);
-		SaveManager.Instance.SaveSortPreferenceFlag((int)this.PreferenceFlag, this.place);
+		SaveManager.Instance.SaveSortPreferenceFlag(this.PreferenceFlag, this.place);
 	}
 
 	//---------------------------------------------------

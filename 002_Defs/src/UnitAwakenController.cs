@@ -151,7 +151,7 @@ public class UnitAwakenController
     /// </summary>
     public bool IsAwakenType(AwakenPowerType _type)
     {
-        if ((bool)(m_cmnInfo.unit.Model.IsAwaken) == true && _type == Type)
+        if (m_cmnInfo.unit.Model.IsAwaken == true && _type == Type)
         {
             return true;
         }

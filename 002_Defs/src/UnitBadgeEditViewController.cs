@@ -696,8 +696,8 @@ public class UnitBadgeEditViewController
                 return 1;
             }
 
-            GameObject obj = (GameObject)x;
-            GameObject other = (GameObject)y;
+            GameObject obj = x;
+            GameObject other = y;
             
             UnitBadgeCellController controller = obj.GetComponent<UnitBadgeCellController>();
             UnitBadgeCellController otherController = other.GetComponent<UnitBadgeCellController>();
@@ -734,8 +734,8 @@ public class UnitBadgeEditViewController
                 return 1;
             }
 
-            GameObject obj = (GameObject)x;
-            GameObject other = (GameObject)y;
+            GameObject obj = x;
+            GameObject other = y;
             
             UnitBadgeCellController controller = obj.GetComponent<UnitBadgeCellController>();
             UnitBadgeCellController otherController = other.GetComponent<UnitBadgeCellController>();

@@ -738,8 +738,8 @@ public class UnitBadgeSelectViewController : UnitDoCompositionViewController
                 return 1;
             }
 
-            var gameObjectA = (GameObject)x;
-			var gameObjectB = (GameObject)y;
+            var gameObjectA = x;
+			var gameObjectB = y;
 			var valueA = gameObjectA.GetComponent<UnitBadgeCellController>();
 			var valueB = gameObjectB.GetComponent<UnitBadgeCellController>();
 
@@ -779,8 +779,8 @@ public class UnitBadgeSelectViewController : UnitDoCompositionViewController
                 return 1;
             }
 
-			var gameObjectA = (GameObject)x;
-			var gameObjectB = (GameObject)y;
+			var gameObjectA = x;
+			var gameObjectB = y;
 			var valueA = gameObjectA.GetComponent<UnitBadgeCellController>();
 			var valueB = gameObjectB.GetComponent<UnitBadgeCellController>();
 

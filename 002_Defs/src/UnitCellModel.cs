@@ -38,7 +38,7 @@ public abstract class UnitCellModel : UIScrollCellModel
 	}
 	public ISortableUnit SortableUnit
 	{
-		get { return (ISortableUnit)this.MasterModel; }
+		get { return this.MasterModel; }
 	}
 	public JewelModel JewelModel
 	{

@@ -587,14 +587,14 @@ public class UnitConfirmDialogController : UIDialogViewController
 	{
 		if (unitMaster.IsMtype(GameUtility.UnitType.SubAttr1))
 		{
-			exps[(int)GameUtility.Markings.Weak1] += unitMaster.attrExp;
-			exps[(int)GameUtility.Markings.Strong1] += unitMaster.attrExp;
-			exps[(int)GameUtility.Markings.Resist1] += unitMaster.attrExp;
+			exps[GameUtility.Markings.Weak1] += unitMaster.attrExp;
+			exps[GameUtility.Markings.Strong1] += unitMaster.attrExp;
+			exps[GameUtility.Markings.Resist1] += unitMaster.attrExp;
 		}
 		else if (unitMaster.IsMtype(GameUtility.UnitType.SubAttr2))
 		{
-			exps[(int)GameUtility.Markings.Weak2] += unitMaster.attrExp;
-			exps[(int)GameUtility.Markings.Strong2] += unitMaster.attrExp;
+			exps[GameUtility.Markings.Weak2] += unitMaster.attrExp;
+			exps[GameUtility.Markings.Strong2] += unitMaster.attrExp;
 		}
 		else
 		{

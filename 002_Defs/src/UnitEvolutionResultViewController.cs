@@ -270,7 +270,7 @@ public class UnitEvolutionResultViewController : MonoBehaviour, IOverlayView, IA
 			// setupを呼んでから実行
 			lightMoverComponent.Setup(evoLightEffectRoot.transform.position, 600f, (float)(0.35f * i), 0.6f);
 			lightMoverComponent.StartProduction(
-																	(System.Action)(() => {
+																	() => {
 																					EffectController effectCtrl = effObj.GetComponent<EffectController>();
 																					effectCtrl.Play();
 
@@ -300,12 +300,12 @@ public class UnitEvolutionResultViewController : MonoBehaviour, IOverlayView, IA
 
 																																			}
 																																		});
-																				}),
-																(System.Action)(() => {																	
+																				},
+																() => {																	
 
 																					// 光アニメーションを生成
 																					CreateEvoLightAnim(index);
-																				})
+																				}
 																);
 		}
 	}
