@@ -44,38 +44,38 @@ public class AttrViewController : GameMenuView
 			MpWeatherMasterModel mpWeatherModel = MasterManager.Instance.GetMpWeatherModel(GamePlayManager.Instance.Weather);
 			if (mpWeatherModel != null)
 			{
-				int num = 0;
+				int shownCount = 0;
 				// A weather target counts only if set and its ratio differs from 100; a ratio of
 				// 150 shows as 1.5.
 				if (mpWeatherModel.target_1 != 0 && mpWeatherModel.damage_ratio_1 != 100)
 				{
-					num++;
-					int num2 = (int)SkillController.ForceSkillIdToAttr(mpWeatherModel.target_1);
-					float num3 = (float)mpWeatherModel.damage_ratio_1 / 100f;
-					UnityUtility.SetText(this.weatherAttrExplain1, string.Format(StringUtility.Game.Menu.AttrView.ATTR_EXPLAIN_FORMAT, StringUtility.Game.Menu.AttrView.ATTR[num2], num3));
+					shownCount++;
+					int attrIndex = (int)SkillController.ForceSkillIdToAttr(mpWeatherModel.target_1);
+					float damageRatio = mpWeatherModel.damage_ratio_1 / 100f;
+					UnityUtility.SetText(this.weatherAttrExplain1, string.Format(StringUtility.Game.Menu.AttrView.ATTR_EXPLAIN_FORMAT, StringUtility.Game.Menu.AttrView.ATTR[attrIndex], damageRatio));
 				}
 				if (mpWeatherModel.target_2 != 0 && mpWeatherModel.damage_ratio_2 != 100)
 				{
-					num++;
-					int num4 = (int)SkillController.ForceSkillIdToAttr(mpWeatherModel.target_2);
-					float num5 = (float)mpWeatherModel.damage_ratio_2 / 100f;
+					shownCount++;
+					int attrIndex = (int)SkillController.ForceSkillIdToAttr(mpWeatherModel.target_2);
+					float damageRatio = mpWeatherModel.damage_ratio_2 / 100f;
 					// If just the second target counts, it goes in the first row so no empty row
 					// is left above.
-					if (num == 1)
+					if (shownCount == 1)
 					{
-						UnityUtility.SetText(this.weatherAttrExplain1, string.Format(StringUtility.Game.Menu.AttrView.ATTR_EXPLAIN_FORMAT, StringUtility.Game.Menu.AttrView.ATTR[num4], num5));
+						UnityUtility.SetText(this.weatherAttrExplain1, string.Format(StringUtility.Game.Menu.AttrView.ATTR_EXPLAIN_FORMAT, StringUtility.Game.Menu.AttrView.ATTR[attrIndex], damageRatio));
 					}
 					else
 					{
-						UnityUtility.SetText(this.weatherAttrExplain2, string.Format(StringUtility.Game.Menu.AttrView.ATTR_EXPLAIN_FORMAT, StringUtility.Game.Menu.AttrView.ATTR[num4], num5));
+						UnityUtility.SetText(this.weatherAttrExplain2, string.Format(StringUtility.Game.Menu.AttrView.ATTR_EXPLAIN_FORMAT, StringUtility.Game.Menu.AttrView.ATTR[attrIndex], damageRatio));
 					}
 				}
-				if (num == 0)
+				if (shownCount == 0)
 				{
 					UnityUtility.SetText(this.weatherAttrExplain1, StringUtility.Game.Menu.AttrView.ATTR_NONE);
 					UnityUtility.SetText(this.weatherAttrExplain2, string.Empty);
 				}
-				else if (num == 1)
+				else if (shownCount == 1)
 				{
 					UnityUtility.SetText(this.weatherAttrExplain2, string.Empty);
 				}

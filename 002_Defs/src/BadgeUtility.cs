@@ -33,10 +33,10 @@ public static class BadgeUtility
         int slotIndex = 0;
 
         //魂
-        int num = slotNum + extSlotNum + openSlotNum;
+        int usableSlotCount = slotNum + extSlotNum + openSlotNum;
         // Slots fill in a fixed order: normal, expansion, then open, followed by unopened open
         // slots, pre-hatch slots and finally closed slots.
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < usableSlotCount; i++)
         {
             // In badge-only mode the layout stops after the last badge, so the slots after it are
             // never built at all, not even as closed.
@@ -69,8 +69,8 @@ public static class BadgeUtility
         }
 
         //開放スロット
-        int num2 = MasterManager.Instance.MaxOpenBadgeSlot - extSlotNum - openSlotNum;
-        for (int i = 0; i < num2; i++)
+        int unopenedSlotCount = MasterManager.Instance.MaxOpenBadgeSlot - extSlotNum - openSlotNum;
+        for (int i = 0; i < unopenedSlotCount; i++)
         {
             UnitBadgeSlotController slot = slots[slotIndex];
             slot.Build(false, isFrame, i == 0, Defs.Badge.BadgeSlotType.Open, false);

@@ -462,20 +462,20 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 	/// </summary>
 	public GameObject CreateBudge()
 	{
-		GameObject gameObject = null;
+		GameObject badge = null;
 		if (budgeStack.Count > 0)
 		{
-			gameObject = budgeStack.Pop();
+			badge = budgeStack.Pop();
 		}
 		else
 		{
-			gameObject = (GameObject)UnityEngine.Object.Instantiate(budgeObj);
+			badge = (GameObject)UnityEngine.Object.Instantiate(budgeObj);
 		}
-		if (gameObject != null)
+		if (badge != null)
 		{
-			gameObject.Active();
+			badge.Active();
 		}
-		return gameObject;
+		return badge;
 	}
 
 	/// <summary>
@@ -497,20 +497,20 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public GameObject CreateBudgeCell()
 	{
-		GameObject gameObject = null;
+		GameObject cell = null;
 		if (budgeCellStack.Count > 0)
 		{
-			gameObject = budgeCellStack.Pop();
+			cell = budgeCellStack.Pop();
 		}
 		else
 		{
-			gameObject = (GameObject)UnityEngine.Object.Instantiate(budgeCellObj);
+			cell = (GameObject)UnityEngine.Object.Instantiate(budgeCellObj);
 		}
-		if (gameObject != null)
+		if (cell != null)
 		{
-			gameObject.Active();
+			cell.Active();
 		}
-		return gameObject;
+		return cell;
 	}
 
 	/// <summary>
@@ -604,40 +604,40 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 				return;
 			}
 			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj = asset.LoadAssetAsync<GameObject>(name);
-			loadOperation.AddOperation(obj, delegate
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
 					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
-					stageIconAnimDictionary[id] = new AssetData(gameObject2, version);
+					stageIconAnimDictionary[id] = new AssetData(prefab, version);
 				}
 			});
 		}
 		else if (type == GameUtility.AssetBundleType.Gacha)
 		{
-			string name2 = GameUtility.GachaAssetName((GameUtility.GachaId)id);
-			if (!asset.Contains(name2))
+			string name = GameUtility.GachaAssetName((GameUtility.GachaId)id);
+			if (!asset.Contains(name))
 			{
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name2, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation2 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj2 = asset.LoadAssetAsync<GameObject>(name2);
-			loadOperation2.AddOperation(obj2, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj2.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name2, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
@@ -648,30 +648,30 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 					{
 						value = new Dictionary<int, GameObject>(UnityUtility.IntComparer);
 					}
-					value[version] = gameObject2;
+					value[version] = prefab;
 					gachaAssetData[id] = value;
 				}
 			});
 		}
 		else if (type == GameUtility.AssetBundleType.FontData)
 		{
-			string name3 = GameUtility.FontAssetName((GameUtility.FontDataType)id);
-			if (!asset.Contains(name3))
+			string name = GameUtility.FontAssetName((GameUtility.FontDataType)id);
+			if (!asset.Contains(name))
 			{
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name3, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation3 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj3 = asset.LoadAssetAsync<GameObject>(name3);
-			loadOperation3.AddOperation(obj3, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj3.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name3, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
@@ -682,7 +682,7 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 					{
 						value = new Dictionary<int, GameObject>();
 					}
-					value[version] = gameObject2;
+					value[version] = prefab;
 					fontAssetData[(GameUtility.FontDataType)id] = value;
 				}
 			});
@@ -690,27 +690,27 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		else if (type == GameUtility.AssetBundleType.Emblem)
 		{
 			// Id 3 gives "em03"; ids of three or more digits are written in full.
-			string name4 = $"em{id:D2}";
-			if (!asset.Contains(name4))
+			string name = $"em{id:D2}";
+			if (!asset.Contains(name))
 			{
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name4, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation4 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj4 = asset.LoadAssetAsync<GameObject>(name4);
-			loadOperation4.AddOperation(obj4, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj4.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name4, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
-					emblemDictionary[id] = new AssetData(gameObject2, version);
+					emblemDictionary[id] = new AssetData(prefab, version);
 				}
 			});
 		}
@@ -726,18 +726,18 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 				return;
 			}
 			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj = asset.LoadAssetAsync<GameObject>(name);
-			loadOperation.AddOperation(obj, delegate
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
 					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
-					collaboData = new AssetData(gameObject2, version);
+					collaboData = new AssetData(prefab, version);
 				}
 			});
 		}
@@ -745,28 +745,28 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			// Only the last four digits of the id name the asset, e.g. id 120034 gives "dlg0034",
 			// while the dictionary is still keyed by the full id.
-			string name5 = $"dlg{id % 10000:D4}";
-			if (!asset.Contains(name5))
+			string name = $"dlg{id % 10000:D4}";
+			if (!asset.Contains(name))
 			{
 				asset.Unload(false);
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name5, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation5 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj5 = asset.LoadAssetAsync<GameObject>(name5);
-			loadOperation5.AddOperation(obj5, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj5.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name5, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
-					dialogDictionary[id] = new AssetData(gameObject2, version);
+					dialogDictionary[id] = new AssetData(prefab, version);
 				}
 			});
 		}
@@ -774,84 +774,84 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			// The package bundle always holds the same asset name, so the version is the only
 			// thing that tells entries apart.
-			string name6 = $"pkg01";
-			if (!asset.Contains(name6))
+			string name = $"pkg01";
+			if (!asset.Contains(name))
 			{
 				asset.Unload(false);
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name6, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation6 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj6 = asset.LoadAssetAsync<GameObject>(name6);
-			loadOperation6.AddOperation(obj6, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj6.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name6, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
 					// Keyed by version rather than id, so several package versions can stay cached
 					// at once.
-					pkgAssetDictionary[version] = new AssetData(gameObject2, version);
+					pkgAssetDictionary[version] = new AssetData(prefab, version);
 				}
 			});
 		}
 		else if (type == GameUtility.AssetBundleType.LoginBonusItem)
 		{
-			string name7 = $"lb00001";
-			if (!asset.Contains(name7))
+			string name = $"lb00001";
+			if (!asset.Contains(name))
 			{
 				asset.Unload(false);
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name7, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation7 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj7 = asset.LoadAssetAsync<GameObject>(name7);
-			loadOperation7.AddOperation(obj7, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj7.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name7, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
-					loginBonusDic[version] = new AssetData(gameObject2, version);
+					loginBonusDic[version] = new AssetData(prefab, version);
 				}
 			});
 		}
 		else if (type == GameUtility.AssetBundleType.GachaMission)
 		{
-			string name8 = $"gm00001";
-			if (!asset.Contains(name8))
+			string name = $"gm00001";
+			if (!asset.Contains(name))
 			{
 				asset.Unload(false);
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name8, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation8 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj8 = asset.LoadAssetAsync<GameObject>(name8);
-			loadOperation8.AddOperation(obj8, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj8.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name8, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
-					gachaMissionDic[version] = new AssetData(gameObject2, version);
+					gachaMissionDic[version] = new AssetData(prefab, version);
 				}
 			});
 		}
@@ -859,28 +859,28 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			// Only the last two digits of the id name the asset, e.g. id 305 gives "soul05"; the
 			// dictionary is keyed by the full id.
-			string name9 = $"soul{id % 100:D2}";
-			if (!asset.Contains(name9))
+			string name = $"soul{id % 100:D2}";
+			if (!asset.Contains(name))
 			{
 				asset.Unload(false);
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name9, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation9 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj9 = asset.LoadAssetAsync<GameObject>(name9);
-			loadOperation9.AddOperation(obj9, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj9.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name9, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
-					soulDic[id] = new AssetData(gameObject2, version);
+					soulDic[id] = new AssetData(prefab, version);
 				}
 			});
 		}

@@ -376,15 +376,15 @@ public class CommonUnitCellController : MonoBehaviour
 		// A unit that is deployed never shows the exploring mark; the explore lookup only runs
 		// when the unit is not deployed.
 		bool isDecked = UserManager.Instance.IsDecked(unitModel.Uid);
-		bool flag = false;
+		bool isExploring = false;
 		DeckedMark = isDecked;
 		if (!isDecked)
 		{
-			flag = MenuManager.Instance.IsExploring(unitModel.Uid);
-			ExploreMark = flag;
+			isExploring = MenuManager.Instance.IsExploring(unitModel.Uid);
+			ExploreMark = isExploring;
 		}
 		// Restarting the blinker here keeps the marks of cells filled at the same moment in step.
-		if ((isDecked || flag) && deckedBlinker != null)
+		if ((isDecked || isExploring) && deckedBlinker != null)
 		{
 			deckedBlinker.Reset();
 		}
@@ -570,8 +570,8 @@ public class CommonUnitCellController : MonoBehaviour
 			}
 			else
 			{
-				float num = shakeTimer * 20f;
-				localPosition.x = Mathf.Sin(shakeTimer * (float)Math.PI * 20f) * num;
+				float shakeAmplitude = shakeTimer * 20f;
+				localPosition.x = Mathf.Sin(shakeTimer * (float)Math.PI * 20f) * shakeAmplitude;
 			}
 			anchor.transform.localPosition = localPosition;
 		}

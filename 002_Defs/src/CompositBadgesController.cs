@@ -116,9 +116,9 @@ public class CompositBadgesController : MonoBehaviour
         this.badges[0] = this.badgeObj.GetComponent<CompositUnitBadgeSlotController>();
         for (int i = 1; i < this.badges.Length; i++)
         {
-            GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.badgeObj);
-            gameObject.transform.parent = this.badgeObj.transform.parent;
-            this.badges[i] = gameObject.GetComponent<CompositUnitBadgeSlotController>();
+            GameObject copy = UnityEngine.Object.Instantiate<GameObject>(this.badgeObj);
+            copy.transform.parent = this.badgeObj.transform.parent;
+            this.badges[i] = copy.GetComponent<CompositUnitBadgeSlotController>();
         }
         for (int j = 0; j < this.badges.Length; j++)
         {

@@ -28,29 +28,29 @@ public class CompositUnitBadgeSlotController : UnitBadgeSlotController
 			return;
 		}
 		this.animTimer += Time.deltaTime;
-		float num = CompositUnitBadgeSlotController.animTimes[this.animState];
-		if (this.animTimer < num)
+		float stateDuration = CompositUnitBadgeSlotController.animTimes[this.animState];
+		if (this.animTimer < stateDuration)
 		{
-			float num2 = this.animTimer / num;
-			float a = 1f;
+			float progress = this.animTimer / stateDuration;
+			float alpha = 1f;
 			if (this.animState == 0)
 			{
-				a = Mathf.Lerp(0f, 1f, num2);
-				this.levelupObj.transform.localPosition = new Vector3(0f, Mathf.Lerp(-CompositUnitBadgeSlotController.levelMoveLen, 0f, num2), 0f);
+				alpha = Mathf.Lerp(0f, 1f, progress);
+				this.levelupObj.transform.localPosition = new Vector3(0f, Mathf.Lerp(-CompositUnitBadgeSlotController.levelMoveLen, 0f, progress), 0f);
 			}
 			if (this.animState == 1)
 			{
 				this.levelupObj.transform.localPosition = Vector3.zero;
 				// Fill runs from defLv/MaxLv to lv/MaxLv, e.g. Lv 2 to 4 of 5 goes 0.4 to 0.8.
-				float p = Mathf.Lerp((float)this.defLv / (float)this.badge.MaxLv, (float)this.lv / (float)this.badge.MaxLv, num2);
+				float p = Mathf.Lerp((float)this.defLv / (float)this.badge.MaxLv, (float)this.lv / (float)this.badge.MaxLv, progress);
 				this.badge.SetBgRect(p);
 			}
 			if (this.animState == 2)
 			{
-				a = Mathf.Lerp(1f, 0f, num2);
-				this.levelupObj.transform.localPosition = new Vector3(0f, Mathf.Lerp(0f, CompositUnitBadgeSlotController.levelMoveLen, num2), 0f);
+				alpha = Mathf.Lerp(1f, 0f, progress);
+				this.levelupObj.transform.localPosition = new Vector3(0f, Mathf.Lerp(0f, CompositUnitBadgeSlotController.levelMoveLen, progress), 0f);
 			}
-			this.levelupSprite.color = new Color(1f, 1f, 1f, a);
+			this.levelupSprite.color = new Color(1f, 1f, 1f, alpha);
 		}
 		else
 		{
@@ -154,12 +154,12 @@ public class CompositUnitBadgeSlotController : UnitBadgeSlotController
 
 	private void PlayNewBadgeAnimation(int _id, int _lv, Defs.Badge.BadgeSlotType type)
 	{
-		GameObject gameObject = MenuFactory.Instance.CreateEffect(MenuEffect.NewLight);
-		gameObject.transform.parent = base.gameObject.transform;
-		gameObject.transform.localPosition = new Vector3(0f, 0f, -10f);
-		gameObject.transform.localScale = Vector3.one;
-		GameUtility.ChangeLayersRecursively(gameObject, base.gameObject.layer);
-		gameObject.GetComponent<EffectController>().Play();
+		GameObject effect = MenuFactory.Instance.CreateEffect(MenuEffect.NewLight);
+		effect.transform.parent = base.gameObject.transform;
+		effect.transform.localPosition = new Vector3(0f, 0f, -10f);
+		effect.transform.localScale = Vector3.one;
+		GameUtility.ChangeLayersRecursively(effect, base.gameObject.layer);
+		effect.GetComponent<EffectController>().Play();
 		base.StartCoroutine(this.DoSetBadge(_id, _lv, type));
 	}
 

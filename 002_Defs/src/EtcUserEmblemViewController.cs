@@ -110,10 +110,10 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
   {
     if (this.headerView != null)
       return;
-    GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.headerPrefab);
-    gameObject.transform.parent = this.gameObject.transform;
-    gameObject.transform.localPosition = Vector3.zero;
-    this.headerView = gameObject.GetComponent<ContentsHeaderViewController>();
+    GameObject header = UnityEngine.Object.Instantiate<GameObject>(this.headerPrefab);
+    header.transform.parent = this.gameObject.transform;
+    header.transform.localPosition = Vector3.zero;
+    this.headerView = header.GetComponent<ContentsHeaderViewController>();
     this.headerView.Build(null, ContentsHeaderViewController.ChangeType.None, ContentsHeaderViewController.ChangeType.None);
     this.headerView.SetTilte("meu_f_kss", false, null, null, null);
     this.headerView.SetOffset(Defs.Menu.ContentsHeaderCameraOffsetX, Defs.Menu.ContentsHeaderCameraOffsetY);
@@ -128,12 +128,12 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
 
   private void AddList(UserEmblemMasterModel _model, bool acquired, bool isNew, bool isDecked)
   {
-    GameObject gameObject = MenuFactory.Instance.CreateUserEmblemPanel();
-    EtcUserEmblemPanelController component = gameObject.GetComponent<EtcUserEmblemPanelController>();
-    component.Setup(_model, acquired);
-    component.IsNew = isNew;
-    component.Decked = isDecked;
-    this.mScrollController.AddCell(gameObject, this.gameObject);
+    GameObject panelObj = MenuFactory.Instance.CreateUserEmblemPanel();
+    EtcUserEmblemPanelController panel = panelObj.GetComponent<EtcUserEmblemPanelController>();
+    panel.Setup(_model, acquired);
+    panel.IsNew = isNew;
+    panel.Decked = isDecked;
+    this.mScrollController.AddCell(panelObj, this.gameObject);
   }
 
   protected override void Initialize(int arg, bool animated)
@@ -298,9 +298,9 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
   {
     foreach (GameObject cell in this.mScrollController.CellList)
     {
-      EtcUserEmblemPanelController component = cell.GetComponent<EtcUserEmblemPanelController>();
-      if (component.Id == _id)
-        return component;
+      EtcUserEmblemPanelController panel = cell.GetComponent<EtcUserEmblemPanelController>();
+      if (panel.Id == _id)
+        return panel;
     }
     return null;
   }
@@ -309,34 +309,34 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
   {
     if (!this.isShowed)
       return;
-    EtcUserEmblemSlotController component = slotObj.GetComponent<EtcUserEmblemSlotController>();
+    EtcUserEmblemSlotController slot = slotObj.GetComponent<EtcUserEmblemSlotController>();
     int selectSlotIndex = this.SelectSlotIndex;
     if (selectSlotIndex > -1)
     {
       // Tapping the selected slot again deselects it.
-      if (selectSlotIndex == component.Index)
+      if (selectSlotIndex == slot.Index)
       {
-        component.Selected = false;
+        slot.Selected = false;
         this.ClearExplain();
         SoundManager.Instance.PlayCancel();
       }
       else
       {
-        int id = component.Id;
+        int id = slot.Id;
         int _id = this.slots[selectSlotIndex].Id;
         // Swaps the two slots; e.g. slot 1 holds 5 and slot 3 holds 0, so they become slot 1 = 0
         // and slot 3 = 5. If both are empty, the selection just moves.
         if (id > 0 || _id > 0)
         {
-          this.SetSlot(_id, component.Index);
+          this.SetSlot(_id, slot.Index);
           this.SetSlot(id, selectSlotIndex);
           this.slots[selectSlotIndex].Selected = false;
-          component.Selected = false;
+          slot.Selected = false;
         }
         else
         {
           this.slots[selectSlotIndex].Selected = false;
-          component.Selected = true;
+          slot.Selected = true;
         }
         SoundManager.Instance.PlayOK();
         this.ClearExplain();
@@ -348,15 +348,15 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
       // it before is un-decked.
       if (this.SelectedPanel != null && !this.SelectedPanel.Decked && this.SelectedPanel.GetKind() == EtcUserEmblemPanelController.Kind.Acquired)
       {
-        this.ClearPanelFromSlotIndex(component.Index);
-        component.SetIcon(this.SelectedPanel.Id);
+        this.ClearPanelFromSlotIndex(slot.Index);
+        slot.SetIcon(this.SelectedPanel.Id);
         this.SelectedPanel.Decked = true;
         this.ClearExplain();
       }
       else
       {
-        component.Selected = true;
-        this.SetExplain(component.Model, false);
+        slot.Selected = true;
+        this.SetExplain(slot.Model, false);
       }
       SoundManager.Instance.PlayOK();
     }
@@ -380,15 +380,15 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
     if (!this.isShowed)
       return;
     int selectSlotIndex = this.SelectSlotIndex;
-    EtcUserEmblemPanelController component = panelObj.GetComponent<EtcUserEmblemPanelController>();
+    EtcUserEmblemPanelController panel = panelObj.GetComponent<EtcUserEmblemPanelController>();
     // Opening a new emblem clears its marker and marks the new state to be saved on Finish.
-    if (component.IsNew)
+    if (panel.IsNew)
     {
-      component.IsNew = false;
-      MenuManager.Instance.NotNewEmblem(component.Id);
+      panel.IsNew = false;
+      MenuManager.Instance.NotNewEmblem(panel.Id);
       this.updateEmblem = true;
     }
-    if (component.GetKind() == EtcUserEmblemPanelController.Kind.Clear)
+    if (panel.GetKind() == EtcUserEmblemPanelController.Kind.Clear)
     {
       if (selectSlotIndex > -1)
       {
@@ -428,7 +428,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
     else
     {
       // Tapping the already picked cell again cancels the pick.
-      if (this.SelectedPanel != null && this.SelectedPanel.Id == component.Id)
+      if (this.SelectedPanel != null && this.SelectedPanel.Id == panel.Id)
       {
         this.SelectedPanel = null;
         this.ClearExplain();
@@ -436,30 +436,30 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
         return;
       }
       this.SelectedPanel = null;
-      UserEmblemMasterModel model = component.Model;
-      this.SetExplain(model, component.GetKind() == EtcUserEmblemPanelController.Kind.Unacquired);
+      UserEmblemMasterModel model = panel.Model;
+      this.SetExplain(model, panel.GetKind() == EtcUserEmblemPanelController.Kind.Unacquired);
       // An acquired emblem that is not yet placed goes straight into the selected slot, or else
       // into the first empty one. If every slot is full, it stays picked and waits for a slot tap.
-      if (component.GetKind() == EtcUserEmblemPanelController.Kind.Acquired && !component.Decked)
+      if (panel.GetKind() == EtcUserEmblemPanelController.Kind.Acquired && !panel.Decked)
       {
         if (selectSlotIndex > -1)
         {
           this.ClearPanelFromSlotIndex(selectSlotIndex);
           this.SetSlot(model.id, selectSlotIndex);
-          component.Decked = true;
-          component.Selected = false;
+          panel.Decked = true;
+          panel.Selected = false;
         }
         else if (this.EmptySlotIndex > -1)
         {
           this.SetSlot(model.id, this.EmptySlotIndex);
-          component.Decked = true;
-          component.Selected = false;
+          panel.Decked = true;
+          panel.Selected = false;
         }
         else
-          this.SelectedPanel = component;
+          this.SelectedPanel = panel;
       }
       else
-        this.SelectedPanel = component;
+        this.SelectedPanel = panel;
       SoundManager.Instance.PlayOK();
     }
   }
@@ -472,37 +472,37 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
 
   public override bool BackMessage(bool goToTop = false)
   {
-    bool flag = false;
+    bool changed = false;
     int[] vembs = UserManager.Instance.GetVEmbs();
     for (int index = 0; index < this.slots.Length; ++index)
     {
       // Assumes vembs has at least slots.Length entries; a shorter array throws here.
       if (this.slots[index].Id != vembs[index])
       {
-        flag = true;
+        changed = true;
         break;
       }
     }
-    if (flag)
+    if (changed)
     {
       DialogManager.Instance.ShowLoadingDialog(StringUtility.SAVE, false, false, false);
       WWWManager instance = WWWManager.Instance;
-      WWWChangeEmblemOperation object1 = WWWManager.GetOperation<WWWChangeEmblemOperation>(null, this);
+      WWWChangeEmblemOperation operation = WWWManager.GetOperation<WWWChangeEmblemOperation>(null, this);
       // The request always carries exactly six ids, so slots must hold at least six entries.
-      object1.Setup(this.slots[0].Id, this.slots[1].Id, this.slots[2].Id, this.slots[3].Id, this.slots[4].Id, this.slots[5].Id);
-      instance.SetOperation(object1);
+      operation.Setup(this.slots[0].Id, this.slots[1].Id, this.slots[2].Id, this.slots[3].Id, this.slots[4].Id, this.slots[5].Id);
+      instance.SetOperation(operation);
       instance.StartOperations(this);
     }
     // Only cells that have been shown on screen lose their new marker on leaving.
     foreach (GameObject cell in this.mScrollController.CellList)
     {
-      UIScrollCellController component1 = cell.GetComponent<UIScrollCellController>();
-      if (component1 != null && component1.Showed)
+      UIScrollCellController scrollCell = cell.GetComponent<UIScrollCellController>();
+      if (scrollCell != null && scrollCell.Showed)
       {
-        EtcUserEmblemPanelController component2 = cell.GetComponent<EtcUserEmblemPanelController>();
-        if (component2.IsNew)
+        EtcUserEmblemPanelController panel = cell.GetComponent<EtcUserEmblemPanelController>();
+        if (panel.IsNew)
         {
-          MenuManager.Instance.NotNewEmblem(component2.Id);
+          MenuManager.Instance.NotNewEmblem(panel.Id);
           this.updateEmblem = true;
         }
       }
@@ -523,10 +523,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
       }
       else
       {
-        string userEmblemSaveError = StringUtility.UserInfo.Emblem.SAVE_ERROR_TITLE;
-        string userEmblemSaveError1 = StringUtility.UserInfo.Emblem.SAVE_ERROR_MESSAGE;
-        string ok = StringUtility.OK;
-        DialogManager.Instance.ShowWWWDialog(userEmblemSaveError, userEmblemSaveError1, ok, () => DialogManager.Instance.Hide(null), false, errorCode);
+        DialogManager.Instance.ShowWWWDialog(StringUtility.UserInfo.Emblem.SAVE_ERROR_TITLE, StringUtility.UserInfo.Emblem.SAVE_ERROR_MESSAGE, StringUtility.OK, () => DialogManager.Instance.Hide(null), false, errorCode);
       }
     });
   }

@@ -33,7 +33,7 @@ public class FloorUnitController : MonoBehaviour
 
 	public void Setup(FloorMasterModel floorMasterModel)
 	{
-		int num = floorMasterModel.MonsterCount;
+		int monsterCount = floorMasterModel.MonsterCount;
 		for (int i = 0; i < units.Length; i++)
 		{
 			if (floorMasterModel.monsters != null && i < floorMasterModel.monsters.Length)
@@ -63,7 +63,7 @@ public class FloorUnitController : MonoBehaviour
 		Vector3 localPosition = unitRoot.transform.localPosition;
 		// Shifts the row right by 55 for each missing unit, e.g. 3 units give +110. The shift adds
 		// to the current position, so calling Setup twice shifts the row twice.
-		localPosition.x += 55f * (5 - num);
+		localPosition.x += 55f * (5 - monsterCount);
 		unitRoot.transform.localPosition = localPosition;
 		if (unitRoot2 != null)
 		{
@@ -88,19 +88,19 @@ public class FloorUnitController : MonoBehaviour
 		{
 			if (i < count)
 			{
-				int num = unitIds[i];
-				if (num == 0)
+				int unitId = unitIds[i];
+				if (unitId == 0)
 				{
 					unitObjs[i].SetActive(false);
 				}
-				else if (GameUtility.HasUnitDetail(num))
+				else if (GameUtility.HasUnitDetail(unitId))
 				{
-					UnitMasterModel unit = MasterManager.Instance.GetUnit(num);
+					UnitMasterModel unit = MasterManager.Instance.GetUnit(unitId);
 					units[i].SetupMaster(unit, 1);
 				}
 				else
 				{
-					units[i].SetupExceptUnit((GameUtility.ExceptUnit)num);
+					units[i].SetupExceptUnit((GameUtility.ExceptUnit)unitId);
 				}
 			}
 			else
@@ -146,14 +146,14 @@ public class FloorUnitController : MonoBehaviour
 		{
 			if (i < count)
 			{
-				int num = uids[i];
+				int uid = uids[i];
 				// Invalid uids leave their slot hidden instead of looking up a unit.
-				if (!GameUtility.IsValidUid(num))
+				if (!GameUtility.IsValidUid(uid))
 				{
 					unitObjs[i].SetActive(false);
 					continue;
 				}
-				UnitModel unit = user.GetUnit(num);
+				UnitModel unit = user.GetUnit(uid);
 				units[i].Setup(unit, _isDetailBadge: false);
 			}
 			else
@@ -181,15 +181,15 @@ public class FloorUnitController : MonoBehaviour
 		{
 			appearanceUnitLabel = appearanceUnitLabelObj.GetComponent<tk2dTextMesh>();
 		}
-		Transform transform = base.transform.Find("UnitRoot2");
-		if (transform != null)
+		Transform root2 = base.transform.Find("UnitRoot2");
+		if (root2 != null)
 		{
-			unitRoot2 = transform.gameObject;
+			unitRoot2 = root2.gameObject;
 		}
-		Transform transform2 = base.transform.Find("UnitRoot2Bg");
-		if (transform2 != null)
+		Transform root2Bg = base.transform.Find("UnitRoot2Bg");
+		if (root2Bg != null)
 		{
-			unitRoot2Bg = transform2.gameObject;
+			unitRoot2Bg = root2Bg.gameObject;
 		}
 		bgSprite = GetComponent<tk2dBaseSprite>();
 	}
@@ -228,10 +228,10 @@ public class FloorUnitController : MonoBehaviour
 	{
 		if (whenUnitMasterSelected != null)
 		{
-			UnitCellController component = obj.GetComponent<UnitCellController>();
-			if (!(component == null) && component.unitMasterModel != null)
+			UnitCellController cell = obj.GetComponent<UnitCellController>();
+			if (!(cell == null) && cell.unitMasterModel != null)
 			{
-				whenUnitMasterSelected(component.unitMasterModel);
+				whenUnitMasterSelected(cell.unitMasterModel);
 			}
 		}
 		else
@@ -240,16 +240,16 @@ public class FloorUnitController : MonoBehaviour
 			{
 				return;
 			}
-			UnitCellController component2 = obj.GetComponent<UnitCellController>();
-			if (component2 != null && component2.unitModel != null)
+			UnitCellController cell = obj.GetComponent<UnitCellController>();
+			if (cell != null && cell.unitModel != null)
 			{
-				whenUnitSelected(component2.unitModel);
+				whenUnitSelected(cell.unitModel);
 				return;
 			}
-			UnitPropertyController component3 = obj.GetComponent<UnitPropertyController>();
-			if (component3 != null && component3.UnitModel != null)
+			UnitPropertyController property = obj.GetComponent<UnitPropertyController>();
+			if (property != null && property.UnitModel != null)
 			{
-				whenUnitSelected(component3.UnitModel);
+				whenUnitSelected(property.UnitModel);
 			}
 		}
 	}

@@ -100,11 +100,11 @@ public class MailDialogController : UIDialogViewController
 			// Height of the wrapped dungeon text. The dialog grows only by the part above a
 			// 60-unit baseline, e.g. 90 units of text adds 30, and the icon moves down by the full
 			// height so it stays below the text.
-			float num = Mathf.Abs(this.dungeonExplain.GetCustomMeshDimensionsForString(this.dungeonExplain.text).y);
-			float num2 = 60f;
-			float delta = num - num2;
+			float textHeight = Mathf.Abs(this.dungeonExplain.GetCustomMeshDimensionsForString(this.dungeonExplain.text).y);
+			float baseHeight = 60f;
+			float delta = textHeight - baseHeight;
 			this.elasticCtr.AddY(delta);
-			this.dungeonIconAnim.gameObject.transform.AddLocalPositionY(-num);
+			this.dungeonIconAnim.gameObject.transform.AddLocalPositionY(-textHeight);
 			int primaryBonusId = this.detailMsgData.PrimaryBonusId;
 			// The dungeon is looked up by the detail message's primary bonus id, so a dungeon mail
 			// needs a non-null detail message.
@@ -136,11 +136,11 @@ public class MailDialogController : UIDialogViewController
 			this.rewardSlots = new RewardSlotItemController[this.rewardSlotsObj.Length];
 			// A login bonus always shows a single reward slot, so only the first slot stays
 			// active.
-			int num = 1;
+			int slotCount = 1;
 			for (int i = 0; i < this.rewardSlotsObj.Length; i++)
 			{
 				this.rewardSlots[i] = this.rewardSlotsObj[i].GetComponent<RewardSlotItemController>();
-				if (i >= num)
+				if (i >= slotCount)
 				{
 					UnityUtility.Deactive(this.rewardSlots[i].gameObject);
 				}
@@ -152,11 +152,11 @@ public class MailDialogController : UIDialogViewController
 			int index = 0;
 			// The cast index of 0 is passed as the slot's option argument.
 			this.rewardSlots[0].Setup(GameUtility.BonusTypeToRewardType(this.mail.mail.bonusId), this.mail.mail.bonusId, this.mail.mail.cnt, index, null, 0, 0, 0);
-			if (num <= 5)
+			if (slotCount <= 5)
 			{
 				// Centres the row of slots, 40 units per missing slot out of 5. One slot shifts
 				// the row by 160.
-				this.rewardItemRoot.transform.localPosition = new Vector3(40f * (5 - num), 0f, 0f);
+				this.rewardItemRoot.transform.localPosition = new Vector3(40f * (5 - slotCount), 0f, 0f);
 			}
 			this.rewardExplainLabel = this.rewardExplainLabelObj.GetComponent<tk2dTextMesh>();
 			this.rewardExplainLabel.text = StringUtility.Mail.GetBody(this.mail.mail.type, this.mail.mail.msg);
@@ -210,8 +210,8 @@ public class MailDialogController : UIDialogViewController
 			if (this.mail.mail.type == 2)
 			{
 				this.rewardTitleLabelObj.SetActive(false);
-				tk2dSprite component = this.gradeSpriteObj.GetComponent<tk2dSprite>();
-				component.spriteId = component.GetSpriteIdByName(SpriteNameHelper.GetBattleClass(this.mail.mail.bonusId));
+				tk2dSprite gradeSprite = this.gradeSpriteObj.GetComponent<tk2dSprite>();
+				gradeSprite.spriteId = gradeSprite.GetSpriteIdByName(SpriteNameHelper.GetBattleClass(this.mail.mail.bonusId));
 			}
 			else if (this.mail.mail.type == 3)
 			{
@@ -229,7 +229,7 @@ public class MailDialogController : UIDialogViewController
 			}
 			MailClassRewardData classReward = this.mail.ClassReward;
 			this.rewardSlots = new RewardSlotItemController[this.rewardSlotsObj.Length];
-			int count2 = classReward.Count;
+			int count = classReward.Count;
 			for (int k = 0; k < this.rewardSlotsObj.Length; k++)
 			{
 				this.rewardSlots[k] = this.rewardSlotsObj[k].GetComponent<RewardSlotItemController>();
@@ -241,7 +241,7 @@ public class MailDialogController : UIDialogViewController
 			this.rewardSlots[4].Setup((GameUtility.RewardType)classReward.re5Type, classReward.re5Id, classReward.re5Cnt, classReward.re5Opt, null, 0, 0, 0);
 			// This offset is applied without the 5-slot cap, so more than 5 rewards would give a
 			// negative offset.
-			this.rewardItemRoot.transform.localPosition = new Vector3(40f * (5 - count2), 0f, 0f);
+			this.rewardItemRoot.transform.localPosition = new Vector3(40f * (5 - count), 0f, 0f);
 			this.rewardExplainLabel = this.rewardExplainLabelObj.GetComponent<tk2dTextMesh>();
 			this.rewardExplainLabel.text = StringUtility.Mail.GetBody(this.mail.mail.type, string.Empty);
 			this.rewardExplainLabel.Commit();
@@ -390,49 +390,49 @@ public class MailDialogController : UIDialogViewController
 			{
 				// The height of one line is measured with "W", so the ratio below gives the line
 				// count.
-				float y = this.rewardTitleLabel.GetEstimatedMeshBoundsForString("W").size.y;
-				Vector2 vector = this.rewardTitleLabel.GetEstimatedMeshBoundsForString(this.rewardTitleLabel.FormatText(this.rewardTitleLabel.text)).size;
-				float num = vector.y / y;
+				float lineHeight = this.rewardTitleLabel.GetEstimatedMeshBoundsForString("W").size.y;
+				Vector2 textSize = this.rewardTitleLabel.GetEstimatedMeshBoundsForString(this.rewardTitleLabel.FormatText(this.rewardTitleLabel.text)).size;
+				float lineCount = textSize.y / lineHeight;
 				// Two lines fit the prefab. Only extra lines grow the frame, e.g. 5 lines add 3
 				// line heights. Fewer than 2 lines shrink it.
-				num -= 2f;
-				float num2 = y * num;
+				lineCount -= 2f;
+				float growth = lineHeight * lineCount;
 				// The frame grows symmetrically, so upper parts move up by half the growth and
 				// lower parts move down by half.
-				float d = num2 / 2f;
-				this.baseSprite.dimensions += new Vector2(0f, num2);
-				this.base2Sprite.dimensions += new Vector2(0f, num2);
-				this.base2Sprite.transform.AddLocalPositionY(d);
-				foreach (GameObject gameObject in this.upperObjs)
+				float halfGrowth = growth / 2f;
+				this.baseSprite.dimensions += new Vector2(0f, growth);
+				this.base2Sprite.dimensions += new Vector2(0f, growth);
+				this.base2Sprite.transform.AddLocalPositionY(halfGrowth);
+				foreach (GameObject upperObj in this.upperObjs)
 				{
-					gameObject.transform.localPosition += new Vector3(0f, d, 0f);
+					upperObj.transform.localPosition += new Vector3(0f, halfGrowth, 0f);
 				}
-				foreach (GameObject gameObject2 in this.lowerObjs)
+				foreach (GameObject lowerObj in this.lowerObjs)
 				{
-					gameObject2.transform.localPosition -= new Vector3(0f, d, 0f);
+					lowerObj.transform.localPosition -= new Vector3(0f, halfGrowth, 0f);
 				}
-				this.rewardTitleLabel.transform.localPosition += new Vector3(0f, d, 0f);
-				this.rewardRoot.transform.localPosition -= new Vector3(0f, d, 0f);
+				this.rewardTitleLabel.transform.localPosition += new Vector3(0f, halfGrowth, 0f);
+				this.rewardRoot.transform.localPosition -= new Vector3(0f, halfGrowth, 0f);
 			}
 			else
 			{
-				float y2 = this.normalExplainLabel.GetEstimatedMeshBoundsForString("W").size.y;
-				Vector2 vector2 = this.normalExplainLabel.GetEstimatedMeshBoundsForString(this.normalExplainLabel.FormatText(this.normalExplainLabel.text)).size;
-				float num3 = vector2.y / y2;
+				float lineHeight = this.normalExplainLabel.GetEstimatedMeshBoundsForString("W").size.y;
+				Vector2 textSize = this.normalExplainLabel.GetEstimatedMeshBoundsForString(this.normalExplainLabel.FormatText(this.normalExplainLabel.text)).size;
+				float lineCount = textSize.y / lineHeight;
 				// The plain body fits 4 lines before the frame grows.
-				num3 -= 4f;
-				float num4 = y2 * num3;
-				float d2 = num4 / 2f;
-				this.baseSprite.dimensions += new Vector2(0f, num4);
-				this.base2Sprite.dimensions += new Vector2(0f, num4);
-				this.base2Sprite.transform.AddLocalPositionY(d2);
-				foreach (GameObject gameObject3 in this.upperObjs)
+				lineCount -= 4f;
+				float growth = lineHeight * lineCount;
+				float halfGrowth = growth / 2f;
+				this.baseSprite.dimensions += new Vector2(0f, growth);
+				this.base2Sprite.dimensions += new Vector2(0f, growth);
+				this.base2Sprite.transform.AddLocalPositionY(halfGrowth);
+				foreach (GameObject upperObj in this.upperObjs)
 				{
-					gameObject3.transform.localPosition += new Vector3(0f, d2, 0f);
+					upperObj.transform.localPosition += new Vector3(0f, halfGrowth, 0f);
 				}
-				foreach (GameObject gameObject4 in this.lowerObjs)
+				foreach (GameObject lowerObj in this.lowerObjs)
 				{
-					gameObject4.transform.localPosition -= new Vector3(0f, d2, 0f);
+					lowerObj.transform.localPosition -= new Vector3(0f, halfGrowth, 0f);
 				}
 			}
 		}
@@ -449,9 +449,9 @@ public class MailDialogController : UIDialogViewController
 		}
 		UnityUtility.Active(this.ButtonObjects[0]);
 		UnityUtility.Deactive(this.ButtonObjects[1]);
-		DialogButtonController component = this.ButtonObjects[0].GetComponent<DialogButtonController>();
-		CommonDialogButtonController component2 = component.Buttons[0].GetComponent<CommonDialogButtonController>();
-		component2.SetLabel(button1);
+		DialogButtonController buttonRow = this.ButtonObjects[0].GetComponent<DialogButtonController>();
+		CommonDialogButtonController button = buttonRow.Buttons[0].GetComponent<CommonDialogButtonController>();
+		button.SetLabel(button1);
 	}
 
 	/// <summary>
@@ -465,10 +465,10 @@ public class MailDialogController : UIDialogViewController
 		}
 		UnityUtility.Deactive(this.ButtonObjects[0]);
 		UnityUtility.Active(this.ButtonObjects[1]);
-		DialogButtonController component = this.ButtonObjects[1].GetComponent<DialogButtonController>();
-		CommonDialogButtonController component2 = component.Buttons[0].GetComponent<CommonDialogButtonController>();
-		component2.SetLabel(buttonNo);
-		CommonDialogButtonController component3 = component.Buttons[1].GetComponent<CommonDialogButtonController>();
-		component3.SetLabel(buttonYes);
+		DialogButtonController buttonRow = this.ButtonObjects[1].GetComponent<DialogButtonController>();
+		CommonDialogButtonController noButton = buttonRow.Buttons[0].GetComponent<CommonDialogButtonController>();
+		noButton.SetLabel(buttonNo);
+		CommonDialogButtonController yesButton = buttonRow.Buttons[1].GetComponent<CommonDialogButtonController>();
+		yesButton.SetLabel(buttonYes);
 	}
 }
