@@ -96,12 +96,12 @@ public class MenuHomeViewController : UIViewController
 	/// </summary>
 	public override bool BackMessage(bool goToTop)
 	{
-		UIViewController uIViewController = this.navigation.PeekViewController();
-		if (uIViewController == null)
+		UIViewController topView = this.navigation.PeekViewController();
+		if (topView == null)
 		{
 			return true;
 		}
-		if (!uIViewController.BackMessage(false))
+		if (!topView.BackMessage(false))
 		{
 			return false;
 		}
@@ -130,7 +130,7 @@ public class MenuHomeViewController : UIViewController
 		}
 		else
 		{
-			bool flag = false;
+			bool leavingCoop = false;
 			if (this.hierarchy == MenuHomeViewController.ViewHierarchy.Coop)
 			{
 				// With two views on the stack the co-op view sits directly on the category list,
@@ -139,7 +139,7 @@ public class MenuHomeViewController : UIViewController
 				if (this.navigation.Count == 2)
 				{
 					this.hierarchy = MenuHomeViewController.ViewHierarchy.Category;
-					flag = true;
+					leavingCoop = true;
 				}
 			}
 			else
@@ -152,7 +152,7 @@ public class MenuHomeViewController : UIViewController
 			{
 				this.hierarchy = MenuHomeViewController.ViewHierarchy.Category;
 			}
-			if (flag)
+			if (leavingCoop)
 			{
 				this.ShowViewMask();
 				// The mask stays up until OnLeaveCoop hides it when the pop completes.
@@ -285,8 +285,8 @@ public class MenuHomeViewController : UIViewController
 		}
 		else
 		{
-			GameObject gameObject = MenuFactory.Instance.CreateCategoryListView();
-			CategoryListController ctl = gameObject.GetComponent<CategoryListController>();
+			GameObject listView = MenuFactory.Instance.CreateCategoryListView();
+			CategoryListController ctl = listView.GetComponent<CategoryListController>();
 			ctl.SetUp(this.headerView, new Action<GameUtility.HomeDungeonType, int, bool>(this.CreateDungeonListView));
 			this.hierarchy = MenuHomeViewController.ViewHierarchy.Category;
 			// Returning from a map screen keeps the mask up at once, so the list is not seen
@@ -343,10 +343,10 @@ public class MenuHomeViewController : UIViewController
 		{
 			return;
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.headerPrefab);
-		gameObject.transform.parent = this.HeaderRoot.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		this.headerView = gameObject.GetComponent<ContentsHeaderViewController>();
+		GameObject header = UnityEngine.Object.Instantiate<GameObject>(this.headerPrefab);
+		header.transform.parent = this.HeaderRoot.transform;
+		header.transform.localPosition = Vector3.zero;
+		this.headerView = header.GetComponent<ContentsHeaderViewController>();
 	}
 
 	private void CreateViewMask()
@@ -355,11 +355,11 @@ public class MenuHomeViewController : UIViewController
 		{
 			return;
 		}
-		GameObject gameObject = MenuFactory.Instance.CreateViewMask();
-		gameObject.transform.parent = this.NavigationObject.transform;
-		gameObject.transform.localPosition = new Vector3(0f, 0f, -3f);
-		gameObject.transform.localScale = Vector3.one;
-		this.viewMask = gameObject.GetComponent<ViewMaskController>();
+		GameObject mask = MenuFactory.Instance.CreateViewMask();
+		mask.transform.parent = this.NavigationObject.transform;
+		mask.transform.localPosition = new Vector3(0f, 0f, -3f);
+		mask.transform.localScale = Vector3.one;
+		this.viewMask = mask.GetComponent<ViewMaskController>();
 		this.viewMask.SetSize(MenuManager.Instance.GetMenuViewSize());
 	}
 
@@ -522,78 +522,78 @@ public class MenuHomeViewController : UIViewController
 		if (this.checkUpdateActions == null)
 		{
 			MenuManager menu_manager = MenuManager.Instance;
-			Action<Action>[] array = new Action<Action>[17];
-			array[0] = delegate (Action _whenEnd)
+			Action<Action>[] actions = new Action<Action>[17];
+			actions[0] = delegate (Action _whenEnd)
 			{
 				menu_manager.CheckUpdate(_whenEnd, true);
 			};
-			array[1] = delegate (Action _whenEnd)
+			actions[1] = delegate (Action _whenEnd)
 			{
 				CheckChallengeTutorial(_whenEnd);
 			};
-			array[2] = delegate (Action _whenEnd)
+			actions[2] = delegate (Action _whenEnd)
 			{
 				CheckCoop11Tutorial(_whenEnd);
 			};
-			array[3] = delegate (Action _whenEnd)
+			actions[3] = delegate (Action _whenEnd)
 			{
 				menu_manager.CheckMailTutorial(_whenEnd);
 			};
-			array[4] = delegate (Action _whenEnd)
+			actions[4] = delegate (Action _whenEnd)
 			{
 				menu_manager.CheckPremiumGachaTutorial(_whenEnd);
 			};
-			array[5] = delegate (Action _whenEnd)
+			actions[5] = delegate (Action _whenEnd)
 			{
 				menu_manager.CheckBPFeverTutorial(_whenEnd);
 			};
-			array[6] = delegate (Action _whenEnd)
+			actions[6] = delegate (Action _whenEnd)
 			{
 				CheckPromocode(_whenEnd);
 			};
-			array[7] = delegate (Action _whenEnd)
+			actions[7] = delegate (Action _whenEnd)
 			{
 				menu_manager.CheckCpRewardDialog(_whenEnd);
 			};
-			array[8] = delegate (Action _whenEnd)
+			actions[8] = delegate (Action _whenEnd)
 			{
 				menu_manager.CheckInvitation(_whenEnd);
 			};
-			array[9] = delegate (Action _whenEnd)
+			actions[9] = delegate (Action _whenEnd)
 			{
 				CheckUnitBoxLimit(_whenEnd);
 			};
-			array[10] = delegate (Action _whenEnd)
+			actions[10] = delegate (Action _whenEnd)
 			{
 				// CheckUnitBoxLimit is passed in for the gacha reward checks, since received units
 				// can overflow the box.
 				GachaUtility.CheckPackageGacha(AssetHelper, true, _whenEnd, CheckUnitBoxLimit);
 			};
-			array[11] = delegate (Action _whenEnd)
+			actions[11] = delegate (Action _whenEnd)
 			{
 				GachaUtility.CheckLoginBonusGacha(AssetHelper, true, _whenEnd, CheckUnitBoxLimit);
 			};
-			array[12] = delegate (Action _whenEnd)
+			actions[12] = delegate (Action _whenEnd)
 			{
 				GachaUtility.CheckGachaMissionGacha(AssetHelper, true, _whenEnd, CheckUnitBoxLimit);
 			};
-			array[13] = delegate (Action _whenEnd)
+			actions[13] = delegate (Action _whenEnd)
 			{
 				GachaUtility.CheckPremiumGacha(AssetHelper, _whenEnd, false, CheckUnitBoxLimit);
 			};
-			array[14] = delegate (Action _whenEnd)
+			actions[14] = delegate (Action _whenEnd)
 			{
 				menu_manager.CheckAdvertisementDialog(_whenEnd);
 			};
-			array[15] = delegate (Action _whenEnd)
+			actions[15] = delegate (Action _whenEnd)
 			{
 				menu_manager.CheckMissionUpdated(_whenEnd);
 			};
-			array[16] = delegate (Action _whenEnd)
+			actions[16] = delegate (Action _whenEnd)
 			{
 				menu_manager.CheckSlateReceivable(_whenEnd);
 			};
-			this.checkUpdateActions = array;
+			this.checkUpdateActions = actions;
 		}
 
 		this.ckeckIndex = 0;
@@ -841,32 +841,32 @@ public class MenuHomeViewController : UIViewController
 
 	private void CreateTeamView()
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.TeamViewPrefab);
-		gameObject.transform.parent = this.TeamViewRoot.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		this.teamViewController = gameObject.GetComponent<TeamViewController>();
+		GameObject teamView = UnityEngine.Object.Instantiate<GameObject>(this.TeamViewPrefab);
+		teamView.transform.parent = this.TeamViewRoot.transform;
+		teamView.transform.localPosition = Vector3.zero;
+		this.teamViewController = teamView.GetComponent<TeamViewController>();
 		if (this.teamViewController != null)
 		{
 			this.teamViewController.SetUnitDetailViewDelegate(this.unitDetailViewDelegate);
 			// Team view input is accepted only while the navigation stack is not animating.
 			this.teamViewController.SetValidator(new Func<bool>(this.IsNotBusy));
 		}
-		this.teamViewAlphaAnimation = gameObject.GetComponent<AlphaAnimationController>();
+		this.teamViewAlphaAnimation = teamView.GetComponent<AlphaAnimationController>();
 	}
 
 	private void CreateMap()
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.DungeonMapPrefab);
-		gameObject.transform.parent = this.MapRoot.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		this.map = gameObject.GetComponent<DungeonMapViewController>();
+		GameObject mapObj = UnityEngine.Object.Instantiate<GameObject>(this.DungeonMapPrefab);
+		mapObj.transform.parent = this.MapRoot.transform;
+		mapObj.transform.localPosition = Vector3.zero;
+		this.map = mapObj.GetComponent<DungeonMapViewController>();
 	}
 
 	private void CreateDungeonListView(GameUtility.HomeDungeonType _type, int arg, bool animated)
 	{
 		if (_type == GameUtility.HomeDungeonType.Coop)
 		{
-			UIViewController uIViewController = MenuManager.Instance.CreateCoopTopView();
+			UIViewController coopTopView = MenuManager.Instance.CreateCoopTopView();
 			this.hierarchy = MenuHomeViewController.ViewHierarchy.Coop;
 			// Arg 8 enters co-op without the mask; in every other case OnEnterCoop hides it again.
 			if (arg == 8)
@@ -886,17 +886,17 @@ public class MenuHomeViewController : UIViewController
 				{
 					this.map.OffZoom(animated);
 				}
-				this.navigation.ChangeViewController(uIViewController, Vector3.zero, animated, this.navigation.Count - 1, new Action(this.OnEnterCoop));
+				this.navigation.ChangeViewController(coopTopView, Vector3.zero, animated, this.navigation.Count - 1, new Action(this.OnEnterCoop));
 			}
 			else
 			{
-				this.navigation.PushViewController(uIViewController, arg, Vector3.zero, animated, animated, null, new Action(this.OnEnterCoop));
+				this.navigation.PushViewController(coopTopView, arg, Vector3.zero, animated, animated, null, new Action(this.OnEnterCoop));
 			}
 		}
 		else
 		{
-			GameObject gameObject = MenuFactory.Instance.CreateDungeonListView();
-			DungeonListController ctl = gameObject.GetComponent<DungeonListController>();
+			GameObject listView = MenuFactory.Instance.CreateDungeonListView();
+			DungeonListController ctl = listView.GetComponent<DungeonListController>();
 			ctl.SetUp(this.headerView, _type, new Action<int, bool>(this.CreateFloorListView));
 			this.hierarchy = MenuHomeViewController.ViewHierarchy.Dungeon;
 			this.navigation.PushViewController(ctl, Vector3.zero, animated, null);
@@ -908,8 +908,8 @@ public class MenuHomeViewController : UIViewController
 		DungeonMasterModel dungeon = MasterManager.Instance.GetDungeon(dungeonId, false);
 		// Zooms the map onto the dungeon's stored position before the floor list is pushed.
 		this.map.OnZoom(new Vector2((float)dungeon.posX, (float)dungeon.posY), animated);
-		GameObject gameObject = MenuFactory.Instance.CreateFloorListView(dungeonId);
-		FloorListController ctl = gameObject.GetComponent<FloorListController>();
+		GameObject listView = MenuFactory.Instance.CreateFloorListView(dungeonId);
+		FloorListController ctl = listView.GetComponent<FloorListController>();
 		ctl.SetUp(this.headerView);
 		this.hierarchy = MenuHomeViewController.ViewHierarchy.Floor;
 		this.navigation.PushViewController(ctl, Vector3.zero, animated, null);

@@ -917,11 +917,11 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 		{
 			for (int i = 0; i < cogs.Length; i++)
 			{
-				int num = cogs[i];
-				if (!cognomen.ContainsKey(num))
+				int cognomenId = cogs[i];
+				if (!cognomen.ContainsKey(cognomenId))
 				{
 					result = !ignoreNew;
-					cognomen[num] = result;
+					cognomen[cognomenId] = result;
 				}
 			}
 		}
@@ -968,11 +968,11 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 		{
 			for (int i = 0; i < embs.Length; i++)
 			{
-				int num = embs[i];
-				if (!emblem.ContainsKey(num))
+				int emblemId = embs[i];
+				if (!emblem.ContainsKey(emblemId))
 				{
 					result = !ignoreNew;
-					emblem[num] = result;
+					emblem[emblemId] = result;
 				}
 			}
 		}
@@ -986,13 +986,13 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 	private bool AddSpecialEmblems()
 	{
 		bool result = false;
-		bool flag = SaveManager.Instance.LoadIgnoreNewUserInfo();
+		bool ignoreNew = SaveManager.Instance.LoadIgnoreNewUserInfo();
 		foreach (UserEmblemMasterModel userEmblem in MasterManager.Instance.UserEmblemList)
 		{
 			if (userEmblem != null && MenuUtility.IsSpecialEmblem(userEmblem) && MenuUtility.IsEmblemEditable(userEmblem) && !emblem.ContainsKey(userEmblem.id))
 			{
-				emblem[userEmblem.id] = !flag;
-				if (!flag)
+				emblem[userEmblem.id] = !ignoreNew;
+				if (!ignoreNew)
 				{
 					result = true;
 				}
@@ -1095,11 +1095,11 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 	/// </summary>
 	public void SetLastTradeEventAt(LastTradeEventType eventType, DateTime value)
 	{
-		int num = (int)eventType;
-		if (num < 4 && num >= 0 && lastTradeEventAt[num] != value)
+		int eventIndex = (int)eventType;
+		if (eventIndex < 4 && eventIndex >= 0 && lastTradeEventAt[eventIndex] != value)
 		{
-			lastTradeEventAt[num] = value;
-			SaveManager.Instance.SaveLastTradeEventAt(num, lastTradeEventAt[num].Ticks);
+			lastTradeEventAt[eventIndex] = value;
+			SaveManager.Instance.SaveLastTradeEventAt(eventIndex, lastTradeEventAt[eventIndex].Ticks);
 		}
 	}
 
@@ -1110,14 +1110,14 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 	/// </summary>
 	public bool HasTradeEvent(LastTradeEventType eventType, DateTime now)
 	{
-		int num = (int)eventType;
-		if (num >= 4 || num < 0)
+		int eventIndex = (int)eventType;
+		if (eventIndex >= 4 || eventIndex < 0)
 		{
 			return false;
 		}
 		bool isReleaseDungeon = eventType == LastTradeEventType.ReleaseDungeonForTab || eventType == LastTradeEventType.ReleaseDungeonForButton;
 		TradeListModel currentListItems = TradeManager.Instance.GetCurrentListItems(isReleaseDungeon, TradeManager.TradeListType.All, now);
-		if (currentListItems != null && lastTradeEventAt[num] < currentListItems.BeginAt)
+		if (currentListItems != null && lastTradeEventAt[eventIndex] < currentListItems.BeginAt)
 		{
 			return true;
 		}
@@ -1165,15 +1165,15 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 	/// </summary>
 	public bool HasNewReleaseDungeonAfterUserLvUp(bool isForTab, DateTime now)
 	{
-		int num = (isForTab ? 1 : 0);
-		if (hasNewReleaseDungeonAfterUserLvUpChecked[num])
+		int sideIndex = (isForTab ? 1 : 0);
+		if (hasNewReleaseDungeonAfterUserLvUpChecked[sideIndex])
 		{
-			return hasNewReleaseDungeonAfterUserLvUp[num];
+			return hasNewReleaseDungeonAfterUserLvUp[sideIndex];
 		}
 		// The checked flag is set before the scan, so an empty or missing trade list also caches
 		// false.
-		hasNewReleaseDungeonAfterUserLvUpChecked[num] = true;
-		int num2 = (isForTab ? UserLvWhenCheckReleaseDungeonForTab : UserLvWhenCheckReleaseDungeonForButton);
+		hasNewReleaseDungeonAfterUserLvUpChecked[sideIndex] = true;
+		int recordedLv = (isForTab ? UserLvWhenCheckReleaseDungeonForTab : UserLvWhenCheckReleaseDungeonForButton);
 		int lv = UserManager.Instance.User.Lv;
 		TradeListModel currentListItems = TradeManager.Instance.GetCurrentListItems(true, TradeManager.TradeListType.All, now);
 		if (currentListItems != null && currentListItems.items != null)
@@ -1184,15 +1184,15 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 				if (tradeItemModel.dungeon != null)
 				{
 					DungeonMasterModel dungeon = MasterManager.Instance.GetDungeon(tradeItemModel.dungeon.dungeon_id, false);
-					if (dungeon.openLv > num2 && dungeon.openLv <= lv)
+					if (dungeon.openLv > recordedLv && dungeon.openLv <= lv)
 					{
-						hasNewReleaseDungeonAfterUserLvUp[num] = true;
+						hasNewReleaseDungeonAfterUserLvUp[sideIndex] = true;
 						return true;
 					}
 				}
 			}
 		}
-		hasNewReleaseDungeonAfterUserLvUp[num] = false;
+		hasNewReleaseDungeonAfterUserLvUp[sideIndex] = false;
 		return false;
 	}
 
@@ -1304,10 +1304,10 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 		hasNewReleaseDungeonAfterUserLvUpChecked[0] = (hasNewReleaseDungeonAfterUserLvUpChecked[1] = false);
 		marketListCache = null;
 		bgmId = 0;
-		GameObject gameObject = GameObject.FindGameObjectWithTag("MenuTab");
-		if (gameObject != null)
+		GameObject menuTabObj = GameObject.FindGameObjectWithTag("MenuTab");
+		if (menuTabObj != null)
 		{
-			menuTab = gameObject.GetComponent<UITabController>();
+			menuTab = menuTabObj.GetComponent<UITabController>();
 		}
 		// While a login bonus is still receivable, the return-to-map state is cleared so the menu
 		// does not jump back into a dungeon.
@@ -1320,7 +1320,7 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 		// entry both EveryTime and FirstTime run, in that order.
 		OnCoopInitialize(InitializeType.EveryTime);
 		OnTutorialInitialize(InitializeType.EveryTime);
-		bool flag = false;
+		bool firstInitialize = false;
 		if (!initialized)
 		{
 			LoadExploreIndex();
@@ -1352,7 +1352,7 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 			// Set only after every load above has run; if one of them throws, initialized stays
 			// false and the next entry retries the whole block.
 			initialized = true;
-			flag = true;
+			firstInitialize = true;
 		}
 		else if (SceneManager.Instance.FromScene == SceneName.Title)
 		{

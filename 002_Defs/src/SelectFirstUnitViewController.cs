@@ -130,8 +130,8 @@ public class SelectFirstUnitViewController : MonoBehaviour
 			// 0.0174532924 converts degrees to radians. The sine goes 0 → 1 → 0 over
 			// animationTime, so the bar tilts out and back. For example, at 0.15 of 0.3 s it is
 			// sin(90°) = 1, giving z = -7.
-			float num = Mathf.Sin(180f * this.animationTimer / this.animationTime * 0.0174532924f);
-			float z = Mathf.Lerp(0f, -7f, num);
+			float wave = Mathf.Sin(180f * this.animationTimer / this.animationTime * 0.0174532924f);
+			float z = Mathf.Lerp(0f, -7f, wave);
 			this.barObj.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, z));
 		}
 		else
@@ -157,10 +157,10 @@ public class SelectFirstUnitViewController : MonoBehaviour
 			{
 				// The same half-sine pushes the arrows apart by up to arrowMoveLen and back, over
 				// arrowAnimationTime.
-				float num = Mathf.Sin(180f * this.arrowAnimationTimer / this.arrowAnimationTime * 0.0174532924f);
-				float num2 = Mathf.Lerp(0f, this.arrowMoveLen, num);
-				this.leftArrowObj.transform.localPosition = new Vector3(-num2, 0f, 0f);
-				this.rihtArrowObj.transform.localPosition = new Vector3(num2, 0f, 0f);
+				float wave = Mathf.Sin(180f * this.arrowAnimationTimer / this.arrowAnimationTime * 0.0174532924f);
+				float offset = Mathf.Lerp(0f, this.arrowMoveLen, wave);
+				this.leftArrowObj.transform.localPosition = new Vector3(-offset, 0f, 0f);
+				this.rihtArrowObj.transform.localPosition = new Vector3(offset, 0f, 0f);
 			}
 			else
 			{
@@ -213,8 +213,8 @@ public class SelectFirstUnitViewController : MonoBehaviour
 
 	private void OkMessage(int index)
 	{
-		SelectFirstUnitController component = this.centerUnitObj.GetComponent<SelectFirstUnitController>();
-		this.SelectUnit(component.Attr);
+		SelectFirstUnitController centerUnit = this.centerUnitObj.GetComponent<SelectFirstUnitController>();
+		this.SelectUnit(centerUnit.Attr);
 	}
 
 	private void SelectUnit(GameUtility.Attr attr)
@@ -372,8 +372,8 @@ public class SelectFirstUnitViewController : MonoBehaviour
 			// tapUnit null, so the release can only count as a flick.
 			if (time - this.firstData.time < this.tapSpeed && this.tapUnit != null)
 			{
-				float num = Vector2.Distance(pos2, this.firstData.pos);
-				if (num < this.tapLength)
+				float distance = Vector2.Distance(pos2, this.firstData.pos);
+				if (distance < this.tapLength)
 				{
 					SoundManager.Instance.PlayOK();
 					// A unit more than 100 to the left of centre is the left one, and tapping it
@@ -405,9 +405,9 @@ public class SelectFirstUnitViewController : MonoBehaviour
 				{
 					break;
 				}
-				float num2 = Mathf.Abs(pos2.y - touchData.pos.y);
-				float num3 = Mathf.Abs(pos2.x - touchData.pos.x);
-				if (num2 > num3 || num3 < this.flickLength)
+				float moveY = Mathf.Abs(pos2.y - touchData.pos.y);
+				float moveX = Mathf.Abs(pos2.x - touchData.pos.x);
+				if (moveY > moveX || moveX < this.flickLength)
 				{
 					continue;
 				}
@@ -435,14 +435,14 @@ public class SelectFirstUnitViewController : MonoBehaviour
 		GameObject[] array = this.bgObjs;
 		for (int i = 0; i < array.Length; i++)
 		{
-			GameObject gameObject = array[i];
-			SelectFirstUnitBgController component = gameObject.GetComponent<SelectFirstUnitBgController>();
-			component.Hide();
+			GameObject bgObj = array[i];
+			SelectFirstUnitBgController bg = bgObj.GetComponent<SelectFirstUnitBgController>();
+			bg.Hide();
 		}
 		// Row 0 is for isLeft and row 1 for the other way. Columns are the targets for the left,
 		// right and centre objects, in that order. ChangeFinish must rotate the three references
 		// the same way, or later taps and confirms will read the wrong unit.
-		SelectFirstUnitController.Dir[,] array2 = new SelectFirstUnitController.Dir[,]
+		SelectFirstUnitController.Dir[,] targetDirs = new SelectFirstUnitController.Dir[,]
 		{
 			{
 				SelectFirstUnitController.Dir.Right,
@@ -455,15 +455,15 @@ public class SelectFirstUnitViewController : MonoBehaviour
 				SelectFirstUnitController.Dir.Right
 			}
 		};
-		int num = (!isLeft) ? 1 : 0;
-		SelectFirstUnitController component2 = this.leftUnitObj.GetComponent<SelectFirstUnitController>();
-		component2.OnChange(array2[num, 0], null);
-		SelectFirstUnitController component3 = this.rightUnitObj.GetComponent<SelectFirstUnitController>();
-		component3.OnChange(array2[num, 1], null);
-		SelectFirstUnitController component4 = this.centerUnitObj.GetComponent<SelectFirstUnitController>();
+		int row = (!isLeft) ? 1 : 0;
+		SelectFirstUnitController leftUnit = this.leftUnitObj.GetComponent<SelectFirstUnitController>();
+		leftUnit.OnChange(targetDirs[row, 0], null);
+		SelectFirstUnitController rightUnit = this.rightUnitObj.GetComponent<SelectFirstUnitController>();
+		rightUnit.OnChange(targetDirs[row, 1], null);
+		SelectFirstUnitController centerUnit = this.centerUnitObj.GetComponent<SelectFirstUnitController>();
 		// Only the centre unit gets a callback, so ChangeFinish runs once per rotation. It depends
 		// on the centre animation not ending before the other two.
-		component4.OnChange(array2[num, 2], delegate
+		centerUnit.OnChange(targetDirs[row, 2], delegate
 		{
 			this.ChangeFinish(isLeft);
 		});
@@ -475,21 +475,21 @@ public class SelectFirstUnitViewController : MonoBehaviour
 	{
 		if (isLeft)
 		{
-			GameObject gameObject = this.centerUnitObj;
+			GameObject oldCenter = this.centerUnitObj;
 			this.centerUnitObj = this.rightUnitObj;
 			this.rightUnitObj = this.leftUnitObj;
-			this.leftUnitObj = gameObject;
+			this.leftUnitObj = oldCenter;
 		}
 		else
 		{
-			GameObject gameObject2 = this.centerUnitObj;
+			GameObject oldCenter = this.centerUnitObj;
 			this.centerUnitObj = this.leftUnitObj;
 			this.leftUnitObj = this.rightUnitObj;
-			this.rightUnitObj = gameObject2;
+			this.rightUnitObj = oldCenter;
 		}
 		// Background slot 0 pairs with the centre unit, and only that slot refreshes the detail
 		// panel. bgObjs must not be longer than this array.
-		GameObject[] array = new GameObject[]
+		GameObject[] unitObjs = new GameObject[]
 		{
 			this.centerUnitObj,
 			this.leftUnitObj,
@@ -497,12 +497,12 @@ public class SelectFirstUnitViewController : MonoBehaviour
 		};
 		for (int i = 0; i < this.bgObjs.Length; i++)
 		{
-			SelectFirstUnitBgController component = this.bgObjs[i].GetComponent<SelectFirstUnitBgController>();
-			SelectFirstUnitController component2 = array[i].GetComponent<SelectFirstUnitController>();
-			component.Show(component2.Attr, true);
+			SelectFirstUnitBgController bg = this.bgObjs[i].GetComponent<SelectFirstUnitBgController>();
+			SelectFirstUnitController unit = unitObjs[i].GetComponent<SelectFirstUnitController>();
+			bg.Show(unit.Attr, true);
 			if (i == 0)
 			{
-				this.SetUnit(component2.Attr);
+				this.SetUnit(unit.Attr);
 			}
 		}
 		this.okButton.Disable = false;

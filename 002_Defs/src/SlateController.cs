@@ -101,8 +101,8 @@ public class SlateController : MonoBehaviour, IAnimationReceiver
 			if (this.animationTimer < this.getAnimTime01)
 			{
 				// Sine easing over 0.3 s: the tablet rises quickly to 172, then slows.
-				float num = Mathf.Sin(90f * this.animationTimer / this.getAnimTime01 * 0.0174532924f);
-				float y = Mathf.Lerp(0f, 172f, num);
+				float ease = Mathf.Sin(90f * this.animationTimer / this.getAnimTime01 * 0.0174532924f);
+				float y = Mathf.Lerp(0f, 172f, ease);
 				this.SlateAnchor.transform.localPosition = new Vector3(0f, y, this.animPosZ);
 			}
 			else
@@ -115,9 +115,9 @@ public class SlateController : MonoBehaviour, IAnimationReceiver
 		else if (this.animationTimer < this.getAnimTime02)
 		{
 			// The second phase settles the tablet from 172 down to 142 over 0.16 s.
-			float num2 = Mathf.Cos(90f * this.animationTimer / this.getAnimTime02 * 0.0174532924f);
-			float y2 = Mathf.Lerp(142f, 172f, num2);
-			this.SlateAnchor.transform.localPosition = new Vector3(0f, y2, this.animPosZ);
+			float ease = Mathf.Cos(90f * this.animationTimer / this.getAnimTime02 * 0.0174532924f);
+			float y = Mathf.Lerp(142f, 172f, ease);
+			this.SlateAnchor.transform.localPosition = new Vector3(0f, y, this.animPosZ);
 		}
 		else
 		{
@@ -137,8 +137,8 @@ public class SlateController : MonoBehaviour, IAnimationReceiver
 		this.animationTimer += deltaTime;
 		if (this.animationTimer < this.getAnimTime01)
 		{
-			float num = Mathf.Sin(90f * this.animationTimer / this.getAnimTime01 * 0.0174532924f);
-			float y = Mathf.Lerp(0f, 132f, num);
+			float ease = Mathf.Sin(90f * this.animationTimer / this.getAnimTime01 * 0.0174532924f);
+			float y = Mathf.Lerp(0f, 132f, ease);
 			this.SlateAnchor.transform.localPosition = new Vector3(0f, y, this.animPosZ);
 		}
 		else
@@ -186,33 +186,33 @@ public class SlateController : MonoBehaviour, IAnimationReceiver
 		// reset.
 		if (this.slate == null)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.slatePfb);
-			gameObject.transform.parent = this.SlateAnchor.transform;
-			gameObject.transform.localPosition = Vector3.zero;
-			this.slate = gameObject.GetComponent<AnimationController>();
+			GameObject slateObj = UnityEngine.Object.Instantiate<GameObject>(this.slatePfb);
+			slateObj.transform.parent = this.SlateAnchor.transform;
+			slateObj.transform.localPosition = Vector3.zero;
+			this.slate = slateObj.GetComponent<AnimationController>();
 			this.slate.AttachReceiver(this);
 		}
 		this.slate.gameObject.SetActive(false);
 		if (this.ms == null)
 		{
-			GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.msPfb);
-			gameObject2.transform.parent = this.Anchor.transform;
-			gameObject2.transform.localPosition = new Vector3(0f, -18f, 0f);
-			this.ms = gameObject2.GetComponent<EffectController>();
+			GameObject msObj = UnityEngine.Object.Instantiate<GameObject>(this.msPfb);
+			msObj.transform.parent = this.Anchor.transform;
+			msObj.transform.localPosition = new Vector3(0f, -18f, 0f);
+			this.ms = msObj.GetComponent<EffectController>();
 		}
 		if (this.rareSlateEffect == null)
 		{
-			GameObject gameObject3 = UnityEngine.Object.Instantiate<GameObject>(this.rareSlateEffectPfb);
-			gameObject3.transform.parent = this.SlateAnchor.transform;
-			gameObject3.transform.localPosition = new Vector3(0f, 0f, -1f);
-			this.rareSlateEffect = gameObject3.GetComponent<EffectController>();
+			GameObject rareEffectObj = UnityEngine.Object.Instantiate<GameObject>(this.rareSlateEffectPfb);
+			rareEffectObj.transform.parent = this.SlateAnchor.transform;
+			rareEffectObj.transform.localPosition = new Vector3(0f, 0f, -1f);
+			this.rareSlateEffect = rareEffectObj.GetComponent<EffectController>();
 		}
 		if (this.getShowEffect == null)
 		{
-			GameObject gameObject4 = UnityEngine.Object.Instantiate<GameObject>(this.getShowEffectPfb);
-			gameObject4.transform.parent = this.SlateAnchor.transform;
-			gameObject4.transform.localPosition = new Vector3(0f, 0f, -1f);
-			this.getShowEffect = gameObject4.GetComponent<EffectController>();
+			GameObject showEffectObj = UnityEngine.Object.Instantiate<GameObject>(this.getShowEffectPfb);
+			showEffectObj.transform.parent = this.SlateAnchor.transform;
+			showEffectObj.transform.localPosition = new Vector3(0f, 0f, -1f);
+			this.getShowEffect = showEffectObj.GetComponent<EffectController>();
 		}
 		if (showed)
 		{

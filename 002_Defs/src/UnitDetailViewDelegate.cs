@@ -53,10 +53,10 @@ public class UnitDetailViewDelegate
 			if (!(unitDetailView != null))
 			{
 				animated = _animated;
-				GameObject gameObject = MenuFactory.Instance.CreateUnitDetailView();
-				gameObject.transform.parent = parent;
-				gameObject.transform.localPosition = Vector3.zero;
-				unitDetailView = gameObject.GetComponent<UnitDetailViewController>();
+				GameObject viewObj = MenuFactory.Instance.CreateUnitDetailView();
+				viewObj.transform.parent = parent;
+				viewObj.transform.localPosition = Vector3.zero;
+				unitDetailView = viewObj.GetComponent<UnitDetailViewController>();
 				// Shows owned count, no max level, not master data; awakenPref asks for the
 				// awakened form if it is unlocked.
 				unitDetailView.Setup(model, false, true, false, awakenPref);
@@ -73,10 +73,10 @@ public class UnitDetailViewDelegate
 			if (!(unitDetailView != null))
 			{
 				animated = _animated;
-				GameObject gameObject = MenuFactory.Instance.CreateUnitDetailView();
-				gameObject.transform.parent = parent;
-				gameObject.transform.localPosition = Vector3.zero;
-				unitDetailView = gameObject.GetComponent<UnitDetailViewController>();
+				GameObject viewObj = MenuFactory.Instance.CreateUnitDetailView();
+				viewObj.transform.parent = parent;
+				viewObj.transform.localPosition = Vector3.zero;
+				unitDetailView = viewObj.GetComponent<UnitDetailViewController>();
 				unitDetailView.Setup(model, false, true, false, false);
 				// This overload hands the open callback to Show, so it runs when the fade-in
 				// completes.
@@ -93,10 +93,10 @@ public class UnitDetailViewDelegate
 			if (!(unitDetailView != null))
 			{
 				animated = _animated;
-				GameObject gameObject = MenuFactory.Instance.CreateUnitDetailView();
-				gameObject.transform.parent = parent;
-				gameObject.transform.localPosition = Vector3.zero;
-				unitDetailView = gameObject.GetComponent<UnitDetailViewController>();
+				GameObject viewObj = MenuFactory.Instance.CreateUnitDetailView();
+				viewObj.transform.parent = parent;
+				viewObj.transform.localPosition = Vector3.zero;
+				unitDetailView = viewObj.GetComponent<UnitDetailViewController>();
 				unitDetailView.Setup(model, false, false, false, false);
 				unitDetailView.Show(0, animated, ShowDetailViewCallBack);
 				whenClosed = _whenClosed;
@@ -111,10 +111,10 @@ public class UnitDetailViewDelegate
 			if (!(unitDetailView != null))
 			{
 				animated = _animated;
-				GameObject gameObject = MenuFactory.Instance.CreateUnitDetailView();
-				gameObject.transform.parent = parent;
-				gameObject.transform.localPosition = Vector3.zero;
-				unitDetailView = gameObject.GetComponent<UnitDetailViewController>();
+				GameObject viewObj = MenuFactory.Instance.CreateUnitDetailView();
+				viewObj.transform.parent = parent;
+				viewObj.transform.localPosition = Vector3.zero;
+				unitDetailView = viewObj.GetComponent<UnitDetailViewController>();
 				unitDetailView.Setup(model, false, true, true, false);
 				unitDetailView.Show(0, animated, ShowDetailViewCallBack);
 				whenClosed = _whenClosed;
@@ -129,10 +129,10 @@ public class UnitDetailViewDelegate
 			if (!(unitDetailView != null))
 			{
 				animated = _animated;
-				GameObject gameObject = MenuFactory.Instance.CreateUnitDetailView();
-				gameObject.transform.parent = parent;
-				gameObject.transform.localPosition = Vector3.zero;
-				unitDetailView = gameObject.GetComponent<UnitDetailViewController>();
+				GameObject viewObj = MenuFactory.Instance.CreateUnitDetailView();
+				viewObj.transform.parent = parent;
+				viewObj.transform.localPosition = Vector3.zero;
+				unitDetailView = viewObj.GetComponent<UnitDetailViewController>();
 				// Builds a unit from master data at the given SLv and shows it in master mode with
 				// max level.
 				UnitModel unitModel = UnitModel.GetUnitModel(model);
@@ -152,10 +152,10 @@ public class UnitDetailViewDelegate
 			{
 				UnitMasterModel unit = MasterManager.Instance.GetUnit(unitId);
 				animated = true;
-				GameObject gameObject = MenuFactory.Instance.CreateUnitDetailView();
-				gameObject.transform.parent = parent;
-				gameObject.transform.localPosition = Vector3.zero;
-				unitDetailView = gameObject.GetComponent<UnitDetailViewController>();
+				GameObject viewObj = MenuFactory.Instance.CreateUnitDetailView();
+				viewObj.transform.parent = parent;
+				viewObj.transform.localPosition = Vector3.zero;
+				unitDetailView = viewObj.GetComponent<UnitDetailViewController>();
 				UnitModel unitModel = UnitModel.GetUnitModel(unit);
 				unitDetailView.Setup(unitModel, true, false, true, false);
 				unitDetailView.Show(0, animated, ShowDetailViewCallBack);

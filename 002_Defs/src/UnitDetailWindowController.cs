@@ -512,24 +512,24 @@ public class UnitDetailWindowController : MonoBehaviour
 		DeactiveMessageWindow();
 		if (!(unitDetailView == null) && !unitDetailView.Switching && unitDetailView.Showing)
 		{
-			bool flag = false;
+			bool touchUsed = false;
 			// The ability result is overwritten by the badge result, so only badges, skills and
 			// the awaken id button decide whether a touch was used.
-			flag = ability.OnUpdate(viewCamera, ShowAbilityMsg);
-			flag = badgeSlots.OnUpdate(viewCamera, ShowBadgeMsg);
-			if (!flag)
+			touchUsed = ability.OnUpdate(viewCamera, ShowAbilityMsg);
+			touchUsed = badgeSlots.OnUpdate(viewCamera, ShowBadgeMsg);
+			if (!touchUsed)
 			{
-				flag = skillTab.OnUpdate(viewCamera, ShowSkillArea, ShowAwakenSkillArea);
+				touchUsed = skillTab.OnUpdate(viewCamera, ShowSkillArea, ShowAwakenSkillArea);
 			}
-			if (!flag && awakenIdButton != null)
+			if (!touchUsed && awakenIdButton != null)
 			{
-				flag = awakenIdButton.OnUpdate(viewCamera, ShowAwakenId);
+				touchUsed = awakenIdButton.OnUpdate(viewCamera, ShowAwakenId);
 			}
 			UnitModel unitModel = UnitUtility.GetAttributedUnit(this.unitModel, baseUnitModel);
-			bool flag2 = unitModel != null && unitModel.HasSubAttr;
+			bool hasSubAttr = unitModel != null && unitModel.HasSubAttr;
 			// A touch opens the sub-attribute note only when no other element took it and the unit
 			// has a sub attribute.
-			if (flag2 && !flag && TouchUtility.IsTouching())
+			if (hasSubAttr && !touchUsed && TouchUtility.IsTouching())
 			{
 				// The raycast is skipped when this layer is not drawn by the camera, for instance
 				// while another screen covers this one; the early return also skips the button
@@ -620,56 +620,54 @@ public class UnitDetailWindowController : MonoBehaviour
 
 	private void ShowSkillArea()
 	{
-		GameObject gameObject = null;
+		GameObject skillArea = null;
 		if (isDoubleSkill)
 		{
 			UnityUtility.Deactive(skillAreaSingleObj);
 			UnityUtility.Active(skillAreaDoubleObj);
-			gameObject = skillAreaDoubleObj;
+			skillArea = skillAreaDoubleObj;
 		}
 		else
 		{
 			UnityUtility.Active(skillAreaSingleObj);
 			UnityUtility.Deactive(skillAreaDoubleObj);
-			gameObject = skillAreaSingleObj;
+			skillArea = skillAreaSingleObj;
 		}
-		tk2dBaseSprite[] componentsInChildren = gameObject.GetComponentsInChildren<tk2dBaseSprite>();
+		tk2dBaseSprite[] componentsInChildren = skillArea.GetComponentsInChildren<tk2dBaseSprite>();
 		if (componentsInChildren != null)
 		{
-			tk2dBaseSprite[] array = componentsInChildren;
-			foreach (tk2dBaseSprite val in array)
+			foreach (tk2dBaseSprite sprite in componentsInChildren)
 			{
-				Color color = val.color;
+				Color color = sprite.color;
 				color.a = 1f;
-				val.color = color;
+				sprite.color = color;
 			}
 		}
 	}
 
 	private void ShowAwakenSkillArea()
 	{
-		GameObject gameObject = null;
+		GameObject skillArea = null;
 		if (isDoubleAwakenSkill)
 		{
 			UnityUtility.Deactive(awakenSkillAreaSingleObj);
 			UnityUtility.Active(awakenSkillAreaDoubleObj);
-			gameObject = awakenSkillAreaDoubleObj;
+			skillArea = awakenSkillAreaDoubleObj;
 		}
 		else
 		{
 			UnityUtility.Active(awakenSkillAreaSingleObj);
 			UnityUtility.Deactive(awakenSkillAreaDoubleObj);
-			gameObject = awakenSkillAreaSingleObj;
+			skillArea = awakenSkillAreaSingleObj;
 		}
-		tk2dBaseSprite[] componentsInChildren = gameObject.GetComponentsInChildren<tk2dBaseSprite>();
+		tk2dBaseSprite[] componentsInChildren = skillArea.GetComponentsInChildren<tk2dBaseSprite>();
 		if (componentsInChildren != null)
 		{
-			tk2dBaseSprite[] array = componentsInChildren;
-			foreach (tk2dBaseSprite val in array)
+			foreach (tk2dBaseSprite sprite in componentsInChildren)
 			{
-				Color color = val.color;
+				Color color = sprite.color;
 				color.a = 1f;
-				val.color = color;
+				sprite.color = color;
 			}
 		}
 	}
@@ -951,10 +949,10 @@ public class UnitDetailWindowController : MonoBehaviour
 	/// </summary>
 	private void AdjustSubAttrSettingButtonPos()
 	{
-		float y = unitMaterialTypeSprite.dimensions.y;
-		GameObject gameObject = ownedCount.gameObject;
-		float y2 = ownedCountSprite.dimensions.y;
-		float y3 = subAttrSettingButtonSprite.GetBounds().size.y;
+		float materialTypeHeight = unitMaterialTypeSprite.dimensions.y;
+		GameObject ownedCountObj = ownedCount.gameObject;
+		float ownedCountHeight = ownedCountSprite.dimensions.y;
+		float buttonHeight = subAttrSettingButtonSprite.GetBounds().size.y;
 		Vector3 localPosition = unitMaterialType.gameObject.transform.localPosition;
 		// The awakened layout uses a fixed 11-unit offset and does not depend on whether the
 		// material type is active.
@@ -970,26 +968,26 @@ public class UnitDetailWindowController : MonoBehaviour
 			{
 				localPosition.y += 11f;
 				subAttrSettingButtonObj.transform.localPosition = localPosition;
-				localPosition.y += (y3 + y2) * 0.5f + ButtonIntervalY;
+				localPosition.y += (buttonHeight + ownedCountHeight) * 0.5f + ButtonIntervalY;
 			}
-			gameObject.transform.localPosition = localPosition;
+			ownedCountObj.transform.localPosition = localPosition;
 			return;
 		}
-		localPosition.y -= y / 2f;
+		localPosition.y -= materialTypeHeight / 2f;
 		if (unitMaterialType.gameObject.activeSelf)
 		{
-			localPosition.y += y + ButtonIntervalY;
+			localPosition.y += materialTypeHeight + ButtonIntervalY;
 		}
 		if (subAttrSettingButtonObj.activeSelf)
 		{
-			localPosition.y += y3 / 2f;
+			localPosition.y += buttonHeight / 2f;
 			subAttrSettingButtonObj.transform.localPosition = localPosition;
-			localPosition.y += y3 / 2f + ButtonIntervalY;
+			localPosition.y += buttonHeight / 2f + ButtonIntervalY;
 		}
-		if (gameObject.activeSelf)
+		if (ownedCountObj.activeSelf)
 		{
-			localPosition.y += y2 / 2f;
-			gameObject.transform.localPosition = localPosition;
+			localPosition.y += ownedCountHeight / 2f;
+			ownedCountObj.transform.localPosition = localPosition;
 		}
 	}
 

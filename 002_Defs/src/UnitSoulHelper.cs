@@ -52,11 +52,11 @@ public class UnitSoulHelper
 	/// </summary>
 	public bool IsEnable(SoulType stype)
 	{
-		int num = (int)stype;
+		int effType = (int)stype;
 		foreach (int key in levels.Keys)
 		{
 			BadgeMasterModel badge = MasterManager.Instance.GetBadge(key);
-			if (badge != null && (badge.effType == num || badge.effType2 == num) && levels[key] > 0)
+			if (badge != null && (badge.effType == effType || badge.effType2 == effType) && levels[key] > 0)
 			{
 				return true;
 			}
@@ -99,24 +99,24 @@ public class UnitSoulHelper
 	/// </summary>
 	public static int GetValueById(int soulModelId, int lv, SoulType stype)
 	{
-		int num = 0;
+		int total = 0;
 		if (lv > 0)
 		{
 			BadgeMasterModel badge = MasterManager.Instance.GetBadge(soulModelId);
 			if (badge != null)
 			{
-				int num2 = (int)stype;
-				if (badge.effType == num2)
+				int effType = (int)stype;
+				if (badge.effType == effType)
 				{
-					num += badge.GetEffectValue1(lv);
+					total += badge.GetEffectValue1(lv);
 				}
-				if (badge.effType2 == num2)
+				if (badge.effType2 == effType)
 				{
-					num += badge.GetEffectValue2(lv);
+					total += badge.GetEffectValue2(lv);
 				}
 			}
 		}
-		return num;
+		return total;
 	}
 
 	public int GetValueById(int soulModelId, int effIndex)
@@ -130,11 +130,11 @@ public class UnitSoulHelper
 	/// </summary>
 	public bool IsMaxLv(SoulType stype)
 	{
-		int num = (int)stype;
+		int effType = (int)stype;
 		foreach (int key in levels.Keys)
 		{
 			BadgeMasterModel badge = MasterManager.Instance.GetBadge(key);
-			if (badge != null && (badge.effType == num || badge.effType2 == num) && levels[key] == badge.maxLv)
+			if (badge != null && (badge.effType == effType || badge.effType2 == effType) && levels[key] == badge.maxLv)
 			{
 				return true;
 			}
@@ -147,24 +147,24 @@ public class UnitSoulHelper
 	/// </summary>
 	public int GetValue(SoulType stype)
 	{
-		int num = (int)stype;
-		int num2 = 0;
+		int effType = (int)stype;
+		int total = 0;
 		foreach (int key in levels.Keys)
 		{
 			BadgeMasterModel badge = MasterManager.Instance.GetBadge(key);
 			if (badge != null)
 			{
-				if (badge.effType == num)
+				if (badge.effType == effType)
 				{
-					num2 += badge.GetEffectValue1(levels[key]);
+					total += badge.GetEffectValue1(levels[key]);
 				}
-				if (badge.effType2 == num)
+				if (badge.effType2 == effType)
 				{
-					num2 += badge.GetEffectValue2(levels[key]);
+					total += badge.GetEffectValue2(levels[key]);
 				}
 			}
 		}
-		return num2;
+		return total;
 	}
 
 	/// <summary>
@@ -172,12 +172,12 @@ public class UnitSoulHelper
 	/// </summary>
 	public int GetLevelByType(SoulType stype)
 	{
-		int num = (int)stype;
+		int effType = (int)stype;
 		int result = 0;
 		foreach (int key in levels.Keys)
 		{
 			BadgeMasterModel badge = MasterManager.Instance.GetBadge(key);
-			if (badge != null && (badge.effType == num || badge.effType2 == num) && levels[key] > result)
+			if (badge != null && (badge.effType == effType || badge.effType2 == effType) && levels[key] > result)
 			{
 				result = levels[key];
 			}
