@@ -46,9 +46,9 @@ public class HomeNotificationController : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = TradeManager.Instance.HasReleasedDungeon();
-		rendererCache.enabled = flag;
-		if (flag)
+		bool hasReleasedDungeon = TradeManager.Instance.HasReleasedDungeon();
+		rendererCache.enabled = hasReleasedDungeon;
+		if (hasReleasedDungeon)
 		{
 			counter += Time.deltaTime * SPEED;
 			if (PI2 <= counter)
@@ -58,8 +58,8 @@ public class HomeNotificationController : MonoBehaviour
 				counter -= PI2;
 			}
 			// Scale swings between 1.00 and 1.08, e.g. sin = 1 gives 1 + 0.04 + 0.04.
-			float num = 1f + EXPANSION_SCALE + Mathf.Sin(counter) * EXPANSION_SCALE;
-			base.transform.localScale = new Vector3(num, num, 1f);
+			float scale = 1f + EXPANSION_SCALE + Mathf.Sin(counter) * EXPANSION_SCALE;
+			base.transform.localScale = new Vector3(scale, scale, 1f);
 		}
 	}
 }

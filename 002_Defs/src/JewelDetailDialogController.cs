@@ -33,10 +33,10 @@ public class JewelDetailDialogController : UIDialogViewController
 
 		UnityUtility.SetText(buttonLabel, StringUtility.CLOSE);
 
-		string text = jewelModel.DetailText;
-		if (!string.IsNullOrEmpty(text))
+		string detailText = jewelModel.DetailText;
+		if (!string.IsNullOrEmpty(detailText))
 		{
-			UnityUtility.SetText(bodyLabel, text);
+			UnityUtility.SetText(bodyLabel, detailText);
 			Vector2 size = bodyLabel.GetCustomMeshDimensionsForString(bodyLabel.text);
 			float height = Mathf.Abs(size.y);
 			// The frame is stretched by the description height plus a 4-unit margin; without a

@@ -11,8 +11,7 @@ public class LimitedConditionController : MonoBehaviour
 	public void Setup(Defs.FloorLimitationType limitationType, int limitTotal, int limitLeft)
 	{
 		// Daily limits use the daily wording; every other limitation type uses the period wording.
-		string str = ((limitationType != Defs.FloorLimitationType.Daily) ? string.Format(StringUtility.Menu.Parts.LimitedCondition.LimitedPeriodCount, limitTotal, limitLeft) : string.Format(StringUtility.Menu.Parts.LimitedCondition.LimitedDailyCount, limitTotal, limitLeft));
-		UnityUtility.SetText(limitCountLabel, str);
+		UnityUtility.SetText(limitCountLabel, (limitationType != Defs.FloorLimitationType.Daily) ? string.Format(StringUtility.Menu.Parts.LimitedCondition.LimitedPeriodCount, limitTotal, limitLeft) : string.Format(StringUtility.Menu.Parts.LimitedCondition.LimitedDailyCount, limitTotal, limitLeft));
 	}
 
 	public void SetupNone()

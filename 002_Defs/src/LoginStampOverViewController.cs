@@ -1034,8 +1034,7 @@ public class LoginStampOverViewController : MonoBehaviour, IOverlayView
 		{
 			startPoses[j] = shakeTranses[j].localPosition;
 		}
-		float[] array = shakes;
-		foreach (float shakeF in array)
+		foreach (float shakeF in shakes)
 		{
 			int shake = (int)shakeF;
 			for (int i = 0; i < startPoses.Length; i++)

@@ -160,27 +160,27 @@ public class MenuItemController : MonoBehaviour
 				UnityUtility.Deactive(newIcon);
 			}
 		}
-		bool flag = false;
+		bool hasTip = false;
 		if (leftTip != null && desc.leftTip != null)
 		{
-			string text = desc.leftTip();
-			UnityUtility.SetText(leftTip, text);
-			if (!string.IsNullOrEmpty(text))
+			string leftText = desc.leftTip();
+			UnityUtility.SetText(leftTip, leftText);
+			if (!string.IsNullOrEmpty(leftText))
 			{
-				flag = true;
+				hasTip = true;
 			}
 		}
 		if (rightTip != null && desc.rightTip != null)
 		{
-			string text2 = desc.rightTip();
-			UnityUtility.SetText(rightTip, text2);
-			if (!string.IsNullOrEmpty(text2))
+			string rightText = desc.rightTip();
+			UnityUtility.SetText(rightTip, rightText);
+			if (!string.IsNullOrEmpty(rightText))
 			{
-				flag = true;
+				hasTip = true;
 			}
 		}
 		// The tip frame shows only when at least one tip returns non-empty text.
-		UnityUtility.Active(tipObj, flag);
+		UnityUtility.Active(tipObj, hasTip);
 	}
 
 	public void SetIcon(GameObject newIconObj, Vector3 offset, Vector3 scale)

@@ -556,10 +556,10 @@ public class MenuShopTopViewController : UIViewController, IContentsHeaderView
 
     private void SetupBonuses()
     {
-        int num = 0;
+        int bonusCount = 0;
 
         var cache = MenuManager.Instance.MarketListCache;
-        // Rebuilt from scratch each time; it stays null when no package qualifies, and num then
+        // Rebuilt from scratch each time; it stays null when no package qualifies, and bonusCount then
         // stays 0.
         continuousBonuses = null;
         if (cache != null)
@@ -612,11 +612,11 @@ public class MenuShopTopViewController : UIViewController, IContentsHeaderView
 
             if (continuousBonuses != null)
             {
-                num = continuousBonuses.Count;
+                bonusCount = continuousBonuses.Count;
             }
         }
 
-        if (num == 0)
+        if (bonusCount == 0)
         {
             bonusesObj.SetActive(false);
             return;
@@ -624,8 +624,8 @@ public class MenuShopTopViewController : UIViewController, IContentsHeaderView
         bonusesObj.SetActive(true);
 
         // With one reward, rotation is stopped and the index is pinned to 0; with more, the
-        // rotation cycles num items and drives bonusesIndex through OnRotationChanged.
-        if (num == 1)
+        // rotation cycles bonusCount items and drives bonusesIndex through OnRotationChanged.
+        if (bonusCount == 1)
         {
             if (rotationAnim.enabled)
             {
@@ -637,7 +637,7 @@ public class MenuShopTopViewController : UIViewController, IContentsHeaderView
         else
         {
             rotationAnim.enabled = true;
-            rotationAnim.Setup(num, OnRotationChanged);
+            rotationAnim.Setup(bonusCount, OnRotationChanged);
             rotationAnim.Reset();
         }
 

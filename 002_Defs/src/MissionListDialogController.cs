@@ -88,17 +88,17 @@ public class MissionListDialogController : UIDialogViewController
 
 	private void AddList(MissionMasterModel model)
 	{
-		GameObject gameObject = MenuFactory.Instance.CreateMissionListItem();
+		GameObject itemObj = MenuFactory.Instance.CreateMissionListItem();
 		// Items go on the Dialog layer so the dialog's camera renders them.
-		GameUtility.ChangeLayersRecursively(gameObject, "Dialog");
-		MissionListItemController component = gameObject.GetComponent<MissionListItemController>();
+		GameUtility.ChangeLayersRecursively(itemObj, "Dialog");
+		MissionListItemController item = itemObj.GetComponent<MissionListItemController>();
 		GameUtility.MissionStatus status = GameUtility.MissionStatus.InProgress;
 		// Every mission is shown as in progress. It is flagged new when the player has not
 		// confirmed it yet.
-		component.Setup(model, status, !MenuManager.Instance.HasConfirmed(model.id), this.inProgress, null, true, this.mScrollController.ListCamera, null, null);
-		gameObject.transform.parent = base.gameObject.transform;
-		UIScrollCellController component2 = gameObject.GetComponent<UIScrollCellController>();
-		this.mScrollController.AddCell(component2);
+		item.Setup(model, status, !MenuManager.Instance.HasConfirmed(model.id), this.inProgress, null, true, this.mScrollController.ListCamera, null, null);
+		itemObj.transform.parent = base.gameObject.transform;
+		UIScrollCellController cell = itemObj.GetComponent<UIScrollCellController>();
+		this.mScrollController.AddCell(cell);
 	}
 
 	private void TopMessage(GameObject arg)

@@ -86,8 +86,8 @@ public class ReleaseDungeonItemController : CommonTradeListItemController
 			// Countdown text is rebuilt each frame from server time, so it ticks down without
 			// extra timers.
 			string PARSE_FORMAT = StringUtility.TIME_REMAIN + "{0}";
-			string text = GameUtility.GetLimitTimeString(now, this.releasedDungeon.EndAt, PARSE_FORMAT);
-			UnityUtility.SetText(this.remain, text);
+			string remainText = GameUtility.GetLimitTimeString(now, this.releasedDungeon.EndAt, PARSE_FORMAT);
+			UnityUtility.SetText(this.remain, remainText);
 			this.SetRemainLength(true);
 
 			//ロック

@@ -36,11 +36,11 @@ public class ReviewDialogController : UIDialogViewController
 		SetExplainText(explain);
 		// The button row is switched on here, so it may stay hidden until Setup runs.
 		buttonObject.SetActive(true);
-		DialogButtonController component = buttonObject.GetComponent<DialogButtonController>();
-		CommonDialogButtonController component2 = component.Buttons[0].GetComponent<CommonDialogButtonController>();
-		component2.SetLabel(buttonNo);
-		CommonDialogButtonController component3 = component.Buttons[1].GetComponent<CommonDialogButtonController>();
-		component3.SetLabel(buttonYes);
+		DialogButtonController buttonRow = buttonObject.GetComponent<DialogButtonController>();
+		CommonDialogButtonController noButton = buttonRow.Buttons[0].GetComponent<CommonDialogButtonController>();
+		noButton.SetLabel(buttonNo);
+		CommonDialogButtonController yesButton = buttonRow.Buttons[1].GetComponent<CommonDialogButtonController>();
+		yesButton.SetLabel(buttonYes);
 	}
 
 	private void SetTitleText(string title)

@@ -57,12 +57,12 @@ public class SelectUnitDialogController : UIDialogViewController
 			SetExplainText(explain);
 			SetUnit(id);
 			ButtonObjects[1].SetActive(true);
-			DialogButtonController component = ButtonObjects[1].GetComponent<DialogButtonController>();
+			DialogButtonController buttonRow = ButtonObjects[1].GetComponent<DialogButtonController>();
 			// Buttons[0] is labelled no and Buttons[1] yes.
-			CommonDialogButtonController component2 = component.Buttons[0].GetComponent<CommonDialogButtonController>();
-			component2.SetLabel(buttonNo);
-			CommonDialogButtonController component3 = component.Buttons[1].GetComponent<CommonDialogButtonController>();
-			component3.SetLabel(buttonYes);
+			CommonDialogButtonController noButton = buttonRow.Buttons[0].GetComponent<CommonDialogButtonController>();
+			noButton.SetLabel(buttonNo);
+			CommonDialogButtonController yesButton = buttonRow.Buttons[1].GetComponent<CommonDialogButtonController>();
+			yesButton.SetLabel(buttonYes);
 		}
 	}
 

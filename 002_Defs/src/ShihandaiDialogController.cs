@@ -37,8 +37,8 @@ public class ShihandaiDialogController : UIDialogViewController
 			// 7.539823 is 2.4 times pi, so one cycle takes about 0.83 s; the sway runs from -10 to
 			// 10 along x.
 			float t = Mathf.Sin(7.539823f * Time.time);
-			float num = Mathf.Lerp(0f, 10f, t);
-			buttonObj.transform.localPosition = new Vector3(num, 0f, 0f);
+			float offsetX = Mathf.Lerp(0f, 10f, t);
+			buttonObj.transform.localPosition = new Vector3(offsetX, 0f, 0f);
 		}
 	}
 

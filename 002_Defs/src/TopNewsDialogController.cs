@@ -55,19 +55,19 @@ public class TopNewsDialogController : UIDialogViewController
 	{
 		this.mScrollController.Initialize(true);
 		this.textObj = MenuFactory.Instance.CreateTopNewsText();
-		ScrollTextController component = this.textObj.GetComponent<ScrollTextController>();
-		component.Setup(text);
-		Vector2 size = component.Label.GetEstimatedMeshBoundsForString(text).size;
+		ScrollTextController scrollText = this.textObj.GetComponent<ScrollTextController>();
+		scrollText.Setup(text);
+		Vector2 size = scrollText.Label.GetEstimatedMeshBoundsForString(text).size;
 		this.mScrollController.cellSize = new Vector2(this.mScrollController.cellSize.x, size.y);
-		Vector3 localPosition = component.Label.transform.localPosition;
+		Vector3 localPosition = scrollText.Label.transform.localPosition;
 		// The label is moved to the cell's top-left corner, e.g. a 600 by 400 cell puts it at -300
 		// and 200.
 		localPosition.x = this.mScrollController.cellSize.x / -2f;
 		localPosition.y = this.mScrollController.cellSize.y / 2f;
-		component.Label.transform.localPosition = localPosition;
-		UIScrollCellController component2 = this.textObj.GetComponent<UIScrollCellController>();
-		this.mScrollController.ResetCellSize(component2, 0);
-		this.mScrollController.AddCell(component2);
+		scrollText.Label.transform.localPosition = localPosition;
+		UIScrollCellController cell = this.textObj.GetComponent<UIScrollCellController>();
+		this.mScrollController.ResetCellSize(cell, 0);
+		this.mScrollController.AddCell(cell);
 		this.mScrollController.OffLock();
 	}
 

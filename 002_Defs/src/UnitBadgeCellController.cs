@@ -173,10 +173,10 @@ public class UnitBadgeCellController : MonoBehaviour
 		if (this.selectObj != null && this.selectObj.activeSelf)
 		{
 			// Alpha pulses between 0.5 and 1.0 once per second, scaled by the slot's alpha.
-			float num = Mathf.Cos(this.rad) * 0.25f + 0.75f;
+			float pulse = Mathf.Cos(this.rad) * 0.25f + 0.75f;
 			this.rad += 6.28318548f * Time.deltaTime;
 			Color color = this.selectMark.color;
-			color.a = num * this.alpha;
+			color.a = pulse * this.alpha;
 			this.selectMark.color = color;
 		}
 	}
@@ -193,12 +193,12 @@ public class UnitBadgeCellController : MonoBehaviour
 	{
 		if (this.badge == null)
 		{
-			GameObject gameObject = CommonFactory.Instance.CreateBudge();
-			gameObject.transform.parent = this.badgeAnchor.transform;
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
-			GameUtility.ChangeLayersRecursively(gameObject, base.gameObject.layer);
-			this.badge = gameObject.GetComponent<UnitBadgeItemController>();
+			GameObject badgeObj = CommonFactory.Instance.CreateBudge();
+			badgeObj.transform.parent = this.badgeAnchor.transform;
+			badgeObj.transform.localPosition = Vector3.zero;
+			badgeObj.transform.localScale = Vector3.one;
+			GameUtility.ChangeLayersRecursively(badgeObj, base.gameObject.layer);
+			this.badge = badgeObj.GetComponent<UnitBadgeItemController>();
 		}
 	}
 
@@ -206,12 +206,12 @@ public class UnitBadgeCellController : MonoBehaviour
 	{
 		if (this.badge == null)
 		{
-			GameObject gameObject = MenuFactory.Instance.CreateBadgeRemove();
-			gameObject.transform.parent = this.badgeAnchor.transform;
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
-			GameUtility.ChangeLayersRecursively(gameObject, base.gameObject.layer);
-			this.badge = gameObject.GetComponent<UnitBadgeItemController>();
+			GameObject badgeObj = MenuFactory.Instance.CreateBadgeRemove();
+			badgeObj.transform.parent = this.badgeAnchor.transform;
+			badgeObj.transform.localPosition = Vector3.zero;
+			badgeObj.transform.localScale = Vector3.one;
+			GameUtility.ChangeLayersRecursively(badgeObj, base.gameObject.layer);
+			this.badge = badgeObj.GetComponent<UnitBadgeItemController>();
 		}
 	}
 

@@ -40,7 +40,7 @@ public class UnitBoxLimitDialogController : UIDialogViewController
 		this.explainAText.Commit();
 		// The order must match the UnitBoxLimitType values, because the type is used directly as
 		// the index.
-		string[] array = new string[]
+		string[] explainTexts = new string[]
 		{
 			StringUtility.UNITBOX_LIMIT_OVER_EXPLAIN_DUNGEON,
 			StringUtility.UNITBOX_LIMIT_OVER_EXPLAIN_GACHA,
@@ -50,7 +50,7 @@ public class UnitBoxLimitDialogController : UIDialogViewController
 			StringUtility.UNITBOX_LIMIT_OVER_EXPLAIN_MISSION,
 			StringUtility.UNITBOX_LIMIT_OVER_EXPLAIN_TRADE
 		};
-		this.explainBText.text = array[(int)type];
+		this.explainBText.text = explainTexts[(int)type];
 		this.explainBText.Commit();
 		// Box expansion is offered only when the user can still expand.
 		this.boxExpandButton.Disable = !UserManager.Instance.IsMonBoxExpandable;

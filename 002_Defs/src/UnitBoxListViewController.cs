@@ -214,8 +214,7 @@ public class UnitBoxListViewController : UIViewController
         UserManager manager = UserManager.Instance;
 
         // The label shows the total owned count regardless of the tab filter.
-        string text = string.Format("{0}/{1}", manager.User.UnitCount, UserManager.Instance.GetMonMax());
-        ownedCountLabel.Text = text;
+        ownedCountLabel.Text = string.Format("{0}/{1}", manager.User.UnitCount, UserManager.Instance.GetMonMax());
     }
 
     /// <summary>

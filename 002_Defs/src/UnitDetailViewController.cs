@@ -130,8 +130,8 @@ public class UnitDetailViewController : UIViewController
 		{
 			// The awakened side may only start selected if it is unlocked, even when the caller
 			// asks for it.
-			bool flag = UnitUtility.IsAwakenUnitUnlocked(model.Id);
-			Reset(isAwaken_ && flag);
+			bool awakenUnlocked = UnitUtility.IsAwakenUnitUnlocked(model.Id);
+			Reset(isAwaken_ && awakenUnlocked);
 			awakenOrigWindow = detailWindows[1];
 			awakenNewWindow = detailWindows[2];
 			// Exactly one of the two form windows is active after setup; the other is turned on
@@ -141,7 +141,7 @@ public class UnitDetailViewController : UIViewController
 			awakenOrigWindow.Setup(model, isMaster, showOwendCount_, showMaxLv_);
 			awakenNewWindow.Setup(UnitUtility.GetAwaken(model), isMaster, showOwendCount_, showMaxLv_);
 			tab.SetDetailSwitchActive(true);
-			tab.SetDetailSwitch(flag, isAwaken);
+			tab.SetDetailSwitch(awakenUnlocked, isAwaken);
 			isAwakening = true;
 		}
 		else
@@ -161,8 +161,8 @@ public class UnitDetailViewController : UIViewController
 		// message while a form slide runs.
 		if (backBtn == null || !backBtn.gameObject.activeSelf)
 		{
-			GameObject gameObject = GameObject.FindGameObjectWithTag("MenuBackBtn");
-			backBtn = gameObject.GetComponent<UITabBackButtonController>();
+			GameObject backBtnObj = GameObject.FindGameObjectWithTag("MenuBackBtn");
+			backBtn = backBtnObj.GetComponent<UITabBackButtonController>();
 		}
 		if (!Switching)
 		{

@@ -249,9 +249,9 @@ public class UnitPropertyController : MonoBehaviour {
 		{
 			// With alwaysDispLeaderSkillIcon the icon appears even for a unit without a leader
 			// skill, using whatever sprite name its LSkill maps to.
-			bool flag = hasLSkill || alwaysDispLeaderSkillIcon;
-			leaderSkillMarkObj.SetActive( flag );
-			if ( flag )
+			bool showLeaderSkillMark = hasLSkill || alwaysDispLeaderSkillIcon;
+			leaderSkillMarkObj.SetActive( showLeaderSkillMark );
+			if ( showLeaderSkillMark )
 			{
 				leaderSkillMark.spriteId = leaderSkillMark.GetSpriteIdByName( SpriteNameHelper.GetLeaderSkill( model.LSkill ) );
 			}

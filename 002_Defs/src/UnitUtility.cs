@@ -508,26 +508,26 @@ public static class UnitUtility
         List<JewelModel> jewels = new List<JewelModel>();
         for (int i = 0; i < units.Count; i++)
         {
-            UnitModel item = units[i];
-            List<JewelModel> mods = JewelizeUnit(item);
+            UnitModel unit = units[i];
+            List<JewelModel> mods = JewelizeUnit(unit);
             for (int j = 0; j < mods.Count; j++)
             {
-                JewelModel item2 = mods[j];
-                bool flag = false;
+                JewelModel jewel = mods[j];
+                bool merged = false;
                 // Linear scan per gem, so merging takes time proportional to units times distinct
                 // ids.
                 for (int k = 0; k < jewels.Count; k++)
                 {
-                    if (jewels[k].id == item2.id)
+                    if (jewels[k].id == jewel.id)
                     {
-                        jewels[k].cnt += item2.cnt;
-                        flag = true;
+                        jewels[k].cnt += jewel.cnt;
+                        merged = true;
                         break;
                     }
                 }
-                if (!flag)
+                if (!merged)
                 {
-                    jewels.Add(item2);
+                    jewels.Add(jewel);
                 }
             }
         }
@@ -606,13 +606,12 @@ public static class UnitUtility
     /// </summary>
     public static int GetJewelizeCaution(IList<UnitModel> units)
     {
-        int flag = 0;
+        int cautions = 0;
         for (int i = 0; i < units.Count; i++)
         {
-            UnitModel item = units[i];
-            flag |= UnitUtility.GetJewelizeCaution(item);
+            cautions |= UnitUtility.GetJewelizeCaution(units[i]);
         }
-        return flag;
+        return cautions;
     }
     /// <summary>
     /// Builds a caution bit mask for one unit. 1 means badges are equipped on a unit that is not of
@@ -621,28 +620,28 @@ public static class UnitUtility
     /// </summary>
     public static int GetJewelizeCaution(UnitModel unit)
     {
-        int flag = 0;
+        int cautions = 0;
         if (1 <= unit.Badges.Count && !unit.IsMtype(GameUtility.UnitType.Jewelizable))
         {
-            flag |= 1;
+            cautions |= 1;
         }
         if (unit.IsMtype(GameUtility.UnitType.Realization))
         {
-            flag |= 2;
+            cautions |= 2;
         }
         if (2 <= unit.Lv)
         {
-            flag |= 4;
+            cautions |= 4;
         }
         if (unit.HasSkill())
         {
-            flag |= 8;
+            cautions |= 8;
         }
         if (UnitUtility.IsSkillEgg(unit.id))
         {
-            flag |= 16;
+            cautions |= 16;
         }
-        return flag;
+        return cautions;
     }
 
 

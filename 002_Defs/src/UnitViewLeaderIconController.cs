@@ -63,11 +63,11 @@ public class UnitViewLeaderIconController : MonoBehaviour
 			// Half a sine period over the animation time, so t rises 0 to 1 at 0.15 s and falls
 			// back to 0; the constant converts degrees to radians.
 			float t = Mathf.Sin(180f * this.animationTimer / this.animationTime * 0.0174532924f);
-			float num = Mathf.Lerp(1f, 1.4f, t);
+			float scale = Mathf.Lerp(1f, 1.4f, t);
 			this.maskSprite.color = new Color(1f, 1f, 1f, t);
-			foreach (tk2dSprite tk2dSprite in this.sprites)
+			foreach (tk2dSprite sprite in this.sprites)
 			{
-				tk2dSprite.scale = Vector3.one * num;
+				sprite.scale = Vector3.one * scale;
 			}
 		}
 		else
@@ -109,31 +109,31 @@ public class UnitViewLeaderIconController : MonoBehaviour
 		{
 			return;
 		}
-		string text = string.Empty;
+		string spriteName = string.Empty;
 		base.gameObject.SetActive(true);
 		// Friend and own leaders each have a static and a moving sprite name.
 		if (this.IsFriend)
 		{
 			if (isStatic)
 			{
-				text = "ico_lskill05";
+				spriteName = "ico_lskill05";
 			}
 			else
 			{
-				text = "ico_lskill04";
+				spriteName = "ico_lskill04";
 			}
 		}
 		else if (isStatic)
 		{
-			text = "ico_lskill03";
+			spriteName = "ico_lskill03";
 		}
 		else
 		{
-			text = "ico_lskill01";
+			spriteName = "ico_lskill01";
 		}
-		if (!string.IsNullOrEmpty(text))
+		if (!string.IsNullOrEmpty(spriteName))
 		{
-			this.iconSprite.spriteId = this.iconSprite.GetSpriteIdByName(text);
+			this.iconSprite.spriteId = this.iconSprite.GetSpriteIdByName(spriteName);
 		}
 	}
 }

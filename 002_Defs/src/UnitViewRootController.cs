@@ -411,7 +411,7 @@ public class UnitViewRootController : GameMainSubController
 			// A quarter sine eases out: t reaches 1 at 0.3 s, rising fast at first and slowing
 			// down.
 			float t = Mathf.Sin (90f * this.skillDialogAnimationTimer / this.skillDialogAnimationTime * Mathf.Deg2Rad);
-			float num = Mathf.Lerp (1f, 0f, t);
+			float alpha = Mathf.Lerp (1f, 0f, t);
 			foreach (UnitViewController unitView in this.unitViews) {
 				if (unitView.ViewIndex == this.selectedUnitView.ViewIndex) {
 					// The selected panel slides toward slot 0; the others drop 320 units while
@@ -420,7 +420,7 @@ public class UnitViewRootController : GameMainSubController
 				} else {
 					Vector3 basePosition = this.defaultViewPosition[unitView.ViewIndex];
 					unitView.gameObject.transform.localPosition = new Vector3(basePosition.x, basePosition.y - this.otherMoveLengh * t, basePosition.z);
-					unitView.SetAlpha (num);
+					unitView.SetAlpha (alpha);
 				}
 			}
 		} else {
@@ -448,7 +448,7 @@ public class UnitViewRootController : GameMainSubController
 		this.skillDialogAnimationTimer += deltaTime;
 		if (this.skillDialogAnimationTimer < this.skillDialogAnimationTime) {
 			float t = Mathf.Sin (90f * this.skillDialogAnimationTimer / this.skillDialogAnimationTime * Mathf.Deg2Rad);
-			float num = Mathf.Lerp (0f, 1f, t);
+			float alpha = Mathf.Lerp (0f, 1f, t);
 			foreach (UnitViewController unitView in this.unitViews) {
 				if (unitView.ViewIndex == this.selectedUnitView.ViewIndex) {
 					unitView.gameObject.transform.localPosition = this.defaultViewPosition [0] + this.targetMoveVector * t;
@@ -457,7 +457,7 @@ public class UnitViewRootController : GameMainSubController
 					// The other panels rise from 320 below back to their own slots while they fade
 					// in.
 					unitView.gameObject.transform.localPosition = new Vector3(baseLocalPos.x, baseLocalPos.y - this.otherMoveLengh + this.otherMoveLengh * t, baseLocalPos.z);
-					unitView.SetAlpha (num);
+					unitView.SetAlpha (alpha);
 				}
 			}
 		} else {
