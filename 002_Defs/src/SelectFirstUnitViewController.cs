@@ -127,10 +127,10 @@ public class SelectFirstUnitViewController : MonoBehaviour
 		this.animationTimer += deltaTime;
 		if (this.animationTimer < this.animationTime)
 		{
-			// 0.0174532924 converts degrees to radians. The sine goes 0 → 1 → 0 over
+			// The sine goes 0 → 1 → 0 over
 			// animationTime, so the bar tilts out and back. For example, at 0.15 of 0.3 s it is
 			// sin(90°) = 1, giving z = -7.
-			float wave = Mathf.Sin(180f * this.animationTimer / this.animationTime * 0.0174532924f);
+			float wave = Mathf.Sin(180f * this.animationTimer / this.animationTime * Mathf.Deg2Rad);
 			float z = Mathf.Lerp(0f, -7f, wave);
 			this.barObj.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, z));
 		}
@@ -157,7 +157,7 @@ public class SelectFirstUnitViewController : MonoBehaviour
 			{
 				// The same half-sine pushes the arrows apart by up to arrowMoveLen and back, over
 				// arrowAnimationTime.
-				float wave = Mathf.Sin(180f * this.arrowAnimationTimer / this.arrowAnimationTime * 0.0174532924f);
+				float wave = Mathf.Sin(180f * this.arrowAnimationTimer / this.arrowAnimationTime * Mathf.Deg2Rad);
 				float offset = Mathf.Lerp(0f, this.arrowMoveLen, wave);
 				this.leftArrowObj.transform.localPosition = new Vector3(-offset, 0f, 0f);
 				this.rihtArrowObj.transform.localPosition = new Vector3(offset, 0f, 0f);

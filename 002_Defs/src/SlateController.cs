@@ -101,7 +101,7 @@ public class SlateController : MonoBehaviour, IAnimationReceiver
 			if (this.animationTimer < this.getAnimTime01)
 			{
 				// Sine easing over 0.3 s: the tablet rises quickly to 172, then slows.
-				float ease = Mathf.Sin(90f * this.animationTimer / this.getAnimTime01 * 0.0174532924f);
+				float ease = Mathf.Sin(90f * this.animationTimer / this.getAnimTime01 * Mathf.Deg2Rad);
 				float y = Mathf.Lerp(0f, 172f, ease);
 				this.SlateAnchor.transform.localPosition = new Vector3(0f, y, this.animPosZ);
 			}
@@ -115,7 +115,7 @@ public class SlateController : MonoBehaviour, IAnimationReceiver
 		else if (this.animationTimer < this.getAnimTime02)
 		{
 			// The second phase settles the tablet from 172 down to 142 over 0.16 s.
-			float ease = Mathf.Cos(90f * this.animationTimer / this.getAnimTime02 * 0.0174532924f);
+			float ease = Mathf.Cos(90f * this.animationTimer / this.getAnimTime02 * Mathf.Deg2Rad);
 			float y = Mathf.Lerp(142f, 172f, ease);
 			this.SlateAnchor.transform.localPosition = new Vector3(0f, y, this.animPosZ);
 		}
@@ -137,7 +137,7 @@ public class SlateController : MonoBehaviour, IAnimationReceiver
 		this.animationTimer += deltaTime;
 		if (this.animationTimer < this.getAnimTime01)
 		{
-			float ease = Mathf.Sin(90f * this.animationTimer / this.getAnimTime01 * 0.0174532924f);
+			float ease = Mathf.Sin(90f * this.animationTimer / this.getAnimTime01 * Mathf.Deg2Rad);
 			float y = Mathf.Lerp(0f, 132f, ease);
 			this.SlateAnchor.transform.localPosition = new Vector3(0f, y, this.animPosZ);
 		}

@@ -200,7 +200,7 @@ public sealed class UnitBadgeItemController : MonoBehaviour
 			if (UnitBadgeItemController.animationTimer < UnitBadgeItemController.AnimationTime)
 			{
 				// Half a sine over 0.6 s: alpha rises to 1 at 0.3 s and back to 0.
-				float alpha = Mathf.Sin((180f * UnitBadgeItemController.animationTimer / UnitBadgeItemController.AnimationTime) * 0.0174532924f);
+				float alpha = Mathf.Sin((180f * UnitBadgeItemController.animationTimer / UnitBadgeItemController.AnimationTime) * Mathf.Deg2Rad);
 				this.flash.color = new Color(1f, 1f, 1f, alpha);
 			}
 			else

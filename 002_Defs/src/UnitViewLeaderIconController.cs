@@ -61,8 +61,8 @@ public class UnitViewLeaderIconController : MonoBehaviour
 		if (this.animationTimer < this.animationTime)
 		{
 			// Half a sine period over the animation time, so t rises 0 to 1 at 0.15 s and falls
-			// back to 0; the constant converts degrees to radians.
-			float t = Mathf.Sin(180f * this.animationTimer / this.animationTime * 0.0174532924f);
+			// back to 0.
+			float t = Mathf.Sin(180f * this.animationTimer / this.animationTime * Mathf.Deg2Rad);
 			float scale = Mathf.Lerp(1f, 1.4f, t);
 			this.maskSprite.color = new Color(1f, 1f, 1f, t);
 			foreach (tk2dSprite sprite in this.sprites)
