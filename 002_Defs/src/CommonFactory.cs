@@ -106,15 +106,15 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public bool CachedStageIcon(int stageIconId, int stageIconVersion)
 	{
-		AssetData value = UnityUtility.GetValue(stageIconAnimDictionary, stageIconId, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(stageIconAnimDictionary, stageIconId, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
 		// An entry is current when its stored version is at least the requested one; a newer
 		// cached version also counts as a hit. With stored 3, requests for 2 or 3 return true and
 		// a request for 4 returns false.
-		if (stageIconVersion > value.version)
+		if (stageIconVersion > assetData.version)
 		{
 			return false;
 		}
@@ -128,9 +128,9 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		// left unchanged.
 		if (!stageIconAnimDictionary.ContainsKey(stageIconId) || !SetStageIconAnimationSub(stage, stageIconName, stageIconAnimDictionary[stageIconId]))
 		{
-			foreach (AssetData value in stageIconAnimDictionary.Values)
+			foreach (AssetData assetData in stageIconAnimDictionary.Values)
 			{
-				if (SetStageIconAnimationSub(stage, stageIconName, value))
+				if (SetStageIconAnimationSub(stage, stageIconName, assetData))
 				{
 					break;
 				}
@@ -144,13 +144,13 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 	/// </summary>
 	private bool SetStageIconAnimationSub(tk2dSpriteAnimator stage, string stageIconName, AssetData data)
 	{
-		tk2dSpriteAnimation component = data.asset.GetComponent<tk2dSpriteAnimation>();
-		if (component != null)
+		tk2dSpriteAnimation library = data.asset.GetComponent<tk2dSpriteAnimation>();
+		if (library != null)
 		{
-			int clipIdByName = component.GetClipIdByName(stageIconName);
+			int clipIdByName = library.GetClipIdByName(stageIconName);
 			if (clipIdByName != -1)
 			{
-				stage.Library = component;
+				stage.Library = library;
 				stage.DefaultClipId = clipIdByName;
 				return true;
 			}
@@ -168,12 +168,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		// The required version comes from master data, so callers cannot ask for a specific
 		// version of an emblem.
 		int assetBundleVersion = MasterManager.Instance.GetAssetBundleVersion(GameUtility.AssetBundleType.Emblem, _id);
-		AssetData value = UnityUtility.GetValue(emblemDictionary, _id, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(emblemDictionary, _id, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
-		if (assetBundleVersion > value.version)
+		if (assetBundleVersion > assetData.version)
 		{
 			return false;
 		}
@@ -194,12 +194,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public tk2dSpriteCollectionData GetEmblemIcon(int _id)
 	{
-		AssetData value = UnityUtility.GetValue(emblemDictionary, _id, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(emblemDictionary, _id, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset.GetComponent<tk2dSpriteCollectionData>();
+		return assetData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundleEmblemIconDownload(int _id, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -211,12 +211,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 	public bool CachedSoul(int _id)
 	{
 		int assetBundleVersion = MasterManager.Instance.GetAssetBundleVersion(GameUtility.AssetBundleType.Soul, _id);
-		AssetData value = UnityUtility.GetValue(soulDic, _id, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(soulDic, _id, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
-		if (assetBundleVersion > value.version)
+		if (assetBundleVersion > assetData.version)
 		{
 			return false;
 		}
@@ -225,12 +225,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public tk2dSpriteCollectionData GetSoul(int _id)
 	{
-		AssetData value = UnityUtility.GetValue(soulDic, _id, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(soulDic, _id, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset.GetComponent<tk2dSpriteCollectionData>();
+		return assetData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundleSoulDownload(int _id, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -248,12 +248,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			return false;
 		}
-		Dictionary<int, GameObject> value = UnityUtility.GetValue(gachaAssetData, (int)gId, null);
-		if (value == null)
+		Dictionary<int, GameObject> versions = UnityUtility.GetValue(gachaAssetData, (int)gId, null);
+		if (versions == null)
 		{
 			return false;
 		}
-		return value.ContainsKey(version);
+		return versions.ContainsKey(version);
 	}
 
 	public tk2dSpriteCollectionData GetGachaData(GameUtility.GachaId gId, int version)
@@ -263,18 +263,17 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			return null;
 		}
-		Dictionary<int, GameObject> value = UnityUtility.GetValue(gachaAssetData, (int)gId, null);
-		if (value == null)
+		Dictionary<int, GameObject> versions = UnityUtility.GetValue(gachaAssetData, (int)gId, null);
+		if (versions == null)
 		{
 			return null;
 		}
-		GameObject value2 = UnityUtility.GetValue(value, version, null);
-		if (value2 == null)
+		GameObject prefab = UnityUtility.GetValue(versions, version, null);
+		if (prefab == null)
 		{
 			return null;
 		}
-		tk2dSpriteCollectionData component = value2.GetComponent<tk2dSpriteCollectionData>();
-		return component;
+		return prefab.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundleGachaDownload(GameUtility.GachaId gId, int version, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -289,15 +288,15 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			return false;
 		}
-		Dictionary<int, GameObject> value = UnityUtility.GetValue(fontAssetData, aid, null);
-		if (value == null)
+		Dictionary<int, GameObject> versions = UnityUtility.GetValue(fontAssetData, aid, null);
+		if (versions == null)
 		{
 			return false;
 		}
 		// The version comes from master data at call time, so a master data update makes an older
 		// cached font count as missing.
 		int assetBundleVersion = MasterManager.Instance.GetAssetBundleVersion(GameUtility.AssetBundleType.FontData, (int)aid);
-		return value.ContainsKey(assetBundleVersion);
+		return versions.ContainsKey(assetBundleVersion);
 	}
 
 	public tk2dFontData GetFontData(GameUtility.FontDataType aid)
@@ -309,25 +308,25 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 				return null;
 			}
 			int assetBundleVersion = MasterManager.Instance.GetAssetBundleVersion(GameUtility.AssetBundleType.FontData, (int)aid);
-			Dictionary<int, GameObject> value = UnityUtility.GetValue(fontAssetData, aid, null);
-			if (value == null)
+			Dictionary<int, GameObject> versions = UnityUtility.GetValue(fontAssetData, aid, null);
+			if (versions == null)
 			{
 				return null;
 			}
-			GameObject value2 = UnityUtility.GetValue(value, assetBundleVersion, null);
-			if (value2 == null)
+			GameObject prefab = UnityUtility.GetValue(versions, assetBundleVersion, null);
+			if (prefab == null)
 			{
 				return null;
 			}
-			tk2dFontData component = value2.GetComponent<tk2dFontData>();
+			tk2dFontData fontData = prefab.GetComponent<tk2dFontData>();
 			// The gradient texture is attached only once per font asset; later calls find it set
 			// and skip the material update.
-			if (component.textureGradients && component.gradientTexture == null)
+			if (fontData.textureGradients && fontData.gradientTexture == null)
 			{
-				component.gradientTexture = gradientTexture;
-				component.material.SetTexture("_GradientTex", gradientTexture);
+				fontData.gradientTexture = gradientTexture;
+				fontData.material.SetTexture("_GradientTex", gradientTexture);
 			}
-			return component;
+			return fontData;
 		}
 		catch (Exception)
 		{
@@ -343,12 +342,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public bool CachedDialog(int _id, int _version)
 	{
-		AssetData value = UnityUtility.GetValue(dialogDictionary, _id, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(dialogDictionary, _id, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
-		if (_version > value.version)
+		if (_version > assetData.version)
 		{
 			return false;
 		}
@@ -357,12 +356,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public tk2dSpriteCollectionData GetDialogImage(int _id)
 	{
-		AssetData value = UnityUtility.GetValue(dialogDictionary, _id, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(dialogDictionary, _id, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset.GetComponent<tk2dSpriteCollectionData>();
+		return assetData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundleDialogDownload(int id, int version, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -372,8 +371,8 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public bool CachedPackageAssetData(int _ver)
 	{
-		AssetData value = UnityUtility.GetValue(pkgAssetDictionary, _ver, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(pkgAssetDictionary, _ver, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
@@ -382,12 +381,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public tk2dSpriteCollectionData GetPackageAssetData(int _ver)
 	{
-		AssetData value = UnityUtility.GetValue(pkgAssetDictionary, _ver, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(pkgAssetDictionary, _ver, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset.GetComponent<tk2dSpriteCollectionData>();
+		return assetData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundlePackageDownload(int _ver, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -400,12 +399,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 	public bool CachedLoginBonusItem(int _version)
 	{
 		// The lookup key is the version, matching how loading stores entries.
-		AssetData value = UnityUtility.GetValue(loginBonusDic, _version, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(loginBonusDic, _version, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
-		if (_version > value.version)
+		if (_version > assetData.version)
 		{
 			return false;
 		}
@@ -414,12 +413,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public tk2dSpriteCollectionData GetLoginBonusAssetData(int _ver)
 	{
-		AssetData value = UnityUtility.GetValue(loginBonusDic, _ver, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(loginBonusDic, _ver, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset.GetComponent<tk2dSpriteCollectionData>();
+		return assetData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundleLoginBonusItemDownload(int _version, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -429,12 +428,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public bool CachedGachaMissionItem(int _version)
 	{
-		AssetData value = UnityUtility.GetValue(gachaMissionDic, _version, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(gachaMissionDic, _version, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
-		if (_version > value.version)
+		if (_version > assetData.version)
 		{
 			return false;
 		}
@@ -443,12 +442,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public tk2dSpriteCollectionData GetGachaMissionAssetData(int _ver)
 	{
-		AssetData value = UnityUtility.GetValue(gachaMissionDic, _ver, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(gachaMissionDic, _ver, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset.GetComponent<tk2dSpriteCollectionData>();
+		return assetData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundleGachaMissionItemDownload(int _version, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -488,8 +487,8 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			return;
 		}
-		UnitBadgeItemController component = obj.GetComponent<UnitBadgeItemController>();
-		component.Dispose();
+		UnitBadgeItemController badge = obj.GetComponent<UnitBadgeItemController>();
+		badge.Dispose();
 		obj.transform.parent = pool.transform;
 		obj.Deactive();
 		budgeStack.Push(obj);
@@ -523,10 +522,10 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			return;
 		}
-		UnitBadgeCellController component = obj.GetComponent<UnitBadgeCellController>();
-		if (component != null)
+		UnitBadgeCellController cell = obj.GetComponent<UnitBadgeCellController>();
+		if (cell != null)
 		{
-			component.Dispose();
+			cell.Dispose();
 		}
 		obj.transform.parent = pool.transform;
 		obj.Deactive();
@@ -643,13 +642,13 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 				{
 					// Each gacha id keeps one prefab per version; a reload of the same version
 					// replaces the older prefab in place.
-					Dictionary<int, GameObject> value = UnityUtility.GetValue(gachaAssetData, id, null);
-					if (value == null)
+					Dictionary<int, GameObject> versions = UnityUtility.GetValue(gachaAssetData, id, null);
+					if (versions == null)
 					{
-						value = new Dictionary<int, GameObject>(UnityUtility.IntComparer);
+						versions = new Dictionary<int, GameObject>(UnityUtility.IntComparer);
 					}
-					value[version] = prefab;
-					gachaAssetData[id] = value;
+					versions[version] = prefab;
+					gachaAssetData[id] = versions;
 				}
 			});
 		}
@@ -677,13 +676,13 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 				{
 					// Fonts are stored per version, so a lookup only hits when the master data
 					// version matches exactly, unlike the "at least" rule used for other types.
-					Dictionary<int, GameObject> value = UnityUtility.GetValue(fontAssetData, (GameUtility.FontDataType)id, null);
-					if (value == null)
+					Dictionary<int, GameObject> versions = UnityUtility.GetValue(fontAssetData, (GameUtility.FontDataType)id, null);
+					if (versions == null)
 					{
-						value = new Dictionary<int, GameObject>();
+						versions = new Dictionary<int, GameObject>();
 					}
-					value[version] = prefab;
-					fontAssetData[(GameUtility.FontDataType)id] = value;
+					versions[version] = prefab;
+					fontAssetData[(GameUtility.FontDataType)id] = versions;
 				}
 			});
 		}

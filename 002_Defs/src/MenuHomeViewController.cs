@@ -813,9 +813,9 @@ public class MenuHomeViewController : UIViewController
 	{
 		GachaRunResultModel gachaResult = MenuManager.Instance.GachaResult;
 		List<int> list = new List<int>();
-		foreach (AddUnitModel current in gachaResult.units)
+		foreach (AddUnitModel addUnit in gachaResult.units)
 		{
-			list.Add(current.mid);
+			list.Add(addUnit.mid);
 		}
 		this.AssetHelper.LoadUnitAssetBundleComplite(list, delegate (WWW_RESULT rCode, WWW_ERROR_CODE errorCode)
 		{

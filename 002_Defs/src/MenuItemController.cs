@@ -63,10 +63,10 @@ public class MenuItemController : MonoBehaviour
 			// Room exit items use a wider yellow frame with smaller, shadowless tip text.
 			if (desc.type == MenuItemDescription.ItemType.RoomExit)
 			{
-				tk2dSlicedSprite component = tipObj.GetComponent<tk2dSlicedSprite>();
-				component.SetSprite("mme_frame");
-				component.dimensions = new Vector2(420f, 34f);
-				component.color = new Color32(byte.MaxValue, 234, 0, byte.MaxValue);
+				tk2dSlicedSprite frame = tipObj.GetComponent<tk2dSlicedSprite>();
+				frame.SetSprite("mme_frame");
+				frame.dimensions = new Vector2(420f, 34f);
+				frame.color = new Color32(byte.MaxValue, 234, 0, byte.MaxValue);
 				leftTipObj.transform.SetLocalPositionY(3f);
 				rightTipObj.transform.SetLocalPositionY(3f);
 				leftTip.OffShadow();

@@ -113,18 +113,18 @@ public class ShihandaiDialogController : UIDialogViewController
 		{
 			return;
 		}
-		tk2dSlicedSprite component = _buttonObj.GetComponent<tk2dSlicedSprite>();
+		tk2dSlicedSprite sprite = _buttonObj.GetComponent<tk2dSlicedSprite>();
 		// Sprites already set to mhf_balloon03 keep it; any other colour type leaves the sprite as
 		// it is.
-		if (component != null && component.spriteId != component.GetSpriteIdByName("mhf_balloon03"))
+		if (sprite != null && sprite.spriteId != sprite.GetSpriteIdByName("mhf_balloon03"))
 		{
 			switch (colorType)
 			{
 			case GameUtility.DialogButtonColorType.Green:
-				component.SetSprite("mhf_balloon05");
+				sprite.SetSprite("mhf_balloon05");
 				break;
 			case GameUtility.DialogButtonColorType.Red:
-				component.SetSprite("mhf_balloon04");
+				sprite.SetSprite("mhf_balloon04");
 				break;
 			}
 		}
@@ -136,16 +136,16 @@ public class ShihandaiDialogController : UIDialogViewController
 		if (buttonObj != null)
 		{
 			UnityUtility.Active(buttonObj);
-			tk2dTextMesh componentInChildren = buttonObj.GetComponentInChildren<tk2dTextMesh>();
-			if (componentInChildren != null)
+			tk2dTextMesh buttonText = buttonObj.GetComponentInChildren<tk2dTextMesh>();
+			if (buttonText != null)
 			{
-				componentInChildren.text = yesLabel;
-				componentInChildren.Commit();
+				buttonText.text = yesLabel;
+				buttonText.Commit();
 			}
-			tk2dUIButton component = buttonObj.GetComponent<tk2dUIButton>();
-			if (component != null)
+			tk2dUIButton button = buttonObj.GetComponent<tk2dUIButton>();
+			if (button != null)
 			{
-				component.Index = 1;
+				button.Index = 1;
 			}
 		}
 		if (button2Obj != null)
@@ -158,16 +158,16 @@ public class ShihandaiDialogController : UIDialogViewController
 			else
 			{
 				UnityUtility.Active(button2Obj);
-				tk2dTextMesh componentInChildren2 = button2Obj.GetComponentInChildren<tk2dTextMesh>();
-				if (componentInChildren2 != null)
+				tk2dTextMesh button2Text = button2Obj.GetComponentInChildren<tk2dTextMesh>();
+				if (button2Text != null)
 				{
-					componentInChildren2.text = noLabel;
-					componentInChildren2.Commit();
+					button2Text.text = noLabel;
+					button2Text.Commit();
 				}
-				tk2dUIButton component2 = button2Obj.GetComponent<tk2dUIButton>();
-				if (component2 != null)
+				tk2dUIButton button2 = button2Obj.GetComponent<tk2dUIButton>();
+				if (button2 != null)
 				{
-					component2.Index = 0;
+					button2.Index = 0;
 				}
 			}
 		}
@@ -180,16 +180,16 @@ public class ShihandaiDialogController : UIDialogViewController
 		if (buttonObj != null)
 		{
 			UnityUtility.Active(buttonObj);
-			tk2dTextMesh componentInChildren = buttonObj.GetComponentInChildren<tk2dTextMesh>();
-			if (componentInChildren != null)
+			tk2dTextMesh buttonText = buttonObj.GetComponentInChildren<tk2dTextMesh>();
+			if (buttonText != null)
 			{
-				componentInChildren.text = yesLabel;
-				componentInChildren.Commit();
+				buttonText.text = yesLabel;
+				buttonText.Commit();
 			}
-			tk2dUIButton component = buttonObj.GetComponent<tk2dUIButton>();
-			if (component != null)
+			tk2dUIButton button = buttonObj.GetComponent<tk2dUIButton>();
+			if (button != null)
 			{
-				component.Index = 1;
+				button.Index = 1;
 			}
 		}
 		if (button2Obj != null)
@@ -208,16 +208,16 @@ public class ShihandaiDialogController : UIDialogViewController
 		if (buttonObj != null)
 		{
 			UnityUtility.Active(buttonObj);
-			tk2dTextMesh componentInChildren = buttonObj.GetComponentInChildren<tk2dTextMesh>();
-			if (componentInChildren != null)
+			tk2dTextMesh buttonText = buttonObj.GetComponentInChildren<tk2dTextMesh>();
+			if (buttonText != null)
 			{
-				componentInChildren.text = label;
-				componentInChildren.Commit();
+				buttonText.text = label;
+				buttonText.Commit();
 			}
-			tk2dUIButton component = buttonObj.GetComponent<tk2dUIButton>();
-			if (component != null)
+			tk2dUIButton button = buttonObj.GetComponent<tk2dUIButton>();
+			if (button != null)
 			{
-				component.Index = index;
+				button.Index = index;
 			}
 		}
 		if (button2Obj != null)

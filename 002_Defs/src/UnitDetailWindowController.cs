@@ -880,8 +880,8 @@ public class UnitDetailWindowController : MonoBehaviour
 		{
 			return;
 		}
-		GameObject val = unitFactory.CreateUnitAnim(UnitId, playAutomatically: true, unitAnimRoot, GameUtility.MENU_UNIT_ANIM_SCALE);
-		if (val != null)
+		GameObject unitAnim = unitFactory.CreateUnitAnim(UnitId, playAutomatically: true, unitAnimRoot, GameUtility.MENU_UNIT_ANIM_SCALE);
+		if (unitAnim != null)
 		{
 			// The old animation is destroyed only once a replacement exists, so a failed create
 			// leaves the previous one in place.
@@ -889,7 +889,7 @@ public class UnitDetailWindowController : MonoBehaviour
 			{
 				unitFactory.DestroyUnitAnim(battleIconCtrl.gameObject);
 			}
-			battleIconCtrl = val.GetComponent<AnimationController>();
+			battleIconCtrl = unitAnim.GetComponent<AnimationController>();
 			// A Dir of 1 means the battle animation is shown mirrored.
 			battleIconCtrl.Flip = UnitDir == 1;
 		}
