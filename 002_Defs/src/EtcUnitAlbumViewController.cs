@@ -49,8 +49,7 @@ public class EtcUnitAlbumViewController : UIViewController
 	{
 		get
 		{
-			var sorter = MenuManager.Instance.GetAlbumSorter();
-			return sorter;
+			return MenuManager.Instance.GetAlbumSorter();
 		}
 	}
 

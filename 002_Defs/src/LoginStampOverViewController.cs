@@ -887,14 +887,12 @@ public class LoginStampOverViewController : MonoBehaviour, IOverlayView
 
 	private GameObject CreateEffLogin2Break01()
 	{
-		GameObject obj = UnityEngine.Object.Instantiate(effLogin2Break01Prefab);
-		return obj;
+		return UnityEngine.Object.Instantiate(effLogin2Break01Prefab);
 	}
 
 	private GameObject CreateEffLogin2Break02()
 	{
-		GameObject obj = UnityEngine.Object.Instantiate(effLogin2Break02Prefab);
-		return obj;
+		return UnityEngine.Object.Instantiate(effLogin2Break02Prefab);
 	}
 
 	private void InitLogin2Break()

@@ -694,32 +694,28 @@ public class MenuFactory : AbstractFactory
     // ギルドマッチランキング報酬一覧
     public GameObject CreateGvmRewardListItem()
     {
-        GameObject obj = GameObject.Instantiate(GetPrefab("GvmRewardListItem"));
-        return obj;
+        return GameObject.Instantiate(GetPrefab("GvmRewardListItem"));
     }
 
     //-------------------------------------------------------
     // 結果報告テキスト
     public GameObject CreateGvmScrollText()
     {
-        GameObject obj = GameObject.Instantiate(GetPrefab("GvmScrollText"));
-        return obj;
+        return GameObject.Instantiate(GetPrefab("GvmScrollText"));
     }
 
     //-------------------------------------------------------
     // ギルド貢献者一覧
     public GameObject CreateGuildContributorListItem()
     {
-        GameObject obj = GameObject.Instantiate(GetPrefab("GuildContributorListItem"));
-        return obj;
+        return GameObject.Instantiate(GetPrefab("GuildContributorListItem"));
     }
 
     //-------------------------------------------------------
     //報酬一覧
     public GameObject CreateRewardListItem()
     {
-        GameObject obj = GameObject.Instantiate(GetPrefab("RewardListItem"));
-        return obj;
+        return GameObject.Instantiate(GetPrefab("RewardListItem"));
     }
 
     public void DestroyRewardListItem(GameObject obj)
@@ -731,8 +727,7 @@ public class MenuFactory : AbstractFactory
     // ガチャリストアイテムの作成
     public GameObject CreateGachaListItem()
     {
-        GameObject obj = GameObject.Instantiate(GetPrefab("GachaListItem"));
-        return obj;
+        return GameObject.Instantiate(GetPrefab("GachaListItem"));
     }
 
     public void DestroyGachaListItem(GameObject obj)
@@ -744,32 +739,28 @@ public class MenuFactory : AbstractFactory
     // ガチャ排出率
     public GameObject CreateGachaRatioItem()
     {
-        GameObject obj = GameObject.Instantiate(GetPrefab("GachaRatioItem"));
-        return obj;
+        return GameObject.Instantiate(GetPrefab("GachaRatioItem"));
     }
 
     //-------------------------------------------------------
     // ガチャ排出率(確率表記一覧含む)
     public GameObject CreateGachaRatioTables()
     {
-        GameObject obj = GameObject.Instantiate(GetPrefab("GachaRatioTables"));
-        return obj;
+        return GameObject.Instantiate(GetPrefab("GachaRatioTables"));
     }
 
     //-------------------------------------------------------
     // ガチャ排出率(確率表記部分のみ)
     public GameObject CreateGachaRatioTable()
     {
-        GameObject obj = GameObject.Instantiate(GetPrefab("GachaRatioTable"));
-        return obj;
+        return GameObject.Instantiate(GetPrefab("GachaRatioTable"));
     }
 
     //-------------------------------------------------------
     // ガチャ獲得数報酬リストアイテムの作成
     public GameObject CreateGachaMissionListItem()
     {
-        GameObject obj = GameObject.Instantiate(GetPrefab("GachaMissionListItem"));
-        return obj;
+        return GameObject.Instantiate(GetPrefab("GachaMissionListItem"));
     }
 
     //-------------------------------------------------------
@@ -791,8 +782,7 @@ public class MenuFactory : AbstractFactory
     // スクロールテキスト（流れるポップアップ）生成メソッド
     public GameObject CreateScrollText()
     {
-        GameObject obj = GameObject.Instantiate(GetPrefab("ScrollText"));
-        return obj;
+        return GameObject.Instantiate(GetPrefab("ScrollText"));
     }
 
     public void DestroyScrollText(GameObject obj)
@@ -804,8 +794,7 @@ public class MenuFactory : AbstractFactory
     // スクロールテキスト（トップ画面流れるポップアップ）生成メソッド
     public GameObject CreateTopNewsText()
     {
-        GameObject obj = GameObject.Instantiate(GetPrefab("TopNewsText"));
-        return obj;
+        return GameObject.Instantiate(GetPrefab("TopNewsText"));
     }
 
     public void DestroyTopNewsText(GameObject obj)
@@ -817,8 +806,7 @@ public class MenuFactory : AbstractFactory
     // 仲間が使われている部分の生成
     GameObject _CreateCommonUnitCell()
     {
-        GameObject obj = GameObject.Instantiate(GetPrefab("CommonUnitCell"));
-        return obj;
+        return GameObject.Instantiate(GetPrefab("CommonUnitCell"));
     }
 
     public GameObject CreateCommonUnitCell()
@@ -1406,8 +1394,7 @@ public class MenuFactory : AbstractFactory
 			return null;
 		}
 
-		GameObject obj = GameObject.Instantiate(hawkPrefabs[index]);
-		return obj;
+		return GameObject.Instantiate(hawkPrefabs[index]);
 	}
 
 	public FloorUnitController CreateFloorUnits(int[] unitIds, System.Action<UnitMasterModel> whenUnitMasterSelected){
@@ -1478,8 +1465,7 @@ public class MenuFactory : AbstractFactory
 	//-----------------------------------------------------------
 	//試煉台
 	public GameObject CreateShihandai(){
-		GameObject obj = GameObject.Instantiate(shihandaiPrefabs);
-		return obj;
+		return GameObject.Instantiate(shihandaiPrefabs);
 	}
 
     /// <summary>
@@ -1505,8 +1491,7 @@ public class MenuFactory : AbstractFactory
 	//-----------------------------------------------------------
 	//2日目ログイン
 	public GameObject CreateLogin2Break(){
-		GameObject obj = GameObject.Instantiate(login2BreakPrefab);
-		return obj;
+		return GameObject.Instantiate(login2BreakPrefab);
 	}
 
 	//-------------------------------------------------------
@@ -1524,24 +1509,21 @@ public class MenuFactory : AbstractFactory
     // バッジの取り外し
     public GameObject CreateBadgeRemove()
     {
-        GameObject obj = GameObject.Instantiate(badgeRemovePrefab);
-        return obj;
+        return GameObject.Instantiate(badgeRemovePrefab);
     }
 
     //-------------------------------------------------------
     // PT助っ人マーク
     public GameObject CreatePtAssistMark()
     {
-        GameObject obj = GameObject.Instantiate(ptAssistMarkPrefab);
-        return obj;
+        return GameObject.Instantiate(ptAssistMarkPrefab);
     }
 
     //-------------------------------------------------------
     // 各遷移時に用いるスプライト量産対策のテクスチャマスク
     public GameObject CreateViewMask()
     {
-        GameObject obj = GameObject.Instantiate(viewMaskPrefab);
-        return obj;
+        return GameObject.Instantiate(viewMaskPrefab);
     }
 
     //--------------
@@ -1652,7 +1634,6 @@ public class MenuFactory : AbstractFactory
     //報酬一覧
     public GameObject CreateCoopRewardListItem()
     {
-        GameObject obj = GameObject.Instantiate(GetPrefab("CoopRewardListItem"));
-        return obj;
+        return GameObject.Instantiate(GetPrefab("CoopRewardListItem"));
     }
 }

@@ -807,12 +807,10 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 	public UITabBackButtonController GetTabBackButton() {
 		GameObject backBtn = GameObject.FindGameObjectWithTag("MenuBackBtn");
 		// Unlike GetTab, this does not check for a missing tagged object.
-		UITabBackButtonController tabBackButton = backBtn.GetComponent<UITabBackButtonController>();
-		return tabBackButton;
+		return backBtn.GetComponent<UITabBackButtonController>();
 	}
 	public GameObject GetMenuViews() {
-		GameObject pageOneObj = GameObject.FindGameObjectWithTag("MenuViews");
-		return pageOneObj;
+		return GameObject.FindGameObjectWithTag("MenuViews");
 	}
 	public Dictionary<int, int> GetSkillCountDictionary(bool isAwaken) {
 		CheckSkillCountUpdate();

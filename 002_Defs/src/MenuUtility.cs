@@ -319,8 +319,7 @@ public static class MenuUtility
         {
             return null;
         }
-        var result = target.GetComponent<UITabController>();
-        return result;
+        return target.GetComponent<UITabController>();
     }
 
     public static int CalcIncrementalAp( int apCnt, int apPur )

@@ -194,8 +194,7 @@ public class UnitBoxListViewController : UIViewController
     /// </summary>
     private UnitEmptyCellModel CreateEmpty()
     {
-        UnitEmptyCellModel rt = new UnitEmptyCellModel();
-        return rt;
+        return new UnitEmptyCellModel();
     }
 
     #endregion

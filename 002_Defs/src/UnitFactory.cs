@@ -227,8 +227,7 @@ public class UnitFactory : AbstractFactory, WWWOperationDelegate
         if ( pfb == null ) {
             return null;
         }
-        tk2dSpriteCollectionData collection = pfb.GetComponent<tk2dSpriteCollectionData>();
-        return collection;
+        return pfb.GetComponent<tk2dSpriteCollectionData>();
     }
 
     public tk2dSpriteCollectionData GetUnitDetailSprite(int id) {

@@ -1100,8 +1100,7 @@ public sealed class UnitModel : CoreUnitModel
         int furtherGroupNo = (this.lv -1) - (groupNo * groupRate);
         //区間計算の結果を適当に足す
         var calcRate = furtherGroupNo * rates[gType, groupNo];
-		var result = (int)(calcRate * variation) + minResult;
-        return result;
+		return (int)(calcRate * variation) + minResult;
     }
 
     // 累計
