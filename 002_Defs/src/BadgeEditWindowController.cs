@@ -1086,8 +1086,8 @@ public class BadgeEditWindowController : MonoBehaviour
 				return 1;
 			}
 
-			GameObject cell1 = x as GameObject;
-			GameObject cell2 = y as GameObject;
+			GameObject cell1 = x;
+			GameObject cell2 = y;
 			UnitBadgeCellController itemController1 = cell1.GetComponent<UnitBadgeCellController>();
 			UnitBadgeCellController itemController2 = cell2.GetComponent<UnitBadgeCellController>();
 

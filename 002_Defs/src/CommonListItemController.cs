@@ -153,7 +153,7 @@ public class CommonListItemController : MonoBehaviour
 		}
 
 		Vector2 dim	= bg.dimensions ;
-		boxCollier.size	= new Vector3( (float)dim.x , (float)dim.y, 1f ) ;
+		boxCollier.size	= new Vector3( dim.x , dim.y, 1f ) ;
 	}
 
 	#endregion

@@ -145,7 +145,7 @@ public class CommonMenuButtonController : MonoBehaviour
 		}
 
 		Vector2 dim	= bg.dimensions ;
-		boxCollier.size	= new Vector3( (float)dim.x , (float)dim.y, 1f ) ;
+		boxCollier.size	= new Vector3( dim.x , dim.y, 1f ) ;
 	}
 
 	#endregion

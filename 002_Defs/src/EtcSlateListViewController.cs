@@ -141,7 +141,7 @@ public class EtcSlateListViewController : UIViewController, IContentsHeaderView
 		for (int i = 0; i < MasterManager.Instance.SlateRewardList.Count; ++i)
 		{
 			var item = MasterManager.Instance.SlateRewardList[i];
-			var newObj = MenuFactory.Instance.CreateSlateListItem() as GameObject;
+			var newObj = MenuFactory.Instance.CreateSlateListItem();
 			var itemCtrl = newObj.GetComponent<SlateListItemController>();
 			itemCtrl.Setup(item,slateNum,reHis,OpenUnitDetail);
 			newObj.transform.parent = gameObject.transform;

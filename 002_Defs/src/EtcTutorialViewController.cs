@@ -154,7 +154,7 @@ public class EtcTutorialViewController : UIViewController, IContentsHeaderView
 		mScrollController.Initialize(true);
 		foreach (var m in menuInfo)
 		{
-			var newObj = MenuFactory.Instance.CreateEtcMenuItem() as GameObject;
+			var newObj = MenuFactory.Instance.CreateEtcMenuItem();
 			var itemCtrl = newObj.GetComponent<MenuItemController>();
 			itemCtrl.Setup(m);
 			newObj.transform.parent = gameObject.transform;
