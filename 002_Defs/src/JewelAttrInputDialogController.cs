@@ -127,7 +127,7 @@ public class JewelAttrInputDialogController : UIDialogViewController
 
 		string titleStr = string.Format(StringUtility.Dialogs.JewelConsumeInputDialog.InputTitle, jewelModel.Name);
 		UnityUtility.SetText(titleLabel, titleStr);
-		UnityUtility.SetText(ownedBody, MenuUtility.Commalize(Math.Min(jewelModel.cnt, 999999999)));
+		UnityUtility.SetText(ownedBody, MenuUtility.Commalize(Math.Min(jewelModel.cnt, JewelModel.CountMaxInView)));
 		UnityUtility.SetText(countBody, MenuUtility.Commalize(remainingExp));
 		string unitStr = string.Format(StringUtility.Menu.Jewels.ExpUnitFormat, 1);
 		bodyText = string.Format(StringUtility.Dialogs.JewelConsumeInputDialog.InputBody, unitStr);

@@ -29,7 +29,7 @@ public class JewelDetailDialogController : UIDialogViewController
 
 		UnityUtility.SetText(frameTitleLabel, StringUtility.Menu.Jewels.OwnedCountTitle);
 		// The displayed count is capped at 999999999 to keep the label width bounded.
-		UnityUtility.SetText(frameBodyLabel, string.Format(StringUtility.Menu.Jewels.OwnedCountBody, Mathf.Min(jewelModel.cnt, 999999999)));
+		UnityUtility.SetText(frameBodyLabel, string.Format(StringUtility.Menu.Jewels.OwnedCountBody, Mathf.Min(jewelModel.cnt, JewelModel.CountMaxInView)));
 
 		UnityUtility.SetText(buttonLabel, StringUtility.CLOSE);
 

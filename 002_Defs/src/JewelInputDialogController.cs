@@ -124,7 +124,7 @@ public class JewelInputDialogController : UIDialogViewController
 
 		string titleStr = string.Format(StringUtility.Dialogs.JewelConsumeInputDialog.InputTitle, jewelModel.Name);
 		UnityUtility.SetText(titleLabel, titleStr);
-		UnityUtility.SetText(ownedBody, MenuUtility.Commalize(Math.Min(jewelModel.cnt, 999999999)));
+		UnityUtility.SetText(ownedBody, MenuUtility.Commalize(Math.Min(jewelModel.cnt, JewelModel.CountMaxInView)));
 		UnityUtility.SetText(countBody, MenuUtility.Commalize(remainingExp));
 		string unitStr = string.Format(StringUtility.Menu.Jewels.ExpUnitFormat, attrMatching ? "1.2" : "1");
 		bodyText = string.Format(StringUtility.Dialogs.JewelConsumeInputDialog.InputBody, unitStr);
@@ -167,7 +167,7 @@ public class JewelInputDialogController : UIDialogViewController
 
 		string titleStr = string.Format(StringUtility.Dialogs.JewelConsumeInputDialog.InputTitle, jewelModel.Name);
 		UnityUtility.SetText(titleLabel, titleStr);
-		UnityUtility.SetText(ownedBody, MenuUtility.Commalize(Math.Min(jewelModel.cnt, 999999999)));
+		UnityUtility.SetText(ownedBody, MenuUtility.Commalize(Math.Min(jewelModel.cnt, JewelModel.CountMaxInView)));
 		UnityUtility.SetText(countBody, string.Format(StringUtility.Dialogs.JewelConsumeInputDialog.BadgeInputCountBody, currLv, maxLv));
 		bodyText = string.Format(StringUtility.Dialogs.JewelConsumeInputDialog.InputBody, StringUtility.Dialogs.JewelConsumeInputDialog.BadgeCountUnit);
 

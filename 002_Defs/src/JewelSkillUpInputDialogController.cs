@@ -55,7 +55,7 @@ public class JewelSkillUpInputDialogController : UIDialogViewController
 
 
 		// Capped at 999999999 for display only.
-		UnityUtility.SetText(ownedBody, MenuUtility.Commalize(System.Math.Min(this.jewelModel.cnt, 999999999)));
+		UnityUtility.SetText(ownedBody, MenuUtility.Commalize(System.Math.Min(this.jewelModel.cnt, JewelModel.CountMaxInView)));
 		// 0/2   の記載に変更。
 		UnityUtility.SetText(
 			countBody,
