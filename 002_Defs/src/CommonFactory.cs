@@ -891,10 +891,10 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 	/// </summary>
 	public void WWWCancel(WWWOperation op)
 	{
-		WWWAssetBundleOperation wWWAssetBundleOperation = op as WWWAssetBundleOperation;
-		if (wWWAssetBundleOperation.CallBack != null)
+		WWWAssetBundleOperation assetBundleOp = op as WWWAssetBundleOperation;
+		if (assetBundleOp.CallBack != null)
 		{
-			wWWAssetBundleOperation.CallBack(wWWAssetBundleOperation.AssetId, wWWAssetBundleOperation.Type);
+			assetBundleOp.CallBack(assetBundleOp.AssetId, assetBundleOp.Type);
 		}
 	}
 
@@ -904,10 +904,10 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 	/// </summary>
 	public void WWWFailed(WWWOperation op)
 	{
-		WWWAssetBundleOperation wWWAssetBundleOperation = op as WWWAssetBundleOperation;
-		if (wWWAssetBundleOperation.CallBack != null)
+		WWWAssetBundleOperation assetBundleOp = op as WWWAssetBundleOperation;
+		if (assetBundleOp.CallBack != null)
 		{
-			wWWAssetBundleOperation.CallBack(wWWAssetBundleOperation.AssetId, wWWAssetBundleOperation.Type);
+			assetBundleOp.CallBack(assetBundleOp.AssetId, assetBundleOp.Type);
 		}
 	}
 

@@ -400,11 +400,11 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
         // With nothing selected, Clear empties the last filled slot, searching from the end.
         for (int index = this.slots.Length; index > 0; --index)
         {
-          int index1 = index - 1;
-          if (this.slots[index1].Id > 0)
+          int slotIndex = index - 1;
+          if (this.slots[slotIndex].Id > 0)
           {
-            this.ClearPanelFromSlotIndex(index1);
-            this.SetSlot(0, index1);
+            this.ClearPanelFromSlotIndex(slotIndex);
+            this.SetSlot(0, slotIndex);
             break;
           }
         }

@@ -747,8 +747,8 @@ public class MenuHomeViewController : UIViewController
 			// Stones are lowered by 5, floored at 0, while the rule images show, then restored to
 			// the saved value with the explain dialog; e.g. 3 shows 0, 12 shows 7.
 			int mStone = UserManager.Instance.MStone;
-			int mStone2 = 5;
-			UserManager.Instance.SetStone((mStone <= mStone2) ? 0 : (mStone - mStone2));
+			int stoneReduction = 5;
+			UserManager.Instance.SetStone((mStone <= stoneReduction) ? 0 : (mStone - stoneReduction));
 			DialogManager.Instance.ShowTutorialImages(new int[]
 			{
 				10003,
