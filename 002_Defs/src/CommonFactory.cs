@@ -106,15 +106,15 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public bool CachedStageIcon(int stageIconId, int stageIconVersion)
 	{
-		AssetData value = UnityUtility.GetValue(stageIconAnimDictionary, stageIconId, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(stageIconAnimDictionary, stageIconId, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
 		// An entry is current when its stored version is at least the requested one; a newer
 		// cached version also counts as a hit. With stored 3, requests for 2 or 3 return true and
 		// a request for 4 returns false.
-		if (stageIconVersion > value.version)
+		if (stageIconVersion > assetData.version)
 		{
 			return false;
 		}
@@ -128,9 +128,9 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		// left unchanged.
 		if (!stageIconAnimDictionary.ContainsKey(stageIconId) || !SetStageIconAnimationSub(stage, stageIconName, stageIconAnimDictionary[stageIconId]))
 		{
-			foreach (AssetData value in stageIconAnimDictionary.Values)
+			foreach (AssetData assetData in stageIconAnimDictionary.Values)
 			{
-				if (SetStageIconAnimationSub(stage, stageIconName, value))
+				if (SetStageIconAnimationSub(stage, stageIconName, assetData))
 				{
 					break;
 				}
@@ -144,13 +144,13 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 	/// </summary>
 	private bool SetStageIconAnimationSub(tk2dSpriteAnimator stage, string stageIconName, AssetData data)
 	{
-		tk2dSpriteAnimation component = data.asset.GetComponent<tk2dSpriteAnimation>();
-		if (component != null)
+		tk2dSpriteAnimation library = data.asset.GetComponent<tk2dSpriteAnimation>();
+		if (library != null)
 		{
-			int clipIdByName = component.GetClipIdByName(stageIconName);
+			int clipIdByName = library.GetClipIdByName(stageIconName);
 			if (clipIdByName != -1)
 			{
-				stage.Library = component;
+				stage.Library = library;
 				stage.DefaultClipId = clipIdByName;
 				return true;
 			}
@@ -168,12 +168,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		// The required version comes from master data, so callers cannot ask for a specific
 		// version of an emblem.
 		int assetBundleVersion = MasterManager.Instance.GetAssetBundleVersion(GameUtility.AssetBundleType.Emblem, _id);
-		AssetData value = UnityUtility.GetValue(emblemDictionary, _id, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(emblemDictionary, _id, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
-		if (assetBundleVersion > value.version)
+		if (assetBundleVersion > assetData.version)
 		{
 			return false;
 		}
@@ -194,12 +194,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public tk2dSpriteCollectionData GetEmblemIcon(int _id)
 	{
-		AssetData value = UnityUtility.GetValue(emblemDictionary, _id, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(emblemDictionary, _id, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset.GetComponent<tk2dSpriteCollectionData>();
+		return assetData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundleEmblemIconDownload(int _id, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -211,12 +211,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 	public bool CachedSoul(int _id)
 	{
 		int assetBundleVersion = MasterManager.Instance.GetAssetBundleVersion(GameUtility.AssetBundleType.Soul, _id);
-		AssetData value = UnityUtility.GetValue(soulDic, _id, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(soulDic, _id, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
-		if (assetBundleVersion > value.version)
+		if (assetBundleVersion > assetData.version)
 		{
 			return false;
 		}
@@ -225,12 +225,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public tk2dSpriteCollectionData GetSoul(int _id)
 	{
-		AssetData value = UnityUtility.GetValue(soulDic, _id, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(soulDic, _id, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset.GetComponent<tk2dSpriteCollectionData>();
+		return assetData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundleSoulDownload(int _id, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -248,12 +248,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			return false;
 		}
-		Dictionary<int, GameObject> value = UnityUtility.GetValue(gachaAssetData, (int)gId, null);
-		if (value == null)
+		Dictionary<int, GameObject> versions = UnityUtility.GetValue(gachaAssetData, (int)gId, null);
+		if (versions == null)
 		{
 			return false;
 		}
-		return value.ContainsKey(version);
+		return versions.ContainsKey(version);
 	}
 
 	public tk2dSpriteCollectionData GetGachaData(GameUtility.GachaId gId, int version)
@@ -263,18 +263,17 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			return null;
 		}
-		Dictionary<int, GameObject> value = UnityUtility.GetValue(gachaAssetData, (int)gId, null);
-		if (value == null)
+		Dictionary<int, GameObject> versions = UnityUtility.GetValue(gachaAssetData, (int)gId, null);
+		if (versions == null)
 		{
 			return null;
 		}
-		GameObject value2 = UnityUtility.GetValue(value, version, null);
-		if (value2 == null)
+		GameObject prefab = UnityUtility.GetValue(versions, version, null);
+		if (prefab == null)
 		{
 			return null;
 		}
-		tk2dSpriteCollectionData component = value2.GetComponent<tk2dSpriteCollectionData>();
-		return component;
+		return prefab.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundleGachaDownload(GameUtility.GachaId gId, int version, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -289,15 +288,15 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			return false;
 		}
-		Dictionary<int, GameObject> value = UnityUtility.GetValue(fontAssetData, aid, null);
-		if (value == null)
+		Dictionary<int, GameObject> versions = UnityUtility.GetValue(fontAssetData, aid, null);
+		if (versions == null)
 		{
 			return false;
 		}
 		// The version comes from master data at call time, so a master data update makes an older
 		// cached font count as missing.
 		int assetBundleVersion = MasterManager.Instance.GetAssetBundleVersion(GameUtility.AssetBundleType.FontData, (int)aid);
-		return value.ContainsKey(assetBundleVersion);
+		return versions.ContainsKey(assetBundleVersion);
 	}
 
 	public tk2dFontData GetFontData(GameUtility.FontDataType aid)
@@ -309,25 +308,25 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 				return null;
 			}
 			int assetBundleVersion = MasterManager.Instance.GetAssetBundleVersion(GameUtility.AssetBundleType.FontData, (int)aid);
-			Dictionary<int, GameObject> value = UnityUtility.GetValue(fontAssetData, aid, null);
-			if (value == null)
+			Dictionary<int, GameObject> versions = UnityUtility.GetValue(fontAssetData, aid, null);
+			if (versions == null)
 			{
 				return null;
 			}
-			GameObject value2 = UnityUtility.GetValue(value, assetBundleVersion, null);
-			if (value2 == null)
+			GameObject prefab = UnityUtility.GetValue(versions, assetBundleVersion, null);
+			if (prefab == null)
 			{
 				return null;
 			}
-			tk2dFontData component = value2.GetComponent<tk2dFontData>();
+			tk2dFontData fontData = prefab.GetComponent<tk2dFontData>();
 			// The gradient texture is attached only once per font asset; later calls find it set
 			// and skip the material update.
-			if (component.textureGradients && component.gradientTexture == null)
+			if (fontData.textureGradients && fontData.gradientTexture == null)
 			{
-				component.gradientTexture = gradientTexture;
-				component.material.SetTexture("_GradientTex", gradientTexture);
+				fontData.gradientTexture = gradientTexture;
+				fontData.material.SetTexture("_GradientTex", gradientTexture);
 			}
-			return component;
+			return fontData;
 		}
 		catch (Exception)
 		{
@@ -343,12 +342,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public bool CachedDialog(int _id, int _version)
 	{
-		AssetData value = UnityUtility.GetValue(dialogDictionary, _id, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(dialogDictionary, _id, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
-		if (_version > value.version)
+		if (_version > assetData.version)
 		{
 			return false;
 		}
@@ -357,12 +356,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public tk2dSpriteCollectionData GetDialogImage(int _id)
 	{
-		AssetData value = UnityUtility.GetValue(dialogDictionary, _id, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(dialogDictionary, _id, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset.GetComponent<tk2dSpriteCollectionData>();
+		return assetData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundleDialogDownload(int id, int version, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -372,8 +371,8 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public bool CachedPackageAssetData(int _ver)
 	{
-		AssetData value = UnityUtility.GetValue(pkgAssetDictionary, _ver, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(pkgAssetDictionary, _ver, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
@@ -382,12 +381,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public tk2dSpriteCollectionData GetPackageAssetData(int _ver)
 	{
-		AssetData value = UnityUtility.GetValue(pkgAssetDictionary, _ver, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(pkgAssetDictionary, _ver, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset.GetComponent<tk2dSpriteCollectionData>();
+		return assetData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundlePackageDownload(int _ver, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -400,12 +399,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 	public bool CachedLoginBonusItem(int _version)
 	{
 		// The lookup key is the version, matching how loading stores entries.
-		AssetData value = UnityUtility.GetValue(loginBonusDic, _version, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(loginBonusDic, _version, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
-		if (_version > value.version)
+		if (_version > assetData.version)
 		{
 			return false;
 		}
@@ -414,12 +413,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public tk2dSpriteCollectionData GetLoginBonusAssetData(int _ver)
 	{
-		AssetData value = UnityUtility.GetValue(loginBonusDic, _ver, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(loginBonusDic, _ver, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset.GetComponent<tk2dSpriteCollectionData>();
+		return assetData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundleLoginBonusItemDownload(int _version, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -429,12 +428,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public bool CachedGachaMissionItem(int _version)
 	{
-		AssetData value = UnityUtility.GetValue(gachaMissionDic, _version, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(gachaMissionDic, _version, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
-		if (_version > value.version)
+		if (_version > assetData.version)
 		{
 			return false;
 		}
@@ -443,12 +442,12 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public tk2dSpriteCollectionData GetGachaMissionAssetData(int _ver)
 	{
-		AssetData value = UnityUtility.GetValue(gachaMissionDic, _ver, AssetData.Empty);
-		if (value.IsEmpty)
+		AssetData assetData = UnityUtility.GetValue(gachaMissionDic, _ver, AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset.GetComponent<tk2dSpriteCollectionData>();
+		return assetData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundleGachaMissionItemDownload(int _version, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -462,20 +461,20 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 	/// </summary>
 	public GameObject CreateBudge()
 	{
-		GameObject gameObject = null;
+		GameObject badge = null;
 		if (budgeStack.Count > 0)
 		{
-			gameObject = budgeStack.Pop();
+			badge = budgeStack.Pop();
 		}
 		else
 		{
-			gameObject = (GameObject)UnityEngine.Object.Instantiate(budgeObj);
+			badge = (GameObject)UnityEngine.Object.Instantiate(budgeObj);
 		}
-		if (gameObject != null)
+		if (badge != null)
 		{
-			gameObject.Active();
+			badge.Active();
 		}
-		return gameObject;
+		return badge;
 	}
 
 	/// <summary>
@@ -488,8 +487,8 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			return;
 		}
-		UnitBadgeItemController component = obj.GetComponent<UnitBadgeItemController>();
-		component.Dispose();
+		UnitBadgeItemController badge = obj.GetComponent<UnitBadgeItemController>();
+		badge.Dispose();
 		obj.transform.parent = pool.transform;
 		obj.Deactive();
 		budgeStack.Push(obj);
@@ -497,20 +496,20 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 
 	public GameObject CreateBudgeCell()
 	{
-		GameObject gameObject = null;
+		GameObject cell = null;
 		if (budgeCellStack.Count > 0)
 		{
-			gameObject = budgeCellStack.Pop();
+			cell = budgeCellStack.Pop();
 		}
 		else
 		{
-			gameObject = (GameObject)UnityEngine.Object.Instantiate(budgeCellObj);
+			cell = (GameObject)UnityEngine.Object.Instantiate(budgeCellObj);
 		}
-		if (gameObject != null)
+		if (cell != null)
 		{
-			gameObject.Active();
+			cell.Active();
 		}
-		return gameObject;
+		return cell;
 	}
 
 	/// <summary>
@@ -523,10 +522,10 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			return;
 		}
-		UnitBadgeCellController component = obj.GetComponent<UnitBadgeCellController>();
-		if (component != null)
+		UnitBadgeCellController cell = obj.GetComponent<UnitBadgeCellController>();
+		if (cell != null)
 		{
-			component.Dispose();
+			cell.Dispose();
 		}
 		obj.transform.parent = pool.transform;
 		obj.Deactive();
@@ -604,113 +603,113 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 				return;
 			}
 			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj = asset.LoadAssetAsync<GameObject>(name);
-			loadOperation.AddOperation(obj, delegate
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
 					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
-					stageIconAnimDictionary[id] = new AssetData(gameObject2, version);
+					stageIconAnimDictionary[id] = new AssetData(prefab, version);
 				}
 			});
 		}
 		else if (type == GameUtility.AssetBundleType.Gacha)
 		{
-			string name2 = GameUtility.GachaAssetName((GameUtility.GachaId)id);
-			if (!asset.Contains(name2))
+			string name = GameUtility.GachaAssetName((GameUtility.GachaId)id);
+			if (!asset.Contains(name))
 			{
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name2, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation2 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj2 = asset.LoadAssetAsync<GameObject>(name2);
-			loadOperation2.AddOperation(obj2, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj2.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name2, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
 					// Each gacha id keeps one prefab per version; a reload of the same version
 					// replaces the older prefab in place.
-					Dictionary<int, GameObject> value = UnityUtility.GetValue(gachaAssetData, id, null);
-					if (value == null)
+					Dictionary<int, GameObject> versions = UnityUtility.GetValue(gachaAssetData, id, null);
+					if (versions == null)
 					{
-						value = new Dictionary<int, GameObject>(UnityUtility.IntComparer);
+						versions = new Dictionary<int, GameObject>(UnityUtility.IntComparer);
 					}
-					value[version] = gameObject2;
-					gachaAssetData[id] = value;
+					versions[version] = prefab;
+					gachaAssetData[id] = versions;
 				}
 			});
 		}
 		else if (type == GameUtility.AssetBundleType.FontData)
 		{
-			string name3 = GameUtility.FontAssetName((GameUtility.FontDataType)id);
-			if (!asset.Contains(name3))
+			string name = GameUtility.FontAssetName((GameUtility.FontDataType)id);
+			if (!asset.Contains(name))
 			{
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name3, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation3 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj3 = asset.LoadAssetAsync<GameObject>(name3);
-			loadOperation3.AddOperation(obj3, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj3.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name3, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
 					// Fonts are stored per version, so a lookup only hits when the master data
 					// version matches exactly, unlike the "at least" rule used for other types.
-					Dictionary<int, GameObject> value = UnityUtility.GetValue(fontAssetData, (GameUtility.FontDataType)id, null);
-					if (value == null)
+					Dictionary<int, GameObject> versions = UnityUtility.GetValue(fontAssetData, (GameUtility.FontDataType)id, null);
+					if (versions == null)
 					{
-						value = new Dictionary<int, GameObject>();
+						versions = new Dictionary<int, GameObject>();
 					}
-					value[version] = gameObject2;
-					fontAssetData[(GameUtility.FontDataType)id] = value;
+					versions[version] = prefab;
+					fontAssetData[(GameUtility.FontDataType)id] = versions;
 				}
 			});
 		}
 		else if (type == GameUtility.AssetBundleType.Emblem)
 		{
 			// Id 3 gives "em03"; ids of three or more digits are written in full.
-			string name4 = $"em{id:D2}";
-			if (!asset.Contains(name4))
+			string name = $"em{id:D2}";
+			if (!asset.Contains(name))
 			{
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name4, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation4 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj4 = asset.LoadAssetAsync<GameObject>(name4);
-			loadOperation4.AddOperation(obj4, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj4.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name4, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
-					emblemDictionary[id] = new AssetData(gameObject2, version);
+					emblemDictionary[id] = new AssetData(prefab, version);
 				}
 			});
 		}
@@ -726,18 +725,18 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 				return;
 			}
 			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj = asset.LoadAssetAsync<GameObject>(name);
-			loadOperation.AddOperation(obj, delegate
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
 					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
-					collaboData = new AssetData(gameObject2, version);
+					collaboData = new AssetData(prefab, version);
 				}
 			});
 		}
@@ -745,28 +744,28 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			// Only the last four digits of the id name the asset, e.g. id 120034 gives "dlg0034",
 			// while the dictionary is still keyed by the full id.
-			string name5 = $"dlg{id % 10000:D4}";
-			if (!asset.Contains(name5))
+			string name = $"dlg{id % 10000:D4}";
+			if (!asset.Contains(name))
 			{
 				asset.Unload(false);
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name5, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation5 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj5 = asset.LoadAssetAsync<GameObject>(name5);
-			loadOperation5.AddOperation(obj5, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj5.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name5, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
-					dialogDictionary[id] = new AssetData(gameObject2, version);
+					dialogDictionary[id] = new AssetData(prefab, version);
 				}
 			});
 		}
@@ -774,84 +773,84 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			// The package bundle always holds the same asset name, so the version is the only
 			// thing that tells entries apart.
-			string name6 = $"pkg01";
-			if (!asset.Contains(name6))
+			string name = $"pkg01";
+			if (!asset.Contains(name))
 			{
 				asset.Unload(false);
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name6, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation6 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj6 = asset.LoadAssetAsync<GameObject>(name6);
-			loadOperation6.AddOperation(obj6, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj6.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name6, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
 					// Keyed by version rather than id, so several package versions can stay cached
 					// at once.
-					pkgAssetDictionary[version] = new AssetData(gameObject2, version);
+					pkgAssetDictionary[version] = new AssetData(prefab, version);
 				}
 			});
 		}
 		else if (type == GameUtility.AssetBundleType.LoginBonusItem)
 		{
-			string name7 = $"lb00001";
-			if (!asset.Contains(name7))
+			string name = $"lb00001";
+			if (!asset.Contains(name))
 			{
 				asset.Unload(false);
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name7, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation7 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj7 = asset.LoadAssetAsync<GameObject>(name7);
-			loadOperation7.AddOperation(obj7, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj7.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name7, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
-					loginBonusDic[version] = new AssetData(gameObject2, version);
+					loginBonusDic[version] = new AssetData(prefab, version);
 				}
 			});
 		}
 		else if (type == GameUtility.AssetBundleType.GachaMission)
 		{
-			string name8 = $"gm00001";
-			if (!asset.Contains(name8))
+			string name = $"gm00001";
+			if (!asset.Contains(name))
 			{
 				asset.Unload(false);
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name8, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation8 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj8 = asset.LoadAssetAsync<GameObject>(name8);
-			loadOperation8.AddOperation(obj8, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj8.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name8, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
-					gachaMissionDic[version] = new AssetData(gameObject2, version);
+					gachaMissionDic[version] = new AssetData(prefab, version);
 				}
 			});
 		}
@@ -859,28 +858,28 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 		{
 			// Only the last two digits of the id name the asset, e.g. id 305 gives "soul05"; the
 			// dictionary is keyed by the full id.
-			string name9 = $"soul{id % 100:D2}";
-			if (!asset.Contains(name9))
+			string name = $"soul{id % 100:D2}";
+			if (!asset.Contains(name))
 			{
 				asset.Unload(false);
 				SaveManager.Instance.SaveAssetError(true);
-				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name9, WWW_ERROR_CODE.AssetBundleNoContents);
+				SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_01 + name, WWW_ERROR_CODE.AssetBundleNoContents);
 				onLoadEnd();
 				return;
 			}
-			AssetLoadHelper.AssetLoadOperaion loadOperation9 = assetLoadHelper.GetLoadOperation(onLoadEnd);
-			AssetBundleRequest obj9 = asset.LoadAssetAsync<GameObject>(name9);
-			loadOperation9.AddOperation(obj9, delegate
+			AssetLoadHelper.AssetLoadOperaion loadOperation = assetLoadHelper.GetLoadOperation(onLoadEnd);
+			AssetBundleRequest request = asset.LoadAssetAsync<GameObject>(name);
+			loadOperation.AddOperation(request, delegate
 			{
-				GameObject gameObject2 = obj9.asset as GameObject;
-				if (gameObject2 == null)
+				GameObject prefab = request.asset as GameObject;
+				if (prefab == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name9, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
-					soulDic[id] = new AssetData(gameObject2, version);
+					soulDic[id] = new AssetData(prefab, version);
 				}
 			});
 		}
@@ -892,10 +891,10 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 	/// </summary>
 	public void WWWCancel(WWWOperation op)
 	{
-		WWWAssetBundleOperation wWWAssetBundleOperation = op as WWWAssetBundleOperation;
-		if (wWWAssetBundleOperation.CallBack != null)
+		WWWAssetBundleOperation assetBundleOp = op as WWWAssetBundleOperation;
+		if (assetBundleOp.CallBack != null)
 		{
-			wWWAssetBundleOperation.CallBack(wWWAssetBundleOperation.AssetId, wWWAssetBundleOperation.Type);
+			assetBundleOp.CallBack(assetBundleOp.AssetId, assetBundleOp.Type);
 		}
 	}
 
@@ -905,10 +904,10 @@ public class CommonFactory : AbstractFactory, WWWOperationDelegate
 	/// </summary>
 	public void WWWFailed(WWWOperation op)
 	{
-		WWWAssetBundleOperation wWWAssetBundleOperation = op as WWWAssetBundleOperation;
-		if (wWWAssetBundleOperation.CallBack != null)
+		WWWAssetBundleOperation assetBundleOp = op as WWWAssetBundleOperation;
+		if (assetBundleOp.CallBack != null)
 		{
-			wWWAssetBundleOperation.CallBack(wWWAssetBundleOperation.AssetId, wWWAssetBundleOperation.Type);
+			assetBundleOp.CallBack(assetBundleOp.AssetId, assetBundleOp.Type);
 		}
 	}
 

@@ -97,7 +97,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
     this.mScrollController.OnLock();
     if (!resetSelectPanel)
       return;
-    this.SelectedPanel = (EtcUserEmblemPanelController) null;
+    this.SelectedPanel = null;
     this.ClearExplain();
   }
 
@@ -110,13 +110,13 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
   {
     if (this.headerView != null)
       return;
-    GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.headerPrefab);
-    gameObject.transform.parent = ((Component) this).gameObject.transform;
-    gameObject.transform.localPosition = Vector3.zero;
-    this.headerView = gameObject.GetComponent<ContentsHeaderViewController>();
-    this.headerView.Build((IContentsHeaderView) null, ContentsHeaderViewController.ChangeType.None, ContentsHeaderViewController.ChangeType.None);
+    GameObject header = UnityEngine.Object.Instantiate<GameObject>(this.headerPrefab);
+    header.transform.parent = this.gameObject.transform;
+    header.transform.localPosition = Vector3.zero;
+    this.headerView = header.GetComponent<ContentsHeaderViewController>();
+    this.headerView.Build(null, ContentsHeaderViewController.ChangeType.None, ContentsHeaderViewController.ChangeType.None);
     this.headerView.SetTilte("meu_f_kss", false, null, null, null);
-    this.headerView.SetOffset((float) Defs.Menu.ContentsHeaderCameraOffsetX, (float) Defs.Menu.ContentsHeaderCameraOffsetY);
+    this.headerView.SetOffset(Defs.Menu.ContentsHeaderCameraOffsetX, Defs.Menu.ContentsHeaderCameraOffsetY);
   }
 
   protected override void Start()
@@ -128,12 +128,12 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
 
   private void AddList(UserEmblemMasterModel _model, bool acquired, bool isNew, bool isDecked)
   {
-    GameObject gameObject = MenuFactory.Instance.CreateUserEmblemPanel();
-    EtcUserEmblemPanelController component = (EtcUserEmblemPanelController) gameObject.GetComponent<EtcUserEmblemPanelController>();
-    component.Setup(_model, acquired);
-    component.IsNew = isNew;
-    component.Decked = isDecked;
-    this.mScrollController.AddCell(gameObject, ((Component) this).gameObject);
+    GameObject panelObj = MenuFactory.Instance.CreateUserEmblemPanel();
+    EtcUserEmblemPanelController panel = panelObj.GetComponent<EtcUserEmblemPanelController>();
+    panel.Setup(_model, acquired);
+    panel.IsNew = isNew;
+    panel.Decked = isDecked;
+    this.mScrollController.AddCell(panelObj, this.gameObject);
   }
 
   protected override void Initialize(int arg, bool animated)
@@ -143,17 +143,17 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
     this.OnLock(true);
     GameManager.Instance.SetBackType(GameManager.BackType.Decision);
     this.CreateHeader();
-    ((ContentsHeaderViewController) this.headerView).Show(true, null);
+    this.headerView.Show(true, null);
     this.InitSlots();
     this.CreatePanels(true);
-    this.alphaAnimation.StartAppear((System.Action) null);
+    this.alphaAnimation.StartAppear(null);
     // Input handlers check isShowed, so taps are ignored until the slide-in animation finishes.
-    this.mSlideAnimController.Show(animated, (System.Action) (() =>
+    this.mSlideAnimController.Show(animated, () =>
     {
       this.mScrollController.OffLock();
       this.isShowed = true;
       this.FinishShowAnimation();
-    }));
+    });
   }
 
   private void InitSlots()
@@ -176,7 +176,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
         if (this.selectedPanel == null)
           return;
         this.selectedPanel.Selected = false;
-        this.selectedPanel = (EtcUserEmblemPanelController) null;
+        this.selectedPanel = null;
       }
       else
       {
@@ -190,7 +190,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
   {
     this.mScrollController.Initialize(goToTop);
     // The first cell is always the Clear entry, with a null model and id 0.
-    this.AddList((UserEmblemMasterModel) null, false, false, false);
+    this.AddList(null, false, false, false);
     foreach (UserEmblemMasterModel emblemMasterModel in (IEnumerable<UserEmblemMasterModel>) MasterManager.Instance.UserEmblemDictionary.Values)
     {
       if (MenuUtility.IsEmblemEditable(emblemMasterModel))
@@ -231,26 +231,26 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
     GameManager.Instance.SetBackType(GameManager.BackType.Return);
     if (this.headerView != null)
       this.headerView.Hide(animated, null);
-    this.alphaAnimation.StartDisappear((System.Action) null);
-    this.mSlideAnimController.Hide(animated, (System.Action) (() =>
+    this.alphaAnimation.StartDisappear(null);
+    this.mSlideAnimController.Hide(animated, () =>
     {
       this.mScrollController.Dispose();
       this.mScrollController.OffLock();
       this.FinishHideAnimation();
-    }));
+    });
   }
 
   private void SetExplain(UserEmblemMasterModel _model, bool unacquired = false)
   {
     if (_model == null)
     {
-      UnityUtility.Deactive(((Component) this.expIcon).gameObject);
+      UnityUtility.Deactive(this.expIcon.gameObject);
       this.expName.Text = string.Empty;
       this.expCom.Text = string.Empty;
     }
     else
     {
-      UnityUtility.Active(((Component) this.expIcon).gameObject);
+      UnityUtility.Active(this.expIcon.gameObject);
       this.expIcon.Setup(_model, !unacquired);
       this.expName.Text = _model.name;
       this.expCom.Text = _model.com;
@@ -259,7 +259,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
 
   private void ClearExplain()
   {
-    UserEmblemMasterModel _model = (UserEmblemMasterModel) null;
+    UserEmblemMasterModel _model = null;
     // With a slot selected, the description shows that slot's emblem; otherwise it is cleared.
     if (this.SelectSlotIndex > -1)
       _model = this.slots[this.SelectSlotIndex].Model;
@@ -298,45 +298,45 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
   {
     foreach (GameObject cell in this.mScrollController.CellList)
     {
-      EtcUserEmblemPanelController component = (EtcUserEmblemPanelController) cell.GetComponent<EtcUserEmblemPanelController>();
-      if (component.Id == _id)
-        return component;
+      EtcUserEmblemPanelController panel = cell.GetComponent<EtcUserEmblemPanelController>();
+      if (panel.Id == _id)
+        return panel;
     }
-    return (EtcUserEmblemPanelController) null;
+    return null;
   }
 
   public void SlotMessage(GameObject slotObj)
   {
     if (!this.isShowed)
       return;
-    EtcUserEmblemSlotController component = (EtcUserEmblemSlotController) slotObj.GetComponent<EtcUserEmblemSlotController>();
+    EtcUserEmblemSlotController slot = slotObj.GetComponent<EtcUserEmblemSlotController>();
     int selectSlotIndex = this.SelectSlotIndex;
     if (selectSlotIndex > -1)
     {
       // Tapping the selected slot again deselects it.
-      if (selectSlotIndex == component.Index)
+      if (selectSlotIndex == slot.Index)
       {
-        component.Selected = false;
+        slot.Selected = false;
         this.ClearExplain();
         SoundManager.Instance.PlayCancel();
       }
       else
       {
-        int id = component.Id;
+        int id = slot.Id;
         int _id = this.slots[selectSlotIndex].Id;
         // Swaps the two slots; e.g. slot 1 holds 5 and slot 3 holds 0, so they become slot 1 = 0
         // and slot 3 = 5. If both are empty, the selection just moves.
         if (id > 0 || _id > 0)
         {
-          this.SetSlot(_id, component.Index);
+          this.SetSlot(_id, slot.Index);
           this.SetSlot(id, selectSlotIndex);
           this.slots[selectSlotIndex].Selected = false;
-          component.Selected = false;
+          slot.Selected = false;
         }
         else
         {
           this.slots[selectSlotIndex].Selected = false;
-          component.Selected = true;
+          slot.Selected = true;
         }
         SoundManager.Instance.PlayOK();
         this.ClearExplain();
@@ -348,20 +348,20 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
       // it before is un-decked.
       if (this.SelectedPanel != null && !this.SelectedPanel.Decked && this.SelectedPanel.GetKind() == EtcUserEmblemPanelController.Kind.Acquired)
       {
-        this.ClearPanelFromSlotIndex(component.Index);
-        component.SetIcon(this.SelectedPanel.Id);
+        this.ClearPanelFromSlotIndex(slot.Index);
+        slot.SetIcon(this.SelectedPanel.Id);
         this.SelectedPanel.Decked = true;
         this.ClearExplain();
       }
       else
       {
-        component.Selected = true;
-        this.SetExplain(component.Model, false);
+        slot.Selected = true;
+        this.SetExplain(slot.Model, false);
       }
       SoundManager.Instance.PlayOK();
     }
     // Any slot tap ends the pending list selection.
-    this.SelectedPanel = (EtcUserEmblemPanelController) null;
+    this.SelectedPanel = null;
   }
 
   private void ClearPanelFromSlotIndex(int index)
@@ -380,15 +380,15 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
     if (!this.isShowed)
       return;
     int selectSlotIndex = this.SelectSlotIndex;
-    EtcUserEmblemPanelController component = (EtcUserEmblemPanelController) panelObj.GetComponent<EtcUserEmblemPanelController>();
+    EtcUserEmblemPanelController panel = panelObj.GetComponent<EtcUserEmblemPanelController>();
     // Opening a new emblem clears its marker and marks the new state to be saved on Finish.
-    if (component.IsNew)
+    if (panel.IsNew)
     {
-      component.IsNew = false;
-      MenuManager.Instance.NotNewEmblem(component.Id);
+      panel.IsNew = false;
+      MenuManager.Instance.NotNewEmblem(panel.Id);
       this.updateEmblem = true;
     }
-    if (component.GetKind() == EtcUserEmblemPanelController.Kind.Clear)
+    if (panel.GetKind() == EtcUserEmblemPanelController.Kind.Clear)
     {
       if (selectSlotIndex > -1)
       {
@@ -400,11 +400,11 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
         // With nothing selected, Clear empties the last filled slot, searching from the end.
         for (int index = this.slots.Length; index > 0; --index)
         {
-          int index1 = index - 1;
-          if (this.slots[index1].Id > 0)
+          int slotIndex = index - 1;
+          if (this.slots[slotIndex].Id > 0)
           {
-            this.ClearPanelFromSlotIndex(index1);
-            this.SetSlot(0, index1);
+            this.ClearPanelFromSlotIndex(slotIndex);
+            this.SetSlot(0, slotIndex);
             break;
           }
         }
@@ -423,43 +423,43 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
       }
       SoundManager.Instance.PlayCancel();
       this.ClearExplain();
-      this.SelectedPanel = (EtcUserEmblemPanelController) null;
+      this.SelectedPanel = null;
     }
     else
     {
       // Tapping the already picked cell again cancels the pick.
-      if (this.SelectedPanel != null && this.SelectedPanel.Id == component.Id)
+      if (this.SelectedPanel != null && this.SelectedPanel.Id == panel.Id)
       {
-        this.SelectedPanel = (EtcUserEmblemPanelController) null;
+        this.SelectedPanel = null;
         this.ClearExplain();
         SoundManager.Instance.PlayCancel();
         return;
       }
-      this.SelectedPanel = (EtcUserEmblemPanelController) null;
-      UserEmblemMasterModel model = component.Model;
-      this.SetExplain(model, component.GetKind() == EtcUserEmblemPanelController.Kind.Unacquired);
+      this.SelectedPanel = null;
+      UserEmblemMasterModel model = panel.Model;
+      this.SetExplain(model, panel.GetKind() == EtcUserEmblemPanelController.Kind.Unacquired);
       // An acquired emblem that is not yet placed goes straight into the selected slot, or else
       // into the first empty one. If every slot is full, it stays picked and waits for a slot tap.
-      if (component.GetKind() == EtcUserEmblemPanelController.Kind.Acquired && !component.Decked)
+      if (panel.GetKind() == EtcUserEmblemPanelController.Kind.Acquired && !panel.Decked)
       {
         if (selectSlotIndex > -1)
         {
           this.ClearPanelFromSlotIndex(selectSlotIndex);
           this.SetSlot(model.id, selectSlotIndex);
-          component.Decked = true;
-          component.Selected = false;
+          panel.Decked = true;
+          panel.Selected = false;
         }
         else if (this.EmptySlotIndex > -1)
         {
           this.SetSlot(model.id, this.EmptySlotIndex);
-          component.Decked = true;
-          component.Selected = false;
+          panel.Decked = true;
+          panel.Selected = false;
         }
         else
-          this.SelectedPanel = component;
+          this.SelectedPanel = panel;
       }
       else
-        this.SelectedPanel = component;
+        this.SelectedPanel = panel;
       SoundManager.Instance.PlayOK();
     }
   }
@@ -472,37 +472,37 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
 
   public override bool BackMessage(bool goToTop = false)
   {
-    bool flag = false;
+    bool changed = false;
     int[] vembs = UserManager.Instance.GetVEmbs();
     for (int index = 0; index < this.slots.Length; ++index)
     {
       // Assumes vembs has at least slots.Length entries; a shorter array throws here.
       if (this.slots[index].Id != vembs[index])
       {
-        flag = true;
+        changed = true;
         break;
       }
     }
-    if (flag)
+    if (changed)
     {
       DialogManager.Instance.ShowLoadingDialog(StringUtility.SAVE, false, false, false);
       WWWManager instance = WWWManager.Instance;
-      WWWChangeEmblemOperation object1 = WWWManager.GetOperation<WWWChangeEmblemOperation>((WWWOperationDelegate) null, (WWWManagerDelegate) this);
+      WWWChangeEmblemOperation operation = WWWManager.GetOperation<WWWChangeEmblemOperation>(null, this);
       // The request always carries exactly six ids, so slots must hold at least six entries.
-      object1.Setup(this.slots[0].Id, this.slots[1].Id, this.slots[2].Id, this.slots[3].Id, this.slots[4].Id, this.slots[5].Id);
-      instance.SetOperation((WWWOperation) object1);
-      instance.StartOperations((WWWManagerDelegate) this);
+      operation.Setup(this.slots[0].Id, this.slots[1].Id, this.slots[2].Id, this.slots[3].Id, this.slots[4].Id, this.slots[5].Id);
+      instance.SetOperation(operation);
+      instance.StartOperations(this);
     }
     // Only cells that have been shown on screen lose their new marker on leaving.
     foreach (GameObject cell in this.mScrollController.CellList)
     {
-      UIScrollCellController component1 = (UIScrollCellController) cell.GetComponent<UIScrollCellController>();
-      if (component1 != null && component1.Showed)
+      UIScrollCellController scrollCell = cell.GetComponent<UIScrollCellController>();
+      if (scrollCell != null && scrollCell.Showed)
       {
-        EtcUserEmblemPanelController component2 = (EtcUserEmblemPanelController) cell.GetComponent<EtcUserEmblemPanelController>();
-        if (component2.IsNew)
+        EtcUserEmblemPanelController panel = cell.GetComponent<EtcUserEmblemPanelController>();
+        if (panel.IsNew)
         {
-          MenuManager.Instance.NotNewEmblem(component2.Id);
+          MenuManager.Instance.NotNewEmblem(panel.Id);
           this.updateEmblem = true;
         }
       }
@@ -513,7 +513,7 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
 
   public void Complete(WWW_RESULT rCode, WWW_ERROR_CODE errorCode)
   {
-    DialogManager.Instance.Hide((System.Action) (() =>
+    DialogManager.Instance.Hide(() =>
     {
       if (rCode == WWW_RESULT.SUCCESS)
       {
@@ -523,12 +523,9 @@ public class EtcUserEmblemViewController : UIViewController, WWWManagerDelegate
       }
       else
       {
-        string userEmblemSaveError = StringUtility.UserInfo.Emblem.SAVE_ERROR_TITLE;
-        string userEmblemSaveError1 = StringUtility.UserInfo.Emblem.SAVE_ERROR_MESSAGE;
-        string ok = StringUtility.OK;
-        DialogManager.Instance.ShowWWWDialog(userEmblemSaveError, userEmblemSaveError1, ok, (System.Action) (() => DialogManager.Instance.Hide(null)), false, errorCode);
+        DialogManager.Instance.ShowWWWDialog(StringUtility.UserInfo.Emblem.SAVE_ERROR_TITLE, StringUtility.UserInfo.Emblem.SAVE_ERROR_MESSAGE, StringUtility.OK, () => DialogManager.Instance.Hide(null), false, errorCode);
       }
-    }));
+    });
   }
 
   [Serializable]

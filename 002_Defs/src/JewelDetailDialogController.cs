@@ -29,14 +29,14 @@ public class JewelDetailDialogController : UIDialogViewController
 
 		UnityUtility.SetText(frameTitleLabel, StringUtility.Menu.Jewels.OwnedCountTitle);
 		// The displayed count is capped at 999999999 to keep the label width bounded.
-		UnityUtility.SetText(frameBodyLabel, string.Format(StringUtility.Menu.Jewels.OwnedCountBody, Mathf.Min(jewelModel.cnt, 999999999)));
+		UnityUtility.SetText(frameBodyLabel, string.Format(StringUtility.Menu.Jewels.OwnedCountBody, Mathf.Min(jewelModel.cnt, JewelModel.CountMaxInView)));
 
 		UnityUtility.SetText(buttonLabel, StringUtility.CLOSE);
 
-		string text = jewelModel.DetailText;
-		if (!string.IsNullOrEmpty(text))
+		string detailText = jewelModel.DetailText;
+		if (!string.IsNullOrEmpty(detailText))
 		{
-			UnityUtility.SetText(bodyLabel, text);
+			UnityUtility.SetText(bodyLabel, detailText);
 			Vector2 size = bodyLabel.GetCustomMeshDimensionsForString(bodyLabel.text);
 			float height = Mathf.Abs(size.y);
 			// The frame is stretched by the description height plus a 4-unit margin; without a

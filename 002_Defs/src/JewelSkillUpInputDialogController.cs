@@ -55,7 +55,7 @@ public class JewelSkillUpInputDialogController : UIDialogViewController
 
 
 		// Capped at 999999999 for display only.
-		UnityUtility.SetText(ownedBody, MenuUtility.Commalize(System.Math.Min(this.jewelModel.cnt, 999999999)));
+		UnityUtility.SetText(ownedBody, MenuUtility.Commalize(System.Math.Min(this.jewelModel.cnt, JewelModel.CountMaxInView)));
 		// 0/2   の記載に変更。
 		UnityUtility.SetText(
 			countBody,
@@ -102,10 +102,10 @@ public class JewelSkillUpInputDialogController : UIDialogViewController
 		float countPosX = this.countUnit.GetCustomMeshDimensionsForString(this.countUnit.text).x;
 		float maxUnitPosX = Mathf.Max(unitPosX, countPosX);
 
-		((Component)this.ownedBody).transform.AddLocalPositionX(-maxUnitPosX);
-		((Component)this.ownedUnit).transform.AddLocalPositionX(-maxUnitPosX);
-		((Component)this.countBody).transform.AddLocalPositionX(-maxUnitPosX);
-		((Component)this.countUnit).transform.AddLocalPositionX(-maxUnitPosX);
+		this.ownedBody.transform.AddLocalPositionX(-maxUnitPosX);
+		this.ownedUnit.transform.AddLocalPositionX(-maxUnitPosX);
+		this.countBody.transform.AddLocalPositionX(-maxUnitPosX);
+		this.countUnit.transform.AddLocalPositionX(-maxUnitPosX);
 
 		if (!string.IsNullOrEmpty(this.bodyText))
 		{

@@ -63,10 +63,10 @@ public class MenuItemController : MonoBehaviour
 			// Room exit items use a wider yellow frame with smaller, shadowless tip text.
 			if (desc.type == MenuItemDescription.ItemType.RoomExit)
 			{
-				tk2dSlicedSprite component = tipObj.GetComponent<tk2dSlicedSprite>();
-				component.SetSprite("mme_frame");
-				component.dimensions = new Vector2(420f, 34f);
-				component.color = new Color32(byte.MaxValue, 234, 0, byte.MaxValue);
+				tk2dSlicedSprite frame = tipObj.GetComponent<tk2dSlicedSprite>();
+				frame.SetSprite("mme_frame");
+				frame.dimensions = new Vector2(420f, 34f);
+				frame.color = new Color32(byte.MaxValue, 234, 0, byte.MaxValue);
 				leftTipObj.transform.SetLocalPositionY(3f);
 				rightTipObj.transform.SetLocalPositionY(3f);
 				leftTip.OffShadow();
@@ -160,27 +160,27 @@ public class MenuItemController : MonoBehaviour
 				UnityUtility.Deactive(newIcon);
 			}
 		}
-		bool flag = false;
+		bool hasTip = false;
 		if (leftTip != null && desc.leftTip != null)
 		{
-			string text = desc.leftTip();
-			UnityUtility.SetText(leftTip, text);
-			if (!string.IsNullOrEmpty(text))
+			string leftText = desc.leftTip();
+			UnityUtility.SetText(leftTip, leftText);
+			if (!string.IsNullOrEmpty(leftText))
 			{
-				flag = true;
+				hasTip = true;
 			}
 		}
 		if (rightTip != null && desc.rightTip != null)
 		{
-			string text2 = desc.rightTip();
-			UnityUtility.SetText(rightTip, text2);
-			if (!string.IsNullOrEmpty(text2))
+			string rightText = desc.rightTip();
+			UnityUtility.SetText(rightTip, rightText);
+			if (!string.IsNullOrEmpty(rightText))
 			{
-				flag = true;
+				hasTip = true;
 			}
 		}
 		// The tip frame shows only when at least one tip returns non-empty text.
-		UnityUtility.Active(tipObj, flag);
+		UnityUtility.Active(tipObj, hasTip);
 	}
 
 	public void SetIcon(GameObject newIconObj, Vector3 offset, Vector3 scale)

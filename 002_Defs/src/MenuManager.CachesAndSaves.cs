@@ -676,7 +676,7 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 			// With PremiumGachaFlag equal to 1, the tutorial is marked cleared without being
 			// shown, and whenEnd runs straight away instead of after the save.
 			if(this.PremiumGachaFlag == 1) {
-				TutorialManager.Instance.SetExtTutorialClear(1210, (Action)null);
+				TutorialManager.Instance.SetExtTutorialClear(1210, null);
 			} else {
 				PremiumGachaTutorial(whenEnd);
 				return;
@@ -807,12 +807,10 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 	public UITabBackButtonController GetTabBackButton() {
 		GameObject backBtn = GameObject.FindGameObjectWithTag("MenuBackBtn");
 		// Unlike GetTab, this does not check for a missing tagged object.
-		UITabBackButtonController tabBackButton = backBtn.GetComponent<UITabBackButtonController>();
-		return tabBackButton;
+		return backBtn.GetComponent<UITabBackButtonController>();
 	}
 	public GameObject GetMenuViews() {
-		GameObject pageOneObj = GameObject.FindGameObjectWithTag("MenuViews");
-		return pageOneObj;
+		return GameObject.FindGameObjectWithTag("MenuViews");
 	}
 	public Dictionary<int, int> GetSkillCountDictionary(bool isAwaken) {
 		CheckSkillCountUpdate();
