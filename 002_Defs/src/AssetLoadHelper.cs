@@ -74,11 +74,11 @@ public class AssetLoadHelper : MonoBehaviour
     };
     // Working on a copy lets callbacks register new operations during this loop without changing
     // the list being walked.
-    AssetLoadOperaion[] array = opes.ToArray();
+    AssetLoadOperaion[] operations = opes.ToArray();
     opes.Clear();
-    for(int i = 0; i < array.Length; ++i)
+    for(int i = 0; i < operations.Length; ++i)
     {
-      AssetLoadOperaion o = array[i];
+      AssetLoadOperaion o = operations[i];
       if(func(o))
       {
         opes.Add(o);

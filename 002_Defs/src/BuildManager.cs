@@ -64,9 +64,9 @@ public class BuildManager : MonoBehaviour
             if (instance == null) {
                 GameObject go = GameObject.Find ("/" + "ManagerCollection");
                 if (go == null) {
-                    Object obj = Resources.Load ("ManagerCollection");
-                    if (obj) {
-                        go = Instantiate (obj) as GameObject;
+                    Object prefab = Resources.Load ("ManagerCollection");
+                    if (prefab) {
+                        go = Instantiate (prefab) as GameObject;
                     }
                     if (go == null) {
                         go = new GameObject ("ManagerCollection");

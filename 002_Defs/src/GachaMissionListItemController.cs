@@ -24,8 +24,8 @@ public class GachaMissionListItemController : MonoBehaviour
 		achievedSpriteObj.SetActive(mission.times <= gachaCount);
 		UnityUtility.SetText(titleLabel, string.Format(StringUtility.Menu.Gacha.MissionTitleFormat, mission.title, mission.times));
 		int i = 0;
-		int num = rewardSlots.Length;
-		for (; i < num; i++)
+		int slotCount = rewardSlots.Length;
+		for (; i < slotCount; i++)
 		{
 			// Slots past the end of the reward array, or holding a reward whose type is zero, are
 			// hidden rather than cleared.
@@ -39,11 +39,10 @@ public class GachaMissionListItemController : MonoBehaviour
 				rewardSlots[i].gameObject.SetActive(false);
 			}
 		}
-		GameObject[] array = unitObjs;
-		foreach (GameObject obj in array)
+		foreach (GameObject unitObj in unitObjs)
 		{
-			UITouchCellController component = obj.GetComponent<UITouchCellController>();
-			component.viewCamera = _camera;
+			UITouchCellController touchCell = unitObj.GetComponent<UITouchCellController>();
+			touchCell.viewCamera = _camera;
 		}
 		whenUnitDetail = _whenUnitDetail;
 	}
@@ -53,11 +52,11 @@ public class GachaMissionListItemController : MonoBehaviour
 	/// </summary>
 	private void RecievedCellLongMessage(GameObject obj)
 	{
-		UnitCellController component = obj.GetComponent<UnitCellController>();
-		if (component == null || component.unitModel == null || whenUnitDetail == null)
+		UnitCellController unitCell = obj.GetComponent<UnitCellController>();
+		if (unitCell == null || unitCell.unitModel == null || whenUnitDetail == null)
 		{
 			return;
 		}
-		whenUnitDetail(component.unitModel);
+		whenUnitDetail(unitCell.unitModel);
 	}
 }

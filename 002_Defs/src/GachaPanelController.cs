@@ -56,20 +56,20 @@ public class GachaPanelController : MonoBehaviour {
 
 		points = new GachaPointController[pointObjects.Length];
 		int i = 0;
-		foreach (GameObject obj in pointObjects) {
-			points[i] = obj.GetComponent<GachaPointController>();
+		foreach (GameObject pointObj in pointObjects) {
+			points[i] = pointObj.GetComponent<GachaPointController>();
 			++i;
 		}
 
 		lines = new GachaLineController[lineObjects.Length];
 		i = 0;
-		foreach (GameObject obj in lineObjects) {
-			lines[i] = obj.GetComponent<GachaLineController>();
+		foreach (GameObject lineObj in lineObjects) {
+			lines[i] = lineObj.GetComponent<GachaLineController>();
 			++i;
 		}
 
-		foreach (GameObject obj in partsObjects) {
-			parts.Enqueue(obj.GetComponent(typeof(IGachaPanelParts)) as IGachaPanelParts);
+		foreach (GameObject partsObj in partsObjects) {
+			parts.Enqueue(partsObj.GetComponent(typeof(IGachaPanelParts)) as IGachaPanelParts);
 		}
 	}
 
@@ -302,10 +302,10 @@ public class GachaPanelController : MonoBehaviour {
             return;
         }
         effectPlaying = true;
-		GameObject obj = MenuFactory.Instance.CreateEffect (MenuEffect.GachaTouch);
-		obj.transform.parent = this.gameObject.transform;
-		GameUtility.ChangeLayersRecursively(obj,this.gameObject.layer);
-		obj.transform.position = new Vector3(pos.x, pos.y, -20);	
+		GameObject effectObj = MenuFactory.Instance.CreateEffect (MenuEffect.GachaTouch);
+		effectObj.transform.parent = this.gameObject.transform;
+		GameUtility.ChangeLayersRecursively(effectObj,this.gameObject.layer);
+		effectObj.transform.position = new Vector3(pos.x, pos.y, -20);	
         // Spawns at most one touch effect every 0.02 s while dragging.
         Invoke("OffEffect",0.02f);
 	}

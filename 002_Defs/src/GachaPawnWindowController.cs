@@ -141,12 +141,12 @@ public class GachaPawnWindowController : MonoBehaviour {
 
 		private void PlayChargeEffect(ResultUnitController pawn) {
 
-			GameObject obj = MenuFactory.Instance.CreateEffect(MenuEffect.GachaCharge);
-			obj.transform.parent = this.getUnitEffectAnchor.transform;
-			GameUtility.ChangeLayersRecursively(obj, "Overlay");
+			GameObject effectObj = MenuFactory.Instance.CreateEffect(MenuEffect.GachaCharge);
+			effectObj.transform.parent = this.getUnitEffectAnchor.transform;
+			GameUtility.ChangeLayersRecursively(effectObj, "Overlay");
 
 			Vector3 pos = pawn.gameObject.transform.localPosition;
-			var effect = obj.GetComponent<EffectController>();
+			var effect = effectObj.GetComponent<EffectController>();
 			effect.gameObject.transform.localPosition = new Vector3( pos.x, pos.y + 32.0f, 0.0f );
 			effect.Play();
 
@@ -170,12 +170,12 @@ public class GachaPawnWindowController : MonoBehaviour {
 
 		private IEnumerator PlayExplosionEffect(ResultUnitController pawn, float delayTime) {
 			yield return new WaitForSeconds(delayTime);
-			GameObject obj = MenuFactory.Instance.CreateEffect(pawn.IsSuperExplosion ? MenuEffect.GachaExplosion2 : MenuEffect.GachaExplosion);
-			obj.transform.parent = this.getUnitEffectAnchor.transform;
-			GameUtility.ChangeLayersRecursively(obj, "Overlay");
+			GameObject effectObj = MenuFactory.Instance.CreateEffect(pawn.IsSuperExplosion ? MenuEffect.GachaExplosion2 : MenuEffect.GachaExplosion);
+			effectObj.transform.parent = this.getUnitEffectAnchor.transform;
+			GameUtility.ChangeLayersRecursively(effectObj, "Overlay");
 			
 			Vector3 pos = pawn.gameObject.transform.localPosition;
-			var effect = obj.GetComponent<EffectController>();
+			var effect = effectObj.GetComponent<EffectController>();
 			effect.gameObject.transform.localPosition = new Vector3( pos.x, pos.y, 0.0f );
 			effect.Play();
 			StartCoroutine(playJumpAnim(pawn,0.45f));

@@ -580,12 +580,12 @@ public class GachaViewController : MonoBehaviour, IOverlayView
 			createdPawnPos.Add(index, start);
 		}
 		
-		var obj = MenuFactory.Instance.CreateGachaPawn(rank);
-		obj.transform.parent = start.transform;
-		obj.transform.localPosition = Vector3.zero;
+		var pawnObj = MenuFactory.Instance.CreateGachaPawn(rank);
+		pawnObj.transform.parent = start.transform;
+		pawnObj.transform.localPosition = Vector3.zero;
 		
-		GameUtility.ChangeLayersRecursively(obj, start.layer);
-		var pawn = obj.GetComponent<GachaPawnController>();
+		GameUtility.ChangeLayersRecursively(pawnObj, start.layer);
+		var pawn = pawnObj.GetComponent<GachaPawnController>();
 
 		pawn.SetUp(
 			uid,
@@ -596,7 +596,7 @@ public class GachaViewController : MonoBehaviour, IOverlayView
 			i
 		);
 
-		return obj;
+		return pawnObj;
 	}
 
 	/// <summary>
@@ -1050,12 +1050,12 @@ public class GachaViewController : MonoBehaviour, IOverlayView
 		yield return new WaitForSeconds(0.12f);
 		
 		// ポーンが登場する時に下から登場する光のエフェクト
-		var obj = MenuFactory.Instance.CreateEffect(MenuEffect.GachaCircle);
-		GameUtility.ChangeLayersRecursively(obj, "GUILayer1");
-		obj.transform.parent = pawn.transform;
-		obj.transform.localPosition = new Vector3(0, 0, -3f);
+		var effectObj = MenuFactory.Instance.CreateEffect(MenuEffect.GachaCircle);
+		GameUtility.ChangeLayersRecursively(effectObj, "GUILayer1");
+		effectObj.transform.parent = pawn.transform;
+		effectObj.transform.localPosition = new Vector3(0, 0, -3f);
 		
-		var effect = obj.GetComponent<EffectController>();
+		var effect = effectObj.GetComponent<EffectController>();
 		effect.Play();
 	}
 

@@ -510,21 +510,21 @@ public class GameManager : SingletonMonoBehaviour
     public GameObject CreateTutorialArrow(GameUtility.Dir dir, Transform parent, string layerName,
         Vector3 offset, bool doubleTap = false)
     {
-        var obj = Instantiate(Resources.Load("Prefabs/Tutorial/TutorialArrow")) as GameObject;
-        var tuto = obj.GetComponent<TutorialArrowController>();
+        var arrowObj = Instantiate(Resources.Load("Prefabs/Tutorial/TutorialArrow")) as GameObject;
+        var tuto = arrowObj.GetComponent<TutorialArrowController>();
         tuto.Setup(dir, doubleTap);
 
         if (parent != null)
         {
-            obj.transform.parent = parent;
-            obj.transform.localPosition = offset;
-            GameUtility.ChangeLayersRecursively(obj, layerName);
+            arrowObj.transform.parent = parent;
+            arrowObj.transform.localPosition = offset;
+            GameUtility.ChangeLayersRecursively(arrowObj, layerName);
         }
 
         // Arrows are tracked even without a parent, so DestroyTutorialArrow removes those too.
-        tutorialArrows.Add(obj);
+        tutorialArrows.Add(arrowObj);
 
-        return obj;
+        return arrowObj;
     }
 
     public GameObject CreateTutorialArrow(GameUtility.Dir dir, Transform parent, string layerName,

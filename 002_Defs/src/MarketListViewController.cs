@@ -36,10 +36,10 @@ public class MarketListViewController : UIViewController, IContentsHeaderView {
 
         // The list controller is created once per view, and later SetUp calls reuse it.
         if (this.marketListMenu == null) {
-            GameObject obj = GameObject.Instantiate(this.marketListMenuPrefab) as GameObject;
-            obj.transform.parent = this.gameObject.transform;
-            obj.transform.localPosition = Vector3.zero;
-            this.marketListMenu = obj.GetComponent<MarketListMenuController>();
+            GameObject menuObj = GameObject.Instantiate(this.marketListMenuPrefab) as GameObject;
+            menuObj.transform.parent = this.gameObject.transform;
+            menuObj.transform.localPosition = Vector3.zero;
+            this.marketListMenu = menuObj.GetComponent<MarketListMenuController>();
         }
 
         this.listView = this.listViewObj.GetComponent<SimpleListViewController>();
@@ -72,10 +72,10 @@ public class MarketListViewController : UIViewController, IContentsHeaderView {
 
     #region Header
     private void CreateHeader() {
-        GameObject obj = GameObject.Instantiate(this.headerPrefab) as GameObject;
-        obj.transform.parent = this.gameObject.transform;
-        obj.transform.localPosition = Vector3.zero;
-        this.headerView = obj.GetComponent<ContentsHeaderViewController>();
+        GameObject headerObj = GameObject.Instantiate(this.headerPrefab) as GameObject;
+        headerObj.transform.parent = this.gameObject.transform;
+        headerObj.transform.localPosition = Vector3.zero;
+        this.headerView = headerObj.GetComponent<ContentsHeaderViewController>();
         this.headerView.Build(this, ContentsHeaderViewController.ChangeType.None, ContentsHeaderViewController.ChangeType.None);
         this.headerView.SetOffset(Defs.Menu.ContentsHeaderCameraOffsetX, Defs.Menu.ContentsHeaderCameraOffsetY);
         this.headerView.SetTilte("msp_f_phb", true);

@@ -35,18 +35,18 @@ public class MarketSlotItemController : MonoBehaviour
 	public void Setup(MarketItemContentModel contentModel, bool continuous, int bonusDays)
 	{
 		AddUnitModel unit = contentModel.unit;
-		int num = contentModel.cnt;
+		int shownCount = contentModel.cnt;
 		if (continuous)
 		{
 			continuousRoot.SetActive(true);
 			// For continuous bonuses the count is shown as a per-day amount; values of 100 or more
 			// use a second format string.
-			int rewardCount = GameUtility.GetRewardCount(contentModel.type, num);
+			int rewardCount = GameUtility.GetRewardCount(contentModel.type, shownCount);
 			UnityUtility.SetText(dailyCountLabel, string.Format((rewardCount >= 100) ? StringUtility.Menu.Shop.DailyBonusCount2 : StringUtility.Menu.Shop.DailyBonusCount, rewardCount));
 			UnityUtility.SetText(daysLabel, string.Format(StringUtility.Menu.Shop.DailyBonusDays, bonusDays));
 			itemBgSprite.SetSprite("msp_base02");
 			// The slot itself then shows no count, because the daily label already gives it.
-			num = 0;
+			shownCount = 0;
 		}
 		else
 		{
@@ -57,11 +57,11 @@ public class MarketSlotItemController : MonoBehaviour
 		{
 			// The unit path also passes level, badges and sub attributes so the slot can show a
 			// unit reward.
-			rewardSlot.Setup(contentModel.RewardType, unit.mid, num, unit.monSlv, unit.badges, unit.monLv, unit.sub1Attr, unit.sub2Attr);
+			rewardSlot.Setup(contentModel.RewardType, unit.mid, shownCount, unit.monSlv, unit.badges, unit.monLv, unit.sub1Attr, unit.sub2Attr);
 		}
 		else
 		{
-			rewardSlot.Setup(contentModel.RewardType, 0, num, 0, null);
+			rewardSlot.Setup(contentModel.RewardType, 0, shownCount, 0, null);
 		}
 	}
 }

@@ -10,9 +10,9 @@ public class NewUnitModel
     public int[] Uids
     {
         get{
-            int[] array = new int[uids.Keys.Count];
-            uids.Keys.CopyTo( array, 0);
-            return array;
+            int[] uidArray = new int[uids.Keys.Count];
+            uids.Keys.CopyTo( uidArray, 0);
+            return uidArray;
         }
 
     }

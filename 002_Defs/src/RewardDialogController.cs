@@ -51,40 +51,40 @@ public class RewardDialogController : UIDialogViewController
 		SetTitleText(title);
 		explain = explain_;
 		SetButtonText(button);
-		int num = model.daily.contents.Length;
+		int itemCount = model.daily.contents.Length;
 		float width = 135f;
 		float height = 135f;
 		Vector3 localPosition = rewardObject.transform.localPosition;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < itemCount; i++)
 		{
-			GameObject gameObject = null;
+			GameObject slotObject = null;
 			// The first item reuses the template slot; later items are copies under the same
 			// parent.
 			if (i == 0)
 			{
-				gameObject = rewardObject;
+				slotObject = rewardObject;
 			}
 			else
 			{
-				gameObject = UnityEngine.Object.Instantiate(rewardObject);
-				gameObject.transform.parent = rewardObject.transform.parent;
+				slotObject = UnityEngine.Object.Instantiate(rewardObject);
+				slotObject.transform.parent = rewardObject.transform.parent;
 				// Scale is reset because reparenting a copy can keep a scale that differs from the
 				// template's.
-				gameObject.transform.localScale = Vector3.one;
+				slotObject.transform.localScale = Vector3.one;
 			}
-			gameObject.transform.localPosition = MenuUtility.GetUpperCenterLayoutPosition(i, num, localPosition, num, width, height);
-			RewardSlotItemController component = gameObject.GetComponent<RewardSlotItemController>();
+			slotObject.transform.localPosition = MenuUtility.GetUpperCenterLayoutPosition(i, itemCount, localPosition, itemCount, width, height);
+			RewardSlotItemController rewardSlot = slotObject.GetComponent<RewardSlotItemController>();
 			MarketItemContentModel marketItemContentModel = model.daily.contents[i];
 			// Items with no unit get id 0, level 0 and no badges.
 			if (marketItemContentModel.unit != null)
 			{
-				component.Setup(marketItemContentModel.RewardType, marketItemContentModel.unit.mid, marketItemContentModel.cnt, marketItemContentModel.unit.monSlv, marketItemContentModel.unit.badges);
+				rewardSlot.Setup(marketItemContentModel.RewardType, marketItemContentModel.unit.mid, marketItemContentModel.cnt, marketItemContentModel.unit.monSlv, marketItemContentModel.unit.badges);
 			}
 			else
 			{
 				// When the content list is empty, the template slot keeps whatever it showed
 				// before.
-				component.Setup(marketItemContentModel.RewardType, 0, marketItemContentModel.cnt, 0, (List<BadgeModel>)null);
+				rewardSlot.Setup(marketItemContentModel.RewardType, 0, marketItemContentModel.cnt, 0, (List<BadgeModel>)null);
 			}
 		}
 	}
@@ -97,34 +97,34 @@ public class RewardDialogController : UIDialogViewController
 		SetTitleText(title);
 		explain = explain_;
 		SetButtonText(button);
-		int num = model.Length;
+		int itemCount = model.Length;
 		float width = 135f;
 		float height = 135f;
 		Vector3 localPosition = rewardObject.transform.localPosition;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < itemCount; i++)
 		{
-			GameObject gameObject = null;
+			GameObject slotObject = null;
 			if (i == 0)
 			{
-				gameObject = rewardObject;
+				slotObject = rewardObject;
 			}
 			else
 			{
-				gameObject = UnityEngine.Object.Instantiate(rewardObject);
-				gameObject.transform.parent = rewardObject.transform.parent;
-				gameObject.transform.localScale = Vector3.one;
+				slotObject = UnityEngine.Object.Instantiate(rewardObject);
+				slotObject.transform.parent = rewardObject.transform.parent;
+				slotObject.transform.localScale = Vector3.one;
 			}
-			gameObject.transform.localPosition = MenuUtility.GetUpperCenterLayoutPosition(i, num, localPosition, num, width, height);
-			RewardSlotItemController component = gameObject.GetComponent<RewardSlotItemController>();
+			slotObject.transform.localPosition = MenuUtility.GetUpperCenterLayoutPosition(i, itemCount, localPosition, itemCount, width, height);
+			RewardSlotItemController rewardSlot = slotObject.GetComponent<RewardSlotItemController>();
 			PurchaseBonusData purchaseBonusData = model[i];
 			// Only monster entries pass their id, level and badges.
 			if (purchaseBonusData.isMonster)
 			{
-				component.Setup(purchaseBonusData.RewardType, purchaseBonusData.id, purchaseBonusData.cnt, purchaseBonusData.monSlv, purchaseBonusData.badges);
+				rewardSlot.Setup(purchaseBonusData.RewardType, purchaseBonusData.id, purchaseBonusData.cnt, purchaseBonusData.monSlv, purchaseBonusData.badges);
 			}
 			else
 			{
-				component.Setup(purchaseBonusData.RewardType, 0, purchaseBonusData.cnt, 0, (List<BadgeModel>)null);
+				rewardSlot.Setup(purchaseBonusData.RewardType, 0, purchaseBonusData.cnt, 0, (List<BadgeModel>)null);
 			}
 		}
 	}

@@ -102,8 +102,8 @@ public class SceneManager : SingletonMonoBehaviour {
 			return;
 		}
 		// The scenes array is indexed by SceneName, so its order must match the enum values.
-		var obj = scenes [ (int)firstScene ];
-		activeScene = obj.GetComponent<SceneController> ();
+		var sceneObject = scenes [ (int)firstScene ];
+		activeScene = sceneObject.GetComponent<SceneController> ();
 		activeScene.Initialize ();
 		activeScene.DownLoadData (DidDownloadData, false);
 	}
@@ -127,8 +127,8 @@ public class SceneManager : SingletonMonoBehaviour {
 		ShowLoadDialog (StringUtility.LOAD);
 		activeScene.SetUp (false);
 
-		var obj = scenes [ (int)SceneName.Tutorial ];
-		nextScene = obj.GetComponent<SceneController> ();
+		var sceneObject = scenes [ (int)SceneName.Tutorial ];
+		nextScene = sceneObject.GetComponent<SceneController> ();
 		nextScene.Initialize ();
 		nextScene.DownLoadData (DidDownloadData, false);
 	}
@@ -148,8 +148,8 @@ public class SceneManager : SingletonMonoBehaviour {
 
 		ShowLoadDialog (StringUtility.LOAD);
 
-		var obj = scenes [ (int)SceneName.Title ];
-		TitleSceneController title = obj.GetComponent<TitleSceneController> ();
+		var sceneObject = scenes [ (int)SceneName.Title ];
+		TitleSceneController title = sceneObject.GetComponent<TitleSceneController> ();
 		title.OnInstruction (false);
 
 		nextScene = title;
@@ -175,8 +175,8 @@ public class SceneManager : SingletonMonoBehaviour {
 
 		ShowLoadDialog (StringUtility.BREAKDUNGEON_DIALOG);
 
-		var obj = scenes [ (int)SceneName.Game ];
-		nextScene = obj.GetComponent<SceneController> ();
+		var sceneObject = scenes [ (int)SceneName.Game ];
+		nextScene = sceneObject.GetComponent<SceneController> ();
 		nextScene.Initialize ();
 		nextScene.DownLoadData (DidDownloadData, false);
 	}
@@ -211,8 +211,8 @@ public class SceneManager : SingletonMonoBehaviour {
 
 		ShowLoadDialog (StringUtility.LOAD);
 
-		var obj = scenes [ (int)SceneName.Menu ];
-		nextScene = obj.GetComponent<SceneController> ();
+		var sceneObject = scenes [ (int)SceneName.Menu ];
+		nextScene = sceneObject.GetComponent<SceneController> ();
 		nextScene.Initialize ();
 		nextScene.DownLoadData (DidDownloadData, false);
 	}
@@ -245,9 +245,9 @@ public class SceneManager : SingletonMonoBehaviour {
 
 		if (res == SceneResult.Success) {
 			Action<SceneController> callback = (scene) => {
-				int num = scene.SetUpDownLoadAssetBundle ();
+				int assetNum = scene.SetUpDownLoadAssetBundle ();
 				// プレイヤー表示リソースに変更があるか
-				ShowAssetDownloadDialog (num, () => {
+				ShowAssetDownloadDialog (assetNum, () => {
 					scene.DownLoadAssetBundle(DidDownloadAssetBundle);
 				});
 			};
@@ -374,9 +374,9 @@ public class SceneManager : SingletonMonoBehaviour {
 				// The retry targets whichever scene was loading: the pending one if a switch is
 				// under way, else the current one.
 				SceneController target = nextScene != null ? nextScene : activeScene;
-				int num = target.SetUpDownLoadAssetBundle ();
+				int assetNum = target.SetUpDownLoadAssetBundle ();
 				// ダウンロード
-				ShowAssetDownloadDialog (num, () => {
+				ShowAssetDownloadDialog (assetNum, () => {
 					target.DownLoadAssetBundle (DidDownloadAssetBundle);
 				});
 			});

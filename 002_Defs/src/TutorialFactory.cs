@@ -167,19 +167,19 @@ public class TutorialFactory : AbstractFactory, WWWOperationDelegate, WWWManager
 
 	private void CheckCache(int[] tutorialIds, Action whenEnd)
 	{
-		int num = 0;
+		int cachedCount = 0;
 		foreach (int key in tutorialIds)
 		{
 			if (this.tutorialDictionary.ContainsKey(key))
 			{
-				num++;
+				cachedCount++;
 			}
 		}
 		// Counts ids already cached, so only new ones add to the total. With 2 cached, requesting
 		// 1 new and 1 cached gives 2 + 2 - 1 = 3, which is over 2, so the whole cache is cleared
 		// before loading.
 		int num2 = 2;
-		if (num2 < this.CacheCount + tutorialIds.Length - num)
+		if (num2 < this.CacheCount + tutorialIds.Length - cachedCount)
 		{
 			this.CacheClear(whenEnd);
 		}
@@ -203,13 +203,13 @@ public class TutorialFactory : AbstractFactory, WWWOperationDelegate, WWWManager
 		loadAction = delegate
 		{
 			WWWManager instance = WWWManager.Instance;
-			foreach (int num in tutorialIds)
+			foreach (int tutorialId in tutorialIds)
 			{
 				// Only ids missing from the cache are queued; if another load is running they are
 				// appended, otherwise a new set of operations is started.
-				if (!this.CachedKey(num))
+				if (!this.CachedKey(tutorialId))
 				{
-					WWWAssetBundleOperation assetBundleDownloadOperation = this.GetAssetBundleDownloadOperation(num, (mgrTarget != null) ? mgrTarget : this, _callback);
+					WWWAssetBundleOperation assetBundleDownloadOperation = this.GetAssetBundleDownloadOperation(tutorialId, (mgrTarget != null) ? mgrTarget : this, _callback);
 					if (instance.IsLoading)
 					{
 						instance.AddOperation(assetBundleDownloadOperation);

@@ -103,21 +103,21 @@ public class TutorialGachaProbModel
         {
             return null;
         }
-        int num = 0;
+        int totalProb = 0;
         for (int i = 0; i < this.badgesOfMonster.Length; i++)
         {
             BadgesOfMonsterModel badgesOfMonsterModel = this.badgesOfMonster[i];
             if (badgesOfMonsterModel.targetMid == unitId)
             {
-                num += badgesOfMonsterModel.prob;
+                totalProb += badgesOfMonsterModel.prob;
             }
         }
-        if (num == 0)
+        if (totalProb == 0)
         {
             return null;
         }
         // The integer Range excludes its upper bound, so the roll lies in 0 to total minus 1.
-        int num2 = UnityEngine.Random.Range(0, num);
+        int roll = UnityEngine.Random.Range(0, totalProb);
         for (int j = 0; j < this.badgesOfMonster.Length; j++)
         {
             BadgesOfMonsterModel badgesOfMonsterModel2 = this.badgesOfMonster[j];
@@ -125,8 +125,8 @@ public class TutorialGachaProbModel
             {
                 // Subtracting each weight in turn returns the first entry whose running weight
                 // exceeds the roll.
-                num2 -= badgesOfMonsterModel2.prob;
-                if (num2 < 0)
+                roll -= badgesOfMonsterModel2.prob;
+                if (roll < 0)
                 {
                     return badgesOfMonsterModel2;
                 }
@@ -145,23 +145,23 @@ public class TutorialGachaProbModel
         {
             return null;
         }
-        int num = 0;
+        int totalProb = 0;
         for (int i = 0; i < this.badgesOfGacha.Length; i++)
         {
             BadgesOfGachaModel badgesOfGachaModel = this.badgesOfGacha[i];
-            num += badgesOfGachaModel.prob;
+            totalProb += badgesOfGachaModel.prob;
         }
-        if (num == 0)
+        if (totalProb == 0)
         {
             return null;
         }
         // The roll lies in 0 to total minus 1, because the integer Range excludes its upper bound.
-        int num2 = UnityEngine.Random.Range(0, num);
+        int roll = UnityEngine.Random.Range(0, totalProb);
         for (int j = 0; j < this.badgesOfGacha.Length; j++)
         {
             BadgesOfGachaModel badgesOfGachaModel2 = this.badgesOfGacha[j];
-            num2 -= badgesOfGachaModel2.prob;
-            if (num2 < 0)
+            roll -= badgesOfGachaModel2.prob;
+            if (roll < 0)
             {
                 return badgesOfGachaModel2;
             }

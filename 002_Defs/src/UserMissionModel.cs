@@ -125,25 +125,25 @@ public class UserMissionModel
 				{
 					UserAchievedMisModel model = achieved[i];
 					int misId = model.id;
-					List<string> list = null;
+					List<string> receivedAchieved = null;
 					// Daily missions can be claimed more than once, so a claim only counts if its
 					// achieved string equals this achievement.
-					if (DailyReceived.TryGetValue(misId, out list))
+					if (DailyReceived.TryGetValue(misId, out receivedAchieved))
 					{
-						bool flag = false;
+						bool isReceived = false;
 						if (received != null)
 						{
-							for (int j = 0; j < list.Count; ++j)
+							for (int j = 0; j < receivedAchieved.Count; ++j)
 							{
-								if (list[j] == model.achieved)
+								if (receivedAchieved[j] == model.achieved)
 								{
-									flag = true;
+									isReceived = true;
 									break;
 								}
 							}
 						}
 
-						if (!flag)
+						if (!isReceived)
 						{
 							achievedWithoutReceived.Add(model);
 						}

@@ -1453,13 +1453,13 @@ public sealed class UserModel
     }
     
     // The list is copied and rebuilt so every entry with this uid is dropped, not only the first.
-    UnitModel[] array = units.ToArray();
+    UnitModel[] unitsCopy = units.ToArray();
     
     units.Clear();
 
-    for(int i = 0; i < array.Length; ++i)
+    for(int i = 0; i < unitsCopy.Length; ++i)
     {
-      UnitModel unit = array[i];
+      UnitModel unit = unitsCopy[i];
       if(unit.Uid == uid)
       {
         continue;

@@ -93,23 +93,23 @@ public static class UIDeviceStatusBarHelper
 
 	public static int GetAndroidStatusBarHeight()
 	{
-		using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-		using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
-		using (AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getResources", new object[0]))
+		using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+		using (AndroidJavaObject resources = activity.Call<AndroidJavaObject>("getResources", new object[0]))
 		{
-			int val = androidJavaObject2.Call<int>("getIdentifier", new object[]
+			int resourceId = resources.Call<int>("getIdentifier", new object[]
 			{
 				"status_bar_height",
 				"dimen",
 				"android"
 			});
-			if (val <= 0)
+			if (resourceId <= 0)
 			{
 				return 0;
 			}
-			return androidJavaObject2.Call<int>("getDimensionPixelSize", new object[]
+			return resources.Call<int>("getDimensionPixelSize", new object[]
 			{
-				val
+				resourceId
 			});
 		}
 	}
@@ -117,17 +117,17 @@ public static class UIDeviceStatusBarHelper
 	public static Rect GetAndroidWindowRect()
 	{
 		Rect result;
-		using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-		using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
-		using (AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getWindow", new object[0]))
-		using (AndroidJavaObject androidJavaObject3 = androidJavaObject2.Call<AndroidJavaObject>("getDecorView", new object[0]))
-		using (AndroidJavaObject androidJavaObject4 = new AndroidJavaObject("android.graphics.Rect", new object[0]))
+		using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+		using (AndroidJavaObject window = activity.Call<AndroidJavaObject>("getWindow", new object[0]))
+		using (AndroidJavaObject decorView = window.Call<AndroidJavaObject>("getDecorView", new object[0]))
+		using (AndroidJavaObject visibleFrame = new AndroidJavaObject("android.graphics.Rect", new object[0]))
 		{
-			androidJavaObject3.Call("getWindowVisibleDisplayFrame", new object[]
+			decorView.Call("getWindowVisibleDisplayFrame", new object[]
 			{
-				androidJavaObject4
+				visibleFrame
 			});
-			result = new Rect((float)androidJavaObject4.Get<int>("left"), (float)androidJavaObject4.Get<int>("top"), (float)androidJavaObject4.Call<int>("width", new object[0]), (float)androidJavaObject4.Call<int>("height", new object[0]));
+			result = new Rect((float)visibleFrame.Get<int>("left"), (float)visibleFrame.Get<int>("top"), (float)visibleFrame.Call<int>("width", new object[0]), (float)visibleFrame.Call<int>("height", new object[0]));
 		}
 		return result;
 	}
@@ -144,14 +144,14 @@ public static class UIDeviceStatusBarHelper
 		AndroidJNI.PushLocalFrame(0);
 		try
 		{
-			using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-			using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+			using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
 			{
 				if( DebugLogEnable )
 				{
 					Debug.Log( "runOnUiThread" );
 				}
-				androidJavaObject.Call("runOnUiThread", new object[]{
+				activity.Call("runOnUiThread", new object[]{
 					new AndroidJavaRunnable(RunOnUiThread)
 				});
 			}
@@ -172,34 +172,34 @@ public static class UIDeviceStatusBarHelper
 
 	private static void RunOnUiThread()
 	{
-		using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-		using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
-		using (AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getWindow", new object[0]))
+		using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
+		using (AndroidJavaObject window = activity.Call<AndroidJavaObject>("getWindow", new object[0]))
 		{
-			androidJavaObject2.Call("clearFlags", new object[]
+			window.Call("clearFlags", new object[]
 			{
 				1024
 			});
-			using (AndroidJavaObject androidJavaObject3 = androidJavaObject2.Call<AndroidJavaObject>("getDecorView", new object[0]))
+			using (AndroidJavaObject decorView = window.Call<AndroidJavaObject>("getDecorView", new object[0]))
 			{
-				int num = androidJavaObject3.Call<int>("getSystemUiVisibility", new object[0]);
-				num &= -3;
-				num &= -5;
-				num &= -257;
-				num &= -513;
-				num &= -1025;
-				num &= -4097;
+				int uiVisibility = decorView.Call<int>("getSystemUiVisibility", new object[0]);
+				uiVisibility &= -3;
+				uiVisibility &= -5;
+				uiVisibility &= -257;
+				uiVisibility &= -513;
+				uiVisibility &= -1025;
+				uiVisibility &= -4097;
 				if( DebugLogEnable )
 				{
-					Debug.Log( "systemUiVisibilityValue:" + num );
+					Debug.Log( "systemUiVisibilityValue:" + uiVisibility );
 				}
 				if (onStatusBarChanged != null)
 				{
 					onStatusBarChanged();
 				}
-				androidJavaObject3.Call("setSystemUiVisibility", new object[]
+				decorView.Call("setSystemUiVisibility", new object[]
 				{
-					num
+					uiVisibility
 				});
 			}
 		}
