@@ -198,8 +198,8 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			gachaMissions.Sort((GachaMission a, GachaMission b) => {
 				// Sorts by subtraction. This is correct only while the two fields' differences fit
 				// in an int.
-				int num = a.gid_1 - b.gid_1;
-				return (num == 0) ? (a.seq - b.seq) : num;
+				int gidDiff = a.gid_1 - b.gid_1;
+				return (gidDiff == 0) ? (a.seq - b.seq) : gidDiff;
 			});
 		}
 	}
@@ -255,8 +255,8 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	{
 		if (!gachaMissionDic.ContainsKey(gachaMissionId))
 		{
-			List<GachaMission> list = new List<GachaMission>();
-			gachaMissionDic.Add(gachaMissionId, list);
+			List<GachaMission> missions = new List<GachaMission>();
+			gachaMissionDic.Add(gachaMissionId, missions);
 			List<GachaMission> gachaMissions = GetGachaMissions(gachaType);
 			if (gachaMissions != null)
 			{
@@ -264,10 +264,10 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 				{
 					if (item.id == gachaMissionId)
 					{
-						list.Add(item);
+						missions.Add(item);
 					}
 				}
-				list.Sort((GachaMission x, GachaMission y) => x.seq - y.seq);
+				missions.Sort((GachaMission x, GachaMission y) => x.seq - y.seq);
 			}
 		}
 		return gachaMissionDic[gachaMissionId];
@@ -282,26 +282,26 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		{
 			return 0;
 		}
-		List<GachaMissionHistory> list = null;
+		List<GachaMissionHistory> histories = null;
 		if (gachaType == GameUtility.GachaTabType.Rare)
 		{
-			list = loadUserModel.rGachaMissionHistories;
+			histories = loadUserModel.rGachaMissionHistories;
 		}
 		else if (gachaType == GameUtility.GachaTabType.Event)
 		{
-			list = loadUserModel.eGachaMissionHistories;
+			histories = loadUserModel.eGachaMissionHistories;
 		}
 		else if (gachaType == GameUtility.GachaTabType.Gp)
 		{
-			list = loadUserModel.fGachaMissionHistories;
+			histories = loadUserModel.fGachaMissionHistories;
 		}
-		if (list != null)
+		if (histories != null)
 		{
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < histories.Count; i++)
 			{
-				if (list[i].mission_id == missionId)
+				if (histories[i].mission_id == missionId)
 				{
-					return list[i].play_times;
+					return histories[i].play_times;
 				}
 			}
 		}
@@ -387,8 +387,8 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			// Puts the account into one of five groups from the last decimal digit of the uid, so
 			// digits d and d+5 share a group. For example, uid 1237 gives digit 7 and group 2. A
 			// negative uid would give a negative index here.
-			int num = WWWManager.Instance.Uid % 10;
-			int[] array = new int[10]
+			int uidDigit = WWWManager.Instance.Uid % 10;
+			int[] groupByDigit = new int[10]
 			{
 				0,
 				1,
@@ -401,7 +401,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 				3,
 				4
 			};
-			return array[num];
+			return groupByDigit[uidDigit];
 		}
 	}
 
@@ -476,32 +476,32 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		{
 			// Saved decks are a flat array of DECK_SLOT_NUM_MAX uids for each deck. Any bad entry
 			// throws, and the catch below rebuilds every deck from scratch.
-			int[] array = SaveManager.Instance.LoadDecks();
-			if (array.Length < 1)
+			int[] savedUids = SaveManager.Instance.LoadDecks();
+			if (savedUids.Length < 1)
 			{
 				throw new ArgumentException();
 			}
-			int num = array.Length;
+			int savedCount = savedUids.Length;
 			// Integer division drops a trailing partial deck. For example, with 4 slots, 10 stored
 			// values give 2 decks and the last 2 values are ignored.
-			int num2 = num / DeckModel.DECK_SLOT_NUM_MAX;
-			for (int i = 0; i < num2; i++)
+			int deckCount = savedCount / DeckModel.DECK_SLOT_NUM_MAX;
+			for (int i = 0; i < deckCount; i++)
 			{
 				for (int j = 0; j < DeckModel.DECK_SLOT_NUM_MAX; j++)
 				{
-					int num3 = array[i * DeckModel.DECK_SLOT_NUM_MAX + j];
+					int slotUid = savedUids[i * DeckModel.DECK_SLOT_NUM_MAX + j];
 					// An empty slot or a uid the user still owns is accepted. Any other uid means
 					// the saved deck points at a unit that is gone.
-					if (num3 == GameUtility.INVALID_UID || HasUnit(num3))
+					if (slotUid == GameUtility.INVALID_UID || HasUnit(slotUid))
 					{
-						user.Deck.Decks[i, j] = num3;
+						user.Deck.Decks[i, j] = slotUid;
 						continue;
 					}
 					SaveManager.Instance.SaveErrorLog("UserManager", "Decks not found (not uid)", WWW_ERROR_CODE.SystemException);
 					throw new ArgumentException();
 				}
 			}
-			for (int k = 0; k < num2; k++)
+			for (int k = 0; k < deckCount; k++)
 			{
 				// Slot 0 is the leader. A deck whose leader is 0 is rejected as a whole.
 				if (user.Deck.Decks[k, 0] == 0)
@@ -512,10 +512,10 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			}
 			// A save holding fewer decks than DECK_NUM_MAX gets the missing decks filled with
 			// defaults instead of being rebuilt.
-			if (num != DeckModel.DECK_NUM_MAX * DeckModel.DECK_SLOT_NUM_MAX)
+			if (savedCount != DeckModel.DECK_NUM_MAX * DeckModel.DECK_SLOT_NUM_MAX)
 			{
 				// Passes the first missing deck index, so the decks already loaded are kept.
-				AddDefaultDecks(num2);
+				AddDefaultDecks(deckCount);
 			}
 		}
 		catch (Exception)
@@ -532,53 +532,53 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	private void CreateDefaultDecks()
 	{
 		SortUtility.UidAscSorter sortInstance = new SortUtility.UidAscSorter();
-		List<UnitModel> list = new List<UnitModel>(Units);
-		list.Sort(sortInstance);
-		int[] array = new int[DeckModel.DECK_SLOT_NUM_MAX];
+		List<UnitModel> sortedUnits = new List<UnitModel>(Units);
+		sortedUnits.Sort(sortInstance);
+		int[] firstDeck = new int[DeckModel.DECK_SLOT_NUM_MAX];
 		// At most DECK_SLOT_NUM_MAX units are taken. With fewer units than slots, the unused slots
 		// stay 0.
-		int num = Mathf.Min(DeckModel.DECK_SLOT_NUM_MAX, list.Count);
-		int num2 = 0;
-		int num3 = 0;
-		int num4 = 0;
+		int slotLimit = Mathf.Min(DeckModel.DECK_SLOT_NUM_MAX, sortedUnits.Count);
+		int filledCount = 0;
+		int totalCost = 0;
+		int unitIndex = 0;
 		int costMax = user.CostMax;
 		// Stops when the slots are filled or when the sorted list runs out. The in-loop check
 		// keeps the loop from reading past the end when too few units fit.
 		do
 		{
-			if (num4 >= list.Count)
+			if (unitIndex >= sortedUnits.Count)
 			{
 				break;
 			}
-			UnitModel unitModel = list[num4];
-			num4++;
+			UnitModel unitModel = sortedUnits[unitIndex];
+			unitIndex++;
 			if (MenuManager.Instance.IsExploring(unitModel.Uid))
 			{
 				continue;
 			}
-			if (unitModel.Cost + num3 > costMax)
+			if (unitModel.Cost + totalCost > costMax)
 			{
 				continue;
 			}
-			array[num2] = unitModel.Uid;
-			num3 += unitModel.Cost;
-			num2++;
+			firstDeck[filledCount] = unitModel.Uid;
+			totalCost += unitModel.Cost;
+			filledCount++;
 		}
-		while (num2 < num);
+		while (filledCount < slotLimit);
 		for (int i = 0; i < DeckModel.DECK_NUM_MAX; i++)
 		{
 			if (i == 0)
 			{
-				// Reads array[1] to array[3] directly, so this expects DECK_SLOT_NUM_MAX to be at
+				// Reads firstDeck[1] to firstDeck[3] directly, so this expects DECK_SLOT_NUM_MAX to be at
 				// least 4.
-				user.Deck.Decks[0, 0] = array[0];
-				user.Deck.Decks[0, 1] = array[1];
-				user.Deck.Decks[0, 2] = array[2];
-				user.Deck.Decks[0, 3] = array[3];
+				user.Deck.Decks[0, 0] = firstDeck[0];
+				user.Deck.Decks[0, 1] = firstDeck[1];
+				user.Deck.Decks[0, 2] = firstDeck[2];
+				user.Deck.Decks[0, 3] = firstDeck[3];
 			}
 			else
 			{
-				user.Deck.Decks[i, 0] = array[0];
+				user.Deck.Decks[i, 0] = firstDeck[0];
 				user.Deck.Decks[i, 1] = 0;
 				user.Deck.Decks[i, 2] = 0;
 				user.Deck.Decks[i, 3] = 0;
@@ -599,10 +599,10 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	private void AddDefaultDecks(int indexOf)
 	{
 		SortUtility.UidAscSorter sortInstance = new SortUtility.UidAscSorter();
-		List<UnitModel> list = new List<UnitModel>(Units);
-		list.Sort(sortInstance);
+		List<UnitModel> sortedUnits = new List<UnitModel>(Units);
+		sortedUnits.Sort(sortInstance);
 		// Uses the lowest uid as the leader. This reads index 0, so at least one unit must exist.
-		int uid = list[0].Uid;
+		int uid = sortedUnits[0].Uid;
 		for (int i = indexOf; i < DeckModel.DECK_NUM_MAX; i++)
 		{
 			user.Deck.Decks[i, 0] = uid;
@@ -615,49 +615,49 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 
 	public void SaveDecks()
 	{
-		int[] array = new int[DeckModel.DECK_NUM_MAX * DeckModel.DECK_SLOT_NUM_MAX];
+		int[] flatDecks = new int[DeckModel.DECK_NUM_MAX * DeckModel.DECK_SLOT_NUM_MAX];
 		for (int i = 0; i < DeckModel.DECK_NUM_MAX; i++)
 		{
 			for (int j = 0; j < DeckModel.DECK_SLOT_NUM_MAX; j++)
 			{
-				array[i * DeckModel.DECK_SLOT_NUM_MAX + j] = user.Deck.Decks[i, j];
+				flatDecks[i * DeckModel.DECK_SLOT_NUM_MAX + j] = user.Deck.Decks[i, j];
 			}
 		}
 		// The GVM deck is written along with the normal decks every time either one is saved.
-		SaveManager.Instance.SaveDecks(array);
+		SaveManager.Instance.SaveDecks(flatDecks);
 		SaveManager.Instance.SaveGvmDeck(user.Deck.GvmDeck);
 	}
 
 	public void LoadDeckNames()
 	{
-		bool flag = false;
-		string[] array = SaveManager.Instance.LoadDeckNames();
-		int num = 0;
+		bool needsSave = false;
+		string[] savedNames = SaveManager.Instance.LoadDeckNames();
+		int savedCount = 0;
 		// Names past DECK_NUM_MAX in the save are ignored. A null save counts as no names.
-		num = ((array != null) ? Math.Min(array.Length, DeckModel.DECK_NUM_MAX) : 0);
-		for (int i = 0; i < num; i++)
+		savedCount = ((savedNames != null) ? Math.Min(savedNames.Length, DeckModel.DECK_NUM_MAX) : 0);
+		for (int i = 0; i < savedCount; i++)
 		{
-			if (string.IsNullOrEmpty(array[i]))
+			if (string.IsNullOrEmpty(savedNames[i]))
 			{
 				// An empty saved name is replaced by the numbered template, counting from 1, and
 				// the names are then saved again.
 				user.Deck.DeckNames[i] = string.Format(StringUtility.Menu.Units.UnitDeckListView.DeckNameTemplate, i + 1);
-				flag = true;
+				needsSave = true;
 			}
 			else
 			{
-				user.Deck.DeckNames[i] = array[i];
+				user.Deck.DeckNames[i] = savedNames[i];
 			}
 		}
-		if (num < DeckModel.DECK_NUM_MAX)
+		if (savedCount < DeckModel.DECK_NUM_MAX)
 		{
-			for (int j = num; j < DeckModel.DECK_NUM_MAX; j++)
+			for (int j = savedCount; j < DeckModel.DECK_NUM_MAX; j++)
 			{
 				user.Deck.DeckNames[j] = string.Format(StringUtility.Menu.Units.UnitDeckListView.DeckNameTemplate, j + 1);
 			}
-			flag = true;
+			needsSave = true;
 		}
-		if (flag)
+		if (needsSave)
 		{
 			SaveManager.Instance.SaveDeckNames(user.Deck.DeckNames);
 		}
@@ -677,20 +677,20 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	{
 		try
 		{
-			int[] array = SaveManager.Instance.LoadFormations();
-			if (array.Length < 1)
+			int[] savedFormations = SaveManager.Instance.LoadFormations();
+			if (savedFormations.Length < 1)
 			{
 				throw new ArgumentException();
 			}
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < savedFormations.Length; i++)
 			{
-				int[] array2 = new int[DeckModel.DECK_SLOT_NUM_MAX];
-				for (int j = 0; j < array2.Length; j++)
+				int[] positions = new int[DeckModel.DECK_SLOT_NUM_MAX];
+				for (int j = 0; j < positions.Length; j++)
 				{
 					// Each saved formation packs one position per slot. Every slot must decode to
 					// a position below DECK_SLOT_NUM_MAX, and no two slots may share a position.
 					// Either failure throws, and every formation is reset.
-					int unitPosition = GameUtility.GetUnitPosition(j, array[i]);
+					int unitPosition = GameUtility.GetUnitPosition(j, savedFormations[i]);
 					if (DeckModel.DECK_SLOT_NUM_MAX <= unitPosition)
 					{
 						SaveManager.Instance.SaveErrorLog("UserManager", "Formation unbounds exception", WWW_ERROR_CODE.SystemException);
@@ -700,24 +700,24 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 					// slot count. That cost is small because the slot count is fixed.
 					for (int k = 0; k < j; k++)
 					{
-						if (unitPosition == array2[k])
+						if (unitPosition == positions[k])
 						{
 							SaveManager.Instance.SaveErrorLog("UserManager", "Duplicated formation found", WWW_ERROR_CODE.SystemException);
 							throw new ArgumentException();
 						}
 					}
-					array2[j] = unitPosition;
+					positions[j] = unitPosition;
 				}
 				// The value is written without any check on i against Formations.Length, so a save
 				// longer than the array lands in the catch.
-				user.Deck.Formations[i] = array[i];
+				user.Deck.Formations[i] = savedFormations[i];
 			}
-			int num = array.Length;
-			if (num < User.Deck.Formations.Length)
+			int savedCount = savedFormations.Length;
+			if (savedCount < User.Deck.Formations.Length)
 			{
-				// Starts refilling at num - 1, so the last formation that was loaded is also
+				// Starts refilling at savedCount - 1, so the last formation that was loaded is also
 				// overwritten with the default.
-				AddDefaultFormations(num - 1);
+				AddDefaultFormations(savedCount - 1);
 			}
 		}
 		catch (Exception)
@@ -749,19 +749,19 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	{
 		try
 		{
-			int[] array = SaveManager.Instance.LoadGvmDeck();
+			int[] savedUids = SaveManager.Instance.LoadGvmDeck();
 			// Only a save with exactly GVM_DECK_SLOT_NUM_MAX entries is used. Uids no longer owned
 			// are skipped, which leaves the slot's current value in place.
-			if (array.Length != DeckModel.GVM_DECK_SLOT_NUM_MAX)
+			if (savedUids.Length != DeckModel.GVM_DECK_SLOT_NUM_MAX)
 			{
 				throw new ArgumentException();
 			}
 			for (int i = 0; i < DeckModel.GVM_DECK_SLOT_NUM_MAX; i++)
 			{
-				int num = array[i];
-				if (HasUnit(num))
+				int slotUid = savedUids[i];
+				if (HasUnit(slotUid))
 				{
-					user.Deck.GvmDeck[i] = num;
+					user.Deck.GvmDeck[i] = slotUid;
 				}
 			}
 		}
@@ -775,7 +775,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	{
 		// Returns the lowest uid that is not exploring. If there is none, the result stays
 		// int.MaxValue.
-		int num = int.MaxValue;
+		int lowestUid = int.MaxValue;
 		MenuManager instance = MenuManager.Instance;
 		foreach (UnitModel unit in User.Units)
 		{
@@ -783,12 +783,12 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			{
 				continue;
 			}
-			if (unit.Uid < num && !instance.IsExploring(unit.Uid))
+			if (unit.Uid < lowestUid && !instance.IsExploring(unit.Uid))
 			{
-				num = unit.Uid;
+				lowestUid = unit.Uid;
 			}
 		}
-		return num;
+		return lowestUid;
 	}
 
 	private void CreateDefaultGvmDeck()
@@ -824,35 +824,35 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	/// </summary>
 	public void ValidateGvmDeck()
 	{
-		bool flag = false;
+		bool changed = false;
 		for (int i = 0; i < DeckModel.GVM_DECK_SLOT_NUM_MAX; i++)
 		{
-			int num = User.Deck.GvmDeck[i];
+			int slotUid = User.Deck.GvmDeck[i];
 			if (i == 0)
 			{
-				if (num == GameUtility.INVALID_UID || !HasUnit(num))
+				if (slotUid == GameUtility.INVALID_UID || !HasUnit(slotUid))
 				{
-					flag = true;
-					int num2 = FindAlternativeUid();
-					user.Deck.GvmDeck[i] = num2;
+					changed = true;
+					int leaderUid = FindAlternativeUid();
+					user.Deck.GvmDeck[i] = leaderUid;
 					// The new leader may already sit in a later slot. That copy is cleared so the
 					// unit is not placed twice.
 					for (int j = 1; j < DeckModel.GVM_DECK_SLOT_NUM_MAX; j++)
 					{
-						if (user.Deck.GvmDeck[j] == num2)
+						if (user.Deck.GvmDeck[j] == leaderUid)
 						{
 							user.Deck.GvmDeck[j] = GameUtility.INVALID_UID;
 						}
 					}
 				}
 			}
-			else if (num != GameUtility.INVALID_UID && !HasUnit(num))
+			else if (slotUid != GameUtility.INVALID_UID && !HasUnit(slotUid))
 			{
-				flag = true;
+				changed = true;
 				user.Deck.GvmDeck[i] = GameUtility.INVALID_UID;
 			}
 		}
-		if (flag)
+		if (changed)
 		{
 			SaveManager.Instance.SaveGvmDeck(user.Deck.GvmDeck);
 		}
@@ -864,11 +864,11 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		{
 			// Uses the same decode and the same duplicate and range checks as LoadFormations, but
 			// for the single GVM formation value.
-			int num = SaveManager.Instance.LoadGvmFormation();
-			int[] array = new int[DeckModel.DECK_SLOT_NUM_MAX];
-			for (int i = 0; i < array.Length; i++)
+			int formation = SaveManager.Instance.LoadGvmFormation();
+			int[] positions = new int[DeckModel.DECK_SLOT_NUM_MAX];
+			for (int i = 0; i < positions.Length; i++)
 			{
-				int unitPosition = GameUtility.GetUnitPosition(i, num);
+				int unitPosition = GameUtility.GetUnitPosition(i, formation);
 				if (DeckModel.DECK_SLOT_NUM_MAX <= unitPosition)
 				{
 					SaveManager.Instance.SaveErrorLog("UserManager", "Formation unbounds exception", WWW_ERROR_CODE.SystemException);
@@ -876,15 +876,15 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 				}
 				for (int j = 0; j < i; j++)
 				{
-					if (unitPosition == array[j])
+					if (unitPosition == positions[j])
 					{
 						SaveManager.Instance.SaveErrorLog("UserManager", "Duplicated formation found", WWW_ERROR_CODE.SystemException);
 						throw new ArgumentException();
 					}
 				}
-				array[i] = unitPosition;
+				positions[i] = unitPosition;
 			}
-			user.Deck.GvmDeckFormation = num;
+			user.Deck.GvmDeckFormation = formation;
 		}
 		catch (Exception)
 		{
@@ -901,8 +901,8 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	{
 		// The GVM deck counts toward "decked" only while the user is in a guild and the GVM period
 		// is running.
-		bool flag = GuildManager.Instance.HasJoined && IsGvmPeriod();
-		return IsDecked(uid, flag);
+		bool withinGvm = GuildManager.Instance.HasJoined && IsGvmPeriod();
+		return IsDecked(uid, withinGvm);
 	}
 
 	public bool IsDecked(int uid, bool withinGvm)
@@ -1238,16 +1238,16 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		// Several floor records for one dungeon merge into a single UserDungeonModel.
 		Action<int, LoadUserFloorModel, Dictionary<int, UserDungeonModel>> action = delegate(int id, LoadUserFloorModel his, Dictionary<int, UserDungeonModel> dic)
 		{
-			UserDungeonModel value = null;
+			UserDungeonModel dungeon = null;
 			if (dic.ContainsKey(id))
 			{
-				value = dic[id];
-				value.AddFloor(his);
+				dungeon = dic[id];
+				dungeon.AddFloor(his);
 			}
 			else
 			{
-				value = new UserDungeonModel(his);
-				dic.Add(id, value);
+				dungeon = new UserDungeonModel(his);
+				dic.Add(id, dungeon);
 			}
 		};
 		LoadUserFloorModel[] array = dHis;
@@ -1371,8 +1371,8 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			for (int i = 0; i < dungeonList.Count; i++)
 			{
 				DungeonMasterModel dungeonMasterModel = dungeonList[i];
-				int num = 0;
-				bool flag = true;
+				int floorCount = 0;
+				bool allCleared = true;
 				if (!nDungHistory.ContainsKey(dungeonMasterModel.id))
 				{
 					break;
@@ -1381,8 +1381,8 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 				for (int j = 0; j < dungeonMasterModel.floors.Length; j++)
 				{
 					FloorMasterModel floorMasterModel = dungeonMasterModel.floors[j];
-					// num is 0 only on the first floor, so each dungeon id is added once.
-					if (num == 0 && outDungeonList != null)
+					// floorCount is 0 only on the first floor, so each dungeon id is added once.
+					if (floorCount == 0 && outDungeonList != null)
 					{
 						outDungeonList.Add(dungeonMasterModel.id);
 					}
@@ -1393,12 +1393,12 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 					UserFloorModel floor = userDungeonModel.GetFloor(floorMasterModel.id);
 					if (floor == null || !floor.Cleared)
 					{
-						flag = false;
+						allCleared = false;
 						break;
 					}
-					num++;
+					floorCount++;
 				}
-				if (!flag)
+				if (!allCleared)
 				{
 					break;
 				}
@@ -1593,19 +1593,19 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		{
 			return;
 		}
-		int num = 0;
+		int dungIndex = 0;
 		int count = rewardDungs.Count;
-		while (num < count)
+		while (dungIndex < count)
 		{
-			int num2 = rewardDungs[num];
-			DungeonMasterModel rewardDungeon = MasterManager.Instance.GetRewardDungeon(num2);
+			int dungId = rewardDungs[dungIndex];
+			DungeonMasterModel rewardDungeon = MasterManager.Instance.GetRewardDungeon(dungId);
 			if (rewardDungeon != null)
 			{
 				// The counter is stepped here as well, because continue skips the step at the
 				// bottom of the loop.
 				if (rewardDungeon.IsLimited && IsClearDungeon(rewardDungeon.id))
 				{
-					num++;
+					dungIndex++;
 					continue;
 				}
 				if (now < rewardDungeon.BeginAt)
@@ -1617,14 +1617,14 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 				}
 				else if (!(rewardDungeon.EndAt < now))
 				{
-					outDungeonList.Add(num2);
+					outDungeonList.Add(dungId);
 					if (rewardDungeon.EndAt < nextUpdateAt)
 					{
 						nextUpdateAt = rewardDungeon.EndAt;
 					}
 				}
 			}
-			num++;
+			dungIndex++;
 		}
 	}
 
@@ -1679,8 +1679,8 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		for (int i = 0; i < dungeonList.Count; i++)
 		{
 			DungeonMasterModel dungeonMasterModel = dungeonList[i];
-			int num = 0;
-			bool flag = true;
+			int floorCount = 0;
+			bool allCleared = true;
 			if (!tDungHistory.ContainsKey(dungeonMasterModel.id))
 			{
 				break;
@@ -1693,7 +1693,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			for (int j = 0; j < dungeonMasterModel.floors.Length; j++)
 			{
 				FloorMasterModel floorMasterModel = dungeonMasterModel.floors[j];
-				if (num == 0 && outDungeonList != null)
+				if (floorCount == 0 && outDungeonList != null)
 				{
 					outDungeonList.Add(dungeonMasterModel.id);
 				}
@@ -1704,12 +1704,12 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 				UserFloorModel floor = userDungeonModel.GetFloor(floorMasterModel.id);
 				if (floor == null || !floor.Cleared)
 				{
-					flag = false;
+					allCleared = false;
 					break;
 				}
-				num++;
+				floorCount++;
 			}
-			if (!flag)
+			if (!allCleared)
 			{
 				break;
 			}
@@ -1826,10 +1826,10 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		Stack<int> stack = new Stack<int>();
 		DungeonMasterModel dungeon = MasterManager.Instance.GetDungeon(dungeonId);
 		FloorMasterModel[] floors = dungeon.GetFloors(useCopy: true);
-		UserDungeonModel value = null;
+		UserDungeonModel userDungeon = null;
 		if (uDic != null)
 		{
-			uDic.TryGetValue(dungeonId, out value);
+			uDic.TryGetValue(dungeonId, out userDungeon);
 		}
 		for (int i = 0; i < floors.Length; i++)
 		{
@@ -1839,11 +1839,11 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			{
 				continue;
 			}
-			if (value == null)
+			if (userDungeon == null)
 			{
 				break;
 			}
-			UserFloorModel floor = value.GetFloor(floorMasterModel.id);
+			UserFloorModel floor = userDungeon.GetFloor(floorMasterModel.id);
 			if (floor == null || !floor.Cleared)
 			{
 				break;
@@ -1872,7 +1872,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			return floor == null || !floor.Breaked;
 		}
 		FloorMasterModel[] floors = dungeon.GetFloors();
-		bool flag = GameUtility.IsSequentialDungeon(dungeonId);
+		bool isSequential = GameUtility.IsSequentialDungeon(dungeonId);
 		for (int i = 0; i < floors.Length; i++)
 		{
 			FloorMasterModel floorMasterModel = floors[i];
@@ -1888,7 +1888,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 					return false;
 				}
 			}
-			else if (flag)
+			else if (isSequential)
 			{
 				if (floor2 != null && floor2.Breaked)
 				{
@@ -1902,7 +1902,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		}
 		// Reaching the end means every floor was looked at without a decision. Sequential dungeons
 		// then count as new, and others do not.
-		return flag;
+		return isSequential;
 	}
 
 	/// <summary>
@@ -2163,16 +2163,16 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	public bool CanReplaceUnit(int oldUid, int newUnitCost)
 	{
 		int costMax = user.CostMax;
-		int num;
-		for (num = 0; num < DeckModel.DECK_NUM_MAX; num++)
+		int deckIndex;
+		for (deckIndex = 0; deckIndex < DeckModel.DECK_NUM_MAX; deckIndex++)
 		{
-			int cost = user.GetCost(num);
+			int cost = user.GetCost(deckIndex);
 			for (int i = 0; i < DeckModel.DECK_SLOT_NUM_MAX; i++)
 			{
-				int num2 = user.Deck.Decks[num, i];
-				if (num2 == oldUid)
+				int slotUid = user.Deck.Decks[deckIndex, i];
+				if (slotUid == oldUid)
 				{
-					if (costMax < cost - user.GetUnit(num2).Cost + newUnitCost)
+					if (costMax < cost - user.GetUnit(slotUid).Cost + newUnitCost)
 					{
 						return false;
 					}
@@ -2200,14 +2200,14 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		case 1:
 			if (prm1 == GameUtility.TECHNICAL_CONDITION_DISABLE)
 			{
-				foreach (int num2 in decks)
+				foreach (int uid in decks)
 				{
-					if (num2 != GameUtility.INVALID_UID)
+					if (uid != GameUtility.INVALID_UID)
 					{
-						UnitModel unit2 = User.GetUnit(num2);
+						UnitModel unit = User.GetUnit(uid);
 						// Attributes are tested as bits: attribute n matches when bit n of prm2 is
 						// set.
-						if ((1 << (int)unit2.Attr & prm2) != 0)
+						if ((1 << (int)unit.Attr & prm2) != 0)
 						{
 							return GameUtility.TechnicalNgReason.InhibitedAttrError;
 						}
@@ -2216,12 +2216,12 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			}
 			else
 			{
-				foreach (int num3 in decks)
+				foreach (int uid in decks)
 				{
-					if (num3 != GameUtility.INVALID_UID)
+					if (uid != GameUtility.INVALID_UID)
 					{
-						UnitModel unit3 = User.GetUnit(num3);
-						if ((1 << (int)unit3.Attr & prm2) == 0)
+						UnitModel unit = User.GetUnit(uid);
+						if ((1 << (int)unit.Attr & prm2) == 0)
 						{
 							return GameUtility.TechnicalNgReason.NecessaryAttrError;
 						}
@@ -2230,16 +2230,16 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			}
 			return GameUtility.TechnicalNgReason.None;
 		case 2:
-			foreach (int num4 in decks)
+			foreach (int uid in decks)
 			{
-				if (num4 != GameUtility.INVALID_UID)
+				if (uid != GameUtility.INVALID_UID)
 				{
-					UnitModel unit4 = User.GetUnit(num4);
-					if (unit4.Rarity < prm1)
+					UnitModel unit = User.GetUnit(uid);
+					if (unit.Rarity < prm1)
 					{
 						return GameUtility.TechnicalNgReason.RarityLowError;
 					}
-					if (prm2 != 0 && prm2 < unit4.Rarity)
+					if (prm2 != 0 && prm2 < unit.Rarity)
 					{
 						return GameUtility.TechnicalNgReason.RarityHighError;
 					}
@@ -2248,17 +2248,17 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			return GameUtility.TechnicalNgReason.None;
 		case 4:
 		{
-			int num = 0;
+			int totalCost = 0;
 			int[] array = decks;
-			foreach (int num5 in array)
+			foreach (int uid in array)
 			{
-				if (num5 != GameUtility.INVALID_UID)
+				if (uid != GameUtility.INVALID_UID)
 				{
-					UnitModel unit5 = User.GetUnit(num5);
-					num += unit5.Cost;
+					UnitModel unit = User.GetUnit(uid);
+					totalCost += unit.Cost;
 					// Fails as soon as the running cost sum passes prm1, so a deck whose cost is
 					// exactly prm1 passes.
-					if (prm1 < num)
+					if (prm1 < totalCost)
 					{
 						return GameUtility.TechnicalNgReason.CostError;
 					}
@@ -2269,13 +2269,13 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		case 8:
 			if (prm1 == GameUtility.TECHNICAL_CONDITION_DISABLE)
 			{
-				foreach (int num6 in decks)
+				foreach (int uid in decks)
 				{
-					if (num6 != GameUtility.INVALID_UID)
+					if (uid != GameUtility.INVALID_UID)
 					{
-						UnitModel unit6 = User.GetUnit(num6);
-						UnitMasterModel unit7 = MasterManager.Instance.GetUnit(unit6.Id);
-						if ((unit7.mtype & prm2) != 0)
+						UnitModel unit = User.GetUnit(uid);
+						UnitMasterModel unitMaster = MasterManager.Instance.GetUnit(unit.Id);
+						if ((unitMaster.mtype & prm2) != 0)
 						{
 							return GameUtility.TechnicalNgReason.InhibitedTypeError;
 						}
@@ -2284,13 +2284,13 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			}
 			else
 			{
-				foreach (int num7 in decks)
+				foreach (int uid in decks)
 				{
-					if (num7 != GameUtility.INVALID_UID)
+					if (uid != GameUtility.INVALID_UID)
 					{
-						UnitModel unit8 = User.GetUnit(num7);
-						UnitMasterModel unit9 = MasterManager.Instance.GetUnit(unit8.Id);
-						if ((unit9.mtype & prm2) == 0)
+						UnitModel unit = User.GetUnit(uid);
+						UnitMasterModel unitMaster = MasterManager.Instance.GetUnit(unit.Id);
+						if ((unitMaster.mtype & prm2) == 0)
 						{
 							return GameUtility.TechnicalNgReason.NecessaryTypeError;
 						}
@@ -2301,13 +2301,13 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		case 16:
 			if (prm1 == GameUtility.TECHNICAL_CONDITION_DISABLE)
 			{
-				foreach (int num8 in decks)
+				foreach (int uid in decks)
 				{
-					if (num8 != GameUtility.INVALID_UID)
+					if (uid != GameUtility.INVALID_UID)
 					{
-						UnitModel unit10 = User.GetUnit(num8);
-						UnitMasterModel unit11 = MasterManager.Instance.GetUnit(unit10.Id);
-						if (UnitUtility.HasAbilityAssociated(unit11, prm2, true) || UnitUtility.HasAbilityAssociated(unit11, prm3, true) || UnitUtility.HasAbilityAssociated(unit11, prm4, true) || UnitUtility.HasAbilityAssociated(unit11, prm5, true))
+						UnitModel unit = User.GetUnit(uid);
+						UnitMasterModel unitMaster = MasterManager.Instance.GetUnit(unit.Id);
+						if (UnitUtility.HasAbilityAssociated(unitMaster, prm2, true) || UnitUtility.HasAbilityAssociated(unitMaster, prm3, true) || UnitUtility.HasAbilityAssociated(unitMaster, prm4, true) || UnitUtility.HasAbilityAssociated(unitMaster, prm5, true))
 						{
 							return GameUtility.TechnicalNgReason.InhibitedAbilityError;
 						}
@@ -2316,13 +2316,13 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			}
 			else
 			{
-				foreach (int num9 in decks)
+				foreach (int uid in decks)
 				{
-					if (num9 != GameUtility.INVALID_UID)
+					if (uid != GameUtility.INVALID_UID)
 					{
-						UnitModel unit12 = User.GetUnit(num9);
-						UnitMasterModel unit13 = MasterManager.Instance.GetUnit(unit12.Id);
-						if (!UnitUtility.HasAbilityAssociated(unit13, prm2, true) && !UnitUtility.HasAbilityAssociated(unit13, prm3, true) && !UnitUtility.HasAbilityAssociated(unit13, prm4, true) && !UnitUtility.HasAbilityAssociated(unit13, prm5, true))
+						UnitModel unit = User.GetUnit(uid);
+						UnitMasterModel unitMaster = MasterManager.Instance.GetUnit(unit.Id);
+						if (!UnitUtility.HasAbilityAssociated(unitMaster, prm2, true) && !UnitUtility.HasAbilityAssociated(unitMaster, prm3, true) && !UnitUtility.HasAbilityAssociated(unitMaster, prm4, true) && !UnitUtility.HasAbilityAssociated(unitMaster, prm5, true))
 						{
 							return GameUtility.TechnicalNgReason.NecessaryAbilityError;
 						}
@@ -2338,20 +2338,20 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			return GameUtility.TechnicalNgReason.None;
 		case 34:
 		{
-			int num10 = 0;
+			int matchCount = 0;
 			int[] array2 = decks;
-			foreach (int num11 in array2)
+			foreach (int uid in array2)
 			{
-				if (num11 != GameUtility.INVALID_UID)
+				if (uid != GameUtility.INVALID_UID)
 				{
-					UnitModel unit14 = User.GetUnit(num11);
+					UnitModel unit = User.GetUnit(uid);
 					// Counts units whose rarity is at least prm1 and fails once that count passes
 					// prm2.
-					if (prm1 <= unit14.Rarity)
+					if (prm1 <= unit.Rarity)
 					{
-						num10++;
+						matchCount++;
 					}
-					if (prm2 < num10)
+					if (prm2 < matchCount)
 					{
 						return GameUtility.TechnicalNgReason.MonCntRarityError;
 					}
@@ -2361,18 +2361,18 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		}
 		case 36:
 		{
-			int num12 = 0;
+			int matchCount = 0;
 			int[] array3 = decks;
-			foreach (int num13 in array3)
+			foreach (int uid in array3)
 			{
-				if (num13 != GameUtility.INVALID_UID)
+				if (uid != GameUtility.INVALID_UID)
 				{
-					UnitModel unit15 = User.GetUnit(num13);
-					if (prm1 <= unit15.Cost)
+					UnitModel unit = User.GetUnit(uid);
+					if (prm1 <= unit.Cost)
 					{
-						num12++;
+						matchCount++;
 					}
-					if (prm2 < num12)
+					if (prm2 < matchCount)
 					{
 						return GameUtility.TechnicalNgReason.MonCntCostError;
 					}
@@ -2382,18 +2382,18 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		}
 		case 40:
 		{
-			int num14 = 0;
+			int matchCount = 0;
 			int[] array4 = decks;
-			foreach (int num15 in array4)
+			foreach (int uid in array4)
 			{
-				if (num15 != GameUtility.INVALID_UID)
+				if (uid != GameUtility.INVALID_UID)
 				{
-					UnitModel unit16 = User.GetUnit(num15);
-					if ((MasterManager.Instance.GetUnit(unit16.Id).mtype & prm1) != 0)
+					UnitModel unit = User.GetUnit(uid);
+					if ((MasterManager.Instance.GetUnit(unit.Id).mtype & prm1) != 0)
 					{
-						num14++;
+						matchCount++;
 					}
-					if (prm2 < num14)
+					if (prm2 < matchCount)
 					{
 						return GameUtility.TechnicalNgReason.MonCntTypeError;
 					}
@@ -2403,21 +2403,21 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		}
 		case 48:
 		{
-			int num16 = 0;
+			int matchCount = 0;
 			int[] array5 = decks;
-			foreach (int num17 in array5)
+			foreach (int uid in array5)
 			{
-				if (num17 != GameUtility.INVALID_UID)
+				if (uid != GameUtility.INVALID_UID)
 				{
-					UnitModel unit17 = User.GetUnit(num17);
-					UnitMasterModel unit18 = MasterManager.Instance.GetUnit(unit17.Id);
+					UnitModel unit = User.GetUnit(uid);
+					UnitMasterModel unitMaster = MasterManager.Instance.GetUnit(unit.Id);
 					// prm2 holds the allowed count in this rule, so the abilities are read from
 					// prm1 and prm3 to prm5.
-					if (UnitUtility.HasAbilityAssociated(unit18, prm1, true) || UnitUtility.HasAbilityAssociated(unit18, prm3, true) || UnitUtility.HasAbilityAssociated(unit18, prm4, true) || UnitUtility.HasAbilityAssociated(unit18, prm5, true))
+					if (UnitUtility.HasAbilityAssociated(unitMaster, prm1, true) || UnitUtility.HasAbilityAssociated(unitMaster, prm3, true) || UnitUtility.HasAbilityAssociated(unitMaster, prm4, true) || UnitUtility.HasAbilityAssociated(unitMaster, prm5, true))
 					{
-						num16++;
+						matchCount++;
 					}
-					if (prm2 < num16)
+					if (prm2 < matchCount)
 					{
 						return GameUtility.TechnicalNgReason.MonCntAbilityError;
 					}
@@ -2623,14 +2623,14 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 
 	public void LevelUp(int lv, long exp, int maxSta, int maxCost, long nowExp, long nextExp)
 	{
-		bool flag = lv > User.Lv;
+		bool leveledUp = lv > User.Lv;
 		User.Lv = lv;
 		User.Exp = exp;
 		User.CostMax = maxCost;
 		User.NowLvExp = nowExp;
 		User.NextLvExp = nextExp;
 		StatusUpdate();
-		if (flag)
+		if (leveledUp)
 		{
 			// The full time is set to now only when the level actually rose. Passing the same
 			// level again updates the other fields but leaves stamina alone.
@@ -2663,13 +2663,13 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		}
 		else
 		{
-			int[] array = new int[user.SlateReHis.Length + 1];
+			int[] history = new int[user.SlateReHis.Length + 1];
 			for (int i = 0; i < user.SlateReHis.Length; i++)
 			{
-				array[i] = user.SlateReHis[i];
+				history[i] = user.SlateReHis[i];
 			}
-			array[user.SlateReHis.Length] = reId;
-			user.SlateReHis = array;
+			history[user.SlateReHis.Length] = reId;
+			user.SlateReHis = history;
 		}
 	}
 
@@ -2677,11 +2677,11 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 
 	public int[] GetVCogs()
 	{
-		int[] array = new int[3];
-		array[0] = user.VCogs[0];
-		array[1] = user.VCogs[1];
-		array[2] = user.VCogs[2];
-		return array;
+		int[] copy = new int[3];
+		copy[0] = user.VCogs[0];
+		copy[1] = user.VCogs[1];
+		copy[2] = user.VCogs[2];
+		return copy;
 	}
 
 	public void SetVCogs(int val1, int val2, int val3)
@@ -2697,14 +2697,14 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 
 	public int[] GetVEmbs()
 	{
-		int[] array = new int[6];
-		array[0] = user.VEmbs[0];
-		array[1] = user.VEmbs[1];
-		array[2] = user.VEmbs[2];
-		array[3] = user.VEmbs[3];
-		array[4] = user.VEmbs[4];
-		array[5] = user.VEmbs[5];
-		return array;
+		int[] copy = new int[6];
+		copy[0] = user.VEmbs[0];
+		copy[1] = user.VEmbs[1];
+		copy[2] = user.VEmbs[2];
+		copy[3] = user.VEmbs[3];
+		copy[4] = user.VEmbs[4];
+		copy[5] = user.VEmbs[5];
+		return copy;
 	}
 
 	public void SetVEmbs(int val1, int val2, int val3, int val4, int val5, int val6)
@@ -2785,8 +2785,8 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		}
 		// The GP bonus applies only when the GP gacha carries this exact id. Any other id means no
 		// bonus.
-		int num = 12131024;
-		if (fGacha.id != num)
+		int bonusGachaId = 12131024;
+		if (fGacha.id != bonusGachaId)
 		{
 			return null;
 		}
@@ -3371,13 +3371,13 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 
 	public List<int> GetGachaAssetVersions(GameUtility.GachaId gId)
 	{
-		List<int> list = new List<int>();
+		List<int> versions = new List<int>();
 		if (gId == GameUtility.GachaId.NormalAndroid)
 		{
 			GpGachaModel fGacha = User.FGacha;
 			if (fGacha != null)
 			{
-				AddGachaAssetVersions(list, fGacha.bonuses);
+				AddGachaAssetVersions(versions, fGacha.bonuses);
 			}
 		}
 		else if (gId == GameUtility.GachaId.RareAndroid)
@@ -3385,12 +3385,12 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			RareGachaModel rareGachaModel = User.RGacha;
 			if (rareGachaModel != null)
 			{
-				AddGachaAssetVersions(list, rareGachaModel.bonuses);
+				AddGachaAssetVersions(versions, rareGachaModel.bonuses);
 			}
 			RareGachaModel rGacha = User.REGacha;
 			if (rGacha != null)
 			{
-				AddGachaAssetVersions(list, rGacha.bonuses);
+				AddGachaAssetVersions(versions, rGacha.bonuses);
 			}
 		}
 		else if (gId == GameUtility.GachaId.SpecialAndroid)
@@ -3398,12 +3398,12 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			EventGachaModel[] eGacha = User.EGacha;
 			if (eGacha != null)
 			{
-				AddEventGachaAssetVersions(list, eGacha);
+				AddEventGachaAssetVersions(versions, eGacha);
 			}
 			EventGachaModel[] eEGacha = User.EEGacha;
 			if (eEGacha != null)
 			{
-				AddEventGachaAssetVersions(list, eEGacha);
+				AddEventGachaAssetVersions(versions, eEGacha);
 			}
 		}
 		else if (gId == GameUtility.GachaId.ExtraAndroid)
@@ -3411,7 +3411,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			ExtraGachaModel[] spGacha = User.SpGacha;
 			if (spGacha != null)
 			{
-				AddExtraGachaAssetVersions(list, spGacha);
+				AddExtraGachaAssetVersions(versions, spGacha);
 			}
 		}
 		else
@@ -3420,7 +3420,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			// empty list is returned.
 			GameUtility.FatalError(TAG, "GachaId mismatch:" + gId);
 		}
-		return list;
+		return versions;
 	}
 
 	public bool HasNoviceBonus
@@ -3475,11 +3475,11 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	{
 		// Receiving a reward keeps the achieved list unchanged and appends the new entry to the
 		// received list.
-		List<UserReceivedMisModel> list = new List<UserReceivedMisModel>(ReceivedMission);
-		list.Add(missionId);
+		List<UserReceivedMisModel> received = new List<UserReceivedMisModel>(ReceivedMission);
+		received.Add(missionId);
 		UserMissionModel userMissionModel = new UserMissionModel();
 		userMissionModel.Achieved = AchievedMission;
-		userMissionModel.Received = list.ToArray();
+		userMissionModel.Received = received.ToArray();
 		UpdateMission(userMissionModel);
 	}
 
@@ -3487,18 +3487,18 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	{
 		if (misClear != null && misClear.Length != 0)
 		{
-			List<UserAchievedMisModel> list = new List<UserAchievedMisModel>(AchievedMission);
+			List<UserAchievedMisModel> achieved = new List<UserAchievedMisModel>(AchievedMission);
 			foreach (UserAchievedMisModel item in misClear)
 			{
 				// Contains relies on the model's equality, so an entry already listed by that rule
 				// is not added twice.
-				if (!list.Contains(item))
+				if (!achieved.Contains(item))
 				{
-					list.Add(item);
+					achieved.Add(item);
 				}
 			}
 			UserMissionModel userMissionModel = new UserMissionModel();
-			userMissionModel.Achieved = list.ToArray();
+			userMissionModel.Achieved = achieved.ToArray();
 			userMissionModel.Received = ReceivedMission;
 			UpdateMission(userMissionModel, partialUpdate: true);
 		}
@@ -3522,8 +3522,8 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			if (missionInProgress == null)
 			{
 				missionInProgress = new List<int>(1024);
-				GameUtility.MissionType[] array = (GameUtility.MissionType[])Enum.GetValues(typeof(GameUtility.MissionType));
-				foreach (GameUtility.MissionType missionType in array)
+				GameUtility.MissionType[] missionTypes = (GameUtility.MissionType[])Enum.GetValues(typeof(GameUtility.MissionType));
+				foreach (GameUtility.MissionType missionType in missionTypes)
 				{
 					if (missionType == GameUtility.MissionType.Challenge && !IsChallengeDungeonUnlocked())
 					{
@@ -3540,19 +3540,19 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 						{
 							continue;
 						}
-						foreach (Dictionary<int, List<MissionMasterModel>> value in eventMissionDictionaryByType.Values)
+						foreach (Dictionary<int, List<MissionMasterModel>> missionsByCtrlKey in eventMissionDictionaryByType.Values)
 						{
-							if (value == null)
+							if (missionsByCtrlKey == null)
 							{
 								continue;
 							}
-							foreach (List<MissionMasterModel> value2 in value.Values)
+							foreach (List<MissionMasterModel> missions in missionsByCtrlKey.Values)
 							{
-								if (value2 == null)
+								if (missions == null)
 								{
 									continue;
 								}
-								foreach (MissionMasterModel item in value2)
+								foreach (MissionMasterModel item in missions)
 								{
 									if (item != null && item.type == missionType && IsValidMission(missionType, item))
 									{
@@ -3569,14 +3569,14 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 						{
 							continue;
 						}
-						List<MissionMasterModel> list = MasterManager.Instance.MissionDictionaryByType[missionType];
-						if (list == null)
+						List<MissionMasterModel> missions = MasterManager.Instance.MissionDictionaryByType[missionType];
+						if (missions == null)
 						{
 							continue;
 						}
-						for (int j = 0; j < list.Count; j++)
+						for (int j = 0; j < missions.Count; j++)
 						{
-							MissionMasterModel missionMasterModel = list[j];
+							MissionMasterModel missionMasterModel = missions[j];
 							if (IsValidMission(missionType, missionMasterModel))
 							{
 								missionInProgress.Add(missionMasterModel.id);
@@ -3616,40 +3616,40 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	public List<MissionMasterModel> GetLastEventMissionInProgressFromFloor(int floorId)
 	{
 		Dictionary<int, Dictionary<int, List<MissionMasterModel>>> eventMissionDictionaryByType = MasterManager.Instance.EventMissionDictionaryByType;
-		List<MissionMasterModel> list = new List<MissionMasterModel>(16);
+		List<MissionMasterModel> lastMissions = new List<MissionMasterModel>(16);
 		if (eventMissionDictionaryByType == null || eventMissionDictionaryByType.Count == 0)
 		{
-			return list;
+			return lastMissions;
 		}
-		foreach (Dictionary<int, List<MissionMasterModel>> value in eventMissionDictionaryByType.Values)
+		foreach (Dictionary<int, List<MissionMasterModel>> missionsByCtrlKey in eventMissionDictionaryByType.Values)
 		{
-			foreach (int key in value.Keys)
+			foreach (int key in missionsByCtrlKey.Keys)
 			{
 				GameUtility.MissionCtrlKey missionCtrlKey = (GameUtility.MissionCtrlKey)key;
 				if (missionCtrlKey != GameUtility.MissionCtrlKey.EventDungeonClear && missionCtrlKey != GameUtility.MissionCtrlKey.EventDungeonNoContinueClear && missionCtrlKey != GameUtility.MissionCtrlKey.EventUnitKill && missionCtrlKey != GameUtility.MissionCtrlKey.EventAttrClear && missionCtrlKey != GameUtility.MissionCtrlKey.EventNoAttrClear && missionCtrlKey != GameUtility.MissionCtrlKey.EventTypeClear && missionCtrlKey != GameUtility.MissionCtrlKey.EventNoTypeClear && missionCtrlKey != GameUtility.MissionCtrlKey.EventLeaderClear && missionCtrlKey != GameUtility.MissionCtrlKey.EventUnitClear && missionCtrlKey != GameUtility.MissionCtrlKey.EventNoUnitClear && missionCtrlKey != GameUtility.MissionCtrlKey.EventLesserUnitClear && missionCtrlKey != GameUtility.MissionCtrlKey.EventTurnClear && missionCtrlKey != GameUtility.MissionCtrlKey.NormalDungeonClear && missionCtrlKey != GameUtility.MissionCtrlKey.NormalDungeonTypeClear && missionCtrlKey != GameUtility.MissionCtrlKey.NormalDungeonAttrClear && missionCtrlKey != GameUtility.MissionCtrlKey.NormalDungeonUnitKill && missionCtrlKey != GameUtility.MissionCtrlKey.TechnicalDungeonClear && missionCtrlKey != GameUtility.MissionCtrlKey.TechnicalDungeonTypeClear && missionCtrlKey != GameUtility.MissionCtrlKey.TechnicalDungeonAttrClear && missionCtrlKey != GameUtility.MissionCtrlKey.TechnicalDungeonUnitKill)
 				{
 					continue;
 				}
-				List<MissionMasterModel> list2 = new List<MissionMasterModel>();
-				List<MissionMasterModel> list3 = value[key];
-				for (int i = 0; i < list3.Count; i++)
+				List<MissionMasterModel> matched = new List<MissionMasterModel>();
+				List<MissionMasterModel> missions = missionsByCtrlKey[key];
+				for (int i = 0; i < missions.Count; i++)
 				{
-					MissionMasterModel missionMasterModel = list3[i];
+					MissionMasterModel missionMasterModel = missions[i];
 					if (ValidateLastEventMissionInProgressFromFloor(floorId, missionMasterModel))
 					{
-						list2.Add(missionMasterModel);
+						matched.Add(missionMasterModel);
 					}
 				}
-				if (list2.Count > 0)
+				if (matched.Count > 0)
 				{
 					// Sorts by descending seq, so the mission with the highest seq in each control
 					// group is taken.
-					list2.Sort((MissionMasterModel x, MissionMasterModel y) => y.seq - x.seq);
-					list.Add(list2[0]);
+					matched.Sort((MissionMasterModel x, MissionMasterModel y) => y.seq - x.seq);
+					lastMissions.Add(matched[0]);
 				}
 			}
 		}
-		return list;
+		return lastMissions;
 	}
 
 	/// <summary>
@@ -3684,8 +3684,8 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			{
 				for (int i = 2; i <= 5; i++)
 				{
-					int num = (int)m.GetPrm(i);
-					if (num == floorId)
+					int prmFloorId = (int)m.GetPrm(i);
+					if (prmFloorId == floorId)
 					{
 						return true;
 					}
@@ -3696,8 +3696,8 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			{
 				for (int j = 2; j < 8; j++)
 				{
-					int num2 = (int)m.GetPrm(j);
-					if (num2 == floorId)
+					int prmFloorId = (int)m.GetPrm(j);
+					if (prmFloorId == floorId)
 					{
 						return true;
 					}
@@ -3730,8 +3730,8 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			{
 				for (int k = 2; k <= 5; k++)
 				{
-					int num3 = (int)m.GetPrm(k);
-					if (num3 == floorId)
+					int prmFloorId = (int)m.GetPrm(k);
+					if (prmFloorId == floorId)
 					{
 						return true;
 					}
@@ -3742,8 +3742,8 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			{
 				for (int l = 2; l < 8; l++)
 				{
-					int num4 = (int)m.GetPrm(l);
-					if (num4 == floorId)
+					int prmFloorId = (int)m.GetPrm(l);
+					if (prmFloorId == floorId)
 					{
 						return true;
 					}
@@ -3801,7 +3801,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	public List<MissionMasterModel> GetEventMissionInProgressOfDungeon(int dungeonId)
 	{
 		List<MissionMasterModel> missionList = MasterManager.Instance.MissionList;
-		List<MissionMasterModel> list = new List<MissionMasterModel>();
+		List<MissionMasterModel> missions = new List<MissionMasterModel>();
 		for (int i = 0; i < missionList.Count; i++)
 		{
 			MissionMasterModel missionMasterModel = missionList[i];
@@ -3820,12 +3820,12 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 						FloorMasterModel floor = dungeon.GetFloor(dungeonFloorId);
 						if (IsFloorOpen(dungeon, floor))
 						{
-							list.Add(missionMasterModel);
+							missions.Add(missionMasterModel);
 						}
 					}
 					else
 					{
-						list.Add(missionMasterModel);
+						missions.Add(missionMasterModel);
 					}
 				}
 			}
@@ -3846,26 +3846,26 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 					{
 						continue;
 					}
-					list.Add(missionMasterModel);
+					missions.Add(missionMasterModel);
 				}
 			}
 		}
-		return list;
+		return missions;
 	}
 
 	public List<MissionMasterModel> GetCoopMissionInProgressOfDungeon(int dungeonId)
 	{
-		List<MissionMasterModel> list = new List<MissionMasterModel>();
+		List<MissionMasterModel> missions = new List<MissionMasterModel>();
 		List<MissionMasterModel> missionList = MasterManager.Instance.MissionList;
 		for (int i = 0; i < missionList.Count; i++)
 		{
 			MissionMasterModel missionMasterModel = missionList[i];
 			if (missionMasterModel.type == GameUtility.MissionType.CoopEvt && !HasAchieved(missionMasterModel.id) && (int)missionMasterModel.prm2 == dungeonId)
 			{
-				list.Add(missionMasterModel);
+				missions.Add(missionMasterModel);
 			}
 		}
-		return list;
+		return missions;
 	}
 
 	public UserAchievedMisModel[] AchievedMission
@@ -4001,12 +4001,12 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 			long num = 0L;
 			if (mission.prm3 == num)
 			{
-				int num2 = (int)mission.prm2;
-				if (GameUtility.IsNormalDungeon(num2))
+				int dungeonId = (int)mission.prm2;
+				if (GameUtility.IsNormalDungeon(dungeonId))
 				{
-					return IsNormalDungeonAvailable(num2);
+					return IsNormalDungeonAvailable(dungeonId);
 				}
-				return IsTechDungeonAvailable(num2);
+				return IsTechDungeonAvailable(dungeonId);
 			}
 		}
 		return AvailableMissionFloors.Contains((int)mission.prm3);
