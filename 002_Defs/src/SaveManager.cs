@@ -399,8 +399,8 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public void SaveUid(int uid)
 	{
-		int num = LoadUid();
-		if (uid != num)
+		int savedUid = LoadUid();
+		if (uid != savedUid)
 		{
 			ES2.Save(uid, PermanentSaveFilePath + "?tag=uid", settings);
 		}
@@ -550,19 +550,19 @@ public class SaveManager : SingletonMonoBehaviour
 	{
 		if (Exists(PermanentSaveFilePath + "?tag=uuid"))
 		{
-			string text = Load<string>(PermanentSaveFilePath + "?tag=uuid");
+			string uuid = Load<string>(PermanentSaveFilePath + "?tag=uuid");
 			if (!ExistsBackupUUID)
 			{
-				BackupUUID(text);
+				BackupUUID(uuid);
 			}
-			return text;
+			return uuid;
 		}
-		string text2 = LoadBackupUUID();
-		if (!string.IsNullOrEmpty(text2))
+		string backupUuid = LoadBackupUUID();
+		if (!string.IsNullOrEmpty(backupUuid))
 		{
-			SaveUUID(text2);
+			SaveUUID(backupUuid);
 		}
-		return text2;
+		return backupUuid;
 	}
 
 	/// <summary>
@@ -599,18 +599,18 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public int[] LoadFavoriteUnit()
 	{
-		string text = CreateUniqueFilePath(FavoriteFilePath) + "?tag=favorite";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(FavoriteFilePath) + "?tag=favorite";
+		if (Exists(path))
 		{
-			return LoadArray<int>(text);
+			return LoadArray<int>(path);
 		}
-		string text2 = CreateUniqueFilePath(SaveFilePath) + "?tag=favorite";
-		if (Exists(text2))
+		string oldPath = CreateUniqueFilePath(SaveFilePath) + "?tag=favorite";
+		if (Exists(oldPath))
 		{
-			int[] array = LoadArray<int>(text2);
-			SaveFavoriteUnit(array);
-			Delete(text2);
-			return array;
+			int[] favorites = LoadArray<int>(oldPath);
+			SaveFavoriteUnit(favorites);
+			Delete(oldPath);
+			return favorites;
 		}
 		return new int[0];
 	}
@@ -653,20 +653,20 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public bool LoadWeather()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=weather";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=weather";
+		if (Exists(path))
 		{
-			return Load<bool>(text);
+			return Load<bool>(path);
 		}
 		return true;
 	}
 
 	public bool LoadComm()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=comm";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=comm";
+		if (Exists(path))
 		{
-			return Load<bool>(text);
+			return Load<bool>(path);
 		}
 		return false;
 	}
@@ -691,10 +691,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public bool LoadAssetError()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=assetError";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=assetError";
+		if (Exists(path))
 		{
-			return Load<bool>(text);
+			return Load<bool>(path);
 		}
 		return false;
 	}
@@ -768,11 +768,11 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public string LoadPcolCache()
 	{
-		string text = CreateUniqueFilePath(PcolSaveFilePath);
-		if (ES2.Exists(text))
+		string path = CreateUniqueFilePath(PcolSaveFilePath);
+		if (ES2.Exists(path))
 		{
 			isLoadingPcolCache = true;
-			string result = Load<string>(text);
+			string result = Load<string>(path);
 			isLoadingPcolCache = false;
 			return result;
 		}
@@ -822,10 +822,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	private string LoadJsonCacheFile(string fileName)
 	{
-		string text = CreateUniqueFilePath(fileName);
-		if (ES2.Exists(text))
+		string path = CreateUniqueFilePath(fileName);
+		if (ES2.Exists(path))
 		{
-			return ES2.Load<string>(text, settings);
+			return ES2.Load<string>(path, settings);
 		}
 		return null;
 	}
@@ -836,13 +836,13 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public T LoadJsonCache<T>(string fileName) where T : JsonCacheModel
 	{
-		string text = Instance.LoadJsonCacheFile(fileName);
+		string json = Instance.LoadJsonCacheFile(fileName);
 		T result = (T)null;
-		if (!UnityUtility.IsNullOrEmpty(text))
+		if (!UnityUtility.IsNullOrEmpty(json))
 		{
 			try
 			{
-				return JsonUtility.FromJson<T>(text);
+				return JsonUtility.FromJson<T>(json);
 			}
 			catch (Exception)
 			{
@@ -889,12 +889,12 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public Dictionary<int, string> LoadErrorLog()
 	{
-		string text = CreateUniqueFilePath(ErrorLogFilePath) + "?tag=log";
-		if (!Exists(text))
+		string path = CreateUniqueFilePath(ErrorLogFilePath) + "?tag=log";
+		if (!Exists(path))
 		{
 			return null;
 		}
-		return LoadDictionary<int, string>(text);
+		return LoadDictionary<int, string>(path);
 	}
 
 	/// <summary>
@@ -903,10 +903,10 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public void RecErrorLog()
 	{
-		string value = DateTime.Now.ToString();
-		string text = CreateUniqueFilePath(ErrorLogFilePath);
-		ES2.Save(value, text + "?tag=rectime", settings);
-		Delete(text + "?tag=log");
+		string recTime = DateTime.Now.ToString();
+		string path = CreateUniqueFilePath(ErrorLogFilePath);
+		ES2.Save(recTime, path + "?tag=rectime", settings);
+		Delete(path + "?tag=log");
 	}
 
 	/// <summary>
@@ -926,19 +926,19 @@ public class SaveManager : SingletonMonoBehaviour
 		{
 			return true;
 		}
-		foreach (string value in dictionary.Values)
+		foreach (string message in dictionary.Values)
 		{
-			if (value.IndexOf(GameUtility.DISK_FULL_SEARCH) > 0)
+			if (message.IndexOf(GameUtility.DISK_FULL_SEARCH) > 0)
 			{
 				return true;
 			}
 		}
-		string text = CreateUniqueFilePath(ErrorLogFilePath) + "?tag=rectime";
-		if (!Exists(text))
+		string path = CreateUniqueFilePath(ErrorLogFilePath) + "?tag=rectime";
+		if (!Exists(path))
 		{
 			return true;
 		}
-		string data = Load<string>(text);
+		string data = Load<string>(path);
 		// Parsed with the current culture, matching how RecErrorLog wrote it with
 		// DateTime.Now.ToString().
 		DateTime dateTime = DateTime.Parse(data);
@@ -953,10 +953,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public int LoadLastReceivableSlateReward()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=slate";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=slate";
+		if (Exists(path))
 		{
-			return Load<int>(text);
+			return Load<int>(path);
 		}
 		return 0;
 	}
@@ -968,10 +968,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public bool LoadSlateRewardCheckLater()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=slate_check";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=slate_check";
+		if (Exists(path))
 		{
-			return Load<bool>(text);
+			return Load<bool>(path);
 		}
 		return false;
 	}
@@ -983,10 +983,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public long LoadLastGachaEventAt()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=last_gacha";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=last_gacha";
+		if (Exists(path))
 		{
-			return Load<long>(text);
+			return Load<long>(path);
 		}
 		return GameUtility.VERY_OLD_DATE_TIME.Ticks;
 	}
@@ -998,10 +998,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public long LoadLastTradeEventAt(int index)
 	{
-		string text = $"{CreateUniqueFilePath(SaveFilePath)}?tag=last_trade{index}";
-		if (Exists(text))
+		string path = $"{CreateUniqueFilePath(SaveFilePath)}?tag=last_trade{index}";
+		if (Exists(path))
 		{
-			return Load<long>(text);
+			return Load<long>(path);
 		}
 		return GameUtility.VERY_OLD_DATE_TIME.Ticks;
 	}
@@ -1013,10 +1013,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public long LoadLastPackageUpdateAt(int index)
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=last_package" + index;
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=last_package" + index;
+		if (Exists(path))
 		{
-			return Load<long>(text);
+			return Load<long>(path);
 		}
 		return GameUtility.VERY_OLD_DATE_TIME.Ticks;
 	}
@@ -1030,10 +1030,10 @@ public class SaveManager : SingletonMonoBehaviour
 	public int LoadUserLvWhenCheckReleaseDungeon(bool isForTab)
 	{
 		string str = (!isForTab) ? "last_lv_trade_button" : "last_lv_trade_tab";
-		string text = $"{CreateUniqueFilePath(SaveFilePath)}?tag={str}";
-		if (Exists(text))
+		string path = $"{CreateUniqueFilePath(SaveFilePath)}?tag={str}";
+		if (Exists(path))
 		{
-			return Load<int>(text);
+			return Load<int>(path);
 		}
 		return 1;
 	}
@@ -1045,68 +1045,68 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public SortUtility.SortType LoadSortType(SortUtility.SortPlace place)
 	{
-		string text = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=sort" + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=sort");
-		if (Exists(text))
+		string path = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=sort" + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=sort");
+		if (Exists(path))
 		{
-			return Load<SortUtility.SortType>(text);
+			return Load<SortUtility.SortType>(path);
 		}
 		return SortUtility.GetDefaultSortType(place);
 	}
 
 	public SortUtility.SortType[] LoadCustomSortTypes(SortUtility.SortPlace place)
 	{
-		string text = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=customSorts" + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=customSorts");
-		if (Exists(text))
+		string path = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=customSorts" + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=customSorts");
+		if (Exists(path))
 		{
-			return LoadArray<SortUtility.SortType>(text);
+			return LoadArray<SortUtility.SortType>(path);
 		}
 		// Default custom sort: the place's default type first, None for the remaining depths.
-		SortUtility.SortType[] array = new SortUtility.SortType[SortUtility.SORT_DEPTH_MAX];
+		SortUtility.SortType[] sortTypes = new SortUtility.SortType[SortUtility.SORT_DEPTH_MAX];
 		for (int i = 0; i < SortUtility.SORT_DEPTH_MAX; i++)
 		{
 			if (i == 0)
 			{
-				array[0] = SortUtility.GetDefaultSortType(place);
+				sortTypes[0] = SortUtility.GetDefaultSortType(place);
 			}
 			else
 			{
-				array[i] = SortUtility.SortType.None;
+				sortTypes[i] = SortUtility.SortType.None;
 			}
 		}
-		return array;
+		return sortTypes;
 	}
 
 	public bool[] LoadSortOrders(SortUtility.SortPlace place)
 	{
-		string text = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=sortOrders" + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=sortOrders");
-		if (Exists(text))
+		string path = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=sortOrders" + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=sortOrders");
+		if (Exists(path))
 		{
-			return LoadArray<bool>(text);
+			return LoadArray<bool>(path);
 		}
-		bool[] array = new bool[SortUtility.SORT_DEPTH_MAX];
+		bool[] sortOrders = new bool[SortUtility.SORT_DEPTH_MAX];
 		for (int i = 0; i < SortUtility.SORT_DEPTH_MAX; i++)
 		{
-			array[i] = false;
+			sortOrders[i] = false;
 		}
-		return array;
+		return sortOrders;
 	}
 
 	public bool LoadNoUsedPriority(SortUtility.SortPlace place)
 	{
-		string text = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=noUsedPriority" + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=noUsedPriority");
-		if (Exists(text))
+		string path = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=noUsedPriority" + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=noUsedPriority");
+		if (Exists(path))
 		{
-			return Load<bool>(text);
+			return Load<bool>(path);
 		}
 		return true;
 	}
 
 	public int LoadFilter(SortUtility.FilterType type, SortUtility.SortPlace place)
 	{
-		string text = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=" + type + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=" + type);
-		if (Exists(text))
+		string path = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=" + type + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=" + type);
+		if (Exists(path))
 		{
-			return Load<int>(text);
+			return Load<int>(path);
 		}
 		return 0;
 	}
@@ -1118,61 +1118,61 @@ public class SaveManager : SingletonMonoBehaviour
 	public bool LoadNewFormatFilter(SortUtility.FilterType type, UnitAbilityHelper filter, SortUtility.SortPlace place)
 	{
 		string path = CreateUniqueFilePath(SortFilePath) + "?tag=new" + type + place;
-		bool flag = filter.LoadDisk(path);
-		if (flag)
+		bool found = filter.LoadDisk(path);
+		if (found)
 		{
 			filter.Load();
 		}
-		return flag;
+		return found;
 	}
 
 	public HashSet<int> LoadBadgeFilter(SortUtility.SortPlace place)
 	{
 		// Badge and preference keys also always append the place.
-		string text = CreateUniqueFilePath(SortFilePath) + "?tag=badge" + place;
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SortFilePath) + "?tag=badge" + place;
+		if (Exists(path))
 		{
-			return LoadHashSet<int>(text);
+			return LoadHashSet<int>(path);
 		}
 		return new HashSet<int>();
 	}
 
 	public bool LoadIsTypeFilterAnd(SortUtility.SortPlace place)
 	{
-		string text = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=isTypeFilterAnd" + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=isTypeFilterAnd");
-		if (Exists(text))
+		string path = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=isTypeFilterAnd" + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=isTypeFilterAnd");
+		if (Exists(path))
 		{
-			return Load<bool>(text);
+			return Load<bool>(path);
 		}
 		return true;
 	}
 
 	public bool LoadIsAbilityFilterAnd(SortUtility.SortPlace place)
 	{
-		string text = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=isAbilityFilterAnd" + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=isAbilityFilterAnd");
-		if (Exists(text))
+		string path = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=isAbilityFilterAnd" + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=isAbilityFilterAnd");
+		if (Exists(path))
 		{
-			return Load<bool>(text);
+			return Load<bool>(path);
 		}
 		return true;
 	}
 
 	public bool LoadIsBadgeFilterAnd(SortUtility.SortPlace place)
 	{
-		string text = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=isBadgeFilterAnd" + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=isBadgeFilterAnd");
-		if (Exists(text))
+		string path = (place != 0) ? (CreateUniqueFilePath(SortFilePath) + "?tag=isBadgeFilterAnd" + place) : (CreateUniqueFilePath(SortFilePath) + "?tag=isBadgeFilterAnd");
+		if (Exists(path))
 		{
-			return Load<bool>(text);
+			return Load<bool>(path);
 		}
 		return true;
 	}
 
 	public int LoadSortPreferenceFlag(SortUtility.SortPlace place)
 	{
-		string text = CreateUniqueFilePath(SortFilePath) + "?tag=preference" + place;
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SortFilePath) + "?tag=preference" + place;
+		if (Exists(path))
 		{
-			return Load<int>(text);
+			return Load<int>(path);
 		}
 		return 0;
 	}
@@ -1314,10 +1314,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public int LoadHowToVersion()
 	{
-		string text = SaveFilePath + "?tag=howto";
-		if (Exists(text))
+		string path = SaveFilePath + "?tag=howto";
+		if (Exists(path))
 		{
-			return Load<int>(text);
+			return Load<int>(path);
 		}
 		return 0;
 	}
@@ -1369,19 +1369,19 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public int LoadActiveDeckIndex()
 	{
-		string text = CreateUniqueFilePath(SaveDeckPath) + "?tag=active";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveDeckPath) + "?tag=active";
+		if (Exists(path))
 		{
-			int num = Load<int>(text);
-			if (num < 0)
+			int index = Load<int>(path);
+			if (index < 0)
 			{
-				num = 0;
+				index = 0;
 			}
-			if (num > DeckModel.DECK_NUM_MAX - 1)
+			if (index > DeckModel.DECK_NUM_MAX - 1)
 			{
-				num = DeckModel.DECK_NUM_MAX - 1;
+				index = DeckModel.DECK_NUM_MAX - 1;
 			}
-			return num;
+			return index;
 		}
 		return 0;
 	}
@@ -1400,10 +1400,10 @@ public class SaveManager : SingletonMonoBehaviour
 	{
 		try
 		{
-			string text = CreateUniqueFilePath(SaveDeckPath) + "?tag=deckNames";
-			if (Exists(text))
+			string path = CreateUniqueFilePath(SaveDeckPath) + "?tag=deckNames";
+			if (Exists(path))
 			{
-				return LoadArray<string>(text);
+				return LoadArray<string>(path);
 			}
 			return new string[0];
 		}
@@ -1443,10 +1443,10 @@ public class SaveManager : SingletonMonoBehaviour
 	{
 		try
 		{
-			string text = CreateUniqueFilePath(SaveDeckPath) + "?tag=formations";
-			if (Exists(text))
+			string path = CreateUniqueFilePath(SaveDeckPath) + "?tag=formations";
+			if (Exists(path))
 			{
-				return LoadArray<int>(text);
+				return LoadArray<int>(path);
 			}
 			return new int[0];
 		}
@@ -1468,10 +1468,10 @@ public class SaveManager : SingletonMonoBehaviour
 	{
 		try
 		{
-			string text = CreateUniqueFilePath(SaveDeckPath) + "?tag=gvm_formation";
-			if (Exists(text))
+			string path = CreateUniqueFilePath(SaveDeckPath) + "?tag=gvm_formation";
+			if (Exists(path))
 			{
-				return Load<int>(text);
+				return Load<int>(path);
 			}
 			return 12816;
 		}
@@ -1490,10 +1490,10 @@ public class SaveManager : SingletonMonoBehaviour
 	{
 		try
 		{
-			string text = CreateUniqueFilePath(SaveDeckPath) + "?tag=view";
-			if (Exists(text))
+			string path = CreateUniqueFilePath(SaveDeckPath) + "?tag=view";
+			if (Exists(path))
 			{
-				return Load<bool>(text);
+				return Load<bool>(path);
 			}
 			return false;
 		}
@@ -1523,29 +1523,29 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public void SaveExplore(ExploreStateModel explore)
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=explore" + explore.seq;
-		ES2.Save(explore.hour, text + "hour", settings);
-		ES2.Save(explore.muid, text + "muid", settings);
-		ES2.Save(explore.hash, text + "hash", settings);
-		ES2.Save(explore.beginAt, text + "beginAt", settings);
-		ES2.Save(explore.endAt, text + "endAt", settings);
-		ES2.Save(explore.gFlg, text + "gFlg", settings);
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=explore" + explore.seq;
+		ES2.Save(explore.hour, path + "hour", settings);
+		ES2.Save(explore.muid, path + "muid", settings);
+		ES2.Save(explore.hash, path + "hash", settings);
+		ES2.Save(explore.beginAt, path + "beginAt", settings);
+		ES2.Save(explore.endAt, path + "endAt", settings);
+		ES2.Save(explore.gFlg, path + "gFlg", settings);
 	}
 
 	public ExploreStateModel LoadExplore(int seq)
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=explore" + seq;
-		if (Exists(text + "hour") && Exists(text + "muid") && Exists(text + "hash") && Exists(text + "beginAt") && Exists(text + "endAt") && Exists(text + "gFlg"))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=explore" + seq;
+		if (Exists(path + "hour") && Exists(path + "muid") && Exists(path + "hash") && Exists(path + "beginAt") && Exists(path + "endAt") && Exists(path + "gFlg"))
 		{
 			return new ExploreStateModel
 			{
 				seq = seq,
-				hour = Load<int>(text + "hour"),
-				muid = Load<int>(text + "muid"),
-				hash = Load<string>(text + "hash"),
-				beginAt = Load<string>(text + "beginAt"),
-				endAt = Load<string>(text + "endAt"),
-				gFlg = Load<int>(text + "gFlg")
+				hour = Load<int>(path + "hour"),
+				muid = Load<int>(path + "muid"),
+				hash = Load<string>(path + "hash"),
+				beginAt = Load<string>(path + "beginAt"),
+				endAt = Load<string>(path + "endAt"),
+				gFlg = Load<int>(path + "gFlg")
 			};
 		}
 		// With any field missing, an empty state is returned that still carries the requested
@@ -1562,10 +1562,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public bool LoadRestoreExplore()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=explore_r";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=explore_r";
+		if (Exists(path))
 		{
-			return Load<bool>(text);
+			return Load<bool>(path);
 		}
 		return false;
 	}
@@ -1600,21 +1600,21 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public void DeleteAllExtTutorial()
 	{
-		string text = string.Empty;
-		text = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorial";
-		Delete(text);
-		text = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialStun";
-		Delete(text);
-		text = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialBoss";
-		Delete(text);
-		text = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialAddAttack0";
-		Delete(text);
-		text = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialBadge0";
-		Delete(text);
-		text = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialBadge1";
-		Delete(text);
-		text = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialChallenge";
-		Delete(text);
+		string path = string.Empty;
+		path = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorial";
+		Delete(path);
+		path = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialStun";
+		Delete(path);
+		path = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialBoss";
+		Delete(path);
+		path = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialAddAttack0";
+		Delete(path);
+		path = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialBadge0";
+		Delete(path);
+		path = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialBadge1";
+		Delete(path);
+		path = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialChallenge";
+		Delete(path);
 	}
 
 	/// <summary>
@@ -1622,11 +1622,11 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public bool IsExtTutorialFlagExist()
 	{
-		string text = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorial";
-		if (!Exists(text))
+		string path = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorial";
+		if (!Exists(path))
 		{
-			text = CreateUniqueFilePath(SaveFilePath) + "?tag=tutorial";
-			if (!Exists(text))
+			path = CreateUniqueFilePath(SaveFilePath) + "?tag=tutorial";
+			if (!Exists(path))
 			{
 				return false;
 			}
@@ -1645,16 +1645,16 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public int LoadExtTutorialFlag()
 	{
-		string text = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorial";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorial";
+		if (Exists(path))
 		{
-			return Load<int>(text);
+			return Load<int>(path);
 		}
-		string text2 = CreateUniqueFilePath(SaveFilePath) + "?tag=tutorial";
-		if (Exists(text2))
+		string oldPath = CreateUniqueFilePath(SaveFilePath) + "?tag=tutorial";
+		if (Exists(oldPath))
 		{
-			int result = Load<int>(text2);
-			Delete(text2);
+			int result = Load<int>(oldPath);
+			Delete(oldPath);
 			return result;
 		}
 		return 0;
@@ -1663,18 +1663,18 @@ public class SaveManager : SingletonMonoBehaviour
 	public bool LoadStunTutorialFlag()
 	{
 		int num = -1;
-		string text = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialStun";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialStun";
+		if (Exists(path))
 		{
-			num = (Load<bool>(text) ? 1 : 0);
+			num = (Load<bool>(path) ? 1 : 0);
 		}
 		else
 		{
-			string text2 = CreateUniqueFilePath(SaveFilePath) + "?tag=tutorialStun";
-			if (Exists(text2))
+			string oldPath = CreateUniqueFilePath(SaveFilePath) + "?tag=tutorialStun";
+			if (Exists(oldPath))
 			{
-				bool flag = Load<bool>(text2);
-				Delete(text2);
+				bool flag = Load<bool>(oldPath);
+				Delete(oldPath);
 				num = (flag ? 1 : 0);
 			}
 		}
@@ -1684,18 +1684,18 @@ public class SaveManager : SingletonMonoBehaviour
 	public bool LoadBossTutorialFlag()
 	{
 		bool result = false;
-		string text = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialBoss";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialBoss";
+		if (Exists(path))
 		{
-			result = Load<bool>(text);
+			result = Load<bool>(path);
 		}
 		else
 		{
-			string text2 = CreateUniqueFilePath(SaveFilePath) + "?tag=tutorialBoss";
-			if (Exists(text2))
+			string oldPath = CreateUniqueFilePath(SaveFilePath) + "?tag=tutorialBoss";
+			if (Exists(oldPath))
 			{
-				result = Load<bool>(text2);
-				Delete(text2);
+				result = Load<bool>(oldPath);
+				Delete(oldPath);
 			}
 		}
 		return result;
@@ -1704,18 +1704,18 @@ public class SaveManager : SingletonMonoBehaviour
 	public bool LoadBadgeTutorialFlag(int index)
 	{
 		bool result = false;
-		string text = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialBadge" + UnityUtility.NumString(index);
-		if (Exists(text))
+		string path = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialBadge" + UnityUtility.NumString(index);
+		if (Exists(path))
 		{
-			result = Load<bool>(text);
+			result = Load<bool>(path);
 		}
 		else
 		{
-			string text2 = CreateUniqueFilePath(SaveFilePath) + "?tag=tutorialBadge" + UnityUtility.NumString(index);
-			if (Exists(text2))
+			string oldPath = CreateUniqueFilePath(SaveFilePath) + "?tag=tutorialBadge" + UnityUtility.NumString(index);
+			if (Exists(oldPath))
 			{
-				result = Load<bool>(text2);
-				Delete(text2);
+				result = Load<bool>(oldPath);
+				Delete(oldPath);
 			}
 		}
 		return result;
@@ -1724,18 +1724,18 @@ public class SaveManager : SingletonMonoBehaviour
 	public bool LoadAddAttackTutorialFlag(int index)
 	{
 		bool result = false;
-		string text = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialAddAttack" + UnityUtility.NumString(index);
-		if (Exists(text))
+		string path = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialAddAttack" + UnityUtility.NumString(index);
+		if (Exists(path))
 		{
-			result = Load<bool>(text);
+			result = Load<bool>(path);
 		}
 		else
 		{
-			string text2 = CreateUniqueFilePath(SaveFilePath) + "?tag=tutorialAddAttack" + UnityUtility.NumString(index);
-			if (Exists(text2))
+			string oldPath = CreateUniqueFilePath(SaveFilePath) + "?tag=tutorialAddAttack" + UnityUtility.NumString(index);
+			if (Exists(oldPath))
 			{
-				result = Load<bool>(text2);
-				Delete(text2);
+				result = Load<bool>(oldPath);
+				Delete(oldPath);
 			}
 		}
 		return result;
@@ -1743,10 +1743,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public bool LoadChallengeTutorialFlag()
 	{
-		string text = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialChallenge";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=tutorialChallenge";
+		if (Exists(path))
 		{
-			return Load<bool>(text);
+			return Load<bool>(path);
 		}
 		return false;
 	}
@@ -1765,10 +1765,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public int LoadVsTicketBet()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=bet";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=bet";
+		if (Exists(path))
 		{
-			return Load<int>(text);
+			return Load<int>(path);
 		}
 		return 1;
 	}
@@ -1780,10 +1780,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public bool LoadLastBpFeverFlag()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=lastbpfvr";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=lastbpfvr";
+		if (Exists(path))
 		{
-			return Load<bool>(text);
+			return Load<bool>(path);
 		}
 		return false;
 	}
@@ -1809,10 +1809,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public int LoadLastInvitationCheckDay()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=inv";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=inv";
+		if (Exists(path))
 		{
-			return Load<int>(text);
+			return Load<int>(path);
 		}
 		return 0;
 	}
@@ -1824,10 +1824,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public Defs.GuildRole LoadLastGuildRole()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=guildRole";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=guildRole";
+		if (Exists(path))
 		{
-			return (Defs.GuildRole)Load<int>(text);
+			return (Defs.GuildRole)Load<int>(path);
 		}
 		return Defs.GuildRole.None;
 	}
@@ -1842,10 +1842,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public DateTime LoadLastUserRtDataRequestTime()
 	{
-		string text = CreateUniqueFilePath(UserRTDataFilePath) + "?tag=lastRequestTime";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(UserRTDataFilePath) + "?tag=lastRequestTime";
+		if (Exists(path))
 		{
-			long dateData = Load<long>(text);
+			long dateData = Load<long>(path);
 			return DateTime.FromBinary(dateData);
 		}
 		return GameUtility.VERY_OLD_DATE_TIME;
@@ -1858,10 +1858,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public Dictionary<int, bool> LoadUserCognomen()
 	{
-		string text = CreateUniqueFilePath(UserRTDataFilePath) + "?tag=cognomen";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(UserRTDataFilePath) + "?tag=cognomen";
+		if (Exists(path))
 		{
-			return LoadDictionary<int, bool>(text);
+			return LoadDictionary<int, bool>(path);
 		}
 		return null;
 	}
@@ -1873,10 +1873,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public Dictionary<int, bool> LoadUserEmblem()
 	{
-		string text = CreateUniqueFilePath(UserRTDataFilePath) + "?tag=emblem";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(UserRTDataFilePath) + "?tag=emblem";
+		if (Exists(path))
 		{
-			return LoadDictionary<int, bool>(text);
+			return LoadDictionary<int, bool>(path);
 		}
 		return null;
 	}
@@ -1888,10 +1888,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public bool LoadIgnoreNewUserInfo()
 	{
-		string text = CreateUniqueFilePath(UserRTDataFilePath) + "?tag=ignoreNew";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(UserRTDataFilePath) + "?tag=ignoreNew";
+		if (Exists(path))
 		{
-			return Load<bool>(text);
+			return Load<bool>(path);
 		}
 		return false;
 	}
@@ -1926,18 +1926,18 @@ public class SaveManager : SingletonMonoBehaviour
 		{
 			foreach (KeyValuePair<int, MailModel> mail in mails)
 			{
-				MailModel value = mail.Value;
-				if (value.mail.recBeginAt == null)
+				MailModel mailModel = mail.Value;
+				if (mailModel.mail.recBeginAt == null)
 				{
-					value.mail.recBeginAt = string.Empty;
+					mailModel.mail.recBeginAt = string.Empty;
 				}
-				if (value.mail.recEndAt == null)
+				if (mailModel.mail.recEndAt == null)
 				{
-					value.mail.recEndAt = string.Empty;
+					mailModel.mail.recEndAt = string.Empty;
 				}
-				if (value.mail.distFinish == null)
+				if (mailModel.mail.distFinish == null)
 				{
-					value.mail.distFinish = string.Empty;
+					mailModel.mail.distFinish = string.Empty;
 				}
 				dictionary.Add(mail.Key, JSONSerializer.Serialize(mail.Value));
 			}
@@ -1954,13 +1954,13 @@ public class SaveManager : SingletonMonoBehaviour
 		try
 		{
 			Dictionary<int, MailModel> dictionary = new Dictionary<int, MailModel>(UnityUtility.IntComparer);
-			string text = CreateUniqueFilePath(MailSaveFilePath) + "?tag=mails";
-			if (Exists(text))
+			string path = CreateUniqueFilePath(MailSaveFilePath) + "?tag=mails";
+			if (Exists(path))
 			{
-				Dictionary<int, string> dictionary2 = LoadDictionary<int, string>(text);
-				if (dictionary2 != null)
+				Dictionary<int, string> serializedMails = LoadDictionary<int, string>(path);
+				if (serializedMails != null)
 				{
-					foreach (KeyValuePair<int, string> item in dictionary2)
+					foreach (KeyValuePair<int, string> item in serializedMails)
 					{
 						dictionary.Add(item.Key, JSONSerializer.Deserialize<MailModel>(item.Value, false));
 					}
@@ -1983,10 +1983,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public string LoadLoginBonusStamina()
 	{
-		string text = CreateUniqueFilePath(MenuFilePath) + "?tag=login_bonus";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(MenuFilePath) + "?tag=login_bonus";
+		if (Exists(path))
 		{
-			return Load<string>(text);
+			return Load<string>(path);
 		}
 		return string.Empty;
 	}
@@ -1998,10 +1998,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public int LoadDungeonFilterFlag()
 	{
-		string text = CreateUniqueFilePath(MenuFilePath) + "?tag=dung_filter";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(MenuFilePath) + "?tag=dung_filter";
+		if (Exists(path))
 		{
-			return Load<int>(text);
+			return Load<int>(path);
 		}
 		return 0;
 	}
@@ -2013,10 +2013,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public Defs.PtAssistType LoadPtAssist()
 	{
-		string text = CreateUniqueFilePath(MenuFilePath) + "?tag=pt_assist";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(MenuFilePath) + "?tag=pt_assist";
+		if (Exists(path))
 		{
-			return (Defs.PtAssistType)Load<int>(text);
+			return (Defs.PtAssistType)Load<int>(path);
 		}
 		return Defs.PtAssistType.Detail;
 	}
@@ -2056,10 +2056,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public bool LoadHasBecomeMaster()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=master_change";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=master_change";
+		if (Exists(path))
 		{
-			return Load<bool>(text);
+			return Load<bool>(path);
 		}
 		return false;
 	}
@@ -2071,10 +2071,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public long LoadApRecoverTime()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=ap_recover_time";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=ap_recover_time";
+		if (Exists(path))
 		{
-			return Load<long>(text);
+			return Load<long>(path);
 		}
 		return 0L;
 	}
@@ -2086,10 +2086,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public bool LoadCheckMissionLater()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=check_mission";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=check_mission";
+		if (Exists(path))
 		{
-			return Load<bool>(text);
+			return Load<bool>(path);
 		}
 		return false;
 	}
@@ -2101,10 +2101,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public int LoadLastMissionCount()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=mission_count";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=mission_count";
+		if (Exists(path))
 		{
-			return Load<int>(text);
+			return Load<int>(path);
 		}
 		return 0;
 	}
@@ -2116,10 +2116,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public HashSet<int> LoadConfirmedMissions()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=conf_missions";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=conf_missions";
+		if (Exists(path))
 		{
-			return LoadHashSet<int>(text);
+			return LoadHashSet<int>(path);
 		}
 		return new HashSet<int>();
 	}
@@ -2131,11 +2131,11 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public int LoadMyJoinedEventId()
 	{
-		string text = CreateUniqueFilePath(CoopFilePath) + "?tag=myJoinedEventId";
+		string path = CreateUniqueFilePath(CoopFilePath) + "?tag=myJoinedEventId";
 		int result = 0;
-		if (Exists(text))
+		if (Exists(path))
 		{
-			result = Load<int>(text);
+			result = Load<int>(path);
 		}
 		return result;
 	}
@@ -2147,10 +2147,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public int LoadLastRewardCp()
 	{
-		string text = CreateUniqueFilePath(CoopFilePath) + "?tag=lastRewardCp";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(CoopFilePath) + "?tag=lastRewardCp";
+		if (Exists(path))
 		{
-			return Load<int>(text);
+			return Load<int>(path);
 		}
 		return 0;
 	}
@@ -2162,18 +2162,18 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public bool LoadMatchingEntered()
 	{
-		string text = CreateUniqueFilePath(CoopFilePath) + "?tag=matchingEntered";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(CoopFilePath) + "?tag=matchingEntered";
+		if (Exists(path))
 		{
-			return Load<bool>(text);
+			return Load<bool>(path);
 		}
 		return false;
 	}
 
 	public bool IsMatchingEnteredExists()
 	{
-		string text = CreateUniqueFilePath(CoopFilePath) + "?tag=matchingEntered";
-		return Exists(text);
+		string path = CreateUniqueFilePath(CoopFilePath) + "?tag=matchingEntered";
+		return Exists(path);
 	}
 
 	/// <summary>
@@ -2185,8 +2185,8 @@ public class SaveManager : SingletonMonoBehaviour
 		{
 			MpMsgSettings.SaveClass saveClass = new MpMsgSettings.SaveClass();
 			saveClass.msgs = userMsgs;
-			string value = JsonUtility.ToJson(saveClass);
-			ES2.Save(value, CreateUniqueFilePath(CoopFilePath) + "?tag=msgs", settings);
+			string json = JsonUtility.ToJson(saveClass);
+			ES2.Save(json, CreateUniqueFilePath(CoopFilePath) + "?tag=msgs", settings);
 		}
 	}
 
@@ -2195,16 +2195,16 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public MpMsgSettings[] LoadUserMsgs()
 	{
-		string text = CreateUniqueFilePath(CoopFilePath) + "?tag=msgs";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(CoopFilePath) + "?tag=msgs";
+		if (Exists(path))
 		{
-			string text2 = Load<string>(text);
-			if (!string.IsNullOrEmpty(text2))
+			string json = Load<string>(path);
+			if (!string.IsNullOrEmpty(json))
 			{
 				MpMsgSettings[] result = null;
 				try
 				{
-					MpMsgSettings.SaveClass saveClass = JsonUtility.FromJson<MpMsgSettings.SaveClass>(text2);
+					MpMsgSettings.SaveClass saveClass = JsonUtility.FromJson<MpMsgSettings.SaveClass>(json);
 					if (saveClass != null)
 					{
 						result = saveClass.msgs;
@@ -2226,8 +2226,8 @@ public class SaveManager : SingletonMonoBehaviour
 			MpRtMapPointModel[] points = mapPoints.ToArray();
 			MpRtMapPointModel.SaveClass saveClass = new MpRtMapPointModel.SaveClass();
 			saveClass.points = points;
-			string value = JsonUtility.ToJson(saveClass);
-			ES2.Save(value, CreateUniqueFilePath(CoopFilePath) + "?tag=map", settings);
+			string json = JsonUtility.ToJson(saveClass);
+			ES2.Save(json, CreateUniqueFilePath(CoopFilePath) + "?tag=map", settings);
 		}
 	}
 
@@ -2237,28 +2237,28 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public List<MpRtMapPointModel> LoadCoopMap()
 	{
-		string text = CreateUniqueFilePath(CoopFilePath) + "?tag=map";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(CoopFilePath) + "?tag=map";
+		if (Exists(path))
 		{
-			string text2 = Load<string>(text);
-			if (!string.IsNullOrEmpty(text2))
+			string json = Load<string>(path);
+			if (!string.IsNullOrEmpty(json))
 			{
-				List<MpRtMapPointModel> list = null;
+				List<MpRtMapPointModel> points = null;
 				try
 				{
-					MpRtMapPointModel.SaveClass saveClass = JsonUtility.FromJson<MpRtMapPointModel.SaveClass>(text2);
+					MpRtMapPointModel.SaveClass saveClass = JsonUtility.FromJson<MpRtMapPointModel.SaveClass>(json);
 					if (saveClass != null && saveClass.points != null)
 					{
-						list = new List<MpRtMapPointModel>(saveClass.points);
+						points = new List<MpRtMapPointModel>(saveClass.points);
 					}
 				}
 				catch (Exception)
 				{
-					list = new List<MpRtMapPointModel>();
+					points = new List<MpRtMapPointModel>();
 				}
-				if (list != null)
+				if (points != null)
 				{
-					return list;
+					return points;
 				}
 			}
 		}
@@ -2271,23 +2271,23 @@ public class SaveManager : SingletonMonoBehaviour
 		{
 			MpUserStampModel.SaveClass saveClass = new MpUserStampModel.SaveClass();
 			saveClass.stamps = userStamps;
-			string value = JsonUtility.ToJson(saveClass);
-			ES2.Save(value, CreateUniqueFilePath(CoopFilePath) + "?tag=stamps", settings);
+			string json = JsonUtility.ToJson(saveClass);
+			ES2.Save(json, CreateUniqueFilePath(CoopFilePath) + "?tag=stamps", settings);
 		}
 	}
 
 	public MpUserStampModel[] LoadUserStamps()
 	{
-		string text = CreateUniqueFilePath(CoopFilePath) + "?tag=stamps";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(CoopFilePath) + "?tag=stamps";
+		if (Exists(path))
 		{
-			string text2 = Load<string>(text);
-			if (!string.IsNullOrEmpty(text2))
+			string json = Load<string>(path);
+			if (!string.IsNullOrEmpty(json))
 			{
 				MpUserStampModel[] result = null;
 				try
 				{
-					MpUserStampModel.SaveClass saveClass = JsonUtility.FromJson<MpUserStampModel.SaveClass>(text2);
+					MpUserStampModel.SaveClass saveClass = JsonUtility.FromJson<MpUserStampModel.SaveClass>(json);
 					if (saveClass != null)
 					{
 						result = saveClass.stamps;
@@ -2309,10 +2309,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public int LoadLastCoopEvent()
 	{
-		string text = CreateUniqueFilePath(CoopFilePath) + "?tag=lastCoopEvent";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(CoopFilePath) + "?tag=lastCoopEvent";
+		if (Exists(path))
 		{
-			return Load<int>(text);
+			return Load<int>(path);
 		}
 		return 0;
 	}
@@ -2335,11 +2335,11 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public int LoadCoopMapPathId()
 	{
-		string text = CreateUniqueFilePath(CoopFilePath) + "?tag=mappathid";
+		string path = CreateUniqueFilePath(CoopFilePath) + "?tag=mappathid";
 		int result = 0;
-		if (Exists(text))
+		if (Exists(path))
 		{
-			result = Load<int>(text);
+			result = Load<int>(path);
 		}
 		else
 		{
@@ -2355,11 +2355,11 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public ulong LoadLastReadTickerId()
 	{
-		string text = CreateUniqueFilePath(CoopFilePath) + "?tag=lasttickerid";
+		string path = CreateUniqueFilePath(CoopFilePath) + "?tag=lasttickerid";
 		ulong result = 0uL;
-		if (Exists(text))
+		if (Exists(path))
 		{
-			result = Load<ulong>(text);
+			result = Load<ulong>(path);
 		}
 		else
 		{
@@ -2375,10 +2375,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public int[] LoadRs()
 	{
-		string text = CreateUniqueFilePath(SaveFilePath) + "?tag=rsds";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(SaveFilePath) + "?tag=rsds";
+		if (Exists(path))
 		{
-			return LoadArray<int>(text);
+			return LoadArray<int>(path);
 		}
 		return new int[0];
 	}
@@ -2532,20 +2532,20 @@ public class SaveManager : SingletonMonoBehaviour
 
 	public string LoadContinueHash()
 	{
-		string text = CreateUniqueFilePath(ResumeFilePath) + "?tag=continue_hash";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(ResumeFilePath) + "?tag=continue_hash";
+		if (Exists(path))
 		{
-			return Load<string>(text);
+			return Load<string>(path);
 		}
 		return null;
 	}
 
 	public int LoadResumeVersion()
 	{
-		string text = CreateUniqueFilePath(ResumeFilePath) + "?tag=version";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(ResumeFilePath) + "?tag=version";
+		if (Exists(path))
 		{
-			return Load<int>(text);
+			return Load<int>(path);
 		}
 		return 0;
 	}
@@ -2583,10 +2583,10 @@ public class SaveManager : SingletonMonoBehaviour
 	public void SaveDebugLog(string msg)
 	{
 		DateTime now = DateTime.Now;
-		string arg = now.ToString("yyyyMMdd");
-		string arg2 = now.ToString("yyyyMMddHHmmssfff");
-		string str = DebugLogFilePath + "_" + arg;
-		ES2.Save(msg + "\n", str + "?tag=" + arg2);
+		string day = now.ToString("yyyyMMdd");
+		string stamp = now.ToString("yyyyMMddHHmmssfff");
+		string path = DebugLogFilePath + "_" + day;
+		ES2.Save(msg + "\n", path + "?tag=" + stamp);
 	}
 
 	public void SaveDebug(object param, string tag)
@@ -2770,27 +2770,27 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public void DeleteCache(MasterCache.Type _type)
 	{
-		int num = (int)_type;
+		int typeIndex = (int)_type;
 		if (cacheWriter != null)
 		{
 			cacheWriter.Dispose();
 			cacheWriter = null;
 		}
-		Delete(CreateUniqueFilePath(cacheFileNames[num]));
+		Delete(CreateUniqueFilePath(cacheFileNames[typeIndex]));
 	}
 
 	public void DeleteJsonCache(MasterCache.JsonType _jsonType)
 	{
-		int num = (int)_jsonType;
-		DeleteJsonCache(cacheJsonFileNames[num]);
+		int typeIndex = (int)_jsonType;
+		DeleteJsonCache(cacheJsonFileNames[typeIndex]);
 	}
 
 	public void DeleteJsonCache(string fileName)
 	{
-		string text = CreateUniqueFilePath(fileName);
-		if (Exists(text))
+		string path = CreateUniqueFilePath(fileName);
+		if (Exists(path))
 		{
-			Delete(text);
+			Delete(path);
 		}
 	}
 
@@ -2802,17 +2802,17 @@ public class SaveManager : SingletonMonoBehaviour
 	{
 		try
 		{
-			int num = (int)_type;
-			if (!ES2.Exists(CreateUniqueFilePath(cacheFileNames[num])))
+			int typeIndex = (int)_type;
+			if (!ES2.Exists(CreateUniqueFilePath(cacheFileNames[typeIndex])))
 			{
 				return 0;
 			}
-			string text = CreateUniqueFilePath(cacheFileNames[num]) + "?tag=version";
-			if (!ES2.Exists(text, settings))
+			string path = CreateUniqueFilePath(cacheFileNames[typeIndex]) + "?tag=version";
+			if (!ES2.Exists(path, settings))
 			{
 				return 0;
 			}
-			ES2Reader eS2Reader = ES2Reader.Create(CreateUniqueFilePath(cacheFileNames[num]), settings);
+			ES2Reader eS2Reader = ES2Reader.Create(CreateUniqueFilePath(cacheFileNames[typeIndex]), settings);
 			int result = eS2Reader.TagExists("version") ? eS2Reader.Read<int>("version") : 0;
 			eS2Reader.Dispose();
 			eS2Reader = null;
@@ -2828,8 +2828,8 @@ public class SaveManager : SingletonMonoBehaviour
 	{
 		try
 		{
-			int num = (int)_type;
-			ES2Writer eS2Writer = ES2Writer.Create(CreateUniqueFilePath(cacheFileNames[num]), settings);
+			int typeIndex = (int)_type;
+			ES2Writer eS2Writer = ES2Writer.Create(CreateUniqueFilePath(cacheFileNames[typeIndex]), settings);
 			eS2Writer.Write(version, "version");
 			eS2Writer.Save();
 			eS2Writer.Dispose();
@@ -2848,13 +2848,13 @@ public class SaveManager : SingletonMonoBehaviour
 	{
 		try
 		{
-			int num = (int)_type;
+			int typeIndex = (int)_type;
 			if (cacheWriter != null)
 			{
 				cacheWriter.Dispose();
 				cacheWriter = null;
 			}
-			cacheWriter = ES2Writer.Create(CreateUniqueFilePath(cacheFileNames[num]), settings);
+			cacheWriter = ES2Writer.Create(CreateUniqueFilePath(cacheFileNames[typeIndex]), settings);
 			ClearPtrs(bytePtrs);
 		}
 		catch (Exception)
@@ -2895,15 +2895,15 @@ public class SaveManager : SingletonMonoBehaviour
 				// copy reads exactly this many bytes from every pointer, whatever was allocated.
 				int stabSize = GetStabSize(_type);
 				int count = bytePtrs.Count;
-				byte[] array = new byte[stabSize * count];
+				byte[] records = new byte[stabSize * count];
 				for (int i = 0; i < count; i++)
 				{
 					IntPtr ptr = bytePtrs[i];
-					Marshal.Copy(ptr, array, stabSize * i, stabSize);
+					Marshal.Copy(ptr, records, stabSize * i, stabSize);
 				}
 				// "byteDic" and "len" are written together. LoadCache treats the cache as empty
 				// unless both are present and the count is nonzero.
-				cacheWriter.Write(array, "byteDic");
+				cacheWriter.Write(records, "byteDic");
 				cacheWriter.Write(count, "len");
 				cacheWriter.Save();
 				cacheWriter.Dispose();
@@ -2922,32 +2922,32 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public T[] LoadCache<T>(MasterCache.Type _type)
 	{
-		int num = (int)_type;
+		int typeIndex = (int)_type;
 		try
 		{
-			ES2Reader eS2Reader = ES2Reader.Create(CreateUniqueFilePath(cacheFileNames[num]), settings);
-			int num2 = eS2Reader.TagExists("len") ? eS2Reader.Read<int>("len") : 0;
-			byte[] array = eS2Reader.TagExists("byteDic") ? eS2Reader.ReadArray<byte>("byteDic") : null;
-			if (num2 == 0 || array == null)
+			ES2Reader eS2Reader = ES2Reader.Create(CreateUniqueFilePath(cacheFileNames[typeIndex]), settings);
+			int count = eS2Reader.TagExists("len") ? eS2Reader.Read<int>("len") : 0;
+			byte[] records = eS2Reader.TagExists("byteDic") ? eS2Reader.ReadArray<byte>("byteDic") : null;
+			if (count == 0 || records == null)
 			{
 				return null;
 			}
 			int stabSize = GetStabSize(_type);
-			T[] array2 = new T[num2];
+			T[] models = new T[count];
 			// One native buffer is reused for every record. A model's Load must read everything it
 			// needs from the pointer before returning, because the next iteration overwrites it.
 			IntPtr intPtr = Marshal.AllocHGlobal(stabSize);
-			for (int i = 0; i < num2; i++)
+			for (int i = 0; i < count; i++)
 			{
-				Marshal.Copy(array, stabSize * i, intPtr, stabSize);
+				Marshal.Copy(records, stabSize * i, intPtr, stabSize);
 				// The type passed here must map, in LoadCacheAction, to the same model that wrote
 				// the records. Otherwise the bytes are read with another layout.
-				array2[i] = (T)LoadCacheAction(_type, intPtr);
+				models[i] = (T)LoadCacheAction(_type, intPtr);
 			}
 			Marshal.FreeHGlobal(intPtr);
 			eS2Reader.Dispose();
 			eS2Reader = null;
-			return array2;
+			return models;
 		}
 		catch (Exception)
 		{
@@ -2994,10 +2994,10 @@ public class SaveManager : SingletonMonoBehaviour
 	{
 		if (dungReader == null)
 		{
-			string text = CreateUniqueFilePath(dungMasterFileName);
-			if (Exists(text))
+			string path = CreateUniqueFilePath(dungMasterFileName);
+			if (Exists(path))
 			{
-				dungReader = ES2Reader.Create(text, settings);
+				dungReader = ES2Reader.Create(path, settings);
 			}
 		}
 	}
@@ -3070,29 +3070,29 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public void FlushDungMaster(GameUtility.DungeonType _type)
 	{
-		string text = _type.ToString();
+		string key = _type.ToString();
 		try
 		{
 			OpenDungWriter();
-			int num = 0;
+			int totalSize = 0;
 			int count = dungBytePtrs.Count;
 			for (int i = 0; i < count; i++)
 			{
-				DungeonStab dungeonStab = dungBytePtrs[i];
-				num += dungeonStab.Size;
+				DungeonStab stab = dungBytePtrs[i];
+				totalSize += stab.Size;
 			}
-			byte[] array = new byte[num];
+			byte[] records = new byte[totalSize];
 			int offset = 0;
 			for (int j = 0; j < count; j++)
 			{
-				DungeonStab dungeonStab2 = dungBytePtrs[j];
-				dungeonStab2.Copy(array, ref offset);
+				DungeonStab stab = dungBytePtrs[j];
+				stab.Copy(records, ref offset);
 			}
 			// The three tags are prefixed with the type name so several dungeon types share one
 			// file. The writer is left open; nothing reaches disk until CloseDungWriter saves it.
-			dungWriter.Write(array, text + "_byteDic");
-			dungWriter.Write(count, text + "_len");
-			dungWriter.Write(num, text + "_size");
+			dungWriter.Write(records, key + "_byteDic");
+			dungWriter.Write(count, key + "_len");
+			dungWriter.Write(totalSize, key + "_size");
 		}
 		finally
 		{
@@ -3118,23 +3118,23 @@ public class SaveManager : SingletonMonoBehaviour
 				return null;
 			}
 			string key = _type.ToString();
-			int num = dungReader.TagExists(key + "_len") ? dungReader.Read<int>(key + "_len") : 0;
-			int num2 = dungReader.TagExists(key + "_size") ? dungReader.Read<int>(key + "_size") : 0;
-			// Both the count and the total size must be nonzero before the byte array is read.
-			if (num == 0 || num2 == 0)
+			int count = dungReader.TagExists(key + "_len") ? dungReader.Read<int>(key + "_len") : 0;
+			int totalSize = dungReader.TagExists(key + "_size") ? dungReader.Read<int>(key + "_size") : 0;
+			// Both the count and the total size must be nonzero before the byte dungeons is read.
+			if (count == 0 || totalSize == 0)
 			{
 				return null;
 			}
 			byte[] data = dungReader.ReadArray<byte>(key + "_byteDic");
-			DungeonMasterModel[] array = new DungeonMasterModel[num];
-			int num3 = 0;
-			for (int i = 0; i < num; i++)
+			DungeonMasterModel[] dungeons = new DungeonMasterModel[count];
+			int offset = 0;
+			for (int i = 0; i < count; i++)
 			{
-				array[i] = DungeonMasterModel.Load(data, ref num3);
+				dungeons[i] = DungeonMasterModel.Load(data, ref offset);
 			}
 			dungReader.Dispose();
 			dungReader = null;
-			return array;
+			return dungeons;
 		}
 		catch (Exception)
 		{
@@ -3214,43 +3214,43 @@ public class SaveManager : SingletonMonoBehaviour
 	/// </summary>
 	public void Migration()
 	{
-		int num = LoadMigration();
+		int savedVersion = LoadMigration();
 		// Version 0 also means "never migrated", so a fresh install runs every step. This works
 		// because each step only sets defaults or deletes caches.
-		if (num < 1)
+		if (savedVersion < 1)
 		{
-			int num2 = LoadExtTutorialFlag();
+			int tutorialFlag = LoadExtTutorialFlag();
 			// When bit 2048 of the tutorial flag is set, bit 0x20000 is set as well.
-			if ((num2 & 2048) > 0)
+			if ((tutorialFlag & 2048) > 0)
 			{
-				num2 |= 0x20000;
-				SaveExtTutorialFlag(num2);
+				tutorialFlag |= 0x20000;
+				SaveExtTutorialFlag(tutorialFlag);
 			}
 		}
-		if (num < 2)
+		if (savedVersion < 2)
 		{
 			Delete(CreateUniqueFilePath("unitMaster.txt"));
 			Delete(CreateUniqueFilePath(dungMasterFileName));
 		}
-		if (num < 3)
+		if (savedVersion < 3)
 		{
 			RemoveMasterCache();
 		}
-		if (num < 4)
+		if (savedVersion < 4)
 		{
 			Delete(CreateUniqueFilePath("unitMaster.txt"));
 			Delete(CreateUniqueFilePath("skillMaster.txt"));
 			Delete(CreateUniqueFilePath("leaderSkillMaster.txt"));
 			Delete(CreateUniqueFilePath(dungMasterFileName));
 		}
-		if (num < 5)
+		if (savedVersion < 5)
 		{
 			// Arrow alpha value 2 becomes 3. Other values are left alone.
-			int num3 = LoadArrowAlpha();
-			if (num3 == 2)
+			int arrowAlpha = LoadArrowAlpha();
+			if (arrowAlpha == 2)
 			{
-				num3 = 3;
-				SaveArrowAlpha(num3);
+				arrowAlpha = 3;
+				SaveArrowAlpha(arrowAlpha);
 			}
 			// Icon settings used to be stored as bool. Here true or missing becomes 0 and false
 			// becomes 2, written back as int under the same tag.
@@ -3273,32 +3273,32 @@ public class SaveManager : SingletonMonoBehaviour
 			Delete(CreateUniqueFilePath("skillMaster.txt"));
 			Delete(CreateUniqueFilePath("leaderSkillMaster.txt"));
 		}
-		if (num < 6)
+		if (savedVersion < 6)
 		{
 			Delete(CreateUniqueFilePath("skillMaster.txt"));
 			Delete(CreateUniqueFilePath("abilityMaster.txt"));
 		}
-		if (num < 7)
+		if (savedVersion < 7)
 		{
 			SaveLastUserRtDataRequestTime(GameUtility.VERY_OLD_DATE_TIME);
 			// Confirmed missions used to be an int array. They are rewritten as a HashSet under
 			// the same tag, and the entry is deleted if it cannot be read.
-			string text = CreateUniqueFilePath(SaveFilePath) + "?tag=conf_missions";
-			if (Exists(text))
+			string confPath = CreateUniqueFilePath(SaveFilePath) + "?tag=conf_missions";
+			if (Exists(confPath))
 			{
 				try
 				{
-					int[] array = LoadArray<int>(text);
-					HashSet<int> missionIds = new HashSet<int>(array);
+					int[] savedIds = LoadArray<int>(confPath);
+					HashSet<int> missionIds = new HashSet<int>(savedIds);
 					SaveConfirmedMissions(missionIds);
 				}
 				catch (Exception)
 				{
-					Delete(text);
+					Delete(confPath);
 				}
 			}
 		}
-		if (num < 8)
+		if (savedVersion < 8)
 		{
 			Delete(CreateUniqueFilePath("unitMaster.txt"));
 			Delete(CreateUniqueFilePath("skillMaster.txt"));
@@ -3307,23 +3307,23 @@ public class SaveManager : SingletonMonoBehaviour
 			SaveNewFormatFilter(SortUtility.FilterType.Ability, new UnitAbilityHelper(105), SortUtility.SortPlace.SelectGvmMember);
 			SavePolicy(policy: false);
 		}
-		if (num < 9)
+		if (savedVersion < 9)
 		{
 			Delete(CreateUniqueFilePath("unitMaster.txt"));
 			Delete(CreateUniqueFilePath(dungMasterFileName));
 		}
 		// Runs only when the stored version is exactly 9, unlike the other steps.
-		if (num == 9)
+		if (savedVersion == 9)
 		{
 			Delete(CreateUniqueFilePath(UserRTDataFilePath));
 		}
-		if (num < 11)
+		if (savedVersion < 11)
 		{
 			Delete(CreateUniqueFilePath("unitMaster.txt"));
 			Delete(CreateUniqueFilePath("PurchaseMaster.txt"));
 			SavePolicy(policy: false);
 		}
-		if (num < 470)
+		if (savedVersion < 470)
 		{
 			Delete(CreateUniqueFilePath(dungMasterFileName));
 			// For the first three sort places, a stored raw sort type of 12 is replaced with
@@ -3331,29 +3331,29 @@ public class SaveManager : SingletonMonoBehaviour
 			for (int i = 0; i < 3; i++)
 			{
 				SortUtility.SortPlace sortPlace = (SortUtility.SortPlace)i;
-				int num6 = (int)LoadSortType(sortPlace);
-				if (num6 == 12)
+				int rawSortType = (int)LoadSortType(sortPlace);
+				if (rawSortType == 12)
 				{
 					SaveSortType(SortUtility.SortType.Custom, sortPlace);
 				}
 			}
 		}
-		if (num < 480)
+		if (savedVersion < 480)
 		{
 			Delete(CreateUniqueFilePath("skillMaster.txt"));
 		}
-		if (num < 500)
+		if (savedVersion < 500)
 		{
 			Delete(CreateUniqueFilePath("unitMaster.txt"));
 			Delete(CreateUniqueFilePath(dungMasterFileName));
 			GamePlayManager.Instance.EnableAwakenCutIn = true;
 			SaveAwakenCutIn(onShow: true);
 		}
-		if (num < 520)
+		if (savedVersion < 520)
 		{
 			Delete(CreateUniqueFilePath("abilityMaster.txt"));
 		}
-		if (num < 530)
+		if (savedVersion < 530)
 		{
 			for (int j = 0; j < 4; j++)
 			{
@@ -3362,38 +3362,38 @@ public class SaveManager : SingletonMonoBehaviour
 			Delete(CreateUniqueFilePath("unitMaster.txt"));
 			Delete(CreateUniqueFilePath(dungMasterFileName));
 		}
-		if (num < 540)
+		if (savedVersion < 540)
 		{
 			Delete(CreateUniqueFilePath("userEmblemMaster.txt"));
 			Delete(CreateUniqueFilePath(dungMasterFileName));
 		}
-		if (num < 550)
+		if (savedVersion < 550)
 		{
 			Delete(CreateUniqueFilePath(dungMasterFileName));
 			Delete(CreateUniqueFilePath("missionMaster.txt"));
 		}
-		if (num < 600)
+		if (savedVersion < 600)
 		{
 			Delete(CreateUniqueFilePath(dungMasterFileName));
 			Delete(CreateUniqueFilePath("missionMaster.txt"));
 		}
-		if (num < 610)
+		if (savedVersion < 610)
 		{
 			Instance.SaveAgreement(agree: false);
 		}
-		if (num < 620)
+		if (savedVersion < 620)
 		{
 			Delete(CreateUniqueFilePath("unitMaster.txt"));
 			DeleteCache(MasterCache.Type.Badge);
 		}
-		if (num < 630)
+		if (savedVersion < 630)
 		{
 			Delete(CreateUniqueFilePath("skillMaster.txt"));
 			Delete(CreateUniqueFilePath("mpCbns.txt"));
 			DeleteCache(MasterCache.Type.MpYell);
 			DeleteCache(MasterCache.Type.MpStamp);
 		}
-		if (num < 660)
+		if (savedVersion < 660)
 		{
 			Delete(CreateUniqueFilePath("unitMaster.txt"));
 			Delete(CreateUniqueFilePath(dungMasterFileName));
@@ -3416,10 +3416,10 @@ public class SaveManager : SingletonMonoBehaviour
 
 	private int LoadMigration()
 	{
-		string text = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=migration";
-		if (Exists(text))
+		string path = CreateUniqueFilePath(ExtTutorialFilePath) + "?tag=migration";
+		if (Exists(path))
 		{
-			return Load<int>(text);
+			return Load<int>(path);
 		}
 		return 0;
 	}
