@@ -13,13 +13,13 @@ public class TutorialFactory : AbstractFactory, WWWOperationDelegate, WWWManager
 {
 	public bool TryGetTutorial(int assetId, out tk2dSpriteCollectionData data)
 	{
-		GameObject gameObject;
-		if (!this.tutorialDictionary.TryGetValue(assetId, out gameObject))
+		GameObject tutorialObj;
+		if (!this.tutorialDictionary.TryGetValue(assetId, out tutorialObj))
 		{
 			data = null;
 			return false;
 		}
-		data = gameObject.GetComponent<tk2dSpriteCollectionData>();
+		data = tutorialObj.GetComponent<tk2dSpriteCollectionData>();
 		// A cached object without a sprite collection returns false, even though CachedKey reports
 		// it present.
 		return data != null;
@@ -57,15 +57,15 @@ public class TutorialFactory : AbstractFactory, WWWOperationDelegate, WWWManager
 			AssetBundleRequest abr = asset.LoadAssetAsync<GameObject>(name);
 			loadOperation.AddOperation(abr, delegate
 			{
-				GameObject gameObject = abr.asset as GameObject;
-				if (gameObject == null)
+				GameObject tutorialObj = abr.asset as GameObject;
+				if (tutorialObj == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
 					SaveManager.Instance.SaveErrorLog(TutorialFactory.Tag, StringUtility.ASSET_ERROR_03, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 				}
 				else
 				{
-					this.tutorialDictionary[assetId] = gameObject;
+					this.tutorialDictionary[assetId] = tutorialObj;
 				}
 			});
 		}

@@ -171,13 +171,13 @@ public class UserMissionModel
 				int misId = model.id;
 				if (MissionHelper.IsDailyMission(misId))
 				{
-					List<string> list = null;
-					if (!dailyReceived.TryGetValue(misId, out list))
+					List<string> receivedAchieved = null;
+					if (!dailyReceived.TryGetValue(misId, out receivedAchieved))
 					{
-						list = new List<string>();
-						dailyReceived.Add(misId, list);
+						receivedAchieved = new List<string>();
+						dailyReceived.Add(misId, receivedAchieved);
 					}
-					list.Add(model.achieved);
+					receivedAchieved.Add(model.achieved);
 				}
 				else
 				{
