@@ -75,7 +75,7 @@ public class GachaTabController : MonoBehaviour
 				{
 					whenEnd();
 				}
-			}, (float)j * 0.05f);
+			}, j * 0.05f);
 		}
 	}
 

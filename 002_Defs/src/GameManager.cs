@@ -81,7 +81,7 @@ public class GameManager : SingletonMonoBehaviour
     
     public float CriticalRate
     {
-        get { return (float)CriticalPercent / 100.0f; }
+        get { return CriticalPercent / 100.0f; }
     }
 
 

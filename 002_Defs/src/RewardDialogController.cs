@@ -84,7 +84,7 @@ public class RewardDialogController : UIDialogViewController
 			{
 				// When the content list is empty, the template slot keeps whatever it showed
 				// before.
-				rewardSlot.Setup(marketItemContentModel.RewardType, 0, marketItemContentModel.cnt, 0, (List<BadgeModel>)null);
+				rewardSlot.Setup(marketItemContentModel.RewardType, 0, marketItemContentModel.cnt, 0, null);
 			}
 		}
 	}
@@ -124,7 +124,7 @@ public class RewardDialogController : UIDialogViewController
 			}
 			else
 			{
-				rewardSlot.Setup(purchaseBonusData.RewardType, 0, purchaseBonusData.cnt, 0, (List<BadgeModel>)null);
+				rewardSlot.Setup(purchaseBonusData.RewardType, 0, purchaseBonusData.cnt, 0, null);
 			}
 		}
 	}

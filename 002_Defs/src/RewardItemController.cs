@@ -80,7 +80,7 @@ public class RewardItemController : MonoBehaviour
 			if (unit != null) {
                 // Reached only when a unit cell exists; without one the item sprite keeps its
                 // previous image.
-                UnitMasterModel unitModel = MasterManager.Instance.GetUnit ((int)type);
+                UnitMasterModel unitModel = MasterManager.Instance.GetUnit (type);
 				unit.SetupMaster(unitModel, 1);
 				if(numberObj != null) numberObj.SetActive(false);
 				if( null != unit ) unit.gameObject.SetActive(true);

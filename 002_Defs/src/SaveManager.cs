@@ -837,7 +837,7 @@ public class SaveManager : SingletonMonoBehaviour
 	public T LoadJsonCache<T>(string fileName) where T : JsonCacheModel
 	{
 		string json = Instance.LoadJsonCacheFile(fileName);
-		T result = (T)null;
+		T result = null;
 		if (!UnityUtility.IsNullOrEmpty(json))
 		{
 			try

@@ -127,7 +127,7 @@ public static class UIDeviceStatusBarHelper
 			{
 				visibleFrame
 			});
-			result = new Rect((float)visibleFrame.Get<int>("left"), (float)visibleFrame.Get<int>("top"), (float)visibleFrame.Call<int>("width", new object[0]), (float)visibleFrame.Call<int>("height", new object[0]));
+			result = new Rect(visibleFrame.Get<int>("left"), visibleFrame.Get<int>("top"), visibleFrame.Call<int>("width", new object[0]), visibleFrame.Call<int>("height", new object[0]));
 		}
 		return result;
 	}

@@ -119,7 +119,7 @@ namespace WelroRo
 			pastTime += Time.deltaTime;
 
 			if (pastTime >= intervalFPS){
-				lastFPS = (float)frameCount / pastTime;	// FPSを計測
+				lastFPS = frameCount / pastTime;	// FPSを計測
 
 				frameCount = 0;
 				pastTime -= intervalFPS;
