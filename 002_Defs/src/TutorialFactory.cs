@@ -178,8 +178,7 @@ public class TutorialFactory : AbstractFactory, WWWOperationDelegate, WWWManager
 		// Counts ids already cached, so only new ones add to the total. With 2 cached, requesting
 		// 1 new and 1 cached gives 2 + 2 - 1 = 3, which is over 2, so the whole cache is cleared
 		// before loading.
-		int num2 = 2;
-		if (num2 < this.CacheCount + tutorialIds.Length - cachedCount)
+		if (CacheCountMax < this.CacheCount + tutorialIds.Length - cachedCount)
 		{
 			this.CacheClear(whenEnd);
 		}
