@@ -281,8 +281,7 @@ public static class GachaUtility
 	// OSを取得する
 	public static GameUtility.OSType GetOsType()
 	{
-        GameUtility.OSType os = GameUtility.GetOSType();
-		return os;
+		return GameUtility.GetOSType();
 	}
 
     // ガチャ実行の共通ネットワークパラメータを設定

@@ -627,8 +627,7 @@ public class MarketListMenuController : MonoBehaviour, WWWManagerDelegate {
             itemPfb = Resources.Load("Prefabs/Menu/Parts/MarketListItem") as GameObject;
         }
 
-        GameObject obj = GameObject.Instantiate(itemPfb) as GameObject;
-        return obj;
+        return GameObject.Instantiate(itemPfb) as GameObject;
     }
     #endregion
 }

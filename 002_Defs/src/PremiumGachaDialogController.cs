@@ -51,8 +51,7 @@ public class PremiumGachaDialogController : UIDialogViewController
 			// s.
 			float t = Mathf.Sin(180f * scaleTimer / scaleTime * ((float)Math.PI / 180f));
 			// Scale peaks at 1.3 when t is 1, e.g. at 0.3 s.
-			float num = Mathf.Lerp(1f, 1.3f, t);
-			title.scale = Vector3.one * num;
+			title.scale = Vector3.one * Mathf.Lerp(1f, 1.3f, t);
 		}
 		else if (scaleTimer > scaleTime)
 		{

@@ -1250,8 +1250,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 				dic.Add(id, dungeon);
 			}
 		};
-		LoadUserFloorModel[] array = dHis;
-		foreach (LoadUserFloorModel loadUserFloorModel in array)
+		foreach (LoadUserFloorModel loadUserFloorModel in dHis)
 		{
 			int dungId = loadUserFloorModel.DungId;
 			if (GameUtility.IsNormalDungeon(dungId))
@@ -1724,8 +1723,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	public void GetShowChallengeDungeons(List<int> outDungeonList)
 	{
 		outDungeonList.Clear();
-		bool flag = IsChallengeDungeonUnlocked();
-		if (flag)
+		if (IsChallengeDungeonUnlocked())
 		{
 			List<DungeonMasterModel> dungeonList = MasterManager.Instance.GetDungeonList(GameUtility.DungeonType.Challenge);
 			for (int i = 0; i < dungeonList.Count; i++)
@@ -2249,8 +2247,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		case 4:
 		{
 			int totalCost = 0;
-			int[] array = decks;
-			foreach (int uid in array)
+			foreach (int uid in decks)
 			{
 				if (uid != GameUtility.INVALID_UID)
 				{
@@ -2339,8 +2336,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		case 34:
 		{
 			int matchCount = 0;
-			int[] array2 = decks;
-			foreach (int uid in array2)
+			foreach (int uid in decks)
 			{
 				if (uid != GameUtility.INVALID_UID)
 				{
@@ -2362,8 +2358,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		case 36:
 		{
 			int matchCount = 0;
-			int[] array3 = decks;
-			foreach (int uid in array3)
+			foreach (int uid in decks)
 			{
 				if (uid != GameUtility.INVALID_UID)
 				{
@@ -2383,8 +2378,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		case 40:
 		{
 			int matchCount = 0;
-			int[] array4 = decks;
-			foreach (int uid in array4)
+			foreach (int uid in decks)
 			{
 				if (uid != GameUtility.INVALID_UID)
 				{
@@ -2404,8 +2398,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		case 48:
 		{
 			int matchCount = 0;
-			int[] array5 = decks;
-			foreach (int uid in array5)
+			foreach (int uid in decks)
 			{
 				if (uid != GameUtility.INVALID_UID)
 				{
@@ -3998,8 +3991,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		}
 		if (mission.cid == GameUtility.MissionCtrlKey.NormalDungeonUnitKill || mission.cid == GameUtility.MissionCtrlKey.TechnicalDungeonUnitKill)
 		{
-			long num = 0L;
-			if (mission.prm3 == num)
+			if (mission.prm3 == 0L)
 			{
 				int dungeonId = (int)mission.prm2;
 				if (GameUtility.IsNormalDungeon(dungeonId))
