@@ -1076,15 +1076,15 @@ public class MasterManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 
 		// 前の人は 攻撃が弱い順でしたので 逆順にします
 		unitList.Reverse();
-		List<int> resultList2 = new List<int>();
+		List<int> orderedIds = new List<int>();
 		for (int  i = 0; i < unitList.Count; i++)
 		{
-			resultList2.Add(unitList[i].id);
+			orderedIds.Add(unitList[i].id);
 		}
 
-		resultList2.AddRange(resultList);
+		orderedIds.AddRange(resultList);
 
-		return resultList2.ToArray();
+		return orderedIds.ToArray();
 	}
 
     private void SetFloorLimitationData(DungeonsModel dungeonsModel) {
@@ -1537,10 +1537,10 @@ public class MasterManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 					}
 					missions.Add(mission);
 				}
-                foreach(var val2 in missionDictionaryByType.Values) {
+                foreach(var typeMissions in missionDictionaryByType.Values) {
                     // Sorted ascending by seq through subtraction, so seq values are expected to
                     // stay small enough not to overflow.
-                    val2.Sort((x, y) => {return x.seq - y.seq;});
+                    typeMissions.Sort((x, y) => {return x.seq - y.seq;});
                 }
 			}
             return missionDictionaryByType;
@@ -1575,9 +1575,9 @@ public class MasterManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMa
 					missions.Add(mission);
 				}
 
-				foreach(var val1 in eventMissionDictionaryByType.Values) {
-					foreach(var val2 in val1.Values) {
-						val2.Sort((x, y) => {return x.seq - y.seq;});
+				foreach(var missionsByCid in eventMissionDictionaryByType.Values) {
+					foreach(var cidMissions in missionsByCid.Values) {
+						cidMissions.Sort((x, y) => {return x.seq - y.seq;});
 					}
 				}
 			}

@@ -120,15 +120,15 @@ public class TutorialGachaProbModel
         int roll = UnityEngine.Random.Range(0, totalProb);
         for (int j = 0; j < this.badgesOfMonster.Length; j++)
         {
-            BadgesOfMonsterModel badgesOfMonsterModel2 = this.badgesOfMonster[j];
-            if (badgesOfMonsterModel2.targetMid == unitId)
+            BadgesOfMonsterModel candidate = this.badgesOfMonster[j];
+            if (candidate.targetMid == unitId)
             {
                 // Subtracting each weight in turn returns the first entry whose running weight
                 // exceeds the roll.
-                roll -= badgesOfMonsterModel2.prob;
+                roll -= candidate.prob;
                 if (roll < 0)
                 {
-                    return badgesOfMonsterModel2;
+                    return candidate;
                 }
             }
         }
@@ -159,11 +159,11 @@ public class TutorialGachaProbModel
         int roll = UnityEngine.Random.Range(0, totalProb);
         for (int j = 0; j < this.badgesOfGacha.Length; j++)
         {
-            BadgesOfGachaModel badgesOfGachaModel2 = this.badgesOfGacha[j];
-            roll -= badgesOfGachaModel2.prob;
+            BadgesOfGachaModel candidate = this.badgesOfGacha[j];
+            roll -= candidate.prob;
             if (roll < 0)
             {
-                return badgesOfGachaModel2;
+                return candidate;
             }
         }
         return null;

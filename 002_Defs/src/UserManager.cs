@@ -1460,84 +1460,84 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 				nextUpdateAt = dungeonMasterModel.EndAt;
 			}
 		}
-		List<DungeonMasterModel> dungeonList2 = MasterManager.Instance.GetDungeonList(GameUtility.DungeonType.Extra);
-		for (int j = 0; j < dungeonList2.Count; j++)
+		List<DungeonMasterModel> extraDungeons = MasterManager.Instance.GetDungeonList(GameUtility.DungeonType.Extra);
+		for (int j = 0; j < extraDungeons.Count; j++)
 		{
-			DungeonMasterModel dungeonMasterModel2 = dungeonList2[j];
-			if (now < dungeonMasterModel2.BeginAt)
+			DungeonMasterModel extraDungeon = extraDungeons[j];
+			if (now < extraDungeon.BeginAt)
 			{
-				if (dungeonMasterModel2.BeginAt < nextUpdateAt)
+				if (extraDungeon.BeginAt < nextUpdateAt)
 				{
-					nextUpdateAt = dungeonMasterModel2.BeginAt;
+					nextUpdateAt = extraDungeon.BeginAt;
 				}
 				continue;
 			}
-			if (dungeonMasterModel2.EndAt < now)
+			if (extraDungeon.EndAt < now)
 			{
 				continue;
 			}
-			if (!GameUtility.IsTargetWeek(dungeonMasterModel2.dwDay))
+			if (!GameUtility.IsTargetWeek(extraDungeon.dwDay))
 			{
 				continue;
 			}
-			if (dungeonMasterModel2.IsLimited && IsClearDungeon(dungeonMasterModel2.id))
+			if (extraDungeon.IsLimited && IsClearDungeon(extraDungeon.id))
 			{
 				continue;
 			}
-			if (dungeonMasterModel2.openLv > User.Lv)
+			if (extraDungeon.openLv > User.Lv)
 			{
 				continue;
 			}
-			outDungeonList.Add(dungeonMasterModel2.id);
-			if (dungeonMasterModel2.EndAt < nextUpdateAt)
+			outDungeonList.Add(extraDungeon.id);
+			if (extraDungeon.EndAt < nextUpdateAt)
 			{
-				nextUpdateAt = dungeonMasterModel2.EndAt;
+				nextUpdateAt = extraDungeon.EndAt;
 			}
 		}
-		List<DungeonMasterModel> dungeonList3 = MasterManager.Instance.GetDungeonList(GameUtility.DungeonType.Guerrilla);
-		for (int k = 0; k < dungeonList3.Count; k++)
+		List<DungeonMasterModel> guerrillaDungeons = MasterManager.Instance.GetDungeonList(GameUtility.DungeonType.Guerrilla);
+		for (int k = 0; k < guerrillaDungeons.Count; k++)
 		{
-			DungeonMasterModel dungeonMasterModel3 = dungeonList3[k];
-			if (now < dungeonMasterModel3.BeginAt)
+			DungeonMasterModel guerrillaDungeon = guerrillaDungeons[k];
+			if (now < guerrillaDungeon.BeginAt)
 			{
-				if (dungeonMasterModel3.BeginAt < nextUpdateAt)
+				if (guerrillaDungeon.BeginAt < nextUpdateAt)
 				{
-					nextUpdateAt = dungeonMasterModel3.BeginAt;
+					nextUpdateAt = guerrillaDungeon.BeginAt;
 				}
 				continue;
 			}
-			if (dungeonMasterModel3.EndAt < now)
+			if (guerrillaDungeon.EndAt < now)
 			{
 				continue;
 			}
-			if (!GameUtility.IsTargetWeek(dungeonMasterModel3.dwDay))
+			if (!GameUtility.IsTargetWeek(guerrillaDungeon.dwDay))
 			{
 				continue;
 			}
-			if (dungeonMasterModel3.openLv > User.Lv)
+			if (guerrillaDungeon.openLv > User.Lv)
 			{
 				continue;
 			}
 			// Guerrilla openings depend on the user group, so two accounts can see different time
 			// windows for the same dungeon.
-			List<DateTime[]> guerrillaTimes = GameUtility.GetGuerrillaTimes(dungeonMasterModel3.dwDay, instance.UserGroup, now);
+			List<DateTime[]> guerrillaTimes = GameUtility.GetGuerrillaTimes(guerrillaDungeon.dwDay, instance.UserGroup, now);
 			for (int l = 0; l < guerrillaTimes.Count; l++)
 			{
-				DateTime dateTime = guerrillaTimes[l][0];
-				DateTime dateTime2 = guerrillaTimes[l][1];
+				DateTime windowBegin = guerrillaTimes[l][0];
+				DateTime windowEnd = guerrillaTimes[l][1];
 				// A window is half open: it is shown from its start up to but not including its
 				// end. A window that is still ahead only pulls nextUpdateAt earlier.
-				if (dateTime <= now && now < dateTime2)
+				if (windowBegin <= now && now < windowEnd)
 				{
-					outDungeonList.Add(dungeonMasterModel3.id);
-					if (dateTime2 < nextUpdateAt)
+					outDungeonList.Add(guerrillaDungeon.id);
+					if (windowEnd < nextUpdateAt)
 					{
-						nextUpdateAt = dateTime2;
+						nextUpdateAt = windowEnd;
 					}
 				}
-				else if (now < dateTime && dateTime < nextUpdateAt)
+				else if (now < windowBegin && windowBegin < nextUpdateAt)
 				{
-					nextUpdateAt = dateTime;
+					nextUpdateAt = windowBegin;
 				}
 			}
 		}
