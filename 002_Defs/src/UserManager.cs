@@ -1858,15 +1858,15 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	public bool IsNewDungeon(int dungeonId)
 	{
 		DungeonMasterModel dungeon = MasterManager.Instance.GetDungeon(dungeonId);
-		UserDungeonModel dungeon2 = GetDungeon(dungeonId);
-		if (dungeon2 == null)
+		UserDungeonModel userDungeon = GetDungeon(dungeonId);
+		if (userDungeon == null)
 		{
 			return true;
 		}
 		if (GameUtility.IsExtraDungeon(dungeon.id))
 		{
 			int exDungHistoryFloorId = GetExDungHistoryFloorId(dungeonId);
-			UserFloorModel floor = dungeon2.GetFloor(exDungHistoryFloorId);
+			UserFloorModel floor = userDungeon.GetFloor(exDungHistoryFloorId);
 			return floor == null || !floor.Breaked;
 		}
 		FloorMasterModel[] floors = dungeon.GetFloors();
@@ -1874,26 +1874,26 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		for (int i = 0; i < floors.Length; i++)
 		{
 			FloorMasterModel floorMasterModel = floors[i];
-			UserFloorModel floor2 = dungeon2.GetFloor(floorMasterModel.id);
+			UserFloorModel userFloor = userDungeon.GetFloor(floorMasterModel.id);
 			if (floorMasterModel.IsSequential)
 			{
-				if (floor2 == null || !floor2.Breaked)
+				if (userFloor == null || !userFloor.Breaked)
 				{
 					return true;
 				}
-				if (!floor2.Cleared)
+				if (!userFloor.Cleared)
 				{
 					return false;
 				}
 			}
 			else if (isSequential)
 			{
-				if (floor2 != null && floor2.Breaked)
+				if (userFloor != null && userFloor.Breaked)
 				{
 					return false;
 				}
 			}
-			else if (floor2 == null || !floor2.Breaked)
+			else if (userFloor == null || !userFloor.Breaked)
 			{
 				return true;
 			}
@@ -1930,12 +1930,12 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 
 	private bool IsNormalDungeonAvailable(int dungeonId)
 	{
-		int dungeonId2 = 1000002;
-		if (dungeonId2 == dungeonId)
+		int startDungeonId = 1000002;
+		if (startDungeonId == dungeonId)
 		{
 			return true;
 		}
-		return IsDungeonUnlockedInternal(dungeonId2, dungeonId);
+		return IsDungeonUnlockedInternal(startDungeonId, dungeonId);
 	}
 
 	private bool IsTechDungeonAvailable(int dungeonId)
@@ -1944,12 +1944,12 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		{
 			return false;
 		}
-		int dungeonId2 = 1300001;
-		if (dungeonId2 == dungeonId)
+		int startDungeonId = 1300001;
+		if (startDungeonId == dungeonId)
 		{
 			return true;
 		}
-		return IsDungeonUnlockedInternal(dungeonId2, dungeonId);
+		return IsDungeonUnlockedInternal(startDungeonId, dungeonId);
 	}
 
 	/// <summary>
