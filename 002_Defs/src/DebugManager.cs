@@ -45,7 +45,7 @@ public class DebugManager : SingletonMonoBehaviour
 		{
 			if( instance == null)
 			{
-				instance = (DebugManager)DebugManager.GetManager<DebugManager>(false);
+				instance = DebugManager.GetManager<DebugManager>(false);
 			}
 			return instance;
 		}

@@ -245,12 +245,12 @@ public class GachaPanelController : MonoBehaviour {
 	}
 
 	void inputTouchDownEvent(Vector2 pos) {
-		TouchEvent((Vector3)pos);
+		TouchEvent(pos);
     }
 
     void inputTouchMoveEvent(Vector2 pos)
     {
-		TouchEvent((Vector3)pos);
+		TouchEvent(pos);
     }
 
     void TouchEvent (Vector3 pos) {

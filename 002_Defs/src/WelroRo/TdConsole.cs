@@ -69,7 +69,7 @@ namespace WelroRo
 						instance_ = gameobject.AddComponent<TdConsole>();
 						if( instance_ == null )
 						{
-							Destroy( (UnityEngine.Object)gameobject );
+							Destroy( gameobject );
 						}
 					}
 				}
