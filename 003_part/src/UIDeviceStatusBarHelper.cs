@@ -178,17 +178,17 @@ public static class UIDeviceStatusBarHelper
 		{
 			window.Call("clearFlags", new object[]
 			{
-				1024
+				WindowManagerLayoutParamsFLAG_FULLSCREEN
 			});
 			using (AndroidJavaObject decorView = window.Call<AndroidJavaObject>("getDecorView", new object[0]))
 			{
 				int uiVisibility = decorView.Call<int>("getSystemUiVisibility", new object[0]);
-				uiVisibility &= -3;
-				uiVisibility &= -5;
-				uiVisibility &= -257;
-				uiVisibility &= -513;
-				uiVisibility &= -1025;
-				uiVisibility &= -4097;
+				uiVisibility &= ~VIEW_SYSTEM_UI_FLAG_HIDE_NAVIGATION;
+				uiVisibility &= ~VIEW_SYSTEM_UI_FLAG_FULLSCREEN;
+				uiVisibility &= ~VIEW_SYSTEM_UI_FLAG_LAYOUT_STABLE;
+				uiVisibility &= ~VIEW_SYSTEM_UI_FLAG_LAYOUT_HIDE_NAVIGATION;
+				uiVisibility &= ~VIEW_SYSTEM_UI_FLAG_LAYOUT_FULLSCREEN;
+				uiVisibility &= ~VIEW_SYSTEM_UI_FLAG_IMMERSIVE_STICKY;
 				if( DebugLogEnable )
 				{
 					Debug.Log( "systemUiVisibilityValue:" + uiVisibility );
