@@ -938,8 +938,8 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		}
 		else
 		{
-			DateTime dateTime = GameUtility.ParseDate(loadUserModel.staRecTime);
-			UpdateStamina(loadUserModel.staMax, loadUserModel.sta, dateTime);
+			DateTime staRecAt = GameUtility.ParseDate(loadUserModel.staRecTime);
+			UpdateStamina(loadUserModel.staMax, loadUserModel.sta, staRecAt);
 		}
 		if (string.IsNullOrEmpty(loadUserModel.bpBonusEnd))
 		{
@@ -947,8 +947,8 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		}
 		else
 		{
-			DateTime dateTime2 = GameUtility.ParseDate(loadUserModel.bpBonusEnd);
-			GameManager.Instance.SetBpFeverTime(dateTime2, CalcBattleEndAt(loadUserModel.rewardRge));
+			DateTime bpBonusEndAt = GameUtility.ParseDate(loadUserModel.bpBonusEnd);
+			GameManager.Instance.SetBpFeverTime(bpBonusEndAt, CalcBattleEndAt(loadUserModel.rewardRge));
 		}
 		if (loadUserModel.exHis != null)
 		{
@@ -1911,15 +1911,15 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 	{
 		DungeonMasterModel dungeon = MasterManager.Instance.GetDungeon(dungeonId);
 		FloorMasterModel[] floors = dungeon.GetFloors();
-		UserDungeonModel dungeon2 = GetDungeon(dungeonId);
-		if (dungeon2 == null)
+		UserDungeonModel userDungeon = GetDungeon(dungeonId);
+		if (userDungeon == null)
 		{
 			return false;
 		}
 		for (int i = 0; i < floors.Length; i++)
 		{
 			FloorMasterModel floorMasterModel = floors[i];
-			UserFloorModel floor = dungeon2.GetFloor(floorMasterModel.id);
+			UserFloorModel floor = userDungeon.GetFloor(floorMasterModel.id);
 			if (floor == null || !floor.Cleared)
 			{
 				return false;
@@ -2947,9 +2947,9 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		long ticks = now.Ticks;
 		foreach (GachaBonusModel bonuse in rEGacha.bonuses)
 		{
-			DateTime time = GameUtility.ParseDate(bonuse.beginAt);
-			DateTime time2 = GameUtility.ParseDate(bonuse.endAt);
-			if (time.Ticks <= ticks && ticks < time2.Ticks)
+			DateTime beginAt = GameUtility.ParseDate(bonuse.beginAt);
+			DateTime endAt = GameUtility.ParseDate(bonuse.endAt);
+			if (beginAt.Ticks <= ticks && ticks < endAt.Ticks)
 			{
 				return bonuse;
 			}
