@@ -1574,8 +1574,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 		for (int n = 0; n < releasedDungeonList.Count; n++)
 		{
 			ReleasedDungeonModel releasedDungeonModel = releasedDungeonList[n];
-			int id2 = releasedDungeonModel.id;
-			outDungeonList.Add(id2);
+			outDungeonList.Add(releasedDungeonModel.id);
 			if (releasedDungeonModel.EndAt < nextUpdateAt)
 			{
 				nextUpdateAt = releasedDungeonModel.EndAt;
@@ -3447,8 +3446,7 @@ public class UserManager : SingletonMonoBehaviour, WWWOperationDelegate
 
 	public bool HasRedeemed(int missionId)
 	{
-		UserReceivedMisModel[] receivedMission = ReceivedMission;
-		foreach (UserReceivedMisModel userReceivedMisModel in receivedMission)
+		foreach (UserReceivedMisModel userReceivedMisModel in ReceivedMission)
 		{
 			if (userReceivedMisModel.id == missionId)
 			{
