@@ -41,7 +41,7 @@ public class GachaBonusInfoController : MonoBehaviour {
 	/// Holds the notes this row cycles through, in the order HyperUp, LevelFix, SkillLevelFix,
 	/// BadgeUp. Only the notes that apply are added.
 	/// </summary>
-	private System.Collections.Generic.List<State> list = new System.Collections.Generic.List<State>();
+	private System.Collections.Generic.List<State> states = new System.Collections.Generic.List<State>();
 
 	private bool IsHyperUp {
 		get {
@@ -99,7 +99,7 @@ public class GachaBonusInfoController : MonoBehaviour {
 		// Any value outside the list wraps to 0, so incrementing past the last note starts the
 		// cycle again. It also keeps an empty list at index 0.
 		set {
-			if (value >= list.Count || value < 0) {
+			if (value >= states.Count || value < 0) {
 				index = 0;
 				return;
 			}
@@ -153,24 +153,24 @@ public class GachaBonusInfoController : MonoBehaviour {
 		maxLv = _maxLv;
 		maxSkillLv = _maxSLv;
 
-		list.Clear();
+		states.Clear();
 		Index = 0;
 
 		//必要な表示ステータス数を計算
 		if (IsHyperUp) {
-			list.Add(State.HyperUp);
+			states.Add(State.HyperUp);
 		}
 
 		if (IsLevelFix) {
-			list.Add(State.LevelFix);
+			states.Add(State.LevelFix);
 		}
 
 		if (IsSkillLevelFix) {
-			list.Add(State.SkillLevelFix);
+			states.Add(State.SkillLevelFix);
 		}
 
 		if (IsBadgeFix || IsBadgeHyperUp) {
-			list.Add(State.BadgeUp);
+			states.Add(State.BadgeUp);
 		}
 
 		SetLabel();
@@ -186,7 +186,7 @@ public class GachaBonusInfoController : MonoBehaviour {
 		};
 		
 		// An empty list shows None, which hides the label. Index then wraps back to 0.
-		var nextState = list.Count > 0 ? list[Index] : State.None;
+		var nextState = states.Count > 0 ? states[Index] : State.None;
 
 		var del = dels[(int)nextState];
 		++Index;

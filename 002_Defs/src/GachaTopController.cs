@@ -1261,10 +1261,10 @@ public class GachaTopController : UIViewController
 
 	private void SetupGacha()
 	{
-		var list = MasterManager.Instance.GetGachaList(GameUtility.GachaType.Normal);
-		for (int i = 0; i < list.Count; i++)
+		var gachaList = MasterManager.Instance.GetGachaList(GameUtility.GachaType.Normal);
+		for (int i = 0; i < gachaList.Count; i++)
 		{
-			var gachaModel = list[i];
+			var gachaModel = gachaList[i];
 			// This assumes gachaCells has at least as many cells as the master gacha list.
 			var gacha = gachaCells[i];
 			// This id marks the extra gacha cell, which is filled from the live extra gacha data.
