@@ -2812,10 +2812,10 @@ public class SaveManager : SingletonMonoBehaviour
 			{
 				return 0;
 			}
-			ES2Reader eS2Reader = ES2Reader.Create(CreateUniqueFilePath(cacheFileNames[typeIndex]), settings);
-			int result = eS2Reader.TagExists("version") ? eS2Reader.Read<int>("version") : 0;
-			eS2Reader.Dispose();
-			eS2Reader = null;
+			ES2Reader reader = ES2Reader.Create(CreateUniqueFilePath(cacheFileNames[typeIndex]), settings);
+			int result = reader.TagExists("version") ? reader.Read<int>("version") : 0;
+			reader.Dispose();
+			reader = null;
 			return result;
 		}
 		catch (Exception)
@@ -2829,11 +2829,11 @@ public class SaveManager : SingletonMonoBehaviour
 		try
 		{
 			int typeIndex = (int)_type;
-			ES2Writer eS2Writer = ES2Writer.Create(CreateUniqueFilePath(cacheFileNames[typeIndex]), settings);
-			eS2Writer.Write(version, "version");
-			eS2Writer.Save();
-			eS2Writer.Dispose();
-			eS2Writer = null;
+			ES2Writer writer = ES2Writer.Create(CreateUniqueFilePath(cacheFileNames[typeIndex]), settings);
+			writer.Write(version, "version");
+			writer.Save();
+			writer.Dispose();
+			writer = null;
 		}
 		catch (Exception)
 		{
@@ -2925,9 +2925,9 @@ public class SaveManager : SingletonMonoBehaviour
 		int typeIndex = (int)_type;
 		try
 		{
-			ES2Reader eS2Reader = ES2Reader.Create(CreateUniqueFilePath(cacheFileNames[typeIndex]), settings);
-			int count = eS2Reader.TagExists("len") ? eS2Reader.Read<int>("len") : 0;
-			byte[] records = eS2Reader.TagExists("byteDic") ? eS2Reader.ReadArray<byte>("byteDic") : null;
+			ES2Reader reader = ES2Reader.Create(CreateUniqueFilePath(cacheFileNames[typeIndex]), settings);
+			int count = reader.TagExists("len") ? reader.Read<int>("len") : 0;
+			byte[] records = reader.TagExists("byteDic") ? reader.ReadArray<byte>("byteDic") : null;
 			if (count == 0 || records == null)
 			{
 				return null;
@@ -2936,17 +2936,17 @@ public class SaveManager : SingletonMonoBehaviour
 			T[] models = new T[count];
 			// One native buffer is reused for every record. A model's Load must read everything it
 			// needs from the pointer before returning, because the next iteration overwrites it.
-			IntPtr intPtr = Marshal.AllocHGlobal(stabSize);
+			IntPtr buffer = Marshal.AllocHGlobal(stabSize);
 			for (int i = 0; i < count; i++)
 			{
-				Marshal.Copy(records, stabSize * i, intPtr, stabSize);
+				Marshal.Copy(records, stabSize * i, buffer, stabSize);
 				// The type passed here must map, in LoadCacheAction, to the same model that wrote
 				// the records. Otherwise the bytes are read with another layout.
-				models[i] = (T)LoadCacheAction(_type, intPtr);
+				models[i] = (T)LoadCacheAction(_type, buffer);
 			}
-			Marshal.FreeHGlobal(intPtr);
-			eS2Reader.Dispose();
-			eS2Reader = null;
+			Marshal.FreeHGlobal(buffer);
+			reader.Dispose();
+			reader = null;
 			return models;
 		}
 		catch (Exception)
