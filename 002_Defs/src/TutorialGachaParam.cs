@@ -103,32 +103,32 @@ public class TutorialGachaProbModel
         {
             return null;
         }
-        int num = 0;
+        int totalProb = 0;
         for (int i = 0; i < this.badgesOfMonster.Length; i++)
         {
             BadgesOfMonsterModel badgesOfMonsterModel = this.badgesOfMonster[i];
             if (badgesOfMonsterModel.targetMid == unitId)
             {
-                num += badgesOfMonsterModel.prob;
+                totalProb += badgesOfMonsterModel.prob;
             }
         }
-        if (num == 0)
+        if (totalProb == 0)
         {
             return null;
         }
         // The integer Range excludes its upper bound, so the roll lies in 0 to total minus 1.
-        int num2 = UnityEngine.Random.Range(0, num);
+        int roll = UnityEngine.Random.Range(0, totalProb);
         for (int j = 0; j < this.badgesOfMonster.Length; j++)
         {
-            BadgesOfMonsterModel badgesOfMonsterModel2 = this.badgesOfMonster[j];
-            if (badgesOfMonsterModel2.targetMid == unitId)
+            BadgesOfMonsterModel candidate = this.badgesOfMonster[j];
+            if (candidate.targetMid == unitId)
             {
                 // Subtracting each weight in turn returns the first entry whose running weight
                 // exceeds the roll.
-                num2 -= badgesOfMonsterModel2.prob;
-                if (num2 < 0)
+                roll -= candidate.prob;
+                if (roll < 0)
                 {
-                    return badgesOfMonsterModel2;
+                    return candidate;
                 }
             }
         }
@@ -145,25 +145,25 @@ public class TutorialGachaProbModel
         {
             return null;
         }
-        int num = 0;
+        int totalProb = 0;
         for (int i = 0; i < this.badgesOfGacha.Length; i++)
         {
             BadgesOfGachaModel badgesOfGachaModel = this.badgesOfGacha[i];
-            num += badgesOfGachaModel.prob;
+            totalProb += badgesOfGachaModel.prob;
         }
-        if (num == 0)
+        if (totalProb == 0)
         {
             return null;
         }
         // The roll lies in 0 to total minus 1, because the integer Range excludes its upper bound.
-        int num2 = UnityEngine.Random.Range(0, num);
+        int roll = UnityEngine.Random.Range(0, totalProb);
         for (int j = 0; j < this.badgesOfGacha.Length; j++)
         {
-            BadgesOfGachaModel badgesOfGachaModel2 = this.badgesOfGacha[j];
-            num2 -= badgesOfGachaModel2.prob;
-            if (num2 < 0)
+            BadgesOfGachaModel candidate = this.badgesOfGacha[j];
+            roll -= candidate.prob;
+            if (roll < 0)
             {
-                return badgesOfGachaModel2;
+                return candidate;
             }
         }
         return null;

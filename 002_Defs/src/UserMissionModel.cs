@@ -125,25 +125,25 @@ public class UserMissionModel
 				{
 					UserAchievedMisModel model = achieved[i];
 					int misId = model.id;
-					List<string> list = null;
+					List<string> receivedAchieved = null;
 					// Daily missions can be claimed more than once, so a claim only counts if its
 					// achieved string equals this achievement.
-					if (DailyReceived.TryGetValue(misId, out list))
+					if (DailyReceived.TryGetValue(misId, out receivedAchieved))
 					{
-						bool flag = false;
+						bool isReceived = false;
 						if (received != null)
 						{
-							for (int j = 0; j < list.Count; ++j)
+							for (int j = 0; j < receivedAchieved.Count; ++j)
 							{
-								if (list[j] == model.achieved)
+								if (receivedAchieved[j] == model.achieved)
 								{
-									flag = true;
+									isReceived = true;
 									break;
 								}
 							}
 						}
 
-						if (!flag)
+						if (!isReceived)
 						{
 							achievedWithoutReceived.Add(model);
 						}
@@ -171,13 +171,13 @@ public class UserMissionModel
 				int misId = model.id;
 				if (MissionHelper.IsDailyMission(misId))
 				{
-					List<string> list = null;
-					if (!dailyReceived.TryGetValue(misId, out list))
+					List<string> receivedAchieved = null;
+					if (!dailyReceived.TryGetValue(misId, out receivedAchieved))
 					{
-						list = new List<string>();
-						dailyReceived.Add(misId, list);
+						receivedAchieved = new List<string>();
+						dailyReceived.Add(misId, receivedAchieved);
 					}
-					list.Add(model.achieved);
+					receivedAchieved.Add(model.achieved);
 				}
 				else
 				{

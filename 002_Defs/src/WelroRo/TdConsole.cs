@@ -69,7 +69,7 @@ namespace WelroRo
 						instance_ = gameobject.AddComponent<TdConsole>();
 						if( instance_ == null )
 						{
-							Destroy( (UnityEngine.Object)gameobject );
+							Destroy( gameobject );
 						}
 					}
 				}
@@ -119,7 +119,7 @@ namespace WelroRo
 			pastTime += Time.deltaTime;
 
 			if (pastTime >= intervalFPS){
-				lastFPS = (float)frameCount / pastTime;	// FPSを計測
+				lastFPS = frameCount / pastTime;	// FPSを計測
 
 				frameCount = 0;
 				pastTime -= intervalFPS;
