@@ -50,20 +50,20 @@ public class WWWAssetBundleOperation : WWWOperation
 		// A negative timeout is set for bundle downloads, unlike the other requests.
 		base.Timeout = -1f;
 		this.url_sb.Length = 0;
-		string text = "pc";
-		string text2 = "_p";
+		string platformDir = "pc";
+		string platformSuffix = "_p";
 		// Android and every platform not listed share the "android"/"_a" names, so the "pc"/"_p"
 		// starting values are always replaced.
 		switch (UnityEngine.Application.platform)
 		{
 		case RuntimePlatform.Android:
 		default:
-			text = "android";
-			text2 = "_a";
+			platformDir = "android";
+			platformSuffix = "_a";
 			break;
 		case RuntimePlatform.IPhonePlayer:
-			text = "ios";
-			text2 = "_i";
+			platformDir = "ios";
+			platformSuffix = "_i";
 			break;
 		}
 		// Dummy and login bonus bundles always go to the server with a version folder, even when
@@ -73,11 +73,11 @@ public class WWWAssetBundleOperation : WWWOperation
 			this.url_sb.AppendFormat("{0}res/{1}/{2}/{3}/{4}{5}{6}", new object[]
 			{
 				WWWManager.Instance.AssetDomain,
-				text,
+				platformDir,
 				WWWAssetBundleOperation.SetURL_dir[(int)this.type],
 				UnityUtility.NumString(this.version),
 				this.FileName,
-				text2,
+				platformSuffix,
 				GameUtility.AssetBundleExt
 			});
 		}
@@ -87,10 +87,10 @@ public class WWWAssetBundleOperation : WWWOperation
 			this.url_sb.AppendFormat("{0}res/{1}/{2}/{3}{4}{5}", new object[]
 			{
 				WWWManager.Instance.AssetDomain,
-				text,
+				platformDir,
 				WWWAssetBundleOperation.SetURL_dir[(int)this.type],
 				this.FileName,
-				text2,
+				platformSuffix,
 				GameUtility.AssetBundleExt
 			});
 		}
@@ -99,11 +99,11 @@ public class WWWAssetBundleOperation : WWWOperation
 			this.url_sb.AppendFormat("{0}res/{1}/{2}/{3}/{4}{5}{6}", new object[]
 			{
 				WWWManager.Instance.AssetDomain,
-				text,
+				platformDir,
 				WWWAssetBundleOperation.SetURL_dir[(int)this.type],
 				UnityUtility.NumString(this.version),
 				this.FileName,
-				text2,
+				platformSuffix,
 				GameUtility.AssetBundleExt
 			});
 		}
@@ -116,7 +116,7 @@ public class WWWAssetBundleOperation : WWWOperation
 				GameUtility.LocalAssetBundlePath,
 				WWWAssetBundleOperation.SetURL_dir[(int)this.type],
 				this.FileName,
-				text2,
+				platformSuffix,
 				GameUtility.AssetBundleExt
 			});
 		}
@@ -126,11 +126,11 @@ public class WWWAssetBundleOperation : WWWOperation
 			this.url_sb.AppendFormat("{0}res/{1}/{2}/{3}/{4}{5}{6}", new object[]
 			{
 				WWWManager.Instance.AssetDomain,
-				text,
+				platformDir,
 				WWWAssetBundleOperation.SetURL_dir[(int)this.type],
 				UnityUtility.NumString(this.version),
 				this.FileName,
-				text2,
+				platformSuffix,
 				GameUtility.AssetBundleExt
 			});
 		}
@@ -171,33 +171,33 @@ public class WWWAssetBundleOperation : WWWOperation
 	{
 		get
 		{
-			string text = string.Empty;
+			string fileName = string.Empty;
 			if (UnityUtility.isPackage(this.type) || UnityUtility.isLoginBonusItem(this.type) || UnityUtility.isGachaMission(this.type) || UnityUtility.isMpWeatherIcon(this.type) || UnityUtility.isMpStamp(this.type) || UnityUtility.isMpMapTexture(this.type))
 			{
-				text = WWWAssetBundleOperation.FileName_formats[(int)this.type];
+				fileName = WWWAssetBundleOperation.FileName_formats[(int)this.type];
 			}
 			// Map textures match both this check and the one above; the formatted name with the
 			// asset id is the one kept.
 			if (UnityUtility.isTutorial(this.type) || UnityUtility.isSound(this.type) || UnityUtility.isMpWeatherBgSet(this.type) || UnityUtility.isMpMapTexture(this.type))
 			{
-				text = string.Format(WWWAssetBundleOperation.FileName_formats[(int)this.type], this.assetId);
+				fileName = string.Format(WWWAssetBundleOperation.FileName_formats[(int)this.type], this.assetId);
 			}
 			if (UnityUtility.isDummy(this.type))
 			{
-				text = WWWAssetBundleOperation.FileName_formats[(int)this.type];
+				fileName = WWWAssetBundleOperation.FileName_formats[(int)this.type];
 			}
 			if (UnityUtility.isGacha(this.type))
 			{
 				// At version 0 the fixed "ga01" name is used instead of the gacha asset name.
-				text = ((this.version != 0) ? GameUtility.GachaAssetName((GameUtility.GachaId)this.assetId) : WWWAssetBundleOperation.FileName_formats[(int)this.type]);
+				fileName = ((this.version != 0) ? GameUtility.GachaAssetName((GameUtility.GachaId)this.assetId) : WWWAssetBundleOperation.FileName_formats[(int)this.type]);
 			}
 			if (UnityUtility.isFontData(this.type))
 			{
-				text = GameUtility.FontAssetName((GameUtility.FontDataType)this.assetId);
+				fileName = GameUtility.FontAssetName((GameUtility.FontDataType)this.assetId);
 			}
 			if (UnityUtility.isCollabo(this.type))
 			{
-				text = GameUtility.CollaboAssetName();
+				fileName = GameUtility.CollaboAssetName();
 			}
 			if (UnityUtility.isStage(this.type))
 			{
@@ -205,24 +205,24 @@ public class WWWAssetBundleOperation : WWWOperation
 				// formatted whole.
 				if (UnityUtility.GetDigitLength(this.assetId) <= 4)
 				{
-					text = string.Format(WWWAssetBundleOperation.FileName_formats[(int)this.type], this.assetId % WWWAssetBundleOperation.FileName_parses[(int)this.type]);
+					fileName = string.Format(WWWAssetBundleOperation.FileName_formats[(int)this.type], this.assetId % WWWAssetBundleOperation.FileName_parses[(int)this.type]);
 				}
 				else
 				{
-					text = string.Format(WWWAssetBundleOperation.FileName_formats[(int)this.type], this.assetId);
+					fileName = string.Format(WWWAssetBundleOperation.FileName_formats[(int)this.type], this.assetId);
 				}
 			}
 			// Fallback for types none of the checks caught. A parse value of 0 here would throw a
 			// division by zero, so any type that falls through needs a non-zero entry in
 			// FileName_parses.
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(fileName))
 			{
 				// Example for unit: 3000012 % 3000000 = 12, and "u{0:D5}" makes "u00012".
-				text = string.Format(WWWAssetBundleOperation.FileName_formats[(int)this.type], this.assetId % WWWAssetBundleOperation.FileName_parses[(int)this.type]);
+				fileName = string.Format(WWWAssetBundleOperation.FileName_formats[(int)this.type], this.assetId % WWWAssetBundleOperation.FileName_parses[(int)this.type]);
 			}
 			// Names are lower-cased, so "ui" and "mp" style names match lower-case files on the
 			// server.
-			return text.ToLower();
+			return fileName.ToLower();
 		}
 	}
 

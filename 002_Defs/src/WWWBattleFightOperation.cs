@@ -24,8 +24,8 @@ public class WWWBattleFightOperation : WWWOperation
 		int[] activeDeck = deck.ActiveDeck;
 		// Sent as a bracketed list, for example "[101,205,0]".
 		this.deck = UnityUtility.MkString<int>(activeDeck, "[", ",", "]");
-		int[] array = GameUtility.FormationToArray(deck.ActiveDeckFormation);
-		this.pos = UnityUtility.MkString<int>(array, "[", ",", "]");
+		int[] formation = GameUtility.FormationToArray(deck.ActiveDeckFormation);
+		this.pos = UnityUtility.MkString<int>(formation, "[", ",", "]");
 
 		this.bTicket = _bTicket;
 		this.auto = ((!SaveManager.Instance.LoadAutoPlay()) ? 0 : 1);

@@ -31,8 +31,8 @@ public class WWWBattleGvmOperation : WWWOperation
 
 		this.mData = GamePlayManager.Instance.GetGvmBossData();
 
-		int[] array = GameUtility.FormationToArray(deck.GvmDeckFormation);
-		this.pos = UnityUtility.MkString<int>(array, "[", ",", "]");
+		int[] formation = GameUtility.FormationToArray(deck.GvmDeckFormation);
+		this.pos = UnityUtility.MkString<int>(formation, "[", ",", "]");
 
 		this.gunLv = GamePlayManager.Instance.GvmGunLv;
 

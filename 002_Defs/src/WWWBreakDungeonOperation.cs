@@ -21,8 +21,8 @@ public class WWWBreakDungeonOperation : WWWOperation
 		DeckModel deck = UserManager.Instance.User.Deck;
 		int[] activeDeck = deck.ActiveDeck;
 		this.deck = UnityUtility.MkString<int>(activeDeck, "[", ",", "]");
-		int[] array = GameUtility.FormationToArray(deck.ActiveDeckFormation);
-		this.pos = UnityUtility.MkString<int>(array, "[", ",", "]");
+		int[] formation = GameUtility.FormationToArray(deck.ActiveDeckFormation);
+		this.pos = UnityUtility.MkString<int>(formation, "[", ",", "]");
 		// Challenge dungeons always send auto as 0, whatever the saved auto-play setting is.
 		if (GameUtility.IsChallengeDungeon(this.dung))
 		{

@@ -15,10 +15,10 @@ public class WWWChangeEquipBadgesOperation : WWWOperation
 	public override void Routine()
 	{
 		// A null list sends [], which is the same as an empty list.
-		string text = (this.equipBadgeIds != null) ? UnityUtility.MkString<int>(this.equipBadgeIds, "[", ",", "]") : "[]";
+		string badges = (this.equipBadgeIds != null) ? UnityUtility.MkString<int>(this.equipBadgeIds, "[", ",", "]") : "[]";
 		WWWForm formWithCUS = base.GetFormWithCUS();
 		formWithCUS.AddField("muid", this.muid);
-		formWithCUS.AddField("badges", text);
+		formWithCUS.AddField("badges", badges);
 		base.StartRequest("changeEquipBadges", formWithCUS);
 	}
 

@@ -32,14 +32,14 @@ public class WWWClearDungeonOperation : WWWOperation
 			this.Routine_deck.Append(UnityUtility.NumString(deck.ActiveDeck[i]));
 		}
 		this.Routine_deck.Append("]");
-		int[] array = GameUtility.FormationToArray(deck.ActiveDeckFormation);
-		string value = UnityUtility.MkString<int>(array, "[", ",", "]");
+		int[] formation = GameUtility.FormationToArray(deck.ActiveDeckFormation);
+		string formationText = UnityUtility.MkString<int>(formation, "[", ",", "]");
 		WWWForm formWithCUS = base.GetFormWithCUS();
 		formWithCUS.AddField("dung", dungeonId);
 		formWithCUS.AddField("floor", floorId);
 		formWithCUS.AddField("hash", hash);
 		formWithCUS.AddField("deck", this.Routine_deck.ToString());
-		formWithCUS.AddField("pos", value);
+		formWithCUS.AddField("pos", formationText);
 		formWithCUS.AddField("slate", GamePlayManager.Instance.TotalSlate);
 		formWithCUS.AddField("turn", GamePlayManager.Instance.GetTurns());
 		formWithCUS.AddField("turnRemained", GamePlayManager.Instance.GetDisplayTurns());
@@ -48,8 +48,8 @@ public class WWWClearDungeonOperation : WWWOperation
 		// sent.
 		try
 		{
-			string value2 = GamePlayManager.Instance.SEND_ToString();
-			formWithCUS.AddField("awakening", value2);
+			string awakening = GamePlayManager.Instance.SEND_ToString();
+			formWithCUS.AddField("awakening", awakening);
 		}
 		catch (Exception)
 		{

@@ -23,8 +23,8 @@ public class WWWFinishFightOperation : WWWOperation
 		// goes.
 		try
 		{
-			string value = GamePlayManager.Instance.SEND_ToString();
-			formWithCUS.AddField("awakening", value);
+			string awakening = GamePlayManager.Instance.SEND_ToString();
+			formWithCUS.AddField("awakening", awakening);
 		}
 		catch (Exception)
 		{

@@ -13,9 +13,9 @@ public class WWWLUnitOptOperation : WWWOperation
 	public override void Routine()
 	{
 		// Sent as a bracketed list, for example [12,40].
-		string text = UnityUtility.MkString<int>(this.units, "[", ",", "]");
+		string mids = UnityUtility.MkString<int>(this.units, "[", ",", "]");
 		WWWForm formWithCUS = base.GetFormWithCUS();
-		formWithCUS.AddField("mids", text);
+		formWithCUS.AddField("mids", mids);
 		base.StartRequest("getLUnitOptData", formWithCUS);
 	}
 

@@ -15,9 +15,9 @@ public class WWWLargeUnitOperation : WWWOperation
 	public override void Routine()
 	{
 		// The ids go as one bracketed list, for example [3,7,9]; an empty list sends [].
-		string text = UnityUtility.MkString<int>(this.units, "[", ",", "]");
+		string mids = UnityUtility.MkString<int>(this.units, "[", ",", "]");
 		WWWForm formWithCUS = base.GetFormWithCUS();
-		formWithCUS.AddField("mids", text);
+		formWithCUS.AddField("mids", mids);
 		base.StartRequest("getLUnitData", formWithCUS);
 	}
 

@@ -12,9 +12,9 @@ public class WWWMakeJewelOperation : WWWOperation
 	public override void Routine()
 	{
 		// SetParams must run before this, or parameters is null here.
-		string text = UnityUtility.MkString<int>(this.parameters.uids, "[", ",", "]");
+		string muids = UnityUtility.MkString<int>(this.parameters.uids, "[", ",", "]");
 		WWWForm formWithCUS = base.GetFormWithCUS();
-		formWithCUS.AddField("muids", text);
+		formWithCUS.AddField("muids", muids);
 		base.StartRequest("makeJewelItem", formWithCUS);
 	}
 

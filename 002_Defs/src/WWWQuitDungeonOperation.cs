@@ -17,7 +17,7 @@ public class WWWQuitDungeonOperation : WWWSessionOperation
 		int floorId = GamePlayManager.Instance.FloorId;
 		string hash = GamePlayManager.Instance.Hash;
 		// AreaIndex starts at 0, but the server takes the area starting at 1.
-		int num = GamePlayManager.Instance.AreaIndex + 1;
+		int area = GamePlayManager.Instance.AreaIndex + 1;
 		DeckModel deck = UserManager.Instance.User.Deck;
 		// The builder is reused, so it is cleared before the deck list is written.
 		this.deck.Length = 0;
@@ -31,15 +31,15 @@ public class WWWQuitDungeonOperation : WWWSessionOperation
 			this.deck.Append(deck.ActiveDeck[i].ToString());
 		}
 		this.deck.Append("]");
-		int[] array = GameUtility.FormationToArray(deck.ActiveDeckFormation);
-		string value = UnityUtility.MkString<int>(array, "[", ",", "]");
+		int[] formation = GameUtility.FormationToArray(deck.ActiveDeckFormation);
+		string formationText = UnityUtility.MkString<int>(formation, "[", ",", "]");
 		WWWForm formWithCUS = base.GetFormWithCUS();
 		formWithCUS.AddField("dung", dungeonId);
 		formWithCUS.AddField("floor", floorId);
 		formWithCUS.AddField("hash", hash);
 		formWithCUS.AddField("deck", this.deck.ToString());
-		formWithCUS.AddField("pos", value);
-		formWithCUS.AddField("area", num);
+		formWithCUS.AddField("pos", formationText);
+		formWithCUS.AddField("area", area);
 		formWithCUS.AddField("memoryLS", GamePlayManager.Instance.MemoryLSToString());
 		formWithCUS.AddField("turn", GamePlayManager.Instance.GetTurns());
 		formWithCUS.AddField("turnRemained", GamePlayManager.Instance.GetDisplayTurns());
@@ -48,8 +48,8 @@ public class WWWQuitDungeonOperation : WWWSessionOperation
 		// sent.
 		try
 		{
-			string value2 = GamePlayManager.Instance.SEND_ToString();
-			formWithCUS.AddField("awakening", value2);
+			string awakening = GamePlayManager.Instance.SEND_ToString();
+			formWithCUS.AddField("awakening", awakening);
 		}
 		catch (Exception)
 		{

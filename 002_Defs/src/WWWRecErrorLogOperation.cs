@@ -14,19 +14,19 @@ public class WWWRecErrorLogOperation : WWWSessionOperation
 		string deviceModel = SystemInfo.deviceModel;
 		string operatingSystem = SystemInfo.operatingSystem;
 		string uuid = this.GetUUID().Trim();
-		string value = this.CreateJsonLogs();
+		string jsonLogs = this.CreateJsonLogs();
 		WWWForm formWithCUS = base.GetFormWithCUS();
 		formWithCUS.AddField("osv", operatingSystem);
 		formWithCUS.AddField("osn", deviceModel);
 		formWithCUS.AddField("duid", uuid);
-		formWithCUS.AddField("errMsg", value);
+		formWithCUS.AddField("errMsg", jsonLogs);
 		base.StartRequest("recErrLog", formWithCUS);
 	}
 
 	private string CreateJsonLogs()
 	{
-		Dictionary<int, string> dictionary = SaveManager.Instance.LoadErrorLog();
-		if (dictionary == null)
+		Dictionary<int, string> errorLogs = SaveManager.Instance.LoadErrorLog();
+		if (errorLogs == null)
 		{
 			return string.Empty;
 		}
@@ -34,9 +34,9 @@ public class WWWRecErrorLogOperation : WWWSessionOperation
 		{
 			JSONOutStream jsonoutStream = new JSONOutStream();
 			jsonoutStream.List("logs");
-			foreach (int num in dictionary.Keys)
+			foreach (int code in errorLogs.Keys)
 			{
-				jsonoutStream.Start().Content("code", num).Content("msg", dictionary[num]).End();
+				jsonoutStream.Start().Content("code", code).Content("msg", errorLogs[code]).End();
 			}
 			jsonoutStream.End();
 			return jsonoutStream.Serialize();

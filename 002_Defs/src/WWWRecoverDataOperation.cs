@@ -63,19 +63,19 @@ public class WWWRecoverDataOperation : WWWOperation
 		// If building the awakening text throws, the field is left out and the request still goes.
 		try
 		{
-			string value = GamePlayManager.Instance.SEND_ToStringFromResumeDisk();
-			formWithCUS.AddField("awakening", value);
+			string awakening = GamePlayManager.Instance.SEND_ToStringFromResumeDisk();
+			formWithCUS.AddField("awakening", awakening);
 		}
 		catch (Exception)
 		{
 		}
-		SaveManager instance = SaveManager.Instance;
+		SaveManager saveManager = SaveManager.Instance;
 		// These lists come from the resume save that the turn values above also come from.
-		List<int> value2 = instance.LoadListResume<int>("yellSentIds");
-		List<int> value3 = instance.LoadListResume<int>("yellRecvIds");
-		List<int> value4 = instance.LoadListResume<int>("battlerMids");
-		MpUtility.SetSentAndReceivedYell(formWithCUS, value2, value3);
-		MpUtility.SetBattlersId(formWithCUS, value4);
+		List<int> yellSentIds = saveManager.LoadListResume<int>("yellSentIds");
+		List<int> yellRecvIds = saveManager.LoadListResume<int>("yellRecvIds");
+		List<int> battlerMids = saveManager.LoadListResume<int>("battlerMids");
+		MpUtility.SetSentAndReceivedYell(formWithCUS, yellSentIds, yellRecvIds);
+		MpUtility.SetBattlersId(formWithCUS, battlerMids);
 		base.StartRequest("recoverData", formWithCUS);
 	}
 

@@ -12,9 +12,9 @@ public class WWWSellOperation : WWWOperation
 	public override void Routine()
 	{
 		// SetParams must be called first, since parameters is read without a null check.
-		string text = UnityUtility.MkString<int>(this.parameters.uids, "[", ",", "]");
+		string muids = UnityUtility.MkString<int>(this.parameters.uids, "[", ",", "]");
 		WWWForm formWithCUS = base.GetFormWithCUS();
-		formWithCUS.AddField("muids", text);
+		formWithCUS.AddField("muids", muids);
 		base.StartRequest("sellUnit", formWithCUS);
 	}
 

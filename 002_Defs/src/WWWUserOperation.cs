@@ -12,14 +12,14 @@ public class WWWUserOperation : WWWOperation
 
 	public override void Routine()
 	{
-		string text = SaveManager.Instance.LoadContinueHash();
+		string continueHash = SaveManager.Instance.LoadContinueHash();
 		// Sends 1 when a continue hash is saved, otherwise 0.
-		int value = (!string.IsNullOrEmpty(text)) ? 1 : 0;
+		int hasContinueHash = (!string.IsNullOrEmpty(continueHash)) ? 1 : 0;
 		// The builder is reused, so it is emptied before each request.
 		this.url.Length = 0;
 		this.url.Append(this.GetCUS());
 		this.url.Append("/");
-		this.url.Append(value);
+		this.url.Append(hasContinueHash);
 		base.StartRequest("getUserData", this.url.ToString());
 	}
 
