@@ -277,12 +277,12 @@ public class BattleUserDialogController : UIDialogViewController
 	{
 		if (autoToggleButtonPrefab != null)
 		{
-			var item = (GameObject)Instantiate(autoToggleButtonPrefab);
-			item.transform.parent = this.autoAnchor.transform;
-			item.transform.localPosition = Vector3.zero;
-			item.transform.localScale = Vector3.one;
-			GameUtility.ChangeLayersRecursively(item, gameObject.layer);
-			this.autoToggleButton = item.GetComponent<AutoToggleButtonController>();
+			var buttonObject = (GameObject)Instantiate(autoToggleButtonPrefab);
+			buttonObject.transform.parent = this.autoAnchor.transform;
+			buttonObject.transform.localPosition = Vector3.zero;
+			buttonObject.transform.localScale = Vector3.one;
+			GameUtility.ChangeLayersRecursively(buttonObject, gameObject.layer);
+			this.autoToggleButton = buttonObject.GetComponent<AutoToggleButtonController>();
 		}
 	}
 }

@@ -87,21 +87,21 @@ public class CoopFieldMapController : MonoBehaviour
         while (enumerator.MoveNext())
         {
           FmNode current = enumerator.Current;
-          GameObject gameObject = MenuFactory.Instance.CreateCoopFieldMapPoint();
-          gameObject.transform.parent = this.transform;
-          gameObject.transform.SetLocalPosition(new Vector3(current.DOT_C_X, current.DOT_C_Y, CoopFieldMapController.PointPosZ));
-          gameObject.transform.localScale = Vector3.one;
-          GameUtility.ChangeLayersRecursively(gameObject, this.gameObject.layer);
-          FieldMapPointController component = gameObject.GetComponent<FieldMapPointController>();
+          GameObject pointObject = MenuFactory.Instance.CreateCoopFieldMapPoint();
+          pointObject.transform.parent = this.transform;
+          pointObject.transform.SetLocalPosition(new Vector3(current.DOT_C_X, current.DOT_C_Y, CoopFieldMapController.PointPosZ));
+          pointObject.transform.localScale = Vector3.one;
+          GameUtility.ChangeLayersRecursively(pointObject, this.gameObject.layer);
+          FieldMapPointController point = pointObject.GetComponent<FieldMapPointController>();
           // Points are keyed by map path id rather than node index, because member positions and
           // server updates refer to path ids.
           int mapPathId = mapMaster.GetMapPathId(current.m_index);
           // A missing runtime model is passed as null, so points with no server state are still
           // built.
-          component.Setup(current, UnityUtility.GetValue<int, MpRtMapPointModel>(mapPoints, mapPathId, null), weather, dragView);
-          this.fieldMapPoints.Add(mapPathId, component);
-          GameObject gameObject1 = this.gameObject;
-          dragView.BuildCell((UIScrollCellController) component, gameObject1);
+          point.Setup(current, UnityUtility.GetValue<int, MpRtMapPointModel>(mapPoints, mapPathId, null), weather, dragView);
+          this.fieldMapPoints.Add(mapPathId, point);
+          GameObject mapObject = this.gameObject;
+          dragView.BuildCell((UIScrollCellController) point, mapObject);
         }
       }
       Vector2 mapSize = fmCore.GetMapSize();
@@ -201,7 +201,7 @@ public class CoopFieldMapController : MonoBehaviour
   public void OnUpdateMember(List<MpRtMemberModel> rtMembers)
   {
     int uid = WWWManager.Instance.Uid;
-    List<int> intList = (List<int>) null;
+    List<int> removedUids = (List<int>) null;
     // Removal keys are collected first and deleted after the loop, because removing from a
     // dictionary while enumerating it throws.
     using (Dictionary<int, FieldMapAvatarController>.Enumerator enumerator = this.fieldMapAvatars.GetEnumerator())
@@ -210,32 +210,32 @@ public class CoopFieldMapController : MonoBehaviour
       {
         KeyValuePair<int, FieldMapAvatarController> current = enumerator.Current;
         int key = current.Key;
-        bool flag = false;
+        bool found = false;
         for (int index = 0; index < rtMembers.Count; ++index)
         {
           if (rtMembers[index].uid == key)
           {
-            flag = true;
+            found = true;
             break;
           }
         }
         // The player's own avatar is destroyed here too if the player's uid is missing from the
         // list.
-        if (!flag)
+        if (!found)
         {
-          if (intList == null)
-            intList = new List<int>();
-          intList.Add(key);
+          if (removedUids == null)
+            removedUids = new List<int>();
+          removedUids.Add(key);
           this.DestroyAvatar(current.Value);
         }
       }
     }
-    if (intList != null)
+    if (removedUids != null)
     {
-      for (int index = 0; index < intList.Count; ++index)
-        this.fieldMapAvatars.Remove(intList[index]);
+      for (int index = 0; index < removedUids.Count; ++index)
+        this.fieldMapAvatars.Remove(removedUids[index]);
     }
-    bool flag1 = false;
+    bool avatarCreated = false;
     for (int index = 0; index < rtMembers.Count; ++index)
     {
       MpRtMemberModel rtMember = rtMembers[index];
@@ -253,13 +253,13 @@ public class CoopFieldMapController : MonoBehaviour
         else
         {
           avatarController = this.CreateAvatar(rtMember);
-          flag1 = true;
+          avatarCreated = true;
         }
         avatarController.OnUpdate(rtMember);
       }
     }
     // Flags are refreshed only when a new avatar appears, not on moves.
-    if (!flag1)
+    if (!avatarCreated)
       return;
     this.RefreshFlags();
   }
@@ -384,13 +384,13 @@ public class CoopFieldMapController : MonoBehaviour
 
   private FieldMapAvatarController CreateAvatar(int uid, int mapPathId)
   {
-    GameObject gameObject = MenuFactory.Instance.CreateCoopFieldMapAvatar();
-    FieldMapAvatarController component = gameObject.GetComponent<FieldMapAvatarController>();
-    gameObject.transform.parent = this.transform;
-    gameObject.transform.localScale = Vector3.one;
-    this.fieldMapAvatars.Add(uid, component);
-    this.SetAvatarPos(component, mapPathId);
-    return component;
+    GameObject avatarObject = MenuFactory.Instance.CreateCoopFieldMapAvatar();
+    FieldMapAvatarController avatar = avatarObject.GetComponent<FieldMapAvatarController>();
+    avatarObject.transform.parent = this.transform;
+    avatarObject.transform.localScale = Vector3.one;
+    this.fieldMapAvatars.Add(uid, avatar);
+    this.SetAvatarPos(avatar, mapPathId);
+    return avatar;
   }
 
   private FieldMapAvatarController CreatePlayerAvatar()
@@ -438,25 +438,25 @@ public class CoopFieldMapController : MonoBehaviour
     // A null weather or the id that is already loaded creates nothing and plays no sound.
     if (weather != null && weather.id != this.loadedWeatherId)
     {
-      GameObject gameObject = MpFactory.Instance.GetWeatherMapEffect(weather.id);
-      if ((UnityEngine.Object) gameObject != (UnityEngine.Object) null)
+      GameObject effectPrefab = MpFactory.Instance.GetWeatherMapEffect(weather.id);
+      if ((UnityEngine.Object) effectPrefab != (UnityEngine.Object) null)
       {
-        this.weatherEffectObj = UnityEngine.Object.Instantiate<GameObject>(gameObject);
+        this.weatherEffectObj = UnityEngine.Object.Instantiate<GameObject>(effectPrefab);
         this.weatherEffectObj.transform.parent = this.weatherEffectRoot.transform;
         this.weatherEffectObj.transform.localPosition = Vector3.zero;
         this.weatherEffectObj.transform.localScale = Vector3.one;
         GameUtility.ChangeLayersRecursively(this.weatherEffectObj, this.weatherEffectRoot.layer);
-        MapEfcBase component = this.weatherEffectObj.GetComponent<MapEfcBase>();
+        MapEfcBase mapEffect = this.weatherEffectObj.GetComponent<MapEfcBase>();
         Texture2D[] mapEffectTextures = new Texture2D[this.mapSprites.Length];
         for (int index = 0; index < this.mapSprites.Length; ++index)
           mapEffectTextures[index] = this.mapSprites[index].texture;
         FmMapCore mapCore = MpUtility.GetMapCore();
         Vector2 mapSize = mapCore.GetMapSize();
-        component.Create(mapSize.x, mapSize.y, this.listCamera, new Vector2((float) this.tk2dListCamera.forceResolution.x, (float) this.tk2dListCamera.forceResolution.y), this.mapScale, mapEffectTextures, mapCore.m_efcPrmPack.GetParam(weather.id));
+        mapEffect.Create(mapSize.x, mapSize.y, this.listCamera, new Vector2((float) this.tk2dListCamera.forceResolution.x, (float) this.tk2dListCamera.forceResolution.y), this.mapScale, mapEffectTextures, mapCore.m_efcPrmPack.GetParam(weather.id));
         this.loadedWeatherId = weather.id;
         // Raster effects draw the map textures themselves, so the plain sprites are hidden to
         // avoid drawing the map twice.
-        this.SetMapSpritesVisible(!component.IsRaster());
+        this.SetMapSpritesVisible(!mapEffect.IsRaster());
       }
       // The sound plays even when no effect prefab exists for this weather id.
       AudioClip weatherSeAudioClip = MpFactory.Instance.GetWeatherSeAudioClip(weather.id);

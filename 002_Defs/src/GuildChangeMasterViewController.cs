@@ -48,10 +48,10 @@ public class GuildChangeMasterViewController : UIViewController, IContentsHeader
 	
 	private void CreateHeader()
 	{
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(headerPrefab);
-		gameObject.transform.parent = base.gameObject.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		headerView = gameObject.GetComponent<ContentsHeaderViewController>();
+		GameObject headerObject = (GameObject)UnityEngine.Object.Instantiate(headerPrefab);
+		headerObject.transform.parent = base.gameObject.transform;
+		headerObject.transform.localPosition = Vector3.zero;
+		headerView = headerObject.GetComponent<ContentsHeaderViewController>();
 		headerView.Build(this, ContentsHeaderViewController.ChangeType.Static, ContentsHeaderViewController.ChangeType.None);
 		headerView.SetTilte("mbg_f_gmh", false, null, null, null);
 		headerView.SetOffset(Defs.Menu.ContentsHeaderCameraOffsetX, Defs.Menu.ContentsHeaderCameraOffsetY);
@@ -63,7 +63,7 @@ public class GuildChangeMasterViewController : UIViewController, IContentsHeader
 	{
 		mScrollController.Initialize(true);
 		MenuFactory instance = MenuFactory.Instance;
-		GuildManager instance2 = GuildManager.Instance;
+		GuildManager guildManager = GuildManager.Instance;
 		GuildMemberListModel members = GuildManager.Instance.Members;
 		// The current player is skipped, so the list never offers handing leadership to oneself.
 		foreach (GuildMemberModel current in members.MemberList)
@@ -72,16 +72,16 @@ public class GuildChangeMasterViewController : UIViewController, IContentsHeader
 			{
 				continue;
 			}
-			GameObject gameObject = instance.CreateUserInfoPanel(true);
-			UserInfoPanelController component = gameObject.GetComponent<UserInfoPanelController>();
-			component.Setup(current);
+			GameObject panelObject = instance.CreateUserInfoPanel(true);
+			UserInfoPanelController panel = panelObject.GetComponent<UserInfoPanelController>();
+			panel.Setup(current);
 			// Disabled members stay in the list, but both the panel and the scroll cell are
 			// flagged.
-			bool flag = !instance2.IsMasterChangable(current);
-			component.Disabled = flag;
-			UIScrollCellController component2 = gameObject.GetComponent<UIScrollCellController>();
-			component2.Disabled = flag;
-			AddList(component2);
+			bool disabled = !guildManager.IsMasterChangable(current);
+			panel.Disabled = disabled;
+			UIScrollCellController cell = panelObject.GetComponent<UIScrollCellController>();
+			cell.Disabled = disabled;
+			AddList(cell);
 		}
 		mSlideAnimController.SetCell<List<GameObject>>(mScrollController.CellArray);
 		// A guild with only the current player yields zero cells, and the notice label replaces
@@ -246,10 +246,10 @@ public class GuildChangeMasterViewController : UIViewController, IContentsHeader
 		{
 			return;
 		}
-		UserInfoPanelController component = obj.GetComponent<UserInfoPanelController>();
-		GameObject prefab = MenuFactory.Instance.CreatePlayerDetailView(component.Model);
-		UIViewController component2 = prefab.GetComponent<UIViewController>();
-		navigation.PushViewController(component2, Vector3.zero, true, null);
+		UserInfoPanelController panel = obj.GetComponent<UserInfoPanelController>();
+		GameObject prefab = MenuFactory.Instance.CreatePlayerDetailView(panel.Model);
+		UIViewController detailView = prefab.GetComponent<UIViewController>();
+		navigation.PushViewController(detailView, Vector3.zero, true, null);
 	}
 	
 	public void ChangeMessage(int index)
@@ -342,9 +342,9 @@ public class GuildChangeMasterViewController : UIViewController, IContentsHeader
 		int count = cellArray.Count;
 		while (i < count)
 		{
-			GameObject gameObject = cellArray[i];
-			UserInfoPanelController component = gameObject.GetComponent<UserInfoPanelController>();
-			component.ShowPoints();
+			GameObject cell = cellArray[i];
+			UserInfoPanelController panel = cell.GetComponent<UserInfoPanelController>();
+			panel.ShowPoints();
 			i++;
 		}
 	}
@@ -356,9 +356,9 @@ public class GuildChangeMasterViewController : UIViewController, IContentsHeader
 		int count = cellArray.Count;
 		while (i < count)
 		{
-			GameObject gameObject = cellArray[i];
-			UserInfoPanelController component = gameObject.GetComponent<UserInfoPanelController>();
-			component.ShowAchievements();
+			GameObject cell = cellArray[i];
+			UserInfoPanelController panel = cell.GetComponent<UserInfoPanelController>();
+			panel.ShowAchievements();
 			i++;
 		}
 	}

@@ -149,39 +149,39 @@ public class GuildContributorListViewController : UIViewController, IContentsHea
 		// in this fixed order.
 		if (mDamageUser != null)
 		{
-			GameObject gameObject = instance.CreateGuildContributorListItem();
-			GuildContributorListItemController component = gameObject.GetComponent<GuildContributorListItemController>();
-			component.SetupMaxDamage(mDamageUser);
+			GameObject maxDamageCell = instance.CreateGuildContributorListItem();
+			GuildContributorListItemController maxDamageItem = maxDamageCell.GetComponent<GuildContributorListItemController>();
+			maxDamageItem.SetupMaxDamage(mDamageUser);
 			// The No1 mark is shown on every row of the guild view and never in the Self view.
-			component.No1 = (contType != GameUtility.GvmContType.Self);
-			AddList(gameObject);
+			maxDamageItem.No1 = (contType != GameUtility.GvmContType.Self);
+			AddList(maxDamageCell);
 		}
 		GvmTotalDamageUserModel tDamageUser = result.tDamageUser;
 		if (tDamageUser != null)
 		{
-			GameObject gameObject2 = instance.CreateGuildContributorListItem();
-			GuildContributorListItemController component2 = gameObject2.GetComponent<GuildContributorListItemController>();
-			component2.SetupTotalDamage(tDamageUser);
-			component2.No1 = (contType != GameUtility.GvmContType.Self);
-			AddList(gameObject2);
+			GameObject totalDamageCell = instance.CreateGuildContributorListItem();
+			GuildContributorListItemController totalDamageItem = totalDamageCell.GetComponent<GuildContributorListItemController>();
+			totalDamageItem.SetupTotalDamage(tDamageUser);
+			totalDamageItem.No1 = (contType != GameUtility.GvmContType.Self);
+			AddList(totalDamageCell);
 		}
 		GvmChallengeUserModel mChallengeUser = result.mChallengeUser;
 		if (mChallengeUser != null)
 		{
-			GameObject gameObject3 = instance.CreateGuildContributorListItem();
-			GuildContributorListItemController component3 = gameObject3.GetComponent<GuildContributorListItemController>();
-			component3.SetupChallenge(mChallengeUser);
-			component3.No1 = (contType != GameUtility.GvmContType.Self);
-			AddList(gameObject3);
+			GameObject challengeCell = instance.CreateGuildContributorListItem();
+			GuildContributorListItemController challengeItem = challengeCell.GetComponent<GuildContributorListItemController>();
+			challengeItem.SetupChallenge(mChallengeUser);
+			challengeItem.No1 = (contType != GameUtility.GvmContType.Self);
+			AddList(challengeCell);
 		}
 		GvmHelpfulUserModel mUsedUser = result.mUsedUser;
 		if (mUsedUser != null)
 		{
-			GameObject gameObject4 = instance.CreateGuildContributorListItem();
-			GuildContributorListItemController component4 = gameObject4.GetComponent<GuildContributorListItemController>();
-			component4.SetupHelpful(mUsedUser);
-			component4.No1 = (contType != GameUtility.GvmContType.Self);
-			AddList(gameObject4);
+			GameObject helpfulCell = instance.CreateGuildContributorListItem();
+			GuildContributorListItemController helpfulItem = helpfulCell.GetComponent<GuildContributorListItemController>();
+			helpfulItem.SetupHelpful(mUsedUser);
+			helpfulItem.No1 = (contType != GameUtility.GvmContType.Self);
+			AddList(helpfulCell);
 		}
 		UpdateInfos();
 		mSlideAnimController.SetCell<List<GameObject>>(mScrollController.CellList);
@@ -189,9 +189,9 @@ public class GuildContributorListViewController : UIViewController, IContentsHea
 		mSlideAnimController.Hide(0, false, null);
 	}
 	
-	private void AddList(GameObject obj)
+	private void AddList(GameObject cell)
 	{
-		mScrollController.AddCell(obj, base.gameObject);
+		mScrollController.AddCell(cell, base.gameObject);
 	}
 	
 	private void showedCallback()
@@ -300,9 +300,9 @@ public class GuildContributorListViewController : UIViewController, IContentsHea
 		int count = cellList.Count;
 		while (i < count)
 		{
-			GameObject gameObject = cellList[i];
-			GuildContributorListItemController component = gameObject.GetComponent<GuildContributorListItemController>();
-			component.ShowPoints();
+			GameObject cell = cellList[i];
+			GuildContributorListItemController item = cell.GetComponent<GuildContributorListItemController>();
+			item.ShowPoints();
 			i++;
 		}
 	}
@@ -314,9 +314,9 @@ public class GuildContributorListViewController : UIViewController, IContentsHea
 		int count = cellList.Count;
 		while (i < count)
 		{
-			GameObject gameObject = cellList[i];
-			GuildContributorListItemController component = gameObject.GetComponent<GuildContributorListItemController>();
-			component.ShowAchievements();
+			GameObject cell = cellList[i];
+			GuildContributorListItemController item = cell.GetComponent<GuildContributorListItemController>();
+			item.ShowAchievements();
 			i++;
 		}
 	}
@@ -405,14 +405,14 @@ public class GuildContributorListViewController : UIViewController, IContentsHea
 	
 	private void SetButton(GameUtility.GvmContType _type)
 	{
-		string[] array = new string[]
+		string[] spriteNames = new string[]
 		{
 			"mbr_b_jibun",
 			"mbr_b_guild"
 		};
 		// The enum value is the array index: Self must be 0 and Guild 1, and any other value
 		// throws.
-		headerView.SetChangeButtonSprite(array[(int)_type]);
+		headerView.SetChangeButtonSprite(spriteNames[(int)_type]);
 	}
 	
 	private void SetButton(bool onBp)

@@ -149,10 +149,10 @@ public class GuildManageViewController : UIViewController, IContentsHeaderView
 
 	void CreateHeader()
 	{
-		GameObject ins = (GameObject)Instantiate (headerPrefab);
-		ins.transform.parent = gameObject.transform;
-		ins.transform.localPosition = Vector3.zero;
-		headerView = ins.GetComponent<ContentsHeaderViewController>();
+		GameObject headerObject = (GameObject)Instantiate (headerPrefab);
+		headerObject.transform.parent = gameObject.transform;
+		headerObject.transform.localPosition = Vector3.zero;
+		headerView = headerObject.GetComponent<ContentsHeaderViewController>();
 		headerView.Build( this, ContentsHeaderViewController.ChangeType.None, ContentsHeaderViewController.ChangeType.None );
 
 		headerView.SetTilte("mbg_f_gkm");
@@ -214,12 +214,12 @@ public class GuildManageViewController : UIViewController, IContentsHeaderView
 				cell.Disabled = !enable;
 
 				// Master change is the reverse of dissolution: it needs at least one other member.
-				GameObject obj2 = mScrollController.CellArray[7];
-				CommonListItemController controller2 = obj2.GetComponent<CommonListItemController>();
-				bool enable2 = guild_manager.Guild.mCnt != 1;
-				controller2.SetEnable(enable2);
-				UIScrollCellController cell2 = obj2.GetComponent<UIScrollCellController>();
-				cell2.Disabled = !enable2;
+				GameObject objChangeMaster = mScrollController.CellArray[7];
+				CommonListItemController controllerChangeMaster = objChangeMaster.GetComponent<CommonListItemController>();
+				bool enableChangeMaster = guild_manager.Guild.mCnt != 1;
+				controllerChangeMaster.SetEnable(enableChangeMaster);
+				UIScrollCellController cellChangeMaster = objChangeMaster.GetComponent<UIScrollCellController>();
+				cellChangeMaster.Disabled = !enableChangeMaster;
 
 				GameObject objKicking = mScrollController.CellArray[4];
 				CommonListItemController controllerKicking = objKicking.GetComponent<CommonListItemController>();
@@ -610,11 +610,11 @@ public class GuildManageViewController : UIViewController, IContentsHeaderView
 
 	void CreateView(GameObject prefab){
 		if(prefab != null){
-			GameObject obj = (GameObject)Instantiate(prefab);
+			GameObject viewObject = (GameObject)Instantiate(prefab);
 			// Kept inactive until the navigation controller shows it, so its Start does not run
 			// before it is pushed.
-			obj.SetActive(false);
-			UIViewController controller = obj.GetComponent<UIViewController>();
+			viewObject.SetActive(false);
+			UIViewController controller = viewObject.GetComponent<UIViewController>();
 			navigation.PushViewController(controller, Vector3.zero, true, null);
 		}
 	}

@@ -47,13 +47,13 @@ public class GvmRewardListItemController : MonoBehaviour
 			}
 		}
 		GameObject[] array = unitObjs;
-		foreach (GameObject obj in array)
+		foreach (GameObject unitObj in array)
 		{
-			UIScrollCellChildController component = obj.GetComponent<UIScrollCellChildController>();
+			UIScrollCellChildController cellChild = unitObj.GetComponent<UIScrollCellChildController>();
 			// A null camera keeps whatever view camera each cell already has.
 			if (_camera != null)
 			{
-				component.viewCamera = _camera;
+				cellChild.viewCamera = _camera;
 			}
 		}
 		whenUnitDetail = _whenUnitDetail;
@@ -65,34 +65,34 @@ public class GvmRewardListItemController : MonoBehaviour
 		{
 			return;
 		}
-		UnitCellController component = obj.GetComponent<UnitCellController>();
-		if (component != null && component.unitModel != null)
+		UnitCellController unitCell = obj.GetComponent<UnitCellController>();
+		if (unitCell != null && unitCell.unitModel != null)
 		{
-			whenUnitDetail(component.unitModel);
+			whenUnitDetail(unitCell.unitModel);
 			return;
 		}
 		// When the sender carries no unit, the selected cell is used instead; the first cell
 		// missing a component or unit stops the search.
 		GameObject[] array = unitObjs;
-		foreach (GameObject obj2 in array)
+		foreach (GameObject unitObj in array)
 		{
-			UIScrollCellChildController component2 = obj2.GetComponent<UIScrollCellChildController>();
-			if (component2 == null)
+			UIScrollCellChildController cellChild = unitObj.GetComponent<UIScrollCellChildController>();
+			if (cellChild == null)
 			{
 				break;
 			}
-			if (component2.IsSelect())
+			if (cellChild.IsSelect())
 			{
-				component = obj2.GetComponent<UnitCellController>();
-				if (component == null)
+				unitCell = unitObj.GetComponent<UnitCellController>();
+				if (unitCell == null)
 				{
 					break;
 				}
-				if (component.unitModel == null)
+				if (unitCell.unitModel == null)
 				{
 					break;
 				}
-				whenUnitDetail(component.unitModel);
+				whenUnitDetail(unitCell.unitModel);
 			}
 		}
 	}

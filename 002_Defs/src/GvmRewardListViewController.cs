@@ -139,20 +139,20 @@ public class GvmRewardListViewController : UIViewController, IContentsHeaderView
 
 	private void AddItem(GvmRewardModel reward)
 	{
-		GameObject gameObject = MenuFactory.Instance.CreateGvmRewardListItem();
-		GvmRewardListItemController component = gameObject.GetComponent<GvmRewardListItemController>();
-		component.Setup(reward, this.mScrollController.ListCamera, new Action<UnitModel>(this.OpenUnitDetail));
-		UIScrollCellController component2 = gameObject.GetComponent<UIScrollCellController>();
-		this.AddList(component2);
+		GameObject itemObject = MenuFactory.Instance.CreateGvmRewardListItem();
+		GvmRewardListItemController item = itemObject.GetComponent<GvmRewardListItemController>();
+		item.Setup(reward, this.mScrollController.ListCamera, new Action<UnitModel>(this.OpenUnitDetail));
+		UIScrollCellController cell = itemObject.GetComponent<UIScrollCellController>();
+		this.AddList(cell);
 	}
 
 	/// <summary>
-	/// Rewards are expected in ascending subdueCnt order. num becomes the last index reached by
+	/// Rewards are expected in ascending subdueCnt order. reachedIndex becomes the last index reached by
 	/// totalMonCnt, or -1 if none is reached.
 	/// </summary>
 	private void CreateList(GvmRewardListModel result)
 	{
-		GuildManager instance = GuildManager.Instance;
+		GuildManager guildManager = GuildManager.Instance;
 		if (result.rewards.Length == 0)
 		{
 			this.noticeLabelObj.SetActive(true);
@@ -160,23 +160,23 @@ public class GvmRewardListViewController : UIViewController, IContentsHeaderView
 			this.SetRewardedItemEmpty();
 			return;
 		}
-		int totalMonCnt = instance.GvmBattleResult.totalMonCnt;
-		int num = -1;
-		bool rewardReceivable = instance.GvmBattleResult.RewardReceivable;
+		int totalMonCnt = guildManager.GvmBattleResult.totalMonCnt;
+		int reachedIndex = -1;
+		bool rewardReceivable = guildManager.GvmBattleResult.RewardReceivable;
 		this.mScrollController.Initialize(true);
 		for (int i = 0; i < result.rewards.Length; i++)
 		{
 			GvmRewardModel gvmRewardModel = result.rewards[i];
 			if (gvmRewardModel.subdueCnt <= totalMonCnt)
 			{
-				num = i;
+				reachedIndex = i;
 			}
 			else
 			{
 				// When rewards cannot be received, the highest reached tier stays in the list just
 				// before the first unreached one instead of being shown as earned. For example,
 				// with counts 10/20/30 and total 15, the list shows 10, 20, 30.
-				if (!rewardReceivable && i != 0 && num == i - 1)
+				if (!rewardReceivable && i != 0 && reachedIndex == i - 1)
 				{
 					this.AddItem(result.rewards[i - 1]);
 				}
@@ -187,9 +187,9 @@ public class GvmRewardListViewController : UIViewController, IContentsHeaderView
 		{
 			// During the battle, the message names how much stamina is missing. Outside the
 			// battle, it falls back to the plain no-reward text.
-			if (instance.GvmBattleResult.IsGvmNow(WWWManager.Instance.Now))
+			if (guildManager.GvmBattleResult.IsGvmNow(WWWManager.Instance.Now))
 			{
-				int lackAp = instance.GvmBattleResult.LackAp;
+				int lackAp = guildManager.GvmBattleResult.LackAp;
 				this.SetCantGetRewardItem(lackAp);
 			}
 			else
@@ -197,13 +197,13 @@ public class GvmRewardListViewController : UIViewController, IContentsHeaderView
 				this.SetRewardedItemEmpty();
 			}
 		}
-		else if (num == -1)
+		else if (reachedIndex == -1)
 		{
 			this.SetRewardedItemEmpty();
 		}
 		else
 		{
-			GvmRewardModel rewardModel = result.rewards[num];
+			GvmRewardModel rewardModel = result.rewards[reachedIndex];
 			this.rewardedSpriteObj.SetActive(true);
 			this.titleLabelObj.SetActive(true);
 			this.titleLabel.text = string.Format(StringUtility.GVM_REWARD_ITEM_TITLE_FORMAT, UnityUtility.NumString(rewardModel.subdueCnt));

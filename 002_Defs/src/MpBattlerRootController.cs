@@ -1247,7 +1247,7 @@ public class MpBattlerRootController : MonoBehaviour
 
 	public void UpdateStamp(Dictionary<int, MpRtUserStampStructModel> stampDic)
 	{
-		bool flag = false;
+		bool stampShown = false;
 
 		var keys = stampDic.Keys;
 		// A stamp only animates when SetStampShown accepts it for a member who is shown; the
@@ -1262,7 +1262,7 @@ public class MpBattlerRootController : MonoBehaviour
 				{
 					if (MenuManager.Instance.SetStampShown(uid, stampModel, false))
 					{
-						flag = true;
+						stampShown = true;
 						battlerIndex = i;
 						break;
 					}
@@ -1305,7 +1305,7 @@ public class MpBattlerRootController : MonoBehaviour
 			}
 		}
 
-		if (flag)
+		if (stampShown)
 		{
 			MenuManager.Instance.SaveLastStamps();
 		}

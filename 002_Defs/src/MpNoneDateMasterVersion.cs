@@ -60,26 +60,26 @@ public sealed class MpNoneDateMasterVersion
 	/// </summary>
 	public static string GetLocalVersionString(int[] vers)
 	{
-		int num = 0;
-		int num2 = vers[num++];
-		int num3 = vers[num++];
-		int num4 = vers[num++];
-		int num5 = vers[num++];
-		int num6 = vers[num++];
-		int num7 = vers[num++];
-		int num8 = vers[num++];
-		int num9 = vers[num++];
+		int index = 0;
+		int stampsVersion = vers[index++];
+		int tickersVersion = vers[index++];
+		int messagesVersion = vers[index++];
+		int pcolorsVersion = vers[index++];
+		int dmyVersion = vers[index++];
+		int yellsVersion = vers[index++];
+		int locksVersion = vers[index++];
+		int weatherVersion = vers[index++];
 		// Clears the shared builder so text from an earlier call never carries over.
 		sbGetLocalVersionString.Length = 0;
 		sbGetLocalVersionString.Append("{");
-		sbGetLocalVersionString.AppendFormat("\"stamps\":{0}", num2);
-		sbGetLocalVersionString.AppendFormat(",\"tickers\":{0}", num3);
-		sbGetLocalVersionString.AppendFormat(",\"messages\":{0}", num4);
-		sbGetLocalVersionString.AppendFormat(",\"pcolors\":{0}", num5);
-		sbGetLocalVersionString.AppendFormat(",\"dmy\":{0}", num6);
-		sbGetLocalVersionString.AppendFormat(",\"yells\":{0}", num7);
-		sbGetLocalVersionString.AppendFormat(",\"locks\":{0}", num8);
-		sbGetLocalVersionString.AppendFormat(",\"weather\":{0}", num9);
+		sbGetLocalVersionString.AppendFormat("\"stamps\":{0}", stampsVersion);
+		sbGetLocalVersionString.AppendFormat(",\"tickers\":{0}", tickersVersion);
+		sbGetLocalVersionString.AppendFormat(",\"messages\":{0}", messagesVersion);
+		sbGetLocalVersionString.AppendFormat(",\"pcolors\":{0}", pcolorsVersion);
+		sbGetLocalVersionString.AppendFormat(",\"dmy\":{0}", dmyVersion);
+		sbGetLocalVersionString.AppendFormat(",\"yells\":{0}", yellsVersion);
+		sbGetLocalVersionString.AppendFormat(",\"locks\":{0}", locksVersion);
+		sbGetLocalVersionString.AppendFormat(",\"weather\":{0}", weatherVersion);
 		sbGetLocalVersionString.Append("}");
 		return sbGetLocalVersionString.ToString();
 	}

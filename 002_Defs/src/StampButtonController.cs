@@ -81,9 +81,9 @@ public class StampButtonController : MonoBehaviour, IGameGuiShowAnimation
         }
     }
 
-    public void Pause(bool flag)
+    public void Pause(bool pause)
     {
-        isPause = flag;
+        isPause = pause;
     }
 
 
@@ -121,8 +121,8 @@ public class StampButtonController : MonoBehaviour, IGameGuiShowAnimation
         if (0 <= animTimer && animTimer < TIME1)
         {
             float ratio = animTimer / (TIME1 - 0f);
-            float value = Mathf.Lerp(0f, 1.3f, ratio);
-            stampIconTransform.localScale = new Vector3(value, value, 1f);
+            float scale = Mathf.Lerp(0f, 1.3f, ratio);
+            stampIconTransform.localScale = new Vector3(scale, scale, 1f);
             float angle = Mathf.Lerp(0f, -10f, ratio);
             stampIconTransform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, angle));
             // Ease-out: sin(pi/2 * ratio) moves fast at first and slows near the end.
@@ -135,10 +135,10 @@ public class StampButtonController : MonoBehaviour, IGameGuiShowAnimation
         else if (TIME1 <= animTimer && animTimer < TIME2)
         {
             float ratio = (animTimer - TIME1) / (TIME2 - TIME1);
-            float value = Mathf.Lerp(1.3f, 1f, ratio);
-            stampIconTransform.localScale = new Vector3(value, value, 1f);
-            float num5 = Mathf.Lerp(-10f, 8f, ratio);
-            stampIconTransform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, num5));
+            float scale = Mathf.Lerp(1.3f, 1f, ratio);
+            stampIconTransform.localScale = new Vector3(scale, scale, 1f);
+            float angle = Mathf.Lerp(-10f, 8f, ratio);
+            stampIconTransform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, angle));
             float ratio2 = Mathf.Sin((float)(Math.PI / 2.0 * ratio));
             float posy = Mathf.Lerp(POS1_Y, POS2_Y, ratio2);
             stampIconTransform.localPosition = new Vector3(POS1_X, posy, 0f);
@@ -155,8 +155,8 @@ public class StampButtonController : MonoBehaviour, IGameGuiShowAnimation
                 stampIconTransform.localScale = Vector3.one;
                 stampIconTransform.localPosition = new Vector3(POS1_X, POS2_Y, 0f);
             }
-            float num6 = Mathf.Lerp(8f, -6f, ratio);
-            stampIconTransform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, num6));
+            float angle = Mathf.Lerp(8f, -6f, ratio);
+            stampIconTransform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, angle));
             animPhase = 3;
         }
         // Phase4
@@ -168,8 +168,8 @@ public class StampButtonController : MonoBehaviour, IGameGuiShowAnimation
                 stampIconTransform.localScale = Vector3.one;
                 stampIconTransform.localPosition = new Vector3(POS1_X, POS2_Y, 0f);
             }
-            float num6 = Mathf.Lerp(-6f, 4f, ratio);
-            stampIconTransform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, num6));
+            float angle = Mathf.Lerp(-6f, 4f, ratio);
+            stampIconTransform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, angle));
             animPhase = 4;
         }
         // Phase5
@@ -181,8 +181,8 @@ public class StampButtonController : MonoBehaviour, IGameGuiShowAnimation
                 stampIconTransform.localScale = Vector3.one;
                 stampIconTransform.localPosition = new Vector3(POS1_X, POS2_Y, 0f);
             }
-            float num6 = Mathf.Lerp(4f, -2f, ratio);
-            stampIconTransform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, num6));
+            float angle = Mathf.Lerp(4f, -2f, ratio);
+            stampIconTransform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, angle));
             animPhase = 5;
         }
         // Phase6
@@ -194,8 +194,8 @@ public class StampButtonController : MonoBehaviour, IGameGuiShowAnimation
                 stampIconTransform.localScale = Vector3.one;
                 stampIconTransform.localPosition = new Vector3(POS1_X, POS2_Y, 0f);
             }
-            float num6 = Mathf.Lerp(-2f, 0f, ratio);
-            stampIconTransform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, num6));
+            float angle = Mathf.Lerp(-2f, 0f, ratio);
+            stampIconTransform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, angle));
             animPhase = 6;
         }
         // Phase7
@@ -261,10 +261,10 @@ public class StampButtonController : MonoBehaviour, IGameGuiShowAnimation
         }
         // The button is disabled while the cooldown runs or while locked; it is only written when
         // the state changes.
-        bool flag = stampDisabelTimer > 0 || isLock;
-        if (button.Disable != flag)
+        bool disable = stampDisabelTimer > 0 || isLock;
+        if (button.Disable != disable)
         {
-            button.Disable = flag;
+            button.Disable = disable;
         }
     }
 
