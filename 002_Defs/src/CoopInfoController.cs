@@ -102,8 +102,8 @@ public class CoopInfoController: MonoBehaviour
 
 			DateTime onlineAt = master.BeginAt;
 			DateTime offlineAt = master.EndAt;
-			string str = string.Format(StringUtility.Menu.Home.CoopInfoMapPeriod, onlineAt.Month, onlineAt.Day, onlineAt.Hour, onlineAt.Minute, offlineAt.Month, offlineAt.Day, offlineAt.Hour, offlineAt.Minute);
-			UnityUtility.SetText(this.text, str);
+			string periodText = string.Format(StringUtility.Menu.Home.CoopInfoMapPeriod, onlineAt.Month, onlineAt.Day, onlineAt.Hour, onlineAt.Minute, offlineAt.Month, offlineAt.Day, offlineAt.Hour, offlineAt.Minute);
+			UnityUtility.SetText(this.text, periodText);
 			break;
 		}
 

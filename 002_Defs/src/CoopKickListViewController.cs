@@ -18,10 +18,10 @@ public class CoopKickListViewController : UIViewController
   protected override void Awake()
   {
     base.Awake();
-    GameObject gameObject = MenuFactory.Instance.CreateCommonMenuListView(this.anchor);
-    CommonMenuListViewController component = gameObject.GetComponent<CommonMenuListViewController>();
+    GameObject listViewObject = MenuFactory.Instance.CreateCommonMenuListView(this.anchor);
+    CommonMenuListViewController listView = listViewObject.GetComponent<CommonMenuListViewController>();
     // Callbacks are wired in Awake, before Initialize triggers the list build.
-    this.commonListViewDelegate = CommonMenuListViewDelegate.Create(component, CoopKickListViewController.ItemHeight);
+    this.commonListViewDelegate = CommonMenuListViewDelegate.Create(listView, CoopKickListViewController.ItemHeight);
     this.commonListViewDelegate.onCreateHeader = new Action<ContentsHeaderViewController>(this.OnCreateHeader);
     this.commonListViewDelegate.onCreateItems = new Action(this.OnCreateItems);
     this.commonListViewDelegate.onFinishShowAnimation = new Action(this.FinishShowAnimation);
@@ -60,10 +60,10 @@ public class CoopKickListViewController : UIViewController
       // The creator is left out, so the owner cannot pick themselves.
       if (member.uid != createdBy)
       {
-        GameObject gameObject = MenuFactory.Instance.CreateUserInfoPanel(true);
-        gameObject.GetComponent<UserInfoPanelController>().SetupCoopMember(member, createdBy);
-        UIScrollCellController component = gameObject.GetComponent<UIScrollCellController>();
-        this.commonListViewDelegate.AddList(component);
+        GameObject panelObject = MenuFactory.Instance.CreateUserInfoPanel(true);
+        panelObject.GetComponent<UserInfoPanelController>().SetupCoopMember(member, createdBy);
+        UIScrollCellController cell = panelObject.GetComponent<UIScrollCellController>();
+        this.commonListViewDelegate.AddList(cell);
       }
     }
   }

@@ -66,10 +66,10 @@ public class GuildListViewController : UIViewController {
 	}
 
 	private void CreateHeader() {
-		var obj = Instantiate(headerPrefab) as GameObject;
-		obj.transform.parent = this.gameObject.transform;
-		obj.transform.localPosition = Vector3.zero;
-		headerView = obj.GetComponent<ContentsHeaderViewController>();
+		var headerObject = Instantiate(headerPrefab) as GameObject;
+		headerObject.transform.parent = this.gameObject.transform;
+		headerObject.transform.localPosition = Vector3.zero;
+		headerView = headerObject.GetComponent<ContentsHeaderViewController>();
 		headerView.Build(null,
 			ContentsHeaderViewController.ChangeType.None,
 			ContentsHeaderViewController.ChangeType.None);
@@ -148,14 +148,14 @@ public class GuildListViewController : UIViewController {
 	}
 
 	private void CreateGuildMemberView() {
-		GameObject obj = Instantiate(guildMemberPrefab) as GameObject;
-		UIViewController ctrl = obj.GetComponent<UIViewController>();
+		GameObject viewObject = Instantiate(guildMemberPrefab) as GameObject;
+		UIViewController ctrl = viewObject.GetComponent<UIViewController>();
 		navigation.PushViewController(ctrl, Vector3.zero, true);
 	}
 
 	private void CreateGuildGrowView() {
-		GameObject obj = Instantiate(guildGrowPrefab) as GameObject;
-		UIViewController ctrl = obj.GetComponent<UIViewController>();
+		GameObject viewObject = Instantiate(guildGrowPrefab) as GameObject;
+		UIViewController ctrl = viewObject.GetComponent<UIViewController>();
 		navigation.PushViewController(ctrl, Vector3.zero, true);
 	}
 
@@ -163,33 +163,33 @@ public class GuildListViewController : UIViewController {
 	/// The same manage button leads masters to the manage view and other members to the leave view.
 	/// </summary>
 	private void CreateGuildManageView() {
-		bool flag = GuildManager.Instance.IsMaster;
-		if(flag) {
-			GameObject obj = Instantiate(guildManagePrefab) as GameObject;
-			UIViewController ctrl = obj.GetComponent<UIViewController>();
+		bool isMaster = GuildManager.Instance.IsMaster;
+		if(isMaster) {
+			GameObject viewObject = Instantiate(guildManagePrefab) as GameObject;
+			UIViewController ctrl = viewObject.GetComponent<UIViewController>();
 			navigation.PushViewController(ctrl, Vector3.zero, true);
 		} else {
-			GameObject obj = Instantiate(guildLeavePrefab) as GameObject;
-			UIViewController ctrl = obj.GetComponent<UIViewController>();
+			GameObject viewObject = Instantiate(guildLeavePrefab) as GameObject;
+			UIViewController ctrl = viewObject.GetComponent<UIViewController>();
 			navigation.PushViewController(ctrl, Vector3.zero, true);
 		}
 	}
 
 	private void CreateGuildContributorView() {
-		GameObject obj = Instantiate(guildContributorPrefab) as GameObject;
-		UIViewController ctrl = obj.GetComponent<UIViewController>();
+		GameObject viewObject = Instantiate(guildContributorPrefab) as GameObject;
+		UIViewController ctrl = viewObject.GetComponent<UIViewController>();
 		navigation.PushViewController(ctrl, Vector3.zero, true);
 	}
 
 	private void CreateGuildRankingView() {
-		GameObject obj = Instantiate(guildRankingPrefab) as GameObject;
-		UIViewController ctrl = obj.GetComponent<UIViewController>();
+		GameObject viewObject = Instantiate(guildRankingPrefab) as GameObject;
+		UIViewController ctrl = viewObject.GetComponent<UIViewController>();
 		navigation.PushViewController(ctrl, Vector3.zero, true);
 	}
 
 	private void CreateGuildRewardView() {
-		GameObject obj = Instantiate(guildRewardPrefab) as GameObject;
-		UIViewController ctrl = obj.GetComponent<UIViewController>();
+		GameObject viewObject = Instantiate(guildRewardPrefab) as GameObject;
+		UIViewController ctrl = viewObject.GetComponent<UIViewController>();
 		navigation.PushViewController(ctrl, Vector3.zero, true);
 	}
 

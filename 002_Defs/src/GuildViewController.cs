@@ -231,10 +231,10 @@ public class GuildViewController : UIViewController, IAnimationReceiver
     private void CreateHeader()
     {
         // Header is created only once because Init runs only on the first Initialize.
-        GameObject gameObject = UnityEngine.Object.Instantiate(this.headerPrefab) as GameObject;
-        gameObject.transform.parent = base.gameObject.transform;
-        gameObject.transform.localPosition = UnityEngine.Vector3.zero;
-        this.headerView = gameObject.GetComponent<ContentsHeaderViewController>();
+        GameObject headerObject = UnityEngine.Object.Instantiate(this.headerPrefab) as GameObject;
+        headerObject.transform.parent = base.gameObject.transform;
+        headerObject.transform.localPosition = UnityEngine.Vector3.zero;
+        this.headerView = headerObject.GetComponent<ContentsHeaderViewController>();
         this.headerView.Build(null, ContentsHeaderViewController.ChangeType.None, ContentsHeaderViewController.ChangeType.None);
         this.headerView.SetTilte("mbg_f_gld", false, null, null, null);
         this.headerView.SetOffset(Defs.Menu.ContentsHeaderCameraOffsetX, Defs.Menu.ContentsHeaderCameraOffsetY);
@@ -242,12 +242,12 @@ public class GuildViewController : UIViewController, IAnimationReceiver
 
     public void ReceiveMessage(AnimationController ctrl, string tag)
     {
-        AnimationEventHandler component = ctrl.gameObject.GetComponent<AnimationEventHandler>();
-        if (component == null)
+        AnimationEventHandler eventHandler = ctrl.gameObject.GetComponent<AnimationEventHandler>();
+        if (eventHandler == null)
         {
             return;
         }
-        component.Dispatch(tag);
+        eventHandler.Dispatch(tag);
     }
 
     /// <summary>
@@ -268,9 +268,9 @@ public class GuildViewController : UIViewController, IAnimationReceiver
 
     private void ChangeGuildNewView()
     {
-        GameObject gameObject = MenuFactory.Instance.CreateGuildNewView();
-        GuildNewViewController component = gameObject.GetComponent<GuildNewViewController>();
-        this.navigation.ChangeRootViewController(component, UnityEngine.Vector3.zero, true);
+        GameObject viewObject = MenuFactory.Instance.CreateGuildNewView();
+        GuildNewViewController newView = viewObject.GetComponent<GuildNewViewController>();
+        this.navigation.ChangeRootViewController(newView, UnityEngine.Vector3.zero, true);
     }
 
     #endregion GuildNewViewController
@@ -285,8 +285,8 @@ public class GuildViewController : UIViewController, IAnimationReceiver
     {
         float alpha = (!this.mSlideAnimController.IsShowAnimation) ? 0f : 1f;
         this.mSlideAnimController.SetAlpha(1f);
-        GuildManager instance = GuildManager.Instance;
-        GuildModel guild = instance.Guild;
+        GuildManager guildManager = GuildManager.Instance;
+        GuildModel guild = guildManager.Guild;
         this.guildNameLabel.Text = guild.name;
         this.memberLabel.Text = string.Format("{0}/{1}", guild.mCnt, guild.maxMCnt);
         this.levelLabel.Text = UnityUtility.NumString(guild.lv);
@@ -301,13 +301,13 @@ public class GuildViewController : UIViewController, IAnimationReceiver
         {
             this.rankLabel.Text = StringUtility.RANKING_NOT_YET;
         }
-        this.policyLabel.Text = GameUtility.MakeGuildMessage(instance.Guild.policy);
+        this.policyLabel.Text = GameUtility.MakeGuildMessage(guildManager.Guild.policy);
         // Stance None has no sprite, so the sprite object is hidden rather than given an unknown
         // name.
-        if (instance.Guild.DismissSt != GameUtility.GuildStance.None)
+        if (guildManager.Guild.DismissSt != GameUtility.GuildStance.None)
         {
             this.stanceSpriteObj.SetActive(true);
-            this.stanceSprite.spriteId = this.stanceSprite.GetSpriteIdByName(SpriteNameHelper.GetGuildStance(instance.Guild.DismissSt));
+            this.stanceSprite.spriteId = this.stanceSprite.GetSpriteIdByName(SpriteNameHelper.GetGuildStance(guildManager.Guild.DismissSt));
         }
         else
         {
@@ -328,9 +328,9 @@ public class GuildViewController : UIViewController, IAnimationReceiver
         Action<bool> attempt = null;
         attempt = delegate (bool retry)
         {
-            GuildManager instance = GuildManager.Instance;
+            GuildManager guildManager = GuildManager.Instance;
             DialogManager.Instance.ShowLoadingDialog(StringUtility.COMMUNICATING, false, false, false);
-            instance.RequestGuildChangeDismissStRequest((int)stance, message, delegate
+            guildManager.RequestGuildChangeDismissStRequest((int)stance, message, delegate
             {
                 DialogManager.Instance.Hide(delegate
                 {
@@ -419,10 +419,10 @@ public class GuildViewController : UIViewController, IAnimationReceiver
             return;
         }
         SoundManager.Instance.PlayOK();
-        GameObject gameObject = UnityEngine.Object.Instantiate(this.guildListPrefab) as GameObject;
-        GuildListViewController component = gameObject.GetComponent<GuildListViewController>();
-        gameObject.SetActive(false);
-        this.navigation.PushViewController(component, UnityEngine.Vector3.zero, true, null);
+        GameObject viewObject = UnityEngine.Object.Instantiate(this.guildListPrefab) as GameObject;
+        GuildListViewController listView = viewObject.GetComponent<GuildListViewController>();
+        viewObject.SetActive(false);
+        this.navigation.PushViewController(listView, UnityEngine.Vector3.zero, true, null);
     }
     #endregion Guild List View
 
@@ -463,10 +463,10 @@ public class GuildViewController : UIViewController, IAnimationReceiver
 
     private UIViewController CreateBattleReadyView()
     {
-        GameObject gameObject = UnityEngine.Object.Instantiate(this.guildBattleReadyPrefab) as GameObject;
-        UIViewController component = gameObject.GetComponent<UIViewController>();
-        gameObject.SetActive(false);
-        return component;
+        GameObject viewObject = UnityEngine.Object.Instantiate(this.guildBattleReadyPrefab) as GameObject;
+        UIViewController readyView = viewObject.GetComponent<UIViewController>();
+        viewObject.SetActive(false);
+        return readyView;
     }
 
     /// <summary>
@@ -526,18 +526,18 @@ public class GuildViewController : UIViewController, IAnimationReceiver
 
     private string MakeStaminaRecoverText()
     {
-        GuildManager instance = GuildManager.Instance;
-        TimeSpan apRecoverTimeLeft = instance.GetApRecoverTimeLeft();
+        GuildManager guildManager = GuildManager.Instance;
+        TimeSpan apRecoverTimeLeft = guildManager.GetApRecoverTimeLeft();
         if (apRecoverTimeLeft.Ticks <= 0L)
         {
             return string.Empty;
         }
         // Truncates to whole seconds and keeps only the time to the next single recovery. With a 5
         // minute duration and 730 s left: 730 % 300 = 130, shown as "2:10".
-        int num = Mathf.FloorToInt((float)apRecoverTimeLeft.TotalSeconds);
-        num %= GameUtility.ApRecoverDuration * 60;
-        string text = string.Format("{0}:{1:D2}", num / 60, num % 60);
-        return string.Format(StringUtility.AP_REMAIN_FORMAT, text);
+        int seconds = Mathf.FloorToInt((float)apRecoverTimeLeft.TotalSeconds);
+        seconds %= GameUtility.ApRecoverDuration * 60;
+        string timeText = string.Format("{0}:{1:D2}", seconds / 60, seconds % 60);
+        return string.Format(StringUtility.AP_REMAIN_FORMAT, timeText);
     }
 
     /// <summary>
@@ -608,8 +608,8 @@ public class GuildViewController : UIViewController, IAnimationReceiver
     /// </summary>
     private void CheckGuildRoleChange(Action onCompleted)
     {
-        GuildManager instance = GuildManager.Instance;
-        Defs.GuildRole role = instance.GetRole();
+        GuildManager guildManager = GuildManager.Instance;
+        Defs.GuildRole role = guildManager.GetRole();
         Defs.GuildRole guildRole = SaveManager.Instance.LoadLastGuildRole();
         Action onCompleted2 = delegate
         {

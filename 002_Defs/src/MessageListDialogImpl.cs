@@ -42,10 +42,10 @@ public class MessageListDialogImpl : CoopCommonListDialogImpl
 		List<MpMsgMasterModel> mpMsgModelAll = MasterManager.Instance.GetMpMsgModelAll();
 		for (int i = 0; i < mpMsgModelAll.Count; i++)
 		{
-			GameObject gameObject = MenuFactory.Instance.CreateMessageListItem();
-			MessageListItemController component = gameObject.GetComponent<MessageListItemController>();
-			component.Setup(mpMsgModelAll[i]);
-			this.dialog.AddList(gameObject);
+			GameObject itemObject = MenuFactory.Instance.CreateMessageListItem();
+			MessageListItemController item = itemObject.GetComponent<MessageListItemController>();
+			item.Setup(mpMsgModelAll[i]);
+			this.dialog.AddList(itemObject);
 		}
 	}
 

@@ -288,9 +288,9 @@ public class MpFactory : AbstractFactory, WWWOperationDelegate
 	public bool CachedStampIcon()
 	{
 		// The stamp package always uses id 1, both for the version lookup and as the cache key.
-		int num = 1;
-		int assetBundleVersion = MasterManager.Instance.GetAssetBundleVersion(GameUtility.AssetBundleType.MpStamp, num);
-		CommonFactory.AssetData value = UnityUtility.GetValue<int, CommonFactory.AssetData>(stampIconDictionary, num, CommonFactory.AssetData.Empty);
+		int stampPackageId = 1;
+		int assetBundleVersion = MasterManager.Instance.GetAssetBundleVersion(GameUtility.AssetBundleType.MpStamp, stampPackageId);
+		CommonFactory.AssetData value = UnityUtility.GetValue<int, CommonFactory.AssetData>(stampIconDictionary, stampPackageId, CommonFactory.AssetData.Empty);
 		if (value.IsEmpty)
 		{
 			return false;
@@ -315,9 +315,9 @@ public class MpFactory : AbstractFactory, WWWOperationDelegate
 
 	public void AssetBundleStampIconDownload(WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
 	{
-		int num = 1;
-		int assetBundleVersion = MasterManager.Instance.GetAssetBundleVersion(GameUtility.AssetBundleType.MpStamp, num);
-		AssetBundleDownload(num, assetBundleVersion, GameUtility.AssetBundleType.MpStamp, mgrTarget, callback);
+		int stampPackageId = 1;
+		int assetBundleVersion = MasterManager.Instance.GetAssetBundleVersion(GameUtility.AssetBundleType.MpStamp, stampPackageId);
+		AssetBundleDownload(stampPackageId, assetBundleVersion, GameUtility.AssetBundleType.MpStamp, mgrTarget, callback);
 	}
 
 	public bool CachedMapTexture(int _event_id)
@@ -358,12 +358,12 @@ public class MpFactory : AbstractFactory, WWWOperationDelegate
 
 	private void AssetBundleDownload(int id, int version, GameUtility.AssetBundleType type, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
 	{
-		WWWManager instance = WWWManager.Instance;
+		WWWManager wwwManager = WWWManager.Instance;
 		WWWAssetBundleOperation operation = WWWManager.GetOperation<WWWAssetBundleOperation>(this, mgrTarget);
 		// Id is set before Initialize; MpFactory's own callbacks read AssetId instead.
 		operation.Id = id;
 		operation.Initialize(id, type, version, callback);
-		instance.SetOperation(operation);
+		wwwManager.SetOperation(operation);
 	}
 
 
@@ -508,8 +508,8 @@ public class MpFactory : AbstractFactory, WWWOperationDelegate
 				string assetName = names[i];
 				loadOperation.AddOperation(abr, delegate ()
 				                           {
-					GameObject gameObject = abr.asset as GameObject;
-					if (gameObject == null)
+					GameObject prefab = abr.asset as GameObject;
+					if (prefab == null)
 					{
 						SaveManager.Instance.SaveAssetError(true);
 						string str = assetName;
@@ -517,7 +517,7 @@ public class MpFactory : AbstractFactory, WWWOperationDelegate
 						return;
 					}
 					// A later load overwrites any entry already held under this id.
-					dic[id] = new CommonFactory.AssetData(gameObject, version);
+					dic[id] = new CommonFactory.AssetData(prefab, version);
 				});
 			}
 		}

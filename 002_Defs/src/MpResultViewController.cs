@@ -313,12 +313,12 @@ public class MpResultViewController : MonoBehaviour, IGameOverlayView {
             float param = animationTimer / coinAnimationTime;            
             // Displayed gain counts down while the total counts up over the same span; for example
             // a gain of 20 takes 2.0 s, capped at maxAnimTime.
-            int num = (int)Mathf.Lerp(gainCoin, 0, param);
+            int shownGain = (int)Mathf.Lerp(gainCoin, 0, param);
             int total = (int)Mathf.Lerp(startCoin, endCoin, param);
             // Parses the text written on the previous frame, so the count-up sound plays only when
             // the shown digit changes rather than every frame.
-            bool count = int.Parse(coinNumText.text) != num;
-            coinNumText.text = num.ToString();
+            bool count = int.Parse(coinNumText.text) != shownGain;
+            coinNumText.text = shownGain.ToString();
             coinNumText.Commit();
             // 
             coinTotalText.text = total.ToString();
@@ -353,10 +353,10 @@ public class MpResultViewController : MonoBehaviour, IGameOverlayView {
 
         if (animationTimer < cpAnimationTime) {
             float param = animationTimer / cpAnimationTime;
-            int num = (int)Mathf.Lerp(gainCp, 0, param);
+            int shownGain = (int)Mathf.Lerp(gainCp, 0, param);
             int total = (int)Mathf.Lerp(startCp, endCp, param);
-            bool count = int.Parse(cpNumText.text) != num;
-            cpNumText.text = num.ToString();
+            bool count = int.Parse(cpNumText.text) != shownGain;
+            cpNumText.text = shownGain.ToString();
             cpNumText.Commit();
             // 
             cpTotalText.text = total.ToString();

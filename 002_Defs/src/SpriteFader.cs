@@ -26,12 +26,12 @@ public class SpriteFader : MonoBehaviour
 			this.animTimer += Time.deltaTime;
 			// FadeTime of zero gives Infinity here and Clamp01 turns that into 1, so the fade
 			// completes on the first frame.
-			float num = Mathf.Clamp01(this.animTimer / this.FadeTime);
-			this.currentAlpha = Mathf.Lerp(this.startAlpha, this.targetAlpha, num);
+			float progress = Mathf.Clamp01(this.animTimer / this.FadeTime);
+			this.currentAlpha = Mathf.Lerp(this.startAlpha, this.targetAlpha, progress);
 			this.sprite.color = new Color(this.sprite.color.r, this.sprite.color.g, this.sprite.color.b, this.currentAlpha);
 			// The callback runs on the frame that reaches the target alpha, and at that point a
 			// new OnShow or OnHide can start.
-			this.isPlaying = (num < 1f);
+			this.isPlaying = (progress < 1f);
 			if (!this.isPlaying && this.playFinishCallback != null)
 			{
 				this.playFinishCallback();

@@ -13,9 +13,9 @@ public class WWWChangeNameOperation : WWWOperation
 	{
 		WWWForm formWithCUS = base.GetFormWithCUS();
 		formWithCUS.AddField("name", this.userName);
-		GameManager instance = GameManager.Instance;
+		GameManager gameManager = GameManager.Instance;
 		// During or after a skipped tutorial, tutorial=-1 is sent with the name.
-		if (instance.IsPlayTutorial || instance.IsTutorialState(GameUtility.TutorialStateNew.SkipTutorial))
+		if (gameManager.IsPlayTutorial || gameManager.IsTutorialState(GameUtility.TutorialStateNew.SkipTutorial))
 		{
 			formWithCUS.AddField("tutorial", -1);
 		}

@@ -25,26 +25,26 @@ public class RouletteBonusModel
 	/// </summary>
 	public int GetActiveNum()
 	{
-		int num = 0;
+		int activeCount = 0;
 
 		for ( int prizeIndex = 0; prizeIndex < 3; prizeIndex++ )
 		{
-			if (  currentList.Prob( prizeIndex ) > 0 ) { num++; }
+			if (  currentList.Prob( prizeIndex ) > 0 ) { activeCount++; }
 		}
 
-		return num;
+		return activeCount;
 	}
 	
 	public int GetNextNum()
 	{
-		int num = 0;
+		int activeCount = 0;
 		
 		for ( int prizeIndex = 0; prizeIndex < 3; prizeIndex++ )
 		{
-			if (  nextList.Prob( prizeIndex ) > 0 ) { num++; }
+			if (  nextList.Prob( prizeIndex ) > 0 ) { activeCount++; }
 		}
 		
-		return num;
+		return activeCount;
 	}
 
 	public bool HasIntruderBonus { get { return intruderBonus > 0; } }
