@@ -277,7 +277,7 @@ public class BattleUserDialogController : UIDialogViewController
 	{
 		if (autoToggleButtonPrefab != null)
 		{
-			var buttonObject = (GameObject)Instantiate(autoToggleButtonPrefab);
+			var buttonObject = Instantiate(autoToggleButtonPrefab);
 			buttonObject.transform.parent = this.autoAnchor.transform;
 			buttonObject.transform.localPosition = Vector3.zero;
 			buttonObject.transform.localScale = Vector3.one;

@@ -101,7 +101,7 @@ public class CoopFieldMapController : MonoBehaviour
           point.Setup(current, UnityUtility.GetValue<int, MpRtMapPointModel>(mapPoints, mapPathId, null), weather, dragView);
           this.fieldMapPoints.Add(mapPathId, point);
           GameObject mapObject = this.gameObject;
-          dragView.BuildCell((UIScrollCellController) point, mapObject);
+          dragView.BuildCell(point, mapObject);
         }
       }
       Vector2 mapSize = fmCore.GetMapSize();
@@ -201,7 +201,7 @@ public class CoopFieldMapController : MonoBehaviour
   public void OnUpdateMember(List<MpRtMemberModel> rtMembers)
   {
     int uid = WWWManager.Instance.Uid;
-    List<int> removedUids = (List<int>) null;
+    List<int> removedUids = null;
     // Removal keys are collected first and deleted after the loop, because removing from a
     // dictionary while enumerating it throws.
     using (Dictionary<int, FieldMapAvatarController>.Enumerator enumerator = this.fieldMapAvatars.GetEnumerator())
@@ -248,7 +248,7 @@ public class CoopFieldMapController : MonoBehaviour
         {
           // The jump-in plays only when StayAvatar reports an actual move.
           if (this.SetAvatarPos(avatarController, rtMember.map_path_id))
-            avatarController.StartJumpIn((Action) null);
+            avatarController.StartJumpIn(null);
         }
         else
         {
@@ -275,7 +275,7 @@ public class CoopFieldMapController : MonoBehaviour
 
   public FieldMapPointController GetPoint(int mapPathId)
   {
-    FieldMapPointController pointController = (FieldMapPointController) null;
+    FieldMapPointController pointController = null;
     this.fieldMapPoints.TryGetValue(mapPathId, out pointController);
     return pointController;
   }
@@ -283,8 +283,8 @@ public class CoopFieldMapController : MonoBehaviour
   public FieldMapAvatarController GetAvatar(int uid)
   {
     if (this.fieldMapAvatars == null)
-      return (FieldMapAvatarController) null;
-    return UnityUtility.GetValue<int, FieldMapAvatarController>(this.fieldMapAvatars, uid, (FieldMapAvatarController) null);
+      return null;
+    return UnityUtility.GetValue<int, FieldMapAvatarController>(this.fieldMapAvatars, uid, null);
   }
 
   public int GetPlayerAvatarPos()
@@ -297,7 +297,7 @@ public class CoopFieldMapController : MonoBehaviour
     FieldMapAvatarController playerAvatar = this.GetPlayerAvatar();
     if (!this.SetAvatarPos(playerAvatar, mapPathId))
       return;
-    playerAvatar.StartJumpIn((Action) null);
+    playerAvatar.StartJumpIn(null);
   }
 
   public void StartPlayerAvatarJumpOut(Action onCompleted = null)
@@ -321,11 +321,11 @@ public class CoopFieldMapController : MonoBehaviour
 
   public void DestroyWeather()
   {
-    if (!((UnityEngine.Object) this.weatherEffectObj != (UnityEngine.Object) null))
+    if (!(this.weatherEffectObj != null))
       return;
     this.weatherEffectObj.GetComponent<MapEfcBase>().Destroy();
-    UnityEngine.Object.Destroy((UnityEngine.Object) this.weatherEffectObj);
-    this.weatherEffectObj = (GameObject) null;
+    UnityEngine.Object.Destroy(this.weatherEffectObj);
+    this.weatherEffectObj = null;
     // Resetting the loaded id lets CreateWeather build the same weather again.
     this.loadedWeatherId = 0;
     this.SetMapSpritesVisible(true);
@@ -411,7 +411,7 @@ public class CoopFieldMapController : MonoBehaviour
   {
     avatar.StayPoint.LeaveAvatar(avatar);
     avatar.OnLeaveMap();
-    UnityEngine.Object.Destroy((UnityEngine.Object) avatar.gameObject);
+    UnityEngine.Object.Destroy(avatar.gameObject);
   }
 
   private bool SetAvatarPos(FieldMapAvatarController avatar, int mapPathId)
@@ -439,7 +439,7 @@ public class CoopFieldMapController : MonoBehaviour
     if (weather != null && weather.id != this.loadedWeatherId)
     {
       GameObject effectPrefab = MpFactory.Instance.GetWeatherMapEffect(weather.id);
-      if ((UnityEngine.Object) effectPrefab != (UnityEngine.Object) null)
+      if (effectPrefab != null)
       {
         this.weatherEffectObj = UnityEngine.Object.Instantiate<GameObject>(effectPrefab);
         this.weatherEffectObj.transform.parent = this.weatherEffectRoot.transform;
@@ -452,7 +452,7 @@ public class CoopFieldMapController : MonoBehaviour
           mapEffectTextures[index] = this.mapSprites[index].texture;
         FmMapCore mapCore = MpUtility.GetMapCore();
         Vector2 mapSize = mapCore.GetMapSize();
-        mapEffect.Create(mapSize.x, mapSize.y, this.listCamera, new Vector2((float) this.tk2dListCamera.forceResolution.x, (float) this.tk2dListCamera.forceResolution.y), this.mapScale, mapEffectTextures, mapCore.m_efcPrmPack.GetParam(weather.id));
+        mapEffect.Create(mapSize.x, mapSize.y, this.listCamera, new Vector2(this.tk2dListCamera.forceResolution.x, this.tk2dListCamera.forceResolution.y), this.mapScale, mapEffectTextures, mapCore.m_efcPrmPack.GetParam(weather.id));
         this.loadedWeatherId = weather.id;
         // Raster effects draw the map textures themselves, so the plain sprites are hidden to
         // avoid drawing the map twice.

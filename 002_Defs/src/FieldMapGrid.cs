@@ -316,7 +316,7 @@ public class FieldMapGrid : MonoBehaviour {
 
 			// Each letter sits at the centre of its column, moved 30 units left, and 30 units
 			// below the top edge.
-			basePosX = m_blk_W * (float)x + m_blk_W / 2.0f - 30.0f ;
+			basePosX = m_blk_W * x + m_blk_W / 2.0f - 30.0f ;
 			t.transform.position = new Vector3 (_pos.x + pos.x + basePosX, _pos.y + pos.y + basePosY, _pos.z);
 
 			m_txtList.Add (t);
@@ -335,7 +335,7 @@ public class FieldMapGrid : MonoBehaviour {
 			numTxt.color = new Color (numTxt.color.r, numTxt.color.g, numTxt.color.b, 0.7f);
 
 			// Each number sits at the vertical centre of its row, 4 units right of the left edge.
-			basePosY = (0 - m_blk_H * (float)y) - m_blk_H/2.0f;
+			basePosY = (0 - m_blk_H * y) - m_blk_H/2.0f;
 			t.transform.position = new Vector3 (_pos.x + pos.x+basePosX, _pos.y + pos.y + basePosY, _pos.z);
 
 			m_txtList.Add (t);

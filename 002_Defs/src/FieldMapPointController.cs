@@ -766,7 +766,7 @@ public class FieldMapPointController : UIScrollCellController
 		lineSprite.gameObject.SetActive(true);
 
 		float openTime = LineOpenTime;
-		float lineLength = (float)node.m_core.BLK_W;
+		float lineLength = node.m_core.BLK_W;
 		// Parent and child share an x centre when vertical; otherwise the line is treated as
 		// horizontal. The sprite grows from this point toward the parent, so the rotation follows
 		// which side the parent is on.
@@ -951,7 +951,7 @@ public class FieldMapPointController : UIScrollCellController
 		
 		lineSprite.gameObject.SetActive(true);
 		var dim = lineSprite.dimensions;
-		dim.x = (float)node.m_core.BLK_W;
+		dim.x = node.m_core.BLK_W;
 		lineSprite.dimensions = dim;
 
 		bool isVertical = (parentNode.DOT_C_X == node.DOT_C_X); // 縦置きかどうか

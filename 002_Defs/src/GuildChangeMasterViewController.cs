@@ -48,7 +48,7 @@ public class GuildChangeMasterViewController : UIViewController, IContentsHeader
 	
 	private void CreateHeader()
 	{
-		GameObject headerObject = (GameObject)UnityEngine.Object.Instantiate(headerPrefab);
+		GameObject headerObject = UnityEngine.Object.Instantiate(headerPrefab);
 		headerObject.transform.parent = base.gameObject.transform;
 		headerObject.transform.localPosition = Vector3.zero;
 		headerView = headerObject.GetComponent<ContentsHeaderViewController>();

@@ -109,7 +109,7 @@ public class GuildContributorListViewController : UIViewController, IContentsHea
 		{
 			return;
 		}
-		headerObject = (GameObject)UnityEngine.Object.Instantiate(headerPrefab);
+		headerObject = UnityEngine.Object.Instantiate(headerPrefab);
 		headerObject.transform.parent = base.gameObject.transform;
 		headerObject.transform.localPosition = Vector3.zero;
 		headerView = headerObject.GetComponent<ContentsHeaderViewController>();

@@ -149,7 +149,7 @@ public class GuildManageViewController : UIViewController, IContentsHeaderView
 
 	void CreateHeader()
 	{
-		GameObject headerObject = (GameObject)Instantiate (headerPrefab);
+		GameObject headerObject = Instantiate (headerPrefab);
 		headerObject.transform.parent = gameObject.transform;
 		headerObject.transform.localPosition = Vector3.zero;
 		headerView = headerObject.GetComponent<ContentsHeaderViewController>();
@@ -610,7 +610,7 @@ public class GuildManageViewController : UIViewController, IContentsHeaderView
 
 	void CreateView(GameObject prefab){
 		if(prefab != null){
-			GameObject viewObject = (GameObject)Instantiate(prefab);
+			GameObject viewObject = Instantiate(prefab);
 			// Kept inactive until the navigation controller shows it, so its Start does not run
 			// before it is pushed.
 			viewObject.SetActive(false);

@@ -53,7 +53,7 @@ public class GuildMemberListViewController : UIViewController, IContentsHeaderVi
 		if(headerObject != null){
 			return;
 		}
-		headerObject = (GameObject)Instantiate (headerPrefab);
+		headerObject = Instantiate (headerPrefab);
 		headerObject.transform.parent = gameObject.transform;
 		headerObject.transform.localPosition = Vector3.zero;
 		headerView = headerObject.GetComponent<ContentsHeaderViewController>();

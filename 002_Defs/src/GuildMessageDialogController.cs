@@ -208,9 +208,9 @@ public class GuildMessageDialogController : UIDialogViewController
         for (int i = 0; i < pageIndexObjs.Length; ++i) {
             
             if (i == page) {
-                pageIndex[i].color = new Color32((byte)254, (byte)222, (byte)43, (byte)255);
+                pageIndex[i].color = new Color32(254, 222, 43, 255);
             }else {
-                pageIndex[i].color = new Color32((byte)115, (byte)86, (byte)52, (byte)255);
+                pageIndex[i].color = new Color32(115, 86, 52, 255);
             }
             pageIndex[i].Commit();
         }

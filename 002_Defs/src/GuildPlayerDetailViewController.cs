@@ -113,7 +113,7 @@ public class GuildPlayerDetailViewController
 		// The header is built only once; later Initialize calls reuse it.
 		if (this.headerObject != null) return;
 
-		this.headerObject = (GameObject)GameObject.Instantiate(this.headerPrefab);
+		this.headerObject = GameObject.Instantiate(this.headerPrefab);
 		headerObject.transform.parent = this.gameObject.transform;
 		headerObject.transform.localPosition = Vector3.zero;
 		

@@ -86,7 +86,7 @@ public class GvmGetBattleResultModel
     /// </summary>
     public DateTime ComboEndAt {
         get {
-            return ComboAt.AddMinutes((double)GameUtility.GvmComboEffectiveTime);
+            return ComboAt.AddMinutes(GameUtility.GvmComboEffectiveTime);
         }
     }
 

@@ -78,7 +78,7 @@ public class GvmGunEmitter : MonoBehaviour
 				target.UnitRoot.RemoveSleep( target );
 			
 			// 攻撃エフェクトプレハブ
-			GameObject effect = (GameObject)GameObject.Instantiate( damageEffectPfb );
+			GameObject effect = GameObject.Instantiate( damageEffectPfb );
 			effect.transform.parent = gameObject.transform;
 			effect.transform.localPosition = new Vector3( endPos.x, endPos.y, endPos.z - 30.0f );
 			
@@ -86,7 +86,7 @@ public class GvmGunEmitter : MonoBehaviour
 			SoundManager.Instance.PlayOneShot( hitSE );
 			
 			// ダメージ数を表示するプレハブ
-			GameObject pop = (GameObject)Instantiate( damageTextPfb );
+			GameObject pop = Instantiate( damageTextPfb );
 			pop.transform.parent = gameObject.transform;
 			pop.transform.localPosition = new Vector3( endPos.x, endPos.y, endPos.z - 60.0f );
 			

@@ -619,7 +619,7 @@ public class MpBattlerRootController : MonoBehaviour
 					// mode) are idle; otherwise the slot stays BATTLING and is checked again next
 					// frame.
 					if (users[i].Status == MpBattlerController.BattlerStatus.IDLING &&
-						enemies[(int)((isFortress) ? 0 : i)].Status == MpBattlerController.BattlerStatus.IDLING)
+						enemies[(isFortress) ? 0 : i].Status == MpBattlerController.BattlerStatus.IDLING)
 					{
 						userStatus[i] = UserStatus.LEAVING;
 						// エリアクリアは特殊なので、UITickerの表示や音やステータスクリアはまず行わない

@@ -175,7 +175,7 @@ public static class MpUtility
             return false;
         }
         // roomStat.room は存在するはず
-        return MpManager.Instance.roomStat.room.created_by == (int)WWWManager.Instance.Uid;
+        return MpManager.Instance.roomStat.room.created_by == WWWManager.Instance.Uid;
     }
 
     public static bool IsRoomMaster(int uid)
@@ -500,7 +500,7 @@ public static class MpUtility
             return 0;
         }
 
-        int uid = (int)WWWManager.Instance.Uid;
+        int uid = WWWManager.Instance.Uid;
         for (int i = 0; i < members.Length; ++i)
         {
             // Only the local player's own CP is read, and it is 0 when they are not among the

@@ -930,7 +930,7 @@ public class TradeListItemViewController : MonoBehaviour
 						break;
 					case GameUtility.RewardType.BoxExpander:
 						unit = StringUtility.REWARD_TYPE_BOX_EXPANDER_NUM_UNIT;
-						current = (long)userManager.GetMonMax();
+						current = userManager.GetMonMax();
 						// Each box expander adds EXT_MONSTER_BOX_NUM slots, so the limit is
 						// checked against that many slots per item, not against the item count.
 						result = current + (tradeItemModel.number * GameUtility.EXT_MONSTER_BOX_NUM);
