@@ -181,6 +181,6 @@ public class HeaderTitleController : MonoBehaviour
 		}
 		// Places the second subtitle right after the first one's mesh width, so the position is
 		// updated whenever the text changes.
-		subTitle2Obj.transform.SetLocalPositionX(subTitleObj.transform.localPosition.x + (float)subTitleLabel.GetMeshDimensions.x);
+		subTitle2Obj.transform.SetLocalPositionX(subTitleObj.transform.localPosition.x + subTitleLabel.GetMeshDimensions.x);
 	}
 }

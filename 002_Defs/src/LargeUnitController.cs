@@ -1850,38 +1850,38 @@ public sealed class LargeUnitController : UnitController
 
 	public bool ChkOneTimeHadesCounts(int val)
 	{
-		int c = (int)Model.HadesCountsTotal;
+		int c = Model.HadesCountsTotal;
 		// A threshold of 0 or less never fires.
 		return val > 0 && c >= val;
 	}
 
 	public bool ChkOneTimeHadesCountsFire(int val)
 	{
-		int c = (int)Model.HadesCountsFire;
+		int c = Model.HadesCountsFire;
 		return val > 0 && c >= val;
 	}
 
 	public bool ChkOneTimeHadesCountsWater(int val)
 	{
-		int c = (int)Model.HadesCountsWater;
+		int c = Model.HadesCountsWater;
 		return val > 0 && c >= val;
 	}
 
 	public bool ChkOneTimeHadesCountsWood(int val)
 	{
-		int c = (int)Model.HadesCountsWood;
+		int c = Model.HadesCountsWood;
 		return val > 0 && c >= val;
 	}
 
 	public bool ChkOneTimeHadesCountsHoly(int val)
 	{
-		int c = (int)Model.HadesCountsHoly;
+		int c = Model.HadesCountsHoly;
 		return val > 0 && c >= val;
 	}
 
 	public bool ChkOneTimeHadesCountsDark(int val)
 	{
-		int c = (int)Model.HadesCountsDark;
+		int c = Model.HadesCountsDark;
 		return val > 0 && c >= val;
 	}
 
@@ -2304,7 +2304,7 @@ public sealed class LargeUnitController : UnitController
 			{
 				for (int i = 0; OptModel.oneTimes != null && i < OptModel.oneTimes.Length; i++)
 				{
-					if(OptModel.oneTimes[i] != null && (int)OptModel.oneTimes[i].flg == (int)SkillOneTimeKind.MultiHp)
+					if(OptModel.oneTimes[i] != null && OptModel.oneTimes[i].flg == (int)SkillOneTimeKind.MultiHp)
 					{
 						multiHpOptIndex = i;
 						break;
@@ -2355,7 +2355,7 @@ public sealed class LargeUnitController : UnitController
 			int i = 0;
 			for (i = 0; i < OptModel.oneTimes.Length; i++)
 			{
-				if (OptModel.oneTimes[i] != null && (int)OptModel.oneTimes[i].flg == (int)SkillOneTimeKind.MultiHpLastSkill)
+				if (OptModel.oneTimes[i] != null && OptModel.oneTimes[i].flg == (int)SkillOneTimeKind.MultiHpLastSkill)
 				{
 					return true;
 				}

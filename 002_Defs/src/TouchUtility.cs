@@ -21,7 +21,7 @@ public static class TouchUtility
 		
 		// デバイスならタッチ
 		int touchCount = Input.touchCount;
-		if (touchCount == (int)0)
+		if (touchCount == 0)
 		{
 			return false;
 		}
@@ -53,7 +53,7 @@ public static class TouchUtility
 		
 		// デバイスならタッチ
 		int touchCount = Input.touchCount;
-		if (touchCount == (int)0)
+		if (touchCount == 0)
 		{
 			return false;
 		}
@@ -83,7 +83,7 @@ public static class TouchUtility
 		
 		// デバイスならタッチ
 		int touchCount = Input.touchCount;
-		if (touchCount == (int)0)
+		if (touchCount == 0)
 		{
 			// With no touch, zero is returned, which is indistinguishable from a touch at the
 			// screen's bottom-left corner.

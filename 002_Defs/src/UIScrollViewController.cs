@@ -1034,7 +1034,7 @@ public class UIScrollViewController : UITouchController {
 		endIndex = next (endIndex);
 
 		int next( int index ) {
-			return (int)(index < 0 ? 0 : index);
+			return index < 0 ? 0 : index;
 		}
 	}
 

@@ -80,7 +80,7 @@ public class UISlideAnimController_bk : MonoBehaviour {
 			private void UpdateSpritesAlpha(){
 				spritesAlpha = new float[ sprites.Length ];
 				for( int i=0; i<sprites.Length; i++ ){
-					spritesAlpha[i] = (float)sprites[i].color.a;
+					spritesAlpha[i] = sprites[i].color.a;
 				}
 			}
 		}
