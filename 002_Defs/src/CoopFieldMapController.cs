@@ -100,8 +100,7 @@ public class CoopFieldMapController : MonoBehaviour
           // built.
           point.Setup(current, UnityUtility.GetValue<int, MpRtMapPointModel>(mapPoints, mapPathId, null), weather, dragView);
           this.fieldMapPoints.Add(mapPathId, point);
-          GameObject mapObject = this.gameObject;
-          dragView.BuildCell(point, mapObject);
+          dragView.BuildCell(point, this.gameObject);
         }
       }
       Vector2 mapSize = fmCore.GetMapSize();

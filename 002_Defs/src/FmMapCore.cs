@@ -163,8 +163,7 @@ public class FmMapCore {
 		if(data == null) {
 			return false;
 		}
-		bool r = loadNodeData(data);
-		return r;
+		return loadNodeData(data);
 	}
 
 
@@ -175,8 +174,7 @@ public class FmMapCore {
 		if(data == null) {
 			return false;
 		}
-		bool r = loadNodeData(data);
-		return r;
+		return loadNodeData(data);
 	}
 	/// <summary>
 	/// Map sizes are overwritten before the grid is built, so every derived property below uses the

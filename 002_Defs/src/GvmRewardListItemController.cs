@@ -46,8 +46,7 @@ public class GvmRewardListItemController : MonoBehaviour
 				rewardSlots[i].Setup((GameUtility.RewardType)reward.reAry[i].reType, reward.reAry[i].reId, reward.reAry[i].reCnt, reward.reAry[i].reOpt, null);
 			}
 		}
-		GameObject[] array = unitObjs;
-		foreach (GameObject unitObj in array)
+		foreach (GameObject unitObj in unitObjs)
 		{
 			UIScrollCellChildController cellChild = unitObj.GetComponent<UIScrollCellChildController>();
 			// A null camera keeps whatever view camera each cell already has.
@@ -73,8 +72,7 @@ public class GvmRewardListItemController : MonoBehaviour
 		}
 		// When the sender carries no unit, the selected cell is used instead; the first cell
 		// missing a component or unit stops the search.
-		GameObject[] array = unitObjs;
-		foreach (GameObject unitObj in array)
+		foreach (GameObject unitObj in unitObjs)
 		{
 			UIScrollCellChildController cellChild = unitObj.GetComponent<UIScrollCellChildController>();
 			if (cellChild == null)

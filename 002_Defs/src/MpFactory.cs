@@ -512,8 +512,7 @@ public class MpFactory : AbstractFactory, WWWOperationDelegate
 					if (prefab == null)
 					{
 						SaveManager.Instance.SaveAssetError(true);
-						string str = assetName;
-						SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + str, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+						SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + assetName, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 						return;
 					}
 					// A later load overwrites any entry already held under this id.
@@ -551,8 +550,7 @@ public class MpFactory : AbstractFactory, WWWOperationDelegate
 				if (audioClip == null)
 				{
 					SaveManager.Instance.SaveAssetError(true);
-					string str = name;
-					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + str, WWW_ERROR_CODE.AssetBundleNoPrefabs);
+					SaveManager.Instance.SaveErrorLog(TAG, StringUtility.ASSET_ERROR_03 + name, WWW_ERROR_CODE.AssetBundleNoPrefabs);
 					return;
 				}
 				dic[id] = audioClip;
