@@ -77,7 +77,7 @@ public class CoopMapViewController : UIViewController
   AudioClip warpSe;
 
   bool initialized;
-  float zoomRatio = 0.8f;
+  float zoomRatio = ZoomRatioDefault;
   CoopFieldMapController fieldMap;
   UIAnimation[] uiAnimations;
   UnitDetailViewDelegate unitDetailView;

@@ -86,6 +86,6 @@ public sealed class MpNoneDateMasterVersion
 
 	public static string AllZeroString()
 	{
-		return GetLocalVersionString(new int[8]);
+		return GetLocalVersionString(new int[Num]);
 	}
 }

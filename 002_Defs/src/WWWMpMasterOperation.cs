@@ -12,7 +12,7 @@ public class WWWMpMasterOperation : WWWOperation
 		base.Timeout = 60f;
 		// The array order must match GetLocalVersionString's key order: stamps, tickers, messages,
 		// pcolors, dmy, yells, locks, weather.
-		string versionString = MpNoneDateMasterVersion.GetLocalVersionString(new int[8]
+		string versionString = MpNoneDateMasterVersion.GetLocalVersionString(new int[MpNoneDateMasterVersion.Num]
 		{
 			SaveManager.Instance.GetCacheVersion(MasterCache.Type.MpStamp),
 			SaveManager.Instance.GetCacheVersion(MasterCache.Type.MpTicker),
