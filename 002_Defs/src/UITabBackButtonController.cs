@@ -66,7 +66,7 @@ public class UITabBackButtonController : MonoBehaviour
 			return;
 		}
 
-		// @Fixed [#27] スワイプバック時は、バックボタンを押せないように暫定対応
+		// スワイプバック時は、バックボタンを押せないように暫定対応
 		if( nav.IsViewAnimPlaying() )
 		{
 			button.Disable = true;
