@@ -78,20 +78,20 @@ public class CoopKickListViewController : UIViewController
   private void ShowKickMemberDialog(MpRoomStatusMemberInfo kickUser)
   {
     // The kicked uid is captured here, so a later list rebuild does not change the target.
-    DialogManager.Instance.ShowCoopRoomKickConfirmDialog(kickUser, (Action) (() => this.RequestMpKickMember(kickUser.uid, false)), true);
+    DialogManager.Instance.ShowCoopRoomKickConfirmDialog(kickUser, () => this.RequestMpKickMember(kickUser.uid, false), true);
   }
 
   private void RequestMpRoomStatus(bool animated, bool retry)
   {
-    MenuManager.Instance.RequestMpRoomStatus((Action<MpRoomStatusModel>) (res =>
+    MenuManager.Instance.RequestMpRoomStatus(res =>
     {
       this.roomModel = res;
       this.commonListViewDelegate.Initialize(animated);
-    }), (Action<WWW_ERROR_CODE>) (errorCode =>
+    }, errorCode =>
     {
       if (WWWManager.IsFatalError(errorCode))
       {
-        DialogManager.Instance.ShowFatalErrorDialog(errorCode, (Action) (() => SceneManager.Instance.GoToTitle()));
+        DialogManager.Instance.ShowFatalErrorDialog(errorCode, () => SceneManager.Instance.GoToTitle());
       }
       else
       {
@@ -100,29 +100,29 @@ public class CoopKickListViewController : UIViewController
         if (WWWManager.IsNeedBackToTitleOrCoopTop(errorCode))
         {
           if (WWWManager.isMpNeedReturnToTitle(errorCode))
-            DialogManager.Instance.ShowMpErrorDialog(errorCode, (Action) (() => MpUtility.ErrorHandling(errorCode, (Action) null, false)), false);
+            DialogManager.Instance.ShowMpErrorDialog(errorCode, () => MpUtility.ErrorHandling(errorCode, null, false), false);
           else
-            DialogManager.Instance.ShowMpErrorDialog(errorCode, (Action) (() => MpUtility.ErrorHandling(errorCode, new Action(this.GotoCoopRoot), false)), false);
+            DialogManager.Instance.ShowMpErrorDialog(errorCode, () => MpUtility.ErrorHandling(errorCode, new Action(this.GotoCoopRoot), false), false);
         }
         else
-          DialogManager.Instance.ShowRetryDialog(StringUtility.ERROR_COMMUNICATION_TITLE, StringUtility.COMMUNICATION_RETRY, errorCode, (Action) (() => this.RequestMpRoomStatus(animated, true)), (Action) (() =>
+          DialogManager.Instance.ShowRetryDialog(StringUtility.ERROR_COMMUNICATION_TITLE, StringUtility.COMMUNICATION_RETRY, errorCode, () => this.RequestMpRoomStatus(animated, true), () =>
           {
             // Cancelling the retry ends the show animation before popping, so the navigation is
             // not left waiting on an animation that never ran.
             this.FinishShowAnimation();
             this.navigation.PopViewController(true, 1);
-          }), true);
+          }, true);
       }
-    }), retry);
+    }, retry);
   }
 
   private void RequestMpKickMember(int kickUserId, bool retry)
   {
-    MenuManager.Instance.RequestMpKickMember(kickUserId, (Action) (() => this.commonListViewDelegate.Recreate(false)), (Action<WWW_ERROR_CODE>) (errorCode =>
+    MenuManager.Instance.RequestMpKickMember(kickUserId, () => this.commonListViewDelegate.Recreate(false), errorCode =>
     {
       if (WWWManager.IsFatalError(errorCode))
       {
-        DialogManager.Instance.ShowFatalErrorDialog(errorCode, (Action) (() => SceneManager.Instance.GoToTitle()));
+        DialogManager.Instance.ShowFatalErrorDialog(errorCode, () => SceneManager.Instance.GoToTitle());
       }
       else
       {
@@ -130,7 +130,7 @@ public class CoopKickListViewController : UIViewController
         // reporting an error.
         if (errorCode == WWW_ERROR_CODE.MpRoomMemberNotFound)
         {
-          DialogManager.Instance.ShowSimpleDialog(StringUtility.Dialogs.CoopRoomKickDialog.ErrorMemberNotFound, StringUtility.OK, (Action) (() => this.commonListViewDelegate.Recreate(false)), true, true);
+          DialogManager.Instance.ShowSimpleDialog(StringUtility.Dialogs.CoopRoomKickDialog.ErrorMemberNotFound, StringUtility.OK, () => this.commonListViewDelegate.Recreate(false), true, true);
         }
         else
         {
@@ -139,15 +139,15 @@ public class CoopKickListViewController : UIViewController
           if (WWWManager.IsNeedBackToTitleOrCoopTop(errorCode) || errorCode == WWW_ERROR_CODE.MpRoomNotFound)
           {
             if (WWWManager.isMpNeedReturnToTitle(errorCode) || errorCode == WWW_ERROR_CODE.MpRoomNotFound)
-              DialogManager.Instance.ShowMpErrorDialog(errorCode, (Action) (() => MpUtility.ErrorHandling(errorCode, (Action) (() => SceneManager.Instance.GoToTitle()), false)), false);
+              DialogManager.Instance.ShowMpErrorDialog(errorCode, () => MpUtility.ErrorHandling(errorCode, () => SceneManager.Instance.GoToTitle(), false), false);
             else
-              DialogManager.Instance.ShowMpErrorDialog(errorCode, (Action) (() => MpUtility.ErrorHandling(errorCode, new Action(this.GotoCoopRoot), false)), false);
+              DialogManager.Instance.ShowMpErrorDialog(errorCode, () => MpUtility.ErrorHandling(errorCode, new Action(this.GotoCoopRoot), false), false);
           }
           else
-            DialogManager.Instance.ShowRetryDialog(StringUtility.ERROR_COMMUNICATION_TITLE, StringUtility.COMMUNICATION_RETRY, errorCode, (Action) (() => this.RequestMpKickMember(kickUserId, true)), (Action) null, true);
+            DialogManager.Instance.ShowRetryDialog(StringUtility.ERROR_COMMUNICATION_TITLE, StringUtility.COMMUNICATION_RETRY, errorCode, () => this.RequestMpKickMember(kickUserId, true), null, true);
         }
       }
-    }), retry);
+    }, retry);
   }
 
   private void GotoCoopRoot()
