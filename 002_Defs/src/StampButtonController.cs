@@ -222,8 +222,8 @@ public class StampButtonController : MonoBehaviour, IGameGuiShowAnimation
             float posy = Mathf.Lerp(POS2_Y, POS3_Y, ratio);
             stampIconTransform.localPosition = new Vector3(POS1_X, posy, 0f);
             // Alpha fades linearly over phases 8 and 9 together, from 1 at TIME7 to 0 at TIME9.
-            float color = 1f - (animTimer - TIME7) / (TIME9 - TIME7);
-            stampIcon.color = new Color(1f, 1f, 1f, color);
+            float alpha = 1f - (animTimer - TIME7) / (TIME9 - TIME7);
+            stampIcon.color = new Color(1f, 1f, 1f, alpha);
             animPhase = 8;
         }
         // Phase9
@@ -237,8 +237,8 @@ public class StampButtonController : MonoBehaviour, IGameGuiShowAnimation
             }
             float posy = Mathf.Lerp(POS3_Y, POS4_Y, ratio);
             stampIconTransform.localPosition = new Vector3(POS1_X, posy, 0f);
-            float color = 1f - (animTimer - TIME7) / (TIME9 - TIME7);
-            stampIcon.color = new Color(1f, 1f, 1f, color);
+            float alpha = 1f - (animTimer - TIME7) / (TIME9 - TIME7);
+            stampIcon.color = new Color(1f, 1f, 1f, alpha);
             animPhase = 9;
         }
         // End
