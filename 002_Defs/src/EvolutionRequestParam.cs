@@ -30,11 +30,11 @@ public class EvolutionRequestParams
 		if (this.models == null || this.models.Count < 1) {
 			return string.Empty;
 		}
-		string[] array = new string[this.models.Count];
+		string[] modelTexts = new string[this.models.Count];
 		for (int i = 0; i < this.models.Count; ++i) {
-			array[i] = this.models[i].ToString();
+			modelTexts[i] = this.models[i].ToString();
 		}
-		return UnityUtility.MkString(array, "[", ",", "]");
+		return UnityUtility.MkString(modelTexts, "[", ",", "]");
 	}
 
 	/// <summary>

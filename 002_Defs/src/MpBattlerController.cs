@@ -118,9 +118,9 @@ public class MpBattlerController : MonoBehaviour
 	int actionPrm1;
 	GameObject movingAtkObject;
 	
-	public void Pause(bool flag, int skipUid = 0)
+	public void Pause(bool pause, int skipUid = 0)
 	{
-		isPause = flag;
+		isPause = pause;
 		
 		// skipUid lets one battler keep animating while the rest pause. The default of 0 matches
 		// only an empty slot.

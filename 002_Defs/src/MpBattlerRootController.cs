@@ -1497,21 +1497,21 @@ public class MpBattlerRootController : MonoBehaviour
 		}
 	}
 
-	public void Pause(bool flag, int skipUid=0)
+	public void Pause(bool pause, int skipUid=0)
 	{
-		isPause = flag;
+		isPause = pause;
 		if (users != null)
 		{
 			for (int i=0; i<users.Length; i++)
 			{
-				users[i].Pause(flag, skipUid);
+				users[i].Pause(pause, skipUid);
 			}
 		}
 		if (enemies != null)
 		{
 			for (int i=0; i<enemies.Length; i++)
 			{
-				enemies[i].Pause(flag, skipUid);
+				enemies[i].Pause(pause, skipUid);
 			}
 		}
 		if (stampIcons != null)
@@ -1521,7 +1521,7 @@ public class MpBattlerRootController : MonoBehaviour
 				var stampIcon = stampIcons[i];
 				if (stampIcon != null)
 				{
-					stampIcon.Pause(flag);
+					stampIcon.Pause(pause);
 				}
 			}
 		}

@@ -32,9 +32,9 @@ public class StampIconController : MonoBehaviour {
 	#region method
 	///	Pause
 	public void Pause(
-		bool flag
+		bool pause
 	) {
-		isPause = flag;
+		isPause = pause;
 	}
 
 	void Awake() {

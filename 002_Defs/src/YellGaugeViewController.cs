@@ -1210,11 +1210,11 @@ public class YellGaugeViewController : UITouchController, IGameGuiShowAnimation
 	}
 
 	// ポーズ
-	public void Pause( bool flag )
+	public void Pause( bool pause )
 	{
-		m_isPause = flag;
+		m_isPause = pause;
 
-		PauseEffect( m_maxEfcCtl.gameObject, flag );
+		PauseEffect( m_maxEfcCtl.gameObject, pause );
 	}
 
 	// 準備中てきな
