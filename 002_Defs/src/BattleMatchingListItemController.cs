@@ -121,7 +121,7 @@ public class BattleMatchingListItemController : MonoBehaviour
 		model = _model;
 		UnitMasterModel unitMaster = MasterManager.Instance.GetUnit(model.lMid);
 		unit.SetupMaster(unitMaster, 1);
-		CoreUnitModel.SetAttr(attrSprite, (GameUtility.Attr)model.attr);
+		CoreUnitModel.SetAttr(attrSprite, model.attr);
 		nameLabel.Text = model.name;
 		rankLabel.Text = model.lv.ToString();
 		UpdatePointLabel();

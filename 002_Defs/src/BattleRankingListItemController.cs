@@ -160,7 +160,7 @@ public class BattleRankingListItemController : MonoBehaviour
 			}
 		}
 		// With no attribute sprite object, attrSprite is null here.
-		CoreUnitModel.SetAttr(attrSprite, (GameUtility.Attr)model.attr);
+		CoreUnitModel.SetAttr(attrSprite, model.attr);
 		nameLabel.Text = rankingUserModel.name;
 		levelLabel.Text = rankingUserModel.lv.ToString();
 		totalBpLabel.Text = rankingUserModel.rgeBPoint.ToString();

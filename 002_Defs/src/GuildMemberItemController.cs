@@ -178,7 +178,7 @@ public class GuildMemberItemController : MonoBehaviour
 	public void SetupSimple(GuildSimpleMemberListModel member) {
 		simpleModel = member;
 		unit.SetupMaster(MasterManager.Instance.GetUnit(simpleModel.lMid), 1);
-		CoreUnitModel.SetAttr(attr, (GameUtility.Attr)simpleModel.attr);
+		CoreUnitModel.SetAttr(attr, simpleModel.attr);
 		nameLabel.Text = simpleModel.name;
 		rankLabel.Text = simpleModel.lv.ToString();
 		totalBpTitle.Text = StringUtility.EARNED_BP_TITLE;
@@ -202,7 +202,7 @@ public class GuildMemberItemController : MonoBehaviour
 	public void SetupRequestMember(GuildRequestMemberModel member) {
 		requestModel = member;
 		unit.SetupMaster(MasterManager.Instance.GetUnit(requestModel.lMid), 1);
-		CoreUnitModel.SetAttr(attr, (GameUtility.Attr)requestModel.attr);
+		CoreUnitModel.SetAttr(attr, requestModel.attr);
 		nameLabel.Text = requestModel.name;
 		rankLabel.Text = requestModel.lv.ToString();
 		totalBpTitle.Text = StringUtility.EARNED_BP_TITLE;

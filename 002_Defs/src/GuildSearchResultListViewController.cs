@@ -378,7 +378,7 @@ public class GuildSearchResultListViewController : UIViewController
         {
             // Advances stance by one and wraps from MyPace back to Active, so the values from
             // Active through MyPace must be consecutive.
-            stance = (GameUtility.GuildStance)(stance + 1);
+            stance = stance + 1;
         }
         RefreshSortButton();
         UpdateList();

@@ -2132,7 +2132,7 @@ public sealed class LargeUnitController : UnitController
 
 	public bool ChkOneTimeTransformPerfectRegistBroken(int val, bool always)
 	{
-		if (!HasAbility((int)GameUtility.AbilityType.HyperRegistAbility))
+		if (!HasAbility(GameUtility.AbilityType.HyperRegistAbility))
 		{
 			return false;
 		}

@@ -324,7 +324,7 @@ public class UIAspectFitController : MonoBehaviour
 		var pixel = GameManager.Instance.GetScreenPixels();
 		// basewidthとの差分（＝余白）
 		var halfDX = (pixel.x - GameManager.DefaultScreenX) / 2;
-		float widthScale = (float)pixel.x / GameManager.DefaultScreenX;
+		float widthScale = pixel.x / GameManager.DefaultScreenX;
 		float moveDX = halfDX - prevHalfDX;
 
 		// Spriteの幅をスケール調整し、アンカー次第でpositionを調整
