@@ -188,12 +188,12 @@ public class MpFactory : AbstractFactory, WWWOperationDelegate
 	/// </summary>
 	public bool CachedWeatherBgSet(int _id, int _ver)
 	{
-		CommonFactory.AssetData value = UnityUtility.GetValue<int, CommonFactory.AssetData>(weatherBgDic, _id, CommonFactory.AssetData.Empty);
-		if (value.IsEmpty)
+		CommonFactory.AssetData assetData = UnityUtility.GetValue<int, CommonFactory.AssetData>(weatherBgDic, _id, CommonFactory.AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
-		if (_ver > value.version)
+		if (_ver > assetData.version)
 		{
 			return false;
 		}
@@ -202,32 +202,32 @@ public class MpFactory : AbstractFactory, WWWOperationDelegate
 
 	public GameObject GetWeatherBgSet(int _id)
 	{
-		CommonFactory.AssetData value = UnityUtility.GetValue<int, CommonFactory.AssetData>(weatherBgDic, _id, CommonFactory.AssetData.Empty);
-		if (value.IsEmpty)
+		CommonFactory.AssetData assetData = UnityUtility.GetValue<int, CommonFactory.AssetData>(weatherBgDic, _id, CommonFactory.AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset;
+		return assetData.asset;
 	}
 
 	public GameObject GetWeatherMapEffect(int _id)
 	{
-		CommonFactory.AssetData value = UnityUtility.GetValue<int, CommonFactory.AssetData>(weatherMapEffDic, _id, CommonFactory.AssetData.Empty);
-		if (value.IsEmpty)
+		CommonFactory.AssetData assetData = UnityUtility.GetValue<int, CommonFactory.AssetData>(weatherMapEffDic, _id, CommonFactory.AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset;
+		return assetData.asset;
 	}
 
 	public bool CachedWeatherMapEff(int _id, int _ver)
 	{
-		CommonFactory.AssetData value = UnityUtility.GetValue<int, CommonFactory.AssetData>(weatherMapEffDic, _id, CommonFactory.AssetData.Empty);
-		if (value.IsEmpty)
+		CommonFactory.AssetData assetData = UnityUtility.GetValue<int, CommonFactory.AssetData>(weatherMapEffDic, _id, CommonFactory.AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
-		if (_ver > value.version)
+		if (_ver > assetData.version)
 		{
 			return false;
 		}
@@ -254,12 +254,12 @@ public class MpFactory : AbstractFactory, WWWOperationDelegate
 	public bool CachedWeatherIcon(int _id)
 	{
 		int assetBundleVersion = MasterManager.Instance.GetAssetBundleVersion(GameUtility.AssetBundleType.MpWeatherIcon, _id);
-		CommonFactory.AssetData value = UnityUtility.GetValue<int, CommonFactory.AssetData>(weatherIconDictionary, _id, CommonFactory.AssetData.Empty);
-		if (value.IsEmpty)
+		CommonFactory.AssetData assetData = UnityUtility.GetValue<int, CommonFactory.AssetData>(weatherIconDictionary, _id, CommonFactory.AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
-		if (assetBundleVersion > value.version)
+		if (assetBundleVersion > assetData.version)
 		{
 			return false;
 		}
@@ -271,12 +271,12 @@ public class MpFactory : AbstractFactory, WWWOperationDelegate
 		// Icons are always read from key 1, whatever id was passed to CachedWeatherIcon or the
 		// download.
 		int key = 1;
-		CommonFactory.AssetData value = UnityUtility.GetValue<int, CommonFactory.AssetData>(weatherIconDictionary, key, CommonFactory.AssetData.Empty);
-		if (value.IsEmpty)
+		CommonFactory.AssetData assetData = UnityUtility.GetValue<int, CommonFactory.AssetData>(weatherIconDictionary, key, CommonFactory.AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset.GetComponent<tk2dSpriteCollectionData>();
+		return assetData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundleWeatherIconDownload(int _id, WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -290,12 +290,12 @@ public class MpFactory : AbstractFactory, WWWOperationDelegate
 		// The stamp package always uses id 1, both for the version lookup and as the cache key.
 		int stampPackageId = 1;
 		int assetBundleVersion = MasterManager.Instance.GetAssetBundleVersion(GameUtility.AssetBundleType.MpStamp, stampPackageId);
-		CommonFactory.AssetData value = UnityUtility.GetValue<int, CommonFactory.AssetData>(stampIconDictionary, stampPackageId, CommonFactory.AssetData.Empty);
-		if (value.IsEmpty)
+		CommonFactory.AssetData assetData = UnityUtility.GetValue<int, CommonFactory.AssetData>(stampIconDictionary, stampPackageId, CommonFactory.AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
-		if (assetBundleVersion > value.version)
+		if (assetBundleVersion > assetData.version)
 		{
 			return false;
 		}
@@ -305,12 +305,12 @@ public class MpFactory : AbstractFactory, WWWOperationDelegate
 	public tk2dSpriteCollectionData GetStampSpriteCollection()
 	{
 		int key = 1;
-		CommonFactory.AssetData value = UnityUtility.GetValue<int, CommonFactory.AssetData>(stampIconDictionary, key, CommonFactory.AssetData.Empty);
-		if (value.IsEmpty)
+		CommonFactory.AssetData assetData = UnityUtility.GetValue<int, CommonFactory.AssetData>(stampIconDictionary, key, CommonFactory.AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
-		return value.asset.GetComponent<tk2dSpriteCollectionData>();
+		return assetData.asset.GetComponent<tk2dSpriteCollectionData>();
 	}
 
 	public void AssetBundleStampIconDownload(WWWManagerDelegate mgrTarget, AssetBundleLoadCallBack callback = null)
@@ -323,12 +323,12 @@ public class MpFactory : AbstractFactory, WWWOperationDelegate
 	public bool CachedMapTexture(int _event_id)
 	{
 		int assetBundleVersion = MasterManager.Instance.GetAssetBundleVersion(GameUtility.AssetBundleType.MpMapTexture, _event_id);
-		CommonFactory.AssetData value = UnityUtility.GetValue<int, CommonFactory.AssetData>(mapTextureDictionary, _event_id, CommonFactory.AssetData.Empty);
-		if (value.IsEmpty)
+		CommonFactory.AssetData assetData = UnityUtility.GetValue<int, CommonFactory.AssetData>(mapTextureDictionary, _event_id, CommonFactory.AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return false;
 		}
-		if (assetBundleVersion > value.version)
+		if (assetBundleVersion > assetData.version)
 		{
 			return false;
 		}
@@ -343,14 +343,14 @@ public class MpFactory : AbstractFactory, WWWOperationDelegate
 
 	public tk2dSpriteCollectionData[] GetMapTextureObject(int _event_id)
 	{
-		CommonFactory.AssetData value = UnityUtility.GetValue<int, CommonFactory.AssetData>(mapTextureDictionary, _event_id, CommonFactory.AssetData.Empty);
-		if (value.IsEmpty)
+		CommonFactory.AssetData assetData = UnityUtility.GetValue<int, CommonFactory.AssetData>(mapTextureDictionary, _event_id, CommonFactory.AssetData.Empty);
+		if (assetData.IsEmpty)
 		{
 			return null;
 		}
 		// Returns every sprite collection found in the cached object's children, so one package
 		// can carry several textures.
-		return value.asset.GetComponentsInChildren<tk2dSpriteCollectionData>();
+		return assetData.asset.GetComponentsInChildren<tk2dSpriteCollectionData>();
 	}
 
 
