@@ -19,8 +19,8 @@ public abstract class JsonCacheModel : IJSONCache
 		// Stamped before ToJson so the written text carries this subclass's current format
 		// version; subclasses override FileFormatVer to bump it.
 		ffver = FileFormatVer;
-		string text = ToJson();
-		SaveManager.Instance.SaveJsonCache(fileName, text);
+		string json = ToJson();
+		SaveManager.Instance.SaveJsonCache(fileName, json);
 	}
 
 	public virtual void DeleteCacheFile(string fileName)

@@ -16,8 +16,8 @@ public static class NetworkUtility
             lastOfflineCheckedTime = time;
 
             // Only NotReachable counts as offline.
-            NetworkReachability n = Application.internetReachability;
-            cachedOffline = n == NetworkReachability.NotReachable;
+            NetworkReachability reachability = Application.internetReachability;
+            cachedOffline = reachability == NetworkReachability.NotReachable;
         }
 
         return cachedOffline;
