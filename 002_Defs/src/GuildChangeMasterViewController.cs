@@ -62,7 +62,7 @@ public class GuildChangeMasterViewController : UIViewController, IContentsHeader
 	private void CreateList()
 	{
 		mScrollController.Initialize(true);
-		MenuFactory instance = MenuFactory.Instance;
+		MenuFactory factory = MenuFactory.Instance;
 		GuildManager guildManager = GuildManager.Instance;
 		GuildMemberListModel members = GuildManager.Instance.Members;
 		// The current player is skipped, so the list never offers handing leadership to oneself.
@@ -72,7 +72,7 @@ public class GuildChangeMasterViewController : UIViewController, IContentsHeader
 			{
 				continue;
 			}
-			GameObject panelObject = instance.CreateUserInfoPanel(true);
+			GameObject panelObject = factory.CreateUserInfoPanel(true);
 			UserInfoPanelController panel = panelObject.GetComponent<UserInfoPanelController>();
 			panel.Setup(current);
 			// Disabled members stay in the list, but both the panel and the scroll cell are

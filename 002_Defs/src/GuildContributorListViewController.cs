@@ -126,7 +126,7 @@ public class GuildContributorListViewController : UIViewController, IContentsHea
 	
 	private void CreateList(GvmContModel result)
 	{
-		MenuFactory instance = MenuFactory.Instance;
+		MenuFactory factory = MenuFactory.Instance;
 		noteLabelObj.SetActive(true);
 		DateTime beginAt = result.BeginAt;
 		DateTime endAt = result.EndAt;
@@ -149,7 +149,7 @@ public class GuildContributorListViewController : UIViewController, IContentsHea
 		// in this fixed order.
 		if (mDamageUser != null)
 		{
-			GameObject maxDamageCell = instance.CreateGuildContributorListItem();
+			GameObject maxDamageCell = factory.CreateGuildContributorListItem();
 			GuildContributorListItemController maxDamageItem = maxDamageCell.GetComponent<GuildContributorListItemController>();
 			maxDamageItem.SetupMaxDamage(mDamageUser);
 			// The No1 mark is shown on every row of the guild view and never in the Self view.
@@ -159,7 +159,7 @@ public class GuildContributorListViewController : UIViewController, IContentsHea
 		GvmTotalDamageUserModel tDamageUser = result.tDamageUser;
 		if (tDamageUser != null)
 		{
-			GameObject totalDamageCell = instance.CreateGuildContributorListItem();
+			GameObject totalDamageCell = factory.CreateGuildContributorListItem();
 			GuildContributorListItemController totalDamageItem = totalDamageCell.GetComponent<GuildContributorListItemController>();
 			totalDamageItem.SetupTotalDamage(tDamageUser);
 			totalDamageItem.No1 = (contType != GameUtility.GvmContType.Self);
@@ -168,7 +168,7 @@ public class GuildContributorListViewController : UIViewController, IContentsHea
 		GvmChallengeUserModel mChallengeUser = result.mChallengeUser;
 		if (mChallengeUser != null)
 		{
-			GameObject challengeCell = instance.CreateGuildContributorListItem();
+			GameObject challengeCell = factory.CreateGuildContributorListItem();
 			GuildContributorListItemController challengeItem = challengeCell.GetComponent<GuildContributorListItemController>();
 			challengeItem.SetupChallenge(mChallengeUser);
 			challengeItem.No1 = (contType != GameUtility.GvmContType.Self);
@@ -177,7 +177,7 @@ public class GuildContributorListViewController : UIViewController, IContentsHea
 		GvmHelpfulUserModel mUsedUser = result.mUsedUser;
 		if (mUsedUser != null)
 		{
-			GameObject helpfulCell = instance.CreateGuildContributorListItem();
+			GameObject helpfulCell = factory.CreateGuildContributorListItem();
 			GuildContributorListItemController helpfulItem = helpfulCell.GetComponent<GuildContributorListItemController>();
 			helpfulItem.SetupHelpful(mUsedUser);
 			helpfulItem.No1 = (contType != GameUtility.GvmContType.Self);
