@@ -526,8 +526,7 @@ public class GuildViewController : UIViewController, IAnimationReceiver
 
     private string MakeStaminaRecoverText()
     {
-        GuildManager guildManager = GuildManager.Instance;
-        TimeSpan apRecoverTimeLeft = guildManager.GetApRecoverTimeLeft();
+        TimeSpan apRecoverTimeLeft = GuildManager.Instance.GetApRecoverTimeLeft();
         if (apRecoverTimeLeft.Ticks <= 0L)
         {
             return string.Empty;
@@ -608,8 +607,7 @@ public class GuildViewController : UIViewController, IAnimationReceiver
     /// </summary>
     private void CheckGuildRoleChange(Action onCompleted)
     {
-        GuildManager guildManager = GuildManager.Instance;
-        Defs.GuildRole role = guildManager.GetRole();
+        Defs.GuildRole role = GuildManager.Instance.GetRole();
         Defs.GuildRole guildRole = SaveManager.Instance.LoadLastGuildRole();
         Action onCompleted2 = delegate
         {
