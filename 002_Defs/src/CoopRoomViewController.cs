@@ -424,7 +424,7 @@ public class CoopRoomViewController : UIViewController
 			return false;
 		}
 		// Only the length is checked; the characters are left for the server search to reject.
-		return roomCode.Length == 10;
+		return roomCode.Length == Defs.Coop.RoomCodeCharLength;
 	}
 
 	private void CheckCoop3Tutorial(System.Action whenEnd)
