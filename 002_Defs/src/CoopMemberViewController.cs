@@ -123,7 +123,7 @@ public class CoopMemberViewController : UIViewController
 				roomCode.Setup(roomModel.room.code);
 				// Shows the member count against a fixed cap of 20, for example 7 members gives
 				// "7/20".
-				UnityUtility.SetText(memberNumBodyLabel, string.Format("{0}/{1}",roomModel.members.Length,20));
+				UnityUtility.SetText(memberNumBodyLabel, string.Format("{0}/{1}",roomModel.members.Length,Defs.Coop.RoomMemberMax));
 				alphaAnimation.StartAppear(null);
 				commonListViewDelegate.Initialize(animated);
 			}

@@ -63,8 +63,8 @@ public class CoopRoomJoinConfirmDialogController : UIDialogViewController
 
         UnityUtility.SetText(bodyLabel2, StringUtility.Dialogs.CoopRoomJoinDialog.PublicBody2);
         UnityUtility.SetText(roomMemberTitleLabel, StringUtility.Dialogs.CoopRoomJoinDialog.RoomMember);
-        // 20 is the member capacity shown in the "count / max" text.
-        UnityUtility.SetText(roomMemberCountLabel, string.Format(StringUtility.Dialogs.CoopRoomJoinDialog.RoomMemberCount, memberCnt, 20));
+        // RoomMemberMax is the member capacity shown in the "count / max" text.
+        UnityUtility.SetText(roomMemberCountLabel, string.Format(StringUtility.Dialogs.CoopRoomJoinDialog.RoomMemberCount, memberCnt, Defs.Coop.RoomMemberMax));
         UnityUtility.SetText(roomTimeLimitTitleLabel, StringUtility.Dialogs.CoopRoomJoinDialog.RoomTimeLimit);
         var now = WWWManager.Instance.Now;
         var limitTime = MenuUtility.GetCoopRoomTimeLimit(roomModel.room.CreatedAt, now);
