@@ -504,10 +504,10 @@ public class GuildManager : SingletonMonoBehaviour, WWWOperationDelegate, WWWMan
     /// <summary>
     /// AP購入回復状態を減らす
     /// </summary>
-    /// <param name="num"></param>
-    public void ConsumeApPur(int num) {
+    /// <param name="amount"></param>
+    public void ConsumeApPur(int amount) {
         // Clamped at 0, so consuming more than remains never goes negative.
-        SetApPur(Math.Max(user.apPur - num, 0));
+        SetApPur(Math.Max(user.apPur - amount, 0));
     }
 
     /// <summary>
