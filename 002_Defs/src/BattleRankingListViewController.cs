@@ -533,8 +533,8 @@ public class BattleRankingListViewController : UIViewController, IContentsHeader
 	void SetButton(Mode _mode)
 	{
 		// Indexed by the Mode value, so this order must match the enum: Self first, then Top.
-		string[] str = { "mbr_b_jyoi", "mbr_b_jibun" };
-		headerView.SetChangeButtonSprite(str[(int)_mode]);
+		string[] spriteNames = { "mbr_b_jyoi", "mbr_b_jibun" };
+		headerView.SetChangeButtonSprite(spriteNames[(int)_mode]);
 	}
 
 	#endregion

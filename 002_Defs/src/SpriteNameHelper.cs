@@ -204,7 +204,7 @@ public static class SpriteNameHelper
 	{
 		// The reward type's integer value indexes this table, so there must be one entry per
 		// value; a value of 14 or more throws IndexOutOfRangeException.
-		int[] array = new int[]
+		int[] spriteNumbers = new int[]
 		{
 			0,
 			0,
@@ -221,7 +221,7 @@ public static class SpriteNameHelper
 			0,
 			0
 		};
-		return string.Format("login_r_item{0:D2}", array[(int)type]);
+		return string.Format("login_r_item{0:D2}", spriteNumbers[(int)type]);
 	}
 
 	public static string GetBattleClass(int cls)
