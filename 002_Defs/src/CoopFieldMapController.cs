@@ -87,21 +87,20 @@ public class CoopFieldMapController : MonoBehaviour
         while (enumerator.MoveNext())
         {
           FmNode current = enumerator.Current;
-          GameObject gameObject = MenuFactory.Instance.CreateCoopFieldMapPoint();
-          gameObject.transform.parent = this.transform;
-          gameObject.transform.SetLocalPosition(new Vector3(current.DOT_C_X, current.DOT_C_Y, CoopFieldMapController.PointPosZ));
-          gameObject.transform.localScale = Vector3.one;
-          GameUtility.ChangeLayersRecursively(gameObject, this.gameObject.layer);
-          FieldMapPointController component = gameObject.GetComponent<FieldMapPointController>();
+          GameObject pointObject = MenuFactory.Instance.CreateCoopFieldMapPoint();
+          pointObject.transform.parent = this.transform;
+          pointObject.transform.SetLocalPosition(new Vector3(current.DOT_C_X, current.DOT_C_Y, CoopFieldMapController.PointPosZ));
+          pointObject.transform.localScale = Vector3.one;
+          GameUtility.ChangeLayersRecursively(pointObject, this.gameObject.layer);
+          FieldMapPointController point = pointObject.GetComponent<FieldMapPointController>();
           // Points are keyed by map path id rather than node index, because member positions and
           // server updates refer to path ids.
           int mapPathId = mapMaster.GetMapPathId(current.m_index);
           // A missing runtime model is passed as null, so points with no server state are still
           // built.
-          component.Setup(current, UnityUtility.GetValue<int, MpRtMapPointModel>(mapPoints, mapPathId, null), weather, dragView);
-          this.fieldMapPoints.Add(mapPathId, component);
-          GameObject gameObject1 = this.gameObject;
-          dragView.BuildCell((UIScrollCellController) component, gameObject1);
+          point.Setup(current, UnityUtility.GetValue<int, MpRtMapPointModel>(mapPoints, mapPathId, null), weather, dragView);
+          this.fieldMapPoints.Add(mapPathId, point);
+          dragView.BuildCell(point, this.gameObject);
         }
       }
       Vector2 mapSize = fmCore.GetMapSize();
@@ -201,7 +200,7 @@ public class CoopFieldMapController : MonoBehaviour
   public void OnUpdateMember(List<MpRtMemberModel> rtMembers)
   {
     int uid = WWWManager.Instance.Uid;
-    List<int> intList = (List<int>) null;
+    List<int> removedUids = null;
     // Removal keys are collected first and deleted after the loop, because removing from a
     // dictionary while enumerating it throws.
     using (Dictionary<int, FieldMapAvatarController>.Enumerator enumerator = this.fieldMapAvatars.GetEnumerator())
@@ -210,32 +209,32 @@ public class CoopFieldMapController : MonoBehaviour
       {
         KeyValuePair<int, FieldMapAvatarController> current = enumerator.Current;
         int key = current.Key;
-        bool flag = false;
+        bool found = false;
         for (int index = 0; index < rtMembers.Count; ++index)
         {
           if (rtMembers[index].uid == key)
           {
-            flag = true;
+            found = true;
             break;
           }
         }
         // The player's own avatar is destroyed here too if the player's uid is missing from the
         // list.
-        if (!flag)
+        if (!found)
         {
-          if (intList == null)
-            intList = new List<int>();
-          intList.Add(key);
+          if (removedUids == null)
+            removedUids = new List<int>();
+          removedUids.Add(key);
           this.DestroyAvatar(current.Value);
         }
       }
     }
-    if (intList != null)
+    if (removedUids != null)
     {
-      for (int index = 0; index < intList.Count; ++index)
-        this.fieldMapAvatars.Remove(intList[index]);
+      for (int index = 0; index < removedUids.Count; ++index)
+        this.fieldMapAvatars.Remove(removedUids[index]);
     }
-    bool flag1 = false;
+    bool avatarCreated = false;
     for (int index = 0; index < rtMembers.Count; ++index)
     {
       MpRtMemberModel rtMember = rtMembers[index];
@@ -248,18 +247,18 @@ public class CoopFieldMapController : MonoBehaviour
         {
           // The jump-in plays only when StayAvatar reports an actual move.
           if (this.SetAvatarPos(avatarController, rtMember.map_path_id))
-            avatarController.StartJumpIn((Action) null);
+            avatarController.StartJumpIn(null);
         }
         else
         {
           avatarController = this.CreateAvatar(rtMember);
-          flag1 = true;
+          avatarCreated = true;
         }
         avatarController.OnUpdate(rtMember);
       }
     }
     // Flags are refreshed only when a new avatar appears, not on moves.
-    if (!flag1)
+    if (!avatarCreated)
       return;
     this.RefreshFlags();
   }
@@ -275,7 +274,7 @@ public class CoopFieldMapController : MonoBehaviour
 
   public FieldMapPointController GetPoint(int mapPathId)
   {
-    FieldMapPointController pointController = (FieldMapPointController) null;
+    FieldMapPointController pointController = null;
     this.fieldMapPoints.TryGetValue(mapPathId, out pointController);
     return pointController;
   }
@@ -283,8 +282,8 @@ public class CoopFieldMapController : MonoBehaviour
   public FieldMapAvatarController GetAvatar(int uid)
   {
     if (this.fieldMapAvatars == null)
-      return (FieldMapAvatarController) null;
-    return UnityUtility.GetValue<int, FieldMapAvatarController>(this.fieldMapAvatars, uid, (FieldMapAvatarController) null);
+      return null;
+    return UnityUtility.GetValue<int, FieldMapAvatarController>(this.fieldMapAvatars, uid, null);
   }
 
   public int GetPlayerAvatarPos()
@@ -297,7 +296,7 @@ public class CoopFieldMapController : MonoBehaviour
     FieldMapAvatarController playerAvatar = this.GetPlayerAvatar();
     if (!this.SetAvatarPos(playerAvatar, mapPathId))
       return;
-    playerAvatar.StartJumpIn((Action) null);
+    playerAvatar.StartJumpIn(null);
   }
 
   public void StartPlayerAvatarJumpOut(Action onCompleted = null)
@@ -321,11 +320,11 @@ public class CoopFieldMapController : MonoBehaviour
 
   public void DestroyWeather()
   {
-    if (!((UnityEngine.Object) this.weatherEffectObj != (UnityEngine.Object) null))
+    if (!(this.weatherEffectObj != null))
       return;
     this.weatherEffectObj.GetComponent<MapEfcBase>().Destroy();
-    UnityEngine.Object.Destroy((UnityEngine.Object) this.weatherEffectObj);
-    this.weatherEffectObj = (GameObject) null;
+    UnityEngine.Object.Destroy(this.weatherEffectObj);
+    this.weatherEffectObj = null;
     // Resetting the loaded id lets CreateWeather build the same weather again.
     this.loadedWeatherId = 0;
     this.SetMapSpritesVisible(true);
@@ -384,13 +383,13 @@ public class CoopFieldMapController : MonoBehaviour
 
   private FieldMapAvatarController CreateAvatar(int uid, int mapPathId)
   {
-    GameObject gameObject = MenuFactory.Instance.CreateCoopFieldMapAvatar();
-    FieldMapAvatarController component = gameObject.GetComponent<FieldMapAvatarController>();
-    gameObject.transform.parent = this.transform;
-    gameObject.transform.localScale = Vector3.one;
-    this.fieldMapAvatars.Add(uid, component);
-    this.SetAvatarPos(component, mapPathId);
-    return component;
+    GameObject avatarObject = MenuFactory.Instance.CreateCoopFieldMapAvatar();
+    FieldMapAvatarController avatar = avatarObject.GetComponent<FieldMapAvatarController>();
+    avatarObject.transform.parent = this.transform;
+    avatarObject.transform.localScale = Vector3.one;
+    this.fieldMapAvatars.Add(uid, avatar);
+    this.SetAvatarPos(avatar, mapPathId);
+    return avatar;
   }
 
   private FieldMapAvatarController CreatePlayerAvatar()
@@ -411,7 +410,7 @@ public class CoopFieldMapController : MonoBehaviour
   {
     avatar.StayPoint.LeaveAvatar(avatar);
     avatar.OnLeaveMap();
-    UnityEngine.Object.Destroy((UnityEngine.Object) avatar.gameObject);
+    UnityEngine.Object.Destroy(avatar.gameObject);
   }
 
   private bool SetAvatarPos(FieldMapAvatarController avatar, int mapPathId)
@@ -438,25 +437,25 @@ public class CoopFieldMapController : MonoBehaviour
     // A null weather or the id that is already loaded creates nothing and plays no sound.
     if (weather != null && weather.id != this.loadedWeatherId)
     {
-      GameObject gameObject = MpFactory.Instance.GetWeatherMapEffect(weather.id);
-      if ((UnityEngine.Object) gameObject != (UnityEngine.Object) null)
+      GameObject effectPrefab = MpFactory.Instance.GetWeatherMapEffect(weather.id);
+      if (effectPrefab != null)
       {
-        this.weatherEffectObj = UnityEngine.Object.Instantiate<GameObject>(gameObject);
+        this.weatherEffectObj = UnityEngine.Object.Instantiate<GameObject>(effectPrefab);
         this.weatherEffectObj.transform.parent = this.weatherEffectRoot.transform;
         this.weatherEffectObj.transform.localPosition = Vector3.zero;
         this.weatherEffectObj.transform.localScale = Vector3.one;
         GameUtility.ChangeLayersRecursively(this.weatherEffectObj, this.weatherEffectRoot.layer);
-        MapEfcBase component = this.weatherEffectObj.GetComponent<MapEfcBase>();
+        MapEfcBase mapEffect = this.weatherEffectObj.GetComponent<MapEfcBase>();
         Texture2D[] mapEffectTextures = new Texture2D[this.mapSprites.Length];
         for (int index = 0; index < this.mapSprites.Length; ++index)
           mapEffectTextures[index] = this.mapSprites[index].texture;
         FmMapCore mapCore = MpUtility.GetMapCore();
         Vector2 mapSize = mapCore.GetMapSize();
-        component.Create(mapSize.x, mapSize.y, this.listCamera, new Vector2((float) this.tk2dListCamera.forceResolution.x, (float) this.tk2dListCamera.forceResolution.y), this.mapScale, mapEffectTextures, mapCore.m_efcPrmPack.GetParam(weather.id));
+        mapEffect.Create(mapSize.x, mapSize.y, this.listCamera, new Vector2(this.tk2dListCamera.forceResolution.x, this.tk2dListCamera.forceResolution.y), this.mapScale, mapEffectTextures, mapCore.m_efcPrmPack.GetParam(weather.id));
         this.loadedWeatherId = weather.id;
         // Raster effects draw the map textures themselves, so the plain sprites are hidden to
         // avoid drawing the map twice.
-        this.SetMapSpritesVisible(!component.IsRaster());
+        this.SetMapSpritesVisible(!mapEffect.IsRaster());
       }
       // The sound plays even when no effect prefab exists for this weather id.
       AudioClip weatherSeAudioClip = MpFactory.Instance.GetWeatherSeAudioClip(weather.id);

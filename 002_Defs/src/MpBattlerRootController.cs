@@ -619,7 +619,7 @@ public class MpBattlerRootController : MonoBehaviour
 					// mode) are idle; otherwise the slot stays BATTLING and is checked again next
 					// frame.
 					if (users[i].Status == MpBattlerController.BattlerStatus.IDLING &&
-						enemies[(int)((isFortress) ? 0 : i)].Status == MpBattlerController.BattlerStatus.IDLING)
+						enemies[(isFortress) ? 0 : i].Status == MpBattlerController.BattlerStatus.IDLING)
 					{
 						userStatus[i] = UserStatus.LEAVING;
 						// エリアクリアは特殊なので、UITickerの表示や音やステータスクリアはまず行わない
@@ -1247,7 +1247,7 @@ public class MpBattlerRootController : MonoBehaviour
 
 	public void UpdateStamp(Dictionary<int, MpRtUserStampStructModel> stampDic)
 	{
-		bool flag = false;
+		bool stampShown = false;
 
 		var keys = stampDic.Keys;
 		// A stamp only animates when SetStampShown accepts it for a member who is shown; the
@@ -1262,7 +1262,7 @@ public class MpBattlerRootController : MonoBehaviour
 				{
 					if (MenuManager.Instance.SetStampShown(uid, stampModel, false))
 					{
-						flag = true;
+						stampShown = true;
 						battlerIndex = i;
 						break;
 					}
@@ -1305,7 +1305,7 @@ public class MpBattlerRootController : MonoBehaviour
 			}
 		}
 
-		if (flag)
+		if (stampShown)
 		{
 			MenuManager.Instance.SaveLastStamps();
 		}
@@ -1497,21 +1497,21 @@ public class MpBattlerRootController : MonoBehaviour
 		}
 	}
 
-	public void Pause(bool flag, int skipUid=0)
+	public void Pause(bool pause, int skipUid=0)
 	{
-		isPause = flag;
+		isPause = pause;
 		if (users != null)
 		{
 			for (int i=0; i<users.Length; i++)
 			{
-				users[i].Pause(flag, skipUid);
+				users[i].Pause(pause, skipUid);
 			}
 		}
 		if (enemies != null)
 		{
 			for (int i=0; i<enemies.Length; i++)
 			{
-				enemies[i].Pause(flag, skipUid);
+				enemies[i].Pause(pause, skipUid);
 			}
 		}
 		if (stampIcons != null)
@@ -1521,7 +1521,7 @@ public class MpBattlerRootController : MonoBehaviour
 				var stampIcon = stampIcons[i];
 				if (stampIcon != null)
 				{
-					stampIcon.Pause(flag);
+					stampIcon.Pause(pause);
 				}
 			}
 		}
