@@ -901,21 +901,21 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         {
             largeEnemyTurnCount++;
         }
-        List<GameUnitModel> list = this.GetUnits(GameUtility.UnitStand.Enemy);
-        if (list != null)
+        List<GameUnitModel> enemies = this.GetUnits(GameUtility.UnitStand.Enemy);
+        if (enemies != null)
         {
             Awaken.ActionBonusType type = Awaken.ActionBonusType.ATK_DAMAGE_TO2x2;
             Awaken.Bonus awakenBonus = Awaken.GetAwakenBonus(type);
             if (awakenBonus.type == type)
             {
-                for (int i = 0; i < list.Count; i++)
+                for (int i = 0; i < enemies.Count; i++)
                 {
-                    if (UnityUtility.isLarge(list[i].Size))
+                    if (UnityUtility.isLarge(enemies[i].Size))
                     {
-                        list[i].AwakenPtBonusProb += awakenBonus.prm2;
-                        if (list[i].AwakenPtBonusProb > DEFAULT_YELL_ATK_RATE)
+                        enemies[i].AwakenPtBonusProb += awakenBonus.prm2;
+                        if (enemies[i].AwakenPtBonusProb > DEFAULT_YELL_ATK_RATE)
                         {
-                            list[i].AwakenPtBonusProb = DEFAULT_YELL_ATK_RATE;
+                            enemies[i].AwakenPtBonusProb = DEFAULT_YELL_ATK_RATE;
                         }
                     }
                 }
@@ -1398,14 +1398,14 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         {
             return false;
         }
-        List<GameUnitModel> list = UnityUtility.isPlayer(stand) ? Instance.GetUnits(GameUtility.UnitStand.Player) : Instance.GetUnits(GameUtility.UnitStand.Enemy);
-        for (int i = 0; i < list.Count; i++)
+        List<GameUnitModel> units = UnityUtility.isPlayer(stand) ? Instance.GetUnits(GameUtility.UnitStand.Player) : Instance.GetUnits(GameUtility.UnitStand.Enemy);
+        for (int i = 0; i < units.Count; i++)
         {
-            if (list[i].isAwakenDash)
+            if (units[i].isAwakenDash)
             {
                 return true;
             }
-            if (list[i].IsAwaken)
+            if (units[i].IsAwaken)
             {
                 return true;
             }
@@ -1444,20 +1444,20 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         }
         if (fProb > DEFAULT_YELL_ATK_RATE)
         {
-            int num = fProb - DEFAULT_YELL_ATK_RATE;
-            if (num > DEFAULT_YELL_ATK_RATE)
+            int overRate = fProb - DEFAULT_YELL_ATK_RATE;
+            if (overRate > DEFAULT_YELL_ATK_RATE)
             {
-                num = DEFAULT_YELL_ATK_RATE;
+                overRate = DEFAULT_YELL_ATK_RATE;
             }
-            if (num < 0)
+            if (overRate < 0)
             {
-                num = 0;
+                overRate = 0;
             }
-            int num2 = Mathfx.Range(Mathfx.Rkey.Assault, 0, DEFAULT_YELL_ATK_RATE);
-            if (num2 < num)
+            int roll = Mathfx.Range(Mathfx.Rkey.Assault, 0, DEFAULT_YELL_ATK_RATE);
+            if (roll < overRate)
             {
-                num2 = Mathfx.Range(Mathfx.Rkey.Assault, 0, 2);
-                if (num2 <= 0)
+                roll = Mathfx.Range(Mathfx.Rkey.Assault, 0, 2);
+                if (roll <= 0)
                 {
                     assault = GameUtility.UnitStand.Enemy;
                     return;
@@ -1468,8 +1468,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         }
         if (fProb > 0 && fProb <= DEFAULT_YELL_ATK_RATE)
         {
-            int num3 = Mathfx.Range(Mathfx.Rkey.Assault, 0, DEFAULT_YELL_ATK_RATE);
-            if (num3 < fProb)
+            int roll = Mathfx.Range(Mathfx.Rkey.Assault, 0, DEFAULT_YELL_ATK_RATE);
+            if (roll < fProb)
             {
                 assault = GameUtility.UnitStand.Player;
                 return;
@@ -1477,8 +1477,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         }
         if (fProb < 0 && fProb >= -100)
         {
-            int num4 = Mathfx.Range(Mathfx.Rkey.Assault, 0, DEFAULT_YELL_ATK_RATE);
-            if (num4 < Mathf.Abs(fProb))
+            int roll = Mathfx.Range(Mathfx.Rkey.Assault, 0, DEFAULT_YELL_ATK_RATE);
+            if (roll < Mathf.Abs(fProb))
             {
                 assault = GameUtility.UnitStand.Enemy;
                 return;
@@ -2133,9 +2133,9 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             int add_mscnt = 0;
             // Only leader skills already used (true) are written, numbered from 0 and followed by
             // a count. Keys that AddValue rejects do not use up an index.
-            foreach (int num in memoryLS.Keys)
+            foreach (int ls in memoryLS.Keys)
             {
-                if (memoryLS[num] && UnityUtility.AddValue(intDic_sd, string.Format("memoryLS_{0}", add_mscnt), num))
+                if (memoryLS[ls] && UnityUtility.AddValue(intDic_sd, string.Format("memoryLS_{0}", add_mscnt), ls))
                 {
                     add_mscnt++;
                 }
@@ -2182,8 +2182,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 int cnt2 = 0;
                 for (int i = 0; i < resumeTurnCount.Count; i++)
                 {
-                    int num2 = resumeTurnCount[i];
-                    UnityUtility.AddValue(intDic_sd, string.Format("turnCount{0}", UnityUtility.NumString(cnt2)), num2);
+                    int turns = resumeTurnCount[i];
+                    UnityUtility.AddValue(intDic_sd, string.Format("turnCount{0}", UnityUtility.NumString(cnt2)), turns);
                     cnt2++;
                 }
             }
@@ -2202,12 +2202,12 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 int cnt2 = 0;
                 for (int j = 0; j < resumeTotalPawn.Count; j++)
                 {
-                    int num3 = resumeTotalPawn[j];
+                    int pawn = resumeTotalPawn[j];
                     // At most 8 pawn entries are written. The loader also stops at 8, or at the
                     // first missing key.
                     if (cnt2 < 8)
                     {
-                        intDic_sd.Add(string.Format("totalPawn{0}", UnityUtility.NumString(cnt2)), num3);
+                        intDic_sd.Add(string.Format("totalPawn{0}", UnityUtility.NumString(cnt2)), pawn);
                         cnt2++;
                     }
                 }
@@ -2217,10 +2217,10 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 int cnt2 = 0;
                 for (int j = 0; j < resumeTotalPawnId.Count; j++)
                 {
-                    int num3 = resumeTotalPawnId[j];
+                    int pawnId = resumeTotalPawnId[j];
                     if (cnt2 < 8)
                     {
-                        intDic_sd.Add(string.Format("totalPawnId{0}", UnityUtility.NumString(cnt2)), num3);
+                        intDic_sd.Add(string.Format("totalPawnId{0}", UnityUtility.NumString(cnt2)), pawnId);
                         cnt2++;
                     }
                 }
@@ -2384,11 +2384,11 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 resumeSlateIndex = GameUtility.Number2.Empty;
             }
             continueType = (CONTINUE_TYPE)UnityUtility.GetValue<string, int>(intDic, "continueType");
-            int num = UnityUtility.GetValue<string, int>(intDic, "memoryLS_Cnt");
-            for (int i = 0; i < num; i++)
+            int lsCount = UnityUtility.GetValue<string, int>(intDic, "memoryLS_Cnt");
+            for (int i = 0; i < lsCount; i++)
             {
-                int num2 = UnityUtility.GetValue<string, int>(intDic, "memoryLS_" + UnityUtility.NumString(i));
-                memoryLS[num2] = true;
+                int ls = UnityUtility.GetValue<string, int>(intDic, "memoryLS_" + UnityUtility.NumString(i));
+                memoryLS[ls] = true;
             }
             // The array was just allocated, so the null check always passes.
             resumeFieldSkill = new FieldSkillResumeModel[GamePlayManager.F_COL, GamePlayManager.F_ROW];
@@ -2433,10 +2433,10 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 resumeInvisibleFieldItem = new int[GamePlayManager.F_COL, GamePlayManager.F_ROW];
                 for (int n = 0; n < GamePlayManager.F_COL; n++)
                 {
-                    for (int num3 = 0; num3 < GamePlayManager.F_ROW; num3++)
+                    for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key2 = "invisibleFieldItems" + UnityUtility.NumString(n) + UnityUtility.NumString(num3);
-                        resumeInvisibleFieldItem[n, num3] = UnityUtility.GetValue<string, int>(intDic, key2);
+                        string key2 = "invisibleFieldItems" + UnityUtility.NumString(n) + UnityUtility.NumString(row);
+                        resumeInvisibleFieldItem[n, row] = UnityUtility.GetValue<string, int>(intDic, key2);
                     }
                 }
             }
@@ -2446,47 +2446,47 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 sm.SaveResume(save_value, "invisibleFieldItem");
             }
             resumeAwakenFieldItem = new int[2][,];
-            for (int num4 = 0; num4 < 2; num4++)
+            for (int standIndex = 0; standIndex < 2; standIndex++)
             {
-                int[,] array = new int[GamePlayManager.F_COL, GamePlayManager.F_ROW];
-                for (int num5 = 0; num5 < GamePlayManager.F_COL; num5++)
+                int[,] awakenFieldItem = new int[GamePlayManager.F_COL, GamePlayManager.F_ROW];
+                for (int col = 0; col < GamePlayManager.F_COL; col++)
                 {
-                    for (int num6 = 0; num6 < GamePlayManager.F_ROW; num6++)
+                    for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key3 = "awkFieldItems" + UnityUtility.NumString(num4) + "_" + UnityUtility.NumString(num5) + UnityUtility.NumString(num6);
-                        array[num5, num6] = UnityUtility.GetValue<string, int>(intDic, key3);
+                        string key3 = "awkFieldItems" + UnityUtility.NumString(standIndex) + "_" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                        awakenFieldItem[col, row] = UnityUtility.GetValue<string, int>(intDic, key3);
                     }
                 }
-                resumeAwakenFieldItem[num4] = array;
+                resumeAwakenFieldItem[standIndex] = awakenFieldItem;
             }
             resumeFieldItemUnitUid = new int[GamePlayManager.F_COL, GamePlayManager.F_ROW];
-            for (int num7 = 0; num7 < GamePlayManager.F_COL; num7++)
+            for (int col = 0; col < GamePlayManager.F_COL; col++)
             {
-                for (int num8 = 0; num8 < GamePlayManager.F_ROW; num8++)
+                for (int row = 0; row < GamePlayManager.F_ROW; row++)
                 {
-                    string key4 = "fieldItemUnitUids" + UnityUtility.NumString(num7) + UnityUtility.NumString(num8);
-                    resumeFieldItemUnitUid[num7, num8] = UnityUtility.GetValue<string, int>(intDic, key4);
+                    string key4 = "fieldItemUnitUids" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                    resumeFieldItemUnitUid[col, row] = UnityUtility.GetValue<string, int>(intDic, key4);
                 }
             }
             resumeFieldItemVal = new int[GamePlayManager.F_COL, GamePlayManager.F_ROW];
-            for (int num9 = 0; num9 < GamePlayManager.F_COL; num9++)
+            for (int col = 0; col < GamePlayManager.F_COL; col++)
             {
-                for (int num10 = 0; num10 < GamePlayManager.F_ROW; num10++)
+                for (int row = 0; row < GamePlayManager.F_ROW; row++)
                 {
-                    string key5 = "fieldItemVals" + UnityUtility.NumString(num9) + UnityUtility.NumString(num10);
-                    resumeFieldItemVal[num9, num10] = UnityUtility.GetValue<string, int>(intDic, key5);
+                    string key5 = "fieldItemVals" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                    resumeFieldItemVal[col, row] = UnityUtility.GetValue<string, int>(intDic, key5);
                 }
             }
             resumeFieldObject = sm.Load2DArrayResume<int>("fieldObjects");
             if (resumeFieldObject == null || resumeFieldObject[0, 0] < 0)
             {
                 resumeFieldObject = new int[GamePlayManager.F_COL, GamePlayManager.F_ROW];
-                for (int num11 = 0; num11 < GamePlayManager.F_COL; num11++)
+                for (int col = 0; col < GamePlayManager.F_COL; col++)
                 {
-                    for (int num12 = 0; num12 < GamePlayManager.F_ROW; num12++)
+                    for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key6 = "fieldObjects" + UnityUtility.NumString(num11) + UnityUtility.NumString(num12);
-                        resumeFieldObject[num11, num12] = UnityUtility.GetValue<string, int>(intDic, key6);
+                        string key6 = "fieldObjects" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                        resumeFieldObject[col, row] = UnityUtility.GetValue<string, int>(intDic, key6);
                     }
                 }
             }
@@ -2499,12 +2499,12 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             if (resumeFieldObjectParams == null)
             {
                 resumeFieldObjectParams = new int[GamePlayManager.F_COL, GamePlayManager.F_ROW];
-                for (int num13 = 0; num13 < GamePlayManager.F_COL; num13++)
+                for (int col = 0; col < GamePlayManager.F_COL; col++)
                 {
-                    for (int num14 = 0; num14 < GamePlayManager.F_ROW; num14++)
+                    for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key7 = "fieldObjectsParams" + UnityUtility.NumString(num13) + UnityUtility.NumString(num14);
-                        resumeFieldObjectParams[num13, num14] = UnityUtility.GetValue<string, int>(intDic, key7);
+                        string key7 = "fieldObjectsParams" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                        resumeFieldObjectParams[col, row] = UnityUtility.GetValue<string, int>(intDic, key7);
                     }
                 }
             }
@@ -2517,12 +2517,12 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             if (resumeFieldObjectParams2 == null)
             {
                 resumeFieldObjectParams2 = new int[GamePlayManager.F_COL, GamePlayManager.F_ROW];
-                for (int num15 = 0; num15 < GamePlayManager.F_COL; num15++)
+                for (int col = 0; col < GamePlayManager.F_COL; col++)
                 {
-                    for (int num16 = 0; num16 < GamePlayManager.F_ROW; num16++)
+                    for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key8 = "fieldObjectsParams2" + UnityUtility.NumString(num15) + UnityUtility.NumString(num16);
-                        resumeFieldObjectParams2[num15, num16] = UnityUtility.GetValue<string, int>(intDic, key8);
+                        string key8 = "fieldObjectsParams2" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                        resumeFieldObjectParams2[col, row] = UnityUtility.GetValue<string, int>(intDic, key8);
                     }
                 }
             }
@@ -2535,12 +2535,12 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             if (resumeFieldObjectParams3 == null)
             {
                 resumeFieldObjectParams3 = new int[GamePlayManager.F_COL, GamePlayManager.F_ROW];
-                for (int num17 = 0; num17 < GamePlayManager.F_COL; num17++)
+                for (int col = 0; col < GamePlayManager.F_COL; col++)
                 {
-                    for (int num18 = 0; num18 < GamePlayManager.F_ROW; num18++)
+                    for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key9 = "fieldObjectsParams3" + UnityUtility.NumString(num17) + UnityUtility.NumString(num18);
-                        resumeFieldObjectParams3[num17, num18] = UnityUtility.GetValue<string, int>(intDic, key9);
+                        string key9 = "fieldObjectsParams3" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                        resumeFieldObjectParams3[col, row] = UnityUtility.GetValue<string, int>(intDic, key9);
                     }
                 }
             }
@@ -2553,12 +2553,12 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             if (resumeFieldObjectLavaDamageTimes == null)
             {
                 resumeFieldObjectLavaDamageTimes = new int[GamePlayManager.F_COL, GamePlayManager.F_ROW];
-                for (int num19 = 0; num19 < GamePlayManager.F_COL; num19++)
+                for (int col = 0; col < GamePlayManager.F_COL; col++)
                 {
-                    for (int num20 = 0; num20 < GamePlayManager.F_ROW; num20++)
+                    for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key10 = "fieldObjectsLavaDamageTimes" + UnityUtility.NumString(num19) + UnityUtility.NumString(num20);
-                        resumeFieldObjectLavaDamageTimes[num19, num20] = UnityUtility.GetValue<string, int>(intDic, key10);
+                        string key10 = "fieldObjectsLavaDamageTimes" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                        resumeFieldObjectLavaDamageTimes[col, row] = UnityUtility.GetValue<string, int>(intDic, key10);
                     }
                 }
             }
@@ -2571,12 +2571,12 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             if (resumeFieldObjectLavaDamageUid == null)
             {
                 resumeFieldObjectLavaDamageUid = new int[GamePlayManager.F_COL, GamePlayManager.F_ROW];
-                for (int num21 = 0; num21 < GamePlayManager.F_COL; num21++)
+                for (int col = 0; col < GamePlayManager.F_COL; col++)
                 {
-                    for (int num22 = 0; num22 < GamePlayManager.F_ROW; num22++)
+                    for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key11 = "fieldObjectsLavaDamageUid" + UnityUtility.NumString(num21) + UnityUtility.NumString(num22);
-                        resumeFieldObjectLavaDamageUid[num21, num22] = UnityUtility.GetValue<string, int>(intDic, key11);
+                        string key11 = "fieldObjectsLavaDamageUid" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                        resumeFieldObjectLavaDamageUid[col, row] = UnityUtility.GetValue<string, int>(intDic, key11);
                     }
                 }
             }
@@ -2592,10 +2592,10 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 resumeFieldObjectAttr = new int[GamePlayManager.F_COL, GamePlayManager.F_ROW];
                 for (int n = 0; n < GamePlayManager.F_COL; n++)
                 {
-                    for (int num3 = 0; num3 < GamePlayManager.F_ROW; num3++)
+                    for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key2 = "fieldObjectsAttr" + n.ToString() + num3.ToString();
-                        resumeFieldObjectAttr[n, num3] = UnityUtility.GetValue<string, int>(intDic, key2);
+                        string key2 = "fieldObjectsAttr" + n.ToString() + row.ToString();
+                        resumeFieldObjectAttr[n, row] = UnityUtility.GetValue<string, int>(intDic, key2);
                     }
                 }
             }
@@ -2609,22 +2609,22 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             // setter. Missing display counts read back as -1.
             turnCount = new List<int>(AreaNum);
             turnDispCount = new List<int>(AreaNum);
-            for (int num23 = 0; num23 < AreaNum; num23++)
+            for (int area = 0; area < AreaNum; area++)
             {
-                string key12 = "turnCount" + UnityUtility.NumString(num23);
+                string key12 = "turnCount" + UnityUtility.NumString(area);
                 turnCount.Add(UnityUtility.GetValue<string, int>(intDic, key12));
-                key12 = "turnDispCount_" + UnityUtility.NumString(num23);
+                key12 = "turnDispCount_" + UnityUtility.NumString(area);
                 turnDispCount.Add(UnityUtility.GetValue<string, int>(intDic, key12, -1));
             }
             // If the key is missing, the large-enemy counter falls back to the current area's turn
             // count.
             largeEnemyTurnCount = UnityUtility.GetValue<string, int>(intDic, "largeEnemyTurnCount", TurnCount);
-            List<int> list = sm.LoadListResume<int>("totalPawn");
+            List<int> savedPawns = sm.LoadListResume<int>("totalPawn");
             // A saved list whose first entry is negative is the used-up marker. In that case the
             // pawns are read from the keys, stopping at the first missing key or after 8 entries.
-            if (list == null || (list.Count > 0 && list[0] < 0))
+            if (savedPawns == null || (savedPawns.Count > 0 && savedPawns[0] < 0))
             {
-                int num24 = 0;
+                int pawnIndex = 0;
                 if (totalPawn != null)
                 {
                     totalPawn.Clear();
@@ -2643,9 +2643,9 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 }
                 while (true)
                 {
-                    string key14 = "totalPawn" + UnityUtility.NumString(num24);
+                    string key14 = "totalPawn" + UnityUtility.NumString(pawnIndex);
                     int value = UnityUtility.GetValue<string, int>(intDic, key14, -1);
-                    if (value >= 0 && num24 < 8)
+                    if (value >= 0 && pawnIndex < 8)
                     {
                         totalPawn.Add(value);
                         showTotalPawn.Add(value);
@@ -2654,21 +2654,21 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                     {
                         break;
                     }
-                    num24++;
+                    pawnIndex++;
                 }
             }
             else
             {
                 this.totalPawn = sm.LoadListResume<int>("totalPawn");
                 this.showTotalPawn = sm.LoadListResume<int>("totalPawn");
-                List<int> value2 = new List<int>(1);
-                value2.Add(-1);
-                sm.SaveListResume<int>(value2, "totalPawn");
+                List<int> usedMarker = new List<int>(1);
+                usedMarker.Add(-1);
+                sm.SaveListResume<int>(usedMarker, "totalPawn");
             }
-            List<int> list2 = sm.LoadListResume<int>("totalPawnId");
-            if (list2 == null || (list2.Count > 0 && list2[0] < 0))
+            List<int> savedPawnIds = sm.LoadListResume<int>("totalPawnId");
+            if (savedPawnIds == null || (savedPawnIds.Count > 0 && savedPawnIds[0] < 0))
             {
-                int num25 = 0;
+                int pawnIndex = 0;
                 if (totalPawnId != null)
                 {
                     totalPawnId.Clear();
@@ -2679,48 +2679,48 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 }
                 while (true)
                 {
-                    string key15 = "totalPawnId" + UnityUtility.NumString(num25);
-                    int value3 = UnityUtility.GetValue<string, int>(intDic, key15, -1);
-                    if (value3 >= 0 && num25 < 8)
+                    string key15 = "totalPawnId" + UnityUtility.NumString(pawnIndex);
+                    int pawnId = UnityUtility.GetValue<string, int>(intDic, key15, -1);
+                    if (pawnId >= 0 && pawnIndex < 8)
                     {
-                        totalPawnId.Add(value3);
+                        totalPawnId.Add(pawnId);
                     }
                     else
                     {
                         break;
                     }
-                    num25++;
+                    pawnIndex++;
                 }
             }
             else
             {
                 this.totalPawnId = sm.LoadListResume<int>("totalPawnId");
-                List<int> value4 = new List<int>(1);
-                value4.Add(-1);
-                sm.SaveListResume<int>(value4, "totalPawnId");
+                List<int> usedMarker = new List<int>(1);
+                usedMarker.Add(-1);
+                sm.SaveListResume<int>(usedMarker, "totalPawnId");
             }
             resumeGmkBits = UnityUtility.GetValue<string, int>(intDic, "GmkBits");
             resumeGmkState = UnityUtility.GetValue<string, int>(intDic, "GmkState");
             resumeGmkTurnCount = UnityUtility.GetValue<string, int>(intDic, "GmkTurnCount");
             resumeIsOptBtlSpeed = UnityUtility.GetValue<string, int>(intDic, "isOptBtlSpeed") > 0;
             hadesCounts = new int[5];
-            for (int num26 = 0; num26 < 5; num26++)
+            for (int hadesIndex = 0; hadesIndex < 5; hadesIndex++)
             {
-                string key16 = "HadesCounts_" + num26;
-                hadesCounts[num26] = UnityUtility.GetValue<string, int>(intDic, key16);
+                string key16 = "HadesCounts_" + hadesIndex;
+                hadesCounts[hadesIndex] = UnityUtility.GetValue<string, int>(intDic, key16);
             }
             isHadesFirstAttacking = UnityUtility.GetValue<string, int>(intDic, "isHadesFirstAttacking") > 0;
             resumeAwakenSender = new AwakeningSender[2];
             resumeAwakenSender[0] = new AwakeningSender();
             resumeAwakenSender[1] = new AwakeningSender();
-            for (int num27 = 0; num27 < 2; num27++)
+            for (int standIndex = 0; standIndex < 2; standIndex++)
             {
-                AwkPoint[num27] = UnityUtility.GetValue<string, int>(intDic, "awkPoint" + num27);
-                AwkWknTurnSkipCount[num27] = UnityUtility.GetValue<string, int>(intDic, "awkWknTurnSkipCount" + num27);
-                IsAwkWknTurnSkip[num27] = (UnityUtility.GetValue<string, int>(intDic, "awkIsWknTurnSkip" + num27) > 0);
-                awakenSender[num27] = new AwakeningSender();
-                resumeAwakenSender[num27].LoadDisk(intDic, num27);
-                resumeAwakenSender[num27].CopyTo(ref awakenSender[num27]);
+                AwkPoint[standIndex] = UnityUtility.GetValue<string, int>(intDic, "awkPoint" + standIndex);
+                AwkWknTurnSkipCount[standIndex] = UnityUtility.GetValue<string, int>(intDic, "awkWknTurnSkipCount" + standIndex);
+                IsAwkWknTurnSkip[standIndex] = (UnityUtility.GetValue<string, int>(intDic, "awkIsWknTurnSkip" + standIndex) > 0);
+                awakenSender[standIndex] = new AwakeningSender();
+                resumeAwakenSender[standIndex].LoadDisk(intDic, standIndex);
+                resumeAwakenSender[standIndex].CopyTo(ref awakenSender[standIndex]);
             }
             // The lot tables are restored only when the first stored lot id is non-zero. Otherwise
             // the awaken-item generator keeps its own state.
@@ -2728,14 +2728,14 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             {
                 resumeAwkFieldItemLotIds = new int[2][];
                 resumeAwkFieldItemLotIndices = new int[2];
-                for (int num28 = 0; num28 < 2; num28++)
+                for (int standIndex = 0; standIndex < 2; standIndex++)
                 {
-                    resumeAwkFieldItemLotIds[num28] = new int[AwakenItemGenerate.AwakenFieldItemTypeNum];
-                    for (int num30 = 0; num30 < AwakenItemGenerate.AwakenFieldItemTypeNum; num30++)
+                    resumeAwkFieldItemLotIds[standIndex] = new int[AwakenItemGenerate.AwakenFieldItemTypeNum];
+                    for (int lotIndex = 0; lotIndex < AwakenItemGenerate.AwakenFieldItemTypeNum; lotIndex++)
                     {
-                        resumeAwkFieldItemLotIds[num28][num30] = UnityUtility.GetValue<string, int>(intDic, "awkFieldItemLotIndices" + UnityUtility.NumString(num28) + "_" + UnityUtility.NumString(num30));
+                        resumeAwkFieldItemLotIds[standIndex][lotIndex] = UnityUtility.GetValue<string, int>(intDic, "awkFieldItemLotIndices" + UnityUtility.NumString(standIndex) + "_" + UnityUtility.NumString(lotIndex));
                     }
-                    resumeAwkFieldItemLotIndices[num28] = UnityUtility.GetValue<string, int>(intDic, "awkFieldItemLotIndices" + num28);
+                    resumeAwkFieldItemLotIndices[standIndex] = UnityUtility.GetValue<string, int>(intDic, "awkFieldItemLotIndices" + standIndex);
                 }
                 AwakenItemGenerate.AwakenFieldItemLotIds = resumeAwkFieldItemLotIds;
                 AwakenItemGenerate.AwakenFieldItemLotIndices = resumeAwkFieldItemLotIndices;
@@ -3889,11 +3889,11 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
     /// </summary>
     public string MemoryLSToString()
     {
-        foreach (int num in memoryLS.Keys)
+        foreach (int ls in memoryLS.Keys)
         {
-            if (memoryLS[num])
+            if (memoryLS[ls])
             {
-                list_MemoryLSToString.Add(num);
+                list_MemoryLSToString.Add(ls);
             }
         }
         if (list_MemoryLSToString.Count > 0)

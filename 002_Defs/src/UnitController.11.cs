@@ -108,12 +108,12 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         {
             // The area rate is a percentage. For example, 5 points at rate 150 gives 7, and any
             // positive result below 1 is raised to 1.
-            int num = (int)(awakenBonusPt * Awaken.GetAreaRate() / 100f);
-            if (num <= 0)
+            int dropPt = (int)(awakenBonusPt * Awaken.GetAreaRate() / 100f);
+            if (dropPt <= 0)
             {
-                num = 1;
+                dropPt = 1;
             }
-            DropAwakenPtAction(UnityUtility.GetReverse(Stand), num);
+            DropAwakenPtAction(UnityUtility.GetReverse(Stand), dropPt);
         }
     }
     public void GiveAwakenBonusPartyHp()
@@ -133,12 +133,12 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                 int partySoulTP = unitRoot.GetPartySoulTP(UnityUtility.GetReverse(Stand));
                 awakenBonusPt += partySoulTP;
             }
-            int num = (int)(awakenBonusPt * Awaken.GetAreaRate() / 100f);
-            if (num <= 0)
+            int dropPt = (int)(awakenBonusPt * Awaken.GetAreaRate() / 100f);
+            if (dropPt <= 0)
             {
-                num = 1;
+                dropPt = 1;
             }
-            DropAwakenPtAction(UnityUtility.GetReverse(Stand), num);
+            DropAwakenPtAction(UnityUtility.GetReverse(Stand), dropPt);
         }
     }
     private void AwakenBonusJudgeForTotalDamage(ReceiveAttackParam prm, ISkillHandler handler, UnitController attackerUnit, GameUtility.AttackType attackType, bool isTrample, Dmg totalDamage, int stun, int optionVal)
@@ -211,8 +211,8 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         // counted again.
         ResetPtCalcBuffers();
         int areaRate = Awaken.GetAreaRate();
-        int num = 100;
-        int num2 = (int)UnityUtility.GetReverse(Stand);
+        int unitsRate = 100;
+        int reverseStand = (int)UnityUtility.GetReverse(Stand);
         if (is_judge_timing_of_awaken_bonuses)
         {
             // KILL and KILL_ACTION hits are reset once they are counted. DMG_2x2 and
@@ -225,17 +225,17 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                     switch (bonus.category)
                     {
                         case Awaken.BonusCategory.KILL:
-                            killPt[num2] += bonus.getPt;
+                            killPt[reverseStand] += bonus.getPt;
                             awakenBonusJudge.Reset(bonus.type);
                             break;
                         case Awaken.BonusCategory.KILL_ACTION:
-                            killActionBonusPt[num2] += bonus.getPt;
+                            killActionBonusPt[reverseStand] += bonus.getPt;
                             awakenBonusJudge.Reset(bonus.type);
                             break;
                         case Awaken.BonusCategory.DMG_2x2:
                             if (!UnityUtility.isNotLarge(Size) && isNormalAttacks)
                             {
-                                get2x2actionBonusPt[num2] += bonus.getPt;
+                                get2x2actionBonusPt[reverseStand] += bonus.getPt;
                             }
                             break;
                         case Awaken.BonusCategory.PT_MORE_GET_JUDGE_2x2:
@@ -250,17 +250,17 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                                 // the bonus is added to the stored Model.AwakenPtBonusProb.
                                 // ResetAwakenPtBonusTurnCount sets it back to 0 after a successful
                                 // roll.
-                                int num3 = Model.AwakenPtBonusProb;
-                                bool flag = awakenBonusJudge.m_prm1 == 1;
-                                if (flag)
+                                int bonusProb = Model.AwakenPtBonusProb;
+                                bool stunFlagged = awakenBonusJudge.m_prm1 == 1;
+                                if (stunFlagged)
                                 {
-                                    num3 += awakenBonus.get2x2NoArrowAttackBonusProb;
+                                    bonusProb += awakenBonus.get2x2NoArrowAttackBonusProb;
                                     Model.AwakenPtBonusProb += awakenBonus.get2x2NoArrowAttackBonusProb;
                                 }
                                 // The roll compares a value from 0 up to but not including 100
-                                // against num3, so num3 works as a percentage chance. At 0 the
+                                // against bonusProb, so bonusProb works as a percentage chance. At 0 the
                                 // roll never succeeds, and at 100 or more it always does.
-                                if (Mathfx.Range(Mathfx.Rkey.Attacks, 0, 100) < num3)
+                                if (Mathfx.Range(Mathfx.Rkey.Attacks, 0, 100) < bonusProb)
                                 {
                                     int getPt = bonus.getPt;
                                     if (getPt > 0)
@@ -278,71 +278,71 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             }
         }
         // The unit-count rate applies only when kill points were earned on a unit that is not
-        // large. Otherwise num keeps its default of 100, a neutral 100%.
-        if (killPt[num2] > 0 && !UnityUtility.isLarge(Size))
+        // large. Otherwise unitsRate keeps its default of 100, a neutral 100%.
+        if (killPt[reverseStand] > 0 && !UnityUtility.isLarge(Size))
         {
             // Index 1 is the reverse stand, the side that receives the points. Its count comes
             // from the challenge floor's deck list, or else from the active deck's non-zero slots.
             // An empty deck gives a count of 0 before GetUnitsRate.
-            if (num2 == 1)
+            if (reverseStand == 1)
             {
                 if (GamePlayManager.Instance.IsChallenge && !GamePlayManager.Instance.IsTrial)
                 {
-                    num = GamePlayManager.Instance.FloorModel.c_data.decks.Length;
+                    unitsRate = GamePlayManager.Instance.FloorModel.c_data.decks.Length;
                 }
                 else
                 {
                     int[] activeDeck = UserManager.Instance.User.Deck.ActiveDeck;
-                    num = 0;
+                    unitsRate = 0;
                     for (int j = 0; j < activeDeck.Length; j++)
                     {
                         if (activeDeck[j] != 0)
                         {
-                            num++;
+                            unitsRate++;
                         }
                     }
                 }
-                num = Awaken.GetUnitsRate(num);
+                unitsRate = Awaken.GetUnitsRate(unitsRate);
             }
             else
             {
-                List<GameUnitModel> list = new List<GameUnitModel>();
-                int num4 = unitRoot.GetEnemyUnits(false, false).Count;
-                unitRoot.GetEnemyDeadUnits(list);
-                num4 += list.Count;
+                List<GameUnitModel> deadUnits = new List<GameUnitModel>();
+                int enemyCount = unitRoot.GetEnemyUnits(false, false).Count;
+                unitRoot.GetEnemyDeadUnits(deadUnits);
+                enemyCount += deadUnits.Count;
                 // The enemy count is the live units plus the dead units collected into the list.
                 // It is used only in battle mode. GVM always counts 1, and any other mode uses the
                 // area's unit list length.
-                int unitsCount = GamePlayManager.IsBattle ? num4 : GamePlayManager.IsGVM ? 1 : GamePlayManager.Instance.Area.units.Length;
-                num = Awaken.GetUnitsRate(unitsCount);
+                int unitsCount = GamePlayManager.IsBattle ? enemyCount : GamePlayManager.IsGVM ? 1 : GamePlayManager.Instance.Area.units.Length;
+                unitsRate = Awaken.GetUnitsRate(unitsCount);
             }
         }
-        int num5 = killPt[num2] + get2x2dmgBonusPt[num2] + killActionBonusPt[num2] + get2x2actionBonusPt[num2];
-        if (num5 > 0)
+        int totalPt = killPt[reverseStand] + get2x2dmgBonusPt[reverseStand] + killActionBonusPt[reverseStand] + get2x2actionBonusPt[reverseStand];
+        if (totalPt > 0)
         {
             // For normal attacks and trample, the party soul TP bonus is added only once, and
             // haveGotTPSoulBonus records that it was used. For any other attack type it is added
             // on every call that awards points.
-            bool flag2 = isNormalAttacks || isTrample;
-            if (!flag2 || !haveGotTPSoulBonus)
+            bool isNormalOrTrample = isNormalAttacks || isTrample;
+            if (!isNormalOrTrample || !haveGotTPSoulBonus)
             {
                 int partySoulTP = unitRoot.GetPartySoulTP(UnityUtility.GetReverse(Stand));
-                num5 += partySoulTP;
-                if (flag2)
+                totalPt += partySoulTP;
+                if (isNormalOrTrample)
                 {
                     haveGotTPSoulBonus = true;
                 }
             }
             // Worked example: 10 points, areaRate 120 and unit rate 100 give
             // (int)(10*120*100/10000f) = 12. Both rates are percentages, hence the 10000 divisor.
-            int num6 = (int)(num5 * areaRate * num / 10000f);
+            int dropPt = (int)(totalPt * areaRate * unitsRate / 10000f);
             // A positive point total never yields zero after truncation. If the rates shrink it
             // below 1 (for example 1*50*100/10000 = 0.5), it is raised to 1.
-            if (num6 <= 0)
+            if (dropPt <= 0)
             {
-                num6 = 1;
+                dropPt = 1;
             }
-            DropAwakenPtAction(UnityUtility.GetReverse(Stand), num6);
+            DropAwakenPtAction(UnityUtility.GetReverse(Stand), dropPt);
         }
     }
     public int GetSoulTP()
@@ -396,31 +396,31 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     private int GetSoulTPRarity()
     {
         MasterManager instance = MasterManager.Instance;
-        int num = Model.Rarity;
+        int rarity = Model.Rarity;
         // Before awakening, the rarity is taken from the end of the evolution chain, followed at
         // most 10 steps, plus its awaken-dash form if one exists. This gives the rarity of the
         // final form rather than the current one.
         if (!isAwaken)
         {
-            int num2 = Id;
+            int unitId = Id;
             for (int i = 0; i < 10; i++)
             {
-                UnitMasterModel evolutionUnit = instance.GetEvolutionUnit(num2);
+                UnitMasterModel evolutionUnit = instance.GetEvolutionUnit(unitId);
                 if (evolutionUnit == null)
                 {
                     break;
                 }
-                num2 = evolutionUnit.id;
-                num = evolutionUnit.rarity;
+                unitId = evolutionUnit.id;
+                rarity = evolutionUnit.rarity;
             }
-            UnitMasterModel awakenDashUnit = instance.GetAwakenDashUnit(num2);
+            UnitMasterModel awakenDashUnit = instance.GetAwakenDashUnit(unitId);
             if (awakenDashUnit != null)
             {
-                num2 = awakenDashUnit.id;
-                num = awakenDashUnit.rarity;
+                unitId = awakenDashUnit.id;
+                rarity = awakenDashUnit.rarity;
             }
         }
-        return num;
+        return rarity;
     }
     public int AwakenMonsterId
     {
@@ -458,12 +458,12 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         SkillMasterModel skill2 = instance.GetSkill(afterUnit.Model.Skill);
         // If the skill changes to one with skillOK First, it is marked for a max boost in
         // AwakenReservedRutin. A changed skill with a use limit has its use count reset.
-        bool flag = afterUnit.Model.Skill > 0 && beforeUnit.Model.Skill != afterUnit.Model.Skill;
-        awakenAfterData.isMaxBoostSkill = (flag && skill2 != null && skill2.skillOK == SkillMasterModel.SkillOK.First);
-        if (flag && skill2 != null)
+        bool skillChanged = afterUnit.Model.Skill > 0 && beforeUnit.Model.Skill != afterUnit.Model.Skill;
+        awakenAfterData.isMaxBoostSkill = (skillChanged && skill2 != null && skill2.skillOK == SkillMasterModel.SkillOK.First);
+        if (skillChanged && skill2 != null)
         {
-            bool flag2 = skill2.useLimit > 0;
-            if (flag2 && skill2.useLimit > 0)
+            bool hasUseLimit = skill2.useLimit > 0;
+            if (hasUseLimit && skill2.useLimit > 0)
             {
                 afterUnit.Model.SkillUseCount = 0;
             }
@@ -515,10 +515,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             BuffType buffType = buffDefs[i];
             if (leaderSkillHelper.IsEnable(buffType, UnitLeaderSkillHelper.Order.Leader))
             {
-                int value = leaderSkillHelper.GetValue(buffType, 1);
+                int attrMask = leaderSkillHelper.GetValue(buffType, 1);
                 // A mask of 0 matches every attribute. Otherwise the bit at position (int)attr
                 // must be set, so for example a mask of 5 matches attributes 0 and 2.
-                if ((value == 0 || (value & (1 << (int)attr)) != 0) && IsTargetTypeOfAttackType(attackType, buffType))
+                if ((attrMask == 0 || (attrMask & (1 << (int)attr)) != 0) && IsTargetTypeOfAttackType(attackType, buffType))
                 {
                     lsDef = leaderSkillHelper.GetValue(buffType, 0);
                     if (isLeaderSkillOn)
@@ -554,9 +554,9 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                 SkillMasterModel skillMasterModel = buffHelper.GetSkillMasterModel(buffType3);
                 if (skillMasterModel != null)
                 {
-                    int num = 0;
-                    int num2 = 0;
-                    int num3 = 0;
+                    int slotBuffType = 0;
+                    int prm3 = 0;
+                    int prm4 = 0;
                     // Skills with cid 15 hold three buffs. The slot whose buff type matches
                     // supplies prm3 and prm4. If no slot matches, both stay 0, and a mask of 0
                     // then matches every attribute.
@@ -564,16 +564,16 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                     {
                         for (int l = 0; l < 3; l++)
                         {
-                            num = (UnityUtility.isLarge(Size) ? LargeSkillTripleBuffController.GetBuffTypeByPrm1(l, skillMasterModel) : SkillTripleBuffController.GetBuffTypeByPrm1(l, skillMasterModel));
-                            if (num == (int)buffType3)
+                            slotBuffType = (UnityUtility.isLarge(Size) ? LargeSkillTripleBuffController.GetBuffTypeByPrm1(l, skillMasterModel) : SkillTripleBuffController.GetBuffTypeByPrm1(l, skillMasterModel));
+                            if (slotBuffType == (int)buffType3)
                             {
                                 if (UnityUtility.isLarge(Size))
                                 {
-                                    LargeSkillTripleBuffController.GetPrm3and4(l, skillMasterModel, out num2, out num3);
+                                    LargeSkillTripleBuffController.GetPrm3and4(l, skillMasterModel, out prm3, out prm4);
                                 }
                                 else
                                 {
-                                    SkillTripleBuffController.GetPrm3and4(l, skillMasterModel, out num2, out num3);
+                                    SkillTripleBuffController.GetPrm3and4(l, skillMasterModel, out prm3, out prm4);
                                 }
                                 break;
                             }
@@ -581,13 +581,13 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                     }
                     else
                     {
-                        num2 = skillMasterModel.prm3;
-                        num3 = skillMasterModel.prm4;
+                        prm3 = skillMasterModel.prm3;
+                        prm4 = skillMasterModel.prm4;
                     }
-                    int num4 = num3;
-                    if ((num4 == 0 || (num4 & (1 << (int)attr)) != 0) && IsTargetTypeOfAttackType(attackType, buffType3))
+                    int attrMask = prm4;
+                    if ((attrMask == 0 || (attrMask & (1 << (int)attr)) != 0) && IsTargetTypeOfAttackType(attackType, buffType3))
                     {
-                        skillDef = num2;
+                        skillDef = prm3;
                         break;
                     }
                 }
@@ -725,14 +725,14 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     }
     public float GetStunDmgUp(bool onAnim)
     {
-        float num = 0f;
+        float stunUp = 0f;
         if (leaderSkillHelper.IsEnable(BuffType.StunUp, UnitLeaderSkillHelper.Order.Leader))
         {
             if (onAnim)
             {
                 model.IsLeaderSkillOn = true;
             }
-            num += (float)leaderSkillHelper.GetValue(BuffType.StunUp, 0);
+            stunUp += (float)leaderSkillHelper.GetValue(BuffType.StunUp, 0);
         }
         if (leaderSkillHelper.IsEnable(BuffType.StunUp, UnitLeaderSkillHelper.Order.Friend))
         {
@@ -740,9 +740,9 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             {
                 model.IsFriendLeaderSkillOn = true;
             }
-            num += (float)leaderSkillHelper.GetFValue(BuffType.StunUp, 0);
+            stunUp += (float)leaderSkillHelper.GetFValue(BuffType.StunUp, 0);
         }
-        return num;
+        return stunUp;
     }
     private void UpdateAttackerTotalDmg(Dmg dmg, int totalComboNum, bool isCombo)
     {
@@ -826,7 +826,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         get
         {
             Dictionary<int, SkillCounterData>.Enumerator enumerator = SkillCounterDic.GetEnumerator();
-            int num = 0;
+            int count = 0;
             while (enumerator.MoveNext())
             {
                 int key = enumerator.Current.Key;
@@ -835,10 +835,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                 // dead targets stay in the dictionary.
                 if (unitController != null && !unitController.Dead && !unitController.Grave)
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
     }
     public int EdgeArmorTargetsNum
@@ -846,17 +846,17 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         get
         {
             Dictionary<int, SkillCounterData>.Enumerator enumerator = EdgeArmorDic.GetEnumerator();
-            int num = 0;
+            int count = 0;
             while (enumerator.MoveNext())
             {
                 int key = enumerator.Current.Key;
                 UnitController unitController = unitRoot.GetUnitController(key);
                 if (unitController != null && !unitController.Dead && !unitController.Grave)
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         }
     }
     public void DoCounterSkillDamage(Action callback)
@@ -876,16 +876,16 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             List<int>.Enumerator enumerator = new List<int>(SkillCounterDic.Keys).GetEnumerator();
             while (enumerator.MoveNext())
             {
-                int num = enumerator.Current;
+                int attackerUid = enumerator.Current;
                 int value = buffHelper.GetValue<int>(BuffType.DamageSkillCounter);
                 // Each reflected damage is the total damage stored for that attacker, scaled by
                 // the reflect percentage taken from the buff value.
-                Dmg dmg = new Dmg(SkillCounterDic[num].totaldmg) * (UnitBuffHelper.SkillDamageCounterReflectVal(value) / 100.0);
-                UnitController unitController = unitRoot.GetUnitController(num);
+                Dmg dmg = new Dmg(SkillCounterDic[attackerUid].totaldmg) * (UnitBuffHelper.SkillDamageCounterReflectVal(value) / 100.0);
+                UnitController unitController = unitRoot.GetUnitController(attackerUid);
                 if (!(unitController == null) && !unitController.Dead && !unitController.Grave)
                 {
                     GameUtility.Number2 loc = new GameUtility.Number2(unitController.Col, unitController.Row);
-                    SkillCounterData skillCounterData = SkillCounterDic[num];
+                    SkillCounterData skillCounterData = SkillCounterDic[attackerUid];
                     unitController.ReceiveSkillDamageCounter(dmg, skillCounterData.attr, unitController, loc, skillCounterData.effectLv, true, skillCounterData.isAwakenReflect, GameUtility.Attr.Fire, 0, GameUtility.Attr.Fire, 0);
                     // A target killed by the reflect is removed from every unit's SkillCounterDic.
                     // The loop may also remove it from this dictionary, so the keys are
@@ -899,9 +899,9 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                             {
                                 if (skillDmgCounterList[i].SkillCounterDic != null)
                                 {
-                                    if (UnityUtility.GetValue<int, SkillCounterData>(skillDmgCounterList[i].SkillCounterDic, num, null) != null)
+                                    if (UnityUtility.GetValue<int, SkillCounterData>(skillDmgCounterList[i].SkillCounterDic, attackerUid, null) != null)
                                     {
-                                        skillDmgCounterList[i].SkillCounterDic.Remove(num);
+                                        skillDmgCounterList[i].SkillCounterDic.Remove(attackerUid);
                                     }
                                 }
                             }
@@ -944,18 +944,18 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                     // reference when that is positive. Type 1 is a percentage of the stored
                     // damage, and type 2 is a fixed amount. The leader and friend parts are added
                     // together.
-                    int num = (!HasBadStatDmgUp) ? 0 : GetTargetAtkRefLSFS(unitController);
+                    int targetAtkRef = (!HasBadStatDmgUp) ? 0 : GetTargetAtkRefLSFS(unitController);
                     if (IsEdgeArmorLS)
                     {
                         int value = leaderSkillHelper.GetValue<int>(BuffType.EdgeArmor, 1);
                         if (value == 0)
                         {
-                            Dmg dmg2 = AtkWithLSkill * (leaderSkillHelper.GetValue<double>(BuffType.EdgeArmor, 0) / 100.0);
-                            if (num > 0)
+                            Dmg lsDmg = AtkWithLSkill * (leaderSkillHelper.GetValue<double>(BuffType.EdgeArmor, 0) / 100.0);
+                            if (targetAtkRef > 0)
                             {
-                                dmg2 *= num / 100.0;
+                                lsDmg *= targetAtkRef / 100.0;
                             }
-                            dmg += dmg2;
+                            dmg += lsDmg;
                         }
                         else if (value == 1)
                         {
@@ -971,12 +971,12 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                         int fValue = leaderSkillHelper.GetFValue<int>(BuffType.EdgeArmor, 1);
                         if (fValue == 0)
                         {
-                            Dmg dmg3 = AtkWithLSkill * (leaderSkillHelper.GetFValue<double>(BuffType.EdgeArmor, 0) / 100.0);
-                            if (num > 0)
+                            Dmg fsDmg = AtkWithLSkill * (leaderSkillHelper.GetFValue<double>(BuffType.EdgeArmor, 0) / 100.0);
+                            if (targetAtkRef > 0)
                             {
-                                dmg3 *= num / 100.0;
+                                fsDmg *= targetAtkRef / 100.0;
                             }
-                            dmg += dmg3;
+                            dmg += fsDmg;
                         }
                         else if (fValue == 1)
                         {

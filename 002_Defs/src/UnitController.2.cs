@@ -13,53 +13,53 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	/// </summary>
 	public int GetSkillDmgUpRate(out bool isLSboot, out bool isFSboot)
 	{
-		int num = 0;
-		int value = 0;
+		int rate = 0;
+		int hpBorder = 0;
 		isLSboot = false;
 		isFSboot = false;
 		if (leaderSkillHelper.IsEnable(BuffType.SkillDmgType, UnitLeaderSkillHelper.Order.Leader))
 		{
-			bool flag = false;
-			value = leaderSkillHelper.GetValue(BuffType.SkillDmgType, 3);
+			bool lsFirstTierHit = false;
+			hpBorder = leaderSkillHelper.GetValue(BuffType.SkillDmgType, 3);
 			// A threshold of zero or less disables the tier; only when the first tier fails is the
 			// second tier checked.
-			if (value > 0 && SkillHelper.IsHpAndUnder(Hp, MaxHp, value))
+			if (hpBorder > 0 && SkillHelper.IsHpAndUnder(Hp, MaxHp, hpBorder))
 			{
-				flag = true;
-				num += leaderSkillHelper.GetValue(BuffType.SkillDmgType, 2);
+				lsFirstTierHit = true;
+				rate += leaderSkillHelper.GetValue(BuffType.SkillDmgType, 2);
 				isLSboot = true;
 			}
-			if (!flag)
+			if (!lsFirstTierHit)
 			{
-				value = leaderSkillHelper.GetValue(BuffType.SkillDmgType, 1);
-				if (value > 0 && SkillHelper.IsHpAndUnder(Hp, MaxHp, value))
+				hpBorder = leaderSkillHelper.GetValue(BuffType.SkillDmgType, 1);
+				if (hpBorder > 0 && SkillHelper.IsHpAndUnder(Hp, MaxHp, hpBorder))
 				{
-					num += leaderSkillHelper.GetValue(BuffType.SkillDmgType, 0);
+					rate += leaderSkillHelper.GetValue(BuffType.SkillDmgType, 0);
 					isLSboot = true;
 				}
 			}
 		}
 		if (leaderSkillHelper.IsEnable(BuffType.SkillDmgType, UnitLeaderSkillHelper.Order.Friend))
 		{
-			bool flag2 = false;
-			value = leaderSkillHelper.GetFValue(BuffType.SkillDmgType, 3);
-			if (value > 0 && SkillHelper.IsHpAndUnder(Hp, MaxHp, value))
+			bool fsFirstTierHit = false;
+			hpBorder = leaderSkillHelper.GetFValue(BuffType.SkillDmgType, 3);
+			if (hpBorder > 0 && SkillHelper.IsHpAndUnder(Hp, MaxHp, hpBorder))
 			{
-				flag2 = true;
-				num += leaderSkillHelper.GetFValue(BuffType.SkillDmgType, 2);
+				fsFirstTierHit = true;
+				rate += leaderSkillHelper.GetFValue(BuffType.SkillDmgType, 2);
 				isFSboot = true;
 			}
-			if (!flag2)
+			if (!fsFirstTierHit)
 			{
-				value = leaderSkillHelper.GetFValue(BuffType.SkillDmgType, 1);
-				if (value > 0 && SkillHelper.IsHpAndUnder(Hp, MaxHp, value))
+				hpBorder = leaderSkillHelper.GetFValue(BuffType.SkillDmgType, 1);
+				if (hpBorder > 0 && SkillHelper.IsHpAndUnder(Hp, MaxHp, hpBorder))
 				{
-					num += leaderSkillHelper.GetFValue(BuffType.SkillDmgType, 0);
+					rate += leaderSkillHelper.GetFValue(BuffType.SkillDmgType, 0);
 					isFSboot = true;
 				}
 			}
 		}
-		return num;
+		return rate;
 	}
 
 	/// <summary>
@@ -68,53 +68,53 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	/// </summary>
 	public int GetPartyHpSkillDmgUpRate(out bool isLSboot, out bool isFSboot)
 	{
-		int num = 0;
-		int value = 0;
+		int rate = 0;
+		int hpBorder = 0;
 		isLSboot = false;
 		isFSboot = false;
 		if (leaderSkillHelper.IsEnable(BuffType.HpDmgSkillUp, UnitLeaderSkillHelper.Order.Leader))
 		{
-			bool flag = false;
-			value = leaderSkillHelper.GetValue(BuffType.HpDmgSkillUp, 3);
+			bool lsFirstTierHit = false;
+			hpBorder = leaderSkillHelper.GetValue(BuffType.HpDmgSkillUp, 3);
 			// With MaxHp 1000 and a threshold of 30, the tier applies while Hp is at or below the
 			// HP that GetHpFromPercent gives for 30 percent of 1000.
-			if (value > 0 && Hp <= SkillHelper.GetHpFromPercent(value, MaxHp))
+			if (hpBorder > 0 && Hp <= SkillHelper.GetHpFromPercent(hpBorder, MaxHp))
 			{
-				flag = true;
-				num += leaderSkillHelper.GetValue(BuffType.HpDmgSkillUp, 2);
+				lsFirstTierHit = true;
+				rate += leaderSkillHelper.GetValue(BuffType.HpDmgSkillUp, 2);
 				isLSboot = true;
 			}
-			if (!flag)
+			if (!lsFirstTierHit)
 			{
-				value = leaderSkillHelper.GetValue(BuffType.HpDmgSkillUp, 1);
-				if (value > 0 && Hp <= SkillHelper.GetHpFromPercent(value, MaxHp))
+				hpBorder = leaderSkillHelper.GetValue(BuffType.HpDmgSkillUp, 1);
+				if (hpBorder > 0 && Hp <= SkillHelper.GetHpFromPercent(hpBorder, MaxHp))
 				{
-					num += leaderSkillHelper.GetValue(BuffType.HpDmgSkillUp, 0);
+					rate += leaderSkillHelper.GetValue(BuffType.HpDmgSkillUp, 0);
 					isLSboot = true;
 				}
 			}
 		}
 		if (leaderSkillHelper.IsEnable(BuffType.HpDmgSkillUp, UnitLeaderSkillHelper.Order.Friend))
 		{
-			bool flag2 = false;
-			value = leaderSkillHelper.GetFValue(BuffType.HpDmgSkillUp, 3);
-			if (value > 0 && Hp <= SkillHelper.GetHpFromPercent(value, MaxHp))
+			bool fsFirstTierHit = false;
+			hpBorder = leaderSkillHelper.GetFValue(BuffType.HpDmgSkillUp, 3);
+			if (hpBorder > 0 && Hp <= SkillHelper.GetHpFromPercent(hpBorder, MaxHp))
 			{
-				flag2 = true;
-				num += leaderSkillHelper.GetFValue(BuffType.HpDmgSkillUp, 2);
+				fsFirstTierHit = true;
+				rate += leaderSkillHelper.GetFValue(BuffType.HpDmgSkillUp, 2);
 				isFSboot = true;
 			}
-			if (!flag2)
+			if (!fsFirstTierHit)
 			{
-				value = leaderSkillHelper.GetFValue(BuffType.HpDmgSkillUp, 1);
-				if (value > 0 && Hp <= SkillHelper.GetHpFromPercent(value, MaxHp))
+				hpBorder = leaderSkillHelper.GetFValue(BuffType.HpDmgSkillUp, 1);
+				if (hpBorder > 0 && Hp <= SkillHelper.GetHpFromPercent(hpBorder, MaxHp))
 				{
-					num += leaderSkillHelper.GetFValue(BuffType.HpDmgSkillUp, 0);
+					rate += leaderSkillHelper.GetFValue(BuffType.HpDmgSkillUp, 0);
 					isFSboot = true;
 				}
 			}
 		}
-		return num;
+		return rate;
 	}
 
 	/// <summary>
@@ -144,7 +144,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	{
 		get
 		{
-			long num = 0L;
+			long recoverHp = 0L;
 			// A revive buff takes priority over both skills and is returned as is, without the
 			// one-HP floor below.
 			if (HasReviveBuff)
@@ -157,20 +157,20 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			{
 				// Index 0 chooses the mode: non-zero means index 1 is a percent of MaxHp rounded
 				// up, so 15 with MaxHp 2001 gives 301; zero means index 1 is a flat HP amount.
-				num = (long)((leaderSkillHelper.GetFValue(BuffType.AutoRevive, 0) != 0) ? new Dmg(System.Math.Ceiling((double)MaxHp * ((double)leaderSkillHelper.GetFValue(BuffType.AutoRevive, 1) / 100.0))).Val : ((ObscuredLong)(long)leaderSkillHelper.GetFValue(BuffType.AutoRevive, 1)));
+				recoverHp = (long)((leaderSkillHelper.GetFValue(BuffType.AutoRevive, 0) != 0) ? new Dmg(System.Math.Ceiling((double)MaxHp * ((double)leaderSkillHelper.GetFValue(BuffType.AutoRevive, 1) / 100.0))).Val : ((ObscuredLong)(long)leaderSkillHelper.GetFValue(BuffType.AutoRevive, 1)));
 				model.IsFriendLeaderSkillOn = true;
 			}
 			else if (HasReviveLS)
 			{
-				num = (long)((leaderSkillHelper.GetValue(BuffType.AutoRevive, 0) != 0) ? new Dmg(System.Math.Ceiling((double)MaxHp * ((double)leaderSkillHelper.GetValue(BuffType.AutoRevive, 1) / 100.0))).Val : ((ObscuredLong)(long)leaderSkillHelper.GetValue(BuffType.AutoRevive, 1)));
+				recoverHp = (long)((leaderSkillHelper.GetValue(BuffType.AutoRevive, 0) != 0) ? new Dmg(System.Math.Ceiling((double)MaxHp * ((double)leaderSkillHelper.GetValue(BuffType.AutoRevive, 1) / 100.0))).Val : ((ObscuredLong)(long)leaderSkillHelper.GetValue(BuffType.AutoRevive, 1)));
 				model.IsLeaderSkillOn = true;
 			}
 			// A revived unit always comes back with at least one HP.
-			if (num <= 0L)
+			if (recoverHp <= 0L)
 			{
-				num = 1L;
+				recoverHp = 1L;
 			}
-			return num;
+			return recoverHp;
 		}
 	}
 
@@ -334,17 +334,17 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		// 0. The model keeps an int, so the cast truncates anything above int range.
 		set
 		{
-			long num = value;
-			if (num > MaxHp)
+			long hp = value;
+			if (hp > MaxHp)
 			{
-				num = MaxHp;
+				hp = MaxHp;
 			}
-			if (num <= 0)
+			if (hp <= 0)
 			{
 				DoDead(false);
-				num = 0L;
+				hp = 0L;
 			}
-			model.Hp = (int)num;
+			model.Hp = (int)hp;
 		}
 	}
 
@@ -355,10 +355,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	/// </summary>
 	public void SetHP(long _hp)
 	{
-		long num = MaxHp - _hp;
+		long missingHp = MaxHp - _hp;
 		Hp = _hp;
 		hpGauge.OnRecovery(MaxHp);
-		hpGauge.OnDamage(num);
+		hpGauge.OnDamage(missingHp);
 	}
 
 	/// <summary>
@@ -403,35 +403,35 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	{
 		get
 		{
-			double num = 0.0;
+			double skillHpRate = 0.0;
 			if (HpRate > 1.0)
 			{
-				num = HpRate;
+				skillHpRate = HpRate;
 			}
 			if (HpRateF > 1.0)
 			{
-				num += HpRateF;
+				skillHpRate += HpRateF;
 			}
-			if (num < 1.0)
+			if (skillHpRate < 1.0)
 			{
-				num = 1.0;
+				skillHpRate = 1.0;
 			}
-			double num2 = 1.0;
+			double hadesRate = 1.0;
 			// Each Hades count adds the up-rate percent, so 10 percent across 3 counts gives a
 			// factor of 1.3.
 			if (Model.HadesHpUpRate > 0 && model.HadesCountsTotal > 0)
 			{
-				num2 += (double)Model.HadesHpUpRate * (double)model.HadesCountsTotal / 100.0;
+				hadesRate += (double)Model.HadesHpUpRate * (double)model.HadesCountsTotal / 100.0;
 			}
-			double num3 = 1.0;
+			double boostRate = 1.0;
 			// Multiplayer HP boost only applies to normal-sized enemies.
 			if (GamePlayManager.Instance.IsMpMode && UnityUtility.isEnemy(Stand) && UnityUtility.isNormal(Size))
 			{
-				num3 = GamePlayManager.Instance.EnemyBoostHp;
+				boostRate = GamePlayManager.Instance.EnemyBoostHp;
 			}
-			long num4 = (long)((double)model.MaxHp * num2 * num3 * HpRateGvm * num);
+			long maxHp = (long)((double)model.MaxHp * hadesRate * boostRate * HpRateGvm * skillHpRate);
 			// The result is capped by the side-specific limit for players or enemies.
-			return System.Math.Min(num4, StandMaxHp);
+			return System.Math.Min(maxHp, StandMaxHp);
 		}
 	}
 
@@ -505,16 +505,16 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		{
 			// The stored value stays between 0 and BlockMaxHp, so BlockMaxHp must be set before
 			// BlockHp.
-			long num = value;
-			if (num > BlockMaxHp)
+			long blockHp = value;
+			if (blockHp > BlockMaxHp)
 			{
-				num = BlockMaxHp;
+				blockHp = BlockMaxHp;
 			}
-			if (num <= 0)
+			if (blockHp <= 0)
 			{
-				num = 0L;
+				blockHp = 0L;
 			}
-			model.BlockHp = (int)num;
+			model.BlockHp = (int)blockHp;
 		}
 	}
 
@@ -532,10 +532,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
 	public void SetBlockHP(long _blockHp)
 	{
-		long num = BlockMaxHp - _blockHp;
+		long missingBlockHp = BlockMaxHp - _blockHp;
 		BlockHp = _blockHp;
 		hpGauge.OnBlockRecover(BlockMaxHp);
-		hpGauge.OnBlockDamage(num);
+		hpGauge.OnBlockDamage(missingBlockHp);
 	}
 
 	/// <summary>
@@ -638,22 +638,22 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	{
 		get
 		{
-			int num = -1;
+			int cutIndex = -1;
 			if (HasAbility(54))
 			{
-				num = 2;
+				cutIndex = 2;
 			}
 			else if (HasAbility(53))
 			{
-				num = 1;
+				cutIndex = 1;
 			}
 			else if (HasAbility(52))
 			{
-				num = 0;
+				cutIndex = 0;
 			}
-			if (num >= 0 && num < Ability.Config.IronWall.CutCombo.Length)
+			if (cutIndex >= 0 && cutIndex < Ability.Config.IronWall.CutCombo.Length)
 			{
-				return Ability.Config.IronWall.CutCombo[num];
+				return Ability.Config.IronWall.CutCombo[cutIndex];
 			}
 			return 0;
 		}
@@ -980,12 +980,12 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	{
 		get
 		{
-			int num = BaseAtk + DrainVal;
-			if (num < 1)
+			int atk = BaseAtk + DrainVal;
+			if (atk < 1)
 			{
-				num = 1;
+				atk = 1;
 			}
-			return num;
+			return atk;
 		}
 	}
 
@@ -993,12 +993,12 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	{
 		get
 		{
-			double num = 1.0;
+			double hadesRate = 1.0;
 			if (Model.HadesAtkUpRate > 0 && model.HadesCountsTotal > 0)
 			{
-				num += (double)Model.HadesAtkUpRate * (double)model.HadesCountsTotal / 100.0;
+				hadesRate += (double)Model.HadesAtkUpRate * (double)model.HadesCountsTotal / 100.0;
 			}
-			return (int)((double)model.Atk * num);
+			return (int)((double)model.Atk * hadesRate);
 		}
 	}
 
@@ -1026,37 +1026,37 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	{
 		get
 		{
-			double num = 1.0;
+			double rate = 1.0;
 			if (FieldItem != null && FieldItem.Aim == FieldItemAim.Atk)
 			{
-				int num2 = FieldItem.Val;
+				int itemVal = FieldItem.Val;
 				if (FieldItem.SubTarget)
 				{
 					// A sub-target gets one third of the bonus above 100, so 160 becomes 120.
-					int num3 = (num2 - 100) / 3;
-					num2 = 100 + num3;
+					int subBonus = (itemVal - 100) / 3;
+					itemVal = 100 + subBonus;
 				}
-				num *= (double)num2 / 100.0;
-				double num4 = AwakenItemEffectUp.EffectUpRate(unitRoot, Stand);
-				if (num4 > 0.0)
+				rate *= (double)itemVal / 100.0;
+				double effectUp = AwakenItemEffectUp.EffectUpRate(unitRoot, Stand);
+				if (effectUp > 0.0)
 				{
-					num *= 1.0 + num4;
+					rate *= 1.0 + effectUp;
 				}
 			}
 			if (AwkCtrl != null)
 			{
-				int num5 = AwkCtrl.ItemGenerate.GetAwakenFieldItemUnitVal(FieldItemAim.AwkAtk);
-				if (num5 != 0)
+				int awkItemVal = AwkCtrl.ItemGenerate.GetAwakenFieldItemUnitVal(FieldItemAim.AwkAtk);
+				if (awkItemVal != 0)
 				{
-					num *= (double)num5 / 100.0;
-					double num6 = AwakenItemEffectUp.EffectUpRate(unitRoot, Stand);
-					if (num6 > 0.0)
+					rate *= (double)awkItemVal / 100.0;
+					double awkEffectUp = AwakenItemEffectUp.EffectUpRate(unitRoot, Stand);
+					if (awkEffectUp > 0.0)
 					{
-						num *= 1.0 + num6;
+						rate *= 1.0 + awkEffectUp;
 					}
 				}
 			}
-			return num;
+			return rate;
 		}
 	}
 
@@ -1118,16 +1118,16 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	{
 		get
 		{
-			int num = 0;
+			int comboCnt = 0;
 			if (HasBuff(BuffType.ComboGuard))
 			{
-				num -= buffHelper.GetValue<int>(BuffType.ComboGuard);
+				comboCnt -= buffHelper.GetValue<int>(BuffType.ComboGuard);
 			}
 			if (HasBuff(BuffType.ComboWeak))
 			{
-				num += buffHelper.GetValue<int>(BuffType.ComboWeak);
+				comboCnt += buffHelper.GetValue<int>(BuffType.ComboWeak);
 			}
-			return num;
+			return comboCnt;
 		}
 	}
 
@@ -1155,9 +1155,9 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 				return 0;
 			}
 		}
-		int num = isAwakenArrowAtk ? 100 : Acp;
-		int num2 = Mathfx.Range(Mathfx.Rkey.Attacks, 0, 100);
-		if (num2 >= num)
+		int chance = isAwakenArrowAtk ? 100 : Acp;
+		int roll = Mathfx.Range(Mathfx.Rkey.Attacks, 0, 100);
+		if (roll >= chance)
 		{
 			return 0;
 		}
@@ -1168,16 +1168,16 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	{
 		get
 		{
-			int num = model.Acp;
-			if (num < 0)
+			int acp = model.Acp;
+			if (acp < 0)
 			{
-				num = 0;
+				acp = 0;
 			}
-			if (num > 100)
+			if (acp > 100)
 			{
-				num = 100;
+				acp = 100;
 			}
-			return num;
+			return acp;
 		}
 	}
 
@@ -1229,23 +1229,23 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	{
 		get
 		{
-			int num = 0;
+			int def = 0;
 			if (FieldItem != null && FieldItem.Aim == FieldItemAim.Def)
 			{
-				num = FieldItem.Val;
+				def = FieldItem.Val;
 				// A sub-target gets one third of the defence value, using integer division, so 10
 				// becomes 3.
 				if (FieldItem.SubTarget)
 				{
-					num /= 3;
+					def /= 3;
 				}
-				double num2 = AwakenItemEffectUp.EffectUpRate(unitRoot, Stand);
-				if (num2 > 0.0)
+				double effectUp = AwakenItemEffectUp.EffectUpRate(unitRoot, Stand);
+				if (effectUp > 0.0)
 				{
-					num = (int)((double)num * (1.0 + num2));
+					def = (int)((double)def * (1.0 + effectUp));
 				}
 			}
-			return num;
+			return def;
 		}
 	}
 }
