@@ -215,20 +215,20 @@ public class FieldSkillController : MonoBehaviour, ISkillHandler
 	{
 		get
 		{
-			double num = (double)this.awakenAtkRate / 100.0;
+			double atkRate = (double)this.awakenAtkRate / 100.0;
 			if (this.IsAwakenPowerUp)
 			{
 				SkillMasterModel skill = MasterManager.Instance.GetSkill(this.Id);
-				int num2 = AwakenTrapBootSelf.POWERUP_DMG_RATE;
+				int powerUpRate = AwakenTrapBootSelf.POWERUP_DMG_RATE;
 				// Any range other than 1 uses the range-trap rate instead of the single-cell
 				// power-up rate.
 				if (skill.rge != 1)
 				{
-					num2 = AwakenTrapSetAssist.RANGE_TRAP_RATE;
+					powerUpRate = AwakenTrapSetAssist.RANGE_TRAP_RATE;
 				}
-				num *= (double)num2 / 100.0;
+				atkRate *= (double)powerUpRate / 100.0;
 			}
-			return new Dmg(this.model.Prm1 * num);
+			return new Dmg(this.model.Prm1 * atkRate);
 		}
 	}
 
@@ -465,9 +465,9 @@ public class FieldSkillController : MonoBehaviour, ISkillHandler
 
 	private void SetupSprite(SkillMasterModel smodel, tk2dSpriteCollectionData spData)
 	{
-		tk2dCustomSprite component = this.partsL.GetComponent<tk2dCustomSprite>();
-		tk2dCustomSprite component2 = this.partsR.GetComponent<tk2dCustomSprite>();
-		bool flag = false;
+		tk2dCustomSprite spriteL = this.partsL.GetComponent<tk2dCustomSprite>();
+		tk2dCustomSprite spriteR = this.partsR.GetComponent<tk2dCustomSprite>();
+		bool customSpriteSet = false;
 		// A custom asset is kept only if the supplied collection has the "lsp" sprite; otherwise
 		// the id is cleared to 0 and the default trap sprite is used, which Show relies on to
 		// decide whether partsR is shown.
@@ -476,25 +476,25 @@ public class FieldSkillController : MonoBehaviour, ISkillHandler
 			int spriteIdByName = spData.GetSpriteIdByName("lsp", -1);
 			if (spriteIdByName != -1)
 			{
-				if (component != null)
+				if (spriteL != null)
 				{
-					component.SetSprite(spData, spriteIdByName);
+					spriteL.SetSprite(spData, spriteIdByName);
 				}
-				flag = true;
+				customSpriteSet = true;
 			}
 		}
-		if (!flag)
+		if (!customSpriteSet)
 		{
 			this.model.SkillObjAssetId = 0;
 			int fid = FieldSkillController.GetFid(smodel, this.model.Attr);
-			int spriteIdByName2 = this.defaultSpriteCollectionData.GetSpriteIdByName("trapskill0" + UnityUtility.NumString(fid));
-			if (component != null)
+			int trapSpriteId = this.defaultSpriteCollectionData.GetSpriteIdByName("trapskill0" + UnityUtility.NumString(fid));
+			if (spriteL != null)
 			{
-				component.SetSprite(this.defaultSpriteCollectionData, spriteIdByName2);
+				spriteL.SetSprite(this.defaultSpriteCollectionData, trapSpriteId);
 			}
-			if (component2 != null)
+			if (spriteR != null)
 			{
-				component2.SetSprite(this.defaultSpriteCollectionData, spriteIdByName2);
+				spriteR.SetSprite(this.defaultSpriteCollectionData, trapSpriteId);
 			}
 		}
 	}
@@ -513,27 +513,27 @@ public class FieldSkillController : MonoBehaviour, ISkillHandler
 	{
 		// Attribute picks the base id: fire 2, dark 3, holy 4, wood 7, anything else 1; the skill
 		// kind or cid/prm1 checks below then override it with 9, 5, 6 or 8.
-		int num = UnityUtility.isFire(_attr) ? 2 : ((!UnityUtility.isDark(_attr)) ? ((!UnityUtility.isHoly(_attr)) ? ((!UnityUtility.isWood(_attr)) ? 1 : 7) : 4) : 3);
+		int fid = UnityUtility.isFire(_attr) ? 2 : ((!UnityUtility.isDark(_attr)) ? ((!UnityUtility.isHoly(_attr)) ? ((!UnityUtility.isWood(_attr)) ? 1 : 7) : 4) : 3);
 		if (smodel != null)
 		{
 			if (smodel.kind == SkillKind.BindArrow)
 			{
-				num = 9;
+				fid = 9;
 			}
 			else if (smodel.kind == SkillKind.Recovery)
 			{
-				num = 5;
+				fid = 5;
 			}
 			else if (smodel.cid == 2 && smodel.prm1 == 9)
 			{
-				num = 6;
+				fid = 6;
 			}
 			else if (smodel.cid == 2 && smodel.prm1 == 8)
 			{
-				num = 8;
+				fid = 8;
 			}
 		}
-		return num;
+		return fid;
 	}
 
 	public bool IsDmgTrap(int fid)
@@ -563,18 +563,18 @@ public class FieldSkillController : MonoBehaviour, ISkillHandler
 
 	private void InitAlpha(GameUtility.UnitStand currentTurn)
 	{
-		bool flag = this.IsShowingTurn(currentTurn);
-		float num = (!flag) ? this.NOTARGET_ALPHA : this.TARGET_ALPHA;
+		bool showing = this.IsShowingTurn(currentTurn);
+		float targetAlpha = (!showing) ? this.NOTARGET_ALPHA : this.TARGET_ALPHA;
 		// Starting above 1 makes the sprite hold at full brightness at first, because Update
 		// clamps to 1, and it only visibly fades once the lerp drops below 1.
 		this.fromAlpha = 2.5f;
-		this.toAlpha = num;
+		this.toAlpha = targetAlpha;
 		this.alphaTimer = 0f;
 		this.alphaTime = 1.18f;
 		this.current_a = this.fromAlpha;
 		if (this.trapRangeBlink != null)
 		{
-			if (flag)
+			if (showing)
 			{
 				this.trapRangeBlink.Stompable();
 			}
@@ -746,24 +746,24 @@ public class FieldSkillController : MonoBehaviour, ISkillHandler
 	{
 		this.animTimer += Time.deltaTime;
 		// With no animation running the progress is fixed at 1, so each frame ends in NONE mode.
-		float num = (!this.startAnim) ? 1f : (this.animTimer / this.animTime);
-		float num2 = 0f;
+		float progress = (!this.startAnim) ? 1f : (this.animTimer / this.animTime);
+		float scale = 0f;
 		switch (this.mode)
 		{
 		case FieldSkillController.AnimMode.BORN:
 			// Grows to 1.25 so that the born pop overshoots; once the mode switches to NONE the
 			// scale snaps back to 1.
-			num2 = Mathf.Lerp(0f, 1.25f, num);
+			scale = Mathf.Lerp(0f, 1.25f, progress);
 			break;
 		case FieldSkillController.AnimMode.HIDE:
-			num2 = Mathf.Lerp(1f, 0f, num);
+			scale = Mathf.Lerp(1f, 0f, progress);
 			break;
 		default:
-			num2 = 1f;
+			scale = 1f;
 			break;
 		}
-		this.partsL.transform.localScale = new Vector3(num2, num2, num2);
-		this.partsR.transform.localScale = new Vector3(num2, num2, num2);
+		this.partsL.transform.localScale = new Vector3(scale, scale, scale);
+		this.partsR.transform.localScale = new Vector3(scale, scale, scale);
 		// The exact float check lets the alpha settle on toAlpha once a lerp with t at or above 1
 		// lands on it.
 		if (this.current_a != this.toAlpha)
@@ -772,8 +772,8 @@ public class FieldSkillController : MonoBehaviour, ISkillHandler
 			float t = this.alphaTimer / this.alphaTime;
 			this.current_a = Mathf.Lerp(this.fromAlpha, this.toAlpha, t);
 		}
-		float num3 = (this.current_a <= 1f) ? this.current_a : 1f;
-		Color color = new Color(num3, num3, num3, num3);
+		float alpha = (this.current_a <= 1f) ? this.current_a : 1f;
+		Color color = new Color(alpha, alpha, alpha, alpha);
 		// Children are looked up again every frame because the power-up effect can be added or
 		// removed as a child at any time.
 		this.sprites = base.gameObject.GetComponentsInChildren<tk2dCustomSprite>();
@@ -785,7 +785,7 @@ public class FieldSkillController : MonoBehaviour, ISkillHandler
 		{
 			this.awakenPowerUpEffectPs.startColor = color;
 		}
-		if (num >= 1f)
+		if (progress >= 1f)
 		{
 			if (this.mode == FieldSkillController.AnimMode.HIDE)
 			{
@@ -949,18 +949,18 @@ public class FieldSkillController : MonoBehaviour, ISkillHandler
 	private void CreateAwakenPowerUpEffect()
 	{
 		this.DestroyAwakenPowerUpEffect();
-		GameObject gameObject = GameFactory.Instance.CreateEffect(GameEffect.PowerUpTrap);
-		if (null != gameObject)
+		GameObject powerUpEffect = GameFactory.Instance.CreateEffect(GameEffect.PowerUpTrap);
+		if (null != powerUpEffect)
 		{
-			gameObject.transform.SetParent(base.gameObject.transform);
-			gameObject.transform.localPosition = new Vector3(0f, 0f, this.partsL.transform.localPosition.z - 1f);
+			powerUpEffect.transform.SetParent(base.gameObject.transform);
+			powerUpEffect.transform.localPosition = new Vector3(0f, 0f, this.partsL.transform.localPosition.z - 1f);
 			// Effect scale follows the column count, so it is 1 when F_COL is 4.
-			float num = 4f / GamePlayManager.F_COL;
-			gameObject.transform.localScale = new Vector3(num, num, num);
-			this.awakenPowerUpEffect = gameObject.GetComponent<EffectController>();
+			float scale = 4f / GamePlayManager.F_COL;
+			powerUpEffect.transform.localScale = new Vector3(scale, scale, scale);
+			this.awakenPowerUpEffect = powerUpEffect.GetComponent<EffectController>();
 			if (null != this.awakenPowerUpEffect)
 			{
-				this.awakenPowerUpEffectPs = gameObject.GetComponent<ParticleSystem>();
+				this.awakenPowerUpEffectPs = powerUpEffect.GetComponent<ParticleSystem>();
 				if (null != this.awakenPowerUpEffectPs)
 				{
 					// Pre-simulating by the fractional second of Time.time keeps the particle
@@ -974,7 +974,7 @@ public class FieldSkillController : MonoBehaviour, ISkillHandler
 			{
 				// The effect is dropped when it has no EffectController, so it is never left
 				// untracked.
-				GameFactory.Instance.DestroyEffect(gameObject);
+				GameFactory.Instance.DestroyEffect(powerUpEffect);
 			}
 		}
 	}

@@ -289,30 +289,30 @@ public abstract class GameAISkill
     private List<AIUnit> SkillRange4CL(int col, int row, AIUnit[,] units, bool ignoreSelf, int skillId)
     {
         this.ret_targets_list.Clear();
-        int num1 = 0;
+        int upLeftStep = 0;
         while (true)
         {
-            int index1 = col - (num1 + 1);
-            int index2 = row - (num1 + 1);
+            int index1 = col - (upLeftStep + 1);
+            int index2 = row - (upLeftStep + 1);
             if (index1 >= 0 && index2 >= 0)
             {
                 if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null && (!ignoreSelf || index1 != col || index2 != row))
                     this.ret_targets_list.Add(units[index1, index2]);
-                ++num1;
+                ++upLeftStep;
             }
             else
                 break;
         }
-        int num2 = 0;
+        int downRightStep = 0;
         while (true)
         {
-            int index1 = col + (num2 + 1);
-            int index2 = row + (num2 + 1);
+            int index1 = col + (downRightStep + 1);
+            int index2 = row + (downRightStep + 1);
             if (index1 < GamePlayManager.F_COL && index2 < GamePlayManager.F_ROW)
             {
                 if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null && (!ignoreSelf || index1 != col || index2 != row))
                     this.ret_targets_list.Add(units[index1, index2]);
-                ++num2;
+                ++downRightStep;
             }
             else
                 break;
@@ -326,30 +326,30 @@ public abstract class GameAISkill
     private List<AIUnit> SkillRange4CR(int col, int row, AIUnit[,] units, bool ignoreSelf, int skillId)
     {
         this.ret_targets_list.Clear();
-        int num1 = 0;
+        int upRightStep = 0;
         while (true)
         {
-            int index1 = col - (num1 + 1);
-            int index2 = row + (num1 + 1);
+            int index1 = col - (upRightStep + 1);
+            int index2 = row + (upRightStep + 1);
             if (index1 >= 0 && index2 < GamePlayManager.F_ROW)
             {
                 if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null && (!ignoreSelf || index1 != col || index2 != row))
                     this.ret_targets_list.Add(units[index1, index2]);
-                ++num1;
+                ++upRightStep;
             }
             else
                 break;
         }
-        int num2 = 0;
+        int downLeftStep = 0;
         while (true)
         {
-            int index1 = col + (num2 + 1);
-            int index2 = row - (num2 + 1);
+            int index1 = col + (downLeftStep + 1);
+            int index2 = row - (downLeftStep + 1);
             if (index1 < GamePlayManager.F_COL && index2 >= 0)
             {
                 if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null && (!ignoreSelf || index1 != col || index2 != row))
                     this.ret_targets_list.Add(units[index1, index2]);
-                ++num2;
+                ++downLeftStep;
             }
             else
                 break;
@@ -377,8 +377,8 @@ public abstract class GameAISkill
                         if (skill.absoRge4x4 != 0 || skill.absoRge5x5 != 0)
                         {
                             // MType 5 reads absoRge5x5; any other MType reads absoRge4x4.
-                            int num = GamePlayManager.MType != 5 ? skill.absoRge4x4 : skill.absoRge5x5;
-                            if ((num & 1 << index1 * GamePlayManager.F_ROW + index2 + 1) > 0)
+                            int rangeBits = GamePlayManager.MType != 5 ? skill.absoRge4x4 : skill.absoRge5x5;
+                            if ((rangeBits & 1 << index1 * GamePlayManager.F_ROW + index2 + 1) > 0)
                                 this.ret_targets_list.Add(units[index1, index2]);
                         }
                         else

@@ -78,8 +78,8 @@ public class GameAISkillBuffDown : GameAISkill
         GameUtility.UnitStand trgStand;
         if (flag1)
         {
-            bool flag2 = (skill.optionbit & GameUtility.SKILL_OPTBIT_REVERSE_TARGET) > 0;
-            trgStand = !flag2 ? UnityUtility.GetReverse(stand) : stand;
+            bool reverseTarget = (skill.optionbit & GameUtility.SKILL_OPTBIT_REVERSE_TARGET) > 0;
+            trgStand = !reverseTarget ? UnityUtility.GetReverse(stand) : stand;
         }
         else
             trgStand = UnityUtility.GetReverse(stand);
@@ -95,13 +95,13 @@ public class GameAISkillBuffDown : GameAISkill
             UnitController unit = targetUnit[index].unit;
             if (skill.cid == 2)
             {
-                bool flag2 = true;
+                bool isTarget = true;
                 if (flag1)
-                    flag2 = GameUtility.IsTargetByTypeAttr(unit.Model, skill.targetType, skill.target, 0, (GameUtility.Condition)skill.pairCond, (GameUtility.Condition)skill.typeCond, false);
+                    isTarget = GameUtility.IsTargetByTypeAttr(unit.Model, skill.targetType, skill.target, 0, (GameUtility.Condition)skill.pairCond, (GameUtility.Condition)skill.typeCond, false);
                 // With prm1 other than 68, the skill is useful when the target lacks the fixed
                 // buff of type prm1. With prm1 of 68, the target must not be under EffectSeal, and
                 // at least one of prm3 to prm8 must name a seal it lacks.
-                if (flag2 && (skill.prm1 != 68 ? !unit.HasBuffFixed((BuffType)skill.prm1) : !unit.HasSeal(BuffType.EffectSeal) && (this.IsSealOk(unit, skill.prm3) || this.IsSealOk(unit, skill.prm4) || this.IsSealOk(unit, skill.prm5) || this.IsSealOk(unit, skill.prm6) || this.IsSealOk(unit, skill.prm7) || this.IsSealOk(unit, skill.prm8))))
+                if (isTarget && (skill.prm1 != 68 ? !unit.HasBuffFixed((BuffType)skill.prm1) : !unit.HasSeal(BuffType.EffectSeal) && (this.IsSealOk(unit, skill.prm3) || this.IsSealOk(unit, skill.prm4) || this.IsSealOk(unit, skill.prm5) || this.IsSealOk(unit, skill.prm6) || this.IsSealOk(unit, skill.prm7) || this.IsSealOk(unit, skill.prm8))))
                     return true;
             }
             if (skill.cid == 6)
@@ -120,26 +120,26 @@ public class GameAISkillBuffDown : GameAISkill
                 for (int index1 = 0; index1 < 71; ++index1)
                 {
                     int index2 = index1 / 32;
-                    int num = skill.prm1;
+                    int buffBits = skill.prm1;
                     if (index2 == 1)
-                        num = skill.prm5;
+                        buffBits = skill.prm5;
                     if (index1 == 21 || index1 == 56 || index1 == 58)
                     {
                         if (!unit.HasBuffOr(GameUtility.BuffTypeDefDecSet))
-                            return (num & 2097152) > 0;
+                            return (buffBits & 2097152) > 0;
                     }
                     if (index1 == 3 || index1 == 52 || index1 == 54)
                     {
                         if (!unit.HasBuffOr(GameUtility.BuffTypeDmgUpSet))
-                            return (num & 8) > 0;
+                            return (buffBits & 8) > 0;
                     }
                     if (index1 == 20 || index1 == 55 || index1 == 57)
                     {
                         if (!unit.HasBuffOr(GameUtility.BuffTypeDefIncSet))
-                            return (num & 1048576) > 0;
+                            return (buffBits & 1048576) > 0;
                     }
                     if ((index1 == 2 || index1 == 51 || index1 == 53) && !unit.HasBuffOr(GameUtility.BuffTypeDmgDownSet))
-                        return (num & 4) > 0;
+                        return (buffBits & 4) > 0;
                 }
             }
         }

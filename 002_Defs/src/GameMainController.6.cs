@@ -13,7 +13,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 	{
 		get
 		{
-			int[,] array = new int[,]
+			int[,] hintFloors = new int[,]
 			{
 				{
 					1000001,
@@ -50,11 +50,11 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 			};
 			// GetUpperBound(0) is the last row index, so the loop runs while i <= it and covers
 			// every row.
-			for (int i = 0; i <= array.GetUpperBound(0); i++)
+			for (int i = 0; i <= hintFloors.GetUpperBound(0); i++)
 			{
-				int num = array[i, 0];
-				int num2 = array[i, 1];
-				if (num == GamePlayManager.Instance.DungeonId && num2 == GamePlayManager.Instance.FloorId)
+				int dungeonId = hintFloors[i, 0];
+				int floorId = hintFloors[i, 1];
+				if (dungeonId == GamePlayManager.Instance.DungeonId && floorId == GamePlayManager.Instance.FloorId)
 				{
 					return true;
 				}
@@ -86,12 +86,12 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 				whenEnd();
 			}
 		};
-		string text = string.Empty;
+		string message = string.Empty;
 		if (this.IsChallenge)
 		{
 			// Challenge mode always uses the floor's own win or lose text; if that text is empty,
 			// one of the generic hints below is shown instead.
-			text = ((!failed) ? GamePlayManager.Instance.FloorModel.c_data.txtWin : GamePlayManager.Instance.FloorModel.c_data.txtLos);
+			message = ((!failed) ? GamePlayManager.Instance.FloorModel.c_data.txtWin : GamePlayManager.Instance.FloorModel.c_data.txtLos);
 		}
 		else if (this.IsDungeon || this.IsPromoDungeon)
 		{
@@ -111,22 +111,22 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 						{
 							// Random.Range with integer arguments excludes the upper bound, so the
 							// index always stays inside msg_tbl.
-							int num = UnityEngine.Random.Range(0, fixedTips.msg_tbl.Length);
-							text = fixedTips.msg_tbl[num];
+							int msgIndex = UnityEngine.Random.Range(0, fixedTips.msg_tbl.Length);
+							message = fixedTips.msg_tbl[msgIndex];
 							break;
 						}
 					}
 				}
 			}
 		}
-		if (!string.IsNullOrEmpty(text))
+		if (!string.IsNullOrEmpty(message))
 		{
-			DialogManager.Instance.ShowSimpleDialog(text, StringUtility.OK, endAction, false, true);
+			DialogManager.Instance.ShowSimpleDialog(message, StringUtility.OK, endAction, false, true);
 		}
 		else if (GamePlayManager.Instance.IsMpMode)
 		{
 			// Multiplayer hints come from their own list, which leaves out some hint numbers.
-			StringUtility.Mp.TipsData[] array = new StringUtility.Mp.TipsData[]
+			StringUtility.Mp.TipsData[] mpTips = new StringUtility.Mp.TipsData[]
 			{
 				StringUtility.Mp.Tips.HINT_01,
 				StringUtility.Mp.Tips.HINT_02,
@@ -170,12 +170,12 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 				StringUtility.Mp.Tips.HINT_45,
 				StringUtility.Mp.Tips.HINT_46
 			};
-			StringUtility.Mp.TipsData tipsData = array[UnityEngine.Random.Range(0, array.Length)];
+			StringUtility.Mp.TipsData tipsData = mpTips[UnityEngine.Random.Range(0, mpTips.Length)];
 			DialogManager.Instance.ShowDialog(tipsData.title, tipsData.body, StringUtility.OK, endAction, false, 0);
 		}
 		else
 		{
-			string[][] array2 = new string[][]
+			string[][] hintPairs = new string[][]
 			{
 				StringUtility.Game.hints.HINT_01,
 				StringUtility.Game.hints.HINT_02,
@@ -206,16 +206,16 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 				StringUtility.Game.hints.HINT_28,
 				StringUtility.Game.hints.HINT_29
 			};
-			int num2 = UnityEngine.Random.Range(0, array2.Length);
-			string[] array3 = array2[num2];
+			int hintIndex = UnityEngine.Random.Range(0, hintPairs.Length);
+			string[] hint = hintPairs[hintIndex];
 			// On the listed dungeon floors, the random choice is discarded and hint 23 is always
 			// shown.
 			if (this.IS_HINT_23)
 			{
-				array3 = StringUtility.Game.hints.HINT_23;
+				hint = StringUtility.Game.hints.HINT_23;
 			}
 			// Each hint entry is a pair of strings: the title first, then the body.
-			DialogManager.Instance.ShowDialog(array3[0], array3[1], StringUtility.OK, endAction, false, 0);
+			DialogManager.Instance.ShowDialog(hint[0], hint[1], StringUtility.OK, endAction, false, 0);
 		}
 	}
 
@@ -249,57 +249,57 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 										// cell, so it is skipped.
 										if (k != 1 || l != 1)
 										{
-											int num = atkRange[k, l];
+											int range = atkRange[k, l];
 											// A range value below 1 means this direction has no
 											// reach.
-											if (num >= 1)
+											if (range >= 1)
 											{
 												// The target cell is the attacker cell plus the
 												// direction offset (k-1, l-1) scaled by the range
 												// value; for example, an attacker at column 2, row 3
 												// with k = 0, l = 2 and range 2 targets column 0,
 												// row 5.
-												int num2 = i + (k - 1) * num;
-												int num3 = j + (l - 1) * num;
-												if (num2 >= 0)
+												int targetCol = i + (k - 1) * range;
+												int targetRow = j + (l - 1) * range;
+												if (targetCol >= 0)
 												{
-													if (num2 < GamePlayManager.F_COL)
+													if (targetCol < GamePlayManager.F_COL)
 													{
-														if (num3 >= 0)
+														if (targetRow >= 0)
 														{
-															if (num3 < GamePlayManager.F_ROW)
+															if (targetRow < GamePlayManager.F_ROW)
 															{
-																UnitController unitController2 = this.unitRoot.GetUnitController(num2, num3);
-																if (!(unitController2 == null))
+																UnitController targetUnit = this.unitRoot.GetUnitController(targetCol, targetRow);
+																if (!(targetUnit == null))
 																{
-																	if (!unitController2.Grave && unitController2.Stand != unitController.Stand)
+																	if (!targetUnit.Grave && targetUnit.Stand != unitController.Stand)
 																	{
 																		// When several attackers reach the same target,
 																		// their attack counts add into one combo total, and
 																		// the unit count records how many attackers overlap.
-																		if (this.attackTargetStab.ContainsKey(unitController2.Uid))
+																		if (this.attackTargetStab.ContainsKey(targetUnit.Uid))
 																		{
-																			GameMainController.StAttackTarget value = this.attackTargetStab[unitController2.Uid];
-																			value.comboCount += unitController.AtkCnt;
-																			value.unitCount++;
+																			GameMainController.StAttackTarget attackTarget = this.attackTargetStab[targetUnit.Uid];
+																			attackTarget.comboCount += unitController.AtkCnt;
+																			attackTarget.unitCount++;
 																			// StAttackTarget is read as a copy, so the changed
 																			// value has to be written back into the dictionary
 																			// for the update to persist.
-																			this.attackTargetStab[unitController2.Uid] = value;
+																			this.attackTargetStab[targetUnit.Uid] = attackTarget;
 																		}
 																		else
 																		{
 																			// The first attacker to reach a target creates its
 																			// entry with a unit count of one and records the
 																			// target's buff combo count.
-																			this.attackTargetStab.Add(unitController2.Uid, new GameMainController.StAttackTarget(unitController2, unitController.AtkCnt, unitController2.BuffComboCnt));
+																			this.attackTargetStab.Add(targetUnit.Uid, new GameMainController.StAttackTarget(targetUnit, unitController.AtkCnt, targetUnit.BuffComboCnt));
 																		}
 																		// Arrows and move icons are added only for
 																		// normal-size attackers; the other sizes still add
 																		// to combo counts but get no arrow.
 																		if (UnityUtility.isNormal(unitController.Size))
 																		{
-																			unitController.AtkArrowInit(k, l, unitController2.WorldPosition);
+																			unitController.AtkArrowInit(k, l, targetUnit.WorldPosition);
 																			GameMainController.StTargetIcon item = new GameMainController.StTargetIcon(null, unitController, k, l);
 																			this.targetMoveIconArray.Add(item);
 																		}
@@ -346,7 +346,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 	/// </summary>
 	public float HideAttackTargetMark(bool animated)
 	{
-		float num = 0f;
+		float hideTime = 0f;
 		for (int i = 0; i < GamePlayManager.F_COL; i++)
 		{
 			for (int j = 0; j < GamePlayManager.F_ROW; j++)
@@ -354,13 +354,13 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 				UnitController unitController = this.unitRoot.GetUnitController(i, j);
 				if (!(unitController == null))
 				{
-					float b = unitController.HideComboCount(animated);
-					num = Mathf.Max(num, b);
+					float unitHideTime = unitController.HideComboCount(animated);
+					hideTime = Mathf.Max(hideTime, unitHideTime);
 				}
 			}
 		}
 		this.ClearTargetMoveIconArray();
-		return num;
+		return hideTime;
 	}
 
 	private void ClearTargetMoveIconArray()
@@ -432,7 +432,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 		}
 		else if (this.IsBattle)
 		{
-			bool flag = true;
+			bool showResultNow = true;
 			Action action = delegate()
 			{
 				this.overlayController.Show(GameOverlayViewController.OverlayView.BattleResult, this, new Action(this.ResultCallBack), true, null);
@@ -442,34 +442,34 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 			// cleared and the result screen is skipped.
 			if (GameManager.Instance.BetStoneBattleResult != GameManager.BetStoneResultType.NoBet)
 			{
-				string text = string.Empty;
+				string notice = string.Empty;
 				if (GameManager.Instance.BetStoneBattleResult == GameManager.BetStoneResultType.WonWithBet)
 				{
-					text = StringUtility.RANKING_BATTLE_WIN_STONE;
+					notice = StringUtility.RANKING_BATTLE_WIN_STONE;
 					// After a win with a bet, the local stone count is reduced by the ranking
 					// battle cost.
 					UserManager.Instance.ConsumeStone(GameUtility.COST_RANKINGBATTLE_STONE);
 				}
 				else if (GameManager.Instance.BetStoneBattleResult == GameManager.BetStoneResultType.LoseWithBet)
 				{
-					text = StringUtility.RANKING_BATTLE_LOSE_STONE;
+					notice = StringUtility.RANKING_BATTLE_LOSE_STONE;
 					GameManager.Instance.HasBattleBonus = false;
 					action = new Action(this.ResultCallBack);
 				}
 				else if (GameManager.Instance.BetStoneBattleResult == GameManager.BetStoneResultType.ExceptWithBet)
 				{
-					text = StringUtility.RANKING_BATTLE_CLOSED_STONE;
+					notice = StringUtility.RANKING_BATTLE_CLOSED_STONE;
 					GameManager.Instance.HasBattleBonus = false;
 					action = new Action(this.ResultCallBack);
 				}
-				if (!string.IsNullOrEmpty(text))
+				if (!string.IsNullOrEmpty(notice))
 				{
-					DialogManager.Instance.ShowSimpleDialog(text, StringUtility.OK, action, true, true);
-					flag = false;
+					DialogManager.Instance.ShowSimpleDialog(notice, StringUtility.OK, action, true, true);
+					showResultNow = false;
 				}
 			}
 			// With no bet notice to show, the battle result screen opens directly.
-			if (flag)
+			if (showResultNow)
 			{
 				action();
 			}
@@ -691,9 +691,9 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 	/// </summary>
 	private void IsDidContinue()
 	{
-		string text = SaveManager.Instance.LoadContinueHash();
+		string savedHash = SaveManager.Instance.LoadContinueHash();
 		string cDHash = UserManager.Instance.CDHash;
-		if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(cDHash) || text.CompareTo(cDHash) != 0)
+		if (string.IsNullOrEmpty(savedHash) || string.IsNullOrEmpty(cDHash) || savedHash.CompareTo(cDHash) != 0)
 		{
 			this.ShowGameOverDialog();
 		}
@@ -889,27 +889,27 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 		else if (this.IsBattle)
 		{
 			GamePlayManager.Instance.SaveBattleResult();
-			List<GameUnitModel> list = GamePlayManager.Instance.Enemy.Units(0, false);
-			for (int i = 0; i < list.Count; i++)
+			List<GameUnitModel> enemies = GamePlayManager.Instance.Enemy.Units(0, false);
+			for (int i = 0; i < enemies.Count; i++)
 			{
-				GameUnitModel gameUnitModel = list[i];
-				bool flag = false;
+				GameUnitModel gameUnitModel = enemies[i];
+				bool skipBook = false;
 				// An awakened enemy is skipped in the book unless its id appears in the awakening
 				// list of the enemy side; non-awakened enemies are always recorded.
 				if (gameUnitModel.IsAwaken && GamePlayManager.Instance.awakenSender != null && GamePlayManager.Instance.awakenSender[1] != null && GamePlayManager.Instance.awakenSender[1].monsters != null)
 				{
 					List<GamePlayManager.AwakeningSenderUnit> monsters = GamePlayManager.Instance.awakenSender[1].monsters;
-					flag = true;
+					skipBook = true;
 					for (int j = 0; j < monsters.Count; j++)
 					{
 						if (monsters[j].id == gameUnitModel.Id)
 						{
-							flag = false;
+							skipBook = false;
 							break;
 						}
 					}
 				}
-				if (!flag)
+				if (!skipBook)
 				{
 					UserManager.Instance.UpdateBook(gameUnitModel.Id, GameUtility.BookStatus.Checked);
 				}

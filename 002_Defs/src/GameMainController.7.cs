@@ -189,10 +189,10 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 
 		yield return new WaitForSeconds(startDelayTime);
 
-		var obj = GameFactory.Instance.CreateEffect(GameEffect.AwakenTrans1);
-		obj.transform.position = new Vector3(pos.x, pos.y, -5);
-		var effect = obj.GetComponent<EffectController>();
-		effect.Play();
+		var trans1Obj = GameFactory.Instance.CreateEffect(GameEffect.AwakenTrans1);
+		trans1Obj.transform.position = new Vector3(pos.x, pos.y, -5);
+		var trans1Effect = trans1Obj.GetComponent<EffectController>();
+		trans1Effect.Play();
 
 		yield return new WaitForSeconds(delayTime1);
 
@@ -201,15 +201,15 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 			SoundManager.Instance.PlayOneShot(this.unitRoot.seAwakenWithSkip);
 		}
 
-		var obj2 = GameFactory.Instance.CreateEffect(GameEffect.AwakenTrans2);
-		obj2.transform.position = new Vector3(pos.x, pos.y, -10);
-		var effect2 = obj2.GetComponent<EffectController>();
-		effect2.Play();
+		var trans2Obj = GameFactory.Instance.CreateEffect(GameEffect.AwakenTrans2);
+		trans2Obj.transform.position = new Vector3(pos.x, pos.y, -10);
+		var trans2Effect = trans2Obj.GetComponent<EffectController>();
+		trans2Effect.Play();
 
 		yield return new WaitForSeconds(delayTime2);
 
-		effect.Stop();
-		GameFactory.Instance.DestroyEffect(obj);
+		trans1Effect.Stop();
+		GameFactory.Instance.DestroyEffect(trans1Obj);
 
 		endCallback();
 	}
@@ -468,10 +468,10 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 
 			this.cancel_list.Clear();
 			int awakenSkillCount = 0; // チェインスキルが残っているか
-			var list = UnityUtility.isPlayer(unit.Stand) ? unitRoot.GetPlayerUnits() : unitRoot.GetEnemyUnits();
-			for (int i = 0; i < list.Count; i++)
+			var sideUnits = UnityUtility.isPlayer(unit.Stand) ? unitRoot.GetPlayerUnits() : unitRoot.GetEnemyUnits();
+			for (int i = 0; i < sideUnits.Count; i++)
 			{
-				var attacker = list[i];
+				var attacker = sideUnits[i];
 				if (attacker.SkillReady > 0)
 				{
 					this.cancel_list.Add(attacker);
@@ -876,10 +876,10 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 
 	private void LockAutoSkillFlags()
 	{
-		var list = UnityUtility.isPlayer(this.CurrentTurn) ? this.UnitRoot.GetPlayerUnits() : this.UnitRoot.GetEnemyUnits();
-		for (var i = 0; i < list.Count; i++)
+		var sideUnits = UnityUtility.isPlayer(this.CurrentTurn) ? this.UnitRoot.GetPlayerUnits() : this.UnitRoot.GetEnemyUnits();
+		for (var i = 0; i < sideUnits.Count; i++)
 		{
-			var model = list[i];
+			var model = sideUnits[i];
 			if (model != null)
 			{
 				model.LockAutoSkillFlags();

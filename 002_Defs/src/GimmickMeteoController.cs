@@ -227,11 +227,11 @@ public class GimmickMeteoController : GimmickBehaviour
 					}
 					else
 					{
-						GameObject gameObject = GameFactory.Instance.CreateEffect(GameEffect.AbilityBarrier);
+						GameObject effectObj = GameFactory.Instance.CreateEffect(GameEffect.AbilityBarrier);
 						this.targetPos = UnitRootController.PosToVec3(this.data.col, this.data.row);
-						gameObject.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
-						EffectController component = gameObject.GetComponent<EffectController>();
-						component.Play();
+						effectObj.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
+						EffectController effect = effectObj.GetComponent<EffectController>();
+						effect.Play();
 					}
 					if (this.pTgtUnit.IsSleep)
 					{
@@ -249,10 +249,10 @@ public class GimmickMeteoController : GimmickBehaviour
 			}
 			else
 			{
-				GameObject gameObject2 = GameFactory.Instance.CreateEffect(GameEffect.GimmikHit);
-				gameObject2.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
-				EffectController component2 = gameObject2.GetComponent<EffectController>();
-				component2.Play();
+				GameObject hitEffectObj = GameFactory.Instance.CreateEffect(GameEffect.GimmikHit);
+				hitEffectObj.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
+				EffectController hitEffect = hitEffectObj.GetComponent<EffectController>();
+				hitEffect.Play();
 				this.playHitMeteoSE();
 			}
 			// This runs for blocked and unblocked hits alike, so later meteors in the same area
@@ -308,11 +308,11 @@ public class GimmickMeteoController : GimmickBehaviour
 			this.pTgtUnit.AddSkillTurn(-1, true);
 			if (!UnityUtility.isLarge(this.pTgtUnit.Size))
 			{
-				GameObject gameObject = GameFactory.Instance.CreateEffect(GameEffect.SkillTurnInc2);
+				GameObject effectObj = GameFactory.Instance.CreateEffect(GameEffect.SkillTurnInc2);
 				this.targetPos = UnitRootController.PosToVec3(this.data.col, this.data.row);
-				gameObject.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
-				EffectController component = gameObject.GetComponent<EffectController>();
-				component.Play();
+				effectObj.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
+				EffectController effect = effectObj.GetComponent<EffectController>();
+				effect.Play();
 			}
 		}
 		base.Invoke("SkillBoostWait", 0.9f);

@@ -95,18 +95,18 @@ public class HpGaugeNumController : MonoBehaviour
 	/// </summary>
 	public void SyncTextMesh()
 	{
-		int num = (maxDigit > 0) ? ((int)Mathf.Pow(10f, maxDigit)) : 0;
-		long num2 = (now >= num) ? (num - 1) : now;
-		string text = UnityUtility.NumString(num2);
+		int limit = (maxDigit > 0) ? ((int)Mathf.Pow(10f, maxDigit)) : 0;
+		long shown = (now >= limit) ? (limit - 1) : now;
+		string numText = UnityUtility.NumString(shown);
 		if (digit >= maxDigit)
 		{
 			return;
 		}
 		// Leading positions past the number's length stay blank, and so do all digits when now is
 		// 0 or below.
-		if (digit < text.Length && now > 0)
+		if (digit < numText.Length && now > 0)
 		{
-			textMesh.text = UnityUtility.NumString(num2)[text.Length - 1 - digit].ToString();
+			textMesh.text = UnityUtility.NumString(shown)[numText.Length - 1 - digit].ToString();
 		}
 		else
 		{
@@ -142,10 +142,10 @@ public class HpGaugeNumController : MonoBehaviour
 	/// </summary>
 	public void ShootParticle()
 	{
-		int num = (maxDigit > 0) ? ((int)Mathf.Pow(10f, maxDigit)) : 0;
-		long num2 = (now >= num) ? (num - 1) : now;
-		string text = UnityUtility.NumString(num2);
-		if (digit < maxDigit && digit < text.Length)
+		int limit = (maxDigit > 0) ? ((int)Mathf.Pow(10f, maxDigit)) : 0;
+		long shown = (now >= limit) ? (limit - 1) : now;
+		string numText = UnityUtility.NumString(shown);
+		if (digit < maxDigit && digit < numText.Length)
 		{
 			emitter.Shoot(attr);
 		}
@@ -173,7 +173,7 @@ public class HpGaugeNumController : MonoBehaviour
 			shakerCount = 0;
 			return;
 		}
-		float num = 3f;
+		float amplitude = 3f;
 		shakingTimer += deltaTime;
 		// The shake stops after shakingTime and the digit snaps back to basePos.
 		if (shakingTimer >= shakingTime)
@@ -184,9 +184,9 @@ public class HpGaugeNumController : MonoBehaviour
 			shakerCount = 0;
 			return;
 		}
-		float num2 = Mathf.Cos(shakingDir * ((float)Math.PI / 180f)) * num;
-		float num3 = Mathf.Sin(shakingDir * ((float)Math.PI / 180f)) * num;
-		base.transform.localPosition = new Vector3(basePos.x + num2, basePos.y + num3, basePos.z);
+		float offsetX = Mathf.Cos(shakingDir * ((float)Math.PI / 180f)) * amplitude;
+		float offsetY = Mathf.Sin(shakingDir * ((float)Math.PI / 180f)) * amplitude;
+		base.transform.localPosition = new Vector3(basePos.x + offsetX, basePos.y + offsetY, basePos.z);
 		// Direction turns 145 to 215 degrees every other frame, so the offset jumps roughly across
 		// the base point.
 		if (shakerCount++ % 2 == 0)
@@ -205,22 +205,22 @@ public class HpGaugeNumController : MonoBehaviour
 		animationTimer += deltaTime;
 		// Half a sine over the animation: 0 at start, 1 at midpoint, back to 0, so scale peaks at
 		// 1.75 halfway.
-		float num = Mathf.Sin(180f * animationTimer / animationTime * ((float)Math.PI / 180f));
-		float d = Mathf.Lerp(1f, 1.75f, num);
+		float wave = Mathf.Sin(180f * animationTimer / animationTime * ((float)Math.PI / 180f));
+		float d = Mathf.Lerp(1f, 1.75f, wave);
 		if (animationTimer >= animationTime)
 		{
 			animationTimer = animationTime;
 			state = State.None;
-			num = 0f;
+			wave = 0f;
 			d = 1f;
 		}
 		textMesh.scale = defScale * d;
 		// Near the peak the gradient is dropped and the digit flashes toward white; otherwise the
 		// attribute tint is restored.
-		if (num > 0.75f)
+		if (wave > 0.75f)
 		{
 			textMesh.textureGradientX = (textMesh.textureGradientY = 0);
-			textMesh.color = new Color(num, num, num);
+			textMesh.color = new Color(wave, wave, wave);
 		}
 		else
 		{
@@ -237,20 +237,20 @@ public class HpGaugeNumController : MonoBehaviour
 			return;
 		}
 		animationTimer += deltaTime;
-		float num = Mathf.Sin(180f * animationTimer / animationTime * ((float)Math.PI / 180f));
-		float d = Mathf.Lerp(1f, 1.75f, num);
+		float wave = Mathf.Sin(180f * animationTimer / animationTime * ((float)Math.PI / 180f));
+		float d = Mathf.Lerp(1f, 1.75f, wave);
 		if (animationTimer >= animationTime)
 		{
 			animationTimer = animationTime;
 			state = State.None;
-			num = 0f;
+			wave = 0f;
 			d = 1f;
 		}
 		textMesh.scale = defScale * d;
-		if (num > 0.75f)
+		if (wave > 0.75f)
 		{
 			textMesh.textureGradientX = (textMesh.textureGradientY = 0);
-			textMesh.color = new Color(num, num, num);
+			textMesh.color = new Color(wave, wave, wave);
 		}
 		else
 		{

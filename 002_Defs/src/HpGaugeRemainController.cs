@@ -20,36 +20,36 @@ public class HpGaugeRemainController : MonoBehaviour
 	{
 		set
 		{
-			long num = 0L;
+			long extraDigits = 0L;
 			now = value;
 			if (now >= 1000)
 			{
-				num = 3L;
+				extraDigits = 3L;
 			}
 			else if (now >= 100)
 			{
-				num = 2L;
+				extraDigits = 2L;
 			}
 			else if (now >= 10)
 			{
-				num = 1L;
+				extraDigits = 1L;
 			}
-			base.transform.localPosition = new Vector3(-110L + num * DIGIT_OFFSETX, base.transform.localPosition.y, base.transform.localPosition.z);
+			base.transform.localPosition = new Vector3(-110L + extraDigits * DIGIT_OFFSETX, base.transform.localPosition.y, base.transform.localPosition.z);
 		}
 	}
 
 	public void Build(int prm, long firstNum, long maxNum)
 	{
 		GameUtility.Attr attr = (GameUtility.Attr)prm;
-		int num = 0;
-		int num2 = partsNum.Length;
+		int digit = 0;
+		int digitCount = partsNum.Length;
 		Now = firstNum;
 		HpGaugeNumController[] array = partsNum;
 		// Array order sets digit index, so partsNum[0] must be the ones digit.
 		foreach (HpGaugeNumController hpGaugeNumController in array)
 		{
-			hpGaugeNumController.Build(prm, num, num2, now);
-			num++;
+			hpGaugeNumController.Build(prm, digit, digitCount, now);
+			digit++;
 		}
 		SetAttr(attr);
 	}
@@ -87,15 +87,15 @@ public class HpGaugeRemainController : MonoBehaviour
 		if (now > 0)
 		{
 			Now = now - 1;
-			float num = delayTimeDef;
-			int num2 = 0;
+			float delay = delayTimeDef;
+			int digitIndex = 0;
 			HpGaugeNumController[] array = partsNum;
 			foreach (HpGaugeNumController hpGaugeNumController in array)
 			{
 				hpGaugeNumController.ShootParticle();
 				hpGaugeNumController.SetNumber(now, HpGaugeNumController.State.Length);
 				// Each digit starts 0.065 s after the one before, ones first, making a ripple.
-				StartCoroutine(hpGaugeNumController.Dec(num * (float)num2++, true));
+				StartCoroutine(hpGaugeNumController.Dec(delay * (float)digitIndex++, true));
 			}
 		}
 	}
@@ -108,8 +108,8 @@ public class HpGaugeRemainController : MonoBehaviour
 			return;
 		}
 		Now = v;
-		float num = delayTimeDef;
-		int num2 = 0;
+		float delay = delayTimeDef;
+		int digitIndex = 0;
 		HpGaugeNumController[] array = partsNum;
 		foreach (HpGaugeNumController hpGaugeNumController in array)
 		{
@@ -122,7 +122,7 @@ public class HpGaugeRemainController : MonoBehaviour
 				// Shows v + 1 first so the drop to v is seen, but the digits keep showing v + 1
 				// until the next SetNumber, since the Dec coroutine only animates.
 				hpGaugeNumController.SetNumber(now + 1, HpGaugeNumController.State.Length);
-				StartCoroutine(hpGaugeNumController.Dec(num * (float)num2++, true));
+				StartCoroutine(hpGaugeNumController.Dec(delay * (float)digitIndex++, true));
 			}
 			else
 			{

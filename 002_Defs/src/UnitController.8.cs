@@ -67,11 +67,11 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
 	private void PlayLeaderSkillActiveEffect()
 	{
-		GameObject gameObject = GameFactory.Instance.CreateEffect(GameEffect.LeaderSkillActive);
-		gameObject.transform.parent = SpriteRoot.transform;
-		gameObject.transform.localPosition = new Vector3(0f, 30f, -0.05f);
-		EffectController component = gameObject.GetComponent<EffectController>();
-		component.Play();
+		GameObject effectObj = GameFactory.Instance.CreateEffect(GameEffect.LeaderSkillActive);
+		effectObj.transform.parent = SpriteRoot.transform;
+		effectObj.transform.localPosition = new Vector3(0f, 30f, -0.05f);
+		EffectController effect = effectObj.GetComponent<EffectController>();
+		effect.Play();
 	}
 
 	public void OnCombo(int count, int totalCount, int totalPlusCount, int totalBuffComboCount, int attrs, bool isPlus, UnitHandler m, ushort hkey)
@@ -114,11 +114,11 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		{
 			id = ((!UnityUtility.isLarge(Size)) ? GameEffect.ComboPlus : GameEffect.LargeComboPlus);
 		}
-		GameObject gameObject = GameFactory.Instance.CreateEffect(id);
-		gameObject.transform.parent = SpriteRoot.transform;
-		gameObject.transform.localPosition = new Vector3(0f, 0f, layer1);
-		EffectController component = gameObject.GetComponent<EffectController>();
-		component.Play();
+		GameObject effectObj = GameFactory.Instance.CreateEffect(id);
+		effectObj.transform.parent = SpriteRoot.transform;
+		effectObj.transform.localPosition = new Vector3(0f, 0f, layer1);
+		EffectController effect = effectObj.GetComponent<EffectController>();
+		effect.Play();
 	}
 
 	public void PlaySkillDamageCounterEffect()
@@ -174,10 +174,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		}
 		if (unitAtkText == null)
 		{
-			GameObject gameObject = GameFactory.Instance.CreateGameText(GameText.UnitAtk);
-			gameObject.transform.parent = UnitAtkRoot.transform;
-			gameObject.transform.localPosition = Vector3.zero;
-			unitAtkText = gameObject.GetComponent<UnitAtkTextController>();
+			GameObject textObj = GameFactory.Instance.CreateGameText(GameText.UnitAtk);
+			textObj.transform.parent = UnitAtkRoot.transform;
+			textObj.transform.localPosition = Vector3.zero;
+			unitAtkText = textObj.GetComponent<UnitAtkTextController>();
 		}
 		unitAtkText.Show((long)Atk.Val, Attr);
 	}
@@ -187,10 +187,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	/// </summary>
 	public void OnAttack(List<StDefender> targets, GameUtility.MoveDir mDir, GameUtility.AttackType type, UnitHandler m, ushort hKey)
 	{
-		StAttackData item = default(StAttackData);
-		item.targets = targets;
-		item.dir = mDir;
-		OnAttack(new List<StAttackData> { item }, type, m, hKey);
+		StAttackData attackData = default(StAttackData);
+		attackData.targets = targets;
+		attackData.dir = mDir;
+		OnAttack(new List<StAttackData> { attackData }, type, m, hKey);
 	}
 
 	/// <summary>
@@ -198,12 +198,12 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	/// </summary>
 	public void OnAttack(List<StAttackData> datas, GameUtility.AttackType type, UnitHandler m, ushort hKey)
 	{
-		StAttackStack item = default(StAttackStack);
-		item.datas = datas;
-		item.type = type;
-		item.m = m;
-		item.hKey = hKey;
-		attackQue.Enqueue(item);
+		StAttackStack attackStack = default(StAttackStack);
+		attackStack.datas = datas;
+		attackStack.type = type;
+		attackStack.m = m;
+		attackStack.hKey = hKey;
+		attackQue.Enqueue(attackStack);
 	}
 
 	private void PlayAttack(List<StAttackData> datas, GameUtility.AttackType type, UnitHandler m, ushort hKey)
@@ -226,13 +226,13 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		unitSpriteAnimation.Stop();
 		if (UnityUtility.isCounter(atkType))
 		{
-			GameObject gameObject = GameFactory.Instance.CreateGameText(GameText.Counter);
-			SetText(gameObject, Vector2.zero, 0, layer3);
-			CounterTextController component = gameObject.GetComponent<CounterTextController>();
-			component.Show();
-			counterTextStack.Push(component);
+			GameObject textObj = GameFactory.Instance.CreateGameText(GameText.Counter);
+			SetText(textObj, Vector2.zero, 0, layer3);
+			CounterTextController counterText = textObj.GetComponent<CounterTextController>();
+			counterText.Show();
+			counterTextStack.Push(counterText);
 			// A counter attack waits for the counter text animation before running AttackExec.
-			Invoke("AttackExec", (float)component.AnimationTime);
+			Invoke("AttackExec", (float)counterText.AnimationTime);
 		}
 		else if (UnityUtility.isCrossCounter(atkType))
 		{
@@ -264,15 +264,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		{
 			return Vector3.zero;
 		}
-		float num = GamePlayManager.F_SIZE + GamePlayManager.F_OFFSET;
-		vec_GetAttackVector[0] = new Vector3(0f - num, num, 0f).normalized;
-		vec_GetAttackVector[1] = new Vector3(0f, num, 0f).normalized;
-		vec_GetAttackVector[2] = new Vector3(num, num, 0f).normalized;
-		vec_GetAttackVector[3] = new Vector3(0f - num, 0f, 0f).normalized;
-		vec_GetAttackVector[4] = new Vector3(num, 0f, 0f).normalized;
-		vec_GetAttackVector[5] = new Vector3(0f - num, 0f - num, 0f).normalized;
-		vec_GetAttackVector[6] = new Vector3(0f, 0f - num, 0f).normalized;
-		vec_GetAttackVector[7] = new Vector3(num, 0f - num, 0f).normalized;
+		float cellPitch = GamePlayManager.F_SIZE + GamePlayManager.F_OFFSET;
+		vec_GetAttackVector[0] = new Vector3(0f - cellPitch, cellPitch, 0f).normalized;
+		vec_GetAttackVector[1] = new Vector3(0f, cellPitch, 0f).normalized;
+		vec_GetAttackVector[2] = new Vector3(cellPitch, cellPitch, 0f).normalized;
+		vec_GetAttackVector[3] = new Vector3(0f - cellPitch, 0f, 0f).normalized;
+		vec_GetAttackVector[4] = new Vector3(cellPitch, 0f, 0f).normalized;
+		vec_GetAttackVector[5] = new Vector3(0f - cellPitch, 0f - cellPitch, 0f).normalized;
+		vec_GetAttackVector[6] = new Vector3(0f, 0f - cellPitch, 0f).normalized;
+		vec_GetAttackVector[7] = new Vector3(cellPitch, 0f - cellPitch, 0f).normalized;
 		return vec_GetAttackVector[(int)dir];
 	}
 
@@ -331,8 +331,8 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		}
 		// The roll covers 0 to 10000 and is compared against the ×100 percent scale of
 		// GetCriticalPercent.
-		int num = Mathfx.Range(Mathfx.Rkey.Attacks, 0, 10000);
-		return num < criticalPercent;
+		int roll = Mathfx.Range(Mathfx.Rkey.Attacks, 0, 10000);
+		return roll < criticalPercent;
 	}
 
 	public int GetCriticalPercent()
@@ -340,55 +340,55 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		// Large enemy bosses in co-op fortress battles measure HP against the fortress boss's
 		// original HP; every other unit uses its own MaxHp. The same choice recurs for
 		// MaxHpPercent damage below.
-		long num = ((!GamePlayManager.Instance.IsCoopFortress || !UnityUtility.isLarge(Size) || !UnityUtility.isEnemy(Stand)) ? MaxHp : GamePlayManager.Instance.FortressBossOrgHp);
-		double num2 = (double)Hp / (double)num;
-		int num3 = model.Critical;
+		long baseHp = ((!GamePlayManager.Instance.IsCoopFortress || !UnityUtility.isLarge(Size) || !UnityUtility.isEnemy(Stand)) ? MaxHp : GamePlayManager.Instance.FortressBossOrgHp);
+		double hpRate = (double)Hp / (double)baseHp;
+		int critical = model.Critical;
 		// Health bands: under 10%, under 30%, under 70%, otherwise. For example, 25 of 100 HP
 		// gives a ratio of 0.25 and adds criticalHp30to10Rate.
-		if (num2 < 0.10000000149011612)
+		if (hpRate < 0.10000000149011612)
 		{
-			num3 += criticalHp10to0Rate;
+			critical += criticalHp10to0Rate;
 		}
-		else if (num2 < 0.30000001192092896)
+		else if (hpRate < 0.30000001192092896)
 		{
-			num3 += criticalHp30to10Rate;
+			critical += criticalHp30to10Rate;
 		}
-		else if (num2 < 0.699999988079071)
+		else if (hpRate < 0.699999988079071)
 		{
-			num3 += criticalHp70to30Rate;
+			critical += criticalHp70to30Rate;
 		}
 		else
 		{
-			num3 += criticalHp100to70Rate;
+			critical += criticalHp100to70Rate;
 		}
 		if (HasBuff(BuffType.CriticalUp))
 		{
 			// The buff value is a percentage multiplier, not an additive bonus. For example, 150
 			// turns a critical chance of 2000 into 3000.
-			num3 = (int)((float)num3 * (buffHelper.GetValue<float>(BuffType.CriticalUp) / 100f));
+			critical = (int)((float)critical * (buffHelper.GetValue<float>(BuffType.CriticalUp) / 100f));
 		}
 		if (HasBuff(BuffType.CriticalDown))
 		{
-			num3 = (int)((float)num3 * (buffHelper.GetValue<float>(BuffType.CriticalDown) / 100f));
+			critical = (int)((float)critical * (buffHelper.GetValue<float>(BuffType.CriticalDown) / 100f));
 		}
-		num3 = (int)((float)num3 * leaderSkillHelper.GetCriticalUpRate());
+		critical = (int)((float)critical * leaderSkillHelper.GetCriticalUpRate());
 		if (FieldItem != null && FieldItem.Aim == FieldItemAim.Critical)
 		{
 			// Percentages are stored ×100, so 10000 means certain. A field item value of 5 adds
 			// 500 (5%), or 166 after integer division when it only hits a sub-target.
-			int num4 = FieldItem.Val * 100;
+			int itemCritical = FieldItem.Val * 100;
 			if (FieldItem.SubTarget)
 			{
-				num4 /= 3;
+				itemCritical /= 3;
 			}
-			num3 += num4;
+			critical += itemCritical;
 		}
 		if (friendBuff != null && friendBuff.HasBuff(FriendBuff.Critical))
 		{
-			int num5 = friendBuff.GetVal(FriendBuff.Critical) * 100;
-			num3 += num5;
+			int friendCritical = friendBuff.GetVal(FriendBuff.Critical) * 100;
+			critical += friendCritical;
 		}
-		return num3;
+		return critical;
 	}
 
 	public void ReceiveFieldDamage(FieldObjController ctrl)
@@ -396,12 +396,12 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		GameUtility.FieldObject id = ctrl.Id;
 		GameUtility.DamageType damageType = (GameUtility.DamageType)ctrl.Param1;
 		int param = ctrl.Param2;
-		int num = 0;
-		GameObject gameObject = null;
+		int dmgVal = 0;
+		GameObject effectObj = null;
 		if (id == GameUtility.FieldObject.PoisonSwamp)
 		{
-			num = param;
-			gameObject = GameFactory.Instance.CreateBuffTurnEffect(BuffType.Poison);
+			dmgVal = param;
+			effectObj = GameFactory.Instance.CreateBuffTurnEffect(BuffType.Poison);
 		}
 		else if (id == GameUtility.FieldObject.Lava)
 		{
@@ -411,19 +411,19 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			// Lava damage ramps from Param2 to Param3 over four hits on this unit. For example, 10
 			// to 50 with two prior hits gives a t of 0.5 and deals 30; t is not clamped past four.
 			float t = (float)ctrl.LavaDamageTimes / 4f;
-			num = (int)Mathf.Lerp(param, param2, t);
-			gameObject = GameFactory.Instance.CreateSkillAtkEffect(GameUtility.Attr.Fire, 2);
+			dmgVal = (int)Mathf.Lerp(param, param2, t);
+			effectObj = GameFactory.Instance.CreateSkillAtkEffect(GameUtility.Attr.Fire, 2);
 		}
-		if (gameObject != null)
+		if (effectObj != null)
 		{
-			EffectController component = gameObject.GetComponent<EffectController>();
-			if (component != null)
+			EffectController effect = effectObj.GetComponent<EffectController>();
+			if (effect != null)
 			{
-				fieldRoot.SetPosOnCell(gameObject, ctrl.Col, ctrl.Row, layer1);
-				component.Play();
+				fieldRoot.SetPosOnCell(effectObj, ctrl.Col, ctrl.Row, layer1);
+				effect.Play();
 			}
 		}
-		Dmg dmg = new Dmg(num);
+		Dmg dmg = new Dmg(dmgVal);
 		if (damageType == GameUtility.DamageType.HpPercent)
 		{
 			// The field value is a percent of current HP, so 20 on 500 HP deals 100.
@@ -431,8 +431,8 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		}
 		else if (damageType == GameUtility.DamageType.MaxHpPercent)
 		{
-			long num2 = ((!GamePlayManager.Instance.IsCoopFortress || !UnityUtility.isLarge(Size) || !UnityUtility.isEnemy(Stand)) ? MaxHp : GamePlayManager.Instance.FortressBossOrgHp);
-			dmg = new Dmg(num2) * ((double)(long)dmg.Val / 100.0);
+			long baseHp = ((!GamePlayManager.Instance.IsCoopFortress || !UnityUtility.isLarge(Size) || !UnityUtility.isEnemy(Stand)) ? MaxHp : GamePlayManager.Instance.FortressBossOrgHp);
+			dmg = new Dmg(baseHp) * ((double)(long)dmg.Val / 100.0);
 		}
 		// Damage is floored at 1, so percent damage on low HP still registers.
 		if (dmg <= 0)
@@ -506,8 +506,8 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		}
 		if (dmgType == GameUtility.DamageType.MaxHpPercent)
 		{
-			long num = ((!GamePlayManager.Instance.IsCoopFortress || !UnityUtility.isLarge(Size) || !UnityUtility.isEnemy(Stand)) ? MaxHp : GamePlayManager.Instance.FortressBossOrgHp);
-			dmg = new Dmg(num) * ((double)(long)dmg.Val / 100.0);
+			long baseHp = ((!GamePlayManager.Instance.IsCoopFortress || !UnityUtility.isLarge(Size) || !UnityUtility.isEnemy(Stand)) ? MaxHp : GamePlayManager.Instance.FortressBossOrgHp);
+			dmg = new Dmg(baseHp) * ((double)(long)dmg.Val / 100.0);
 		}
 		if (dmg <= 0)
 		{
@@ -577,9 +577,9 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			}
 			SetAttackArrow(true);
 			CheckAndHideBlockGauge();
-			GameObject gameObject = GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(Size)) ? GameEffect.LargeStun : GameEffect.Stun);
-			gameObject.transform.parent = TopEffectRoot.transform;
-			gameObject.transform.localPosition = Vector3.zero;
+			GameObject stunEffect = GameFactory.Instance.CreateEffect((!UnityUtility.isNormal(Size)) ? GameEffect.LargeStun : GameEffect.Stun);
+			stunEffect.transform.parent = TopEffectRoot.transform;
+			stunEffect.transform.localPosition = Vector3.zero;
 		}
 		RefreshBuffIcon();
 	}
@@ -587,16 +587,16 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	public Dmg ReceiveAttackSkillAttack(Dmg dmg, int atkCnt, GameUtility.MoveDir atkDir, GameUtility.Attr attr, ISkillHandler handler, int index, bool ignoreBuff, bool isLastShot, int skillHitCount, int effectLv, bool isBarrier, bool noHitEffect, bool isHomingDmg, bool isChainSkill, bool isHomingAwakenBonusChkTiming, bool isReliefPenetration)
 	{
 		// Option bits are passed to ReceiveAttackCore inside the extended parameter.
-		int num = 0;
+		int optionVal = 0;
 		if (isChainSkill)
 		{
-			num |= OPTVAL_IS_CHAIN;
+			optionVal |= OPTVAL_IS_CHAIN;
 		}
 		if (isHomingAwakenBonusChkTiming)
 		{
-			num |= OPTVAL_IS_HOMING_CHK_TIMING;
+			optionVal |= OPTVAL_IS_HOMING_CHK_TIMING;
 		}
-		return ReceiveAttackCore(new ReceiveAttackParam(dmg, GameUtility.DamageType.Val, atkCnt, 0, 0, 0, 0, attr, handler.Sub1Attr, handler.Sub1AttrLv, handler.Sub2Attr, handler.Sub2AttrLv, GameUtility.AttackType.Skill, atkDir, false, false, GameManager.Instance.CriticalRate, 0, 0, index, true, handler, ignoreBuff, isLastShot, skillHitCount, effectLv, isBarrier, noHitEffect, null, false, isHomingDmg, true, num, false, 0, ColSkill.None, false, isReliefPenetration));
+		return ReceiveAttackCore(new ReceiveAttackParam(dmg, GameUtility.DamageType.Val, atkCnt, 0, 0, 0, 0, attr, handler.Sub1Attr, handler.Sub1AttrLv, handler.Sub2Attr, handler.Sub2AttrLv, GameUtility.AttackType.Skill, atkDir, false, false, GameManager.Instance.CriticalRate, 0, 0, index, true, handler, ignoreBuff, isLastShot, skillHitCount, effectLv, isBarrier, noHitEffect, null, false, isHomingDmg, true, optionVal, false, 0, ColSkill.None, false, isReliefPenetration));
 	}
 
 	public ReceiveAttackParam ReceiveAttackMeleeSkill(Dmg dmg, int atkCnt, GameUtility.MoveDir atkDir, GameUtility.Attr attr, GameUtility.AttackType _atkType, ISkillHandler handler, int index, bool ignoreBuff, bool isLastShot, int skillHitCount, bool noHitEffect, bool isHomingDmg = false, int attackLayer = 0, ColSkill colSkill = ColSkill.None, bool isCalcDodgeOnly = false, DodgeType _forceDodgeType = DodgeType.None, bool isReliefPenetration = false)
@@ -615,24 +615,24 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
 	public Dmg ReceiveAttackSkillPartyAttack(Dmg dmg, GameUtility.MoveDir atkDir, GameUtility.Attr attr, ISkillHandler handler, int index, bool ignoreBuff, int skillHitCount, int effectLv, bool isBarrier, bool isChainSkill, bool isReliefPenetration)
 	{
-		int num = 0;
+		int optionVal = 0;
 		if (isChainSkill)
 		{
-			num |= OPTVAL_IS_CHAIN;
+			optionVal |= OPTVAL_IS_CHAIN;
 		}
 		// Party HP skill hits are always flagged, whether or not they are chained.
-		num |= OPTVAL_IS_PARTY_HP_SKILL;
-		return ReceiveAttackCore(new ReceiveAttackParam(dmg, GameUtility.DamageType.Val, 1, 0, 0, 0, 0, attr, handler.Sub1Attr, handler.Sub1AttrLv, handler.Sub2Attr, handler.Sub2AttrLv, GameUtility.AttackType.Skill, atkDir, false, false, GameManager.Instance.CriticalRate, 0, 0, index, true, handler, ignoreBuff, true, skillHitCount, effectLv, isBarrier, false, null, false, false, false, num, false, 0, ColSkill.None, false, isReliefPenetration));
+		optionVal |= OPTVAL_IS_PARTY_HP_SKILL;
+		return ReceiveAttackCore(new ReceiveAttackParam(dmg, GameUtility.DamageType.Val, 1, 0, 0, 0, 0, attr, handler.Sub1Attr, handler.Sub1AttrLv, handler.Sub2Attr, handler.Sub2AttrLv, GameUtility.AttackType.Skill, atkDir, false, false, GameManager.Instance.CriticalRate, 0, 0, index, true, handler, ignoreBuff, true, skillHitCount, effectLv, isBarrier, false, null, false, false, false, optionVal, false, 0, ColSkill.None, false, isReliefPenetration));
 	}
 
 	public Dmg ReceiveAttackSkillMovingAttack(Dmg dmg, GameUtility.MoveDir atkDir, GameUtility.Attr attr, ISkillHandler handler, int index, bool ignoreBuff, int skillHitCount, int effectLv, bool isBarrier, bool noHitEffect, bool isChainSkill, bool isReliefPenetration)
 	{
-		int num = 0;
+		int optionVal = 0;
 		if (isChainSkill)
 		{
-			num |= OPTVAL_IS_CHAIN;
+			optionVal |= OPTVAL_IS_CHAIN;
 		}
-		return ReceiveAttackCore(new ReceiveAttackParam(dmg, GameUtility.DamageType.Val, 1, 0, 0, 0, 0, attr, handler.Sub1Attr, handler.Sub1AttrLv, handler.Sub2Attr, handler.Sub2AttrLv, GameUtility.AttackType.Skill, atkDir, false, false, GameManager.Instance.CriticalRate, 0, 0, index, true, handler, ignoreBuff, true, skillHitCount, effectLv, isBarrier, noHitEffect, null, false, false, true, num, false, 0, ColSkill.None, false, isReliefPenetration));
+		return ReceiveAttackCore(new ReceiveAttackParam(dmg, GameUtility.DamageType.Val, 1, 0, 0, 0, 0, attr, handler.Sub1Attr, handler.Sub1AttrLv, handler.Sub2Attr, handler.Sub2AttrLv, GameUtility.AttackType.Skill, atkDir, false, false, GameManager.Instance.CriticalRate, 0, 0, index, true, handler, ignoreBuff, true, skillHitCount, effectLv, isBarrier, noHitEffect, null, false, false, true, optionVal, false, 0, ColSkill.None, false, isReliefPenetration));
 	}
 
 	public Dmg ReceiveAttackSkillGravity(Dmg dmg, GameUtility.MoveDir atkDir, GameUtility.Attr attr, ISkillHandler handler, int index, bool ignoreBuff, bool isReliefPenetration)
