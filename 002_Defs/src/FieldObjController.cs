@@ -560,10 +560,10 @@ public class FieldObjController : MonoBehaviour
 
 			if (AroundAttackerObj != null)
 			{
-				AroundAttackerController obj = AroundAttackerObj.GetComponent<AroundAttackerController>();
-				if (obj != null)
+				AroundAttackerController aroundAttacker = AroundAttackerObj.GetComponent<AroundAttackerController>();
+				if (aroundAttacker != null)
 				{
-					obj.SetColor(new Color(1f, 1f, 1f, power));
+					aroundAttacker.SetColor(new Color(1f, 1f, 1f, power));
 				}
 			}
 
@@ -604,9 +604,9 @@ public class FieldObjController : MonoBehaviour
 				{
 					fadeTimer = FadeTime;
 				}
-				GameObject obj = (id == GameUtility.FieldObject.PoisonSwamp) ? swampObj : lavaObj;
+				GameObject floorObj = (id == GameUtility.FieldObject.PoisonSwamp) ? swampObj : lavaObj;
 
-				AnimationController anim = obj.GetComponent<AnimationController> ();
+				AnimationController anim = floorObj.GetComponent<AnimationController> ();
 				if (anim != null) {
 					float alpha = Mathf.Lerp (0f, 1f, fadeTimer / FadeTime);
 					// On the first frame the cached bone colours are cleared to transparent before
@@ -659,9 +659,9 @@ public class FieldObjController : MonoBehaviour
 			{
 			case GameUtility.FieldObject.PoisonSwamp:
 			case GameUtility.FieldObject.Lava:
-				GameObject obj = (id == GameUtility.FieldObject.PoisonSwamp) ? swampObj : lavaObj;
+				GameObject floorObj = (id == GameUtility.FieldObject.PoisonSwamp) ? swampObj : lavaObj;
 
-				AnimationController anim = obj.GetComponent<AnimationController>();
+				AnimationController anim = floorObj.GetComponent<AnimationController>();
 				if (anim != null)
 				{
 					// Bone colours are captured once at the start of the hide and the bone
@@ -711,9 +711,9 @@ public class FieldObjController : MonoBehaviour
 			{
 			case GameUtility.FieldObject.PoisonSwamp:
 			case GameUtility.FieldObject.Lava:
-				GameObject obj = (id == GameUtility.FieldObject.PoisonSwamp) ? swampObj : lavaObj;
+				GameObject floorObj = (id == GameUtility.FieldObject.PoisonSwamp) ? swampObj : lavaObj;
 
-				AnimationController anim = obj.GetComponent<AnimationController>();
+				AnimationController anim = floorObj.GetComponent<AnimationController>();
 				if (anim != null && boneColor != null)
 				{
 					for (int i = 0; i < anim.BoneAnim.mBoneSource.Length; ++i)
@@ -809,10 +809,10 @@ public class FieldObjController : MonoBehaviour
 
 		if (AroundAttackerObj != null)
 		{
-			AroundAttackerController obj = AroundAttackerObj.GetComponent<AroundAttackerController>();
-			if (obj != null)
+			AroundAttackerController aroundAttacker = AroundAttackerObj.GetComponent<AroundAttackerController>();
+			if (aroundAttacker != null)
 			{
-				UnityUtility.Deactive(obj.gameObject);
+				UnityUtility.Deactive(aroundAttacker.gameObject);
 			}
 		}
 
@@ -887,10 +887,10 @@ public class FieldObjController : MonoBehaviour
 			if (AroundAttackerObj != null)
 			{
 				UnityUtility.Active(AroundAttackerObj);
-				AroundAttackerController obj = AroundAttackerObj.GetComponent<AroundAttackerController>();
-				if (obj != null)
+				AroundAttackerController aroundAttacker = AroundAttackerObj.GetComponent<AroundAttackerController>();
+				if (aroundAttacker != null)
 				{
-					obj.Build(Param3);
+					aroundAttacker.Build(Param3);
 				}
 			}
 		}

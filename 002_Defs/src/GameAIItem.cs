@@ -26,26 +26,26 @@ public sealed class GameAIItem : GameAI
 
 					var nextUnits = CopyUnits(units);
 					MoveUnits(nextUnits, pos.col, pos.row, col, row, seed.unit.Size);
-					var num = 0;
-					Search(nextUnits, ref num);
+					var itemCount = 0;
+					Search(nextUnits, ref itemCount);
 
 					// The first candidate is stored only when it covers at least one item, so a
 					// result of zero items is never kept and the method returns null.
 					if(container.IsEmpty)
 					{
-						if (num > 0)
+						if (itemCount > 0)
 						{
-							container = new ResultContainer(num);
+							container = new ResultContainer(itemCount);
 							container.Attach(new GameAIResult(seed.unit, pos.col, pos.row, col, row));
 						}
 					}
-					else if (container.num == num)
+					else if (container.itemCount == itemCount)
 					{
 						container.Attach(new GameAIResult(seed.unit, pos.col, pos.row, col, row));
 					}
-					else if (num > container.num)
+					else if (itemCount > container.itemCount)
 					{
-						container = new ResultContainer(num);
+						container = new ResultContainer(itemCount);
 						container.Attach(new GameAIResult(seed.unit, pos.col, pos.row, col, row));
 					}
 				}
@@ -61,24 +61,24 @@ public sealed class GameAIItem : GameAI
 		{
 			var nextUnits = CopyUnits(units);
 			MoveUnits(nextUnits, seed.fromIndex.col, seed.fromIndex.row, seed.toIndex.col, seed.toIndex.row, seed.unit.Size);
-			var num = 0;
-			Search(nextUnits, ref num);
+			var itemCount = 0;
+			Search(nextUnits, ref itemCount);
 
 			if (container.IsEmpty)
 			{
-				if (num > 0)
+				if (itemCount > 0)
 				{
-					container = new ResultContainer(num);
+					container = new ResultContainer(itemCount);
 					container.Attach(seed);
 				}
 			}
-			else if (container.num == num)
+			else if (container.itemCount == itemCount)
 			{
 				container.Attach(seed);
 			}
-			else if (num > container.num)
+			else if (itemCount > container.itemCount)
 			{
-				container = new ResultContainer(num);
+				container = new ResultContainer(itemCount);
 				container.Attach(seed);
 			}
 		}
@@ -87,9 +87,9 @@ public sealed class GameAIItem : GameAI
 	}
 
 	/// <summary>
-	/// Adds to num, not assigns, so the caller must zero num before the call.
+	/// Adds to itemCount, not assigns, so the caller must zero itemCount before the call.
 	/// </summary>
-	private void Search(AIUnit[,] units, ref int num)
+	private void Search(AIUnit[,] units, ref int itemCount)
 	{
 		for (var col = 0; col < GamePlayManager.F_COL; col += 1)
 		{
@@ -97,7 +97,7 @@ public sealed class GameAIItem : GameAI
 			{
 				if (units[col, row] == null || !items[col, row]) { continue; }
 
-				num += 1;
+				itemCount += 1;
 			}
 		}
 	}
@@ -105,12 +105,12 @@ public sealed class GameAIItem : GameAI
 	private struct ResultContainer
 	{
 		public List<GameAIResult> results;
-		public int num;
+		public int itemCount;
 		private bool isEmpty;
 
-		public ResultContainer(int num)
+		public ResultContainer(int itemCount)
 		{
-			this.num = num;
+			this.itemCount = itemCount;
 			results = new List<GameAIResult>(64);
 			isEmpty = false;
 		}
@@ -126,7 +126,7 @@ public sealed class GameAIItem : GameAI
 			{
 				var container = new ResultContainer();
 				container.results = null;
-				container.num = 0;
+				container.itemCount = 0;
 				container.isEmpty = true;
 				return container;
 			}

@@ -374,45 +374,45 @@ public class GameFactory : AbstractFactory
 				for (int i = 0; i < 4; ++i) {
 					instance.unitHpStackArray[i] = new Stack<GameObject>();
 				}
-				int num = 0;
-				num = instance.animEffPrefab.Length;
-				instance.animEffStack = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				int prefabCount = 0;
+				prefabCount = instance.animEffPrefab.Length;
+				instance.animEffStack = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.animEffStack[i] = new Stack<GameObject>();
 				}
-				num = instance.spriteEffectPrefab.Length;
-				instance.spEffStack = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.spriteEffectPrefab.Length;
+				instance.spEffStack = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.spEffStack[i] = new Stack<GameObject>();
 				}
-				num = instance.skillEmitterPrefab.Length;
-				instance.skillEmitterStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.skillEmitterPrefab.Length;
+				instance.skillEmitterStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.skillEmitterStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.atkRightEffectPrefab.Length;
-				instance.atkRightEffectStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.atkRightEffectPrefab.Length;
+				instance.atkRightEffectStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.atkRightEffectStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.atkLeftEffectPrefab.Length;
-				instance.atkLeftEffectStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.atkLeftEffectPrefab.Length;
+				instance.atkLeftEffectStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.atkLeftEffectStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.atkBgEffectPrefab.Length;
-				instance.atkBgEffectStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.atkBgEffectPrefab.Length;
+				instance.atkBgEffectStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.atkBgEffectStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.atkCombo01EffectPrefab.Length;
-				instance.atkCombo01EffectStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.atkCombo01EffectPrefab.Length;
+				instance.atkCombo01EffectStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.atkCombo01EffectStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.skillAtkEffectPrefab.Length;
-				instance.skillAtkEffectStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.skillAtkEffectPrefab.Length;
+				instance.skillAtkEffectStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.skillAtkEffectStackArray[i] = new Stack<GameObject>();
 				}
 				// Buff stacks are fixed at 71 slots, not the length of buffEffectPrefab.
@@ -430,24 +430,24 @@ public class GameFactory : AbstractFactory
 				for (int i = 0; i < 13; ++i) {
 					instance.fieldItemStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.lUnitChangePrefab.Length;
-				instance.lUnitChangeStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.lUnitChangePrefab.Length;
+				instance.lUnitChangeStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.lUnitChangeStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.lUnitRChangePrefab.Length;
-				instance.lUnitRChangeStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.lUnitRChangePrefab.Length;
+				instance.lUnitRChangeStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.lUnitRChangeStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.effectPrefab.Length;
-				instance.effectStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.effectPrefab.Length;
+				instance.effectStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.effectStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.textPrefab.Length;
-				instance.textStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.textPrefab.Length;
+				instance.textStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.textStackArray[i] = new Stack<GameObject>();
 				}
 				// Drop item stacks are fixed at 8 slots, indexed by GameUtility.DropItem.

@@ -57,7 +57,7 @@ public class GameMenuExplainObjectController : MonoBehaviour
 	/// </summary>
 	public bool Build()
 	{
-		bool flag = false;
+		bool found = false;
 		try
 		{
 			List<GameUnitModel> modelListPlayer = GamePlayManager.Instance.Player.Units(0, true);
@@ -69,13 +69,13 @@ public class GameMenuExplainObjectController : MonoBehaviour
 			};
 			if (modelListPlayer != null)
 			{
-				flag = this.Check(modelListPlayer);
+				found = this.Check(modelListPlayer);
 			}
-			if (!flag && models != null)
+			if (!found && models != null)
 			{
-				flag = this.Check(models);
+				found = this.Check(models);
 			}
-			if (flag)
+			if (found)
 			{
 				this.FullAlphaObjects();
 			}
@@ -87,7 +87,7 @@ public class GameMenuExplainObjectController : MonoBehaviour
 		catch (Exception)
 		{
 		}
-		return flag;
+		return found;
 	}
 
 	private void FullAlphaObjects()
@@ -122,12 +122,12 @@ public class GameMenuExplainObjectController : MonoBehaviour
 	public void SetText(string text)
 	{
 		Vector2 customMeshDimensionsForString = this.text.GetCustomMeshDimensionsForString(text);
-		float num = 220f / customMeshDimensionsForString.x;
-		if (num > 0.9f)
+		float scale = 220f / customMeshDimensionsForString.x;
+		if (scale > 0.9f)
 		{
-			num = 0.9f;
+			scale = 0.9f;
 		}
-		this.text.scale = new Vector3(num, num, num);
+		this.text.scale = new Vector3(scale, scale, scale);
 		UnityUtility.SetText(this.text, text);
 	}
 
@@ -141,7 +141,7 @@ public class GameMenuExplainObjectController : MonoBehaviour
 
 	private bool Check(List<GameUnitModel> models)
 	{
-		bool flag = false;
+		bool found = false;
 		int i = 0;
 		int count = models.Count;
 		while (i < count)
@@ -149,35 +149,35 @@ public class GameMenuExplainObjectController : MonoBehaviour
 			// Dead or grave units never count, whatever buffs remain on them.
 			if (!models[i].Dead && !models[i].Grave)
 			{
-				if (!flag && this.buffType != BuffType.None && models[i].HasBuff(this.buffType))
+				if (!found && this.buffType != BuffType.None && models[i].HasBuff(this.buffType))
 				{
-					flag = true;
+					found = true;
 				}
-				else if (!flag && this.orBuffType != BuffType.None && models[i].HasBuff(this.orBuffType))
+				else if (!found && this.orBuffType != BuffType.None && models[i].HasBuff(this.orBuffType))
 				{
-					flag = true;
+					found = true;
 				}
-				else if (!flag && this.etcType != DetachType.None)
+				else if (!found && this.etcType != DetachType.None)
 				{
 					int j = 0;
-					int num = this.etcChecker.Length;
-					while (j < num)
+					int checkerCount = this.etcChecker.Length;
+					while (j < checkerCount)
 					{
 						if (this.etcChecker[j](models[i]))
 						{
-							flag = true;
+							found = true;
 							break;
 						}
 						j++;
 					}
 				}
 			}
-			if (flag)
+			if (found)
 			{
 				break;
 			}
 			i++;
 		}
-		return flag;
+		return found;
 	}
 }

@@ -249,8 +249,8 @@ public class GameOverlayViewController : MonoBehaviour
 		{
 			return;
 		}
-		UnitCutInViewController component = this.unitCutInView.GetComponent<UnitCutInViewController>();
-		component.Setup(unit_id, cutin_id, withLogo);
+		UnitCutInViewController cutInView = this.unitCutInView.GetComponent<UnitCutInViewController>();
+		cutInView.Setup(unit_id, cutin_id, withLogo);
 	}
 
 	/// <summary>
@@ -261,41 +261,41 @@ public class GameOverlayViewController : MonoBehaviour
 	public bool SetupAwakenUnitCutIn(int unit_id_before, int unit_id_after, bool isShortVer = false)
 	{
 		UnitAwakenCutInViewController unitAwakenCutInViewController = null;
-		GameObject gameObject = null;
+		GameObject cutInObj = null;
 		if (isShortVer)
 		{
-			gameObject = (UnityEngine.Object.Instantiate(Resources.Load(this.prefabPath + this.OverlayViewName[15])) as GameObject);
-			if (gameObject == null)
+			cutInObj = (UnityEngine.Object.Instantiate(Resources.Load(this.prefabPath + this.OverlayViewName[15])) as GameObject);
+			if (cutInObj == null)
 			{
 				return false;
 			}
-			this.unitAwakenCutInViewShort = gameObject.GetComponent<UnitAwakenCutInViewController>();
+			this.unitAwakenCutInViewShort = cutInObj.GetComponent<UnitAwakenCutInViewController>();
 			if (this.unitAwakenCutInViewShort == null)
 			{
-				UnityEngine.Object.Destroy(gameObject);
-				gameObject = null;
+				UnityEngine.Object.Destroy(cutInObj);
+				cutInObj = null;
 				return false;
 			}
 			unitAwakenCutInViewController = this.unitAwakenCutInViewShort.GetComponent<UnitAwakenCutInViewController>();
 		}
 		else
 		{
-			gameObject = (UnityEngine.Object.Instantiate(Resources.Load(this.prefabPath + this.OverlayViewName[14])) as GameObject);
-			if (gameObject == null)
+			cutInObj = (UnityEngine.Object.Instantiate(Resources.Load(this.prefabPath + this.OverlayViewName[14])) as GameObject);
+			if (cutInObj == null)
 			{
 				return false;
 			}
-			this.unitAwakenCutInView = gameObject.GetComponent<UnitAwakenCutInViewController>();
+			this.unitAwakenCutInView = cutInObj.GetComponent<UnitAwakenCutInViewController>();
 			if (this.unitAwakenCutInView == null)
 			{
-				UnityEngine.Object.Destroy(gameObject);
-				gameObject = null;
+				UnityEngine.Object.Destroy(cutInObj);
+				cutInObj = null;
 				return false;
 			}
 			unitAwakenCutInViewController = this.unitAwakenCutInView.GetComponent<UnitAwakenCutInViewController>();
 		}
-		bool flag = unitAwakenCutInViewController.Setup(unit_id_before, unit_id_after);
-		if (!flag && gameObject != null)
+		bool setupOk = unitAwakenCutInViewController.Setup(unit_id_before, unit_id_after);
+		if (!setupOk && cutInObj != null)
 		{
 			if (isShortVer)
 			{
@@ -305,10 +305,10 @@ public class GameOverlayViewController : MonoBehaviour
 			{
 				this.unitAwakenCutInView = null;
 			}
-			UnityEngine.Object.Destroy(gameObject);
-			gameObject = null;
+			UnityEngine.Object.Destroy(cutInObj);
+			cutInObj = null;
 		}
-		return flag;
+		return setupOk;
 	}
 
 	/// <summary>
@@ -322,37 +322,37 @@ public class GameOverlayViewController : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = null;
+		GameObject viewObj = null;
 		bool isBattleMenu = false;
 		this.animationTime = this.initAnimationTime;
 		this.defaultColor = this.initDefaultColor;
 		if (v == GameOverlayViewController.OverlayView.UnitCutIn)
 		{
-			gameObject = this.unitCutInView;
-			global::UnityUtility.Active(gameObject);
+			viewObj = this.unitCutInView;
+			global::UnityUtility.Active(viewObj);
 			isBattleMenu = true;
 		}
 		if (v == GameOverlayViewController.OverlayView.Awaken)
 		{
-			gameObject = this.unitAwakenCutInView.gameObject;
-			global::UnityUtility.Active(gameObject);
+			viewObj = this.unitAwakenCutInView.gameObject;
+			global::UnityUtility.Active(viewObj);
 			isBattleMenu = false;
 		}
 		if (v == GameOverlayViewController.OverlayView.AwakenShort)
 		{
-			gameObject = this.unitAwakenCutInViewShort.gameObject;
-			global::UnityUtility.Active(gameObject);
+			viewObj = this.unitAwakenCutInViewShort.gameObject;
+			global::UnityUtility.Active(viewObj);
 			isBattleMenu = false;
 		}
 		if (v == GameOverlayViewController.OverlayView.LastBossWarning)
 		{
-			gameObject = this.lastBossWarningView;
-			gameObject.SetActive(true);
+			viewObj = this.lastBossWarningView;
+			viewObj.SetActive(true);
 			// The prefab is created once in Cached, so clearing the field means this view can be
 			// shown only once per controller.
 			this.lastBossWarningView = null;
-			BossWarningViewController component = gameObject.GetComponent<BossWarningViewController>();
-			if (component.HasMask)
+			BossWarningViewController bossWarning = viewObj.GetComponent<BossWarningViewController>();
+			if (bossWarning.HasMask)
 			{
 				// On a stage change the mask turns fully opaque to cover the switch.
 				if (this.isChangeStageID())
@@ -379,13 +379,13 @@ public class GameOverlayViewController : MonoBehaviour
 			this.ShowMask(animated);
 		}
 		// Any type without a cached or prepared instance is loaded from Resources now.
-		if (gameObject == null)
+		if (viewObj == null)
 		{
-			gameObject = (UnityEngine.Object.Instantiate(Resources.Load(this.prefabPath + this.OverlayViewName[(int)v])) as GameObject);
+			viewObj = (UnityEngine.Object.Instantiate(Resources.Load(this.prefabPath + this.OverlayViewName[(int)v])) as GameObject);
 		}
-		gameObject.transform.parent = base.gameObject.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		IGameOverlayView gameOverlayView = gameObject.GetComponent(typeof(IGameOverlayView)) as IGameOverlayView;
+		viewObj.transform.parent = base.gameObject.transform;
+		viewObj.transform.localPosition = Vector3.zero;
+		IGameOverlayView gameOverlayView = viewObj.GetComponent(typeof(IGameOverlayView)) as IGameOverlayView;
 		gameOverlayView.Build(helper, isBattleMenu);
 		gameOverlayView.Show(delegate
 		{
@@ -394,7 +394,7 @@ public class GameOverlayViewController : MonoBehaviour
 				callback();
 			}
 		}, animated, effectCallback);
-		this.activeView = gameObject;
+		this.activeView = viewObj;
 		this.activeViewType = v;
 	}
 

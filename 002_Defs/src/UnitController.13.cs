@@ -378,18 +378,18 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
     EffectController CreateDecBuffEffect(GameObject parent)
     {
-        GameObject obj = GameFactory.Instance.CreateEffect(GameEffect.DebuffTurnDec);
-        if (obj != null)
+        GameObject effectObj = GameFactory.Instance.CreateEffect(GameEffect.DebuffTurnDec);
+        if (effectObj != null)
         {
-            EffectController ec = obj.GetComponent<EffectController>();
+            EffectController ec = effectObj.GetComponent<EffectController>();
             if (ec != null)
             {
-                obj.transform.SetParent(parent.transform);
-                obj.transform.localPosition = new Vector3(0, 0, -10);
+                effectObj.transform.SetParent(parent.transform);
+                effectObj.transform.localPosition = new Vector3(0, 0, -10);
 
                 // Scale is relative to a 4-row board, so effects shrink as F_ROW grows.
                 float buffScale = 4.0f / GamePlayManager.F_ROW;
-                obj.transform.localScale = new Vector3(buffScale, buffScale, buffScale);
+                effectObj.transform.localScale = new Vector3(buffScale, buffScale, buffScale);
 
                 ec.Play();
 
@@ -398,8 +398,8 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
             // An effect object with no EffectController is returned to the factory so it does not
             // leak.
-            GameFactory.Instance.DestroyEffect(obj);
-            obj = null;
+            GameFactory.Instance.DestroyEffect(effectObj);
+            effectObj = null;
         }
 
         return null;
@@ -778,10 +778,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             return;
         }
 
-        GameObject obj = GameFactory.Instance.CreateFieldItem4Unit(id, subTarget, 0);
-        obj.transform.parent = fieldItemRoot.transform;
-        obj.transform.localPosition = Vector3.zero;
-        FieldItemUnitController fieldItem = obj.GetComponent<FieldItemUnitController>();
+        GameObject fieldItemObj = GameFactory.Instance.CreateFieldItem4Unit(id, subTarget, 0);
+        fieldItemObj.transform.parent = fieldItemRoot.transform;
+        fieldItemObj.transform.localPosition = Vector3.zero;
+        FieldItemUnitController fieldItem = fieldItemObj.GetComponent<FieldItemUnitController>();
         fieldItem.AttachReceiver(FieldItemFinish);
         FieldItem = fieldItem;
         RegisterFieldItemUnitShow(fieldItem);

@@ -941,10 +941,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         tskillok_delaytime += delayTime + 0.5f;
         yield return new WaitForSeconds(delayTime);
 
-        GameObject obj = GameFactory.Instance.CreateGameText(GameText.CollectSkill);
-        SetText(obj, Vector2.zero, 0, layer1);
-        CollectSkillController text = obj.GetComponent<CollectSkillController>();
-        text.Show();
+        GameObject textObj = GameFactory.Instance.CreateGameText(GameText.CollectSkill);
+        SetText(textObj, Vector2.zero, 0, layer1);
+        CollectSkillController collectText = textObj.GetComponent<CollectSkillController>();
+        collectText.Show();
 
         tskillok_delaytime = 0;
     }
@@ -953,10 +953,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         yield return new WaitForSeconds(delayTime);
 
-        GameObject obj = GameFactory.Instance.CreateGameText(GameText.CollectTSkill);
-        SetText(obj, Vector2.zero, 0, layer1);
-        CollectSkillController text = obj.GetComponent<CollectSkillController>();
-        text.Show();
+        GameObject textObj = GameFactory.Instance.CreateGameText(GameText.CollectTSkill);
+        SetText(textObj, Vector2.zero, 0, layer1);
+        CollectSkillController collectText = textObj.GetComponent<CollectSkillController>();
+        collectText.Show();
 
         tskillok_delaytime = 0;
     }
@@ -977,10 +977,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
         PlayEffect(GameFactory.Instance.CreateEffect(GameEffect.AwakenOk), Vector2.zero, 0, layer5);
 
-        GameObject obj = GameFactory.Instance.CreateGameText(GameText.AwakenOk);
-        SetText(obj, Vector2.zero, 0, layer1);
-        CollectSkillController text = obj.GetComponent<CollectSkillController>();
-        text.Show();
+        GameObject textObj = GameFactory.Instance.CreateGameText(GameText.AwakenOk);
+        SetText(textObj, Vector2.zero, 0, layer1);
+        CollectSkillController collectText = textObj.GetComponent<CollectSkillController>();
+        collectText.Show();
     }
 
     public int SkillReady

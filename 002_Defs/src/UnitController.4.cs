@@ -546,12 +546,12 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             // Step 1 is 98% of max HP up to 50000, otherwise max HP less 10000. For example, max
             // HP 200000 gives 190000. The result is at least 1, so a tiny max HP still has a
             // reachable threshold.
-            long num = (this.MaxHp <= 50000L) ? SkillHelper.GetHpFromPercent(98, this.MaxHp) : (this.MaxHp - 10000L);
-            if (num <= 0L)
+            long step1Hp = (this.MaxHp <= 50000L) ? SkillHelper.GetHpFromPercent(98, this.MaxHp) : (this.MaxHp - 10000L);
+            if (step1Hp <= 0L)
             {
                 return 1L;
             }
-            return num;
+            return step1Hp;
         }
     }
 
@@ -651,15 +651,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         switch (this.model.AbilityBarrier)
         {
             case 0:
-                float num;
-                white.b = (num = Ability.Config.Barrier.IconColGray0);
-                white.g = (num = num);
-                white.r = num;
+                float gray;
+                white.b = (gray = Ability.Config.Barrier.IconColGray0);
+                white.g = (gray = gray);
+                white.r = gray;
                 break;
             case 1:
-                white.b = (num = Ability.Config.Barrier.IconColGray1);
-                white.g = (num = num);
-                white.r = num;
+                white.b = (gray = Ability.Config.Barrier.IconColGray1);
+                white.g = (gray = gray);
+                white.r = gray;
                 break;
         }
         // Only one barrier icon is updated; Barrier takes priority over PursuitBarrier.
@@ -745,7 +745,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     private void SetupHpGauge(bool isResumed)
     {
         bool isSupportAllyEffect = UnityUtility.isLarge(this.Size) && (GamePlayManager.IsGVM || GamePlayManager.Instance.IsCoopFortress) && UnityUtility.isEnemy(this.Stand);
-        long num = this.Hp;
+        long hp = this.Hp;
         long maxHp = this.model.MaxHp;
         // The gauge normally uses the model's base max HP. It switches to the adjusted max HP when
         // the two differ and either Hades counts apply or a multiplayer HP boost other than 1.0
@@ -754,13 +754,13 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         {
             maxHp = this.MaxHp;
         }
-        this.hpGauge.Setup(this.model, num, maxHp, this.HpRate, this.HpRateF, this.HpRateGvm, this.Stand, this.Attr, this.SubAttrArray, this.EmblemStringId, !isResumed, isSupportAllyEffect);
+        this.hpGauge.Setup(this.model, hp, maxHp, this.HpRate, this.HpRateF, this.HpRateGvm, this.Stand, this.Attr, this.SubAttrArray, this.EmblemStringId, !isResumed, isSupportAllyEffect);
         bool flag = this.IsMultiHp && GamePlayManager.IsDungeon && UnityUtility.isEnemy(this.Stand);
         if (flag)
         {
             this.hpGauge.InitMultiHp(this.Attr, this.MultiHpNum, this.MultiHpMax, this.MaxHp);
         }
-        num = this.BlockHp;
+        hp = this.BlockHp;
         maxHp = this.BlockMaxHp;
         if (this.HasBlock)
         {

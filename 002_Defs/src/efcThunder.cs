@@ -365,7 +365,7 @@ public class EfcThunder : MonoBehaviour
 
     private void setThunder(int _num)
     {
-        int num = 0;
+        int activated = 0;
         for (int i = 0; i < m_thunList.Count; i++)
         {
             var obj = m_thunList[i];
@@ -374,10 +374,10 @@ public class EfcThunder : MonoBehaviour
                 Thunder g = m_thunList[i];
                 g.m_state = Thunder.eState.Init;
                 g.m_bUse = true;
-                num++;
+                activated++;
                 // Activates at most _num idle entries. If fewer are idle, all of the idle ones are
                 // used.
-                if (num >= _num)
+                if (activated >= _num)
                 {
                     return;
                 }
@@ -404,8 +404,8 @@ public class EfcThunder : MonoBehaviour
         // each flash reuses every entry.
         for (int i = 0; i < m_thun_num; i++)
         {
-            GameObject obj = new GameObject("Thunder" + i);
-            var meshRenderer = obj.AddComponent<MeshRenderer>();
+            GameObject thunderObj = new GameObject("Thunder" + i);
+            var meshRenderer = thunderObj.AddComponent<MeshRenderer>();
             meshRenderer.material = m_mat;
             meshRenderer.material.color = m_thunCol;
             meshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
@@ -416,7 +416,7 @@ public class EfcThunder : MonoBehaviour
             var mesh = new Mesh();
             mesh.name = "Thunder Mesh" + i;
 
-            var meshfilter = obj.AddComponent<MeshFilter>();
+            var meshfilter = thunderObj.AddComponent<MeshFilter>();
             meshfilter.sharedMesh = mesh;
 
             var mkVertices = new Vector3[4];
@@ -453,12 +453,12 @@ public class EfcThunder : MonoBehaviour
             mesh.RecalculateNormals();
             mesh.RecalculateBounds();
 
-            obj.transform.parent = this.transform;
-            obj.transform.localPosition = new Vector3(0, m_range_h / 2 + m_thickness, -3);
-            obj.layer = LayerMask.NameToLayer("GUILayer1");
+            thunderObj.transform.parent = this.transform;
+            thunderObj.transform.localPosition = new Vector3(0, m_range_h / 2 + m_thickness, -3);
+            thunderObj.layer = LayerMask.NameToLayer("GUILayer1");
 
             Thunder g = new Thunder();
-            g.m_obj = obj;
+            g.m_obj = thunderObj;
             m_thunList.Add(g);
         }
     }
