@@ -34,13 +34,13 @@ public static class AIDManager
 	{
 		get
 		{
-			int num = 0;
+			int limit = 0;
 			CreatePluginClass();
 			if (pluginClass != null)
 			{
-				num = pluginClass.CallStatic<int>("EnableLimit");
+				limit = pluginClass.CallStatic<int>("EnableLimit");
 			}
-			return num;
+			return limit;
 		}
 	}
 
@@ -48,14 +48,14 @@ public static class AIDManager
 	{
 		get
 		{
-			string text = null;
+			string aaid = null;
 			CreatePluginClass();
 			if (pluginClass != null)
 			{
-				text = pluginClass.CallStatic<string>("GetAAID");
+				aaid = pluginClass.CallStatic<string>("GetAAID");
 			}
 			// Callers always get an empty string, never null, when there is no identifier.
-			return string.IsNullOrEmpty(text) ? string.Empty : text;
+			return string.IsNullOrEmpty(aaid) ? string.Empty : aaid;
 		}
 	}
 

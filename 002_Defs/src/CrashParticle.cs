@@ -11,14 +11,14 @@ public class CrashEmitter : MonoBehaviour
         int TOTAL_N = 360;
         for (int i = 0; i < NUM; i++)
         {
-            GameObject obj = (GameObject)GameFactory.Instance.CreateSpriteEffect(SpriteEffectType.GaugeCrashParticle);
+            GameObject particleObj = (GameObject)GameFactory.Instance.CreateSpriteEffect(SpriteEffectType.GaugeCrashParticle);
 
-            if (obj != null)
+            if (particleObj != null)
             {
-                CrashParticle particle = obj.GetComponent<CrashParticle>();
+                CrashParticle particle = particleObj.GetComponent<CrashParticle>();
                 // Parenting before Shoot so the emitter's origin is the spawn point in the
                 // particle's local space.
-                obj.transform.parent = transform;
+                particleObj.transform.parent = transform;
 
                 if (particle != null)
                 {

@@ -535,11 +535,11 @@ public class EvoPawnController : MonoBehaviour
 		{
 			// Each 0.55-second pass is split in half: the token rises from 120 to 140 units and
 			// falls back, and the shadow shrinks and regrows to match.
-			bool flag = (pawnAnimationTimer > (pawnAnimationTime / 2));
-			float t = flag ? ((pawnAnimationTimer - pawnAnimationTime / 2) / (pawnAnimationTime / 2)) : (pawnAnimationTimer / (pawnAnimationTime / 2));
+			bool secondHalf = (pawnAnimationTimer > (pawnAnimationTime / 2));
+			float t = secondHalf ? ((pawnAnimationTimer - pawnAnimationTime / 2) / (pawnAnimationTime / 2)) : (pawnAnimationTimer / (pawnAnimationTime / 2));
 			
-			float py = flag ? Mathf.Lerp(140f, 120f, t) : Mathf.Lerp(120f, 140f, t);
-			float sScale = flag ? Mathf.Lerp(0.6f, 0.8f, t) : Mathf.Lerp(0.8f, 0.6f, t);
+			float py = secondHalf ? Mathf.Lerp(140f, 120f, t) : Mathf.Lerp(120f, 140f, t);
+			float sScale = secondHalf ? Mathf.Lerp(0.6f, 0.8f, t) : Mathf.Lerp(0.8f, 0.6f, t);
 
 			// 左右のシェイクは別処理
 			float shakeSin = Mathf.Abs(Mathf.Sin(180f * openPawnAnim03ShakeCnt * pawnAnimationTimer / pawnAnimationTime * Mathf.PI / 180f));

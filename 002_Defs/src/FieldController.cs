@@ -465,10 +465,10 @@ public class FieldController : MonoBehaviour
 	/// </summary>
 	public void SetSlate( bool showed )
 	{
-		GameObject obj = GameFactory.Instance.CreateSlate();
-		obj.transform.parent = slateRoot.transform;
-		obj.transform.localPosition = Vector3.zero;
-		slate = obj.GetComponent<SlateController>();
+		GameObject slateObj = GameFactory.Instance.CreateSlate();
+		slateObj.transform.parent = slateRoot.transform;
+		slateObj.transform.localPosition = Vector3.zero;
+		slate = slateObj.GetComponent<SlateController>();
 		slate.SetUp(showed);
 	}
 	public void ShowSlate()

@@ -332,10 +332,10 @@ public class FieldItemUnitController : MonoBehaviour
 	{
 		// The cross and count appear only from 2 upward. The anchor then shifts left by 23 to make
 		// room for them.
-		bool flag = (awakenVal > 1);
-		textCrossObj.SetActive(flag);
-		textCountObj.SetActive(flag);
-		anchor.transform.localPosition = new Vector3((flag ? -23f : 0f), 0f, 0f);
+		bool showCount = (awakenVal > 1);
+		textCrossObj.SetActive(showCount);
+		textCountObj.SetActive(showCount);
+		anchor.transform.localPosition = new Vector3((showCount ? -23f : 0f), 0f, 0f);
 		UnityUtility.SetText(textCount, awakenVal);
 	}
 

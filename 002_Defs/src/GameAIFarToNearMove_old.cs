@@ -28,17 +28,17 @@ public sealed class GameAIFarToNearMove_old : GameAI
 					if (col == index.col && row == index.row) { continue; }
 					if (!canMove[col, row]) { continue; }
 
-					var num = SearchNearMoveUnitLength(col, row, units, seed.unit.Stand);
-					if (num < 0) { continue; }
+					var nearLen = SearchNearMoveUnitLength(col, row, units, seed.unit.Stand);
+					if (nearLen < 0) { continue; }
 
 					// The smallest distance wins, so each chosen cell is as close as possible to
 					// its nearest enemy. Ties keep every matching cell.
-					if (container.IsEmpty || num < container.len)
+					if (container.IsEmpty || nearLen < container.len)
 					{
-						container = new ResultContainer(num);
+						container = new ResultContainer(nearLen);
 						container.Attach(new GameAIResult(seed.unit, index.col, index.row, col, row));
 					}
-					else if (num == container.len)
+					else if (nearLen == container.len)
 					{
 						container.Attach(new GameAIResult(seed.unit, index.col, index.row, col, row));
 					}
@@ -61,15 +61,15 @@ public sealed class GameAIFarToNearMove_old : GameAI
 			// A result whose toIndex equals its fromIndex is a stay-in-place and is not scored.
 			if (seed.toIndex.col == from.col && seed.toIndex.row == from.row) { continue; }
 
-			var num = SearchNearMoveUnitLength(seed.toIndex.col, seed.toIndex.row, units, seed.unit.Stand);
-			if (num < 0) { continue; }
+			var nearLen = SearchNearMoveUnitLength(seed.toIndex.col, seed.toIndex.row, units, seed.unit.Stand);
+			if (nearLen < 0) { continue; }
 
-			if (container.IsEmpty || num < container.len)
+			if (container.IsEmpty || nearLen < container.len)
 			{
-				container = new ResultContainer(num);
+				container = new ResultContainer(nearLen);
 				container.Attach(seed);
 			}
-			else if (num == container.len)
+			else if (nearLen == container.len)
 			{
 				container.Attach(seed);
 			}
@@ -92,7 +92,7 @@ public sealed class GameAIFarToNearMove_old : GameAI
 			var myPos = GetCurrentIndex(seed.unit.Uid, units);
 			if (!CanMove(seed, units, myPos)) { continue; }
 
-			var num = -1;
+			var nearestLen = -1;
 			for (var col = 0; col < GamePlayManager.F_COL; col += 1)
 			{
 				for (var row = 0; row < GamePlayManager.F_ROW; row += 1)
@@ -102,19 +102,19 @@ public sealed class GameAIFarToNearMove_old : GameAI
 
 					var len = GetLength(myPos.col, myPos.row, col, row);
 
-					if (num < 0 || len < num) { num = len; }
+					if (nearestLen < 0 || len < nearestLen) { nearestLen = len; }
 				}
 			}
 			// A value of -1 means no opposing unit is on the field, so the seed is ignored.
-			if (num < 0) { continue; }
+			if (nearestLen < 0) { continue; }
 
-			if (num > length)
+			if (nearestLen > length)
 			{
 				container.Clear();
 				container.Add(seed);
-				length = num;
+				length = nearestLen;
 			}
-			else if (num == length)
+			else if (nearestLen == length)
 			{
 				container.Add(seed);
 			}
@@ -148,7 +148,7 @@ public sealed class GameAIFarToNearMove_old : GameAI
 
 			if (!CanMove(seed)) { continue; }
 
-			var num = -1;
+			var nearestLen = -1;
 			for (var col = 0; col < GamePlayManager.F_COL; col += 1)
 			{
 				for (var row = 0; row < GamePlayManager.F_ROW; row += 1)
@@ -158,18 +158,18 @@ public sealed class GameAIFarToNearMove_old : GameAI
 
 					var len = GetLength(from.col, from.row, col, row);
 
-					if (num < 0 || len < num) { num = len; }
+					if (nearestLen < 0 || len < nearestLen) { nearestLen = len; }
 				}
 			}
-			if (num < 0) { continue; }
+			if (nearestLen < 0) { continue; }
 
-			if (num > length)
+			if (nearestLen > length)
 			{
 				container.Clear();
 				container.Add(seed);
-				length = num;
+				length = nearestLen;
 			}
-			else if (num == length)
+			else if (nearestLen == length)
 			{
 				container.Add(seed);
 			}
@@ -190,7 +190,7 @@ public sealed class GameAIFarToNearMove_old : GameAI
 	/// </summary>
 	private int SearchNearMoveUnitLength(int fCol, int fRow, AIUnit[,] units, GameUtility.UnitStand stand)
 	{
-		var num = -1;
+		var nearestLen = -1;
 
 		for (var col = 0; col < GamePlayManager.F_COL; col += 1)
 		{
@@ -202,14 +202,14 @@ public sealed class GameAIFarToNearMove_old : GameAI
 
 				var len = GetLength(fCol, fRow, col, row);
 
-				if (num < 0 || len < num)
+				if (nearestLen < 0 || len < nearestLen)
 				{
-					num = len;
+					nearestLen = len;
 				}
 			}
 		}
 
-		return num;
+		return nearestLen;
 	}
 
 	private int GetLength(int fCol, int fRow, int tCol, int tRow)

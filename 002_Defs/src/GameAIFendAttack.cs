@@ -32,18 +32,18 @@ public sealed class GameAIFendAttack : GameAI
 
 					var nextUnits = CopyUnits(units);
 					MoveUnits(nextUnits, pos.col, pos.row, col, row, seed.unit.Size);
-					var num = Search(nextUnits);
+					var attackerCount = Search(nextUnits);
 
-					if (num < MinAttacker) { continue; }
+					if (attackerCount < MinAttacker) { continue; }
 
 					// The lower count wins. The else branch only ever runs on equality, because
 					// the smaller case is already handled above.
-					if (container.IsEmpty || num < container.count)
+					if (container.IsEmpty || attackerCount < container.count)
 					{
-						container = new ResultContainer(num);
+						container = new ResultContainer(attackerCount);
 						container.Attach(new GameAIResult(seed.unit, pos.col, pos.row, col, row));
 					}
-					else if (num <= container.count)
+					else if (attackerCount <= container.count)
 					{
 						container.Attach(new GameAIResult(seed.unit, pos.col, pos.row, col, row));
 					}
@@ -62,15 +62,15 @@ public sealed class GameAIFendAttack : GameAI
 		{
 			var nextUnits = CopyUnits(units);
 			MoveUnits(nextUnits, seed.fromIndex.col, seed.fromIndex.row, seed.toIndex.col, seed.toIndex.row, seed.unit.Size);
-			var num = Search(nextUnits);
-			if (num < MinAttacker) { continue; }
+			var attackerCount = Search(nextUnits);
+			if (attackerCount < MinAttacker) { continue; }
 
-			if (container.IsEmpty || num < container.count)
+			if (container.IsEmpty || attackerCount < container.count)
 			{
-				container = new ResultContainer(num);
+				container = new ResultContainer(attackerCount);
 				container.Attach(seed);
 			}
-			else if (num <= container.count)
+			else if (attackerCount <= container.count)
 			{
 				container.Attach(seed);
 			}

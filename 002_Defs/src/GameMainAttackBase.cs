@@ -28,15 +28,15 @@ public abstract class GameMainAttackBase : GameMainModule
 	/// </summary>
 	private bool AttachBuffToUnits(List<UnitRootController.AttachActionData> data, UnitRootController unitRoot)
 	{
-		bool flag = false;
+		bool attached = false;
 		for (int i = 0; i < data.Count; i++)
 		{
 			if (data[i].DoAttach(unitRoot))
 			{
-				flag = true;
+				attached = true;
 			}
 		}
-		return flag;
+		return attached;
 	}
 
 	protected void DoAttachAttackAction(UnitRootController unitRoot, Action nextAction)
@@ -53,22 +53,22 @@ public abstract class GameMainAttackBase : GameMainModule
 		List<UnitRootController.AttachActionData>[] attachOrderList = unitRoot.AttachOrderList;
 		if (attachOrderList != null)
 		{
-			int num = 0;
+			int attachedGroups = 0;
 			for (int i = 0; i < (int)attachOrderList.Length; i++)
 			{
-				bool flag = false;
+				bool attached = false;
 				if (attachOrderList[i] != null && this.AttachBuffToUnits(attachOrderList[i], unitRoot))
 				{
-					num++;
-					flag = true;
+					attachedGroups++;
+					attached = true;
 				}
-				if (flag)
+				if (attached)
 				{
 					yield return GameMainAttackBase.GroupSepWait;
 				}
 			}
 			// A final pause follows only if at least one group attached something.
-			if (num > 0)
+			if (attachedGroups > 0)
 			{
 				yield return GameMainAttackBase.AttachAfterWait;
 			}

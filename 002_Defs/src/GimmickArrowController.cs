@@ -58,7 +58,7 @@ public class GimmickArrowController : GimmickBehaviour
 
 	public void Setup(GimmickPartsInfo info, float delayTime, Action<GimmickPartsInfo> action, Action<GimmickPartsInfo> finishedAction, UnitController unit, GimmickAreaInfo gmkAreaInfo)
 	{
-		int num = 0;
+		int angle = 0;
 		this.data = info;
 		this.pTgtUnit = unit;
 		this.pGmkAreaInfo = gmkAreaInfo;
@@ -67,17 +67,17 @@ public class GimmickArrowController : GimmickBehaviour
 		this.spArrow.spriteId = this.spArrow.GetSpriteIdByName("arrow01");
 		// Enters from the upper right (45) or upper left (135) with up to 20 degrees of jitter,
 		// starting 1250 units away from the target.
-		num = ((UnityEngine.Random.Range(0, 100) % 2 != 0) ? 135 : 45);
-		num += UnityEngine.Random.Range(-20, 20);
+		angle = ((UnityEngine.Random.Range(0, 100) % 2 != 0) ? 135 : 45);
+		angle += UnityEngine.Random.Range(-20, 20);
 		float fieldPosX = GamePlayManager.GetFieldPosX(this.data.row);
 		// The row gives the X position and the column gives the Y position.
 		float fieldPosY = GamePlayManager.GetFieldPosY(this.data.col);
 		this.targetPos = new Vector3(fieldPosX + (float)UnityEngine.Random.Range(-20, 20), fieldPosY + (float)UnityEngine.Random.Range(-20, 20), GimmickArrowController.ArrowZ);
-		this.emitPos = new Vector3(this.targetPos.x + Mathf.Cos(0.017453292f * (float)num) * GimmickArrowController.DistEmit, this.targetPos.y + Mathf.Sin(0.017453292f * (float)num) * GimmickArrowController.DistEmit, GimmickArrowController.ArrowZ);
+		this.emitPos = new Vector3(this.targetPos.x + Mathf.Cos(0.017453292f * (float)angle) * GimmickArrowController.DistEmit, this.targetPos.y + Mathf.Sin(0.017453292f * (float)angle) * GimmickArrowController.DistEmit, GimmickArrowController.ArrowZ);
 		base.transform.localPosition = this.emitPos;
 		// Turned 180 degrees so that the arrow points back along its flight path toward the
 		// target.
-		this.rot = (float)(num + 180);
+		this.rot = (float)(angle + 180);
 		base.transform.localRotation = Quaternion.Euler(0f, 0f, this.rot);
 		this.shootTime = UnityEngine.Random.Range(0.185f, 0.25f);
 		this.afterglowTime = UnityEngine.Random.Range(0.8f, 1f);
@@ -156,11 +156,11 @@ public class GimmickArrowController : GimmickBehaviour
 					}
 					else
 					{
-						GameObject gameObject = GameFactory.Instance.CreateEffect(GameEffect.AbilityBarrier);
+						GameObject effectObj = GameFactory.Instance.CreateEffect(GameEffect.AbilityBarrier);
 						this.targetPos = UnitRootController.PosToVec3(this.data.col, this.data.row);
-						gameObject.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
-						EffectController component = gameObject.GetComponent<EffectController>();
-						component.Play();
+						effectObj.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
+						EffectController effect = effectObj.GetComponent<EffectController>();
+						effect.Play();
 					}
 					if (this.pTgtUnit.IsSleep)
 					{
@@ -213,8 +213,8 @@ public class GimmickArrowController : GimmickBehaviour
 		this.animationTimer += Time.deltaTime;
 		if (this.animationTimer < this.fHideAnimTimeWork)
 		{
-			float num = this.animationTimer / this.fHideAnimTimeWork;
-			this.spArrow.color = new Color(1f, 1f, 1f, 1f - num);
+			float fade = this.animationTimer / this.fHideAnimTimeWork;
+			this.spArrow.color = new Color(1f, 1f, 1f, 1f - fade);
 		}
 		else
 		{
@@ -238,11 +238,11 @@ public class GimmickArrowController : GimmickBehaviour
 			this.pTgtUnit.AddSkillTurn(-1, true);
 			if (!UnityUtility.isLarge(this.pTgtUnit.Size))
 			{
-				GameObject gameObject = GameFactory.Instance.CreateEffect(GameEffect.SkillTurnInc2);
+				GameObject effectObj = GameFactory.Instance.CreateEffect(GameEffect.SkillTurnInc2);
 				this.targetPos = UnitRootController.PosToVec3(this.data.col, this.data.row);
-				gameObject.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
-				EffectController component = gameObject.GetComponent<EffectController>();
-				component.Play();
+				effectObj.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
+				EffectController effect = effectObj.GetComponent<EffectController>();
+				effect.Play();
 			}
 		}
 		base.Invoke("SkillBoostWait", 0.9f);

@@ -887,14 +887,14 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		BuffType sealType = GameUtility.BuffToSealType( buff );
 		this.PopBuffIcon(sealType);
 
-		GameObject obj = GameFactory.Instance.CreateEffect( GameEffect.EffectSeal );
+		GameObject sealEffect = GameFactory.Instance.CreateEffect( GameEffect.EffectSeal );
 
 		// The seal effect is scaled for large units and for the grid row count. For example, a
 		// large unit with F_ROW at 4 gets 1.8.
 		float scale = ( UnityUtility.isLarge( this.Size ) ? 1.8f : 1.0f ) * ( 4.0f / GamePlayManager.F_ROW );
-		obj.transform.localScale = new Vector3( scale, scale, scale );
+		sealEffect.transform.localScale = new Vector3( scale, scale, scale );
 
-		this.PlayEffect( obj, Vector2.zero, 0, layer2, null );
+		this.PlayEffect( sealEffect, Vector2.zero, 0, layer2, null );
 	}
 
 	public void PlaySkillPillarLvUp( Vector3 skillPillarPos )

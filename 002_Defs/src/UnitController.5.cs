@@ -133,11 +133,11 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			return;
 		}
 
-		GameObject obj = GameFactory.Instance.CreateSoulBootAnimation();
-		AnimationController controller = obj.GetComponent<AnimationController>();
-		obj.transform.parent = transform;
-		obj.transform.localPosition = new Vector3( 0 , 0 , layer2 );
-		obj.transform.localScale = UnityUtility.isLarge( Size ) ? Vector3.one * 1.5f : Vector3.one;
+		GameObject soulBootObj = GameFactory.Instance.CreateSoulBootAnimation();
+		AnimationController controller = soulBootObj.GetComponent<AnimationController>();
+		soulBootObj.transform.parent = transform;
+		soulBootObj.transform.localPosition = new Vector3( 0 , 0 , layer2 );
+		soulBootObj.transform.localScale = UnityUtility.isLarge( Size ) ? Vector3.one * 1.5f : Vector3.one;
 
 		unitRoot.PlaySoulBootSe();
 
@@ -145,7 +145,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		// effect only once.
 		controller.PlayToDisable( fAIRLY_SOUL_EFFECT_BOOT , () =>
 		{ 
-		  GameFactory.Instance.DestroySoulBootAnimation( obj );
+		  GameFactory.Instance.DestroySoulBootAnimation( soulBootObj );
 		} );
 		isSoulBootAnimation = false;
 	}
@@ -159,11 +159,11 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			return;
 		}
 
-		GameObject obj = GameFactory.Instance.CreateStrongIcon();
-		strongIcon = obj.GetComponent<AnimationController>();
-		obj.transform.parent = StrongObject.transform;
-		obj.transform.localPosition = Vector3.zero;
-		obj.transform.localScale = UnityUtility.isNormal( Size ) ? Vector3.one * 0.8f : Vector3.one;
+		GameObject strongIconObj = GameFactory.Instance.CreateStrongIcon();
+		strongIcon = strongIconObj.GetComponent<AnimationController>();
+		strongIconObj.transform.parent = StrongObject.transform;
+		strongIconObj.transform.localPosition = Vector3.zero;
+		strongIconObj.transform.localScale = UnityUtility.isNormal( Size ) ? Vector3.one * 0.8f : Vector3.one;
 
 		isShowStrongIcon = true;
 		strongIcon.Play( "icon_strong_in" );

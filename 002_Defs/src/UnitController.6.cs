@@ -657,9 +657,9 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             float rate = (UnityUtility.isNormal(this.Size)) ? 0.75f : 0.8f;
             Vector3 pos = prevPos + (nextPos - prevPos) * rate;
             float angle = GameUtility.GetAngle(prevPos, nextPos);
-            GameObject text = GameFactory.Instance.CreateGameText(GameText.Trample);
-            text.transform.localPosition = new Vector3(pos.x, pos.y, layer3);
-            TrampleTextController trampleText = text.GetComponent<TrampleTextController>();
+            GameObject textObj = GameFactory.Instance.CreateGameText(GameText.Trample);
+            textObj.transform.localPosition = new Vector3(pos.x, pos.y, layer3);
+            TrampleTextController trampleText = textObj.GetComponent<TrampleTextController>();
             trampleText.Play(angle, TrampleLv);
 
             // Extra delayed trample texts are played for levels 2 and 3 only, 0.12 s apart. Levels
@@ -698,10 +698,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     private IEnumerator TrampleEffPlay(Vector3 pos, float angle, float delayTime, int overrideLv = 0)
     {
         yield return new WaitForSeconds(delayTime);
-        GameObject obj = GameFactory.Instance.CreateGameText(GameText.Trample);
-        obj.transform.localPosition = new Vector3(pos.x, pos.y, layer3);
-        TrampleTextController text = obj.GetComponent<TrampleTextController>();
-        text.Play(angle, ((overrideLv > 0) ? overrideLv : TrampleLv));
+        GameObject textObj = GameFactory.Instance.CreateGameText(GameText.Trample);
+        textObj.transform.localPosition = new Vector3(pos.x, pos.y, layer3);
+        TrampleTextController trampleText = textObj.GetComponent<TrampleTextController>();
+        trampleText.Play(angle, ((overrideLv > 0) ? overrideLv : TrampleLv));
     }
 
     private IEnumerator DoTrampleAttack(List<TrampleTarget> targets, GameUtility.MoveDir attackDir, Dmg dmg,

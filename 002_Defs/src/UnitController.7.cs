@@ -922,9 +922,9 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		if( !DopeRge ) {
 			// A range of 1 uses BindRge and longer ranges use LongBindRge; the count is halved and
 			// rounded up, so 3 gives 2 and 4 gives 2.
-			int b = model.MvRge[ y, x ] == 1 ? BindRge[ y, x ] : LongBindRge[ y, x ];
-			bind = b / 2;
-			if( b % 2 > 0 ) {
+			int bindRge = model.MvRge[ y, x ] == 1 ? BindRge[ y, x ] : LongBindRge[ y, x ];
+			bind = bindRge / 2;
+			if( bindRge % 2 > 0 ) {
 				bind++;
 			}
 		}
