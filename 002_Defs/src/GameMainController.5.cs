@@ -525,11 +525,11 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
         // old unit would be stale.
         for (int k = 0; k < playerUnits2.Count; k++)
         {
-            UnitController item = playerUnits2[k];
-            this.CancelSkill(item.Uid, false);
-            item.SkillReady = 0;
-            item.SkillReadyIsAwaken = false;
-            item.ResetStompChkFlg();
+            UnitController playerUnit = playerUnits2[k];
+            this.CancelSkill(playerUnit.Uid, false);
+            playerUnit.SkillReady = 0;
+            playerUnit.SkillReadyIsAwaken = false;
+            playerUnit.ResetStompChkFlg();
         }
         this.gameMainModel.ClearChainSkillOrder();
         this.overlayController.Show(GameOverlayViewController.OverlayView.UnitChange, this, delegate
