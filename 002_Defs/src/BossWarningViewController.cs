@@ -98,7 +98,7 @@ public class BossWarningViewController : MonoBehaviour, IGameOverlayView
         }
         else
         {
-            animObj = Instantiate(AnimPrefab) as GameObject;
+            animObj = Instantiate(AnimPrefab);
         }
 
         animObj.transform.parent = AnimRoot.transform;

@@ -92,7 +92,7 @@ public class ContinueViewController : MonoBehaviour, IGameOverlayView
             // t/T from 0 to 1 is mapped through sin(0..90°) and then SmoothStep, so the motion
             // starts fast and eases out at the end.
             float r = Mathf.Sin(90.0f * animationTimer / animationTime * Mathf.Deg2Rad);
-            int size = (int)Mathf.SmoothStep(0.0f, (float)endSize, r);
+            int size = (int)Mathf.SmoothStep(0.0f, endSize, r);
             sprite.SetBorderSize(size, size, size, size);
         }
         else
@@ -114,7 +114,7 @@ public class ContinueViewController : MonoBehaviour, IGameOverlayView
         if (animationTimer < animationTime)
         {
             float r = Mathf.Sin(90.0f * animationTimer / animationTime * Mathf.Deg2Rad);
-            int size = (int)Mathf.SmoothStep((float)endSize, 0.0f, r);
+            int size = (int)Mathf.SmoothStep(endSize, 0.0f, r);
             sprite.SetBorderSize(size, size, size, size);
         }
         else
@@ -141,7 +141,7 @@ public class ContinueViewController : MonoBehaviour, IGameOverlayView
         int size = (int)(Mathf.Max(GameManager.Instance.GetScreen().y, GameManager.Instance.GetScreen().x) * 4);
         endSize = size / 2;
 
-        sprite.dimensions = new Vector2((float)size, (float)size);
+        sprite.dimensions = new Vector2(size, size);
         sprite.SetBorderSize(0, 0, 0, 0);
 
         animationTimer = 0.0f;

@@ -11,7 +11,7 @@ public class CrashEmitter : MonoBehaviour
         int TOTAL_N = 360;
         for (int i = 0; i < NUM; i++)
         {
-            GameObject particleObj = (GameObject)GameFactory.Instance.CreateSpriteEffect(SpriteEffectType.GaugeCrashParticle);
+            GameObject particleObj = GameFactory.Instance.CreateSpriteEffect(SpriteEffectType.GaugeCrashParticle);
 
             if (particleObj != null)
             {

@@ -189,8 +189,8 @@ public class DivMeshGenerator
             float halfH = _tex.height / 2f;
             // hW and hH map screen units to texels. With a 1024-wide texture on a 2048-wide
             // screen, hW is 0.5, so x = -1024 gives (-512 + 512) / 1024 = u 0.
-            float hW = (float)_tex.width / (float)_scrW;
-            float hH = (float)_tex.height / (float)_scrH;
+            float hW = (float)_tex.width / _scrW;
+            float hH = (float)_tex.height / _scrH;
 
             // 三角
             switch (divData.m_vtx.Length)
@@ -530,7 +530,7 @@ public class DivMeshGenerator
             addVec += _vtx[i];
         }
         // An empty array would divide by zero here, which gives NaN.
-        addVec /= (float)_vtx.Length;
+        addVec /= _vtx.Length;
 
         return addVec;
     }

@@ -33,7 +33,7 @@ public class DropItemAwakenPtController : DropItemController
     {
         // The child is built once per controller and kept; OnEnable hides it again so a reused
         // drop item starts with it hidden.
-        GameObject ap = (GameObject)Instantiate(awakenPtPrefab);
+        GameObject ap = Instantiate(awakenPtPrefab);
         ap.transform.parent = gameObject.transform;
         ap.transform.localPosition = Vector3.zero;
         awakenPt = ap.GetComponent<DropAwakenPtController>();

@@ -42,13 +42,13 @@ public class DropItemCoinController : DropItemController, IAnimationReceiver
     {
         // The box and coin children are made once in Awake and reused each time the item is
         // enabled again.
-        TBox = (GameObject)Instantiate(TBoxPrefab);
+        TBox = Instantiate(TBoxPrefab);
         TBox.transform.parent = gameObject.transform;
         TBox.transform.localPosition = Vector3.zero;
         tBoxAnim = TBox.GetComponent<AnimationController>();
         TBox.SetActive(false);
 
-        coin = (GameObject)Instantiate(CoinObj);
+        coin = Instantiate(CoinObj);
         coin.transform.parent = CoinRoot.transform;
         coin.transform.localPosition = Vector3.zero;
 

@@ -34,7 +34,7 @@ public class DropItemPawnController : DropItemController
     void Awake()
     {
         // The piece child is made once; OnEnable hides it again for reuse.
-        GameObject p = (GameObject)Instantiate(PawnPrefab);
+        GameObject p = Instantiate(PawnPrefab);
         p.transform.parent = gameObject.transform;
         p.transform.localPosition = Vector3.zero;
         pawn = p.GetComponent<DropPawnController>();

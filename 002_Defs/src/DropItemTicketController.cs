@@ -29,11 +29,11 @@ public class DropItemTicketController : DropItemController, IAnimationReceiver
     // Use this for initialization
     void Awake()
     {
-        TBox = (GameObject)Instantiate(TBoxPrefab);
+        TBox = Instantiate(TBoxPrefab);
         TBox.transform.parent = gameObject.transform;
         TBox.transform.localPosition = Vector3.zero;
 
-        Ticket = (GameObject)Instantiate(TicketPrefab);
+        Ticket = Instantiate(TicketPrefab);
         Ticket.transform.parent = gameObject.transform;
         // Placed at z -1 so the ticket draws in front of the box.
         Ticket.transform.localPosition = new Vector3(0f, 0f, -1f);

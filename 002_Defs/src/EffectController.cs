@@ -10,7 +10,7 @@ public class EffectController : MonoBehaviour
     // Loads from Resources under Prefabs/OneTimeEffect; an unknown name gives a null prefab and
     // Instantiate fails.
     GameObject pfb = Resources.Load("Prefabs/OneTimeEffect/"+pfbName) as GameObject;
-    return (GameObject.Instantiate(pfb) as GameObject);
+    return GameObject.Instantiate(pfb);
   }
 
   public bool playAutomatically; // 自動再生

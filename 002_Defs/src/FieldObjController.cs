@@ -443,7 +443,7 @@ public class FieldObjController : MonoBehaviour
 
 	public static bool IsStompType(GameUtility.FieldObject fobjType)
 	{
-		switch ((GameUtility.FieldObject)fobjType)
+		switch (fobjType)
 		{
 		case GameUtility.FieldObject.PoisonSwamp:
 		case GameUtility.FieldObject.Lava:
@@ -454,7 +454,7 @@ public class FieldObjController : MonoBehaviour
 
 	public bool IsOnlyMovedUnitType(GameUtility.FieldObject fobjType)
 	{
-		switch ((GameUtility.FieldObject)fobjType)
+		switch (fobjType)
 		{
 		case GameUtility.FieldObject.AroundAttack:
 			return true;

@@ -694,7 +694,7 @@ public class FieldRootController : GameMainSubController
         // at the end when nothing could be shown.
         if (!(string.IsNullOrEmpty(msg)) && notoriousMsgPfb != null)
         {
-            GameObject textObj = Instantiate(notoriousMsgPfb) as GameObject;
+            GameObject textObj = Instantiate(notoriousMsgPfb);
             if (textObj != null)
             {
                 UnitMsgController msgCtl = textObj.GetComponent<UnitMsgController>();

@@ -215,7 +215,7 @@ public class FieldSkillController : MonoBehaviour, ISkillHandler
 	{
 		get
 		{
-			double atkRate = (double)this.awakenAtkRate / 100.0;
+			double atkRate = this.awakenAtkRate / 100.0;
 			if (this.IsAwakenPowerUp)
 			{
 				SkillMasterModel skill = MasterManager.Instance.GetSkill(this.Id);
@@ -226,7 +226,7 @@ public class FieldSkillController : MonoBehaviour, ISkillHandler
 				{
 					powerUpRate = AwakenTrapSetAssist.RANGE_TRAP_RATE;
 				}
-				atkRate *= (double)powerUpRate / 100.0;
+				atkRate *= powerUpRate / 100.0;
 			}
 			return new Dmg(this.model.Prm1 * atkRate);
 		}

@@ -174,7 +174,7 @@ public sealed class GameAIKillUnit : GameAI
                         }
                         else
                         {
-                            attackerList.Add(attackerUnit.Uid, new long[] { (long)attackerUnit.Hp, (long)dmg.Val, unit.unit.AtkCnt, 1 });
+                            attackerList.Add(attackerUnit.Uid, new long[] { attackerUnit.Hp, (long)dmg.Val, unit.unit.AtkCnt, 1 });
                         }
                     }
                 }

@@ -112,7 +112,7 @@ public abstract class GameAISkill
         // The caster's side picks the table, which is what mirrors ranges for the enemy.
         GameAISkill.SkillRangeHandler[] skillRangeHandlerArray = UnityUtility.isPlayer(onSkillUnitStand) ? this.actions_p : this.actions_e;
         if (skillRangeHandlerArray == null)
-            return (List<AIUnit>)null;
+            return null;
         int length = skillRangeHandlerArray.Length;
         for (int index = 0; index < length; ++index)
         {

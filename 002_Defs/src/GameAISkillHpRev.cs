@@ -138,12 +138,12 @@ public class GameAISkillHpRev : GameAISkill
 			// above zero.
 			if ( reverseTarget ){
 				// 自分にかける場合は、borderHp以上に回復されてしまうキャラがいなければＯＫ
-				if ((double)targetUnit.Hp / (double)targetUnit.MaxHp * 100 > borderHp) {
+				if ((double)targetUnit.Hp / targetUnit.MaxHp * 100 > borderHp) {
 					return true;
 				}
 			} else {
 				// 逆（相手にかける場合は、borderより低いHPのキャラがいればＯＫ
-				if ((double)targetUnit.Hp / (double)targetUnit.MaxHp * 100 < borderHp) {
+				if ((double)targetUnit.Hp / targetUnit.MaxHp * 100 < borderHp) {
 					return true;
 				}
 			}

@@ -154,7 +154,7 @@ public class GameAISkillRecovery : GameAISkill
 					continue;
 				}
 				UnitController targetUnit = targetAi.unit;
-				if( (int)((double)targetUnit.Hp / (double)targetUnit.MaxHp * 100) < leaderHp ){
+				if( (int)((double)targetUnit.Hp / targetUnit.MaxHp * 100) < leaderHp ){
 					return true;
 				}
 			}
@@ -165,7 +165,7 @@ public class GameAISkillRecovery : GameAISkill
 			for( int i = 0; i < targetUnits.Count; i++ ){
 				AIUnit targetAi = targetUnits[i];
 				UnitController targetUnit = targetAi.unit;
-				totalHp += (double)targetUnit.Hp / (double)targetUnit.MaxHp * 100;
+				totalHp += (double)targetUnit.Hp / targetUnit.MaxHp * 100;
 			}
 			// The average is over units in range only; for example 100 and 10 average 55, under
 			// 60, so the skill fires.
@@ -181,7 +181,7 @@ public class GameAISkillRecovery : GameAISkill
 					continue;
 				}
 				UnitController targetUnit = targetAi.unit;
-				if( (int)((double)targetUnit.Hp / (double)targetUnit.MaxHp * 100) < selfHp ){
+				if( (int)((double)targetUnit.Hp / targetUnit.MaxHp * 100) < selfHp ){
 					return true;
 				}
 			}
@@ -192,7 +192,7 @@ public class GameAISkillRecovery : GameAISkill
 			for( int i = 0; i < targetUnits.Count; i++ ){
 				AIUnit targetAi = targetUnits[i];
 				UnitController targetUnit = targetAi.unit;
-				double hp = (double)targetUnit.Hp / (double)targetUnit.MaxHp * 100;
+				double hp = (double)targetUnit.Hp / targetUnit.MaxHp * 100;
 				if( lowHp > hp ){
 					lowHp = hp;
 				}

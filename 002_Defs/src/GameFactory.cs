@@ -334,7 +334,7 @@ public class GameFactory : AbstractFactory
 
 		if (_index < comboEffectPrefab.Length)
 		{
-			var obj = GameObject.Instantiate(comboEffectPrefab[_index]) as GameObject;
+			var obj = GameObject.Instantiate(comboEffectPrefab[_index]);
 
 			var ctrl = obj.GetComponent<EffectController>();
 			// These effects play and remove themselves, and useFactory false keeps them out of
@@ -683,7 +683,7 @@ public class GameFactory : AbstractFactory
 	/// </summary>
 	private GameObject BuildUnit(GameUtility.UnitStand stand, GameUtility.Size size)
 	{
-		GameObject obj = GameObject.Instantiate(GetUnitPrefab(stand, size)) as GameObject;
+		GameObject obj = GameObject.Instantiate(GetUnitPrefab(stand, size));
 
 		return obj;
 	}
@@ -754,7 +754,7 @@ public class GameFactory : AbstractFactory
 			obj = stack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(unitHpGaugePrefab[index]) as GameObject;
+			obj = GameObject.Instantiate(unitHpGaugePrefab[index]);
 		}
 
 		if (obj != null) {
@@ -816,7 +816,7 @@ public class GameFactory : AbstractFactory
 			obj.SetActive(true);
 		}
 		else {
-			obj = GameObject.Instantiate(unitStatusIconPrefab) as GameObject;
+			obj = GameObject.Instantiate(unitStatusIconPrefab);
 		}
 
 		if (obj != null) {
@@ -861,7 +861,7 @@ public class GameFactory : AbstractFactory
 			obj.SetActive(true);
 		}
 		else {
-			obj = GameObject.Instantiate(animEffPrefab[(int)type]) as GameObject;
+			obj = GameObject.Instantiate(animEffPrefab[(int)type]);
 		}
 
 		if (obj != null) {
@@ -908,7 +908,7 @@ public class GameFactory : AbstractFactory
 			obj.SetActive(true);
 		}
 		else {
-			obj = GameObject.Instantiate(spriteEffectPrefab[(int)type]) as GameObject;
+			obj = GameObject.Instantiate(spriteEffectPrefab[(int)type]);
 		}
 
 		return obj;
@@ -949,7 +949,7 @@ public class GameFactory : AbstractFactory
 		else {
 			// 新規作成。
 			GameObject prefab = skillEmitterPrefab[(int)emitterType];
-			obj = GameObject.Instantiate(prefab) as GameObject;
+			obj = GameObject.Instantiate(prefab);
 		}
 		if (obj != null) {
 			obj.transform.localPosition = Vector3.zero;
@@ -996,7 +996,7 @@ public class GameFactory : AbstractFactory
 		}
 		else {
 			GameObject pfb = dir == GameUtility.Dir.Left ? atkLeftEffectPrefab[(int)attr] : atkRightEffectPrefab[(int)attr];
-			obj = GameObject.Instantiate(pfb) as GameObject;
+			obj = GameObject.Instantiate(pfb);
 
 			// Id and Type are written only when the object is first created. A reused object keeps
 			// the same values, because it came from the stack they select.
@@ -1033,7 +1033,7 @@ public class GameFactory : AbstractFactory
 		}
 		else {
 			GameObject pfb = atkBgEffectPrefab[(int)attr];
-			obj = GameObject.Instantiate(pfb) as GameObject;
+			obj = GameObject.Instantiate(pfb);
 
 			EffectController ctrl = obj.GetComponent<EffectController>();
 			ctrl.Id = (int)attr;
@@ -1071,7 +1071,7 @@ public class GameFactory : AbstractFactory
 			}
 			else {
 				GameObject pfb = atkCombo01EffectPrefab[(int)attr];
-				obj = GameObject.Instantiate(pfb) as GameObject;
+				obj = GameObject.Instantiate(pfb);
 
 				EffectController ctrl = obj.GetComponent<EffectController>();
 				ctrl.Id = (int)attr;
@@ -1109,7 +1109,7 @@ public class GameFactory : AbstractFactory
 			obj = stack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(skillAtkEffectPrefab[(int)attr + lvIndex]) as GameObject;
+			obj = GameObject.Instantiate(skillAtkEffectPrefab[(int)attr + lvIndex]);
 
 			EffectController ctrl = obj.GetComponent<EffectController>();
 			// Id stores the combined attr and level slot, not the raw attr, so DestroyEffect
@@ -1144,7 +1144,7 @@ public class GameFactory : AbstractFactory
 			// A null prefab slot means this buff has no effect. The method then returns null and
 			// nothing is pooled.
 			if (pfb != null) {
-				obj = GameObject.Instantiate(pfb) as GameObject;
+				obj = GameObject.Instantiate(pfb);
 
 				EffectController ctrl = obj.GetComponent<EffectController>();
 				ctrl.Id = index;
@@ -1176,7 +1176,7 @@ public class GameFactory : AbstractFactory
 		else {
 			GameObject pfb = buffTurnEffectPrefab[index];
 			if (pfb != null) {
-				obj = GameObject.Instantiate(pfb) as GameObject;
+				obj = GameObject.Instantiate(pfb);
 
 				EffectController ctrl = obj.GetComponent<EffectController>();
 				ctrl.Id = index;
@@ -1209,7 +1209,7 @@ public class GameFactory : AbstractFactory
 		}
 		else {
 			var pfb = goToReturn ? lUnitRChangePrefab[index] : lUnitChangePrefab[index];
-			obj = GameObject.Instantiate(pfb) as GameObject;
+			obj = GameObject.Instantiate(pfb);
 
 			EffectController ctrl = obj.GetComponent<EffectController>();
 			// The shifted index is stored as Id, so DestroyEffect pushes into the same slot.
@@ -1239,7 +1239,7 @@ public class GameFactory : AbstractFactory
 			obj = stack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(effectPrefab[index]) as GameObject;
+			obj = GameObject.Instantiate(effectPrefab[index]);
 
 			EffectController ctrl = obj.GetComponent<EffectController>();
 			ctrl.Id = index;
@@ -1340,7 +1340,7 @@ public class GameFactory : AbstractFactory
 		}
 
 		// 正引きは再利用なしでいきます
-		return GameObject.Instantiate(pfb) as GameObject;
+		return GameObject.Instantiate(pfb);
 	}
 
 	/// <summary>
@@ -1355,7 +1355,7 @@ public class GameFactory : AbstractFactory
 			obj = stack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(textPrefab[(int)type]) as GameObject;
+			obj = GameObject.Instantiate(textPrefab[(int)type]);
 		}
 
 		if (obj != null) {
@@ -1430,7 +1430,7 @@ public class GameFactory : AbstractFactory
 	/// </summary>
 	private GameObject BuildDropItem(GameUtility.DropItem item)
 	{
-		GameObject obj = GameObject.Instantiate(dropItemPrefabs[(int)item]) as GameObject;
+		GameObject obj = GameObject.Instantiate(dropItemPrefabs[(int)item]);
 
 		return obj;
 	}
@@ -1469,7 +1469,7 @@ public class GameFactory : AbstractFactory
 			obj = soulBootStack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(soulBootAnimationPrefab) as GameObject;
+			obj = GameObject.Instantiate(soulBootAnimationPrefab);
 		}
 
 		if (obj != null) {
@@ -1505,7 +1505,7 @@ public class GameFactory : AbstractFactory
 			obj = strongIconStack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(strongIconPrefab) as GameObject;
+			obj = GameObject.Instantiate(strongIconPrefab);
 		}
 
 		if (obj != null) {
@@ -1551,7 +1551,7 @@ public class GameFactory : AbstractFactory
 			obj = stack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(fieldItemPrefab[(int)item.aim]) as GameObject;
+			obj = GameObject.Instantiate(fieldItemPrefab[(int)item.aim]);
 		}
 
 		if (obj != null) {
@@ -1597,7 +1597,7 @@ public class GameFactory : AbstractFactory
 			obj = fieldItem4UnitStack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(fieldItem4UnitPrefab) as GameObject;
+			obj = GameObject.Instantiate(fieldItem4UnitPrefab);
 		}
 
 		if (obj != null) {
@@ -1642,7 +1642,7 @@ public class GameFactory : AbstractFactory
 			obj = fieldObjStack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(fieldObjPrefab) as GameObject;
+			obj = GameObject.Instantiate(fieldObjPrefab);
 		}
 
 		if (obj != null) {
@@ -1714,7 +1714,7 @@ public class GameFactory : AbstractFactory
 
 		currentStageId = sId;
 
-		GameObject obj = GameObject.Instantiate(pfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(pfb);
 
 		Animation anim = obj.GetComponent<Animation>();
 		// Automatic playback is turned off on Animation so that the added AnimationController is
@@ -1758,7 +1758,7 @@ public class GameFactory : AbstractFactory
 
 		currentStageForeId = sId;
 
-		GameObject obj = GameObject.Instantiate(pfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(pfb);
 
 		Animation anim = obj.GetComponent<Animation>();
 		anim.playAutomatically = false;
@@ -1780,7 +1780,7 @@ public class GameFactory : AbstractFactory
 		// default is used.
 		GameObject argPfb = (stageWarningPrefab == null) ? currentStageWarningAnimPrefab : stageWarningPrefab;
 		
-		GameObject obj = GameObject.Instantiate(argPfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(argPfb);
 
 		Animation anim = obj.GetComponent<Animation>();
 		if (anim != null) {
@@ -1816,7 +1816,7 @@ public class GameFactory : AbstractFactory
 			? mpStageZanTurnPrefab 
 			: (stageZanTurnPrefab == null) ? currentStageZanTurnPrefab : stageZanTurnPrefab;
 
-		GameObject obj = GameObject.Instantiate(argPfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(argPfb);
 
 		GameUtility.ChangeLayersRecursively(obj, "GUI");
 
@@ -1828,7 +1828,7 @@ public class GameFactory : AbstractFactory
 	/// </summary>
 	public GameObject CreateAwakenPt()
 	{
-		GameObject obj = GameObject.Instantiate(awakenPtPrefab) as GameObject;
+		GameObject obj = GameObject.Instantiate(awakenPtPrefab);
 
 		GameUtility.ChangeLayersRecursively(obj, "GUI");
 
@@ -1842,7 +1842,7 @@ public class GameFactory : AbstractFactory
 	{
 		GameObject argPfb = (stageTurnWarningPrefab == null) ? currentStageTurnWarningPrefab : stageTurnWarningPrefab;
 
-		GameObject obj = GameObject.Instantiate(argPfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(argPfb);
 
 		GameUtility.ChangeLayersRecursively(obj, "GUI");
 
@@ -1856,7 +1856,7 @@ public class GameFactory : AbstractFactory
 	{
 		GameObject argPfb = (stageGameStartAnimPrefab == null) ? currentStageGameStartAnimPrefab : stageGameStartAnimPrefab;
 		
-		GameObject obj = GameObject.Instantiate(argPfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(argPfb);
 
 		Animation anim = obj.GetComponent<Animation>();
 		// Unlike CreateStageWarning, this assumes an Animation component is present on the prefab.
@@ -1885,7 +1885,7 @@ public class GameFactory : AbstractFactory
 	{
 		GameObject argPfb = (stageGameClearAnimPrefab == null) ? currentStageGameClearAnimPrefab : stageGameClearAnimPrefab;
 
-		GameObject obj = GameObject.Instantiate(argPfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(argPfb);
 
 		Animation anim = obj.GetComponent<Animation>();
 		anim.playAutomatically = false;
@@ -1908,7 +1908,7 @@ public class GameFactory : AbstractFactory
 	{
 		GameObject argPfb = (stageGameClearLightAnimPrefab == null) ? currentStageGameClearLightAnimPrefab : stageGameClearLightAnimPrefab;
 
-		GameObject obj = GameObject.Instantiate(argPfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(argPfb);
 
 		Animation anim = obj.GetComponent<Animation>();
 		if (anim != null) {
@@ -1952,7 +1952,7 @@ public class GameFactory : AbstractFactory
 			return null;
 		}
 
-		GameObject obj = GameObject.Instantiate(stageUnitChangePrefab) as GameObject;
+		GameObject obj = GameObject.Instantiate(stageUnitChangePrefab);
 
 		GameUtility.ChangeLayersRecursively(obj, "GUI");
 
@@ -1969,7 +1969,7 @@ public class GameFactory : AbstractFactory
 			obj = fieldStack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(fieldPrefab) as GameObject;
+			obj = GameObject.Instantiate(fieldPrefab);
 		}
 
 		if (obj != null) {
@@ -2013,7 +2013,7 @@ public class GameFactory : AbstractFactory
 		if (stageGimmickStack.Count > 0) {
 			ret = stageGimmickStack.Pop();
 		} else {
-			ret = GameObject.Instantiate(stageGimmickPfb) as GameObject;
+			ret = GameObject.Instantiate(stageGimmickPfb);
 		}
 
 		if (ret != null) {
@@ -2064,7 +2064,7 @@ public class GameFactory : AbstractFactory
 	/// </summary>
 	private GameObject BuiledSlate()
 	{
-		GameObject obj = GameObject.Instantiate(slatePrefab) as GameObject;
+		GameObject obj = GameObject.Instantiate(slatePrefab);
 
 		return obj;
 	}
@@ -2090,7 +2090,7 @@ public class GameFactory : AbstractFactory
 	public GameObject CreateBpFever()
 	{
 		// BP overflow and overkill effects are not pooled, so the caller owns each instance.
-		var obj = GameObject.Instantiate(bpFeverPrefab) as GameObject;
+		var obj = GameObject.Instantiate(bpFeverPrefab);
 
 		return obj;
 	}
@@ -2100,7 +2100,7 @@ public class GameFactory : AbstractFactory
 	/// </summary>
 	public GameObject CreateOverKill()
 	{
-		var obj = GameObject.Instantiate(overkillPrefab) as GameObject;
+		var obj = GameObject.Instantiate(overkillPrefab);
 
 		return obj;
 	}

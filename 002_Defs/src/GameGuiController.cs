@@ -283,7 +283,7 @@ public class GameGuiController : MonoBehaviour {
 		}
 
 		if( unitViews == null ) {
-			unitViews = (GameObject)Instantiate( UnitViewsPrefab );
+			unitViews = Instantiate( UnitViewsPrefab );
 			unitViews.transform.parent = bottomRoot.transform;
 			// Coop mode raises the unit views by 21 units; the negative Z keeps them in front of
 			// the other layers.
@@ -307,7 +307,7 @@ public class GameGuiController : MonoBehaviour {
 		}
 
 		if( enemyUnitViews == null ) {
-			enemyUnitViews = (GameObject)Instantiate( EnemyUnitViewsPrefab );
+			enemyUnitViews = Instantiate( EnemyUnitViewsPrefab );
 			enemyUnitViews.transform.parent = topRoot.transform;
 			enemyUnitViews.transform.localPosition = Vector3.zero;
 		}
@@ -359,7 +359,7 @@ public class GameGuiController : MonoBehaviour {
 		}
 
 		if( yellGaugeObj == null ) {
-			yellGaugeObj = (GameObject)Instantiate( yellGaugePrefab );
+			yellGaugeObj = Instantiate( yellGaugePrefab );
 			yellGaugeObj.transform.SetParent( bottomRoot.transform );
 			yellGaugeObj.transform.localPosition = new Vector3( -284.0f, -76.0f, -610.0f );
 		}
@@ -381,7 +381,7 @@ public class GameGuiController : MonoBehaviour {
 		}
 
 		if( stampBtnObj == null ) {
-			stampBtnObj = (GameObject)Instantiate( stampBtnPrefab );
+			stampBtnObj = Instantiate( stampBtnPrefab );
 			stampBtnObj.transform.SetParent( bottomRoot.transform );
 			stampBtnObj.transform.localPosition = new Vector3( 265.0f, -48.0f, -610.0f );
 		}
@@ -397,7 +397,7 @@ public class GameGuiController : MonoBehaviour {
 	/// </summary>
 	public NoteBoardController CreateParamRateBoard()
 	{
-		GameObject board = (GameObject)Instantiate( noteBoardPrefab );
+		GameObject board = Instantiate( noteBoardPrefab );
 		board.transform.SetParent( middleRoot.transform );
 		board.transform.localPosition = new Vector3( 0.0f, 250.0f, 0.0f );
 		board.name = "ParamRateBoard";

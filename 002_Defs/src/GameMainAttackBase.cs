@@ -54,7 +54,7 @@ public abstract class GameMainAttackBase : GameMainModule
 		if (attachOrderList != null)
 		{
 			int attachedGroups = 0;
-			for (int i = 0; i < (int)attachOrderList.Length; i++)
+			for (int i = 0; i < attachOrderList.Length; i++)
 			{
 				bool attached = false;
 				if (attachOrderList[i] != null && this.AttachBuffToUnits(attachOrderList[i], unitRoot))

@@ -45,7 +45,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 			// The touch point is shifted by touchOffset so the picked cell sits above the finger.
 			pos = new Vector2(pos.x, pos.y + this.touchOffset);
 			touchDownScreenPosition = pos;
-			Vector3 screenPos = (Vector2)touchDownScreenPosition;
+			Vector3 screenPos = touchDownScreenPosition;
 			screenPos.z = 0.0f;
 			touchDownWorldosition = convertPanelWorldPosition(this.mainCameraObject.ScreenToWorldPoint(screenPos));
 
@@ -245,7 +245,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 
 			pos = new Vector2(pos.x, pos.y + this.touchOffset);
 
-			Vector3 builderPos = (Vector2)pos;
+			Vector3 builderPos = pos;
 			builderPos.z = 0.0f;
 			Vector3 worldPos = convertPanelWorldPosition(this.mainCameraObject.ScreenToWorldPoint(builderPos));
             if (!GamePlayManager.IsInArea(worldPos))
@@ -361,7 +361,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 
 			pos = new Vector2(pos.x, pos.y + this.touchOffset);
 
-			Vector3 builderPos = (Vector2)pos;
+			Vector3 builderPos = pos;
 			builderPos.z = 0.0f;
 			Vector3 worldPos = convertPanelWorldPosition(this.mainCameraObject.ScreenToWorldPoint(builderPos));
 			if (!GamePlayManager.IsInArea(worldPos))
@@ -868,7 +868,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 							GameUtility.Attr attr = GameUtility.Attr.None;
 							for (int i = 0; i < oneShotDamages.Length; i++)
 							{
-								long oneDamage = (long)oneShotDamages[i];
+								long oneDamage = oneShotDamages[i];
 								StartCoroutine(mpBattlerRootUnit.StartReceiveAnimation(
 									oneDamage, oneDamage, oneDamage, attr, GameUtility.Affinity.Normal, shotPos, GameUtility.AttackType.Normal, 0, 0, 0, false, false,
 									false, 10, 0, default(UnitController.StAttackEffect), i * 0.1f, false, false));
@@ -1129,7 +1129,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
                     // by GunBuff; e.g. 200 with a buff of 150 and GunBuff 1 gives 300. damages[0]
                     // is passed separately to OnShot.
                     var value_ = (int)((int)damages[1] * ((int)comboBuffs[indexForBuff_] / 100.0f) * GamePlayManager.Instance.GunBuff);
-                    GunEmitter.OnShot((int)damages[0], new Dmg(value_), p2leader, (float)i * waitTime_, i == (end_col - 1));
+                    GunEmitter.OnShot((int)damages[0], new Dmg(value_), p2leader, i * waitTime_, i == (end_col - 1));
                 }
             }
         }

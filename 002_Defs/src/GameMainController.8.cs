@@ -128,7 +128,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 		if(bg_set != null){
 			// The prefab from the factory is cloned, never used directly, so the shared set stays
 			// untouched.
-			GameObject bg_effects = GameObject.Instantiate(bg_set) as GameObject;
+			GameObject bg_effects = GameObject.Instantiate(bg_set);
 			if(bg_effects != null){
 				AnimationController bg_anim = bg_effects.GetComponent<AnimationController>();
 				if(bg_anim == null){

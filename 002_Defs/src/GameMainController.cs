@@ -965,7 +965,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
         GamePlayManager.Instance.playerAwakenPt = null;
         GamePlayManager.Instance.enemyAwakenPt = null;
 
-        Vector3 localPosition = new Vector3(0, 0, (float)(-20));
+        Vector3 localPosition = new Vector3(0, 0, -20);
 
         GameObject awkptObj = GameFactory.Instance.CreateAwakenPt();
         // The player gauge is placed under root 2 in multiplayer and under root 0 otherwise. In
@@ -1033,7 +1033,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
             {
                 awkptObj.transform.parent = this.zanTurnRoots[1].transform;
             }
-            awkptObj.transform.localPosition = new Vector3(0, 0, (float)(-20));
+            awkptObj.transform.localPosition = new Vector3(0, 0, -20);
             this.zanTurn.Setup(GameUtility.WarningZanTurn);
 
         }
@@ -1220,7 +1220,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
         }
 
         // The battler root is parented under the field so it moves with it.
-        GameObject mpBattlerRootObj = (GameObject)UnityEngine.Object.Instantiate(this.mpBattlerRootPfb);
+        GameObject mpBattlerRootObj = UnityEngine.Object.Instantiate(this.mpBattlerRootPfb);
         mpBattlerRootObj.transform.SetParent(this.fieldRoot.gameObject.transform);
         mpBattlerRootObj.transform.localPosition = Vector3.zero;
 

@@ -168,7 +168,7 @@ public class GameOverlayViewController : MonoBehaviour
 	/// </summary>
 	private void Start()
 	{
-		this.maskSprite.dimensions = new Vector2((float)GameManager.Instance.GetScreen().x, (float)GameManager.Instance.GetScreen().y);
+		this.maskSprite.dimensions = new Vector2(GameManager.Instance.GetScreen().x, GameManager.Instance.GetScreen().y);
 		this.initDefaultColor = this.maskSprite.color;
 		this.mask.SetActive(false);
 		this.Cached();

@@ -460,7 +460,7 @@ public class LinerMoveController
         // Exponential ease-out: each frame covers 17.6% of the remaining distance with the default
         // 0.824. After 3 frames, rate is about 0.44, and it reaches exactly 1 only once the time
         // runs out and endPos is returned.
-        rate = 1f - Mathf.Pow( powRate, (float)frameNum );
+        rate = 1f - Mathf.Pow( powRate, frameNum );
 
         Vector3 p = Vector3.Lerp( startPos, endPos, rate );
 

@@ -3022,7 +3022,7 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         get
         {
             long hd = (long)this.fortressBossOrgHp - this.fortressBossHpBeforeMemberAttack;
-            long dmg = this.fortressBossHpBeforeMemberAttack - (long)(this.isMemberAttackDamageSet ? this.memberAttackDamage : 0L);
+            long dmg = this.fortressBossHpBeforeMemberAttack - (this.isMemberAttackDamageSet ? this.memberAttackDamage : 0L);
 
             if (dmg <= 0)
             {
@@ -4978,7 +4978,7 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         if (this.mpPlayersTotalMaxHp != 0 && this.GetMpPlayersTotalHpCallback != null)
         {
             int hp = this.GetMpPlayersTotalHpCallback();
-            this.mpPlayersHpPer = (int)((float)(hp * DEFAULT_YELL_ATK_RATE) / (float)this.mpPlayersTotalMaxHp);
+            this.mpPlayersHpPer = (int)((float)(hp * DEFAULT_YELL_ATK_RATE) / this.mpPlayersTotalMaxHp);
             this.mpPlayersHpPer = (this.mpPlayersHpPer <= 0) ? 1 : (this.mpPlayersHpPer > DEFAULT_YELL_ATK_RATE) ? DEFAULT_YELL_ATK_RATE : this.mpPlayersHpPer;
         }
     }

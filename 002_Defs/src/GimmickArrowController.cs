@@ -72,12 +72,12 @@ public class GimmickArrowController : GimmickBehaviour
 		float fieldPosX = GamePlayManager.GetFieldPosX(this.data.row);
 		// The row gives the X position and the column gives the Y position.
 		float fieldPosY = GamePlayManager.GetFieldPosY(this.data.col);
-		this.targetPos = new Vector3(fieldPosX + (float)UnityEngine.Random.Range(-20, 20), fieldPosY + (float)UnityEngine.Random.Range(-20, 20), GimmickArrowController.ArrowZ);
-		this.emitPos = new Vector3(this.targetPos.x + Mathf.Cos(0.017453292f * (float)angle) * GimmickArrowController.DistEmit, this.targetPos.y + Mathf.Sin(0.017453292f * (float)angle) * GimmickArrowController.DistEmit, GimmickArrowController.ArrowZ);
+		this.targetPos = new Vector3(fieldPosX + UnityEngine.Random.Range(-20, 20), fieldPosY + UnityEngine.Random.Range(-20, 20), GimmickArrowController.ArrowZ);
+		this.emitPos = new Vector3(this.targetPos.x + Mathf.Cos(0.017453292f * angle) * GimmickArrowController.DistEmit, this.targetPos.y + Mathf.Sin(0.017453292f * angle) * GimmickArrowController.DistEmit, GimmickArrowController.ArrowZ);
 		base.transform.localPosition = this.emitPos;
 		// Turned 180 degrees so that the arrow points back along its flight path toward the
 		// target.
-		this.rot = (float)(angle + 180);
+		this.rot = angle + 180;
 		base.transform.localRotation = Quaternion.Euler(0f, 0f, this.rot);
 		this.shootTime = UnityEngine.Random.Range(0.185f, 0.25f);
 		this.afterglowTime = UnityEngine.Random.Range(0.8f, 1f);
@@ -125,12 +125,12 @@ public class GimmickArrowController : GimmickBehaviour
 			base.transform.localPosition = this.targetPos;
 			if (UnityEngine.Random.Range(0, 100) > 50)
 			{
-				this.bounds = (float)UnityEngine.Random.Range(-11, -7);
+				this.bounds = UnityEngine.Random.Range(-11, -7);
 				base.transform.localRotation = Quaternion.Euler(0f, 0f, this.rot + this.bounds);
 			}
 			else
 			{
-				this.bounds = (float)UnityEngine.Random.Range(7, 11);
+				this.bounds = UnityEngine.Random.Range(7, 11);
 				base.transform.localRotation = Quaternion.Euler(0f, 0f, this.rot + this.bounds);
 			}
 			this.animationTimer = 0f;

@@ -147,7 +147,7 @@ public class GimmickMeteoController : GimmickBehaviour
 		}
 		// The sprite turns to the base angle before the jitter below, so the drawn direction can
 		// differ from the path by up to 20 degrees.
-		base.transform.rotation = Quaternion.Euler(0f, 0f, (float)angle);
+		base.transform.rotation = Quaternion.Euler(0f, 0f, angle);
 		angle += global::UnityEngine.Random.Range(-20, 20);
 		float posX = GamePlayManager.GetFieldPosX(this.data.row);
 		float posY = GamePlayManager.GetFieldPosY(this.data.col);
@@ -155,9 +155,9 @@ public class GimmickMeteoController : GimmickBehaviour
 		posY += global::UnityEngine.Random.Range(-40f, 40f);
 		// The target moves up to 40 units from the cell centre, plus an integer jitter from -20 to
 		// 19.
-		this.targetPos = new Vector3(posX + (float)global::UnityEngine.Random.Range(-20, 20), posY + (float)global::UnityEngine.Random.Range(-20, 20), GimmickMeteoController.ArrowZ);
+		this.targetPos = new Vector3(posX + global::UnityEngine.Random.Range(-20, 20), posY + global::UnityEngine.Random.Range(-20, 20), GimmickMeteoController.ArrowZ);
 		// With angle 45 the start point is about (884, 884) away from the target.
-		this.emitPos = new Vector3(this.targetPos.x + Mathf.Cos(0.0174532924f * (float)angle) * GimmickMeteoController.DistEmit, this.targetPos.y + Mathf.Sin(0.0174532924f * (float)angle) * GimmickMeteoController.DistEmit, GimmickMeteoController.ArrowZ);
+		this.emitPos = new Vector3(this.targetPos.x + Mathf.Cos(0.0174532924f * angle) * GimmickMeteoController.DistEmit, this.targetPos.y + Mathf.Sin(0.0174532924f * angle) * GimmickMeteoController.DistEmit, GimmickMeteoController.ArrowZ);
 		base.transform.localPosition = this.emitPos;
 		this.shootTime = global::UnityEngine.Random.Range(0.5f, 0.565f);
 		this.afterglowTime = global::UnityEngine.Random.Range(0.1f, 0.1f);

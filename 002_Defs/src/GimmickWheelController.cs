@@ -477,7 +477,7 @@ public class GimmickWheelController : GimmickBehaviour
 		posY += tgtOffsetPos.y;
 		posX += tgtOffsetPos.x;
 		targetPos = new Vector3(posX, posY, ArrowZ);
-		emitPos = new Vector3(targetPos.x + Mathf.Cos(Mathf.Deg2Rad * ((float)t_wheelOffsetX)) * DistEmit, targetPos.y + Mathf.Sin(Mathf.Deg2Rad * ((float)t_wheelOffsetX)) * DistEmit, ArrowZ);
+		emitPos = new Vector3(targetPos.x + Mathf.Cos(Mathf.Deg2Rad * t_wheelOffsetX) * DistEmit, targetPos.y + Mathf.Sin(Mathf.Deg2Rad * t_wheelOffsetX) * DistEmit, ArrowZ);
 		base.transform.localPosition = emitPos;
 
 		shootTime = Random.Range(0.3f, 0.365f);

@@ -40,7 +40,7 @@ public class GiveUpViewController : GameMenuView
 	{
 		if(itemViewPrefab != null)
 		{
-			var obj = UnityEngine.Object.Instantiate(itemViewPrefab) as GameObject;
+			var obj = UnityEngine.Object.Instantiate(itemViewPrefab);
 			obj.transform.parent = itemViewRoot.transform;
 			obj.transform.localPosition = UnityEngine.Vector3.zero;
 		}

@@ -192,7 +192,7 @@ public class HpGaugeNumController : MonoBehaviour
 		if (shakerCount++ % 2 == 0)
 		{
 			shakingDir += UnityEngine.Random.Range(145, 215);
-			shakingDir = (float)((int)shakingDir % 360);
+			shakingDir = (int)shakingDir % 360;
 		}
 	}
 

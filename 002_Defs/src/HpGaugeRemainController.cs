@@ -95,7 +95,7 @@ public class HpGaugeRemainController : MonoBehaviour
 				hpGaugeNumController.ShootParticle();
 				hpGaugeNumController.SetNumber(now, HpGaugeNumController.State.Length);
 				// Each digit starts 0.065 s after the one before, ones first, making a ripple.
-				StartCoroutine(hpGaugeNumController.Dec(delay * (float)digitIndex++, true));
+				StartCoroutine(hpGaugeNumController.Dec(delay * digitIndex++, true));
 			}
 		}
 	}
@@ -122,7 +122,7 @@ public class HpGaugeRemainController : MonoBehaviour
 				// Shows v + 1 first so the drop to v is seen, but the digits keep showing v + 1
 				// until the next SetNumber, since the Dec coroutine only animates.
 				hpGaugeNumController.SetNumber(now + 1, HpGaugeNumController.State.Length);
-				StartCoroutine(hpGaugeNumController.Dec(delay * (float)digitIndex++, true));
+				StartCoroutine(hpGaugeNumController.Dec(delay * digitIndex++, true));
 			}
 			else
 			{

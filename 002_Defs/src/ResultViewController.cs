@@ -719,7 +719,7 @@ public class ResultViewController : MonoBehaviour, IGameOverlayView
 			if (ctrl.IsNew || (ctrl.HasSoul && !TutorialManager.Instance.IsExtTutorialClear (1050))) {
 				// The effect is created once and moved to each new unit.
 				if (getUnitEffect == null) {
-					GameObject obj = (GameObject)GameObject.Instantiate (getUnitEffectPrefab);
+					GameObject obj = GameObject.Instantiate (getUnitEffectPrefab);
 					obj.transform.parent = getUnitEffectAnchor.transform;
 							GameUtility.ChangeLayersRecursively (obj, "GUI");
 					getUnitEffect = obj.GetComponent<EffectController> ();
@@ -816,7 +816,7 @@ public class ResultViewController : MonoBehaviour, IGameOverlayView
 		// A first clear is inferred from a gain of magic stones above 0.
 		isFirstClear = result.gainMstone > 0;
 		if (isFirstClear) {
-			GameObject obj = (GameObject)GameObject.Instantiate (firstClearPrefab);
+			GameObject obj = GameObject.Instantiate (firstClearPrefab);
 			obj.transform.parent = rankUpRoot.transform;
 			obj.transform.localPosition = Vector3.zero;
 			obj.layer = gameObject.layer;
@@ -874,7 +874,7 @@ public class ResultViewController : MonoBehaviour, IGameOverlayView
 		
 		// 限界突破確認！
 		if (result.gainLv > 0) {
-			GameObject obj = (GameObject)GameObject.Instantiate (rankUpPrefab);
+			GameObject obj = GameObject.Instantiate (rankUpPrefab);
 			obj.transform.parent = rankUpRoot.transform;
 			obj.transform.localPosition = Vector3.zero;
 			obj.layer = gameObject.layer;
@@ -886,7 +886,7 @@ public class ResultViewController : MonoBehaviour, IGameOverlayView
 			int cnt = 0;
 			bool isNewFlg = false;
 			foreach (AddUnitModel model in result.units) {
-				GameObject obj = (GameObject)GameObject.Instantiate (unitPrefab);
+				GameObject obj = GameObject.Instantiate (unitPrefab);
 				GameUtility.ChangeLayersRecursively (obj, "GUI");
 				// One root is needed per unit; more units than unitRoots throws IndexOutOfRange.
 				obj.transform.parent = unitRoots [cnt].transform;
@@ -912,7 +912,7 @@ public class ResultViewController : MonoBehaviour, IGameOverlayView
 	/// </summary>
 	void CreateNewUnitInfo ()
 	{
-		GameObject obj = (GameObject)GameObject.Instantiate (unitGetCutInViewPrefab);
+		GameObject obj = GameObject.Instantiate (unitGetCutInViewPrefab);
 		obj.transform.parent = unitGetCutInViewAnchor.transform;
 		obj.transform.localPosition = Vector3.zero;
 		GameUtility.ChangeLayersRecursively (obj, "GUI");

@@ -481,7 +481,7 @@ public class TargetIconController : MonoBehaviour {
     private Color GetComboColor (int count) {
         Color max = new Color (255 / 255f, 042 / 255f, 0 / 255f);
         Color min = new Color (255 / 255f, 246 / 255f, 0 / 255f);
-        float sin = (float) count / (float) GameUtility.MaxCombo;
+        float sin = (float) count / GameUtility.MaxCombo;
         Color result = Color.Lerp (min, max, sin);
         return result;
     }

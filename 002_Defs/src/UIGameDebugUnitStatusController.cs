@@ -204,7 +204,7 @@ public class UIGameDebugUnitStatusController : UIGameDebugPageController
 			// 回復後のスライダー値を再設定
 			stun.ReceivePercentSliderChangeMessage();
 		}
-		unit.DecStun( (int)unit.Model.StunMax );
+		unit.DecStun( unit.Model.StunMax );
 		unit.AddStun(stun.Stun);
 		// The turn count is applied only when the new stun reaches the maximum.
 		if ( stun.Stun >= unit.Model.StunMax )

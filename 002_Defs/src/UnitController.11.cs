@@ -732,7 +732,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             {
                 model.IsLeaderSkillOn = true;
             }
-            stunUp += (float)leaderSkillHelper.GetValue(BuffType.StunUp, 0);
+            stunUp += leaderSkillHelper.GetValue(BuffType.StunUp, 0);
         }
         if (leaderSkillHelper.IsEnable(BuffType.StunUp, UnitLeaderSkillHelper.Order.Friend))
         {
@@ -740,7 +740,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             {
                 model.IsFriendLeaderSkillOn = true;
             }
-            stunUp += (float)leaderSkillHelper.GetFValue(BuffType.StunUp, 0);
+            stunUp += leaderSkillHelper.GetFValue(BuffType.StunUp, 0);
         }
         return stunUp;
     }

@@ -1025,7 +1025,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                     SoundManager.Instance.PlayOneShot(ysEmitter.PreSe);
                 }
                 effectObject.transform.parent = SpriteRoot.transform;
-                effectObject.transform.localPosition = new Vector3((float)firstRow, 0.0f, layer1);
+                effectObject.transform.localPosition = new Vector3(firstRow, 0.0f, layer1);
             }
             ysEmitter.PlayAfterDelay(fieldRoot, 0.02f);
         }

@@ -41,7 +41,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             // the CurseMaxRate-scaled value at maxTurn. Example: base 100, CurseMaxRate 300,
             // CurseMaxTurn 4 gives a top value of 300 and maxTurn 3, so turn 1 yields 100 +
             // (1/3)*200 ≈ 166.7.
-            dmg = new Dmg(((double)turn / (double)maxTurn) * (curseReturnAttack - curseNormalAttack) + curseNormalAttack);
+            dmg = new Dmg(((double)turn / maxTurn) * (curseReturnAttack - curseNormalAttack) + curseNormalAttack);
         }
         return dmg;
     }
@@ -998,7 +998,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             for (int i = 0; i < buffs.Count; i++)
             {
                 var buff = buffs[i];
-                FriendBuff fb = (FriendBuff)buff.aim;
+                FriendBuff fb = buff.aim;
                 // Skill-turn buffs cut SkillPoint straight away and skip that on resume, since the
                 // saved state already includes it.
                 if (fb != FriendBuff.SkillTurn)
@@ -1436,14 +1436,14 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         if (totalUpRate > 0)
         {
             // バフによるアップ
-            rate *= (double)totalUpRate / 100.0;
+            rate *= totalUpRate / 100.0;
         }
 
         // The soul bonus multiplies on top as an increment: 20 turns 1.5 into 1.8.
         if (soulHelper.IsEnable(UnitSoulHelper.SoulType.CounterAtkUp))
         {
             // 想いによるアップ
-            rate *= (1.0 + ((double)soulHelper.GetValue(UnitSoulHelper.SoulType.CounterAtkUp) / 100.0));
+            rate *= (1.0 + (soulHelper.GetValue(UnitSoulHelper.SoulType.CounterAtkUp) / 100.0));
         }
 
         return rate;

@@ -157,12 +157,12 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			{
 				// Index 0 chooses the mode: non-zero means index 1 is a percent of MaxHp rounded
 				// up, so 15 with MaxHp 2001 gives 301; zero means index 1 is a flat HP amount.
-				recoverHp = (long)((leaderSkillHelper.GetFValue(BuffType.AutoRevive, 0) != 0) ? new Dmg(System.Math.Ceiling((double)MaxHp * ((double)leaderSkillHelper.GetFValue(BuffType.AutoRevive, 1) / 100.0))).Val : ((ObscuredLong)(long)leaderSkillHelper.GetFValue(BuffType.AutoRevive, 1)));
+				recoverHp = (long)((leaderSkillHelper.GetFValue(BuffType.AutoRevive, 0) != 0) ? new Dmg(System.Math.Ceiling(MaxHp * (leaderSkillHelper.GetFValue(BuffType.AutoRevive, 1) / 100.0))).Val : ((ObscuredLong)(long)leaderSkillHelper.GetFValue(BuffType.AutoRevive, 1)));
 				model.IsFriendLeaderSkillOn = true;
 			}
 			else if (HasReviveLS)
 			{
-				recoverHp = (long)((leaderSkillHelper.GetValue(BuffType.AutoRevive, 0) != 0) ? new Dmg(System.Math.Ceiling((double)MaxHp * ((double)leaderSkillHelper.GetValue(BuffType.AutoRevive, 1) / 100.0))).Val : ((ObscuredLong)(long)leaderSkillHelper.GetValue(BuffType.AutoRevive, 1)));
+				recoverHp = (long)((leaderSkillHelper.GetValue(BuffType.AutoRevive, 0) != 0) ? new Dmg(System.Math.Ceiling(MaxHp * (leaderSkillHelper.GetValue(BuffType.AutoRevive, 1) / 100.0))).Val : ((ObscuredLong)(long)leaderSkillHelper.GetValue(BuffType.AutoRevive, 1)));
 				model.IsLeaderSkillOn = true;
 			}
 			// A revived unit always comes back with at least one HP.
@@ -421,7 +421,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			// factor of 1.3.
 			if (Model.HadesHpUpRate > 0 && model.HadesCountsTotal > 0)
 			{
-				hadesRate += (double)Model.HadesHpUpRate * (double)model.HadesCountsTotal / 100.0;
+				hadesRate += (double)Model.HadesHpUpRate * model.HadesCountsTotal / 100.0;
 			}
 			double boostRate = 1.0;
 			// Multiplayer HP boost only applies to normal-sized enemies.
@@ -429,7 +429,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			{
 				boostRate = GamePlayManager.Instance.EnemyBoostHp;
 			}
-			long maxHp = (long)((double)model.MaxHp * hadesRate * boostRate * HpRateGvm * skillHpRate);
+			long maxHp = (long)(model.MaxHp * hadesRate * boostRate * HpRateGvm * skillHpRate);
 			// The result is capped by the side-specific limit for players or enemies.
 			return System.Math.Min(maxHp, StandMaxHp);
 		}
@@ -484,7 +484,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			if (friendBuff != null && friendBuff.HasBuff(FriendBuff.Hp))
 			{
 				int val = friendBuff.GetVal(FriendBuff.Hp);
-				result = (double)val / 100.0;
+				result = val / 100.0;
 			}
 			return result;
 		}
@@ -996,9 +996,9 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			double hadesRate = 1.0;
 			if (Model.HadesAtkUpRate > 0 && model.HadesCountsTotal > 0)
 			{
-				hadesRate += (double)Model.HadesAtkUpRate * (double)model.HadesCountsTotal / 100.0;
+				hadesRate += (double)Model.HadesAtkUpRate * model.HadesCountsTotal / 100.0;
 			}
-			return (int)((double)model.Atk * hadesRate);
+			return (int)(model.Atk * hadesRate);
 		}
 	}
 
@@ -1036,7 +1036,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 					int subBonus = (itemVal - 100) / 3;
 					itemVal = 100 + subBonus;
 				}
-				rate *= (double)itemVal / 100.0;
+				rate *= itemVal / 100.0;
 				double effectUp = AwakenItemEffectUp.EffectUpRate(unitRoot, Stand);
 				if (effectUp > 0.0)
 				{
@@ -1048,7 +1048,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 				int awkItemVal = AwkCtrl.ItemGenerate.GetAwakenFieldItemUnitVal(FieldItemAim.AwkAtk);
 				if (awkItemVal != 0)
 				{
-					rate *= (double)awkItemVal / 100.0;
+					rate *= awkItemVal / 100.0;
 					double awkEffectUp = AwakenItemEffectUp.EffectUpRate(unitRoot, Stand);
 					if (awkEffectUp > 0.0)
 					{
@@ -1067,7 +1067,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			if (friendBuff != null && friendBuff.HasBuff(FriendBuff.Atk))
 			{
 				int val = friendBuff.GetVal(FriendBuff.Atk);
-				return (double)val / 100.0;
+				return val / 100.0;
 			}
 			return 1.0;
 		}
@@ -1242,7 +1242,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 				double effectUp = AwakenItemEffectUp.EffectUpRate(unitRoot, Stand);
 				if (effectUp > 0.0)
 				{
-					def = (int)((double)def * (1.0 + effectUp));
+					def = (int)(def * (1.0 + effectUp));
 				}
 			}
 			return def;

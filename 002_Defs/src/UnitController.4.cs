@@ -246,7 +246,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         // The delay grows linearly with the hit index, e.g. cnt 3 with _atkDelayTime 0.1 gives 0.3
         // seconds.
-        return (float)cnt * this._atkDelayTime;
+        return cnt * this._atkDelayTime;
     }
 
     private void Awake()

@@ -298,7 +298,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 					val = 0;
 				}
 			}
-			criticalRate += (float)val / 100f;
+			criticalRate += val / 100f;
 		}
 		// A non-positive combined rate falls back to the game-wide default critical rate.
 		if (criticalRate > 0f)
@@ -341,7 +341,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		// original HP; every other unit uses its own MaxHp. The same choice recurs for
 		// MaxHpPercent damage below.
 		long baseHp = ((!GamePlayManager.Instance.IsCoopFortress || !UnityUtility.isLarge(Size) || !UnityUtility.isEnemy(Stand)) ? MaxHp : GamePlayManager.Instance.FortressBossOrgHp);
-		double hpRate = (double)Hp / (double)baseHp;
+		double hpRate = (double)Hp / baseHp;
 		int critical = model.Critical;
 		// Health bands: under 10%, under 30%, under 70%, otherwise. For example, 25 of 100 HP
 		// gives a ratio of 0.25 and adds criticalHp30to10Rate.
@@ -365,13 +365,13 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		{
 			// The buff value is a percentage multiplier, not an additive bonus. For example, 150
 			// turns a critical chance of 2000 into 3000.
-			critical = (int)((float)critical * (buffHelper.GetValue<float>(BuffType.CriticalUp) / 100f));
+			critical = (int)(critical * (buffHelper.GetValue<float>(BuffType.CriticalUp) / 100f));
 		}
 		if (HasBuff(BuffType.CriticalDown))
 		{
-			critical = (int)((float)critical * (buffHelper.GetValue<float>(BuffType.CriticalDown) / 100f));
+			critical = (int)(critical * (buffHelper.GetValue<float>(BuffType.CriticalDown) / 100f));
 		}
-		critical = (int)((float)critical * leaderSkillHelper.GetCriticalUpRate());
+		critical = (int)(critical * leaderSkillHelper.GetCriticalUpRate());
 		if (FieldItem != null && FieldItem.Aim == FieldItemAim.Critical)
 		{
 			// Percentages are stored ×100, so 10000 means certain. A field item value of 5 adds
@@ -410,7 +410,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 			ctrl.UpdateLavaDamageUid(Uid);
 			// Lava damage ramps from Param2 to Param3 over four hits on this unit. For example, 10
 			// to 50 with two prior hits gives a t of 0.5 and deals 30; t is not clamped past four.
-			float t = (float)ctrl.LavaDamageTimes / 4f;
+			float t = ctrl.LavaDamageTimes / 4f;
 			dmgVal = (int)Mathf.Lerp(param, param2, t);
 			effectObj = GameFactory.Instance.CreateSkillAtkEffect(GameUtility.Attr.Fire, 2);
 		}
@@ -427,12 +427,12 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		if (damageType == GameUtility.DamageType.HpPercent)
 		{
 			// The field value is a percent of current HP, so 20 on 500 HP deals 100.
-			dmg = new Dmg(Hp) * ((double)(long)dmg.Val / 100.0);
+			dmg = new Dmg(Hp) * ((long)dmg.Val / 100.0);
 		}
 		else if (damageType == GameUtility.DamageType.MaxHpPercent)
 		{
 			long baseHp = ((!GamePlayManager.Instance.IsCoopFortress || !UnityUtility.isLarge(Size) || !UnityUtility.isEnemy(Stand)) ? MaxHp : GamePlayManager.Instance.FortressBossOrgHp);
-			dmg = new Dmg(baseHp) * ((double)(long)dmg.Val / 100.0);
+			dmg = new Dmg(baseHp) * ((long)dmg.Val / 100.0);
 		}
 		// Damage is floored at 1, so percent damage on low HP still registers.
 		if (dmg <= 0)
@@ -502,12 +502,12 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	{
 		if (dmgType == GameUtility.DamageType.HpPercent)
 		{
-			dmg = new Dmg(Hp) * ((double)(long)dmg.Val / 100.0);
+			dmg = new Dmg(Hp) * ((long)dmg.Val / 100.0);
 		}
 		if (dmgType == GameUtility.DamageType.MaxHpPercent)
 		{
 			long baseHp = ((!GamePlayManager.Instance.IsCoopFortress || !UnityUtility.isLarge(Size) || !UnityUtility.isEnemy(Stand)) ? MaxHp : GamePlayManager.Instance.FortressBossOrgHp);
-			dmg = new Dmg(baseHp) * ((double)(long)dmg.Val / 100.0);
+			dmg = new Dmg(baseHp) * ((long)dmg.Val / 100.0);
 		}
 		if (dmg <= 0)
 		{

@@ -84,7 +84,7 @@ public class UnitHpGaugeBar : MonoBehaviour {
 
 		// Converts HP to a width in units of the full bar, e.g. 300 of 1000 HP on a 200-wide bar
 		// gives 60. A zero allGaugeMaxHp gives infinity or NaN before the int cast.
-		Current = (int)( allBarDim.x * ((double)firstHp/(double)allGaugeMaxHp));
+		Current = (int)( allBarDim.x * ((double)firstHp/allGaugeMaxHp));
 	}
 
 	public void SetAttr(GameUtility.Attr _attr){

@@ -1273,7 +1273,7 @@ public class UnitHpGaugeController : MonoBehaviour
         if (reverseEff)
         {
             reverseEff.Stop();
-            GameFactory.Instance.DestroyEffect(reverseEff.gameObject as GameObject);
+            GameFactory.Instance.DestroyEffect(reverseEff.gameObject);
             reverseEff = null;
         }
 
@@ -1391,7 +1391,7 @@ public class UnitHpGaugeController : MonoBehaviour
             if (reverseEff)
             {
                 reverseEff.Stop();
-                GameFactory.Instance.DestroyEffect(reverseEff.gameObject as GameObject);
+                GameFactory.Instance.DestroyEffect(reverseEff.gameObject);
                 reverseEff = null;
             }
             reverseAnimTimer = 0;

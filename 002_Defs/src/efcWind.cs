@@ -267,7 +267,7 @@ public class EfcWind : MonoBehaviour
             m_mesh.Clear();
             // This destroys the material instance created through Renderer.material, so it is not
             // leaked.
-            DestroyImmediate((Material)m_renderer.material);
+            DestroyImmediate(m_renderer.material);
             Destroy(GetComponent<MeshRenderer>());
             Destroy(GetComponent<MeshFilter>());
 

@@ -35,7 +35,7 @@ public class effect_emit01 : MonoBehaviour {
 		if(Input.GetMouseButtonDown(0)) {
 			// Each left click spawns a new effect_data_A clone that is destroyed
 			// Clone_Duration_time seconds later.
-			GameObject t = (GameObject)GameObject.Instantiate(effect_data_A);
+			GameObject t = GameObject.Instantiate(effect_data_A);
 			effectQueue.Enqueue(t);
 			UnityUtility.Active(t, true);
 
@@ -51,7 +51,7 @@ public class effect_emit01 : MonoBehaviour {
 		}
 
 		if(Input.GetMouseButtonDown(1)) {
-			GameObject t = (GameObject)GameObject.Instantiate(effect_data_B);
+			GameObject t = GameObject.Instantiate(effect_data_B);
 			effectQueue.Enqueue(t);
 			UnityUtility.Active(t, true);
  
