@@ -876,8 +876,7 @@ public class FieldSkillController : MonoBehaviour, ISkillHandler
 		{
 			return;
 		}
-		bool flag = this.IsShowingTurn(turnStand);
-		if (flag)
+		if (this.IsShowingTurn(turnStand))
 		{
 			this.alphaMax = this.TARGET_ALPHA;
 			if (this.trapRangeBlink != null)

@@ -257,8 +257,7 @@ public class GameGuiController : MonoBehaviour {
 		if( unitViews == null )
 			return null;
 		
-		UnitViewRootController unitview = unitViews.GetComponent<UnitViewRootController>();
-		return unitview;
+		return unitViews.GetComponent<UnitViewRootController>();
 	}
 
 	/// <summary>
@@ -269,8 +268,7 @@ public class GameGuiController : MonoBehaviour {
 		if( enemyUnitViews == null )
 			return null;
 
-		UnitViewRootController unitview = enemyUnitViews.GetComponent<UnitViewRootController>();
-		return unitview;
+		return enemyUnitViews.GetComponent<UnitViewRootController>();
 	}
 
 	/// <summary>
@@ -403,8 +401,7 @@ public class GameGuiController : MonoBehaviour {
 		board.name = "ParamRateBoard";
 		board.SetActive( false );
 
-		NoteBoardController controller = board.GetComponent<NoteBoardController>();
-		return controller;
+		return board.GetComponent<NoteBoardController>();
 	}
 
 	/// <summary>

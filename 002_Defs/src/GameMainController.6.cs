@@ -300,8 +300,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 																		if (UnityUtility.isNormal(unitController.Size))
 																		{
 																			unitController.AtkArrowInit(k, l, targetUnit.WorldPosition);
-																			GameMainController.StTargetIcon item = new GameMainController.StTargetIcon(null, unitController, k, l);
-																			this.targetMoveIconArray.Add(item);
+																			this.targetMoveIconArray.Add(new GameMainController.StTargetIcon(null, unitController, k, l));
 																		}
 																	}
 																}

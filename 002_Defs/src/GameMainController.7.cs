@@ -792,8 +792,7 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
 			var stk = moduleIns[type];
 			if (stk.Count > 0)
 			{
-				var module = stk.Pop();
-				return module;
+				return stk.Pop();
 			}
 		}
 		return CreateModule(type);

@@ -452,8 +452,7 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         {
             if (enableFlashEffect < 0)
             {
-                bool flag = SaveManager.Instance.LoadFlashEffect();
-                enableFlashEffect = flag ? 1 : 0;
+                enableFlashEffect = SaveManager.Instance.LoadFlashEffect() ? 1 : 0;
             }
             return enableFlashEffect > 0;
         }
@@ -469,8 +468,7 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         {
             if (enableComboSkip < 0)
             {
-                bool flag = SaveManager.Instance.LoadComboSkip();
-                enableComboSkip = flag ? 1 : 0;
+                enableComboSkip = SaveManager.Instance.LoadComboSkip() ? 1 : 0;
             }
             return enableComboSkip > 0;
         }
@@ -486,8 +484,7 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         {
             if (enableSimpleEffect < 0)
             {
-                bool flag = SaveManager.Instance.LoadSimpleEffect();
-                enableSimpleEffect = flag ? 1 : 0;
+                enableSimpleEffect = SaveManager.Instance.LoadSimpleEffect() ? 1 : 0;
             }
             return enableSimpleEffect > 0;
         }
@@ -503,8 +500,7 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         {
             if (enableCutIn < 0)
             {
-                bool flag = SaveManager.Instance.LoadCutIn();
-                enableCutIn = flag ? 1 : 0;
+                enableCutIn = SaveManager.Instance.LoadCutIn() ? 1 : 0;
             }
             return enableCutIn > 0;
         }
@@ -520,8 +516,7 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         {
             if (enableAwakenCutIn < 0)
             {
-                bool flag = SaveManager.Instance.LoadAwakenCutIn();
-                enableAwakenCutIn = (flag) ? 1 : 0;
+                enableAwakenCutIn = SaveManager.Instance.LoadAwakenCutIn() ? 1 : 0;
             }
             return enableAwakenCutIn > 0;
         }
@@ -542,8 +537,7 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             {
                 if (SaveManager.Instance.ExistsBtlSpeed())
                 {
-                    bool flag = SaveManager.Instance.LoadBtlSpeed();
-                    enableBtlSpeed = (flag) ? 1 : 0;
+                    enableBtlSpeed = SaveManager.Instance.LoadBtlSpeed() ? 1 : 0;
                 }
                 else
                 {

@@ -44,9 +44,8 @@ public class HpGaugeRemainController : MonoBehaviour
 		int digit = 0;
 		int digitCount = partsNum.Length;
 		Now = firstNum;
-		HpGaugeNumController[] array = partsNum;
 		// Array order sets digit index, so partsNum[0] must be the ones digit.
-		foreach (HpGaugeNumController hpGaugeNumController in array)
+		foreach (HpGaugeNumController hpGaugeNumController in partsNum)
 		{
 			hpGaugeNumController.Build(prm, digit, digitCount, now);
 			digit++;
@@ -56,8 +55,7 @@ public class HpGaugeRemainController : MonoBehaviour
 
 	public void SetAttr(GameUtility.Attr attr)
 	{
-		HpGaugeNumController[] array = partsNum;
-		foreach (HpGaugeNumController hpGaugeNumController in array)
+		foreach (HpGaugeNumController hpGaugeNumController in partsNum)
 		{
 			hpGaugeNumController.SetAttr(attr);
 		}
@@ -66,8 +64,7 @@ public class HpGaugeRemainController : MonoBehaviour
 	private void SetNum(long l)
 	{
 		Now = l;
-		HpGaugeNumController[] array = partsNum;
-		foreach (HpGaugeNumController hpGaugeNumController in array)
+		foreach (HpGaugeNumController hpGaugeNumController in partsNum)
 		{
 			// State.Length only updates the digit without restarting the animation timer.
 			hpGaugeNumController.SetNumber(l, HpGaugeNumController.State.Length);
@@ -89,8 +86,7 @@ public class HpGaugeRemainController : MonoBehaviour
 			Now = now - 1;
 			float delay = delayTimeDef;
 			int digitIndex = 0;
-			HpGaugeNumController[] array = partsNum;
-			foreach (HpGaugeNumController hpGaugeNumController in array)
+			foreach (HpGaugeNumController hpGaugeNumController in partsNum)
 			{
 				hpGaugeNumController.ShootParticle();
 				hpGaugeNumController.SetNumber(now, HpGaugeNumController.State.Length);
@@ -110,8 +106,7 @@ public class HpGaugeRemainController : MonoBehaviour
 		Now = v;
 		float delay = delayTimeDef;
 		int digitIndex = 0;
-		HpGaugeNumController[] array = partsNum;
-		foreach (HpGaugeNumController hpGaugeNumController in array)
+		foreach (HpGaugeNumController hpGaugeNumController in partsNum)
 		{
 			if (shoot)
 			{

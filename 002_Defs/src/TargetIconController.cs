@@ -482,8 +482,7 @@ public class TargetIconController : MonoBehaviour {
         Color max = new Color (255 / 255f, 042 / 255f, 0 / 255f);
         Color min = new Color (255 / 255f, 246 / 255f, 0 / 255f);
         float sin = (float) count / GameUtility.MaxCombo;
-        Color result = Color.Lerp (min, max, sin);
-        return result;
+        return Color.Lerp (min, max, sin);
     }
 
     private void SetComboColorAndScale (Color c, float scale) {

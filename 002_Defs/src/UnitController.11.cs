@@ -682,11 +682,9 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             // cancelled unless the skill is ready because of awakening.
             if (turnCount > 0 && unitRoot != null && unitRoot.GameMain != null && SkillReady > 0)
             {
-                bool flag = !SkillReadyIsAwaken;
-                if (flag)
+                if (!SkillReadyIsAwaken)
                 {
-                    bool flag2 = unitRoot.GameMain.CancelSkill(Uid, false);
-                    if (flag2)
+                    if (unitRoot.GameMain.CancelSkill(Uid, false))
                     {
                         unitRoot.GameMain.HideSkillRange();
                     }

@@ -755,8 +755,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             maxHp = this.MaxHp;
         }
         this.hpGauge.Setup(this.model, hp, maxHp, this.HpRate, this.HpRateF, this.HpRateGvm, this.Stand, this.Attr, this.SubAttrArray, this.EmblemStringId, !isResumed, isSupportAllyEffect);
-        bool flag = this.IsMultiHp && GamePlayManager.IsDungeon && UnityUtility.isEnemy(this.Stand);
-        if (flag)
+        if (this.IsMultiHp && GamePlayManager.IsDungeon && UnityUtility.isEnemy(this.Stand))
         {
             this.hpGauge.InitMultiHp(this.Attr, this.MultiHpNum, this.MultiHpMax, this.MaxHp);
         }

@@ -331,8 +331,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		}
 		// The roll covers 0 to 10000 and is compared against the ×100 percent scale of
 		// GetCriticalPercent.
-		int roll = Mathfx.Range(Mathfx.Rkey.Attacks, 0, 10000);
-		return roll < criticalPercent;
+		return Mathfx.Range(Mathfx.Rkey.Attacks, 0, 10000) < criticalPercent;
 	}
 
 	public int GetCriticalPercent()
