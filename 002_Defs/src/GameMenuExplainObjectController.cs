@@ -122,10 +122,10 @@ public class GameMenuExplainObjectController : MonoBehaviour
 	public void SetText(string text)
 	{
 		Vector2 customMeshDimensionsForString = this.text.GetCustomMeshDimensionsForString(text);
-		float scale = 220f / customMeshDimensionsForString.x;
-		if (scale > 0.9f)
+		float scale = MAX_TEXT_WIDTH / customMeshDimensionsForString.x;
+		if (scale > DEFAULT_TEXT_SCALE)
 		{
-			scale = 0.9f;
+			scale = DEFAULT_TEXT_SCALE;
 		}
 		this.text.scale = new Vector3(scale, scale, scale);
 		UnityUtility.SetText(this.text, text);
