@@ -2429,8 +2429,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 {
                     for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key2 = "invisibleFieldItems" + UnityUtility.NumString(n) + UnityUtility.NumString(row);
-                        resumeInvisibleFieldItem[n, row] = UnityUtility.GetValue<string, int>(intDic, key2);
+                        string key = "invisibleFieldItems" + UnityUtility.NumString(n) + UnityUtility.NumString(row);
+                        resumeInvisibleFieldItem[n, row] = UnityUtility.GetValue<string, int>(intDic, key);
                     }
                 }
             }
@@ -2447,8 +2447,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 {
                     for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key3 = "awkFieldItems" + UnityUtility.NumString(standIndex) + "_" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
-                        awakenFieldItem[col, row] = UnityUtility.GetValue<string, int>(intDic, key3);
+                        string key = "awkFieldItems" + UnityUtility.NumString(standIndex) + "_" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                        awakenFieldItem[col, row] = UnityUtility.GetValue<string, int>(intDic, key);
                     }
                 }
                 resumeAwakenFieldItem[standIndex] = awakenFieldItem;
@@ -2458,8 +2458,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             {
                 for (int row = 0; row < GamePlayManager.F_ROW; row++)
                 {
-                    string key4 = "fieldItemUnitUids" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
-                    resumeFieldItemUnitUid[col, row] = UnityUtility.GetValue<string, int>(intDic, key4);
+                    string key = "fieldItemUnitUids" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                    resumeFieldItemUnitUid[col, row] = UnityUtility.GetValue<string, int>(intDic, key);
                 }
             }
             resumeFieldItemVal = new int[GamePlayManager.F_COL, GamePlayManager.F_ROW];
@@ -2467,8 +2467,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             {
                 for (int row = 0; row < GamePlayManager.F_ROW; row++)
                 {
-                    string key5 = "fieldItemVals" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
-                    resumeFieldItemVal[col, row] = UnityUtility.GetValue<string, int>(intDic, key5);
+                    string key = "fieldItemVals" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                    resumeFieldItemVal[col, row] = UnityUtility.GetValue<string, int>(intDic, key);
                 }
             }
             resumeFieldObject = sm.Load2DArrayResume<int>("fieldObjects");
@@ -2479,8 +2479,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 {
                     for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key6 = "fieldObjects" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
-                        resumeFieldObject[col, row] = UnityUtility.GetValue<string, int>(intDic, key6);
+                        string key = "fieldObjects" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                        resumeFieldObject[col, row] = UnityUtility.GetValue<string, int>(intDic, key);
                     }
                 }
             }
@@ -2497,8 +2497,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 {
                     for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key7 = "fieldObjectsParams" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
-                        resumeFieldObjectParams[col, row] = UnityUtility.GetValue<string, int>(intDic, key7);
+                        string key = "fieldObjectsParams" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                        resumeFieldObjectParams[col, row] = UnityUtility.GetValue<string, int>(intDic, key);
                     }
                 }
             }
@@ -2515,8 +2515,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 {
                     for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key8 = "fieldObjectsParams2" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
-                        resumeFieldObjectParams2[col, row] = UnityUtility.GetValue<string, int>(intDic, key8);
+                        string key = "fieldObjectsParams2" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                        resumeFieldObjectParams2[col, row] = UnityUtility.GetValue<string, int>(intDic, key);
                     }
                 }
             }
@@ -2533,8 +2533,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 {
                     for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key9 = "fieldObjectsParams3" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
-                        resumeFieldObjectParams3[col, row] = UnityUtility.GetValue<string, int>(intDic, key9);
+                        string key = "fieldObjectsParams3" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                        resumeFieldObjectParams3[col, row] = UnityUtility.GetValue<string, int>(intDic, key);
                     }
                 }
             }
@@ -2551,8 +2551,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 {
                     for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key10 = "fieldObjectsLavaDamageTimes" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
-                        resumeFieldObjectLavaDamageTimes[col, row] = UnityUtility.GetValue<string, int>(intDic, key10);
+                        string key = "fieldObjectsLavaDamageTimes" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                        resumeFieldObjectLavaDamageTimes[col, row] = UnityUtility.GetValue<string, int>(intDic, key);
                     }
                 }
             }
@@ -2569,8 +2569,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 {
                     for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key11 = "fieldObjectsLavaDamageUid" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
-                        resumeFieldObjectLavaDamageUid[col, row] = UnityUtility.GetValue<string, int>(intDic, key11);
+                        string key = "fieldObjectsLavaDamageUid" + UnityUtility.NumString(col) + UnityUtility.NumString(row);
+                        resumeFieldObjectLavaDamageUid[col, row] = UnityUtility.GetValue<string, int>(intDic, key);
                     }
                 }
             }
@@ -2588,8 +2588,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 {
                     for (int row = 0; row < GamePlayManager.F_ROW; row++)
                     {
-                        string key2 = "fieldObjectsAttr" + n.ToString() + row.ToString();
-                        resumeFieldObjectAttr[n, row] = UnityUtility.GetValue<string, int>(intDic, key2);
+                        string key = "fieldObjectsAttr" + n.ToString() + row.ToString();
+                        resumeFieldObjectAttr[n, row] = UnityUtility.GetValue<string, int>(intDic, key);
                     }
                 }
             }
@@ -2603,12 +2603,12 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             // setter. Missing display counts read back as -1.
             turnCount = new List<int>(AreaNum);
             turnDispCount = new List<int>(AreaNum);
-            for (int area = 0; area < AreaNum; area++)
+            for (int areaNo = 0; areaNo < AreaNum; areaNo++)
             {
-                string key12 = "turnCount" + UnityUtility.NumString(area);
-                turnCount.Add(UnityUtility.GetValue<string, int>(intDic, key12));
-                key12 = "turnDispCount_" + UnityUtility.NumString(area);
-                turnDispCount.Add(UnityUtility.GetValue<string, int>(intDic, key12, -1));
+                string key = "turnCount" + UnityUtility.NumString(areaNo);
+                turnCount.Add(UnityUtility.GetValue<string, int>(intDic, key));
+                key = "turnDispCount_" + UnityUtility.NumString(areaNo);
+                turnDispCount.Add(UnityUtility.GetValue<string, int>(intDic, key, -1));
             }
             // If the key is missing, the large-enemy counter falls back to the current area's turn
             // count.
@@ -2637,8 +2637,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 }
                 while (true)
                 {
-                    string key14 = "totalPawn" + UnityUtility.NumString(pawnIndex);
-                    int value = UnityUtility.GetValue<string, int>(intDic, key14, -1);
+                    string key = "totalPawn" + UnityUtility.NumString(pawnIndex);
+                    int value = UnityUtility.GetValue<string, int>(intDic, key, -1);
                     if (value >= 0 && pawnIndex < 8)
                     {
                         totalPawn.Add(value);
@@ -2673,8 +2673,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 }
                 while (true)
                 {
-                    string key15 = "totalPawnId" + UnityUtility.NumString(pawnIndex);
-                    int pawnId = UnityUtility.GetValue<string, int>(intDic, key15, -1);
+                    string key = "totalPawnId" + UnityUtility.NumString(pawnIndex);
+                    int pawnId = UnityUtility.GetValue<string, int>(intDic, key, -1);
                     if (pawnId >= 0 && pawnIndex < 8)
                     {
                         totalPawnId.Add(pawnId);
@@ -2700,8 +2700,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             hadesCounts = new int[5];
             for (int hadesIndex = 0; hadesIndex < 5; hadesIndex++)
             {
-                string key16 = "HadesCounts_" + hadesIndex;
-                hadesCounts[hadesIndex] = UnityUtility.GetValue<string, int>(intDic, key16);
+                string key = "HadesCounts_" + hadesIndex;
+                hadesCounts[hadesIndex] = UnityUtility.GetValue<string, int>(intDic, key);
             }
             isHadesFirstAttacking = UnityUtility.GetValue<string, int>(intDic, "isHadesFirstAttacking") > 0;
             resumeAwakenSender = new AwakeningSender[2];
