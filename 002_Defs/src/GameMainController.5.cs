@@ -421,11 +421,11 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
         AwakenSkillPillar.ClearHitSkillPillar();
         AwakenWeakPoint.ClearTurnSkip();
         this.unitRoot.ClearKnockBackIgnoreFlagAll();
-        GameMainModule module = this.GetModule(typeof(GameMainGetFieldItem));
-        module.DoAction(delegate
+        GameMainModule fieldItemModule = this.GetModule(typeof(GameMainGetFieldItem));
+        fieldItemModule.DoAction(delegate
         {
-            GameMainModule module2 = this.GetModule(typeof(GameMainItemAbsorb));
-            module2.DoAction(delegate
+            GameMainModule absorbModule = this.GetModule(typeof(GameMainItemAbsorb));
+            absorbModule.DoAction(delegate
             {
                 this.DoVisualTransformUnit(isDeadTransform);
             }, false);
@@ -622,11 +622,11 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
                 }
                 this.overlayController.Hide(delegate
                 {
-                    GameMainModule module3 = this.GetModule(typeof(GameMainGetFieldItem));
-                    module3.DoAction(delegate
+                    GameMainModule fieldItemModule = this.GetModule(typeof(GameMainGetFieldItem));
+                    fieldItemModule.DoAction(delegate
                     {
-                        GameMainModule module4 = this.GetModule(typeof(GameMainItemAbsorb));
-                        module4.DoAction(delegate
+                        GameMainModule absorbModule = this.GetModule(typeof(GameMainItemAbsorb));
+                        absorbModule.DoAction(delegate
                         {
                             this.UnitWaitPlayAction = delegate
                             {

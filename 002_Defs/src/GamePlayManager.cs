@@ -1932,18 +1932,18 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                     }
                     if (fieldRoot.VisibleFieldItems != null)
                     {
-                        FieldItemController fieldItemController = fieldRoot.VisibleFieldItems[j, k];
-                        if (fieldItemController != null)
+                        FieldItemController visibleItem = fieldRoot.VisibleFieldItems[j, k];
+                        if (visibleItem != null)
                         {
-                            resumeFieldItem[j, k] = fieldItemController.Id;
+                            resumeFieldItem[j, k] = visibleItem.Id;
                         }
                     }
                     if (fieldRoot.InvisibleFieldItems != null)
                     {
-                        FieldItemController fieldItemController2 = fieldRoot.InvisibleFieldItems[j, k];
-                        if (fieldItemController2 != null)
+                        FieldItemController invisibleItem = fieldRoot.InvisibleFieldItems[j, k];
+                        if (invisibleItem != null)
                         {
-                            resumeInvisibleFieldItem[j, k] = fieldItemController2.Id;
+                            resumeInvisibleFieldItem[j, k] = invisibleItem.Id;
                         }
                     }
                     if (awakenFieldItems != null)
@@ -1952,12 +1952,12 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                         {
                             // Only one unit uid and value are kept per cell. When both sides have
                             // an awaken item in the same cell, side 1 overwrites side 0.
-                            FieldItemController fieldItemController3 = awakenFieldItems[l][j, k];
-                            if (fieldItemController3 != null)
+                            FieldItemController awakenItem = awakenFieldItems[l][j, k];
+                            if (awakenItem != null)
                             {
-                                resumeAwakenFieldItem[l][j, k] = fieldItemController3.Id;
-                                resumeFieldItemUnitUid[j, k] = fieldItemController3.UnitUid;
-                                resumeFieldItemVal[j, k] = fieldItemController3.Val;
+                                resumeAwakenFieldItem[l][j, k] = awakenItem.Id;
+                                resumeFieldItemUnitUid[j, k] = awakenItem.UnitUid;
+                                resumeFieldItemVal[j, k] = awakenItem.Val;
                             }
                         }
                     }
@@ -2173,12 +2173,12 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             }
             if (resumeTurnCount != null)
             {
-                int cnt2 = 0;
+                int written = 0;
                 for (int i = 0; i < resumeTurnCount.Count; i++)
                 {
                     int turns = resumeTurnCount[i];
-                    UnityUtility.AddValue(intDic_sd, string.Format("turnCount{0}", UnityUtility.NumString(cnt2)), turns);
-                    cnt2++;
+                    UnityUtility.AddValue(intDic_sd, string.Format("turnCount{0}", UnityUtility.NumString(written)), turns);
+                    written++;
                 }
             }
             if (resumeTurnDisplayCount != null)
@@ -2193,29 +2193,29 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
             intDic_sd.Add("largeEnemyTurnCount", resumeLargeEnemyTurnCount);
             if (resumeTotalPawn != null)
             {
-                int cnt2 = 0;
+                int written = 0;
                 for (int j = 0; j < resumeTotalPawn.Count; j++)
                 {
                     int pawn = resumeTotalPawn[j];
                     // At most 8 pawn entries are written. The loader also stops at 8, or at the
                     // first missing key.
-                    if (cnt2 < 8)
+                    if (written < 8)
                     {
-                        intDic_sd.Add(string.Format("totalPawn{0}", UnityUtility.NumString(cnt2)), pawn);
-                        cnt2++;
+                        intDic_sd.Add(string.Format("totalPawn{0}", UnityUtility.NumString(written)), pawn);
+                        written++;
                     }
                 }
             }
             if (resumeTotalPawnId != null)
             {
-                int cnt2 = 0;
+                int written = 0;
                 for (int j = 0; j < resumeTotalPawnId.Count; j++)
                 {
                     int pawnId = resumeTotalPawnId[j];
-                    if (cnt2 < 8)
+                    if (written < 8)
                     {
-                        intDic_sd.Add(string.Format("totalPawnId{0}", UnityUtility.NumString(cnt2)), pawnId);
-                        cnt2++;
+                        intDic_sd.Add(string.Format("totalPawnId{0}", UnityUtility.NumString(written)), pawnId);
+                        written++;
                     }
                 }
             }

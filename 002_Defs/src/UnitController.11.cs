@@ -22,10 +22,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             }
             else
             {
-                Awaken.ActionBonusType actionBonusType2 = Awaken.ActionBonusType.KILL_2x2;
-                if (Awaken.GetAwakenBonus(actionBonusType2).type == actionBonusType2)
+                Awaken.ActionBonusType actionBonusType = Awaken.ActionBonusType.KILL_2x2;
+                if (Awaken.GetAwakenBonus(actionBonusType).type == actionBonusType)
                 {
-                    awakenBonusJudge.HitThis(actionBonusType2, 0);
+                    awakenBonusJudge.HitThis(actionBonusType, 0);
                 }
             }
             // The combo-kill bonus is skipped during any counter phase and for trample hits. The
@@ -35,20 +35,20 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             {
                 if (Size == GameUtility.Size.Normal)
                 {
-                    Awaken.ActionBonusType actionBonusType3 = Awaken.ActionBonusType.KILL_1x1_COMBO;
-                    Awaken.Bonus awakenBonus = Awaken.GetAwakenBonus(actionBonusType3);
-                    if (awakenBonus.type == actionBonusType3 && totalCombo + plusTotalCombo + buffCombo >= awakenBonus.prm1)
+                    Awaken.ActionBonusType actionBonusType = Awaken.ActionBonusType.KILL_1x1_COMBO;
+                    Awaken.Bonus awakenBonus = Awaken.GetAwakenBonus(actionBonusType);
+                    if (awakenBonus.type == actionBonusType && totalCombo + plusTotalCombo + buffCombo >= awakenBonus.prm1)
                     {
-                        awakenBonusJudge.HitThis(actionBonusType3, 0);
+                        awakenBonusJudge.HitThis(actionBonusType, 0);
                     }
                 }
                 else
                 {
-                    Awaken.ActionBonusType actionBonusType4 = Awaken.ActionBonusType.KILL_2x2_COMBO;
-                    Awaken.Bonus awakenBonus2 = Awaken.GetAwakenBonus(actionBonusType4);
-                    if (awakenBonus2.type == actionBonusType4 && totalCombo + plusTotalCombo + buffCombo >= awakenBonus2.prm1)
+                    Awaken.ActionBonusType actionBonusType = Awaken.ActionBonusType.KILL_2x2_COMBO;
+                    Awaken.Bonus awakenBonus = Awaken.GetAwakenBonus(actionBonusType);
+                    if (awakenBonus.type == actionBonusType && totalCombo + plusTotalCombo + buffCombo >= awakenBonus.prm1)
                     {
-                        awakenBonusJudge.HitThis(actionBonusType4, 0);
+                        awakenBonusJudge.HitThis(actionBonusType, 0);
                     }
                 }
             }
@@ -58,36 +58,36 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             {
                 if (!isTrample && unitRoot.CounterPhase != UnitRootController.CounterPhaseType.ChainAddAttack)
                 {
-                    Awaken.ActionBonusType actionBonusType5 = Awaken.ActionBonusType.KILL_COUNTER;
-                    if (Awaken.GetAwakenBonus(actionBonusType5).type == actionBonusType5)
+                    Awaken.ActionBonusType actionBonusType = Awaken.ActionBonusType.KILL_COUNTER;
+                    if (Awaken.GetAwakenBonus(actionBonusType).type == actionBonusType)
                     {
-                        awakenBonusJudge.HitThis(actionBonusType5, 0);
+                        awakenBonusJudge.HitThis(actionBonusType, 0);
                     }
                 }
             }
             if (UnityUtility.isCurse(attackType) || (UnityUtility.isBuff(attackType) && awakenKillBonusJudge))
             {
-                Awaken.ActionBonusType actionBonusType6 = Awaken.ActionBonusType.KILL_DEBUFF_DMG;
-                if (Awaken.GetAwakenBonus(actionBonusType6).type == actionBonusType6)
+                Awaken.ActionBonusType actionBonusType = Awaken.ActionBonusType.KILL_DEBUFF_DMG;
+                if (Awaken.GetAwakenBonus(actionBonusType).type == actionBonusType)
                 {
-                    awakenBonusJudge.HitThis(actionBonusType6, 0);
+                    awakenBonusJudge.HitThis(actionBonusType, 0);
                 }
             }
             if (UnityUtility.isNormal(attackType) || (UnityUtility.isCombo(attackType) && isLowHpAttackers))
             {
                 if (unitRoot.CounterPhase == UnitRootController.CounterPhaseType.None && !isTrample && !isMeleeSkill)
                 {
-                    Awaken.ActionBonusType actionBonusType7 = Awaken.ActionBonusType.KILL_ON_LOWHP;
-                    Awaken.Bonus awakenBonus3 = Awaken.GetAwakenBonus(actionBonusType7);
-                    if (awakenBonus3.type == actionBonusType7 && handler.IsUnit && attackerUnit != null)
+                    Awaken.ActionBonusType actionBonusType = Awaken.ActionBonusType.KILL_ON_LOWHP;
+                    Awaken.Bonus awakenBonus = Awaken.GetAwakenBonus(actionBonusType);
+                    if (awakenBonus.type == actionBonusType && handler.IsUnit && attackerUnit != null)
                     {
                         int hpPercentWithFix = SkillHelper.GetHpPercentWithFix(attackerUnit.Hp, attackerUnit.MaxHp);
                         // A combo kill always qualifies when the isLowHpAttackers flag is set. A
                         // normal kill qualifies only when the attacker's HP percent is at or below
                         // prm1.
-                        if ((UnityUtility.isCombo(attackType) && isLowHpAttackers) || (UnityUtility.isNormal(attackType) && hpPercentWithFix <= awakenBonus3.prm1))
+                        if ((UnityUtility.isCombo(attackType) && isLowHpAttackers) || (UnityUtility.isNormal(attackType) && hpPercentWithFix <= awakenBonus.prm1))
                         {
-                            awakenBonusJudge.HitThis(actionBonusType7, 0);
+                            awakenBonusJudge.HitThis(actionBonusType, 0);
                         }
                     }
                 }
@@ -454,16 +454,16 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         friendBuff = null;
         Model.DoAwaken(beforeUnit.Model, Model, abilityHelper);
         MasterManager instance = MasterManager.Instance;
-        SkillMasterModel skill = instance.GetSkill(beforeUnit.Model.Skill);
-        SkillMasterModel skill2 = instance.GetSkill(afterUnit.Model.Skill);
+        SkillMasterModel beforeSkill = instance.GetSkill(beforeUnit.Model.Skill);
+        SkillMasterModel afterSkill = instance.GetSkill(afterUnit.Model.Skill);
         // If the skill changes to one with skillOK First, it is marked for a max boost in
         // AwakenReservedRutin. A changed skill with a use limit has its use count reset.
         bool skillChanged = afterUnit.Model.Skill > 0 && beforeUnit.Model.Skill != afterUnit.Model.Skill;
-        awakenAfterData.isMaxBoostSkill = (skillChanged && skill2 != null && skill2.skillOK == SkillMasterModel.SkillOK.First);
-        if (skillChanged && skill2 != null)
+        awakenAfterData.isMaxBoostSkill = (skillChanged && afterSkill != null && afterSkill.skillOK == SkillMasterModel.SkillOK.First);
+        if (skillChanged && afterSkill != null)
         {
-            bool hasUseLimit = skill2.useLimit > 0;
-            if (hasUseLimit && skill2.useLimit > 0)
+            bool hasUseLimit = afterSkill.useLimit > 0;
+            if (hasUseLimit && afterSkill.useLimit > 0)
             {
                 afterUnit.Model.SkillUseCount = 0;
             }
@@ -531,13 +531,13 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         }
         for (int j = 0; j < buffDefs.Length; j++)
         {
-            BuffType buffType2 = buffDefs[j];
-            if (leaderSkillHelper.IsEnable(buffType2, UnitLeaderSkillHelper.Order.Friend))
+            BuffType buffType = buffDefs[j];
+            if (leaderSkillHelper.IsEnable(buffType, UnitLeaderSkillHelper.Order.Friend))
             {
-                int fValue = leaderSkillHelper.GetFValue(buffType2, 1);
-                if ((fValue == 0 || (fValue & (1 << (int)attr)) != 0) && IsTargetTypeOfAttackType(attackType, buffType2))
+                int fValue = leaderSkillHelper.GetFValue(buffType, 1);
+                if ((fValue == 0 || (fValue & (1 << (int)attr)) != 0) && IsTargetTypeOfAttackType(attackType, buffType))
                 {
-                    flsDef = leaderSkillHelper.GetFValue(buffType2, 0);
+                    flsDef = leaderSkillHelper.GetFValue(buffType, 0);
                     if (isLeaderSkillOn)
                     {
                         fsFlashed = true;
@@ -548,10 +548,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         }
         for (int k = 0; k < buffDefs.Length; k++)
         {
-            BuffType buffType3 = buffDefs[k];
-            if (HasBuffWithIgnoreCheck(buffType3))
+            BuffType buffType = buffDefs[k];
+            if (HasBuffWithIgnoreCheck(buffType))
             {
-                SkillMasterModel skillMasterModel = buffHelper.GetSkillMasterModel(buffType3);
+                SkillMasterModel skillMasterModel = buffHelper.GetSkillMasterModel(buffType);
                 if (skillMasterModel != null)
                 {
                     int slotBuffType = 0;
@@ -565,7 +565,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                         for (int l = 0; l < 3; l++)
                         {
                             slotBuffType = (UnityUtility.isLarge(Size) ? LargeSkillTripleBuffController.GetBuffTypeByPrm1(l, skillMasterModel) : SkillTripleBuffController.GetBuffTypeByPrm1(l, skillMasterModel));
-                            if (slotBuffType == (int)buffType3)
+                            if (slotBuffType == (int)buffType)
                             {
                                 if (UnityUtility.isLarge(Size))
                                 {
@@ -585,7 +585,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                         prm4 = skillMasterModel.prm4;
                     }
                     int attrMask = prm4;
-                    if ((attrMask == 0 || (attrMask & (1 << (int)attr)) != 0) && IsTargetTypeOfAttackType(attackType, buffType3))
+                    if ((attrMask == 0 || (attrMask & (1 << (int)attr)) != 0) && IsTargetTypeOfAttackType(attackType, buffType))
                     {
                         skillDef = prm3;
                         break;
