@@ -374,8 +374,7 @@ public class GameFactory : AbstractFactory
 				for (int i = 0; i < 4; ++i) {
 					instance.unitHpStackArray[i] = new Stack<GameObject>();
 				}
-				int prefabCount = 0;
-				prefabCount = instance.animEffPrefab.Length;
+				int prefabCount = instance.animEffPrefab.Length;
 				instance.animEffStack = new Stack<GameObject>[prefabCount];
 				for (int i = 0; i < prefabCount; ++i) {
 					instance.animEffStack[i] = new Stack<GameObject>();
