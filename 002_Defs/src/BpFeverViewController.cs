@@ -12,8 +12,8 @@ public class BpFeverViewController : MonoBehaviour, IOverlayView
 	/// </summary>
 	public void Play(Action finish)
 	{
-		AnimationController component = base.gameObject.GetComponent<AnimationController>();
-		component.Play("bpfever", delegate
+		AnimationController anim = base.gameObject.GetComponent<AnimationController>();
+		anim.Play("bpfever", delegate
 		{
 			if (finish != null)
 			{

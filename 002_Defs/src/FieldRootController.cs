@@ -1931,11 +1931,11 @@ public class FieldRootController : GameMainSubController
 
                 // An abstract position places exactly one object. A layout position places a
                 // random count between min and max.
-                int num = isAbs ? 1 : Mathfx.Range(Mathfx.Rkey.FieldObject, model.min, model.max + 1);
-                for (int j = 0; j < num && 0 < fieldList.Count;)
+                int attempts = isAbs ? 1 : Mathfx.Range(Mathfx.Rkey.FieldObject, model.min, model.max + 1);
+                for (int j = 0; j < attempts && 0 < fieldList.Count;)
                 {
                     // Each pick removes its candidate, so no cell is chosen twice. A rejected pick
-                    // still uses up one of the num attempts.
+                    // still uses up one of the attempts.
                     int index = isAbs ? 0 : Mathfx.Range(Mathfx.Rkey.FieldObject, 0, fieldList.Count);
 
                     FieldRootController.StFieldData fdata = fieldList[index];
@@ -1948,8 +1948,8 @@ public class FieldRootController : GameMainSubController
                         var units = this.gameMain.UnitRoot.GetPlayerUnits(false, false);
                         // Blocking objects are placed only if every unit on both sides can still
                         // move afterwards.
-                        bool b = this.CanMove(units, fdata.col, fdata.row, FieldObjController.ChkCanMove(model.objId));
-                        if (!b)
+                        bool canMove = this.CanMove(units, fdata.col, fdata.row, FieldObjController.ChkCanMove(model.objId));
+                        if (!canMove)
                         {
                             // プレイヤーが進めないなら配置しない
                             j++;
@@ -1957,8 +1957,8 @@ public class FieldRootController : GameMainSubController
                         }
                         // 敵が進めるか
                         units = this.gameMain.UnitRoot.GetEnemyUnits(false, false);
-                        b = this.CanMove(units, fdata.col, fdata.row, FieldObjController.ChkCanMove(model.objId));
-                        if (!b)
+                        canMove = this.CanMove(units, fdata.col, fdata.row, FieldObjController.ChkCanMove(model.objId));
+                        if (!canMove)
                         {
                             // 敵が進めないなら配置しない
                             j++;
@@ -3595,25 +3595,25 @@ public class FieldRootController : GameMainSubController
         finishNextAreaAnimation = callback;
         // The delay before scrolling lets the removal animations finish. The last matching step
         // sets the value, so any removal of a slate, item or trap gives 0.5 s.
-        float num = 0.0f;
+        float delay = 0.0f;
         if (RemoveFieldObj(true))
         {
-            num = areaMoveAnimationTime;
+            delay = areaMoveAnimationTime;
         }
         if (LostSlate(true))
         {
-            num = 0.5f;
+            delay = 0.5f;
         }
         if (LostFieldItems(true))
         {
-            num = 0.5f;
+            delay = 0.5f;
         }
         if (RemoveFieldSkill(true))
         {
-            num = 0.5f;
+            delay = 0.5f;
         }
-        StartCoroutine(GoNextAreaMove(num));
-        return num;
+        StartCoroutine(GoNextAreaMove(delay));
+        return delay;
     }
 
     private IEnumerator GoNextAreaMove(float delayTime)
