@@ -4321,8 +4321,8 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
         {
             return false;
         }
-        float num = UnityEngine.Random.Range(0, DEFAULT_YELL_ATK_RATE);
-        if (num >= FloorModel.slateProb)
+        float roll = UnityEngine.Random.Range(0, DEFAULT_YELL_ATK_RATE);
+        if (roll >= FloorModel.slateProb)
         {
             return false;
         }

@@ -354,8 +354,8 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         {
             return 0;
         }
-        int value = soulHelper.GetValue(UnitSoulHelper.SoulType.GetTpUp);
-        if (Mathfx.Range(Mathfx.Rkey.Soul, 0, 100) >= value)
+        int tpUpChance = soulHelper.GetValue(UnitSoulHelper.SoulType.GetTpUp);
+        if (Mathfx.Range(Mathfx.Rkey.Soul, 0, 100) >= tpUpChance)
         {
             return 0;
         }
@@ -748,18 +748,18 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         // entry for this Uid. Each needs its own minimum combo count.
         if (isCombo && dmg > 0 && HasDrainL && totalComboNum >= leaderSkillHelper.GetDrainComboNum(false))
         {
-            SkillCounterData value = UnityUtility.GetValue<int, SkillCounterData>(HpDrainDic, Uid, null);
-            if (value != null)
+            SkillCounterData drainData = UnityUtility.GetValue<int, SkillCounterData>(HpDrainDic, Uid, null);
+            if (drainData != null)
             {
-                value.totaldmg = (long)(value.totaldmg + dmg).Val;
+                drainData.totaldmg = (long)(drainData.totaldmg + dmg).Val;
             }
             else
             {
-                value = new SkillCounterData();
-                value.totaldmg = (long)dmg.Val;
+                drainData = new SkillCounterData();
+                drainData.totaldmg = (long)dmg.Val;
             }
-            value.option = totalComboNum;
-            HpDrainDic[Uid] = value;
+            drainData.option = totalComboNum;
+            HpDrainDic[Uid] = drainData;
         }
         if (isCombo && dmg > 0 && HasDrainF && totalComboNum >= leaderSkillHelper.GetDrainComboNum(true))
         {
@@ -875,10 +875,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             while (enumerator.MoveNext())
             {
                 int attackerUid = enumerator.Current;
-                int value = buffHelper.GetValue<int>(BuffType.DamageSkillCounter);
+                int buffValue = buffHelper.GetValue<int>(BuffType.DamageSkillCounter);
                 // Each reflected damage is the total damage stored for that attacker, scaled by
                 // the reflect percentage taken from the buff value.
-                Dmg dmg = new Dmg(SkillCounterDic[attackerUid].totaldmg) * (UnitBuffHelper.SkillDamageCounterReflectVal(value) / 100.0);
+                Dmg dmg = new Dmg(SkillCounterDic[attackerUid].totaldmg) * (UnitBuffHelper.SkillDamageCounterReflectVal(buffValue) / 100.0);
                 UnitController unitController = unitRoot.GetUnitController(attackerUid);
                 if (!(unitController == null) && !unitController.Dead && !unitController.Grave)
                 {
