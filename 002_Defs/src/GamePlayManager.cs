@@ -2638,11 +2638,11 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
                 while (true)
                 {
                     string key = "totalPawn" + UnityUtility.NumString(pawnIndex);
-                    int value = UnityUtility.GetValue<string, int>(intDic, key, -1);
-                    if (value >= 0 && pawnIndex < 8)
+                    int pawn = UnityUtility.GetValue<string, int>(intDic, key, -1);
+                    if (pawn >= 0 && pawnIndex < 8)
                     {
-                        totalPawn.Add(value);
-                        showTotalPawn.Add(value);
+                        totalPawn.Add(pawn);
+                        showTotalPawn.Add(pawn);
                     }
                     else
                     {

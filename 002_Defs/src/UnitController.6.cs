@@ -520,14 +520,14 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                     // Cross-counter damage ignores this unit's own attack. It is the total damage
                     // previously recorded against this target times the CrossCounter buff percent.
                     // With no buff, or no record for the target, it falls to the floor of 1.
-                    double value = (HasBuff(BuffType.CrossCounter) ? buffHelper.GetValue<int>(BuffType.CrossCounter) : 0) / 100.0;
+                    double crossCounterRate = (HasBuff(BuffType.CrossCounter) ? buffHelper.GetValue<int>(BuffType.CrossCounter) : 0) / 100.0;
                     SkillCounterData ccdata = UnityUtility.GetValue<int, SkillCounterData>(CrossCounterDic, target.unit.Uid, null);
                     long baseDmg = ccdata != null ? ccdata.totaldmg : 0L;
                     double antiAirRate = 1.0;
                     if (IsFKillerDmgUpEnemy && target.unit.HasAbility(Ability.Flying) && HasAbility(Ability.FlyingKiller)) {
                         antiAirRate = Ability.Config.AntiAir.DmgRate;
                     }
-                    defdmg = new Dmg(baseDmg * value * antiAirRate);
+                    defdmg = new Dmg(baseDmg * crossCounterRate * antiAirRate);
                     // Minimize(1) keeps at least 1 damage even when the stored total or the buff
                     // is zero.
                     defdmg.Minimize(1L);

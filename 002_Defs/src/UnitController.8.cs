@@ -125,8 +125,8 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	{
 		if (HasBuffWithIgnoreCheck(BuffType.DamageSkillCounter))
 		{
-			int value = buffHelper.GetValue<int>(BuffType.DamageSkillCounter);
-			PlaySkillDamageCounterEffect(UnitBuffHelper.SkillDamageCounterGuardVal(value));
+			int buffValue = buffHelper.GetValue<int>(BuffType.DamageSkillCounter);
+			PlaySkillDamageCounterEffect(UnitBuffHelper.SkillDamageCounterGuardVal(buffValue));
 		}
 	}
 
