@@ -514,10 +514,9 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
             }
         }
         UnitController beforeCharaTransform = (deadCharaTransformTarget != null) ? this.unitRoot.GetUnitController(deadCharaTransformTarget.Uid) : null;
-        GameUnitModel transforedCharacter = null;
         // This needs a target to have been found. deadCharaTransformTarget is dereferenced here
         // without a null check.
-        transforedCharacter = GamePlayManager.Instance.Enemy.DeadNextUnits[deadCharaTransformTarget.TransformUid];
+        GameUnitModel transforedCharacter = GamePlayManager.Instance.Enemy.DeadNextUnits[deadCharaTransformTarget.TransformUid];
         transforedCharacter.transformShowVisualType = transformHideVisualType;
         transforedCharacter.SetLastIndex(deadCharaTransformTarget.LastCol, deadCharaTransformTarget.LastRow);
         List<UnitController> playerUnits2 = this.unitRoot.GetPlayerUnits(false, false);

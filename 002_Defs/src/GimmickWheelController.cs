@@ -738,10 +738,8 @@ public class GimmickWheelController : GimmickBehaviour
 	/// <summary>メテオの無効判定.</summary>
 	private bool IsMeteoInvalid()
 	{
-		GimmickAreaInfo.tCell	cell;
-		cell = new GimmickAreaInfo.tCell();
-		bool	t_checkFlag = false;
-		t_checkFlag = pGmkAreaInfo.GetCell( data.col , data.row , ref cell );
+		GimmickAreaInfo.tCell	cell = new GimmickAreaInfo.tCell();
+		bool	t_checkFlag = pGmkAreaInfo.GetCell( data.col , data.row , ref cell );
 		if( t_checkFlag && pTgtUnit != null )
 		{
 			// Protection is per side: the cell must carry the flag that matches the target unit's
