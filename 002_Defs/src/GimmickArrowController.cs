@@ -256,9 +256,9 @@ public class GimmickArrowController : GimmickBehaviour
 	private bool IsMeteoInvalid()
 	{
 		GimmickAreaInfo.tCell tCell = default(GimmickAreaInfo.tCell);
-		bool cell = this.pGmkAreaInfo.GetCell(this.data.col, this.data.row, ref tCell);
+		bool inArea = this.pGmkAreaInfo.GetCell(this.data.col, this.data.row, ref tCell);
 		// A cell outside the area, where GetCell returns false, is never protected.
-		if (cell && null != this.pTgtUnit)
+		if (inArea && null != this.pTgtUnit)
 		{
 			if (this.pTgtUnit.Stand == GameUtility.UnitStand.Player && tCell.IsFlag(GimmickAreaInfo.eFLAG.MeteoInvalid_PL))
 			{

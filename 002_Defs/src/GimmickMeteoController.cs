@@ -329,8 +329,8 @@ public class GimmickMeteoController : GimmickBehaviour
 	private bool IsMeteoInvalid()
 	{
 		GimmickAreaInfo.tCell tCell = new GimmickAreaInfo.tCell();
-		bool cell = this.pGmkAreaInfo.GetCell(this.data.col, this.data.row, ref tCell);
-		if (cell && this.pTgtUnit != null)
+		bool inArea = this.pGmkAreaInfo.GetCell(this.data.col, this.data.row, ref tCell);
+		if (inArea && this.pTgtUnit != null)
 		{
 			if (this.pTgtUnit.Stand == GameUtility.UnitStand.Player && tCell.IsFlag(GimmickAreaInfo.eFLAG.MeteoInvalid_PL))
 			{
