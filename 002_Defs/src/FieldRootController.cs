@@ -3269,23 +3269,19 @@ public class FieldRootController : GameMainSubController
         // group.
         if (dicFor_GetAbilityShowActions.Count == 0)
         {
-            AbilityGuideAction action4;
-            action4 = new AbilityGuideAction(OnDefUpperAbilityRange);
+            AbilityGuideAction action4 = new AbilityGuideAction(OnDefUpperAbilityRange);
             this.dicFor_GetAbilityShowActions[6] = action4;           //  6 * 溶岩の守り
             this.dicFor_GetAbilityShowActions[5] = action4;           //  5 * 毒沼の守り
             this.dicFor_GetAbilityShowActions[4] = action4;           //  4 * 瀑布の守り
-            AbilityGuideAction action44;
-            action44 = new AbilityGuideAction(OnMeteoInvalidAbilityRange);
+            AbilityGuideAction action44 = new AbilityGuideAction(OnMeteoInvalidAbilityRange);
             this.dicFor_GetAbilityShowActions[46] = action44;         // 46 * 舞い降りる隕石無効
             this.dicFor_GetAbilityShowActions[45] = action44;         // 45 * 飛来する隕石無効
             this.dicFor_GetAbilityShowActions[44] = action44;         // 44 * 隕石無効の加護
-            AbilityGuideAction action47;
-            action47 = new AbilityGuideAction(OnTrapReleaseAbilityRange);
+            AbilityGuideAction action47 = new AbilityGuideAction(OnTrapReleaseAbilityRange);
             this.dicFor_GetAbilityShowActions[49] = action47;         // 49 * トラップ超破壊
             this.dicFor_GetAbilityShowActions[48] = action47;         // 48 * トラップ解除
             this.dicFor_GetAbilityShowActions[47] = action47;         // 47 * トラップ無効
-            AbilityGuideAction action66;
-            action66 = new AbilityGuideAction(OnItemAbsorbAbilityRange);
+            AbilityGuideAction action66 = new AbilityGuideAction(OnItemAbsorbAbilityRange);
             this.dicFor_GetAbilityShowActions[68] = action66;         // 68 * アイテム共有（ハート）
             this.dicFor_GetAbilityShowActions[67] = action66;         // 67 * アイテム共有（ハート以外）
             this.dicFor_GetAbilityShowActions[66] = action66;         // 66 * ハート増加
@@ -3298,23 +3294,19 @@ public class FieldRootController : GameMainSubController
     {
         if (ret_GetAbilityHideActions.Count == 0)
         {
-            AbilityGuideAction action4;
-            action4 = new AbilityGuideAction(OffDefUpperAbilityRange);
+            AbilityGuideAction action4 = new AbilityGuideAction(OffDefUpperAbilityRange);
             this.ret_GetAbilityHideActions[6] = action4;           //  6 * 溶岩の守り
             this.ret_GetAbilityHideActions[5] = action4;           //  5 * 毒沼の守り
             this.ret_GetAbilityHideActions[4] = action4;           //  4 * 瀑布の守り
-            AbilityGuideAction action44;
-            action44 = new AbilityGuideAction(OffMeteoInvalidAbilityRange);
+            AbilityGuideAction action44 = new AbilityGuideAction(OffMeteoInvalidAbilityRange);
             this.ret_GetAbilityHideActions[46] = action44;         // 46 * 舞い降りる隕石無効
             this.ret_GetAbilityHideActions[45] = action44;         // 45 * 飛来する隕石無効
             this.ret_GetAbilityHideActions[44] = action44;         // 44 * 隕石無効の加護
-            AbilityGuideAction action47;
-            action47 = new AbilityGuideAction(OffTrapReleaseAbilityRange);
+            AbilityGuideAction action47 = new AbilityGuideAction(OffTrapReleaseAbilityRange);
             this.ret_GetAbilityHideActions[49] = action47;         // 49 * トラップ超破壊
             this.ret_GetAbilityHideActions[48] = action47;         // 48 * トラップ解除
             this.ret_GetAbilityHideActions[47] = action47;         // 47 * トラップ無効
-            AbilityGuideAction action66;
-            action66 = new AbilityGuideAction(OffItemAbsorbAbilityRange);
+            AbilityGuideAction action66 = new AbilityGuideAction(OffItemAbsorbAbilityRange);
             this.ret_GetAbilityHideActions[68] = action66;         // 68 * アイテム共有（ハート）
             this.ret_GetAbilityHideActions[67] = action66;         // 67 * アイテム共有（ハート以外）
             this.ret_GetAbilityHideActions[66] = action66;         // 66 * ハート増加
