@@ -125,7 +125,7 @@ public class GameAISkillBuffUp : GameAISkill
 				return false;
 			}
 		}
-		#region Fix #1103 #1126 状態異常を解除する味方のみの範囲を設定するとメモリ不足になる問題を修正
+		#region Fix 状態異常を解除する味方のみの範囲を設定するとメモリ不足になる問題を修正
 		bool isCure = (skill.cid == 2);
 		// Cures whose prm1 is 68 or above may aim at the opposite side when the reverse-target
 		// option bit is set; other skills always target the user's own side.
@@ -152,7 +152,7 @@ public class GameAISkillBuffUp : GameAISkill
 			// 攻撃対象がいない場合は条件判定をしない
 			return false;
 		}
-		#endregion // #1103 #1126 状態異常を解除する味方のみの範囲を設定するとメモリ不足になる問題を修正
+		#endregion // 状態異常を解除する味方のみの範囲を設定するとメモリ不足になる問題を修正
 
 		// At full charge a normal skill fires whenever anyone is in range, skipping the per-buff
 		// checks below; the force-buff test only matters when the list is empty.

@@ -125,7 +125,7 @@ public class GameAISkillHpRev : GameAISkill
 			return false;
 		}
 
-		// #1135 使える時はデフォ挙動して必中チェックしない
+		// 使える時はデフォ挙動して必中チェックしない
 		if ( ! GamePlayManager.IsBattle) { // AI作成時はバトル画面ではない
 			return true;
 		}
