@@ -166,80 +166,80 @@ public abstract class GameAISkill
     private List<AIUnit> SkillRange4TL(int col, int row, AIUnit[,] units, bool ignoreSelf, int skillId)
     {
         this.ret_targets_list.Clear();
-        int index1 = col - 1;
-        int index2 = row - 1;
-        if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null)
-            this.ret_targets_list.Add(units[index1, index2]);
+        int targetCol = col - 1;
+        int targetRow = row - 1;
+        if (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null)
+            this.ret_targets_list.Add(units[targetCol, targetRow]);
         return this.ret_targets_list;
     }
 
     private List<AIUnit> SkillRange4T(int col, int row, AIUnit[,] units, bool ignoreSelf, int skillId)
     {
         this.ret_targets_list.Clear();
-        int index1 = col - 1;
-        int index2 = row;
-        if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null)
-            this.ret_targets_list.Add(units[index1, index2]);
+        int targetCol = col - 1;
+        int targetRow = row;
+        if (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null)
+            this.ret_targets_list.Add(units[targetCol, targetRow]);
         return this.ret_targets_list;
     }
 
     private List<AIUnit> SkillRange4TR(int col, int row, AIUnit[,] units, bool ignoreSelf, int skillId)
     {
         this.ret_targets_list.Clear();
-        int index1 = col - 1;
-        int index2 = row + 1;
-        if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null)
-            this.ret_targets_list.Add(units[index1, index2]);
+        int targetCol = col - 1;
+        int targetRow = row + 1;
+        if (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null)
+            this.ret_targets_list.Add(units[targetCol, targetRow]);
         return this.ret_targets_list;
     }
 
     private List<AIUnit> SkillRange4L(int col, int row, AIUnit[,] units, bool ignoreSelf, int skillId)
     {
         this.ret_targets_list.Clear();
-        int index1 = col;
-        int index2 = row - 1;
-        if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null)
-            this.ret_targets_list.Add(units[index1, index2]);
+        int targetCol = col;
+        int targetRow = row - 1;
+        if (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null)
+            this.ret_targets_list.Add(units[targetCol, targetRow]);
         return this.ret_targets_list;
     }
 
     private List<AIUnit> SkillRange4R(int col, int row, AIUnit[,] units, bool ignoreSelf, int skillId)
     {
         this.ret_targets_list.Clear();
-        int index1 = col;
-        int index2 = row + 1;
-        if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null)
-            this.ret_targets_list.Add(units[index1, index2]);
+        int targetCol = col;
+        int targetRow = row + 1;
+        if (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null)
+            this.ret_targets_list.Add(units[targetCol, targetRow]);
         return this.ret_targets_list;
     }
 
     private List<AIUnit> SkillRange4LB(int col, int row, AIUnit[,] units, bool ignoreSelf, int skillId)
     {
         this.ret_targets_list.Clear();
-        int index1 = col + 1;
-        int index2 = row - 1;
-        if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null)
-            this.ret_targets_list.Add(units[index1, index2]);
+        int targetCol = col + 1;
+        int targetRow = row - 1;
+        if (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null)
+            this.ret_targets_list.Add(units[targetCol, targetRow]);
         return this.ret_targets_list;
     }
 
     private List<AIUnit> SkillRange4B(int col, int row, AIUnit[,] units, bool ignoreSelf, int skillId)
     {
         this.ret_targets_list.Clear();
-        int index1 = col + 1;
-        int index2 = row;
-        if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null)
-            this.ret_targets_list.Add(units[index1, index2]);
+        int targetCol = col + 1;
+        int targetRow = row;
+        if (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null)
+            this.ret_targets_list.Add(units[targetCol, targetRow]);
         return this.ret_targets_list;
     }
 
     private List<AIUnit> SkillRange4RB(int col, int row, AIUnit[,] units, bool ignoreSelf, int skillId)
     {
         this.ret_targets_list.Clear();
-        int index1 = col + 1;
-        int index2 = row + 1;
-        if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null)
-            this.ret_targets_list.Add(units[index1, index2]);
+        int targetCol = col + 1;
+        int targetRow = row + 1;
+        if (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null)
+            this.ret_targets_list.Add(units[targetCol, targetRow]);
         return this.ret_targets_list;
     }
 
@@ -254,10 +254,10 @@ public abstract class GameAISkill
         {
             if (index != col)
             {
-                int index1 = index;
-                int index2 = row;
-                if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null && (!ignoreSelf || index1 != col || index2 != row))
-                    this.ret_targets_list.Add(units[index1, index2]);
+                int targetCol = index;
+                int targetRow = row;
+                if (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null && (!ignoreSelf || targetCol != col || targetRow != row))
+                    this.ret_targets_list.Add(units[targetCol, targetRow]);
             }
         }
         return this.ret_targets_list;
@@ -273,10 +273,10 @@ public abstract class GameAISkill
         {
             if (index != row)
             {
-                int index1 = col;
-                int index2 = index;
-                if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null && (!ignoreSelf || index1 != col || index2 != row))
-                    this.ret_targets_list.Add(units[index1, index2]);
+                int targetCol = col;
+                int targetRow = index;
+                if (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null && (!ignoreSelf || targetCol != col || targetRow != row))
+                    this.ret_targets_list.Add(units[targetCol, targetRow]);
             }
         }
         return this.ret_targets_list;
@@ -292,12 +292,12 @@ public abstract class GameAISkill
         int upLeftStep = 0;
         while (true)
         {
-            int index1 = col - (upLeftStep + 1);
-            int index2 = row - (upLeftStep + 1);
-            if (index1 >= 0 && index2 >= 0)
+            int targetCol = col - (upLeftStep + 1);
+            int targetRow = row - (upLeftStep + 1);
+            if (targetCol >= 0 && targetRow >= 0)
             {
-                if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null && (!ignoreSelf || index1 != col || index2 != row))
-                    this.ret_targets_list.Add(units[index1, index2]);
+                if (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null && (!ignoreSelf || targetCol != col || targetRow != row))
+                    this.ret_targets_list.Add(units[targetCol, targetRow]);
                 ++upLeftStep;
             }
             else
@@ -306,12 +306,12 @@ public abstract class GameAISkill
         int downRightStep = 0;
         while (true)
         {
-            int index1 = col + (downRightStep + 1);
-            int index2 = row + (downRightStep + 1);
-            if (index1 < GamePlayManager.F_COL && index2 < GamePlayManager.F_ROW)
+            int targetCol = col + (downRightStep + 1);
+            int targetRow = row + (downRightStep + 1);
+            if (targetCol < GamePlayManager.F_COL && targetRow < GamePlayManager.F_ROW)
             {
-                if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null && (!ignoreSelf || index1 != col || index2 != row))
-                    this.ret_targets_list.Add(units[index1, index2]);
+                if (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null && (!ignoreSelf || targetCol != col || targetRow != row))
+                    this.ret_targets_list.Add(units[targetCol, targetRow]);
                 ++downRightStep;
             }
             else
@@ -329,12 +329,12 @@ public abstract class GameAISkill
         int upRightStep = 0;
         while (true)
         {
-            int index1 = col - (upRightStep + 1);
-            int index2 = row + (upRightStep + 1);
-            if (index1 >= 0 && index2 < GamePlayManager.F_ROW)
+            int targetCol = col - (upRightStep + 1);
+            int targetRow = row + (upRightStep + 1);
+            if (targetCol >= 0 && targetRow < GamePlayManager.F_ROW)
             {
-                if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null && (!ignoreSelf || index1 != col || index2 != row))
-                    this.ret_targets_list.Add(units[index1, index2]);
+                if (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null && (!ignoreSelf || targetCol != col || targetRow != row))
+                    this.ret_targets_list.Add(units[targetCol, targetRow]);
                 ++upRightStep;
             }
             else
@@ -343,12 +343,12 @@ public abstract class GameAISkill
         int downLeftStep = 0;
         while (true)
         {
-            int index1 = col + (downLeftStep + 1);
-            int index2 = row - (downLeftStep + 1);
-            if (index1 < GamePlayManager.F_COL && index2 >= 0)
+            int targetCol = col + (downLeftStep + 1);
+            int targetRow = row - (downLeftStep + 1);
+            if (targetCol < GamePlayManager.F_COL && targetRow >= 0)
             {
-                if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null && (!ignoreSelf || index1 != col || index2 != row))
-                    this.ret_targets_list.Add(units[index1, index2]);
+                if (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null && (!ignoreSelf || targetCol != col || targetRow != row))
+                    this.ret_targets_list.Add(units[targetCol, targetRow]);
                 ++downLeftStep;
             }
             else
@@ -365,11 +365,11 @@ public abstract class GameAISkill
     private List<AIUnit> SkillRange4ALL(int col, int row, AIUnit[,] units, bool ignoreSelf, int skillId)
     {
         this.ret_targets_list.Clear();
-        for (int index1 = 0; index1 < GamePlayManager.F_COL; ++index1)
+        for (int targetCol = 0; targetCol < GamePlayManager.F_COL; ++targetCol)
         {
-            for (int index2 = 0; index2 < GamePlayManager.F_ROW; ++index2)
+            for (int targetRow = 0; targetRow < GamePlayManager.F_ROW; ++targetRow)
             {
-                if (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null && (!ignoreSelf || index1 != col || index2 != row))
+                if (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null && (!ignoreSelf || targetCol != col || targetRow != row))
                 {
                     SkillMasterModel skill = MasterManager.Instance.GetSkill(skillId);
                     if (skill != null)
@@ -378,11 +378,11 @@ public abstract class GameAISkill
                         {
                             // MType 5 reads absoRge5x5; any other MType reads absoRge4x4.
                             int rangeBits = GamePlayManager.MType != 5 ? skill.absoRge4x4 : skill.absoRge5x5;
-                            if ((rangeBits & 1 << index1 * GamePlayManager.F_ROW + index2 + 1) > 0)
-                                this.ret_targets_list.Add(units[index1, index2]);
+                            if ((rangeBits & 1 << targetCol * GamePlayManager.F_ROW + targetRow + 1) > 0)
+                                this.ret_targets_list.Add(units[targetCol, targetRow]);
                         }
                         else
-                            this.ret_targets_list.Add(units[index1, index2]);
+                            this.ret_targets_list.Add(units[targetCol, targetRow]);
                     }
                 }
             }
@@ -397,12 +397,12 @@ public abstract class GameAISkill
     private List<AIUnit> SkillRangeL3(int col, int row, AIUnit[,] units, bool ignoreSelf, int skillId)
     {
         this.ret_targets_list.Clear();
-        for (int index1 = 0; index1 < GamePlayManager.F_COL; ++index1)
+        for (int targetCol = 0; targetCol < GamePlayManager.F_COL; ++targetCol)
         {
-            for (int index2 = 0; index2 < GamePlayManager.F_ROW; ++index2)
+            for (int targetRow = 0; targetRow < GamePlayManager.F_ROW; ++targetRow)
             {
-                if (index2 < row && index1 >= col - 1 && index1 <= col + 1 && (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null) && (!ignoreSelf || index1 != col || index2 != row))
-                    this.ret_targets_list.Add(units[index1, index2]);
+                if (targetRow < row && targetCol >= col - 1 && targetCol <= col + 1 && (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null) && (!ignoreSelf || targetCol != col || targetRow != row))
+                    this.ret_targets_list.Add(units[targetCol, targetRow]);
             }
         }
         return this.ret_targets_list;
@@ -414,12 +414,12 @@ public abstract class GameAISkill
     private List<AIUnit> SkillRangeR3(int col, int row, AIUnit[,] units, bool ignoreSelf, int skillId)
     {
         this.ret_targets_list.Clear();
-        for (int index1 = 0; index1 < GamePlayManager.F_COL; ++index1)
+        for (int targetCol = 0; targetCol < GamePlayManager.F_COL; ++targetCol)
         {
-            for (int index2 = 0; index2 < GamePlayManager.F_ROW; ++index2)
+            for (int targetRow = 0; targetRow < GamePlayManager.F_ROW; ++targetRow)
             {
-                if (index2 > row && index1 >= col - 1 && index1 <= col + 1 && (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null) && (!ignoreSelf || index1 != col || index2 != row))
-                    this.ret_targets_list.Add(units[index1, index2]);
+                if (targetRow > row && targetCol >= col - 1 && targetCol <= col + 1 && (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null) && (!ignoreSelf || targetCol != col || targetRow != row))
+                    this.ret_targets_list.Add(units[targetCol, targetRow]);
             }
         }
         return this.ret_targets_list;
@@ -431,12 +431,12 @@ public abstract class GameAISkill
     private List<AIUnit> SkillRangeL1(int col, int row, AIUnit[,] units, bool ignoreSelf, int skillId)
     {
         this.ret_targets_list.Clear();
-        for (int index1 = 0; index1 < GamePlayManager.F_COL; ++index1)
+        for (int targetCol = 0; targetCol < GamePlayManager.F_COL; ++targetCol)
         {
-            for (int index2 = 0; index2 < GamePlayManager.F_ROW; ++index2)
+            for (int targetRow = 0; targetRow < GamePlayManager.F_ROW; ++targetRow)
             {
-                if (index2 < row && index1 == col && (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null) && (!ignoreSelf || index1 != col || index2 != row))
-                    this.ret_targets_list.Add(units[index1, index2]);
+                if (targetRow < row && targetCol == col && (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null) && (!ignoreSelf || targetCol != col || targetRow != row))
+                    this.ret_targets_list.Add(units[targetCol, targetRow]);
             }
         }
         return this.ret_targets_list;
@@ -448,12 +448,12 @@ public abstract class GameAISkill
     private List<AIUnit> SkillRangeR1(int col, int row, AIUnit[,] units, bool ignoreSelf, int skillId)
     {
         this.ret_targets_list.Clear();
-        for (int index1 = 0; index1 < GamePlayManager.F_COL; ++index1)
+        for (int targetCol = 0; targetCol < GamePlayManager.F_COL; ++targetCol)
         {
-            for (int index2 = 0; index2 < GamePlayManager.F_ROW; ++index2)
+            for (int targetRow = 0; targetRow < GamePlayManager.F_ROW; ++targetRow)
             {
-                if (index2 > row && index1 == col && (GamePlayManager.IsInArea(index1, index2) && units[index1, index2] != null) && (!ignoreSelf || index1 != col || index2 != row))
-                    this.ret_targets_list.Add(units[index1, index2]);
+                if (targetRow > row && targetCol == col && (GamePlayManager.IsInArea(targetCol, targetRow) && units[targetCol, targetRow] != null) && (!ignoreSelf || targetCol != col || targetRow != row))
+                    this.ret_targets_list.Add(units[targetCol, targetRow]);
             }
         }
         return this.ret_targets_list;
