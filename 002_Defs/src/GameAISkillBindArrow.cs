@@ -20,11 +20,11 @@ public class GameAISkillBindArrow : GameAISkill
     /// </summary>
     public override bool DoAction(int skillPlayer, AIUnit[,] units, bool isChain, int skillOrder, bool isAwakenSkill)
     {
-        for (int index1 = 0; index1 < GamePlayManager.F_COL; ++index1)
+        for (int col = 0; col < GamePlayManager.F_COL; ++col)
         {
-            for (int index2 = 0; index2 < GamePlayManager.F_ROW; ++index2)
+            for (int row = 0; row < GamePlayManager.F_ROW; ++row)
             {
-                AIUnit aiUnit = units[index1, index2];
+                AIUnit aiUnit = units[col, row];
                 if (aiUnit != null)
                 {
                     UnitController unit = aiUnit.unit;
@@ -43,7 +43,7 @@ public class GameAISkillBindArrow : GameAISkill
                             }
                             else if (unit.AWK_SType == 0)
                                 return false;
-                            if (this.IsTarget(index1, index2, units, unit.AwakenSkill, unit.AWK_SKind, unit.AWK_SkillRange, unit.Stand, false, skillOrder) || this.IsTarget(index1, index2, units, unit.AwakenSkill2, unit.AWK_SKind2, unit.AWK_SkillRange2, unit.Stand, true, skillOrder))
+                            if (this.IsTarget(col, row, units, unit.AwakenSkill, unit.AWK_SKind, unit.AWK_SkillRange, unit.Stand, false, skillOrder) || this.IsTarget(col, row, units, unit.AwakenSkill2, unit.AWK_SKind2, unit.AWK_SkillRange2, unit.Stand, true, skillOrder))
                                 return true;
                         }
                         else
@@ -58,7 +58,7 @@ public class GameAISkillBindArrow : GameAISkill
                             }
                             else if (unit.SType == 0)
                                 return false;
-                            if (this.IsTarget(index1, index2, units, unit.Skill, unit.SKind, unit.SkillRange, unit.Stand, false, skillOrder) || this.IsTarget(index1, index2, units, unit.Skill2, unit.SKind2, unit.SkillRange2, unit.Stand, true, skillOrder))
+                            if (this.IsTarget(col, row, units, unit.Skill, unit.SKind, unit.SkillRange, unit.Stand, false, skillOrder) || this.IsTarget(col, row, units, unit.Skill2, unit.SKind2, unit.SkillRange2, unit.Stand, true, skillOrder))
                                 return true;
                         }
                     }

@@ -16,11 +16,11 @@ public class GameAISkillBuffDown : GameAISkill
 
     public override bool DoAction(int skillPlayer, AIUnit[,] units, bool isChain, int skillOrder, bool isAwakenSkill)
     {
-        for (int index1 = 0; index1 < GamePlayManager.F_COL; ++index1)
+        for (int col = 0; col < GamePlayManager.F_COL; ++col)
         {
-            for (int index2 = 0; index2 < GamePlayManager.F_ROW; ++index2)
+            for (int row = 0; row < GamePlayManager.F_ROW; ++row)
             {
-                AIUnit aiUnit = units[index1, index2];
+                AIUnit aiUnit = units[col, row];
                 if (aiUnit != null)
                 {
                     UnitController unit = aiUnit.unit;
@@ -37,7 +37,7 @@ public class GameAISkillBuffDown : GameAISkill
                             }
                             else if (unit.AWK_SType == 0)
                                 return false;
-                            if (this.IsTarget(index1, index2, units, unit.AwakenSkill, unit.AWK_SKind, unit.AWK_SkillRange, unit.Stand, false, skillOrder, isAwakenSkill, unit) || this.IsTarget(index1, index2, units, unit.AwakenSkill2, unit.AWK_SKind2, unit.AWK_SkillRange2, unit.Stand, true, skillOrder, isAwakenSkill, unit))
+                            if (this.IsTarget(col, row, units, unit.AwakenSkill, unit.AWK_SKind, unit.AWK_SkillRange, unit.Stand, false, skillOrder, isAwakenSkill, unit) || this.IsTarget(col, row, units, unit.AwakenSkill2, unit.AWK_SKind2, unit.AWK_SkillRange2, unit.Stand, true, skillOrder, isAwakenSkill, unit))
                                 return true;
                         }
                         else
@@ -51,7 +51,7 @@ public class GameAISkillBuffDown : GameAISkill
                             }
                             else if (unit.SType == 0)
                                 return false;
-                            if (this.IsTarget(index1, index2, units, unit.Skill, unit.SKind, unit.SkillRange, unit.Stand, false, skillOrder, isAwakenSkill, unit) || this.IsTarget(index1, index2, units, unit.Skill2, unit.SKind2, unit.SkillRange2, unit.Stand, true, skillOrder, isAwakenSkill, unit))
+                            if (this.IsTarget(col, row, units, unit.Skill, unit.SKind, unit.SkillRange, unit.Stand, false, skillOrder, isAwakenSkill, unit) || this.IsTarget(col, row, units, unit.Skill2, unit.SKind2, unit.SkillRange2, unit.Stand, true, skillOrder, isAwakenSkill, unit))
                                 return true;
                         }
                     }
