@@ -98,13 +98,13 @@ public class GameAISkillTripleBuffDebuff : GameAISkill
             return false;
 
         // Both stand arguments are the user's own stand, so targeting is never reversed here.
-        List<AIUnit> units2 = GetTargetUnit(col, row, skillrange, units, userStand, userStand, skillId);
+        List<AIUnit> targetUnits = GetTargetUnit(col, row, skillrange, units, userStand, userStand, skillId);
 
-        if (units2 == null) return false;
+        if (targetUnits == null) return false;
 
-        for (int i = 0; i < units2.Count; ++i)
+        for (int i = 0; i < targetUnits.Count; ++i)
         {
-            var x = units2[i]; //味方ひとりにつき
+            var x = targetUnits[i]; //味方ひとりにつき
             for (int j = 0; j < 3; ++j)
             {
                 //付与されるバフ

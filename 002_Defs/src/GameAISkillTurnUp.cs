@@ -82,13 +82,13 @@ public class GameAISkillTurnUp : GameAISkill
             skStand = stand.GetReverse();
 
         bool forced = sm.prm1 > 0;  //効果無しでもcdはあげる
-        List<AIUnit> units2 = GetTargetUnit(col, row, skillRange, units, stand, skStand, skillId);
+        List<AIUnit> targetUnits = GetTargetUnit(col, row, skillRange, units, stand, skStand, skillId);
 
-        if (units2 == null) return false;
+        if (targetUnits == null) return false;
 
-        for (int i = 0; i < units2.Count; ++i)
+        for (int i = 0; i < targetUnits.Count; ++i)
         {
-            var x = units2[i];
+            var x = targetUnits[i];
 
             // Regular skills skip the user itself.
             if (isAwakenSkill == false && x.unit.Uid == skillPlayerUid) continue;
