@@ -117,7 +117,7 @@ public class GameAISkillBuffDown : GameAISkill
                 // Indices below 32 read prm1; indices 32 to 63 read prm5. The first index whose
                 // buff set the target lacks returns at once, which also ends the search over the
                 // remaining targets. 4, 8, 1048576 and 2097152 are bits 2, 3, 20 and 21.
-                for (int index1 = 0; index1 < 71; ++index1)
+                for (int index1 = 0; index1 < (int)BuffType.End; ++index1)
                 {
                     int index2 = index1 / 32;
                     int buffBits = skill.prm1;

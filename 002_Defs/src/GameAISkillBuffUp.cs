@@ -199,7 +199,7 @@ public class GameAISkillBuffUp : GameAISkill
 
 				// Buff ids 0 to 31 are tested against prm3 and ids 32 to 63 against prm6; for ids
 				// 64 to 70, i2 / 32 is 2, so prm3 is used again.
-				for( int i2 = 0; i2 < 71; ++i2 )
+				for( int i2 = 0; i2 < (int)BuffType.End; ++i2 )
 				{
 					int idx = i2 / 32;
 					int prm = skill.prm3;

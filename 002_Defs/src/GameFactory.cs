@@ -416,12 +416,12 @@ public class GameFactory : AbstractFactory
 				}
 				// Buff stacks are fixed at 71 slots, not the length of buffEffectPrefab.
 				// GameUtility.GetBuffTypeIndex must return a value from 0 to 70.
-				instance.buffEffectStackArray = new Stack<GameObject>[71];
-				for (int i = 0; i < 71; ++i) {
+				instance.buffEffectStackArray = new Stack<GameObject>[(int)BuffType.End];
+				for (int i = 0; i < (int)BuffType.End; ++i) {
 					instance.buffEffectStackArray[i] = new Stack<GameObject>();
 				}
-				instance.buffTurnEffectStackArray = new Stack<GameObject>[71];
-				for (int i = 0; i < 71; ++i) {
+				instance.buffTurnEffectStackArray = new Stack<GameObject>[(int)BuffType.End];
+				for (int i = 0; i < (int)BuffType.End; ++i) {
 					instance.buffTurnEffectStackArray[i] = new Stack<GameObject>();
 				}
 				// Field item stacks are fixed at 13 slots, indexed by the item's aim value.

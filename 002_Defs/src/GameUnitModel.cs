@@ -61,9 +61,9 @@ public sealed partial class GameUnitModel : CoreUnitModel
 		public int statusOld;
 		public int leaderStatusOld;
 		public int friendLeaderStatusOld;
-		public BuffBitFlagHelper status = new BuffBitFlagHelper(71);
-		public BuffBitFlagHelper leaderStatus = new BuffBitFlagHelper(71);
-		public BuffBitFlagHelper friendLeaderStatus = new BuffBitFlagHelper(71);
+		public BuffBitFlagHelper status = new BuffBitFlagHelper((int)BuffType.End);
+		public BuffBitFlagHelper leaderStatus = new BuffBitFlagHelper((int)BuffType.End);
+		public BuffBitFlagHelper friendLeaderStatus = new BuffBitFlagHelper((int)BuffType.End);
 		public int turnSequence;
 		public long totalDmg;
 		public int receiveMaxCombo;
@@ -600,7 +600,7 @@ public sealed partial class GameUnitModel : CoreUnitModel
 
 		    // Leader values are a 71 x LSValsNum grid. The key is the prefix followed by both
 		    // indices with no separator.
-		    for (int i = 0; i < 71; ++i)
+		    for (int i = 0; i < (int)BuffType.End; ++i)
 		    {
 		        for (int j = 0; j < LSValsNum; ++j)
 		        {
@@ -611,7 +611,7 @@ public sealed partial class GameUnitModel : CoreUnitModel
             // and reads zeros.
             if (GamePlayManager.IsGVM)
 		    {
-		        for (int i = 0; i < 71; ++i)
+		        for (int i = 0; i < (int)BuffType.End; ++i)
                 {
                     for (int j = 0; j < LSValsNum; ++j)
                     {
@@ -835,38 +835,38 @@ public sealed partial class GameUnitModel : CoreUnitModel
 			model.passTurn = UnityUtility.GetValue(intDic, "passTurn");
 			// The status arrays are always rebuilt with 71 entries, whatever length was saved.
 			// Missing keys read as the GetValue default.
-			model.statusCnt = new int[71];
-			for (int i = 0; i < 71; i++)
+			model.statusCnt = new int[(int)BuffType.End];
+			for (int i = 0; i < (int)BuffType.End; i++)
 			{
 				model.statusCnt[i] = UnityUtility.GetValue(intDic, "status_" + i);
 			}
-			model.statusVal = new int[71];
-			for (int i = 0; i < 71; i++)
+			model.statusVal = new int[(int)BuffType.End];
+			for (int i = 0; i < (int)BuffType.End; i++)
 			{
 				model.statusVal[i] = UnityUtility.GetValue(intDic, "statusVal_" + i);
 			}
-			model.statusOpt = new int[71];
-			for (int i = 0; i < 71; i++)
+			model.statusOpt = new int[(int)BuffType.End];
+			for (int i = 0; i < (int)BuffType.End; i++)
 			{
 				model.statusOpt[i] = UnityUtility.GetValue(intDic, "statusOpt_" + i);
 			}
-			model.statusOpt2 = new int[71];
-			for (int i = 0; i < 71; i++)
+			model.statusOpt2 = new int[(int)BuffType.End];
+			for (int i = 0; i < (int)BuffType.End; i++)
 			{
 				model.statusOpt2[i] = UnityUtility.GetValue(intDic, "statusOpt2_" + i);
 			}
-			model.statusIsSeal = new bool[71];
-			for (int i = 0; i < 71; i++)
+			model.statusIsSeal = new bool[(int)BuffType.End];
+			for (int i = 0; i < (int)BuffType.End; i++)
 			{
 				model.statusIsSeal[i] = (UnityUtility.GetValue(intDic, "statusIsSeal_" + i) > 0);
 			}
-			model.statusUnitId = new int[71];
-			for (int i = 0; i < 71; i++)
+			model.statusUnitId = new int[(int)BuffType.End];
+			for (int i = 0; i < (int)BuffType.End; i++)
 			{
 				model.statusUnitId[i] = UnityUtility.GetValue(intDic, "statusUnitId_" + i);
 			}
-			model.statusSkillId = new int[71];
-			for (int i = 0; i < 71; i++)
+			model.statusSkillId = new int[(int)BuffType.End];
+			for (int i = 0; i < (int)BuffType.End; i++)
 			{
 				model.statusSkillId[i] = UnityUtility.GetValue(intDic, "statusSkillId_" + i);
 			}
@@ -1076,9 +1076,9 @@ public sealed partial class GameUnitModel : CoreUnitModel
 			model.leaderStatusVal = sm.Load2DArrayResume<int>("leaderStatusVal" + innerPrefix);
 			if (null == model.leaderStatusVal)
 			{
-				model.leaderStatusVal = new int[71, LSValsNum];
+				model.leaderStatusVal = new int[(int)BuffType.End, LSValsNum];
 
-                for (int i = 0; i < 71; ++i)
+                for (int i = 0; i < (int)BuffType.End; ++i)
 				{
 					for (int j = 0; j < LSValsNum; ++j)
 					{
@@ -1090,9 +1090,9 @@ public sealed partial class GameUnitModel : CoreUnitModel
 			model.friendLeaderStatusVal = sm.Load2DArrayResume<int>("friendLeaderStatusVal" + innerPrefix);
 			if (null == model.friendLeaderStatusVal)
 			{
-				model.friendLeaderStatusVal = new int[71, LSValsNum];
+				model.friendLeaderStatusVal = new int[(int)BuffType.End, LSValsNum];
 
-				for (int i = 0; i < 71; ++i)
+				for (int i = 0; i < (int)BuffType.End; ++i)
 				{
 					for (int j = 0; j < LSValsNum; ++j)
 					{
@@ -1237,20 +1237,20 @@ public sealed partial class GameUnitModel : CoreUnitModel
 	private int hpRecoveryAtkUpTurnFS; // フレンド回復時ATK上昇ターン
 	private int curseMaxTurn;
 	private int curseMaxRate;
-	private BuffBitFlagHelper status = new BuffBitFlagHelper(71);
-	private int[] statusCnt = new int[71];
-	private int[] statusVal = new int[71];
-	private int[] statusOpt = new int[71];
-	private int[] statusOpt2 = new int[71];
-	private bool[] statusIsSeal = new bool[71];
-	private int[] statusUnitId = new int[71];
-	private int[] statusSkillId = new int[71];
-	private BuffBitFlagHelper leaderStatus = new BuffBitFlagHelper(71);
-	private BuffBitFlagHelper leaderStatusBefore = new BuffBitFlagHelper(71);
-	private int[,] leaderStatusVal = new int[71, LSValsNum];
-	private BuffBitFlagHelper friendLeaderStatus = new BuffBitFlagHelper(71);
-	private BuffBitFlagHelper friendLeaderStatusBefore = new BuffBitFlagHelper(71);
-	private int[,] friendLeaderStatusVal = new int[71, LSValsNum];
+	private BuffBitFlagHelper status = new BuffBitFlagHelper((int)BuffType.End);
+	private int[] statusCnt = new int[(int)BuffType.End];
+	private int[] statusVal = new int[(int)BuffType.End];
+	private int[] statusOpt = new int[(int)BuffType.End];
+	private int[] statusOpt2 = new int[(int)BuffType.End];
+	private bool[] statusIsSeal = new bool[(int)BuffType.End];
+	private int[] statusUnitId = new int[(int)BuffType.End];
+	private int[] statusSkillId = new int[(int)BuffType.End];
+	private BuffBitFlagHelper leaderStatus = new BuffBitFlagHelper((int)BuffType.End);
+	private BuffBitFlagHelper leaderStatusBefore = new BuffBitFlagHelper((int)BuffType.End);
+	private int[,] leaderStatusVal = new int[(int)BuffType.End, LSValsNum];
+	private BuffBitFlagHelper friendLeaderStatus = new BuffBitFlagHelper((int)BuffType.End);
+	private BuffBitFlagHelper friendLeaderStatusBefore = new BuffBitFlagHelper((int)BuffType.End);
+	private int[,] friendLeaderStatusVal = new int[(int)BuffType.End, LSValsNum];
 	private int turnSequence;
 	private long totalDmg;
 	private int receiveMaxCombo;
@@ -2012,16 +2012,16 @@ public sealed partial class GameUnitModel : CoreUnitModel
 
         // Fresh arrays and a fresh flag helper are used so before and after do not share buff
         // state.
-        after.Status = new BuffBitFlagHelper(71);
+        after.Status = new BuffBitFlagHelper((int)BuffType.End);
         after.Status.CopyFrom(before.Status);
-        after.StatusCnt = new int[71];
-        after.StatusVal = new int[71];
-        after.StatusOpt = new int[71];
-        after.StatusOpt2 = new int[71];
-        after.StatusIsSeal = new bool[71];
-		after.StatusUnitId = new int[71];
-		after.StatusSkillId = new int[71];
-		for (int i = 0; i < 71; ++i)
+        after.StatusCnt = new int[(int)BuffType.End];
+        after.StatusVal = new int[(int)BuffType.End];
+        after.StatusOpt = new int[(int)BuffType.End];
+        after.StatusOpt2 = new int[(int)BuffType.End];
+        after.StatusIsSeal = new bool[(int)BuffType.End];
+		after.StatusUnitId = new int[(int)BuffType.End];
+		after.StatusSkillId = new int[(int)BuffType.End];
+		for (int i = 0; i < (int)BuffType.End; ++i)
         {
             after.StatusCnt[i] = before.StatusCnt[i];
             after.StatusVal[i] = before.StatusVal[i];
@@ -3352,7 +3352,7 @@ public sealed partial class GameUnitModel : CoreUnitModel
 			this.statusCnt = value;
 			if (null == this.statusCnt)
 			{
-				this.statusCnt = new int[71];
+				this.statusCnt = new int[(int)BuffType.End];
 			}
 		}
 	}
@@ -3368,7 +3368,7 @@ public sealed partial class GameUnitModel : CoreUnitModel
 			this.statusVal = value;
 			if (null == this.statusVal)
 			{
-				this.statusVal = new int[71];
+				this.statusVal = new int[(int)BuffType.End];
 			}
 		}
 	}
@@ -3384,7 +3384,7 @@ public sealed partial class GameUnitModel : CoreUnitModel
 			this.statusOpt = value;
 			if (null == this.statusOpt)
 			{
-				this.statusOpt = new int[71];
+				this.statusOpt = new int[(int)BuffType.End];
 			}
 		}
 	}
@@ -3400,7 +3400,7 @@ public sealed partial class GameUnitModel : CoreUnitModel
             this.statusOpt2 = value;
             if (null == this.statusOpt2)
             {
-                this.statusOpt2 = new int[71];
+                this.statusOpt2 = new int[(int)BuffType.End];
             }
         }
 	}
@@ -3416,7 +3416,7 @@ public sealed partial class GameUnitModel : CoreUnitModel
 			this.statusIsSeal = value;
 			if (null == this.statusIsSeal)
 			{
-				this.statusIsSeal = new bool[71];
+				this.statusIsSeal = new bool[(int)BuffType.End];
 			}
 		}
 	}
@@ -3432,7 +3432,7 @@ public sealed partial class GameUnitModel : CoreUnitModel
 			this.statusUnitId = value;
 			if (null == this.statusUnitId)
 			{
-				this.statusUnitId = new int[71];
+				this.statusUnitId = new int[(int)BuffType.End];
 			}
 		}
 	}
@@ -3448,7 +3448,7 @@ public sealed partial class GameUnitModel : CoreUnitModel
 			this.statusSkillId = value;
 			if (null == this.statusSkillId)
 			{
-				this.statusSkillId = new int[71];
+				this.statusSkillId = new int[(int)BuffType.End];
 			}
 		}
 	}
@@ -3477,7 +3477,7 @@ public sealed partial class GameUnitModel : CoreUnitModel
 	public void ClearStatus()
 	{
 		status.Clear();
-		for (int i = 0; i < 71; i++)
+		for (int i = 0; i < (int)BuffType.End; i++)
 		{
 			statusCnt[i] = 0;
 			statusVal[i] = 0;
@@ -3554,7 +3554,7 @@ public sealed partial class GameUnitModel : CoreUnitModel
 			this.leaderStatusVal = value;
 			if (null == this.leaderStatusVal)
 			{
-				this.leaderStatusVal = new int[71, LSValsNum];
+				this.leaderStatusVal = new int[(int)BuffType.End, LSValsNum];
 			}
 		}
 	}
@@ -3599,7 +3599,7 @@ public sealed partial class GameUnitModel : CoreUnitModel
 			this.friendLeaderStatusVal = value;
 			if (null == this.friendLeaderStatusVal)
 			{
-				this.friendLeaderStatusVal = new int[71, LSValsNum];
+				this.friendLeaderStatusVal = new int[(int)BuffType.End, LSValsNum];
 			}
 		}
 	}
@@ -4571,13 +4571,13 @@ public sealed partial class GameUnitModel : CoreUnitModel
 			Grave = false;
 
 			Status.Clear();
-			this.statusCnt = new int[71];
-			this.statusVal = new int[71];
-			this.statusOpt = new int[71];
-			this.statusOpt2 = new int[71];
-			this.statusIsSeal = new bool[71];
-			this.statusUnitId = new int[71];
-			this.statusSkillId = new int[71];
+			this.statusCnt = new int[(int)BuffType.End];
+			this.statusVal = new int[(int)BuffType.End];
+			this.statusOpt = new int[(int)BuffType.End];
+			this.statusOpt2 = new int[(int)BuffType.End];
+			this.statusIsSeal = new bool[(int)BuffType.End];
+			this.statusUnitId = new int[(int)BuffType.End];
+			this.statusSkillId = new int[(int)BuffType.End];
 
 			this.curseMaxTurn = 0;
 			this.curseMaxRate = 0;
@@ -4615,13 +4615,13 @@ public sealed partial class GameUnitModel : CoreUnitModel
 	{
 		ResetBind();
 		Status.Clear();
-		this.statusCnt = new int[71];
-		this.statusVal = new int[71];
-		this.statusOpt = new int[71];
-		this.statusOpt2 = new int[71];
-		this.statusIsSeal = new bool[71];
-		this.statusUnitId = new int[71];
-		this.statusSkillId = new int[71];
+		this.statusCnt = new int[(int)BuffType.End];
+		this.statusVal = new int[(int)BuffType.End];
+		this.statusOpt = new int[(int)BuffType.End];
+		this.statusOpt2 = new int[(int)BuffType.End];
+		this.statusIsSeal = new bool[(int)BuffType.End];
+		this.statusUnitId = new int[(int)BuffType.End];
+		this.statusSkillId = new int[(int)BuffType.End];
 
 		this.curseMaxTurn = 0;
 		this.curseMaxRate = 0;
@@ -4669,13 +4669,13 @@ public sealed partial class GameUnitModel : CoreUnitModel
 		Grave = false;
 
 		Status.Clear();
-		this.statusCnt = new int[71];
-		this.statusVal = new int[71];
-		this.statusOpt = new int[71];
-		this.statusOpt2 = new int[71];
-		this.statusIsSeal = new bool[71];
-		this.statusUnitId = new int[71];
-		this.statusSkillId = new int[71];
+		this.statusCnt = new int[(int)BuffType.End];
+		this.statusVal = new int[(int)BuffType.End];
+		this.statusOpt = new int[(int)BuffType.End];
+		this.statusOpt2 = new int[(int)BuffType.End];
+		this.statusIsSeal = new bool[(int)BuffType.End];
+		this.statusUnitId = new int[(int)BuffType.End];
+		this.statusSkillId = new int[(int)BuffType.End];
 
 		this.curseMaxTurn = 0;
 		this.curseMaxRate = 0;
