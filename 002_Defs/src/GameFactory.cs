@@ -425,8 +425,8 @@ public class GameFactory : AbstractFactory
 					instance.buffTurnEffectStackArray[i] = new Stack<GameObject>();
 				}
 				// Field item stacks are fixed at 13 slots, indexed by the item's aim value.
-				instance.fieldItemStackArray = new Stack<GameObject>[13];
-				for (int i = 0; i < 13; ++i) {
+				instance.fieldItemStackArray = new Stack<GameObject>[(int)FieldItemAim.Num];
+				for (int i = 0; i < (int)FieldItemAim.Num; ++i) {
 					instance.fieldItemStackArray[i] = new Stack<GameObject>();
 				}
 				prefabCount = instance.lUnitChangePrefab.Length;
