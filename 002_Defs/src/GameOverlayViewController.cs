@@ -180,9 +180,9 @@ public class GameOverlayViewController : MonoBehaviour
 	/// </summary>
 	private void Cached()
 	{
-		this.lastBossWarningView = (UnityEngine.Object.Instantiate(Resources.Load(this.prefabPath + this.OverlayViewName[6])) as GameObject);
+		this.lastBossWarningView = (UnityEngine.Object.Instantiate(Resources.Load(this.prefabPath + this.OverlayViewName[(int)GameOverlayViewController.OverlayView.LastBossWarning])) as GameObject);
 		this.lastBossWarningView.SetActive(false);
-		this.unitCutInView = (UnityEngine.Object.Instantiate(Resources.Load(this.prefabPath + this.OverlayViewName[11])) as GameObject);
+		this.unitCutInView = (UnityEngine.Object.Instantiate(Resources.Load(this.prefabPath + this.OverlayViewName[(int)GameOverlayViewController.OverlayView.UnitCutIn])) as GameObject);
 		this.unitCutInView.SetActive(false);
 	}
 
@@ -264,7 +264,7 @@ public class GameOverlayViewController : MonoBehaviour
 		GameObject cutInObj = null;
 		if (isShortVer)
 		{
-			cutInObj = (UnityEngine.Object.Instantiate(Resources.Load(this.prefabPath + this.OverlayViewName[15])) as GameObject);
+			cutInObj = (UnityEngine.Object.Instantiate(Resources.Load(this.prefabPath + this.OverlayViewName[(int)GameOverlayViewController.OverlayView.AwakenShort])) as GameObject);
 			if (cutInObj == null)
 			{
 				return false;
@@ -280,7 +280,7 @@ public class GameOverlayViewController : MonoBehaviour
 		}
 		else
 		{
-			cutInObj = (UnityEngine.Object.Instantiate(Resources.Load(this.prefabPath + this.OverlayViewName[14])) as GameObject);
+			cutInObj = (UnityEngine.Object.Instantiate(Resources.Load(this.prefabPath + this.OverlayViewName[(int)GameOverlayViewController.OverlayView.Awaken])) as GameObject);
 			if (cutInObj == null)
 			{
 				return false;

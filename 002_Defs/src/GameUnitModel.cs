@@ -967,19 +967,19 @@ public sealed partial class GameUnitModel : CoreUnitModel
 
 			// The used-skill arrays are always allocated with 17 entries on load, even for units
 			// that had none when saved.
-			for (int i = 0; i < 17; i++)
+			for (int i = 0; i < (int)SkillKind.Num; i++)
 			{
 				if (model.playerUsedSkills == null)
 				{
-					model.playerUsedSkills = new bool[17];
+					model.playerUsedSkills = new bool[(int)SkillKind.Num];
 				}
 				model.playerUsedSkills[i] = UnityUtility.GetValue(intDic, "playerUsedSkills_" + i) > 0;
 			}
-			for (int i = 0; i < 17; i++)
+			for (int i = 0; i < (int)SkillKind.Num; i++)
 			{
 				if (model.playerTurnUsedSkills == null)
 				{
-					model.playerTurnUsedSkills = new bool[17];
+					model.playerTurnUsedSkills = new bool[(int)SkillKind.Num];
 				}
 				model.playerTurnUsedSkills[i] = UnityUtility.GetValue(intDic, "playerTurnUsedSkills_" + i) > 0;
 			}
@@ -4785,8 +4785,8 @@ public sealed partial class GameUnitModel : CoreUnitModel
 		// Used-skill tracking exists only for large enemies.
 		if (UnityUtility.isEnemy(stand) && UnityUtility.isLarge(Size))
 		{
-			playerUsedSkills = new bool[17];
-			playerTurnUsedSkills = new bool[17];
+			playerUsedSkills = new bool[(int)SkillKind.Num];
+			playerTurnUsedSkills = new bool[(int)SkillKind.Num];
 		}
 
 		this.attr = model.Attr;
