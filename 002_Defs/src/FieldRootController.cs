@@ -2358,7 +2358,7 @@ public class FieldRootController : GameMainSubController
             int rate = Ability.Config.HeartUp.ProbRate;
 
             // 被り排除が必要か調べるのも面倒なので
-            if (uc.HasAbility(9))
+            if (uc.HasAbility(Ability.HeartUp))
             {
                 ret += rate;
             }
@@ -3341,7 +3341,7 @@ public class FieldRootController : GameMainSubController
                     // the tables must stay below 105.
                     if (abid == -1)
                     {
-                        for (var i = 0; i < 105; i ++)
+                        for (var i = 0; i < Ability.Num; i ++)
                         {
                             if (dic.ContainsKey(i))
                             {

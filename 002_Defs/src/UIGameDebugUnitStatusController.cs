@@ -50,9 +50,9 @@ public class UIGameDebugUnitStatusController : UIGameDebugPageController
 		UpdatePos( hp.gameObject, ref posY, intervalY );
 
 		// ハイパーレジスト
-		hyperRegistHp.gameObject.SetActive( _unit.HasAbility( 61 ) );
+		hyperRegistHp.gameObject.SetActive( _unit.HasAbility( Ability.HyperRegist ) );
 		// Hidden panels skip UpdatePos, so they leave no gap in the stack.
-		if ( _unit.HasAbility( 61 ) )
+		if ( _unit.HasAbility( Ability.HyperRegist ) )
 		{
 			UpdatePos( hyperRegistHp.gameObject, ref posY, intervalY );
 			hyperRegistHp.Setup( _unit );

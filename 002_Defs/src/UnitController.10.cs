@@ -575,7 +575,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		//-----------------------------------------
 
 
-		if(HasAbility(61))	//ハイパー登録中はモーションも切らない.
+		if(HasAbility(Ability.HyperRegist))	//ハイパー登録中はモーションも切らない.
 		{
 			isReactMotion = false;
 		}
@@ -633,7 +633,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 					(prm.handler != null) && prm.handler.IsUnit)
 				{
 					UnitController uc = UnitRoot.GetUnitController(prm.handler.Uid);
-					if(uc != null && uc.HasAbility(55) && HasAbility(Ability.BarrierSet) && Model.AbilityBarrier > 0)
+					if(uc != null && uc.HasAbility(Ability.AntiIronWall) && HasAbility(Ability.BarrierSet) && Model.AbilityBarrier > 0)
 					{
 						AbiBarrierBreak(0f);
 					}
@@ -864,7 +864,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 						// reduced figure.
 						if(UnityUtility.isGravity(prm.attackType))
 						{
-							if(HasAbility(61))
+							if(HasAbility(Ability.HyperRegist))
 							{
 								//ハイパー登録中なら死なない
 								isHyperRegist = true;
@@ -880,7 +880,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 							}
 						}
 						//ブロック中
-                        if (isNoDamage == false && (long)damage.Val > 0 && HasAbility(61) == false &&
+                        if (isNoDamage == false && (long)damage.Val > 0 && HasAbility(Ability.HyperRegist) == false &&
 							HasBlock == true && buffHelper.IsBuffIgnore == false )
 						{
 							if((long)damage.Val <= BlockHp)
@@ -904,7 +904,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 							damageValue = (long)damage.Val;
 						}
 
-						if( HasAbility(61) )
+						if( HasAbility(Ability.HyperRegist) )
 						{
 							Model.HyperRegistAbilityHp -= damageValue;
 							if(Model.HyperRegistAbilityHp < 0)
@@ -921,7 +921,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 						}
 
 						//GVMボスにのみ有効
-						if(GamePlayManager.IsGVM && UnityUtility.isEnemy(Stand) && UnityUtility.isLarge(Size) && ( HasAbility(61) == false ))
+						if(GamePlayManager.IsGVM && UnityUtility.isEnemy(Stand) && UnityUtility.isLarge(Size) && ( HasAbility(Ability.HyperRegist) == false ))
 						{
 							GamePlayManager.Instance.GvmDamage += damageValue;
 							// A total below zero can only come from overflow, so it is pinned at
@@ -930,7 +930,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 						}
 							
 						//覚醒ゲージ獲得演算
-						if( HasAbility(61) == false && nowAlive == true && GamePlayManager.Instance.HasAwakenUnit( UnityUtility.GetReverse(this.Stand) ) )
+						if( HasAbility(Ability.HyperRegist) == false && nowAlive == true && GamePlayManager.Instance.HasAwakenUnit( UnityUtility.GetReverse(this.Stand) ) )
 						{
 							AwakenBonusJudgeForDead(prm.handler, handlerUnitCont,
 								prm.attackType,
@@ -944,12 +944,12 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 						}
 
 						// MP.ボス有効チェック.
-						if( UnityUtility.isEnemy(Stand) && HasAbility(61) == false && nowAlive && !Grave && Dead && Model.DeadCount == 1 )
+						if( UnityUtility.isEnemy(Stand) && HasAbility(Ability.HyperRegist) == false && nowAlive && !Grave && Dead && Model.DeadCount == 1 )
 							GamePlayManager.Instance.YellGainPoint(MpUtility.YellGainType.EnemyKill);	// 敵を一体倒した.
 					}
 
 					//totaldmg
-					if(HasAbility(61) == false)
+					if(HasAbility(Ability.HyperRegist) == false)
 					{
 						// Totals take the damage before block, so blocked damage still counts
 						// toward them.
@@ -991,7 +991,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 				}
 			}
 
-			if (!HasAbility(61) && prm.isMeleeSkill == false)
+			if (!HasAbility(Ability.HyperRegist) && prm.isMeleeSkill == false)
 			{
 				AwakenBonusJudgeForTotalDamage(prm, prm.handler, handlerUnitCont, prm.attackType,
 					prm.isTrample,
@@ -1055,7 +1055,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
 			//--------------------------------------
 			//覚醒ゲージ獲得演算
-			if(HasAbility(61) == false && GamePlayManager.Instance.HasAwakenUnit( UnityUtility.GetReverse(this.Stand) ) )
+			if(HasAbility(Ability.HyperRegist) == false && GamePlayManager.Instance.HasAwakenUnit( UnityUtility.GetReverse(this.Stand) ) )
 			{
 				bool isNormalWithCJ = unitRoot.CounterPhase == UnitRootController.CounterPhaseType.None &&
 				 ( 	(UnityUtility.isNormal(prm.attackType)) ||
@@ -1107,7 +1107,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 							}
 						}
 
-						if(UnityUtility.isAddKnockback(prm.attackType) == false && defenctController.HasAbility(7) && isNoDamage == false )
+						if(UnityUtility.isAddKnockback(prm.attackType) == false && defenctController.HasAbility(Ability.AtkDrain) && isNoDamage == false )
 						{
 							JudgeAtkDrain( defenctController, cnt );
 						}

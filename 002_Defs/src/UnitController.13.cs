@@ -150,15 +150,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         get
         {
-            if (abilityHelper.IsEnable(19))
+            if (abilityHelper.IsEnable(Ability.CurseAttack3))
             {
                 return 2000;
             }
-            else if (abilityHelper.IsEnable(18))
+            else if (abilityHelper.IsEnable(Ability.CurseAttack2))
             {
                 return 2000;
             }
-            else if (abilityHelper.IsEnable(17))
+            else if (abilityHelper.IsEnable(Ability.CurseAttack1))
             {
                 return 2000;
             }
@@ -170,15 +170,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         get
         {
-            if (abilityHelper.IsEnable(19))
+            if (abilityHelper.IsEnable(Ability.CurseAttack3))
             {
                 return 3;
             }
-            else if (abilityHelper.IsEnable(18))
+            else if (abilityHelper.IsEnable(Ability.CurseAttack2))
             {
                 return 3;
             }
-            else if (abilityHelper.IsEnable(17))
+            else if (abilityHelper.IsEnable(Ability.CurseAttack1))
             {
                 return 3;
             }
@@ -194,15 +194,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         get
         {
-            if (abilityHelper.IsEnable(19)) // LV3
+            if (abilityHelper.IsEnable(Ability.CurseAttack3)) // LV3
             {
                 return 3;
             }
-            else if (abilityHelper.IsEnable(18)) // LV2
+            else if (abilityHelper.IsEnable(Ability.CurseAttack2)) // LV2
             {
                 return 2;
             }
-            else if (abilityHelper.IsEnable(17)) // LV1
+            else if (abilityHelper.IsEnable(Ability.CurseAttack1)) // LV1
             {
                 return 1;
             }
@@ -218,15 +218,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         get
         {
-            if (abilityHelper.IsEnable(43)) // LV3
+            if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter3)) // LV3
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrTurnLv3;
             }
-            else if (abilityHelper.IsEnable(42)) // LV2
+            else if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter2)) // LV2
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrTurnLv2;
             }
-            else if (abilityHelper.IsEnable(41)) // LV1
+            else if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter1)) // LV1
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrTurnLv1;
             }
@@ -238,15 +238,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         get
         {
-            if (abilityHelper.IsEnable(43)) // LV3
+            if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter3)) // LV3
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrTypeLv3;
             }
-            else if (abilityHelper.IsEnable(42)) // LV2
+            else if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter2)) // LV2
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrTypeLv2;
             }
-            else if (abilityHelper.IsEnable(41)) // LV1
+            else if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter1)) // LV1
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrTypeLv1;
             }
@@ -258,15 +258,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         get
         {
-            if (abilityHelper.IsEnable(43)) // LV3
+            if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter3)) // LV3
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrValLv3;
             }
-            else if (abilityHelper.IsEnable(42)) // LV2
+            else if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter2)) // LV2
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrValLv2;
             }
-            else if (abilityHelper.IsEnable(41)) // LV1
+            else if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter1)) // LV1
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrValLv1;
             }
@@ -665,7 +665,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
         // Ability 1 shares the pickup with every unit on the picker's side; otherwise only the
         // picker gets it.
-        if (HasAbility(1))
+        if (HasAbility(Ability.FItemALL))
         {
             recipients = (UnityUtility.isPlayer(Stand)) ? this.unitRoot.GetPlayerUnits(false, false) : this.unitRoot.GetEnemyUnits(false, false);
         }

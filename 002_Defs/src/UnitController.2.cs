@@ -639,15 +639,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		get
 		{
 			int cutIndex = -1;
-			if (HasAbility(54))
+			if (HasAbility(Ability.IronWall3))
 			{
 				cutIndex = 2;
 			}
-			else if (HasAbility(53))
+			else if (HasAbility(Ability.IronWall2))
 			{
 				cutIndex = 1;
 			}
-			else if (HasAbility(52))
+			else if (HasAbility(Ability.IronWall1))
 			{
 				cutIndex = 0;
 			}
@@ -692,7 +692,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 				return;
 			}
 		}
-		if (!byStunBomb && HasAbility(61))
+		if (!byStunBomb && HasAbility(Ability.HyperRegist))
 		{
 			BootHyperRegist(0.25f);
 			return;
@@ -747,15 +747,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		get
 		{
 			double result = 1.0;
-			if (HasAbility(12) || HasAbility(65))
+			if (HasAbility(Ability.SurpriseAtk3) || HasAbility(Ability.SpeedMove3))
 			{
 				return 3.0;
 			}
-			if (HasAbility(11) || HasAbility(64))
+			if (HasAbility(Ability.SurpriseAtk2) || HasAbility(Ability.SpeedMove2))
 			{
 				return 2.0;
 			}
-			if (HasAbility(8) || HasAbility(62))
+			if (HasAbility(Ability.SurpriseAtk1) || HasAbility(Ability.SpeedMove1))
 			{
 				return 1.3;
 			}
@@ -763,7 +763,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 		}
 	}
 
-	public bool IsLiveHyperRegist => UnityUtility.isLarge(Size) && HasAbility(61) && Model.HyperRegistAbilityHp > 0;
+	public bool IsLiveHyperRegist => UnityUtility.isLarge(Size) && HasAbility(Ability.HyperRegist) && Model.HyperRegistAbilityHp > 0;
 
 	/// <summary>
 	/// Schedules the effect by method name after the delay. The private overload checks ability 61
@@ -771,7 +771,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 	/// </summary>
 	public bool BootHyperRegist(float delayTime)
 	{
-		bool result = HasAbility(61);
+		bool result = HasAbility(Ability.HyperRegist);
 		if (result)
 		{
 			Invoke("BootHyperRegist", delayTime);
@@ -781,7 +781,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
 	private void BootHyperRegist()
 	{
-		if (HasAbility(61))
+		if (HasAbility(Ability.HyperRegist))
 		{
 			PlayEffectHyperRegist();
 		}
