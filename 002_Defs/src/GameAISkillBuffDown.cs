@@ -101,7 +101,7 @@ public class GameAISkillBuffDown : GameAISkill
                 // With prm1 other than 68, the skill is useful when the target lacks the fixed
                 // buff of type prm1. With prm1 of 68, the target must not be under EffectSeal, and
                 // at least one of prm3 to prm8 must name a seal it lacks.
-                if (isTarget && (skill.prm1 != 68 ? !unit.HasBuffFixed((BuffType)skill.prm1) : !unit.HasSeal(BuffType.EffectSeal) && (this.IsSealOk(unit, skill.prm3) || this.IsSealOk(unit, skill.prm4) || this.IsSealOk(unit, skill.prm5) || this.IsSealOk(unit, skill.prm6) || this.IsSealOk(unit, skill.prm7) || this.IsSealOk(unit, skill.prm8))))
+                if (isTarget && (skill.prm1 != (int)BuffType.EffectSeal ? !unit.HasBuffFixed((BuffType)skill.prm1) : !unit.HasSeal(BuffType.EffectSeal) && (this.IsSealOk(unit, skill.prm3) || this.IsSealOk(unit, skill.prm4) || this.IsSealOk(unit, skill.prm5) || this.IsSealOk(unit, skill.prm6) || this.IsSealOk(unit, skill.prm7) || this.IsSealOk(unit, skill.prm8))))
                     return true;
             }
             if (skill.cid == 6)
