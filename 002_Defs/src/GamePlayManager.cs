@@ -4401,13 +4401,13 @@ public class GamePlayManager : SingletonMonoBehaviour, WWWOperationDelegate
 
     private void CreateEnemy(AreaMasterModel[] areas, MpFortressBossModel boss)
     {
-        List<EnemyModel[]> list = new List<EnemyModel[]>();
+        List<EnemyModel[]> areaUnits = new List<EnemyModel[]>();
         for (int i = 0; i < areas.Length; i++)
         {
             AreaMasterModel areaMasterModel = areas[i];
-            list.Add(areaMasterModel.units);
+            areaUnits.Add(areaMasterModel.units);
         }
-        this.enemy = PlayerModel.Build(list, (this.IsCoopFortress) ? boss : null, isMpMode);
+        this.enemy = PlayerModel.Build(areaUnits, (this.IsCoopFortress) ? boss : null, isMpMode);
     }
 
     private void CreateBattleEnemy(EnemyModel[] target, EnemyModel intruder)
