@@ -584,7 +584,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     }
     private void ConsumeTPbyAwakenSkill()
     {
-        int tmptpt = 0;
+        int consumePt = 0;
 
         // A pending chain consume value is cleared instead of spending points, so that use costs
         // no awaken points.
@@ -594,26 +594,26 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         }
         else
         {
-            tmptpt = Model.AwakenSkillConsumePt;
+            consumePt = Model.AwakenSkillConsumePt;
             // When the pool would go negative it is set to 0 and the method returns before the
             // gauge AddCount, so only SyncAwakenPtDisplay refreshes the display in that case.
-            if (GamePlayManager.Instance.AwkPoint[(int)Stand] - tmptpt < 0)
+            if (GamePlayManager.Instance.AwkPoint[(int)Stand] - consumePt < 0)
             {
                 GamePlayManager.Instance.AwkPoint[(int)Stand] = 0;
                 Model.SyncAwakenPtDisplay();
                 return;
             }
-            GamePlayManager.Instance.AwkPoint[(int)Stand] -= tmptpt;
+            GamePlayManager.Instance.AwkPoint[(int)Stand] -= consumePt;
 
             // Only the gauge of the side that used the skill is reduced, and only when that gauge
             // exists.
             if (UnityUtility.isPlayer(Stand) && GamePlayManager.Instance.playerAwakenPt != null)
             {
-                GamePlayManager.Instance.playerAwakenPt.AddCount(-tmptpt, true);
+                GamePlayManager.Instance.playerAwakenPt.AddCount(-consumePt, true);
             }
             else if (UnityUtility.isEnemy(Stand) && GamePlayManager.Instance.enemyAwakenPt != null)
             {
-                GamePlayManager.Instance.enemyAwakenPt.AddCount(-tmptpt, true);
+                GamePlayManager.Instance.enemyAwakenPt.AddCount(-consumePt, true);
             }
         }
     }
