@@ -694,7 +694,7 @@ public class FieldRootController : GameMainSubController
         // at the end when nothing could be shown.
         if (!(string.IsNullOrEmpty(msg)) && notoriousMsgPfb != null)
         {
-            GameObject textObj = Instantiate(notoriousMsgPfb) as GameObject;
+            GameObject textObj = Instantiate(notoriousMsgPfb);
             if (textObj != null)
             {
                 UnitMsgController msgCtl = textObj.GetComponent<UnitMsgController>();
@@ -1931,11 +1931,11 @@ public class FieldRootController : GameMainSubController
 
                 // An abstract position places exactly one object. A layout position places a
                 // random count between min and max.
-                int num = isAbs ? 1 : Mathfx.Range(Mathfx.Rkey.FieldObject, model.min, model.max + 1);
-                for (int j = 0; j < num && 0 < fieldList.Count;)
+                int attempts = isAbs ? 1 : Mathfx.Range(Mathfx.Rkey.FieldObject, model.min, model.max + 1);
+                for (int j = 0; j < attempts && 0 < fieldList.Count;)
                 {
                     // Each pick removes its candidate, so no cell is chosen twice. A rejected pick
-                    // still uses up one of the num attempts.
+                    // still uses up one of the attempts.
                     int index = isAbs ? 0 : Mathfx.Range(Mathfx.Rkey.FieldObject, 0, fieldList.Count);
 
                     FieldRootController.StFieldData fdata = fieldList[index];
@@ -1948,8 +1948,8 @@ public class FieldRootController : GameMainSubController
                         var units = this.gameMain.UnitRoot.GetPlayerUnits(false, false);
                         // Blocking objects are placed only if every unit on both sides can still
                         // move afterwards.
-                        bool b = this.CanMove(units, fdata.col, fdata.row, FieldObjController.ChkCanMove(model.objId));
-                        if (!b)
+                        bool canMove = this.CanMove(units, fdata.col, fdata.row, FieldObjController.ChkCanMove(model.objId));
+                        if (!canMove)
                         {
                             // プレイヤーが進めないなら配置しない
                             j++;
@@ -1957,8 +1957,8 @@ public class FieldRootController : GameMainSubController
                         }
                         // 敵が進めるか
                         units = this.gameMain.UnitRoot.GetEnemyUnits(false, false);
-                        b = this.CanMove(units, fdata.col, fdata.row, FieldObjController.ChkCanMove(model.objId));
-                        if (!b)
+                        canMove = this.CanMove(units, fdata.col, fdata.row, FieldObjController.ChkCanMove(model.objId));
+                        if (!canMove)
                         {
                             // 敵が進めないなら配置しない
                             j++;
@@ -2358,7 +2358,7 @@ public class FieldRootController : GameMainSubController
             int rate = Ability.Config.HeartUp.ProbRate;
 
             // 被り排除が必要か調べるのも面倒なので
-            if (uc.HasAbility(9))
+            if (uc.HasAbility(Ability.HeartUp))
             {
                 ret += rate;
             }
@@ -3269,23 +3269,19 @@ public class FieldRootController : GameMainSubController
         // group.
         if (dicFor_GetAbilityShowActions.Count == 0)
         {
-            AbilityGuideAction action4;
-            action4 = new AbilityGuideAction(OnDefUpperAbilityRange);
+            AbilityGuideAction action4 = new AbilityGuideAction(OnDefUpperAbilityRange);
             this.dicFor_GetAbilityShowActions[6] = action4;           //  6 * 溶岩の守り
             this.dicFor_GetAbilityShowActions[5] = action4;           //  5 * 毒沼の守り
             this.dicFor_GetAbilityShowActions[4] = action4;           //  4 * 瀑布の守り
-            AbilityGuideAction action44;
-            action44 = new AbilityGuideAction(OnMeteoInvalidAbilityRange);
+            AbilityGuideAction action44 = new AbilityGuideAction(OnMeteoInvalidAbilityRange);
             this.dicFor_GetAbilityShowActions[46] = action44;         // 46 * 舞い降りる隕石無効
             this.dicFor_GetAbilityShowActions[45] = action44;         // 45 * 飛来する隕石無効
             this.dicFor_GetAbilityShowActions[44] = action44;         // 44 * 隕石無効の加護
-            AbilityGuideAction action47;
-            action47 = new AbilityGuideAction(OnTrapReleaseAbilityRange);
+            AbilityGuideAction action47 = new AbilityGuideAction(OnTrapReleaseAbilityRange);
             this.dicFor_GetAbilityShowActions[49] = action47;         // 49 * トラップ超破壊
             this.dicFor_GetAbilityShowActions[48] = action47;         // 48 * トラップ解除
             this.dicFor_GetAbilityShowActions[47] = action47;         // 47 * トラップ無効
-            AbilityGuideAction action66;
-            action66 = new AbilityGuideAction(OnItemAbsorbAbilityRange);
+            AbilityGuideAction action66 = new AbilityGuideAction(OnItemAbsorbAbilityRange);
             this.dicFor_GetAbilityShowActions[68] = action66;         // 68 * アイテム共有（ハート）
             this.dicFor_GetAbilityShowActions[67] = action66;         // 67 * アイテム共有（ハート以外）
             this.dicFor_GetAbilityShowActions[66] = action66;         // 66 * ハート増加
@@ -3298,23 +3294,19 @@ public class FieldRootController : GameMainSubController
     {
         if (ret_GetAbilityHideActions.Count == 0)
         {
-            AbilityGuideAction action4;
-            action4 = new AbilityGuideAction(OffDefUpperAbilityRange);
+            AbilityGuideAction action4 = new AbilityGuideAction(OffDefUpperAbilityRange);
             this.ret_GetAbilityHideActions[6] = action4;           //  6 * 溶岩の守り
             this.ret_GetAbilityHideActions[5] = action4;           //  5 * 毒沼の守り
             this.ret_GetAbilityHideActions[4] = action4;           //  4 * 瀑布の守り
-            AbilityGuideAction action44;
-            action44 = new AbilityGuideAction(OffMeteoInvalidAbilityRange);
+            AbilityGuideAction action44 = new AbilityGuideAction(OffMeteoInvalidAbilityRange);
             this.ret_GetAbilityHideActions[46] = action44;         // 46 * 舞い降りる隕石無効
             this.ret_GetAbilityHideActions[45] = action44;         // 45 * 飛来する隕石無効
             this.ret_GetAbilityHideActions[44] = action44;         // 44 * 隕石無効の加護
-            AbilityGuideAction action47;
-            action47 = new AbilityGuideAction(OffTrapReleaseAbilityRange);
+            AbilityGuideAction action47 = new AbilityGuideAction(OffTrapReleaseAbilityRange);
             this.ret_GetAbilityHideActions[49] = action47;         // 49 * トラップ超破壊
             this.ret_GetAbilityHideActions[48] = action47;         // 48 * トラップ解除
             this.ret_GetAbilityHideActions[47] = action47;         // 47 * トラップ無効
-            AbilityGuideAction action66;
-            action66 = new AbilityGuideAction(OffItemAbsorbAbilityRange);
+            AbilityGuideAction action66 = new AbilityGuideAction(OffItemAbsorbAbilityRange);
             this.ret_GetAbilityHideActions[68] = action66;         // 68 * アイテム共有（ハート）
             this.ret_GetAbilityHideActions[67] = action66;         // 67 * アイテム共有（ハート以外）
             this.ret_GetAbilityHideActions[66] = action66;         // 66 * ハート増加
@@ -3349,7 +3341,7 @@ public class FieldRootController : GameMainSubController
                     // the tables must stay below 105.
                     if (abid == -1)
                     {
-                        for (var i = 0; i < 105; i ++)
+                        for (var i = 0; i < Ability.Num; i ++)
                         {
                             if (dic.ContainsKey(i))
                             {
@@ -3595,25 +3587,25 @@ public class FieldRootController : GameMainSubController
         finishNextAreaAnimation = callback;
         // The delay before scrolling lets the removal animations finish. The last matching step
         // sets the value, so any removal of a slate, item or trap gives 0.5 s.
-        float num = 0.0f;
+        float delay = 0.0f;
         if (RemoveFieldObj(true))
         {
-            num = areaMoveAnimationTime;
+            delay = areaMoveAnimationTime;
         }
         if (LostSlate(true))
         {
-            num = 0.5f;
+            delay = 0.5f;
         }
         if (LostFieldItems(true))
         {
-            num = 0.5f;
+            delay = 0.5f;
         }
         if (RemoveFieldSkill(true))
         {
-            num = 0.5f;
+            delay = 0.5f;
         }
-        StartCoroutine(GoNextAreaMove(num));
-        return num;
+        StartCoroutine(GoNextAreaMove(delay));
+        return delay;
     }
 
     private IEnumerator GoNextAreaMove(float delayTime)

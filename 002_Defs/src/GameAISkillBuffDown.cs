@@ -16,11 +16,11 @@ public class GameAISkillBuffDown : GameAISkill
 
     public override bool DoAction(int skillPlayer, AIUnit[,] units, bool isChain, int skillOrder, bool isAwakenSkill)
     {
-        for (int index1 = 0; index1 < GamePlayManager.F_COL; ++index1)
+        for (int col = 0; col < GamePlayManager.F_COL; ++col)
         {
-            for (int index2 = 0; index2 < GamePlayManager.F_ROW; ++index2)
+            for (int row = 0; row < GamePlayManager.F_ROW; ++row)
             {
-                AIUnit aiUnit = units[index1, index2];
+                AIUnit aiUnit = units[col, row];
                 if (aiUnit != null)
                 {
                     UnitController unit = aiUnit.unit;
@@ -37,7 +37,7 @@ public class GameAISkillBuffDown : GameAISkill
                             }
                             else if (unit.AWK_SType == 0)
                                 return false;
-                            if (this.IsTarget(index1, index2, units, unit.AwakenSkill, unit.AWK_SKind, unit.AWK_SkillRange, unit.Stand, false, skillOrder, isAwakenSkill, unit) || this.IsTarget(index1, index2, units, unit.AwakenSkill2, unit.AWK_SKind2, unit.AWK_SkillRange2, unit.Stand, true, skillOrder, isAwakenSkill, unit))
+                            if (this.IsTarget(col, row, units, unit.AwakenSkill, unit.AWK_SKind, unit.AWK_SkillRange, unit.Stand, false, skillOrder, isAwakenSkill, unit) || this.IsTarget(col, row, units, unit.AwakenSkill2, unit.AWK_SKind2, unit.AWK_SkillRange2, unit.Stand, true, skillOrder, isAwakenSkill, unit))
                                 return true;
                         }
                         else
@@ -51,7 +51,7 @@ public class GameAISkillBuffDown : GameAISkill
                             }
                             else if (unit.SType == 0)
                                 return false;
-                            if (this.IsTarget(index1, index2, units, unit.Skill, unit.SKind, unit.SkillRange, unit.Stand, false, skillOrder, isAwakenSkill, unit) || this.IsTarget(index1, index2, units, unit.Skill2, unit.SKind2, unit.SkillRange2, unit.Stand, true, skillOrder, isAwakenSkill, unit))
+                            if (this.IsTarget(col, row, units, unit.Skill, unit.SKind, unit.SkillRange, unit.Stand, false, skillOrder, isAwakenSkill, unit) || this.IsTarget(col, row, units, unit.Skill2, unit.SKind2, unit.SkillRange2, unit.Stand, true, skillOrder, isAwakenSkill, unit))
                                 return true;
                         }
                     }
@@ -78,8 +78,8 @@ public class GameAISkillBuffDown : GameAISkill
         GameUtility.UnitStand trgStand;
         if (flag1)
         {
-            bool flag2 = (skill.optionbit & GameUtility.SKILL_OPTBIT_REVERSE_TARGET) > 0;
-            trgStand = !flag2 ? UnityUtility.GetReverse(stand) : stand;
+            bool reverseTarget = (skill.optionbit & GameUtility.SKILL_OPTBIT_REVERSE_TARGET) > 0;
+            trgStand = !reverseTarget ? UnityUtility.GetReverse(stand) : stand;
         }
         else
             trgStand = UnityUtility.GetReverse(stand);
@@ -95,13 +95,13 @@ public class GameAISkillBuffDown : GameAISkill
             UnitController unit = targetUnit[index].unit;
             if (skill.cid == 2)
             {
-                bool flag2 = true;
+                bool isTarget = true;
                 if (flag1)
-                    flag2 = GameUtility.IsTargetByTypeAttr(unit.Model, skill.targetType, skill.target, 0, (GameUtility.Condition)skill.pairCond, (GameUtility.Condition)skill.typeCond, false);
+                    isTarget = GameUtility.IsTargetByTypeAttr(unit.Model, skill.targetType, skill.target, 0, (GameUtility.Condition)skill.pairCond, (GameUtility.Condition)skill.typeCond, false);
                 // With prm1 other than 68, the skill is useful when the target lacks the fixed
                 // buff of type prm1. With prm1 of 68, the target must not be under EffectSeal, and
                 // at least one of prm3 to prm8 must name a seal it lacks.
-                if (flag2 && (skill.prm1 != 68 ? !unit.HasBuffFixed((BuffType)skill.prm1) : !unit.HasSeal(BuffType.EffectSeal) && (this.IsSealOk(unit, skill.prm3) || this.IsSealOk(unit, skill.prm4) || this.IsSealOk(unit, skill.prm5) || this.IsSealOk(unit, skill.prm6) || this.IsSealOk(unit, skill.prm7) || this.IsSealOk(unit, skill.prm8))))
+                if (isTarget && (skill.prm1 != (int)BuffType.EffectSeal ? !unit.HasBuffFixed((BuffType)skill.prm1) : !unit.HasSeal(BuffType.EffectSeal) && (this.IsSealOk(unit, skill.prm3) || this.IsSealOk(unit, skill.prm4) || this.IsSealOk(unit, skill.prm5) || this.IsSealOk(unit, skill.prm6) || this.IsSealOk(unit, skill.prm7) || this.IsSealOk(unit, skill.prm8))))
                     return true;
             }
             if (skill.cid == 6)
@@ -117,29 +117,29 @@ public class GameAISkillBuffDown : GameAISkill
                 // Indices below 32 read prm1; indices 32 to 63 read prm5. The first index whose
                 // buff set the target lacks returns at once, which also ends the search over the
                 // remaining targets. 4, 8, 1048576 and 2097152 are bits 2, 3, 20 and 21.
-                for (int index1 = 0; index1 < 71; ++index1)
+                for (int index1 = 0; index1 < (int)BuffType.End; ++index1)
                 {
                     int index2 = index1 / 32;
-                    int num = skill.prm1;
+                    int buffBits = skill.prm1;
                     if (index2 == 1)
-                        num = skill.prm5;
+                        buffBits = skill.prm5;
                     if (index1 == 21 || index1 == 56 || index1 == 58)
                     {
                         if (!unit.HasBuffOr(GameUtility.BuffTypeDefDecSet))
-                            return (num & 2097152) > 0;
+                            return (buffBits & 2097152) > 0;
                     }
                     if (index1 == 3 || index1 == 52 || index1 == 54)
                     {
                         if (!unit.HasBuffOr(GameUtility.BuffTypeDmgUpSet))
-                            return (num & 8) > 0;
+                            return (buffBits & 8) > 0;
                     }
                     if (index1 == 20 || index1 == 55 || index1 == 57)
                     {
                         if (!unit.HasBuffOr(GameUtility.BuffTypeDefIncSet))
-                            return (num & 1048576) > 0;
+                            return (buffBits & 1048576) > 0;
                     }
                     if ((index1 == 2 || index1 == 51 || index1 == 53) && !unit.HasBuffOr(GameUtility.BuffTypeDmgDownSet))
-                        return (num & 4) > 0;
+                        return (buffBits & 4) > 0;
                 }
             }
         }

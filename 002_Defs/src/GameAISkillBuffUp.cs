@@ -125,7 +125,7 @@ public class GameAISkillBuffUp : GameAISkill
 				return false;
 			}
 		}
-		#region Fix #1103 #1126 状態異常を解除する味方のみの範囲を設定するとメモリ不足になる問題を修正
+		#region Fix 状態異常を解除する味方のみの範囲を設定するとメモリ不足になる問題を修正
 		bool isCure = (skill.cid == 2);
 		// Cures whose prm1 is 68 or above may aim at the opposite side when the reverse-target
 		// option bit is set; other skills always target the user's own side.
@@ -152,7 +152,7 @@ public class GameAISkillBuffUp : GameAISkill
 			// 攻撃対象がいない場合は条件判定をしない
 			return false;
 		}
-		#endregion // #1103 #1126 状態異常を解除する味方のみの範囲を設定するとメモリ不足になる問題を修正
+		#endregion // 状態異常を解除する味方のみの範囲を設定するとメモリ不足になる問題を修正
 
 		// At full charge a normal skill fires whenever anyone is in range, skipping the per-buff
 		// checks below; the force-buff test only matters when the list is empty.
@@ -199,7 +199,7 @@ public class GameAISkillBuffUp : GameAISkill
 
 				// Buff ids 0 to 31 are tested against prm3 and ids 32 to 63 against prm6; for ids
 				// 64 to 70, i2 / 32 is 2, so prm3 is used again.
-				for( int i2 = 0; i2 < 71; ++i2 )
+				for( int i2 = 0; i2 < (int)BuffType.End; ++i2 )
 				{
 					int idx = i2 / 32;
 					int prm = skill.prm3;

@@ -125,7 +125,7 @@ public class GameAISkillHpRev : GameAISkill
 			return false;
 		}
 
-		// #1135 使える時はデフォ挙動して必中チェックしない
+		// 使える時はデフォ挙動して必中チェックしない
 		if ( ! GamePlayManager.IsBattle) { // AI作成時はバトル画面ではない
 			return true;
 		}
@@ -138,12 +138,12 @@ public class GameAISkillHpRev : GameAISkill
 			// above zero.
 			if ( reverseTarget ){
 				// 自分にかける場合は、borderHp以上に回復されてしまうキャラがいなければＯＫ
-				if ((double)targetUnit.Hp / (double)targetUnit.MaxHp * 100 > borderHp) {
+				if ((double)targetUnit.Hp / targetUnit.MaxHp * 100 > borderHp) {
 					return true;
 				}
 			} else {
 				// 逆（相手にかける場合は、borderより低いHPのキャラがいればＯＫ
-				if ((double)targetUnit.Hp / (double)targetUnit.MaxHp * 100 < borderHp) {
+				if ((double)targetUnit.Hp / targetUnit.MaxHp * 100 < borderHp) {
 					return true;
 				}
 			}

@@ -334,7 +334,7 @@ public class GameFactory : AbstractFactory
 
 		if (_index < comboEffectPrefab.Length)
 		{
-			var obj = GameObject.Instantiate(comboEffectPrefab[_index]) as GameObject;
+			var obj = GameObject.Instantiate(comboEffectPrefab[_index]);
 
 			var ctrl = obj.GetComponent<EffectController>();
 			// These effects play and remove themselves, and useFactory false keeps them out of
@@ -374,80 +374,79 @@ public class GameFactory : AbstractFactory
 				for (int i = 0; i < 4; ++i) {
 					instance.unitHpStackArray[i] = new Stack<GameObject>();
 				}
-				int num = 0;
-				num = instance.animEffPrefab.Length;
-				instance.animEffStack = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				int prefabCount = instance.animEffPrefab.Length;
+				instance.animEffStack = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.animEffStack[i] = new Stack<GameObject>();
 				}
-				num = instance.spriteEffectPrefab.Length;
-				instance.spEffStack = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.spriteEffectPrefab.Length;
+				instance.spEffStack = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.spEffStack[i] = new Stack<GameObject>();
 				}
-				num = instance.skillEmitterPrefab.Length;
-				instance.skillEmitterStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.skillEmitterPrefab.Length;
+				instance.skillEmitterStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.skillEmitterStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.atkRightEffectPrefab.Length;
-				instance.atkRightEffectStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.atkRightEffectPrefab.Length;
+				instance.atkRightEffectStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.atkRightEffectStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.atkLeftEffectPrefab.Length;
-				instance.atkLeftEffectStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.atkLeftEffectPrefab.Length;
+				instance.atkLeftEffectStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.atkLeftEffectStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.atkBgEffectPrefab.Length;
-				instance.atkBgEffectStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.atkBgEffectPrefab.Length;
+				instance.atkBgEffectStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.atkBgEffectStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.atkCombo01EffectPrefab.Length;
-				instance.atkCombo01EffectStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.atkCombo01EffectPrefab.Length;
+				instance.atkCombo01EffectStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.atkCombo01EffectStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.skillAtkEffectPrefab.Length;
-				instance.skillAtkEffectStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.skillAtkEffectPrefab.Length;
+				instance.skillAtkEffectStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.skillAtkEffectStackArray[i] = new Stack<GameObject>();
 				}
 				// Buff stacks are fixed at 71 slots, not the length of buffEffectPrefab.
 				// GameUtility.GetBuffTypeIndex must return a value from 0 to 70.
-				instance.buffEffectStackArray = new Stack<GameObject>[71];
-				for (int i = 0; i < 71; ++i) {
+				instance.buffEffectStackArray = new Stack<GameObject>[(int)BuffType.End];
+				for (int i = 0; i < (int)BuffType.End; ++i) {
 					instance.buffEffectStackArray[i] = new Stack<GameObject>();
 				}
-				instance.buffTurnEffectStackArray = new Stack<GameObject>[71];
-				for (int i = 0; i < 71; ++i) {
+				instance.buffTurnEffectStackArray = new Stack<GameObject>[(int)BuffType.End];
+				for (int i = 0; i < (int)BuffType.End; ++i) {
 					instance.buffTurnEffectStackArray[i] = new Stack<GameObject>();
 				}
 				// Field item stacks are fixed at 13 slots, indexed by the item's aim value.
-				instance.fieldItemStackArray = new Stack<GameObject>[13];
-				for (int i = 0; i < 13; ++i) {
+				instance.fieldItemStackArray = new Stack<GameObject>[(int)FieldItemAim.Num];
+				for (int i = 0; i < (int)FieldItemAim.Num; ++i) {
 					instance.fieldItemStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.lUnitChangePrefab.Length;
-				instance.lUnitChangeStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.lUnitChangePrefab.Length;
+				instance.lUnitChangeStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.lUnitChangeStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.lUnitRChangePrefab.Length;
-				instance.lUnitRChangeStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.lUnitRChangePrefab.Length;
+				instance.lUnitRChangeStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.lUnitRChangeStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.effectPrefab.Length;
-				instance.effectStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.effectPrefab.Length;
+				instance.effectStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.effectStackArray[i] = new Stack<GameObject>();
 				}
-				num = instance.textPrefab.Length;
-				instance.textStackArray = new Stack<GameObject>[num];
-				for (int i = 0; i < num; ++i) {
+				prefabCount = instance.textPrefab.Length;
+				instance.textStackArray = new Stack<GameObject>[prefabCount];
+				for (int i = 0; i < prefabCount; ++i) {
 					instance.textStackArray[i] = new Stack<GameObject>();
 				}
 				// Drop item stacks are fixed at 8 slots, indexed by GameUtility.DropItem.
@@ -683,7 +682,7 @@ public class GameFactory : AbstractFactory
 	/// </summary>
 	private GameObject BuildUnit(GameUtility.UnitStand stand, GameUtility.Size size)
 	{
-		GameObject obj = GameObject.Instantiate(GetUnitPrefab(stand, size)) as GameObject;
+		GameObject obj = GameObject.Instantiate(GetUnitPrefab(stand, size));
 
 		return obj;
 	}
@@ -754,7 +753,7 @@ public class GameFactory : AbstractFactory
 			obj = stack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(unitHpGaugePrefab[index]) as GameObject;
+			obj = GameObject.Instantiate(unitHpGaugePrefab[index]);
 		}
 
 		if (obj != null) {
@@ -816,7 +815,7 @@ public class GameFactory : AbstractFactory
 			obj.SetActive(true);
 		}
 		else {
-			obj = GameObject.Instantiate(unitStatusIconPrefab) as GameObject;
+			obj = GameObject.Instantiate(unitStatusIconPrefab);
 		}
 
 		if (obj != null) {
@@ -861,7 +860,7 @@ public class GameFactory : AbstractFactory
 			obj.SetActive(true);
 		}
 		else {
-			obj = GameObject.Instantiate(animEffPrefab[(int)type]) as GameObject;
+			obj = GameObject.Instantiate(animEffPrefab[(int)type]);
 		}
 
 		if (obj != null) {
@@ -908,7 +907,7 @@ public class GameFactory : AbstractFactory
 			obj.SetActive(true);
 		}
 		else {
-			obj = GameObject.Instantiate(spriteEffectPrefab[(int)type]) as GameObject;
+			obj = GameObject.Instantiate(spriteEffectPrefab[(int)type]);
 		}
 
 		return obj;
@@ -949,7 +948,7 @@ public class GameFactory : AbstractFactory
 		else {
 			// 新規作成。
 			GameObject prefab = skillEmitterPrefab[(int)emitterType];
-			obj = GameObject.Instantiate(prefab) as GameObject;
+			obj = GameObject.Instantiate(prefab);
 		}
 		if (obj != null) {
 			obj.transform.localPosition = Vector3.zero;
@@ -996,7 +995,7 @@ public class GameFactory : AbstractFactory
 		}
 		else {
 			GameObject pfb = dir == GameUtility.Dir.Left ? atkLeftEffectPrefab[(int)attr] : atkRightEffectPrefab[(int)attr];
-			obj = GameObject.Instantiate(pfb) as GameObject;
+			obj = GameObject.Instantiate(pfb);
 
 			// Id and Type are written only when the object is first created. A reused object keeps
 			// the same values, because it came from the stack they select.
@@ -1033,7 +1032,7 @@ public class GameFactory : AbstractFactory
 		}
 		else {
 			GameObject pfb = atkBgEffectPrefab[(int)attr];
-			obj = GameObject.Instantiate(pfb) as GameObject;
+			obj = GameObject.Instantiate(pfb);
 
 			EffectController ctrl = obj.GetComponent<EffectController>();
 			ctrl.Id = (int)attr;
@@ -1071,7 +1070,7 @@ public class GameFactory : AbstractFactory
 			}
 			else {
 				GameObject pfb = atkCombo01EffectPrefab[(int)attr];
-				obj = GameObject.Instantiate(pfb) as GameObject;
+				obj = GameObject.Instantiate(pfb);
 
 				EffectController ctrl = obj.GetComponent<EffectController>();
 				ctrl.Id = (int)attr;
@@ -1109,7 +1108,7 @@ public class GameFactory : AbstractFactory
 			obj = stack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(skillAtkEffectPrefab[(int)attr + lvIndex]) as GameObject;
+			obj = GameObject.Instantiate(skillAtkEffectPrefab[(int)attr + lvIndex]);
 
 			EffectController ctrl = obj.GetComponent<EffectController>();
 			// Id stores the combined attr and level slot, not the raw attr, so DestroyEffect
@@ -1144,7 +1143,7 @@ public class GameFactory : AbstractFactory
 			// A null prefab slot means this buff has no effect. The method then returns null and
 			// nothing is pooled.
 			if (pfb != null) {
-				obj = GameObject.Instantiate(pfb) as GameObject;
+				obj = GameObject.Instantiate(pfb);
 
 				EffectController ctrl = obj.GetComponent<EffectController>();
 				ctrl.Id = index;
@@ -1176,7 +1175,7 @@ public class GameFactory : AbstractFactory
 		else {
 			GameObject pfb = buffTurnEffectPrefab[index];
 			if (pfb != null) {
-				obj = GameObject.Instantiate(pfb) as GameObject;
+				obj = GameObject.Instantiate(pfb);
 
 				EffectController ctrl = obj.GetComponent<EffectController>();
 				ctrl.Id = index;
@@ -1209,7 +1208,7 @@ public class GameFactory : AbstractFactory
 		}
 		else {
 			var pfb = goToReturn ? lUnitRChangePrefab[index] : lUnitChangePrefab[index];
-			obj = GameObject.Instantiate(pfb) as GameObject;
+			obj = GameObject.Instantiate(pfb);
 
 			EffectController ctrl = obj.GetComponent<EffectController>();
 			// The shifted index is stored as Id, so DestroyEffect pushes into the same slot.
@@ -1239,7 +1238,7 @@ public class GameFactory : AbstractFactory
 			obj = stack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(effectPrefab[index]) as GameObject;
+			obj = GameObject.Instantiate(effectPrefab[index]);
 
 			EffectController ctrl = obj.GetComponent<EffectController>();
 			ctrl.Id = index;
@@ -1340,7 +1339,7 @@ public class GameFactory : AbstractFactory
 		}
 
 		// 正引きは再利用なしでいきます
-		return GameObject.Instantiate(pfb) as GameObject;
+		return GameObject.Instantiate(pfb);
 	}
 
 	/// <summary>
@@ -1355,7 +1354,7 @@ public class GameFactory : AbstractFactory
 			obj = stack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(textPrefab[(int)type]) as GameObject;
+			obj = GameObject.Instantiate(textPrefab[(int)type]);
 		}
 
 		if (obj != null) {
@@ -1430,7 +1429,7 @@ public class GameFactory : AbstractFactory
 	/// </summary>
 	private GameObject BuildDropItem(GameUtility.DropItem item)
 	{
-		GameObject obj = GameObject.Instantiate(dropItemPrefabs[(int)item]) as GameObject;
+		GameObject obj = GameObject.Instantiate(dropItemPrefabs[(int)item]);
 
 		return obj;
 	}
@@ -1469,7 +1468,7 @@ public class GameFactory : AbstractFactory
 			obj = soulBootStack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(soulBootAnimationPrefab) as GameObject;
+			obj = GameObject.Instantiate(soulBootAnimationPrefab);
 		}
 
 		if (obj != null) {
@@ -1505,7 +1504,7 @@ public class GameFactory : AbstractFactory
 			obj = strongIconStack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(strongIconPrefab) as GameObject;
+			obj = GameObject.Instantiate(strongIconPrefab);
 		}
 
 		if (obj != null) {
@@ -1551,7 +1550,7 @@ public class GameFactory : AbstractFactory
 			obj = stack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(fieldItemPrefab[(int)item.aim]) as GameObject;
+			obj = GameObject.Instantiate(fieldItemPrefab[(int)item.aim]);
 		}
 
 		if (obj != null) {
@@ -1597,7 +1596,7 @@ public class GameFactory : AbstractFactory
 			obj = fieldItem4UnitStack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(fieldItem4UnitPrefab) as GameObject;
+			obj = GameObject.Instantiate(fieldItem4UnitPrefab);
 		}
 
 		if (obj != null) {
@@ -1642,7 +1641,7 @@ public class GameFactory : AbstractFactory
 			obj = fieldObjStack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(fieldObjPrefab) as GameObject;
+			obj = GameObject.Instantiate(fieldObjPrefab);
 		}
 
 		if (obj != null) {
@@ -1714,7 +1713,7 @@ public class GameFactory : AbstractFactory
 
 		currentStageId = sId;
 
-		GameObject obj = GameObject.Instantiate(pfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(pfb);
 
 		Animation anim = obj.GetComponent<Animation>();
 		// Automatic playback is turned off on Animation so that the added AnimationController is
@@ -1758,7 +1757,7 @@ public class GameFactory : AbstractFactory
 
 		currentStageForeId = sId;
 
-		GameObject obj = GameObject.Instantiate(pfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(pfb);
 
 		Animation anim = obj.GetComponent<Animation>();
 		anim.playAutomatically = false;
@@ -1780,7 +1779,7 @@ public class GameFactory : AbstractFactory
 		// default is used.
 		GameObject argPfb = (stageWarningPrefab == null) ? currentStageWarningAnimPrefab : stageWarningPrefab;
 		
-		GameObject obj = GameObject.Instantiate(argPfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(argPfb);
 
 		Animation anim = obj.GetComponent<Animation>();
 		if (anim != null) {
@@ -1816,7 +1815,7 @@ public class GameFactory : AbstractFactory
 			? mpStageZanTurnPrefab 
 			: (stageZanTurnPrefab == null) ? currentStageZanTurnPrefab : stageZanTurnPrefab;
 
-		GameObject obj = GameObject.Instantiate(argPfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(argPfb);
 
 		GameUtility.ChangeLayersRecursively(obj, "GUI");
 
@@ -1828,7 +1827,7 @@ public class GameFactory : AbstractFactory
 	/// </summary>
 	public GameObject CreateAwakenPt()
 	{
-		GameObject obj = GameObject.Instantiate(awakenPtPrefab) as GameObject;
+		GameObject obj = GameObject.Instantiate(awakenPtPrefab);
 
 		GameUtility.ChangeLayersRecursively(obj, "GUI");
 
@@ -1842,7 +1841,7 @@ public class GameFactory : AbstractFactory
 	{
 		GameObject argPfb = (stageTurnWarningPrefab == null) ? currentStageTurnWarningPrefab : stageTurnWarningPrefab;
 
-		GameObject obj = GameObject.Instantiate(argPfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(argPfb);
 
 		GameUtility.ChangeLayersRecursively(obj, "GUI");
 
@@ -1856,7 +1855,7 @@ public class GameFactory : AbstractFactory
 	{
 		GameObject argPfb = (stageGameStartAnimPrefab == null) ? currentStageGameStartAnimPrefab : stageGameStartAnimPrefab;
 		
-		GameObject obj = GameObject.Instantiate(argPfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(argPfb);
 
 		Animation anim = obj.GetComponent<Animation>();
 		// Unlike CreateStageWarning, this assumes an Animation component is present on the prefab.
@@ -1885,7 +1884,7 @@ public class GameFactory : AbstractFactory
 	{
 		GameObject argPfb = (stageGameClearAnimPrefab == null) ? currentStageGameClearAnimPrefab : stageGameClearAnimPrefab;
 
-		GameObject obj = GameObject.Instantiate(argPfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(argPfb);
 
 		Animation anim = obj.GetComponent<Animation>();
 		anim.playAutomatically = false;
@@ -1908,7 +1907,7 @@ public class GameFactory : AbstractFactory
 	{
 		GameObject argPfb = (stageGameClearLightAnimPrefab == null) ? currentStageGameClearLightAnimPrefab : stageGameClearLightAnimPrefab;
 
-		GameObject obj = GameObject.Instantiate(argPfb) as GameObject;
+		GameObject obj = GameObject.Instantiate(argPfb);
 
 		Animation anim = obj.GetComponent<Animation>();
 		if (anim != null) {
@@ -1952,7 +1951,7 @@ public class GameFactory : AbstractFactory
 			return null;
 		}
 
-		GameObject obj = GameObject.Instantiate(stageUnitChangePrefab) as GameObject;
+		GameObject obj = GameObject.Instantiate(stageUnitChangePrefab);
 
 		GameUtility.ChangeLayersRecursively(obj, "GUI");
 
@@ -1969,7 +1968,7 @@ public class GameFactory : AbstractFactory
 			obj = fieldStack.Pop();
 		}
 		else {
-			obj = GameObject.Instantiate(fieldPrefab) as GameObject;
+			obj = GameObject.Instantiate(fieldPrefab);
 		}
 
 		if (obj != null) {
@@ -2013,7 +2012,7 @@ public class GameFactory : AbstractFactory
 		if (stageGimmickStack.Count > 0) {
 			ret = stageGimmickStack.Pop();
 		} else {
-			ret = GameObject.Instantiate(stageGimmickPfb) as GameObject;
+			ret = GameObject.Instantiate(stageGimmickPfb);
 		}
 
 		if (ret != null) {
@@ -2064,7 +2063,7 @@ public class GameFactory : AbstractFactory
 	/// </summary>
 	private GameObject BuiledSlate()
 	{
-		GameObject obj = GameObject.Instantiate(slatePrefab) as GameObject;
+		GameObject obj = GameObject.Instantiate(slatePrefab);
 
 		return obj;
 	}
@@ -2090,7 +2089,7 @@ public class GameFactory : AbstractFactory
 	public GameObject CreateBpFever()
 	{
 		// BP overflow and overkill effects are not pooled, so the caller owns each instance.
-		var obj = GameObject.Instantiate(bpFeverPrefab) as GameObject;
+		var obj = GameObject.Instantiate(bpFeverPrefab);
 
 		return obj;
 	}
@@ -2100,7 +2099,7 @@ public class GameFactory : AbstractFactory
 	/// </summary>
 	public GameObject CreateOverKill()
 	{
-		var obj = GameObject.Instantiate(overkillPrefab) as GameObject;
+		var obj = GameObject.Instantiate(overkillPrefab);
 
 		return obj;
 	}

@@ -257,8 +257,7 @@ public class GameGuiController : MonoBehaviour {
 		if( unitViews == null )
 			return null;
 		
-		UnitViewRootController unitview = unitViews.GetComponent<UnitViewRootController>();
-		return unitview;
+		return unitViews.GetComponent<UnitViewRootController>();
 	}
 
 	/// <summary>
@@ -269,8 +268,7 @@ public class GameGuiController : MonoBehaviour {
 		if( enemyUnitViews == null )
 			return null;
 
-		UnitViewRootController unitview = enemyUnitViews.GetComponent<UnitViewRootController>();
-		return unitview;
+		return enemyUnitViews.GetComponent<UnitViewRootController>();
 	}
 
 	/// <summary>
@@ -283,7 +281,7 @@ public class GameGuiController : MonoBehaviour {
 		}
 
 		if( unitViews == null ) {
-			unitViews = (GameObject)Instantiate( UnitViewsPrefab );
+			unitViews = Instantiate( UnitViewsPrefab );
 			unitViews.transform.parent = bottomRoot.transform;
 			// Coop mode raises the unit views by 21 units; the negative Z keeps them in front of
 			// the other layers.
@@ -307,7 +305,7 @@ public class GameGuiController : MonoBehaviour {
 		}
 
 		if( enemyUnitViews == null ) {
-			enemyUnitViews = (GameObject)Instantiate( EnemyUnitViewsPrefab );
+			enemyUnitViews = Instantiate( EnemyUnitViewsPrefab );
 			enemyUnitViews.transform.parent = topRoot.transform;
 			enemyUnitViews.transform.localPosition = Vector3.zero;
 		}
@@ -359,7 +357,7 @@ public class GameGuiController : MonoBehaviour {
 		}
 
 		if( yellGaugeObj == null ) {
-			yellGaugeObj = (GameObject)Instantiate( yellGaugePrefab );
+			yellGaugeObj = Instantiate( yellGaugePrefab );
 			yellGaugeObj.transform.SetParent( bottomRoot.transform );
 			yellGaugeObj.transform.localPosition = new Vector3( -284.0f, -76.0f, -610.0f );
 		}
@@ -381,7 +379,7 @@ public class GameGuiController : MonoBehaviour {
 		}
 
 		if( stampBtnObj == null ) {
-			stampBtnObj = (GameObject)Instantiate( stampBtnPrefab );
+			stampBtnObj = Instantiate( stampBtnPrefab );
 			stampBtnObj.transform.SetParent( bottomRoot.transform );
 			stampBtnObj.transform.localPosition = new Vector3( 265.0f, -48.0f, -610.0f );
 		}
@@ -397,14 +395,13 @@ public class GameGuiController : MonoBehaviour {
 	/// </summary>
 	public NoteBoardController CreateParamRateBoard()
 	{
-		GameObject board = (GameObject)Instantiate( noteBoardPrefab );
+		GameObject board = Instantiate( noteBoardPrefab );
 		board.transform.SetParent( middleRoot.transform );
 		board.transform.localPosition = new Vector3( 0.0f, 250.0f, 0.0f );
 		board.name = "ParamRateBoard";
 		board.SetActive( false );
 
-		NoteBoardController controller = board.GetComponent<NoteBoardController>();
-		return controller;
+		return board.GetComponent<NoteBoardController>();
 	}
 
 	/// <summary>

@@ -421,11 +421,11 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
         AwakenSkillPillar.ClearHitSkillPillar();
         AwakenWeakPoint.ClearTurnSkip();
         this.unitRoot.ClearKnockBackIgnoreFlagAll();
-        GameMainModule module = this.GetModule(typeof(GameMainGetFieldItem));
-        module.DoAction(delegate
+        GameMainModule fieldItemModule = this.GetModule(typeof(GameMainGetFieldItem));
+        fieldItemModule.DoAction(delegate
         {
-            GameMainModule module2 = this.GetModule(typeof(GameMainItemAbsorb));
-            module2.DoAction(delegate
+            GameMainModule absorbModule = this.GetModule(typeof(GameMainItemAbsorb));
+            absorbModule.DoAction(delegate
             {
                 this.DoVisualTransformUnit(isDeadTransform);
             }, false);
@@ -514,10 +514,9 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
             }
         }
         UnitController beforeCharaTransform = (deadCharaTransformTarget != null) ? this.unitRoot.GetUnitController(deadCharaTransformTarget.Uid) : null;
-        GameUnitModel transforedCharacter = null;
         // This needs a target to have been found. deadCharaTransformTarget is dereferenced here
         // without a null check.
-        transforedCharacter = GamePlayManager.Instance.Enemy.DeadNextUnits[deadCharaTransformTarget.TransformUid];
+        GameUnitModel transforedCharacter = GamePlayManager.Instance.Enemy.DeadNextUnits[deadCharaTransformTarget.TransformUid];
         transforedCharacter.transformShowVisualType = transformHideVisualType;
         transforedCharacter.SetLastIndex(deadCharaTransformTarget.LastCol, deadCharaTransformTarget.LastRow);
         List<UnitController> playerUnits2 = this.unitRoot.GetPlayerUnits(false, false);
@@ -525,11 +524,11 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
         // old unit would be stale.
         for (int k = 0; k < playerUnits2.Count; k++)
         {
-            UnitController item = playerUnits2[k];
-            this.CancelSkill(item.Uid, false);
-            item.SkillReady = 0;
-            item.SkillReadyIsAwaken = false;
-            item.ResetStompChkFlg();
+            UnitController playerUnit = playerUnits2[k];
+            this.CancelSkill(playerUnit.Uid, false);
+            playerUnit.SkillReady = 0;
+            playerUnit.SkillReadyIsAwaken = false;
+            playerUnit.ResetStompChkFlg();
         }
         this.gameMainModel.ClearChainSkillOrder();
         this.overlayController.Show(GameOverlayViewController.OverlayView.UnitChange, this, delegate
@@ -622,11 +621,11 @@ public partial class GameMainController : MonoBehaviour, IGameMain, IGameMainMod
                 }
                 this.overlayController.Hide(delegate
                 {
-                    GameMainModule module3 = this.GetModule(typeof(GameMainGetFieldItem));
-                    module3.DoAction(delegate
+                    GameMainModule fieldItemModule = this.GetModule(typeof(GameMainGetFieldItem));
+                    fieldItemModule.DoAction(delegate
                     {
-                        GameMainModule module4 = this.GetModule(typeof(GameMainItemAbsorb));
-                        module4.DoAction(delegate
+                        GameMainModule absorbModule = this.GetModule(typeof(GameMainItemAbsorb));
+                        absorbModule.DoAction(delegate
                         {
                             this.UnitWaitPlayAction = delegate
                             {

@@ -147,7 +147,7 @@ public class GimmickMeteoController : GimmickBehaviour
 		}
 		// The sprite turns to the base angle before the jitter below, so the drawn direction can
 		// differ from the path by up to 20 degrees.
-		base.transform.rotation = Quaternion.Euler(0f, 0f, (float)angle);
+		base.transform.rotation = Quaternion.Euler(0f, 0f, angle);
 		angle += global::UnityEngine.Random.Range(-20, 20);
 		float posX = GamePlayManager.GetFieldPosX(this.data.row);
 		float posY = GamePlayManager.GetFieldPosY(this.data.col);
@@ -155,9 +155,9 @@ public class GimmickMeteoController : GimmickBehaviour
 		posY += global::UnityEngine.Random.Range(-40f, 40f);
 		// The target moves up to 40 units from the cell centre, plus an integer jitter from -20 to
 		// 19.
-		this.targetPos = new Vector3(posX + (float)global::UnityEngine.Random.Range(-20, 20), posY + (float)global::UnityEngine.Random.Range(-20, 20), GimmickMeteoController.ArrowZ);
+		this.targetPos = new Vector3(posX + global::UnityEngine.Random.Range(-20, 20), posY + global::UnityEngine.Random.Range(-20, 20), GimmickMeteoController.ArrowZ);
 		// With angle 45 the start point is about (884, 884) away from the target.
-		this.emitPos = new Vector3(this.targetPos.x + Mathf.Cos(0.0174532924f * (float)angle) * GimmickMeteoController.DistEmit, this.targetPos.y + Mathf.Sin(0.0174532924f * (float)angle) * GimmickMeteoController.DistEmit, GimmickMeteoController.ArrowZ);
+		this.emitPos = new Vector3(this.targetPos.x + Mathf.Cos(0.0174532924f * angle) * GimmickMeteoController.DistEmit, this.targetPos.y + Mathf.Sin(0.0174532924f * angle) * GimmickMeteoController.DistEmit, GimmickMeteoController.ArrowZ);
 		base.transform.localPosition = this.emitPos;
 		this.shootTime = global::UnityEngine.Random.Range(0.5f, 0.565f);
 		this.afterglowTime = global::UnityEngine.Random.Range(0.1f, 0.1f);
@@ -227,11 +227,11 @@ public class GimmickMeteoController : GimmickBehaviour
 					}
 					else
 					{
-						GameObject gameObject = GameFactory.Instance.CreateEffect(GameEffect.AbilityBarrier);
+						GameObject effectObj = GameFactory.Instance.CreateEffect(GameEffect.AbilityBarrier);
 						this.targetPos = UnitRootController.PosToVec3(this.data.col, this.data.row);
-						gameObject.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
-						EffectController component = gameObject.GetComponent<EffectController>();
-						component.Play();
+						effectObj.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
+						EffectController effect = effectObj.GetComponent<EffectController>();
+						effect.Play();
 					}
 					if (this.pTgtUnit.IsSleep)
 					{
@@ -249,10 +249,10 @@ public class GimmickMeteoController : GimmickBehaviour
 			}
 			else
 			{
-				GameObject gameObject2 = GameFactory.Instance.CreateEffect(GameEffect.GimmikHit);
-				gameObject2.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
-				EffectController component2 = gameObject2.GetComponent<EffectController>();
-				component2.Play();
+				GameObject hitEffectObj = GameFactory.Instance.CreateEffect(GameEffect.GimmikHit);
+				hitEffectObj.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
+				EffectController hitEffect = hitEffectObj.GetComponent<EffectController>();
+				hitEffect.Play();
 				this.playHitMeteoSE();
 			}
 			// This runs for blocked and unblocked hits alike, so later meteors in the same area
@@ -308,11 +308,11 @@ public class GimmickMeteoController : GimmickBehaviour
 			this.pTgtUnit.AddSkillTurn(-1, true);
 			if (!UnityUtility.isLarge(this.pTgtUnit.Size))
 			{
-				GameObject gameObject = GameFactory.Instance.CreateEffect(GameEffect.SkillTurnInc2);
+				GameObject effectObj = GameFactory.Instance.CreateEffect(GameEffect.SkillTurnInc2);
 				this.targetPos = UnitRootController.PosToVec3(this.data.col, this.data.row);
-				gameObject.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
-				EffectController component = gameObject.GetComponent<EffectController>();
-				component.Play();
+				effectObj.transform.localPosition = new Vector3(this.targetPos.x, this.targetPos.y, UnitController.layer1);
+				EffectController effect = effectObj.GetComponent<EffectController>();
+				effect.Play();
 			}
 		}
 		base.Invoke("SkillBoostWait", 0.9f);
@@ -329,9 +329,8 @@ public class GimmickMeteoController : GimmickBehaviour
 	private bool IsMeteoInvalid()
 	{
 		GimmickAreaInfo.tCell tCell = new GimmickAreaInfo.tCell();
-		bool cell = false;
-		cell = this.pGmkAreaInfo.GetCell(this.data.col, this.data.row, ref tCell);
-		if (cell && this.pTgtUnit != null)
+		bool inArea = this.pGmkAreaInfo.GetCell(this.data.col, this.data.row, ref tCell);
+		if (inArea && this.pTgtUnit != null)
 		{
 			if (this.pTgtUnit.Stand == GameUtility.UnitStand.Player && tCell.IsFlag(GimmickAreaInfo.eFLAG.MeteoInvalid_PL))
 			{

@@ -477,7 +477,7 @@ public class GimmickWheelController : GimmickBehaviour
 		posY += tgtOffsetPos.y;
 		posX += tgtOffsetPos.x;
 		targetPos = new Vector3(posX, posY, ArrowZ);
-		emitPos = new Vector3(targetPos.x + Mathf.Cos(Mathf.Deg2Rad * ((float)t_wheelOffsetX)) * DistEmit, targetPos.y + Mathf.Sin(Mathf.Deg2Rad * ((float)t_wheelOffsetX)) * DistEmit, ArrowZ);
+		emitPos = new Vector3(targetPos.x + Mathf.Cos(Mathf.Deg2Rad * t_wheelOffsetX) * DistEmit, targetPos.y + Mathf.Sin(Mathf.Deg2Rad * t_wheelOffsetX) * DistEmit, ArrowZ);
 		base.transform.localPosition = emitPos;
 
 		shootTime = Random.Range(0.3f, 0.365f);
@@ -738,10 +738,8 @@ public class GimmickWheelController : GimmickBehaviour
 	/// <summary>メテオの無効判定.</summary>
 	private bool IsMeteoInvalid()
 	{
-		GimmickAreaInfo.tCell	cell;
-		cell = new GimmickAreaInfo.tCell();
-		bool	t_checkFlag = false;
-		t_checkFlag = pGmkAreaInfo.GetCell( data.col , data.row , ref cell );
+		GimmickAreaInfo.tCell	cell = new GimmickAreaInfo.tCell();
+		bool	t_checkFlag = pGmkAreaInfo.GetCell( data.col , data.row , ref cell );
 		if( t_checkFlag && pTgtUnit != null )
 		{
 			// Protection is per side: the cell must carry the flag that matches the target unit's

@@ -50,9 +50,9 @@ public class UIGameDebugUnitStatusController : UIGameDebugPageController
 		UpdatePos( hp.gameObject, ref posY, intervalY );
 
 		// ハイパーレジスト
-		hyperRegistHp.gameObject.SetActive( _unit.HasAbility( 61 ) );
+		hyperRegistHp.gameObject.SetActive( _unit.HasAbility( Ability.HyperRegist ) );
 		// Hidden panels skip UpdatePos, so they leave no gap in the stack.
-		if ( _unit.HasAbility( 61 ) )
+		if ( _unit.HasAbility( Ability.HyperRegist ) )
 		{
 			UpdatePos( hyperRegistHp.gameObject, ref posY, intervalY );
 			hyperRegistHp.Setup( _unit );
@@ -204,7 +204,7 @@ public class UIGameDebugUnitStatusController : UIGameDebugPageController
 			// 回復後のスライダー値を再設定
 			stun.ReceivePercentSliderChangeMessage();
 		}
-		unit.DecStun( (int)unit.Model.StunMax );
+		unit.DecStun( unit.Model.StunMax );
 		unit.AddStun(stun.Stun);
 		// The turn count is applied only when the new stun reaches the maximum.
 		if ( stun.Stun >= unit.Model.StunMax )

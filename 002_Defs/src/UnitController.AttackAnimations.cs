@@ -520,14 +520,14 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
                     // Cross-counter damage ignores this unit's own attack. It is the total damage
                     // previously recorded against this target times the CrossCounter buff percent.
                     // With no buff, or no record for the target, it falls to the floor of 1.
-                    double value = (HasBuff(BuffType.CrossCounter) ? buffHelper.GetValue<int>(BuffType.CrossCounter) : 0) / 100.0;
+                    double crossCounterRate = (HasBuff(BuffType.CrossCounter) ? buffHelper.GetValue<int>(BuffType.CrossCounter) : 0) / 100.0;
                     SkillCounterData ccdata = UnityUtility.GetValue<int, SkillCounterData>(CrossCounterDic, target.unit.Uid, null);
                     long baseDmg = ccdata != null ? ccdata.totaldmg : 0L;
                     double antiAirRate = 1.0;
                     if (IsFKillerDmgUpEnemy && target.unit.HasAbility(Ability.Flying) && HasAbility(Ability.FlyingKiller)) {
                         antiAirRate = Ability.Config.AntiAir.DmgRate;
                     }
-                    defdmg = new Dmg(baseDmg * value * antiAirRate);
+                    defdmg = new Dmg(baseDmg * crossCounterRate * antiAirRate);
                     // Minimize(1) keeps at least 1 damage even when the stored total or the buff
                     // is zero.
                     defdmg.Minimize(1L);
@@ -657,9 +657,9 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             float rate = (UnityUtility.isNormal(this.Size)) ? 0.75f : 0.8f;
             Vector3 pos = prevPos + (nextPos - prevPos) * rate;
             float angle = GameUtility.GetAngle(prevPos, nextPos);
-            GameObject text = GameFactory.Instance.CreateGameText(GameText.Trample);
-            text.transform.localPosition = new Vector3(pos.x, pos.y, layer3);
-            TrampleTextController trampleText = text.GetComponent<TrampleTextController>();
+            GameObject textObj = GameFactory.Instance.CreateGameText(GameText.Trample);
+            textObj.transform.localPosition = new Vector3(pos.x, pos.y, layer3);
+            TrampleTextController trampleText = textObj.GetComponent<TrampleTextController>();
             trampleText.Play(angle, TrampleLv);
 
             // Extra delayed trample texts are played for levels 2 and 3 only, 0.12 s apart. Levels
@@ -698,10 +698,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     private IEnumerator TrampleEffPlay(Vector3 pos, float angle, float delayTime, int overrideLv = 0)
     {
         yield return new WaitForSeconds(delayTime);
-        GameObject obj = GameFactory.Instance.CreateGameText(GameText.Trample);
-        obj.transform.localPosition = new Vector3(pos.x, pos.y, layer3);
-        TrampleTextController text = obj.GetComponent<TrampleTextController>();
-        text.Play(angle, ((overrideLv > 0) ? overrideLv : TrampleLv));
+        GameObject textObj = GameFactory.Instance.CreateGameText(GameText.Trample);
+        textObj.transform.localPosition = new Vector3(pos.x, pos.y, layer3);
+        TrampleTextController trampleText = textObj.GetComponent<TrampleTextController>();
+        trampleText.Play(angle, ((overrideLv > 0) ? overrideLv : TrampleLv));
     }
 
     private IEnumerator DoTrampleAttack(List<TrampleTarget> targets, GameUtility.MoveDir attackDir, Dmg dmg,

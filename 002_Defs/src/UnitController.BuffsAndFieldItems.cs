@@ -41,7 +41,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             // the CurseMaxRate-scaled value at maxTurn. Example: base 100, CurseMaxRate 300,
             // CurseMaxTurn 4 gives a top value of 300 and maxTurn 3, so turn 1 yields 100 +
             // (1/3)*200 ≈ 166.7.
-            dmg = new Dmg(((double)turn / (double)maxTurn) * (curseReturnAttack - curseNormalAttack) + curseNormalAttack);
+            dmg = new Dmg(((double)turn / maxTurn) * (curseReturnAttack - curseNormalAttack) + curseNormalAttack);
         }
         return dmg;
     }
@@ -150,15 +150,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         get
         {
-            if (abilityHelper.IsEnable(19))
+            if (abilityHelper.IsEnable(Ability.CurseAttack3))
             {
                 return 2000;
             }
-            else if (abilityHelper.IsEnable(18))
+            else if (abilityHelper.IsEnable(Ability.CurseAttack2))
             {
                 return 2000;
             }
-            else if (abilityHelper.IsEnable(17))
+            else if (abilityHelper.IsEnable(Ability.CurseAttack1))
             {
                 return 2000;
             }
@@ -170,15 +170,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         get
         {
-            if (abilityHelper.IsEnable(19))
+            if (abilityHelper.IsEnable(Ability.CurseAttack3))
             {
                 return 3;
             }
-            else if (abilityHelper.IsEnable(18))
+            else if (abilityHelper.IsEnable(Ability.CurseAttack2))
             {
                 return 3;
             }
-            else if (abilityHelper.IsEnable(17))
+            else if (abilityHelper.IsEnable(Ability.CurseAttack1))
             {
                 return 3;
             }
@@ -194,15 +194,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         get
         {
-            if (abilityHelper.IsEnable(19)) // LV3
+            if (abilityHelper.IsEnable(Ability.CurseAttack3)) // LV3
             {
                 return 3;
             }
-            else if (abilityHelper.IsEnable(18)) // LV2
+            else if (abilityHelper.IsEnable(Ability.CurseAttack2)) // LV2
             {
                 return 2;
             }
-            else if (abilityHelper.IsEnable(17)) // LV1
+            else if (abilityHelper.IsEnable(Ability.CurseAttack1)) // LV1
             {
                 return 1;
             }
@@ -218,15 +218,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         get
         {
-            if (abilityHelper.IsEnable(43)) // LV3
+            if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter3)) // LV3
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrTurnLv3;
             }
-            else if (abilityHelper.IsEnable(42)) // LV2
+            else if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter2)) // LV2
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrTurnLv2;
             }
-            else if (abilityHelper.IsEnable(41)) // LV1
+            else if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter1)) // LV1
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrTurnLv1;
             }
@@ -238,15 +238,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         get
         {
-            if (abilityHelper.IsEnable(43)) // LV3
+            if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter3)) // LV3
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrTypeLv3;
             }
-            else if (abilityHelper.IsEnable(42)) // LV2
+            else if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter2)) // LV2
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrTypeLv2;
             }
-            else if (abilityHelper.IsEnable(41)) // LV1
+            else if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter1)) // LV1
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrTypeLv1;
             }
@@ -258,15 +258,15 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
     {
         get
         {
-            if (abilityHelper.IsEnable(43)) // LV3
+            if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter3)) // LV3
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrValLv3;
             }
-            else if (abilityHelper.IsEnable(42)) // LV2
+            else if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter2)) // LV2
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrValLv2;
             }
-            else if (abilityHelper.IsEnable(41)) // LV1
+            else if (abilityHelper.IsEnable(Ability.HpRcvLimitDownCounter1)) // LV1
             {
                 return MasterManager.Instance.HpRcvLimitDownCntrValLv1;
             }
@@ -378,18 +378,18 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
     EffectController CreateDecBuffEffect(GameObject parent)
     {
-        GameObject obj = GameFactory.Instance.CreateEffect(GameEffect.DebuffTurnDec);
-        if (obj != null)
+        GameObject effectObj = GameFactory.Instance.CreateEffect(GameEffect.DebuffTurnDec);
+        if (effectObj != null)
         {
-            EffectController ec = obj.GetComponent<EffectController>();
+            EffectController ec = effectObj.GetComponent<EffectController>();
             if (ec != null)
             {
-                obj.transform.SetParent(parent.transform);
-                obj.transform.localPosition = new Vector3(0, 0, -10);
+                effectObj.transform.SetParent(parent.transform);
+                effectObj.transform.localPosition = new Vector3(0, 0, -10);
 
                 // Scale is relative to a 4-row board, so effects shrink as F_ROW grows.
                 float buffScale = 4.0f / GamePlayManager.F_ROW;
-                obj.transform.localScale = new Vector3(buffScale, buffScale, buffScale);
+                effectObj.transform.localScale = new Vector3(buffScale, buffScale, buffScale);
 
                 ec.Play();
 
@@ -398,8 +398,8 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
             // An effect object with no EffectController is returned to the factory so it does not
             // leak.
-            GameFactory.Instance.DestroyEffect(obj);
-            obj = null;
+            GameFactory.Instance.DestroyEffect(effectObj);
+            effectObj = null;
         }
 
         return null;
@@ -665,7 +665,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
 
         // Ability 1 shares the pickup with every unit on the picker's side; otherwise only the
         // picker gets it.
-        if (HasAbility(1))
+        if (HasAbility(Ability.FItemALL))
         {
             recipients = (UnityUtility.isPlayer(Stand)) ? this.unitRoot.GetPlayerUnits(false, false) : this.unitRoot.GetEnemyUnits(false, false);
         }
@@ -778,10 +778,10 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             return;
         }
 
-        GameObject obj = GameFactory.Instance.CreateFieldItem4Unit(id, subTarget, 0);
-        obj.transform.parent = fieldItemRoot.transform;
-        obj.transform.localPosition = Vector3.zero;
-        FieldItemUnitController fieldItem = obj.GetComponent<FieldItemUnitController>();
+        GameObject fieldItemObj = GameFactory.Instance.CreateFieldItem4Unit(id, subTarget, 0);
+        fieldItemObj.transform.parent = fieldItemRoot.transform;
+        fieldItemObj.transform.localPosition = Vector3.zero;
+        FieldItemUnitController fieldItem = fieldItemObj.GetComponent<FieldItemUnitController>();
         fieldItem.AttachReceiver(FieldItemFinish);
         FieldItem = fieldItem;
         RegisterFieldItemUnitShow(fieldItem);
@@ -998,7 +998,7 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
             for (int i = 0; i < buffs.Count; i++)
             {
                 var buff = buffs[i];
-                FriendBuff fb = (FriendBuff)buff.aim;
+                FriendBuff fb = buff.aim;
                 // Skill-turn buffs cut SkillPoint straight away and skip that on resume, since the
                 // saved state already includes it.
                 if (fb != FriendBuff.SkillTurn)
@@ -1436,14 +1436,14 @@ public partial class UnitController : FactoryProductController, IFriendBuff, ISk
         if (totalUpRate > 0)
         {
             // バフによるアップ
-            rate *= (double)totalUpRate / 100.0;
+            rate *= totalUpRate / 100.0;
         }
 
         // The soul bonus multiplies on top as an increment: 20 turns 1.5 into 1.8.
         if (soulHelper.IsEnable(UnitSoulHelper.SoulType.CounterAtkUp))
         {
             // 想いによるアップ
-            rate *= (1.0 + ((double)soulHelper.GetValue(UnitSoulHelper.SoulType.CounterAtkUp) / 100.0));
+            rate *= (1.0 + (soulHelper.GetValue(UnitSoulHelper.SoulType.CounterAtkUp) / 100.0));
         }
 
         return rate;
