@@ -8,7 +8,8 @@ public static partial class StringUtility
 	// 報酬を受け取ったときの文言
 	public static readonly string REWARD_GET_FORMAT = "{0} {1}をGET!";
 	public static readonly string REWARD_GET_NAME_ONLY_FORMAT = "{0}をGET!";
-	public static readonly string REWARD_DUNGEON_GET_FORMAT = "{0}を" + REWARD_TYPE_DUNGEON_GET;
+	// A property, so that it reads REWARD_TYPE_DUNGEON_GET whichever file of the class is initialized first.
+	public static string REWARD_DUNGEON_GET_FORMAT => "{0}を" + REWARD_TYPE_DUNGEON_GET;
 
 	/// <summary>
 	/// 報酬の名前
