@@ -73,8 +73,8 @@ public class FieldController : MonoBehaviour
 				OffSkillFieldObjRange();	
 			} break;
 			case GameUtility.MarkType.NoHit: {
-				OnSkillRangeNoHit();
 				OffSkillRange();
+				OnSkillRangeNoHit();
 				OffSkillTrapRange();
 				OffSkillFieldObjRange();
 			} break;

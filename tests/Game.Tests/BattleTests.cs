@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -102,6 +103,54 @@ public class BattleTests : IDisposable
 		enemy.AddBindRge(new int[,] { { 2, 0, 0 }, { 0, 0, 0 }, { 0, 0, 0 } });
 
 		Assert.Equal(new int[,] { { 0, 0, 2 }, { 0, 0, 0 }, { 0, 0, 0 } }, Copy(enemy.BindRge));
+	}
+
+	/// <summary>
+	/// A skill's marks on one tile: when the tile goes from a hit to a miss, the target mark goes
+	/// and the no-hit mark comes up in its place.
+	/// </summary>
+	[Fact]
+	public void ATileThatTurnsFromAHitToAMissShowsTheNoHitMark()
+	{
+		var tile = new GameObject("Field");
+		tile.SetActive(false);
+		FieldController field = tile.AddComponent<FieldController>();
+		SkillNoHitMarkController noHit = Mark<SkillNoHitMarkController>();
+		SkillTargetMarkController target = Mark<SkillTargetMarkController>();
+		SetField(field, "skillRange", noHit);
+		SetField(field, "skillRangeTarget", target);
+		SetField(field, "skillRangeTargetMask", target.gameObject);
+		SetField(field, "skillTrapTarget", Mark<TrapTargetMarkController>());
+		SetField(field, "skillFieldObjTarget", Mark<TrapTargetMarkController>());
+
+		field.Mark = GameUtility.MarkType.Target;
+		field.Kind = SkillKind.Atk;
+		field.UpdateByMark();
+		field.Mark = GameUtility.MarkType.NoHit;
+		field.UpdateByMark();
+
+		Assert.False(target.gameObject.activeSelf);
+		Assert.True(noHit.gameObject.activeSelf);
+	}
+
+	/// <summary>A hidden mark with its two rings, as the field prefab has it.</summary>
+	private static T Mark<T>() where T : MonoBehaviour
+	{
+		var obj = new GameObject(typeof(T).Name);
+		obj.SetActive(false);
+		T mark = obj.AddComponent<T>();
+		foreach (string ring in new[] { "objInCircle", "objOutCircle" })
+		{
+			var circle = new GameObject(ring);
+			circle.AddComponent<tk2dCustomSprite>();
+			SetField(mark, ring, circle);
+		}
+		return mark;
+	}
+
+	private static void SetField(object target, string name, object value)
+	{
+		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
 	// ---------------------------------------------------------------- the turn pipeline
