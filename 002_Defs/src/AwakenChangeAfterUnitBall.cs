@@ -182,9 +182,8 @@ public class AwakenChangeAfterUnitBall : MonoBehaviour
 
 			UnityUtility.Deactive(m_obj_eff_flying);
 			UnityUtility.Active(m_obj_eff_hit);
-			// The hit effect must take the ball's position before the ball is moved to the landing
-			// spot.
-			m_obj_eff_hit.transform.position = m_obj_eff_flying.transform.position;
+			// The hit effect bursts on the landing spot, where the ball ends its fall.
+			m_obj_eff_hit.transform.position = m_landing_pos;
 			m_obj_eff_flying.transform.position = m_landing_pos;
 			m_eff_hit.Play();
 		}

@@ -295,6 +295,32 @@ public class BattleTests : IDisposable
 		Assert.Equal(2, ended);
 	}
 
+	// ---------------------------------------------------------------- the units' banners and effects
+
+	/// <summary>
+	/// The ball of an awakening change rises, falls onto the unit and bursts there: the hit effect
+	/// stands on the landing point.
+	/// </summary>
+	[Fact]
+	public void TheAwakenChangeBallBurstsOnItsLandingPoint()
+	{
+		var obj = new GameObject("Ball");
+		obj.SetActive(false);
+		AwakenChangeAfterUnitBall ball = obj.AddComponent<AwakenChangeAfterUnitBall>();
+		ball.m_obj_eff_flying = new GameObject("Flying");
+		ball.m_obj_eff_hit = new GameObject("Hit");
+		ball.m_obj_eff_hit.AddComponent<EffectController>().autoRemove = false;
+		obj.SetActive(true);
+		Vector3 landing = new Vector3(120f, -80f, -1f);
+		Vector3 hitAt = Vector3.zero;
+
+		ball.Setup();
+		ball.Run(new Vector3(-200f, 300f, -1f), landing, null, () => hitAt = ball.m_obj_eff_hit.transform.position);
+		EngineLoop.Run(90);
+
+		Assert.Equal(landing, hitAt);
+	}
+
 	// ---------------------------------------------------------------- the AI
 
 	[Fact]
