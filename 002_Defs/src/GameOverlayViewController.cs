@@ -347,9 +347,13 @@ public class GameOverlayViewController : MonoBehaviour
 		if (v == GameOverlayViewController.OverlayView.LastBossWarning)
 		{
 			viewObj = this.lastBossWarningView;
+			// The instance made in Cached serves the first show; the hide destroys it, so a later
+			// show loads a new one.
+			if (viewObj == null)
+			{
+				viewObj = (UnityEngine.Object.Instantiate(Resources.Load(this.prefabPath + this.OverlayViewName[(int)v])) as GameObject);
+			}
 			viewObj.SetActive(true);
-			// The prefab is created once in Cached, so clearing the field means this view can be
-			// shown only once per controller.
 			this.lastBossWarningView = null;
 			BossWarningViewController bossWarning = viewObj.GetComponent<BossWarningViewController>();
 			if (bossWarning.HasMask)
