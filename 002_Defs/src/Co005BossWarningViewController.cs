@@ -124,17 +124,17 @@ public class Co005BossWarningViewController : MonoBehaviour, IBossWarning{
 			}
 
 			if (!end) {
+                elapsedTime = 0.0f;
+                phase = Phase.Stay;
+
                 if (whenShowed != null) {
-                    // The callback is cleared before it is called, so it runs only once even if it
-                    // calls Show again.
+                    // The callback is cleared before it is called, and the phase is already Stay, so it
+                    // runs only once and a Show it calls starts a new reveal.
                     var wsBak = whenShowed;
                     whenShowed = null;
 
                     wsBak();
                 }
-
-                elapsedTime = 0.0f;
-                phase = Phase.Stay;
 			}
 		}
         else if (phase == Phase.Stay) {

@@ -155,6 +155,26 @@ public class UiTests : IDisposable
 	}
 
 	/// <summary>
+	/// The boss warning reveals its hexagons one by one and then calls back; a callback that asks
+	/// for the warning again gets a new reveal, and its own callback runs when that one ends.
+	/// </summary>
+	[Fact]
+	public void TheBossWarningRunsAShowAskedForWhenTheRevealEnds()
+	{
+		var root = new GameObject("BossWarning");
+		root.SetActive(false);
+		var warning = root.AddComponent<Co005BossWarningViewController>();
+		SetSerialized(warning, "baseEmergencySprite", Child(root, "Emergency", typeof(tk2dSprite)).GetComponent<tk2dSprite>());
+		SetSerialized(warning, "objRoot", Child(root, "Sprites"));
+		root.SetActive(true);
+		int shown = 0;
+		warning.Show(() => { shown++; warning.Show(() => shown++, null); }, null);
+		EngineLoop.Run(120);
+		Assert.Equal(2, shown);
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	/// <summary>
 	/// The window size GameManager measures through the Android activity, which the engine
 	/// stand-in's Java bridge does not answer: the test sets the measured size as a device would
 	/// report it.
