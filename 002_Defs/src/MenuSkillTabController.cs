@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Skill panel with tabs. It uses two tabs (skill and leader) when the unit has no awaken skill,
-/// and three (skill, awaken, leader) when it does.
+/// and three (skill, awaken, leader) when it does and the panel has the awaken tab.
 /// </summary>
 public class MenuSkillTabController : MonoBehaviour
 {
@@ -149,8 +149,8 @@ public class MenuSkillTabController : MonoBehaviour
         if(resetTabPosition)
             activeTab = 0;
 
-        // Any positive awaken skill id selects three tabs, even when isAwaken is false.
-        is3Tab = 0 < _awakenSkill ;
+        // A positive awaken skill id selects three tabs, on a panel made with the awaken tab (isAwaken).
+        is3Tab = isAwaken && 0 < _awakenSkill ;
         if (!is3Tab && activeTab > 1)
             activeTab = 1;
 
@@ -285,8 +285,7 @@ public class MenuSkillTabController : MonoBehaviour
         {
             objs = tab3Objs;
             max = 3;
-            // In this mode awakenSkillRoot is required; it is found in Awake only when isAwaken is
-            // set.
+            // This mode is chosen only when isAwaken is set, so Awake has found awakenSkillRoot.
             skillRoot.SetActive(activeTab == 0);
             awakenSkillRoot.SetActive(activeTab == 1);
             leaderSkillRoot.SetActive(activeTab == 2);

@@ -175,6 +175,38 @@ public class UiTests : IDisposable
 	}
 
 	/// <summary>
+	/// A skill panel made without the awaken tab shows the skill and leader tabs for a unit that
+	/// has an awaken skill, as it does for any other unit.
+	/// </summary>
+	[Fact]
+	public void ASkillPanelWithoutAnAwakenTabShowsTwoTabsForAnAwakenedUnit()
+	{
+		var root = new GameObject("SkillTab");
+		root.SetActive(false);
+		var tab = root.AddComponent<MenuSkillTabController>();
+		GameObject skill = Child(root, "Skill");
+		GameObject leader = Child(root, "LSkill");
+		foreach (string field in new[] { "skillTitleObj", "skillExplainObj", "skillTurnLabelObj", "leaderSkillTitleObj", "leaderSkillExplainObj" })
+		{
+			SetSerialized(tab, field, Child(root, field, typeof(UIShadowTextController)));
+		}
+		GameObject level = Child(root, "SkillLv", typeof(tk2dSlicedSprite));
+		Child(level, "Label", typeof(UIShadowTextController));
+		SetSerialized(tab, "skillLvObj", level);
+		SetSerialized(tab, "skillTurnObj", Child(root, "SkillTurn"));
+		SetSerialized(tab, "skillExplainColliderObj", Child(root, "Explain", typeof(BoxCollider)));
+		GameObject tab2Root = Child(root, "Tab2");
+		SetSerialized(tab, "tab2Root", tab2Root);
+		SetSerialized(tab, "tab2Objs", new[] { Child(tab2Root, "SkillTab"), Child(tab2Root, "LSkillTab") });
+		root.SetActive(true);
+
+		typeof(MenuSkillTabController).GetMethod("SetUpCommon", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tab, new object[] { 0, 1, 7, 0, true, false });
+		Assert.True(tab2Root.activeSelf);
+		Assert.True(skill.activeSelf);
+		Assert.False(leader.activeSelf);
+	}
+
+	/// <summary>
 	/// The window size GameManager measures through the Android activity, which the engine
 	/// stand-in's Java bridge does not answer: the test sets the measured size as a device would
 	/// report it.
