@@ -72,8 +72,9 @@ public class UIGameDebugUnitHpController : MonoBehaviour
 		isModifing = true;
 
 		var str	= GameUtility.TrimString(hpTextInput.text);
-		// A blank field gives 0 HP. long.Parse throws on text that is not numeric.
-		var n	= string.IsNullOrEmpty(str)? 0 : long.Parse(str);
+		// A blank field, or text that is not a whole number such as a lone minus sign, gives 0 HP.
+		long n;
+		long.TryParse(str, out n);
 
 		hp = n;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -204,6 +205,67 @@ public class UiTests : IDisposable
 		Assert.True(tab2Root.activeSelf);
 		Assert.True(skill.activeSelf);
 		Assert.False(leader.activeSelf);
+	}
+
+	/// <summary>
+	/// The debug HP field goes on taking input after text that is not a whole number, such as the
+	/// minus sign a negative number starts with.
+	/// </summary>
+	[Fact]
+	public void TheDebugHpFieldKeepsRespondingAfterALoneMinusSign()
+	{
+		UnitController unit = DebugUnit(800, 0, 0);
+		GameObject panel = new GameObject("HpPanel");
+		var hp = panel.AddComponent<UIGameDebugUnitHpController>();
+		InputField input = Child(panel, "Input").AddComponent<InputField>();
+		Slider slider = Child(panel, "Slider").AddComponent<Slider>();
+		SetSerialized(hp, "hpTextInput", input);
+		SetSerialized(hp, "maxHpText", Child(panel, "Max").AddComponent<Text>());
+		SetSerialized(hp, "perText", Child(panel, "Per").AddComponent<Text>());
+		SetSerialized(hp, "perSlider", slider);
+		hp.Setup(unit);
+
+		input.text = "-";
+		panel.SendMessage("OnHpInputChange");
+		input.text = "500";
+		panel.SendMessage("OnHpInputChange");
+		Assert.Equal(500, hp.Hp);
+		Assert.Equal(50f, slider.value);
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	/// <summary>
+	/// A battle unit as the debug panels see it: its model (hp of 1000, stun and stun turns given),
+	/// with no leader skill on a player's side with no party, on an object that stays asleep, as the
+	/// scene's unit prefab is not part of the stand-in world.
+	/// </summary>
+	private static UnitController DebugUnit(int hp, int stun, int stunTurn)
+	{
+		var snapshot = new GameUnitModel.GameResumeUnitModel();
+		snapshot.id = 101;
+		snapshot.stand = GameUtility.UnitStand.Player;
+		snapshot.hp = hp;
+		snapshot.maxHp = 1000;
+		snapshot.stunMax = 100;
+		snapshot.stun = stun;
+		snapshot.stunTurn = stunTurn;
+		snapshot.onStun = stunTurn > 0;
+		snapshot.statusCnt = new int[(int)BuffType.End];
+		snapshot.statusVal = new int[(int)BuffType.End];
+		snapshot.statusOpt = new int[(int)BuffType.End];
+		snapshot.statusOpt2 = new int[(int)BuffType.End];
+		snapshot.statusIsSeal = new bool[(int)BuffType.End];
+		snapshot.statusUnitId = new int[(int)BuffType.End];
+		snapshot.statusSkillId = new int[(int)BuffType.End];
+		var obj = new GameObject("Unit");
+		obj.SetActive(false);
+		UnitController unit = obj.AddComponent<UnitController>();
+		var model = new GameUnitModel(snapshot);
+		typeof(UnitController).GetField("model", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(unit, model);
+		typeof(UnitController).GetField("leaderSkillHelper", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(unit, UnitLeaderSkillHelper.Build(model, null));
+		object side = Activator.CreateInstance(typeof(PlayerModel), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { GameUtility.UnitStand.Player }, null);
+		typeof(GamePlayManager).GetField("player", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GamePlayManager.Instance, side);
+		return unit;
 	}
 
 	/// <summary>
