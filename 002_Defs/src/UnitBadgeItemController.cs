@@ -148,8 +148,8 @@ public sealed class UnitBadgeItemController : MonoBehaviour
 
 	public void SetBgRect(float p)
 	{
-		// Scale and clip both use p so the fill grows from the bottom, e.g. Lv 3 of 5 shows 60%.
-		this.bg.scale = new Vector3(1f, p, 1f);
+		// Only the clip uses p, at full scale, so the fill grows from the bottom, e.g. Lv 3 of 5 shows 60%.
+		this.bg.scale = new Vector3(1f, 1f, 1f);
 		this.bg.ClipRect = new Rect(0f, 0f, 1f, p);
 		this.bg.Commit();
 	}

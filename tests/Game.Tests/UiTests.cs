@@ -234,6 +234,26 @@ public class UiTests : IDisposable
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
 
+	/// <summary>A badge's background fill shows the share of its level in its height: level 3 of 5 fills 60 percent.</summary>
+	[Fact]
+	public void ABadgeFillShowsItsLevelShare()
+	{
+		var root = new GameObject("Badge");
+		root.SetActive(false);
+		var badge = root.AddComponent<UnitBadgeItemController>();
+		GameObject bg = Child(root, "Bg", typeof(tk2dCustomSprite));
+		tk2dCustomSprite bgSprite = bg.GetComponent<tk2dCustomSprite>();
+		bgSprite.SetSprite("badge_bg");
+		bgSprite.GetCurrentSpriteDef().boundsData[1] = new Vector3(60f, 60f, 0f);
+		SetSerialized(badge, "bgObj", bg);
+		SetSerialized(badge, "iconObj", Child(root, "Icon", typeof(tk2dSprite)));
+		SetSerialized(badge, "flashObj", Child(root, "Flash", typeof(tk2dSprite)));
+		root.SetActive(true);
+
+		badge.SetBgRect(3f / 5f);
+		Assert.Equal(36f, bgSprite.Size.y, 3);
+	}
+
 	/// <summary>
 	/// A battle unit as the debug panels see it: its model (hp of 1000, stun and stun turns given),
 	/// with no leader skill on a player's side with no party, on an object that stays asleep, as the
