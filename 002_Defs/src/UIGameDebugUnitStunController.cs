@@ -46,11 +46,13 @@ public class UIGameDebugUnitStunController : MonoBehaviour
 		perSlider.minValue = 1.0f;
 		perSlider.maxValue = 100f;
 		perSlider.value	 = per;
-		// Read before the range is set, so the value comes from the slider's earlier range.
-		stunTurn			= (int)turnNumSlider.value;
 		// Stun turns can be set from 2 to 10.
 		turnNumSlider.minValue = TURN_MIN;
 		turnNumSlider.maxValue = TURN_MAX;
+		// The turn slider starts at the unit's own stun turns; a unit not stunned (0 turns) starts at 2.
+		turnNumSlider.value	= unit.Model.StunTurn;
+		stunTurn			= (int)turnNumSlider.value;
+		turnNumText.text	= stunTurn.ToString();
 	}
 
 	//-----------------------------------------------------------

@@ -234,6 +234,28 @@ public class UiTests : IDisposable
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
 
+	/// <summary>The debug stun panel of a stunned unit, committed with the turn slider untouched, keeps the unit's turns.</summary>
+	[Fact]
+	public void TheDebugStunPanelKeepsTheUnitsStunTurns()
+	{
+		UnitController unit = DebugUnit(800, 100, 2);
+		GameObject panel = new GameObject("StunPanel");
+		var stun = panel.AddComponent<UIGameDebugUnitStunController>();
+		Slider turns = Child(panel, "TurnSlider").AddComponent<Slider>();
+		SetSerialized(stun, "turnNumSlider", turns);
+		SetSerialized(stun, "perSlider", Child(panel, "Slider").AddComponent<Slider>());
+		foreach (string field in new[] { "stunText", "perText", "turnNumText" })
+		{
+			SetSerialized(stun, field, Child(panel, field).AddComponent<Text>());
+		}
+		stun.Setup(unit);
+		turns.value = 10f;
+		stun.ReceiveStunTurnSliderChangeMessage();
+
+		stun.Setup(unit);
+		Assert.Equal(2, stun.StunTurn);
+	}
+
 	/// <summary>A badge's background fill shows the share of its level in its height: level 3 of 5 fills 60 percent.</summary>
 	[Fact]
 	public void ABadgeFillShowsItsLevelShare()
