@@ -103,12 +103,10 @@ public class UITextLabel : UITouchController{
 	
 	public bool			Disabled{
 		get{
-			// This returns true while the collider is enabled, so the value is the reverse of its
-			// name; the setter works the same way.
-			return labelCollider.enabled;
+			return !labelCollider.enabled;
 		}
 		set{
-			labelCollider.enabled	= value;
+			labelCollider.enabled	= !value;
 		}
 	}
 	

@@ -276,6 +276,23 @@ public class UiTests : IDisposable
 		Assert.Equal(36f, bgSprite.Size.y, 3);
 	}
 
+	/// <summary>A text label set disabled turns its touch collider off, and reads back as disabled.</summary>
+	[Fact]
+	public void ADisabledTextLabelTakesNoTouch()
+	{
+		var root = new GameObject("NameInput");
+		root.SetActive(false);
+		var label = root.AddComponent<UITextLabel>();
+		BoxCollider collider = Child(root, "Touch", typeof(BoxCollider)).GetComponent<BoxCollider>();
+		root.SetActive(true);
+		EngineLoop.Step();
+		Assert.False(label.Disabled);
+
+		label.Disabled = true;
+		Assert.False(collider.enabled);
+		Assert.True(label.Disabled);
+	}
+
 	/// <summary>
 	/// A battle unit as the debug panels see it: its model (hp of 1000, stun and stun turns given),
 	/// with no leader skill on a player's side with no party, on an object that stays asleep, as the
