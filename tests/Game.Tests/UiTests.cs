@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -152,6 +153,178 @@ public class UiTests : IDisposable
 		Assert.True(tabs.IsActive(GameUtility.TabType.Gacha));
 		Assert.Same(views[0], tabs.GetActiveView());
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	/// <summary>
+	/// The boss warning reveals its hexagons one by one and then calls back; a callback that asks
+	/// for the warning again gets a new reveal, and its own callback runs when that one ends.
+	/// </summary>
+	[Fact]
+	public void TheBossWarningRunsAShowAskedForWhenTheRevealEnds()
+	{
+		var root = new GameObject("BossWarning");
+		root.SetActive(false);
+		var warning = root.AddComponent<Co005BossWarningViewController>();
+		SetSerialized(warning, "baseEmergencySprite", Child(root, "Emergency", typeof(tk2dSprite)).GetComponent<tk2dSprite>());
+		SetSerialized(warning, "objRoot", Child(root, "Sprites"));
+		root.SetActive(true);
+		int shown = 0;
+		warning.Show(() => { shown++; warning.Show(() => shown++, null); }, null);
+		EngineLoop.Run(120);
+		Assert.Equal(2, shown);
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	/// <summary>
+	/// A skill panel made without the awaken tab shows the skill and leader tabs for a unit that
+	/// has an awaken skill, as it does for any other unit.
+	/// </summary>
+	[Fact]
+	public void ASkillPanelWithoutAnAwakenTabShowsTwoTabsForAnAwakenedUnit()
+	{
+		var root = new GameObject("SkillTab");
+		root.SetActive(false);
+		var tab = root.AddComponent<MenuSkillTabController>();
+		GameObject skill = Child(root, "Skill");
+		GameObject leader = Child(root, "LSkill");
+		foreach (string field in new[] { "skillTitleObj", "skillExplainObj", "skillTurnLabelObj", "leaderSkillTitleObj", "leaderSkillExplainObj" })
+		{
+			SetSerialized(tab, field, Child(root, field, typeof(UIShadowTextController)));
+		}
+		GameObject level = Child(root, "SkillLv", typeof(tk2dSlicedSprite));
+		Child(level, "Label", typeof(UIShadowTextController));
+		SetSerialized(tab, "skillLvObj", level);
+		SetSerialized(tab, "skillTurnObj", Child(root, "SkillTurn"));
+		SetSerialized(tab, "skillExplainColliderObj", Child(root, "Explain", typeof(BoxCollider)));
+		GameObject tab2Root = Child(root, "Tab2");
+		SetSerialized(tab, "tab2Root", tab2Root);
+		SetSerialized(tab, "tab2Objs", new[] { Child(tab2Root, "SkillTab"), Child(tab2Root, "LSkillTab") });
+		root.SetActive(true);
+
+		typeof(MenuSkillTabController).GetMethod("SetUpCommon", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tab, new object[] { 0, 1, 7, 0, true, false });
+		Assert.True(tab2Root.activeSelf);
+		Assert.True(skill.activeSelf);
+		Assert.False(leader.activeSelf);
+	}
+
+	/// <summary>
+	/// The debug HP field goes on taking input after text that is not a whole number, such as the
+	/// minus sign a negative number starts with.
+	/// </summary>
+	[Fact]
+	public void TheDebugHpFieldKeepsRespondingAfterALoneMinusSign()
+	{
+		UnitController unit = DebugUnit(800, 0, 0);
+		GameObject panel = new GameObject("HpPanel");
+		var hp = panel.AddComponent<UIGameDebugUnitHpController>();
+		InputField input = Child(panel, "Input").AddComponent<InputField>();
+		Slider slider = Child(panel, "Slider").AddComponent<Slider>();
+		SetSerialized(hp, "hpTextInput", input);
+		SetSerialized(hp, "maxHpText", Child(panel, "Max").AddComponent<Text>());
+		SetSerialized(hp, "perText", Child(panel, "Per").AddComponent<Text>());
+		SetSerialized(hp, "perSlider", slider);
+		hp.Setup(unit);
+
+		input.text = "-";
+		panel.SendMessage("OnHpInputChange");
+		input.text = "500";
+		panel.SendMessage("OnHpInputChange");
+		Assert.Equal(500, hp.Hp);
+		Assert.Equal(50f, slider.value);
+		Assert.True(errors.Count == 0, string.Join("\n", errors));
+	}
+
+	/// <summary>The debug stun panel of a stunned unit, committed with the turn slider untouched, keeps the unit's turns.</summary>
+	[Fact]
+	public void TheDebugStunPanelKeepsTheUnitsStunTurns()
+	{
+		UnitController unit = DebugUnit(800, 100, 2);
+		GameObject panel = new GameObject("StunPanel");
+		var stun = panel.AddComponent<UIGameDebugUnitStunController>();
+		Slider turns = Child(panel, "TurnSlider").AddComponent<Slider>();
+		SetSerialized(stun, "turnNumSlider", turns);
+		SetSerialized(stun, "perSlider", Child(panel, "Slider").AddComponent<Slider>());
+		foreach (string field in new[] { "stunText", "perText", "turnNumText" })
+		{
+			SetSerialized(stun, field, Child(panel, field).AddComponent<Text>());
+		}
+		stun.Setup(unit);
+		turns.value = 10f;
+		stun.ReceiveStunTurnSliderChangeMessage();
+
+		stun.Setup(unit);
+		Assert.Equal(2, stun.StunTurn);
+	}
+
+	/// <summary>A badge's background fill shows the share of its level in its height: level 3 of 5 fills 60 percent.</summary>
+	[Fact]
+	public void ABadgeFillShowsItsLevelShare()
+	{
+		var root = new GameObject("Badge");
+		root.SetActive(false);
+		var badge = root.AddComponent<UnitBadgeItemController>();
+		GameObject bg = Child(root, "Bg", typeof(tk2dCustomSprite));
+		tk2dCustomSprite bgSprite = bg.GetComponent<tk2dCustomSprite>();
+		bgSprite.SetSprite("badge_bg");
+		bgSprite.GetCurrentSpriteDef().boundsData[1] = new Vector3(60f, 60f, 0f);
+		SetSerialized(badge, "bgObj", bg);
+		SetSerialized(badge, "iconObj", Child(root, "Icon", typeof(tk2dSprite)));
+		SetSerialized(badge, "flashObj", Child(root, "Flash", typeof(tk2dSprite)));
+		root.SetActive(true);
+
+		badge.SetBgRect(3f / 5f);
+		Assert.Equal(36f, bgSprite.Size.y, 3);
+	}
+
+	/// <summary>A text label set disabled turns its touch collider off, and reads back as disabled.</summary>
+	[Fact]
+	public void ADisabledTextLabelTakesNoTouch()
+	{
+		var root = new GameObject("NameInput");
+		root.SetActive(false);
+		var label = root.AddComponent<UITextLabel>();
+		BoxCollider collider = Child(root, "Touch", typeof(BoxCollider)).GetComponent<BoxCollider>();
+		root.SetActive(true);
+		EngineLoop.Step();
+		Assert.False(label.Disabled);
+
+		label.Disabled = true;
+		Assert.False(collider.enabled);
+		Assert.True(label.Disabled);
+	}
+
+	/// <summary>
+	/// A battle unit as the debug panels see it: its model (hp of 1000, stun and stun turns given),
+	/// with no leader skill on a player's side with no party, on an object that stays asleep, as the
+	/// scene's unit prefab is not part of the stand-in world.
+	/// </summary>
+	private static UnitController DebugUnit(int hp, int stun, int stunTurn)
+	{
+		var snapshot = new GameUnitModel.GameResumeUnitModel();
+		snapshot.id = 101;
+		snapshot.stand = GameUtility.UnitStand.Player;
+		snapshot.hp = hp;
+		snapshot.maxHp = 1000;
+		snapshot.stunMax = 100;
+		snapshot.stun = stun;
+		snapshot.stunTurn = stunTurn;
+		snapshot.onStun = stunTurn > 0;
+		snapshot.statusCnt = new int[(int)BuffType.End];
+		snapshot.statusVal = new int[(int)BuffType.End];
+		snapshot.statusOpt = new int[(int)BuffType.End];
+		snapshot.statusOpt2 = new int[(int)BuffType.End];
+		snapshot.statusIsSeal = new bool[(int)BuffType.End];
+		snapshot.statusUnitId = new int[(int)BuffType.End];
+		snapshot.statusSkillId = new int[(int)BuffType.End];
+		var obj = new GameObject("Unit");
+		obj.SetActive(false);
+		UnitController unit = obj.AddComponent<UnitController>();
+		var model = new GameUnitModel(snapshot);
+		typeof(UnitController).GetField("model", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(unit, model);
+		typeof(UnitController).GetField("leaderSkillHelper", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(unit, UnitLeaderSkillHelper.Build(model, null));
+		object side = Activator.CreateInstance(typeof(PlayerModel), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { GameUtility.UnitStand.Player }, null);
+		typeof(GamePlayManager).GetField("player", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GamePlayManager.Instance, side);
+		return unit;
 	}
 
 	/// <summary>
