@@ -291,11 +291,11 @@ public partial class MenuManager : SingletonMonoBehaviour, WWWOperationDelegate,
 				MpUtility.OnUpdateRoomStatusMemberInfo(res.members[i]);
 			}
 		}
-		// The response is expected to list the player among its members. Throwing here stops
-		// successCallback from being set, so whenSuccess_ never runs for that response.
+		// A response without the player among its members (no room, or no members) is only
+		// reported; successCallback is still set below, so whenSuccess_ runs for it.
 		if (!find)
 		{
-			throw new System.InvalidOperationException("Could not find self in res.members.");
+			Debug.LogError("Could not find self in res.members.");
 		}
 
 		// whenSuccess_ is wrapped into successCallback rather than called directly. It then runs

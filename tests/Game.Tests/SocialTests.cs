@@ -246,6 +246,31 @@ public class SocialTests : ServerTestBase
 		Assert.False(WWWManager.Instance.IsLoading);
 	}
 
+	// The room status the room-create batch ends with need not list the player (here the player is pointed at a guest's
+	// room without joining it): the menu's handler still enters the room and tells the caller its code.
+	[Fact]
+	public void CoopRoomStatusWithoutThePlayerAmongItsMembersStillReachesTheCaller()
+	{
+		Login();
+		GameServer.Player guest = server.State.Register("guest-device");
+		guest.Sid = "guest";
+		string eventId = (string)server.State.Master["mpEvents"][0]["id"];
+		server.Answer("mpRoomCreate", new System.Collections.Generic.Dictionary<string, string> { ["uid"] = guest.Uid.ToString(), ["sid"] = "guest", ["event_id"] = eventId, ["netmode"] = "1" }, out _);
+		string room = (string)guest.Mp["room"];
+		server.State.FindUser(WWWManager.Instance.Uid).Mp["room"] = room;
+		MpManager.Instance.event_id = int.Parse(eventId);
+
+		string code = null;
+		var batch = new Batch { Success = op => MenuManager.Instance.MpRoomCreateComplete(op, c => code = c, null) };
+		WWWManager.Instance.SetOperation(WWWManager.GetOperation<WWWMpStatusOperation>(batch, batch));
+		WWWManager.Instance.SetOperation(WWWManager.GetOperation<WWWMpRoomStatusOperation>(batch, batch));
+		WWWManager.Instance.StartOperations(batch);
+		EngineLoop.Run(5);
+
+		Assert.Equal(room, code);
+		Assert.Equal(WWW_RESULT.Success, batch.Result);
+	}
+
 	// A collaboration period from the masters is held for today when the menu initializes, and marks its own type only.
 	[Fact]
 	public void CollaborationPeriodFromTheMastersMarksItsType()
