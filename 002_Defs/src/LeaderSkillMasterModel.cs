@@ -235,6 +235,7 @@ public class LeaderSkillMasterModel : ICacheModel
 		public int	pairCond3;
 		public int	typeCond3;
 		public int	targetRarity3;
+		public int	cond;
 	}
 
 	/// <summary>
@@ -297,6 +298,7 @@ public class LeaderSkillMasterModel : ICacheModel
 		v.pairCond3 = pairCond3;
 		v.typeCond3 = typeCond3;
 		v.targetRarity3 = targetRarity3;
+		v.cond = cond;
 
 		var ptr = Marshal.AllocHGlobal(StabSize);
 		// fDeleteOld is false because the block was freshly allocated and holds no prior structure
@@ -358,6 +360,7 @@ public class LeaderSkillMasterModel : ICacheModel
 		m.pairCond3 = s.pairCond3;
 		m.typeCond3 = s.typeCond3;
 		m.targetRarity3 = s.targetRarity3;
+		m.cond = s.cond;
 
 		return m;
 	}

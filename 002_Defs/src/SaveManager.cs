@@ -183,7 +183,7 @@ public class SaveManager : SingletonMonoBehaviour
 	/// <summary>
 	/// Version written after Migration finishes. Migration steps compare against this scale.
 	/// </summary>
-	private readonly int migrationVersion = 660;
+	private readonly int migrationVersion = 670;
 
 	/// <summary>
 	/// Created on first use with the key from Pwd. All encrypted file saves in this class share
@@ -3209,7 +3209,7 @@ public class SaveManager : SingletonMonoBehaviour
 	/// <summary>
 	/// Upgrades saved data from the version recorded by LoadMigration. Every step with a threshold
 	/// above the stored version runs, in order. Example: data at 500 runs the 520, 530, 540, 550,
-	/// 600, 610, 620, 630 and 660 steps. A new step needs a threshold no higher than
+	/// 600, 610, 620, 630, 660 and 670 steps. A new step needs a threshold no higher than
 	/// migrationVersion, and migrationVersion must be raised, or the step runs on every start.
 	/// </summary>
 	public void Migration()
@@ -3398,6 +3398,11 @@ public class SaveManager : SingletonMonoBehaviour
 			Delete(CreateUniqueFilePath("unitMaster.txt"));
 			Delete(CreateUniqueFilePath(dungMasterFileName));
 			Delete(CreateUniqueFilePath("skillMaster.txt"));
+			Delete(CreateUniqueFilePath("leaderSkillMaster.txt"));
+		}
+		if (savedVersion < 670)
+		{
+			Delete(CreateUniqueFilePath(dungMasterFileName));
 			Delete(CreateUniqueFilePath("leaderSkillMaster.txt"));
 		}
 		// Recorded last, so an exception in any step leaves the old version and the whole sequence

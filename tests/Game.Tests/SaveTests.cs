@@ -91,6 +91,22 @@ public class SaveTests : IDisposable
 		Assert.Equal(0, SaveManager.Instance.GetCacheVersion(MasterCache.Type.Unit));
 	}
 
+	/// <summary>A leader skill cached on the device comes back after a restart with its condition.</summary>
+	[Fact]
+	public void CachedLeaderSkillsComeBackWithTheirCondition()
+	{
+		SaveManager.Instance.OpenWriteCache(MasterCache.Type.LeaderSkill);
+		SaveManager.Instance.SaveCache(new LeaderSkillMasterModel { id = 5, name = "Trio Lead", cond = 1, val12 = 150 }, MasterCache.Type.LeaderSkill);
+		SaveManager.Instance.CloseCache(MasterCache.Type.LeaderSkill);
+
+		Restart();
+
+		LeaderSkillMasterModel cached = SaveManager.Instance.LoadCache<LeaderSkillMasterModel>(MasterCache.Type.LeaderSkill)[0];
+		Assert.Equal(5, cached.id);
+		Assert.Equal(1, cached.cond);
+		Assert.Equal(150, cached.val12);
+	}
+
 	/// <summary>
 	/// The dungeon masters cached on the device come back after a restart, with each floor's enemies
 	/// and its reward unit's badges, also where the first enemy slot or badge slot is empty.
@@ -128,5 +144,24 @@ public class SaveTests : IDisposable
 		AddUnitModel loaded = cached[0].floors[0].rewards[0].unit;
 		Assert.Equal(1001, loaded.badges[0].id);
 		Assert.Equal(new[] { 0, 1001, 0, 0, 0 }, loaded.equipBadges);
+	}
+
+	/// <summary>A cached floor keeps its difficulty, which the quest filter reads.</summary>
+	[Fact]
+	public void CachedFloorsComeBackWithTheirDifficulty()
+	{
+		var floor = new FloorMasterModel { id = 2000001, diffic = 30, monsters = new[] { 3000001 } };
+		SaveManager.Instance.OpenDungWriter();
+		SaveManager.Instance.SaveDungMaster(new DungeonMasterModel { id = 1000001, floors = new[] { floor } });
+		SaveManager.Instance.FlushDungMaster(GameUtility.DungeonType.Normal);
+		SaveManager.Instance.CloseDungWriter();
+
+		Restart();
+
+		bool error = false;
+		FloorMasterModel cached = SaveManager.Instance.LoadDungMasterModel(GameUtility.DungeonType.Normal, ref error)[0].floors[0];
+		Assert.False(error);
+		Assert.Equal(30, cached.diffic);
+		Assert.Equal(2, cached.FloorDifficultyId);
 	}
 }
