@@ -152,6 +152,7 @@ public class FloorMasterModel : MasterModel
 		/// </summary>
 		public int c_data;
 		public int rewardLen;
+		public int diffic;
 	}
 	
 	public static int StabSize
@@ -186,6 +187,7 @@ public class FloorMasterModel : MasterModel
 			st.techPrm5	= techPrm5;
 			st.c_data	= (c_data != null?1:0);
 			st.rewardLen= rewardLen;
+			st.diffic	= diffic;
 			int monLen	= (monsters != null? monsters.Length:0);
 			for( int i=0; i<monLen; ++i )
 			{
@@ -252,6 +254,7 @@ public class FloorMasterModel : MasterModel
 			model.techPrm3	= st.techPrm3;
 			model.techPrm4	= st.techPrm4;
 			model.techPrm5	= st.techPrm5;
+			model.diffic	= st.diffic;
 			//配列長さ計算
 			int monsLen = 0;
 			// Only positive ids count, so a zero or negative slot shrinks the array.
