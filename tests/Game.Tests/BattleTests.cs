@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -117,11 +116,11 @@ public class BattleTests : IDisposable
 		FieldController field = tile.AddComponent<FieldController>();
 		SkillNoHitMarkController noHit = Mark<SkillNoHitMarkController>();
 		SkillTargetMarkController target = Mark<SkillTargetMarkController>();
-		SetField(field, "skillRange", noHit);
-		SetField(field, "skillRangeTarget", target);
-		SetField(field, "skillRangeTargetMask", target.gameObject);
-		SetField(field, "skillTrapTarget", Mark<TrapTargetMarkController>());
-		SetField(field, "skillFieldObjTarget", Mark<TrapTargetMarkController>());
+		UiTests.SetSerialized(field, "skillRange", noHit);
+		UiTests.SetSerialized(field, "skillRangeTarget", target);
+		UiTests.SetSerialized(field, "skillRangeTargetMask", target.gameObject);
+		UiTests.SetSerialized(field, "skillTrapTarget", Mark<TrapTargetMarkController>());
+		UiTests.SetSerialized(field, "skillFieldObjTarget", Mark<TrapTargetMarkController>());
 
 		field.Mark = GameUtility.MarkType.Target;
 		field.Kind = SkillKind.Atk;
@@ -143,14 +142,9 @@ public class BattleTests : IDisposable
 		{
 			var circle = new GameObject(ring);
 			circle.AddComponent<tk2dCustomSprite>();
-			SetField(mark, ring, circle);
+			UiTests.SetSerialized(mark, ring, circle);
 		}
 		return mark;
-	}
-
-	private static void SetField(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
 	// ---------------------------------------------------------------- the turn pipeline

@@ -320,10 +320,10 @@ public class UiTests : IDisposable
 		obj.SetActive(false);
 		UnitController unit = obj.AddComponent<UnitController>();
 		var model = new GameUnitModel(snapshot);
-		typeof(UnitController).GetField("model", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(unit, model);
-		typeof(UnitController).GetField("leaderSkillHelper", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(unit, UnitLeaderSkillHelper.Build(model, null));
+		SetSerialized(unit, "model", model);
+		SetSerialized(unit, "leaderSkillHelper", UnitLeaderSkillHelper.Build(model, null));
 		object side = Activator.CreateInstance(typeof(PlayerModel), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { GameUtility.UnitStand.Player }, null);
-		typeof(GamePlayManager).GetField("player", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GamePlayManager.Instance, side);
+		SetSerialized(GamePlayManager.Instance, "player", side);
 		return unit;
 	}
 
